@@ -1,0 +1,22 @@
+namespace B1CustomerPortal
+{
+    public partial class InvoiceDetails
+    {
+        protected global::System.Web.UI.WebControls.Literal ltlTitle;
+        protected global::B1ClientEnabler.Core.UI.B1Validator B1Validator1;
+        protected global::System.Web.UI.WebControls.HyperLink print;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl liEmailDocViewer;
+        protected global::System.Web.UI.WebControls.HyperLink hlEmailDocument;
+        protected global::System.Web.UI.WebControls.Literal ltlHeader;
+        protected global::System.Web.UI.WebControls.Literal Literal4;
+        protected global::B1ClientEnabler.Core.UI.B1Xml order;
+        protected global::B1CustomerPortal.controls.RelatedDocuments gridDocuments;
+        protected global::Portal.Shared.Controls.EmailDocument emailDocument;
+        protected global::System.Web.UI.WebControls.HiddenField hdnCardCode;
+        protected global::System.Web.UI.WebControls.HiddenField hdnDocEntry;
+        protected global::System.Web.UI.WebControls.HiddenField hdnDocNum;
+        protected global::System.Web.UI.WebControls.HiddenField hdnDocType;
+        protected global::System.Web.UI.WebControls.HiddenField hdnContext;
+        protected global::System.Web.UI.WebControls.HiddenField hdnIsAttachmentEnabled;
+    }
+}

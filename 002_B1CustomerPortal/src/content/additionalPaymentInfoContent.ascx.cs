@@ -1,0 +1,14 @@
+using System;
+
+namespace B1CustomerPortal.content
+{
+    public partial class additionalPaymentInfoContent : System.Web.UI.UserControl
+    {
+        /// <summary>
+        /// No server logic runs here, so the content comes from markup.
+        /// </summary>
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

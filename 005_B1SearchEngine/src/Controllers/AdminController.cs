@@ -1,0 +1,30 @@
+using B1SearchEngine.Core;
+using B1SearchEngine.Core.Interfaces;
+using B1SearchEngine.Models;
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Dynamic;
+
+namespace B1SearchEngine.Controllers
+{
+    [Route("api/[controller]")]
+    public class AdminController : Controller
+    {
+        private ISearchIndex<DynamicIndexItem> _index;
+
+        public AdminController(ISearchIndex<DynamicIndexItem> index)
+        {
+            _index = index;
+        }
+
+        [HttpGet]
+        [Route("batchstatus")]
+        public BatchIndexResults Get()
+        {
+            var results = _index.GetLatestResults();
+            return results;
+        }
+
+        private static DateTime startTime = DateTime.Now; 
+    }
+}

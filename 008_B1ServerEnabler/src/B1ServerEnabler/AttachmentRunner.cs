@@ -1,0 +1,23 @@
+using System.IO;
+using B1ServerEnabler.Util;
+using B1ServerEnabler.Config;
+using B1ServerEnabler.OperationSupport;
+using B1ServerEnabler.BaseHandlers;
+using System.Web;
+using B1ZEDDataAccessLayer;
+
+namespace B1ServerEnabler
+{
+    public class AttachmentRunner
+    {
+
+        public Stream RetrieveAttachmentAsStream(long absoluteEntry, int lineNumber)
+        {
+            return default(Stream);
+        }
+        public string RetrieveAttachmentAsBase64String(string p)
+        {
+            return default(string);
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Reflection;
+using SelriRo.B1Enabler.Utils;
+using B1ServerEnabler.Login;
+using B1ServerEnabler.Dispatch.OLogin;
+using log4net;
+using B1ServerEnabler.Crypto;
+using B1ServerEnabler.Objects;
+using B1ServerEnabler.UDT;
+using B1ServerEnabler.DTO;
+using B1ServerEnabler.Exceptions;
+
+namespace B1ServerEnabler.Processor
+{
+    public class TimeSheetRequest : B1Request
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        private const string INVALID_POST_URL_MESSAGE =
+            "POST URLs to TimeSheetRequest should have the format 'timesheet/{{update|delete}}/{{AbsEntry}}.aspx' or 'timesheet/insert.aspx'.  A URL of '{0}' was passed instead.";
+
+        private const string INVALID_GET_URL_MESSAGE =
+            "GET URLs to TimeSheetRequest should have the format 'timesheet/get/{{AbsEntry}}.aspx', AbsEntry as int.  A URL of '{0}' was passed instead.";
+
+
+        public override string ProcessRequest()
+        {
+            string ret = "";
+
+            switch (this.HttpMethod.ToUpper())
+            {
+                case "GET":
+                    ret = this.ProcessRequest_Get();
+                    break;
+                case "POST":
+                    ret = this.ProcessRequest_Post();
+                    break;
+                default:
+                    throw new B1EnablerException("TimeSheetRequest doesn't support the '" +
+                        this.HttpMethod + "' HTTP Method");
+            }
+
+            return ret;
+        }
+
+        private string ProcessRequest_Post()
+        {
+            string action = "";
+            int absEntry = 0;
+
+            this.ParseTokensForPost(out action, out absEntry);
+
+            using (ObjectRunner or = Runner.GetObjectRunner(Language))
+            {
+                switch (action)
+                {
+                    case "insert":
+                        absEntry = or.InsertTimeSheet(this.DataXML);
+                        break;
+                    case "update":
+                        or.UpdateTimeSheet(absEntry, this.DataXML);
+                        break;
+                    case "delete":
+                        or.DeleteTimeSheet(absEntry);
+                        break;
+                    default:
+                        throw new B1EnablerException(String.Format(TimeSheetRequest.INVALID_POST_URL_MESSAGE, this.RequestPath));
+                }
+
+                
+              
+            }
+
+            return String.Format("<uow><transactionId>{0}</transactionId><action>{1}</action><status>{2}</status><results/></uow>",
+                absEntry, action.ToLower(),"success");
+            
+        }
+
+        private void ParseTokensForPost(out string action, out int absEntry)
+        {
+            switch (this.Tokens.Length)
+            {
+                case 2: //insert
+                    action = this.Tokens[1].ToLower();
+                    absEntry = -1;
+                    break;
+                case 3: //anything else
+                    action = this.Tokens[1].ToLower();
+                    if (!Int32.TryParse(this.Tokens[2], out absEntry))
+                        throw new B1EnablerException(String.Format(
+                            TimeSheetRequest.INVALID_POST_URL_MESSAGE, this.RequestPath));
+                    break;
+                default:
+                    throw new B1EnablerException(String.Format(
+                        TimeSheetRequest.INVALID_POST_URL_MESSAGE, this.RequestPath));
+            }
+        }
+
+        private string ProcessRequest_Get()
+        {
+            bool validLen = this.Tokens.Length == 3;
+            bool isGet = validLen && this.Tokens[1].ToLower() == "get";
+            int absEntry = -1;
+            bool isInt = validLen && Int32.TryParse(this.Tokens[2], out absEntry);
+            string ret;
+
+            if (isGet && isInt)
+            {
+                using (ObjectRunner or = Runner.GetObjectRunner(Language))
+                {
+                    ret = or.GetTimeSheetXml(absEntry);
+                }
+            }
+            else
+                throw new B1EnablerException(String.Format(
+                    TimeSheetRequest.INVALID_GET_URL_MESSAGE, this.RequestPath));
+
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace B1WebClientAPI.DAL
+{
+    /// <summary>
+    /// Status parsed from a service reply.
+    /// </summary>
+    public enum B1Status
+    {
+        OK, ERROR
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace B1WebClientAPI.DOL.Attributes
+{
+    /// <summary>
+    /// KeyOrder places this property among several key parts; it defaults to 0.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public class B1ObjectKeyAttribute : Attribute
+    {
+        public string ElementName { get; set; }
+        public int KeyOrder { get; set; }
+    }
+}

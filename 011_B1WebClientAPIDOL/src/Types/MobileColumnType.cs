@@ -1,0 +1,15 @@
+namespace B1WebClientAPI.DOL.Types
+{
+    /// <summary>
+    /// NONE is 0, so it is the default value.
+    /// </summary>
+    public enum MobileColumnType
+    {
+        NONE,
+        PIVOT,
+        TITLE,
+        SUMMARY,
+        TOTAL,
+        DESCRIPTION
+    }
+}

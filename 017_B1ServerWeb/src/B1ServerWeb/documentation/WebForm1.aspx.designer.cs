@@ -1,0 +1,6 @@
+namespace B1ServerWeb.documentation {
+    
+    
+    public partial class WebForm1 {
+    }
+}

@@ -1,0 +1,6 @@
+namespace B1ExpensePortal.DOL.Models
+{
+    public class ExpenseTypeSegmentDimension : BaseSegmentDimension
+    {
+    }
+}

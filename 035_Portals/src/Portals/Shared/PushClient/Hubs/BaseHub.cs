@@ -1,0 +1,33 @@
+using log4net;
+using Microsoft.AspNet.SignalR;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Portals.Shared.PushClient.Hubs
+{
+    public abstract class BaseHub : Hub
+    {
+        protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        protected static Dictionary<string, UserProfile> sessions = new Dictionary<string, UserProfile>();
+
+        public void NotifyLogin(string sessionId, UserProfile user)
+        {
+            log.Debug("Notify Login: " + user.UserName + ".");
+            if (sessions.ContainsKey(sessionId))
+            {
+                sessions.Remove(sessionId);
+            }
+            sessions.Add(sessionId, user);
+        }
+
+        public void SessionEnd(string id, string loginUrl)
+        {
+            if (sessions.ContainsKey(id))
+            {
+                log.Debug(string.Format("Session time notification sent to {0}.", sessions[id].UserName));
+                Clients.Group(sessions[id].UserName).SessionEndEvent(loginUrl);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QueryPortalTool.objects
+{
+    public class SyberoTokenResponse
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+#region using
+
+
+#endregion
+
+namespace melreTro
+{
+    /// <summary>
+    /// Empty placeholder class with no members.
+    /// </summary>
+    public class Enumerations
+    {
+
+        public Enumerations() {}
+
+    }
+}

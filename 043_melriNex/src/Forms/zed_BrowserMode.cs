@@ -1,0 +1,20 @@
+using melriNex.Objects;
+using welnoTra.BLL;
+using System.Windows.Forms;
+using SelriRo.B1Enabler.Utils;
+using melreTro;
+using System.Data.Entity;
+using melriNex.Forms.B1Forms.Interfaces;
+using B1IntegrationDAL;
+
+namespace melriNex.Forms
+{
+	/// <summary>
+	/// Numbering starts at 1, so default(zed_BrowserMode) is 0 and matches no member.
+	/// </summary>
+	public enum zed_BrowserMode
+	{
+		zed_en_HTMLEdit = 1
+	  , zed_en_FileBrowse = 2
+	}
+}
