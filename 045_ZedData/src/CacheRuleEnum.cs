@@ -11,7 +11,12 @@ namespace ZedData
 		On,
 		Off,
 		Temp,
-		ForceReload
+		ForceReload,
+		/// <summary>
+		/// The names the B1IntegrationDAL managers pass: each stores in the cache as On does.
+		/// </summary>
+		None = On, Default = On, CacheOnly = On, CacheAndUpdate = On, IgnoreAndUpdate = On,
+		LookInCache = On, LoadAndOverwriteIfFoundInCache = On, ObjAndReference = On, ObjAndClonedReference = On
 	}
 
 }

@@ -11,7 +11,7 @@ namespace ZedData {
 		
 		protected LoadStatus loadStatus = LoadStatus.PENDING;
 		private IZedDataObject parent;
-		private IZedDataLoader<T> loader;
+		private IZedLoader<T> loader;
 		private T value;
 		private T original;
 
@@ -22,7 +22,7 @@ namespace ZedData {
 			loadStatus = LoadStatus.LOADED;
 		}
 
-		public ZedDataPlaceHolder(IZedDataLoader<T> loader, IZedDataObject parent) {
+		public ZedDataPlaceHolder(IZedLoader<T> loader, IZedDataObject parent) {
 			loadStatus = LoadStatus.PENDING;
 			this.loader = loader;
 			this.parent = parent;
@@ -68,7 +68,7 @@ namespace ZedData {
 			}
 		}
 
-		public IZedDataLoader<T> Loader {
+		public IZedLoader<T> Loader {
 			get { return loader; }
 			set { loader = value; }
 		}

@@ -28,7 +28,7 @@ namespace ZedData
 		/// would fail in Load.
 		/// </summary>
 		private IZedDataObject parent;
-		private IZedListLoader<T> loader;
+		private IZedLoader<IList<T>> loader;
 
 		// The actual value
 		private IList<T> value;
@@ -58,7 +58,7 @@ namespace ZedData
 		/// manager loading method. The values are not loaded until they
 		/// are first requested.
 		/// </summary>
-		public ZedListPlaceHolder(IZedListLoader<T> loader, IZedDataObject parent, RelationshipType rtype)
+		public ZedListPlaceHolder(IZedLoader<IList<T>> loader, IZedDataObject parent, RelationshipType rtype)
 		{
 			loadStatus = LoadStatus.PENDING;
 			this.loader = loader;
@@ -177,7 +177,7 @@ namespace ZedData
 			}
 		}
 
-		public IZedListLoader<T> Loader
+		public IZedLoader<IList<T>> Loader
 		{
 			get { return loader; }
 			set { loader = value; }

@@ -1,0 +1,7 @@
+namespace ZedCommon.Validation
+{
+	public interface IValidationResult
+	{
+		bool IsValid { get; }
+	}
+}
