@@ -52,7 +52,7 @@ namespace B1CustomerPortal.Expenses
                     {
                         ra = JsonConvert.DeserializeObject<USPSDefinition>(definition[0]);
                     }
-                    else if (packageprovider.ProviderType == EzratesProviders.epCAPOST)
+                    else if (packageprovider.ProviderType == EzratesProviders.epCanadaPost)
                     {
                         ra = JsonConvert.DeserializeObject<CanadaPostDefinition>(definition[0]);
                     }
@@ -60,7 +60,7 @@ namespace B1CustomerPortal.Expenses
                     {
                         ra = JsonConvert.DeserializeObject<UPSDefinition>(definition[0]);
                     }
-                    else if (packageprovider.ProviderType == EzratesProviders.epFEDEX)
+                    else if (packageprovider.ProviderType == EzratesProviders.epFedEx)
                     {
                         ra = JsonConvert.DeserializeObject<FedExDefinition>(definition[0]);
                     }
@@ -160,12 +160,12 @@ namespace B1CustomerPortal.Expenses
                 // F0 rounds to whole ounces, so a weight under half an ounce is sent as "0".
                 result = ounces.ToString("F0", CultureInfo.InvariantCulture);
             }
-            else if (provider == EzratesProviders.epCAPOST)
+            else if (provider == EzratesProviders.epCanadaPost)
             {
                 double kilograms = WeightUtility.ConvertFromMilligrams(request.WeightInMilligrams, WeightUnit.Kilograms);
                 result = kilograms.ToString("F3", CultureInfo.InvariantCulture);
             }
-            else if (provider == EzratesProviders.epFEDEX)
+            else if (provider == EzratesProviders.epFedEx)
             {
                 double pounds = WeightUtility.ConvertFromMilligrams(request.WeightInMilligrams, WeightUnit.Pounds);
                 result = pounds.ToString("F1", CultureInfo.InvariantCulture);

@@ -7,19 +7,22 @@ using System.Text.RegularExpressions;
 using Lucene.Net.Linq;
 using Lucene.Net.Store;
 using Lucene.Net.Analysis;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Analysis.Core;
+using Lucene.Net.Analysis.Miscellaneous;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
 using B1SearchEngine.Models;
 using B1SearchEngine.Core.Interfaces;
 using Lucene.Net.Analysis.Standard;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using B1SearchEngine.Models.Interfaces;
 using Newtonsoft.Json.Linq;
 using B1SearchEngine.Core.DocumentMappings;
+using IndexOptions = B1SearchEngine.Models.IndexOptions;
 
 namespace B1SearchEngine.Core
 {
@@ -28,7 +31,7 @@ namespace B1SearchEngine.Core
         private string _baseItemIndexLocation;
         private readonly Version VERSION = Version.LUCENE_30;
         private readonly string SEARCH_TEXT_FIELD = "SearchText";
-        private Analyzer _analyzer = new PerFieldAnalyzerWrapper(new WhitespaceAnalyzer());
+        private Analyzer _analyzer = new PerFieldAnalyzerWrapper(new WhitespaceAnalyzer(Version.LUCENE_30));
         private readonly IIndexConfigService _configService;
         private readonly IIndexStateManager _indexStateManager;
         object _indexingLock = new object();
@@ -129,7 +132,7 @@ namespace B1SearchEngine.Core
             {
                 // An empty index is created first because the data provider needs an existing
                 // index in the directory.
-                if (!IndexReader.IndexExists(dir))
+                if (!DirectoryReader.IndexExists(dir))
                 {
                     this.InitializeIndexFile(dir);
                 }
@@ -207,9 +210,9 @@ namespace B1SearchEngine.Core
         private void InitializeIndexFile(Lucene.Net.Store.Directory dir)
         {
             var mapper = GetMapper();
-            using (var writer = new IndexWriter(dir, mapper.Analyzer, true, IndexWriter.MaxFieldLength.UNLIMITED))
+            using (var writer = new IndexWriter(dir, new IndexWriterConfig(VERSION, mapper.Analyzer) { OpenMode = OpenMode.CREATE }))
             {
-                writer.Optimize();
+                writer.Commit();
             }
         }
 

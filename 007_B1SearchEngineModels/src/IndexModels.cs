@@ -60,38 +60,18 @@ namespace B1SearchEngine.Models
     public class TagsAnalyzer : Lucene.Net.Analysis.Analyzer
     {
 
-        public override TokenStream TokenStream(string fieldName, TextReader reader)
+        // Lucene 4.8 reuses the components per thread itself (the old ReusableTokenStream's job).
+        protected override TokenStreamComponents CreateComponents(string fieldName, TextReader reader)
         {
-            return new CommaTokenizer(reader);
-        }
-
-        /// <summary>
-        /// Reuses one tokenizer across calls and resets it onto the new reader instead of
-        /// allocating a fresh one per field.
-        /// </summary>
-        public override TokenStream ReusableTokenStream(string fieldName, TextReader reader)
-        {
-            var tokenizer = (Tokenizer)PreviousTokenStream;
-
-            if (tokenizer == null)
-            {
-                tokenizer = new CommaTokenizer(reader);
-                PreviousTokenStream = tokenizer;
-            }
-            else
-            {
-                tokenizer.Reset(reader);
-            }
-
-            return tokenizer;
+            return new TokenStreamComponents(new CommaTokenizer(reader));
         }
     }
-    public class CommaTokenizer : Lucene.Net.Analysis.CharTokenizer
+    public class CommaTokenizer : Lucene.Net.Analysis.Util.CharTokenizer
     {
         private TextReader reader;
 
         public CommaTokenizer(TextReader reader)
-            : base(reader)
+            : base(Lucene.Net.Util.LuceneVersion.LUCENE_30, reader)
         {
             this.reader = reader;
         }
@@ -100,7 +80,7 @@ namespace B1SearchEngine.Models
         /// Every character except a comma belongs to a token, so spaces around commas are kept
         /// inside tags: "a, b" gives "a" and " b".
         /// </summary>
-        protected override bool IsTokenChar(char c)
+        protected override bool IsTokenChar(int c)
         {
             return c != ',';
         }

@@ -50,7 +50,7 @@ namespace B1OrderPad.Expenses
                         // USPS needs this subtype because Calculate reads Size from it.
                         definedRate = JsonConvert.DeserializeObject<USPSDefinition>(definition[0]);
                     }
-                    else if (rateProvider.ProviderType == EzratesProviders.epCANADAPOST)
+                    else if (rateProvider.ProviderType == EzratesProviders.epCanadaPost)
                     {
                         definedRate = JsonConvert.DeserializeObject<CanadaPostDefinition>(definition[0]);
                     }
@@ -58,7 +58,7 @@ namespace B1OrderPad.Expenses
                     {
                         definedRate = JsonConvert.DeserializeObject<UPSDefinition>(definition[0]);
                     }
-                    else if (rateProvider.ProviderType == EzratesProviders.epFEDEX)
+                    else if (rateProvider.ProviderType == EzratesProviders.epFedEx)
                     {
                         definedRate = JsonConvert.DeserializeObject<FedExDefinition>(definition[0]);
                     }

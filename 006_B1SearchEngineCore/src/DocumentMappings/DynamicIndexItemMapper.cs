@@ -5,7 +5,7 @@ using Lucene.Net.Linq.Mapping;
 using B1SearchEngine.Models.Interfaces;
 using System;
 using System.Collections.Generic;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 
 
 

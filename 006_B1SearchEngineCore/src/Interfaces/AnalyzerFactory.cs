@@ -1,8 +1,9 @@
 using B1SearchEngine.Models;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
+using Lucene.Net.Analysis.Core;
 using System;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 
 namespace B1SearchEngine.Core.Interfaces
 {
@@ -25,7 +26,7 @@ namespace B1SearchEngine.Core.Interfaces
             }
             else if (analyzerName == "WhitespaceAnalyzer")
             {
-                return new WhitespaceAnalyzer();
+                return new WhitespaceAnalyzer(_version);
             }
             else if(analyzerName == "TagsAnalyzer")
             {
@@ -38,7 +39,7 @@ namespace B1SearchEngine.Core.Interfaces
                 return new StopAnalyzer(_version);
             }else if(analyzerName == "SimpleAnalyzer")
             {
-                return new SimpleAnalyzer();
+                return new SimpleAnalyzer(_version);
             }
             //This is the desired behavior as we want the updates to be exectly as provided without any changes from all analyzers!
             return new KeywordAnalyzer();

@@ -22,7 +22,7 @@ namespace B1SearchEngine.Core.Interfaces
         public Dictionary<string, Analyzer> GetAnalyzerMap()
         {
             var config = this.GetConfig();
-            AnalyzerFactory af = new AnalyzerFactory(Lucene.Net.Util.Version.LUCENE_30);
+            AnalyzerFactory af = new AnalyzerFactory(Lucene.Net.Util.LuceneVersion.LUCENE_30);
             Dictionary<string, Analyzer> analyzerMap = new Dictionary<string, Analyzer>();
             // Dictionary.Add throws when two configured fields share a name.
             foreach (IndexField field in config.IndexedFields)

@@ -1,5 +1,4 @@
 using SAPbobsCOM;
-using Spring.Expressions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
