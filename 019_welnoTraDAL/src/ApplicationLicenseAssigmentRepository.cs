@@ -49,7 +49,7 @@ namespace welnoTra.DAL
         public void Update(ApplicationAssignment entity)
         {
             Context.ApplicationAssignments.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(ApplicationAssignment entity)

@@ -61,7 +61,7 @@ namespace welnoTra.DAL
         public void Update(PORTALCATEGORY entity)
         {
             Context.PortalCategories.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(PORTALCATEGORY entity)

@@ -47,7 +47,7 @@ namespace welnoTra.DAL
         public void Update(InstalledModule entity)
         {
             Context.InstalledModules.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(InstalledModule entity)

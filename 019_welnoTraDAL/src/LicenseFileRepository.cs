@@ -52,7 +52,7 @@ namespace welnoTra.DAL
         public void Update(LicenseFiles entity)
         {
             Context.LicenseFiles.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(LicenseFiles entity)

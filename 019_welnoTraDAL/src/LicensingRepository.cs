@@ -48,7 +48,7 @@ namespace welnoTra.DAL
         public void Update(LicenseContainer entity)
         {
             Context.LicenseContainers.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(LicenseContainer entity)

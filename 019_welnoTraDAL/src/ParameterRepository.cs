@@ -55,7 +55,7 @@ namespace welnoTra.DAL
         public void Update(PORTALQUERYPARAM entity)
         {
             Context.PortalQueryParam.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
        
 

@@ -56,7 +56,7 @@ namespace welnoTra.DAL
         public void Update(PORTALMENUMASTER entity)
         {
             Context.PortalMenuMasters.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
        
 

@@ -49,7 +49,7 @@ namespace welnoTra.DAL
         public void Update(PORTALPARENTSMENU entity)
         {
             Context.PortalParentsMenu.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
 

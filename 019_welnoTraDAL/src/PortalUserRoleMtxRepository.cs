@@ -57,7 +57,7 @@ namespace welnoTra.DAL
         public void Update(PORTALUSERROLEMATRIX entity)
         {
             Context.PortalUserRoleMTX.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }       
 
         public void Dispose() { }

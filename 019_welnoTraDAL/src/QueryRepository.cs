@@ -57,7 +57,7 @@ namespace welnoTra.DAL
             Context.PortalQueryMasters.Attach(entity);
             // Marking the entity Modified makes the next save write every column, not only the
             // changed ones.
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace welnoTra.DAL
             Context.Z_Udt_Sequencers.Attach(entity);
             // Marks every column as changed, so stale values on a detached entity overwrite what
             // is stored.
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Dispose()

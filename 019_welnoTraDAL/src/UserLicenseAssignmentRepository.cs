@@ -47,7 +47,7 @@ namespace welnoTra.DAL
             Context.UserAssignments.Attach(entity);
             // All properties are flagged modified, so the whole row is rewritten on the next
             // Commit.
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Delete(UserAssignment entity)

@@ -70,7 +70,7 @@ namespace welnoTra.DAL
             // Attach throws if a role with the same key is already tracked. Setting Modified then
             // writes all columns.
             Context.PortalUserRoles.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Dispose()

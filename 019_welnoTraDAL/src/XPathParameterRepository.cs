@@ -55,7 +55,7 @@ namespace welnoTra.DAL
         {
             Context.PortalXPathParams.Attach(entity);
             // The whole entity is marked changed, so every column is written on Commit.
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
 
         public void Dispose()

@@ -58,7 +58,7 @@ namespace welnoTra.DAL
         public void Update(Z_PORTAL_CONFIG entity)
         {
             Context.Z_Portal_Configs.Attach(entity);
-            Context.Entry(entity).State = System.Data.EntityState.Modified;
+            Context.Entry(entity).State = System.Data.Entity.EntityState.Modified;
         }
        
 

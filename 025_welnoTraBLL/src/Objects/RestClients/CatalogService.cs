@@ -26,24 +26,22 @@ namespace welnoTra.BLL.Objects.RestClients
         }
         
         /// <summary>
-        /// Posts the whole object as the JSON body to "items", with no "api/" prefix, and ignores
-        /// the response.
+        /// Posts the whole object as the JSON body to "api/items", and ignores the response.
         /// </summary>
         public void Update(ExpandoObject item)
         {
-            RestRequest req = new RestRequest("items", Method.POST);
+            RestRequest req = new RestRequest("api/items", Method.POST);
             req.AddJsonBody(item);
             _client.Execute(req);
         }
         
         /// <summary>
-        /// The item code is not placed in the resource: the format string has no placeholder, so
-        /// every call requests the same rebuild path.
+        /// Asks the service to re-index this one item from its data.
         /// </summary>
         public void Update(string itemCode)
         {
             _log.Debug("Building request");
-            RestRequest req = new RestRequest(String.Format("api/items/rebuild", itemCode), Method.GET);
+            RestRequest req = new RestRequest(String.Format("api/items/{0}/rebuild", itemCode), Method.GET);
             _log.Debug(string.Format("Request resource: {0}",  req.Resource));
             var response = _client.Execute(req);
             _log.Debug(string.Format("Service Response: {0}, {1}, {2}", response.StatusCode, response.StatusDescription, response.Content));
