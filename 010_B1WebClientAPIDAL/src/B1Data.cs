@@ -40,8 +40,8 @@ namespace B1WebClientAPI.DAL
             responseDocument.XmlResolver = null;
             responseDocument.LoadXml(xml);
             XmlNamespaceManager manager = new XmlNamespaceManager( responseDocument.NameTable );
-            manager.AddNamespace( "b1Reply", "http://www.zeditsolutions.com/2006/b1Reply" );
-            manager.AddNamespace( "b1Link", "http://www.zeditsolutions.com/v1.0/b1Link" );
+            manager.AddNamespace( "b1Reply", B1ServerEnabler.Utils.WireNamespaces.B1Reply );
+            manager.AddNamespace( "b1Link", B1ServerEnabler.Utils.WireNamespaces.B1Link );
             manager.AddNamespace( "xs", "http://www.w3.org/2001/XMLSchema" );
             manager.PushScope();
             string requestTypeStr = responseDocument.SelectSingleNode("/b1Reply:response/@requestType", manager).InnerText;

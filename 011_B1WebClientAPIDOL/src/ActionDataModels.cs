@@ -1,15 +1,19 @@
 namespace B1WebClientAPI.DOL
 {
     /// <summary>
-    /// Lower-case member names; renaming them changes their ToString and Enum.Parse text.
+    /// The names callers use; UriPathBuilder.AppendFolder sends each as the lower-case token the
+    /// enabler compares (Create and FullRecord as "insert", Retrieve as "edit").
     /// </summary>
     public enum B1ObjectActionType
     {
-        display,
-        edit,
-        insert,
-        update,
-        preview
+        Display,
+        Edit,
+        Insert,
+        Update,
+        Preview,
+        Create,
+        Retrieve,
+        FullRecord
     }
 
     public enum BatchActionMethod

@@ -44,7 +44,7 @@ namespace ExpensePortalService
                     {
                         doc = UploadAttachmentToB1WebAPI(uploadName, fs);
                         XElement xresult = XElement.Load(new XmlNodeReader(doc));
-                        XNamespace b1Namespace = "http://www.ixnovel.com/2006/b1Reply";
+                        XNamespace b1Namespace = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
                         XElement payload = xresult.Element(b1Namespace + "payload");
                         // fileUpload has no namespace, unlike payload. If payload is absent, this
                         // line throws and the catch below returns "".
@@ -164,8 +164,8 @@ namespace ExpensePortalService
         {
 
             string xmlResult = null;
-            XmlNode statusN = doc.GetElementsByTagName("status", "http://www.ixnovel.com/2006/b1Reply")[0];
-            XmlNode payloadN = doc.GetElementsByTagName("payload", "http://www.ixnovel.com/2006/b1Reply")[0];
+            XmlNode statusN = doc.GetElementsByTagName("status", B1ServerEnabler.Utils.WireNamespaces.B1Reply)[0];
+            XmlNode payloadN = doc.GetElementsByTagName("payload", B1ServerEnabler.Utils.WireNamespaces.B1Reply)[0];
 
             // On "OK" only the payload is shown, or "{null}" if there is none. Any other status
             // shows the whole reply.

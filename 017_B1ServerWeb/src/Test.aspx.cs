@@ -235,7 +235,7 @@ public partial class Test : System.Web.UI.Page
             {
                 // Only the first "payload" element in the reply namespace is shown; if there is
                 // none, indexing yields null and "{null}" is displayed.
-                XmlNode queryNode = EnablerInterfaceUtility.DoEnablerGet(uri).GetElementsByTagName("payload", "http://www.zeditsolutions.com/2006/b1Reply")[0];
+                XmlNode queryNode = EnablerInterfaceUtility.DoEnablerGet(uri).GetElementsByTagName("payload", B1ServerEnabler.Utils.WireNamespaces.B1Reply)[0];
                 responsetext = null;
                 if (queryNode != null)
                 {

@@ -137,7 +137,7 @@ namespace B1ServerEnabler.Utils
         {
             string query = "";
 
-            string qName = System.Enum.GetName(typeof(QueryName), queryName);
+            string qName = queryName.FieldName();
             if (isHana)
             {
                 query = (string)System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.GetField(qName + "_HANA", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

@@ -7,7 +7,7 @@ namespace B1OpportunityManager.DOL
     /// <summary>
     /// Maps a sales order document; ElementName sets the XML element that wraps the whole order.
     /// </summary>
-    [B1ObjectAttribute(B1ObjectType.bo_ORDR, ElementName = "Documents")]
+    [B1ObjectAttribute(B1ObjectType.oOrders, ElementName = "Documents")]
     public class Order : B1Object
     {
         /// <summary>

@@ -6,7 +6,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Activity object
     /// </summary>
-    [B1Object(B1ObjectType.Activity, ElementName = "Contacts")]
+    [B1Object(B1ObjectType.oContacts, ElementName = "Contacts")]
     public class Activity : B1Object
     {       
         /// <summary>

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Attachment object
     /// </summary>
-    [B1Object(B1ObjectType.Attachements, ElementName = "Attachments2")]
+    [B1Object(B1ObjectType.oAttachments2, ElementName = "Attachments2")]
     public class Attachment : B1Object
     {
         /// <summary>
@@ -24,7 +24,7 @@ namespace B1ExpensePortal.DOL
         }
 
         [Serializable]
-        [B1Object(B1ObjectType.Attachements, ElementName = "Attachments2_Lines")]
+        [B1Object(B1ObjectType.oAttachments2, ElementName = "Attachments2_Lines")]
         public class Line : B1Object
         {
             [B1ObjectColumn]

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Purchase Invoice object
     /// </summary>
-    [B1Object(B1ObjectType.AP_Invoice, ElementName = "Documents")]
+    [B1Object(B1ObjectType.oPurchaseInvoices, ElementName = "Documents")]
     public class PurchaseInvoice : B1Object
     {
         /// <summary>
@@ -52,10 +52,10 @@ namespace B1ExpensePortal.DOL
         }
 
         /// <summary>
-        /// The line is tagged AR_Invoice while its parent is AP_Invoice.
+        /// The line is tagged oInvoices while its parent is oPurchaseInvoices.
         /// </summary>
         [Serializable]
-        [B1Object(B1ObjectType.AR_Invoice, ElementName = "Document_Lines")]
+        [B1Object(B1ObjectType.oInvoices, ElementName = "Document_Lines")]
         public class Line : B1Object
         {
             [B1ObjectColumn]

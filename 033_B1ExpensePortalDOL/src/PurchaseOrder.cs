@@ -6,10 +6,10 @@ using System;
 namespace B1ExpensePortal.DOL
 {
     /// <summary>
-    /// Maps to the accounting system's order document (eoOrder) under the "Documents" element; the
+    /// Maps to the accounting system's order document (oPurchaseOrders) under the "Documents" element; the
     /// lines travel in the Document_Lines collection.
     /// </summary>
-    [B1Object(B1ObjectType.eoOrder, ElementName = "Documents")]
+    [B1Object(B1ObjectType.oPurchaseOrders, ElementName = "Documents")]
     public class PurchaseOrder : B1Object
     {
         /// <summary>
@@ -83,7 +83,7 @@ namespace B1ExpensePortal.DOL
         /// Serializable is set on the line type only; the header class does not carry it.
         /// </summary>
         [Serializable]
-        [B1Object(B1ObjectType.eoOrderLine, ElementName = "Document_Lines")]
+        [B1Object(B1ObjectType.oPurchaseOrders, ElementName = "Document_Lines")]
         public class Line : B1Object
         {
             [B1ObjectColumn]

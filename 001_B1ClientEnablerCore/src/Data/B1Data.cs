@@ -43,8 +43,8 @@ namespace B1ClientEnabler.Core.Data
             doc.XmlResolver = null;
             doc.LoadXml(xml);
             XmlNamespaceManager NamespaceManager = new XmlNamespaceManager(doc.NameTable);
-            NamespaceManager.AddNamespace("b1Reply", "http://www.b1vendor.example/2006/b1Reply");
-            NamespaceManager.AddNamespace("b1Link", "http://www.b1vendor.example/v1.0/b1Link");
+            NamespaceManager.AddNamespace("b1Reply", B1ServerEnabler.Utils.WireNamespaces.B1Reply);
+            NamespaceManager.AddNamespace("b1Link", B1ServerEnabler.Utils.WireNamespaces.B1Link);
             NamespaceManager.AddNamespace("xs", "http://www.w3.org/2001/XMLSchema");
             // The prefixes are reused later for payload XPath queries, so this manager must
             // outlive the load.

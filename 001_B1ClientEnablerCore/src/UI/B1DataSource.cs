@@ -578,7 +578,7 @@ namespace B1ClientEnabler.Core.UI {
 			dom.LoadXml(Data);
 
 			XmlNamespaceManager nsMgr = new XmlNamespaceManager(dom.NameTable);
-			nsMgr.AddNamespace("b1Link", "http://www.ixnovel.com/v1.0/b1Link");
+			nsMgr.AddNamespace("b1Link", B1ServerEnabler.Utils.WireNamespaces.B1Link);
 			XmlNodeList nodes = dom.SelectNodes(XPath + "/" + xPath, nsMgr);
 			//hard coded for query only -- since this is readonly
 			//the chance of running into duplicates of this xpath are rare

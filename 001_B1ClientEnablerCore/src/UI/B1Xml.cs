@@ -284,8 +284,8 @@ namespace B1ClientEnabler.Core.UI
 
             // now create namespace manager
             XmlNamespaceManager manager = new XmlNamespaceManager(dataDocument.NameTable);
-            manager.AddNamespace("b1Reply", "http://www.ixnovel.com/2006/b1Reply");
-            manager.AddNamespace("b1Link", "http://www.ixnovel.com/v1.0/b1Link");
+            manager.AddNamespace("b1Reply", B1ServerEnabler.Utils.WireNamespaces.B1Reply);
+            manager.AddNamespace("b1Link", B1ServerEnabler.Utils.WireNamespaces.B1Link);
             manager.AddNamespace("xs", "http://www.w3.org/2001/XMLSchema");
             manager.PushScope();
 

@@ -8,7 +8,7 @@ namespace B1CustomerPortal.objects
     /// Maps to the DI API "Payments" element; each column is sent as the string given, so dates and
     /// amounts must already be in the form the API accepts.
     /// </summary>
-    [B1Object(B1ObjectType.boDocument, ElementName = "Payments")]
+    [B1Object(B1ObjectType.oIncomingPayments, ElementName = "Payments")]
     public class IncomingPaymentDocument : B1Object {
         [B1ObjectColumn]
         public string DocType { get; set; }
@@ -43,7 +43,7 @@ namespace B1CustomerPortal.objects
     /// One invoice the payment is applied to; SumApplied and AppliedFC are strings, so formatting
     /// is up to the caller.
     /// </summary>
-    [B1Object(B1ObjectType.boDocument, ElementName = "Payments_Invoices")]
+    [B1Object(B1ObjectType.oIncomingPayments, ElementName = "Payments_Invoices")]
     public class IncomingPaymentInvoice : B1Object
     {
         [B1ObjectColumn]
@@ -66,7 +66,7 @@ namespace B1CustomerPortal.objects
     /// One card line of a payment. CreditSum, NumOfPayments and PaymentMethodCode are typed
     /// numbers, unlike the string fields beside them.
     /// </summary>
-    [B1Object(B1ObjectType.boDocument, ElementName = "Payments_CreditCards")]
+    [B1Object(B1ObjectType.oIncomingPayments, ElementName = "Payments_CreditCards")]
     public class IncomingCreditCardPayment : B1Object
     {
         [B1ObjectColumn]

@@ -102,8 +102,8 @@ namespace B1ServerEnabler
         {
             GenericPrincipal principal = null;
             string[] roles = {"*"};
-           if (Credentials[0] == Utils.Cryptex.Unlock(B1EnablerConfigManager.EnablerConfig.HttpHostSettings.Username) &&
-                Credentials[1] == Utils.Cryptex.Unlock(B1EnablerConfigManager.EnablerConfig.HttpHostSettings.Password))
+           if (Credentials[0] == melreTro.Cryptex.Unlock(B1EnablerConfigManager.EnablerConfig.HttpHostSettings.Username) &&
+                Credentials[1] == melreTro.Cryptex.Unlock(B1EnablerConfigManager.EnablerConfig.HttpHostSettings.Password))
             {
                 principal = new GenericPrincipal(new GenericIdentity(Credentials[0]), roles);
                 

@@ -135,13 +135,13 @@ namespace B1ServerEnabler
             // BeginRequest
             application.BeginRequest += new EventHandler(this.application_BeginRequest);
 
-            this._feedBasePath = Cryptex.Unlock(this._filePaths.FeedBasePath);
+            this._feedBasePath = melreTro.Cryptex.Unlock(this._filePaths.FeedBasePath);
             if (this._feedBasePath == null)
             {
                 this._feedBasePath = "/";
             }
 
-            this._urlExtension = Cryptex.Unlock(config.URLExtension);
+            this._urlExtension = melreTro.Cryptex.Unlock(config.URLExtension);
             if (this._urlExtension == null || string.Empty.Equals(this._urlExtension))
             {
                 this._urlExtension = DEFAULT_URL_EXTENSION;

@@ -23,7 +23,7 @@ namespace B1ServerEnabler
         #region Private Variables
         private SAPbobsCOM.Company runnerCompany;
         private string language;
-        public const string B1LINK_XML_NAMESPACE = "http://schemas.example/v1.0/b1Link";
+        public const string B1LINK_XML_NAMESPACE = B1ServerEnabler.Utils.WireNamespaces.B1Link;
         private static Regex B1EnablerNameSpaceRegEx = new Regex("\\sxmlns=\"http://schemas.example/2006/b1Enabler\"\\S*\\\"", RegexOptions.IgnoreCase);
         private static readonly log4net.ILog log =
              log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

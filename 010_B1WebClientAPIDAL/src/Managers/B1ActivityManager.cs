@@ -30,7 +30,7 @@ namespace B1WebClientAPI.DAL.Managers
             XDocument result = ExecuteRequest(fullUri, headers.ToArray());
 
             //The b1webAPI needs to return the object in a way that .net can understand.  currently it does not.
-            XNamespace s = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace s = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // Only the first payload element is used; if the reply has no payload, xPayLoad is
             // null and the next line throws NullReferenceException rather than the descriptive
             // exception.
@@ -61,13 +61,13 @@ namespace B1WebClientAPI.DAL.Managers
              * */
             if (accessType == B1ObjectActionType.Update)
             {
-                // Enum.GetName gives the member name, so the path's casing follows the enum.
-                uriPath.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+                // AppendFolder sends the action as the lower-case token the enabler compares.
+                uriPath.AppendFolder(accessType, true);
                 uriPath.AppendFile(activityCode.ToString());
             }
             else
             {
-                uriPath.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), false);
+                uriPath.AppendFolder(accessType, false);
             }
             uriPath.Path += ".aspx";
 

@@ -46,7 +46,7 @@ namespace B1WebClientAPI.DAL.Managers
 
             XDocument result = ExecuteRequest(fullUri, headers.ToArray());
             //The b1webAPI needs to return the object in a way that .net can understand.  currently it does not.
-            XNamespace s = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace s = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // A missing payload gives NullReferenceException here, not the descriptive exception.
             XElement xPayLoad = result.Elements(s + "response").Elements(s + "payload").FirstOrDefault();
             XElement xItemPrice = xPayLoad.Elements("ItemPrice").FirstOrDefault();
@@ -70,7 +70,7 @@ namespace B1WebClientAPI.DAL.Managers
             string strQuery = batchPriceQuery.GetAsXMLString(true, false);
             XDocument result = ExecuteRequest(fullUri, strQuery);
             //The b1webAPI needs to return the object in a way that .net can understand.  currently it does not.
-            XNamespace s = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace s = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             XElement xPayLoad = result.Elements(s + "response").Elements(s + "payload").FirstOrDefault();
             XElement xItemPrice = xPayLoad.Elements("MultiItemPriceLookup").FirstOrDefault();
             if (xItemPrice == null)

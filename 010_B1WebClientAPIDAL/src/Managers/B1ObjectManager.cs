@@ -20,7 +20,7 @@ namespace B1WebClientAPI.DAL.Managers
             pathBuilder.AppendFolder("object", true);
             // Enum.GetName returns null for a value that is not defined in the enum, which would
             // leave an empty folder in the path.
-            pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+            pathBuilder.AppendFolder(accessType, true);
             pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectType), objectType), true);
             // Aggregate throws on an empty idValues, so every read needs at least one key; for
             // example keys 5 and 2 give "5~2.aspx".
@@ -38,7 +38,7 @@ namespace B1WebClientAPI.DAL.Managers
 
             UriPathBuilder pathBuilder = new UriPathBuilder();
             pathBuilder.AppendFolder("object", true);
-            pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+            pathBuilder.AppendFolder(accessType, true);
             pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectType), objectType), true);
             pathBuilder.AppendFile(idValues.Aggregate((a, b) => a.ToString() + "~" + b.ToString()) + ".aspx");
             
@@ -53,7 +53,7 @@ namespace B1WebClientAPI.DAL.Managers
 
             UriPathBuilder pathBuilder = new UriPathBuilder();
             pathBuilder.AppendFolder("object", true);
-            pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+            pathBuilder.AppendFolder(accessType, true);
             pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectType), objectType), true);
             pathBuilder.AppendFile(idValues.Aggregate((a, b) => a.ToString() + "~" + b.ToString()) + ".aspx");
             
@@ -73,7 +73,7 @@ namespace B1WebClientAPI.DAL.Managers
 
             UriPathBuilder pathBuilder = new UriPathBuilder();
             pathBuilder.AppendFolder("uow", true);
-            pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+            pathBuilder.AppendFolder(accessType, true);
             // A missing or empty idValues targets /uow/{action}/{type}.aspx instead of a keyed
             // path, because Aggregate would throw on an empty array.
             if (idValues != null && idValues.Count() > 0)
@@ -115,7 +115,7 @@ namespace B1WebClientAPI.DAL.Managers
 
             UriPathBuilder pathBuilder = new UriPathBuilder();
             pathBuilder.AppendFolder("uow", true);
-            pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectActionType), accessType), true);
+            pathBuilder.AppendFolder(accessType, true);
             if (idValues != null && idValues.Count() > 0)
             {
                 pathBuilder.AppendFolder(Enum.GetName(typeof(B1ObjectType), objectType), true);

@@ -21,7 +21,7 @@ namespace B1WebClientAPI.DAL.Managers
     {
         protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        internal static XNamespace REPLY_NAMESPACE = "http://www.ixnovel.com/2006/b1Reply";
+        internal static XNamespace REPLY_NAMESPACE = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
 
         internal RequestCacheConfig CacheConfig { get; set; }
 

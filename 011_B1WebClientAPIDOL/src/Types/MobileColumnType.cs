@@ -10,6 +10,11 @@ namespace B1WebClientAPI.DOL.Types
         TITLE,
         SUMMARY,
         TOTAL,
-        DESCRIPTION
+        DESCRIPTION,
+        Header,
+        Summary,
+        Icon,
+        Total,
+        Default
     }
 }

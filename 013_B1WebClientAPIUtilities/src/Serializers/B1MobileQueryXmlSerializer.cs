@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using B1WebClient.DOL;
 using B1WebClientAPI.DOL;
 using B1WebClientAPI.DOL.Types;
 using B1WebClientAPI.Utilities.Xml;

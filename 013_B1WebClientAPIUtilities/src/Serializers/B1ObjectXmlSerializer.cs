@@ -112,7 +112,7 @@ namespace B1WebClientAPI.Utilities.Serializers
         public EavObject Deserialize(XDocument doc)
         {
             var result = new EavObject();
-            XNamespace nSpace = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace nSpace = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // FirstOrDefault returns null when there is no status element, so .Value then throws
             // NullReferenceException instead of ParserException.
             if (doc.Descendants(nSpace + "status").FirstOrDefault().Value == "ERROR")

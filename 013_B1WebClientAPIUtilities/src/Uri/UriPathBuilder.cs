@@ -1,4 +1,5 @@
 using System;
+using B1WebClientAPI.DOL;
 
 namespace B1WebClientAPI.Utilities.Uri
 {
@@ -32,6 +33,17 @@ namespace B1WebClientAPI.Utilities.Uri
                 this.Path = String.Format("{0}{1}", this.Path, value);
             }
             return this;
+        }
+
+        /// <summary>
+        /// Appends an action as the lower-case token the enabler compares: Create and FullRecord
+        /// are inserts, Retrieve reads for edit, the others go by their own names.
+        /// </summary>
+        public UriPathBuilder AppendFolder(B1ObjectActionType action, bool trailingSlash = true)
+        {
+            string token = action == B1ObjectActionType.Create || action == B1ObjectActionType.FullRecord ? "insert"
+                : action == B1ObjectActionType.Retrieve ? "edit" : action.ToString().ToLowerInvariant();
+            return AppendFolder(token, trailingSlash);
         }
 
         public UriPathBuilder PrependFolder(string value)

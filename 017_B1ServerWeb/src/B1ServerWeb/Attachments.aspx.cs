@@ -70,7 +70,7 @@ namespace B1ServerWeb
                 infoLink.NavigateUrl = tokenFragment;
                 XmlDocument doc = EnablerInterfaceUtility.DoEnablerGet(tokenFragment);
                 XElement root = XElement.Load(new XmlNodeReader(doc));
-                XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+                XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
                 // Only payload is in the reply namespace; attachmentInfo and its children are
                 // looked up with no namespace. A missing payload element makes this line throw,
                 // and the catch below reports it.
@@ -108,8 +108,8 @@ namespace B1ServerWeb
         /// </summary>
         private string BuildDisplayXMLResult(XmlDocument doc) {
             string symphonyOutput = null;
-            XmlNode statusNode = doc.GetElementsByTagName("status", "http://www.ixnovel.com/2006/b1Reply")[0];
-            XmlNode payloadNode = doc.GetElementsByTagName("payload", "http://www.ixnovel.com/2006/b1Reply")[0];
+            XmlNode statusNode = doc.GetElementsByTagName("status", B1ServerEnabler.Utils.WireNamespaces.B1Reply)[0];
+            XmlNode payloadNode = doc.GetElementsByTagName("payload", B1ServerEnabler.Utils.WireNamespaces.B1Reply)[0];
             if (string.Equals("OK", statusNode.InnerText, StringComparison.CurrentCultureIgnoreCase)) {
                 if (payloadNode != null) {
                     symphonyOutput = EnablerInterfaceUtility.FormatXml(payloadNode);
@@ -144,7 +144,7 @@ namespace B1ServerWeb
                     doc = EnablerInterfaceUtility.UploadAttachmentToB1WebAPI(fileName, fileContent);
                 }
                 XElement root = XElement.Load(new XmlNodeReader(doc));
-                XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+                XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
                 XElement fileUpload = root.Element(ns + "payload").Element("fileUpload");
                 // The status text is compared without regard to case. On any other status the
                 // unique-file-name box keeps its previous value.

@@ -135,7 +135,7 @@ namespace B1ServerWeb
         private void UpdateResults(XmlDocument doc)
         {
             XDocument doc2 = EnablerInterfaceUtility.ToXDocument(doc);
-            XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // If the reply has no payload element, payload is null and the next line throws; this
             // method has no catch around it.
             var payload = doc2.Root.Element(ns + "payload");

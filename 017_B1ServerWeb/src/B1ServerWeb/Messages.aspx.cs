@@ -47,7 +47,7 @@ namespace B1ServerWeb
             // in the markup decide which list is fetched.
             XmlDocument doc = EnablerInterfaceUtility.DoEnablerGet(string.Format("{0}/message/{1}.aspx", this.CompanyURLFragment, e.CommandName));
             XElement root = XElement.Load(new XmlNodeReader(doc));
-            XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // If the payload element is missing this line throws, and if payload has no child
             // elements the next line throws. Neither handler has a catch.
             var result = root.Element(ns + "payload").Elements().FirstOrDefault();
@@ -66,7 +66,7 @@ namespace B1ServerWeb
 
             XmlDocument doc = EnablerInterfaceUtility.DoEnablerGet(string.Format("{0}/message/{1}.aspx", this.CompanyURLFragment, messageID));
             XElement root = XElement.Load(new XmlNodeReader(doc));
-            XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             var result = root.Element(ns + "payload").Elements().FirstOrDefault();
             this.tbMessageXML.Text = result.ToString();
             this.lblMessageId.Text = string.Format("message #{0}:", messageID);
@@ -90,7 +90,7 @@ namespace B1ServerWeb
         {
             XmlDocument doc = EnablerInterfaceUtility.DoEnablerGet(string.Format("{0}/message/schema.aspx", this.CompanyURLFragment));
             XElement root = XElement.Load(new XmlNodeReader(doc));
-            XNamespace ns = "http://www.ixnovel.com/2006/b1Reply";
+            XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             var result = root.Element(ns + "payload").Elements().FirstOrDefault();
             this.tbMessageXML.Text = result.ToString();
             this.lblMessageId.Text = "schema XML:";

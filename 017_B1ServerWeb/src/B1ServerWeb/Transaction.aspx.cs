@@ -727,7 +727,7 @@ namespace B1ServerWeb
 		/// </summary>
 		private void DisplayB1WebAPIResults(XDocument xdoc)
 		{
-			XNamespace xmlns = "http://www.ixnovel.com/2006/b1Reply";
+			XNamespace xmlns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
 			XElement xPayload = xdoc.Descendants(xmlns + "payload").FirstOrDefault();
 			XElement xError = xdoc.Descendants(xmlns + "error").FirstOrDefault();
 			tbStatus.Text = xdoc.ToString();

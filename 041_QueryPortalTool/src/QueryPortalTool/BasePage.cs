@@ -127,14 +127,14 @@ namespace QueryPortalTool
         }
 
         /// <summary>
-        /// Adds every registered IXsltExtensions service as an XSLT extension object under its own
+        /// Adds every registered IXsltExtension service as an XSLT extension object under its own
         /// namespace URI.
         /// </summary>
         public void LoadExtension(XsltArgumentList args)
         {
-            IEnumerable<IXsltExtensions> extensions = DependencyResolver.Current.GetServices(typeof(IXsltExtensions))
-                .OfType<IXsltExtensions>();
-            foreach (IXsltExtensions extension in extensions)
+            IEnumerable<B1ServerEnabler.Utils.XSLT.IXsltExtension> extensions = DependencyResolver.Current.GetServices(typeof(B1ServerEnabler.Utils.XSLT.IXsltExtension))
+                .OfType<B1ServerEnabler.Utils.XSLT.IXsltExtension>();
+            foreach (B1ServerEnabler.Utils.XSLT.IXsltExtension extension in extensions)
             {
                 args.AddExtensionObject(extension.NamespaceUri, extension);
             }

@@ -79,7 +79,7 @@ namespace B1ServerEnabler.Processor
                     XmlDocument doc = new XmlDocument();
                     doc.LoadXml(retVal);
                     XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
-                    ns.AddNamespace("b1Reply", "http://www.vendor.example/2006/b1Reply");
+                    ns.AddNamespace("b1Reply", B1ServerEnabler.Utils.WireNamespaces.B1Reply);
 
                     foreach (XmlNode node in doc.SelectNodes("//Table", ns))
                     {

@@ -160,7 +160,7 @@ namespace B1ServerEnabler.Processor {
                         if (isDocument) {
                             XmlDocument document = Utility.LoadXmlDocument(DataXML);
                             //Update the ObjectCode to be 112
-                            Utility.UpdateXPathStringValue(document, "/BOM/BO/AdmInfo/Object", "112");
+                            Utility.SetXPathStringValue(document, "/BOM/BO/AdmInfo/Object", "112");
                             //Add the document type:
                             XmlNode documentRowNode = document.SelectSingleNode("/BOM/BO/Documents/row");
                             XmlNode docType = document.CreateNode(XmlNodeType.Element, "DocObjectCode", null);

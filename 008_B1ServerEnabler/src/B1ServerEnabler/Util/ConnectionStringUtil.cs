@@ -38,6 +38,10 @@ namespace B1ServerEnabler.Util
             , SBOCOMMON
             , DEFAULT
             , LICENSE_DEFAULT // License for default connection info
+            , License = LICENCE // the names 016, 017 and 037 use
+            , LicenseDatabase = LICENCE
+            , Native = B1
+            , Offline = B1
         };
 
         public class ConnectionStringException : Exception

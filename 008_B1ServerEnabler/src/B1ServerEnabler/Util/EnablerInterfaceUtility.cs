@@ -56,7 +56,7 @@ namespace B1ServerEnabler.Util
         public static XElement DoEnablerGetForPayloadXElement(string url)
         {
             XElement xDoc = XElement.Load(new XmlNodeReader(DoEnablerGet(url)));
-            XNamespace b1ReplyNamespace = "http://www.zeditsolutions.com/2006/b1Reply";
+            XNamespace b1ReplyNamespace = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
 
             //Errors
             XElement xError = xDoc.Element(b1ReplyNamespace + "error");

@@ -4,7 +4,7 @@ using welnoTra.BLL.Objects;
 
 namespace QueryPortalTool.objects
 {
-    public class LocaleExtensions : BaseLocaleExtensions, IXsltExtensions
+    public class LocaleExtensions : BaseLocaleExtensions
     {
         /// <summary>
         /// Quantity format comes from the app resource strings, so it follows the resource culture.
