@@ -1,6 +1,7 @@
 namespace B1CustomerPortal.Expenses
 {
-    using B1CustomerPortal.Expenses.Interfaces;
+    using B1OrderPad.Expenses;
+    using B1OrderPad.Expenses.Interfaces;
     using B1CustomerPortal.Expenses.Utility;
     using B1WebClientAPI.DAL;
     using log4net;

@@ -1,7 +1,8 @@
-namespace B1CustomerPortal.Expenses
+namespace B1OrderPad.Expenses
 {
     using B1CustomerPortal.Expenses.Exceptions;
-    using B1CustomerPortal.Expenses.Interfaces;
+    using B1CustomerPortal.objects;
+    using B1OrderPad.Expenses.Interfaces;
     using B1CustomerPortal.Expenses.Utility;
     using Newtonsoft.Json;
     using nsoftware.InShip;

@@ -4,17 +4,18 @@ namespace B1OrderPad.Expenses
 {
     /// <summary>
     /// Input to a calculator. Factor and tiered rates use SubTotal or Weight. Live quotes use
-    /// Weight plus the state and postal code of ShipFrom and ShipTo.
+    /// WeightInMilligrams plus the state and postal code of ShipFrom and ShipTo.
     /// </summary>
     public class ExpenseCalculationRequest
     {
         public double SubTotal { get; set; }
         public int B1ExpenseCode { get; set; }
         public double Weight { get; set; }
+        public double WeightInMilligrams { get; set; }
         public double Volume { get; set; }
         public string Units { get; set; }
         /// <summary>
-        /// Live quotes send one package built from Weight and don't read this list.
+        /// Live quotes send one package built from WeightInMilligrams and don't read this list.
         /// </summary>
         public List<Package> PackageList{get;set;}
         public Address ShipTo { get; set; }

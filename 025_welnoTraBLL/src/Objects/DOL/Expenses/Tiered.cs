@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace welnoTra.BLL.Objects.DOL.Expenses
+{
+    /// <summary>
+    /// Fixed amounts by subtotal or weight range plus a base charge, stored as the rate's JSON
+    /// definition.
+    /// </summary>
+    public class Tiered
+    {
+        public CriteriaType Type { get; set; }
+
+        public double BaseCharge { get; set; }
+
+        public List<Criterion> Criteria { get; set; }
+    }
+
+    public class Criterion
+    {
+        public double Lower { get; set; }
+
+        public double Upper { get; set; }
+
+        public double Amount { get; set; }
+    }
+}
