@@ -19,5 +19,10 @@ namespace SAPbouiCOM
         /// Order of rows
         /// </summary>
         ot_RowOrder,
+
+        /// <summary>
+        /// No order
+        /// </summary>
+        ot_NONE,
     }
 }

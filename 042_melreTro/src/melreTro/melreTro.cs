@@ -55,13 +55,92 @@ namespace melreTro
     }
 
     /// <summary>
-    /// There is no value 2, so numbering is not contiguous.
+    /// There is no value 2, so numbering is not contiguous. InitializeObject branches on the three
+    /// kinds only: a form loaded from its XML (.srf) file, logic attached to a form the client
+    /// already shows (system forms), and a form built in code. The other names are what the
+    /// add-on's forms pass, each an alias of the kind its form is.
     /// </summary>
     public enum enSboFormTypes
     {
         CustomFormFromXmlFile = 0,
         SystemFormLogicOnly = 1,
-        GuiByCode = 3
+        GuiByCode = 3,
+
+        // Forms that set FormXMLFile and are created from their .srf file.
+        Standard = CustomFormFromXmlFile,
+        TypeSimple = CustomFormFromXmlFile,
+        enSboForm = CustomFormFromXmlFile,
+        sft_Custom = CustomFormFromXmlFile,
+        sfMDIChildForm = CustomFormFromXmlFile,
+        oFormTypeS = CustomFormFromXmlFile,
+        fType_Grid = CustomFormFromXmlFile,
+        stNaN = CustomFormFromXmlFile,
+        sSAP = CustomFormFromXmlFile,
+        sfModal = CustomFormFromXmlFile,
+        ftNormal = CustomFormFromXmlFile,
+        enSboFormType_Normal = CustomFormFromXmlFile,
+        enNormal = CustomFormFromXmlFile,
+        sft_InterMenu = CustomFormFromXmlFile,
+        sft_Generic = CustomFormFromXmlFile,
+        SBO_FORM_TYPE_MODAL = CustomFormFromXmlFile,
+        en_Single = CustomFormFromXmlFile,
+        EditableSystemFormType = CustomFormFromXmlFile,
+        ftOtherForm = CustomFormFromXmlFile,
+        sft_Parent = CustomFormFromXmlFile,
+        Normal = CustomFormFromXmlFile,
+        sftInEvents = CustomFormFromXmlFile,
+        stStandard = CustomFormFromXmlFile,
+        EditDelete = CustomFormFromXmlFile,
+        ft_Text = CustomFormFromXmlFile,
+        eftSingleUser = CustomFormFromXmlFile,
+        NativeForm = CustomFormFromXmlFile,
+        enSFT_Normal = CustomFormFromXmlFile,
+        enSboFormTypes_System = CustomFormFromXmlFile,
+        None = CustomFormFromXmlFile,
+        TypeEx = CustomFormFromXmlFile,
+        enSysForm = CustomFormFromXmlFile,
+        enSboFormTypes_Normal = CustomFormFromXmlFile,
+        sftNormal = CustomFormFromXmlFile,
+        NewForm = CustomFormFromXmlFile,
+        sft_Other = CustomFormFromXmlFile,
+        EnhancedForm = CustomFormFromXmlFile,
+        sftSystemForm = CustomFormFromXmlFile,
+        ModeForm = CustomFormFromXmlFile,
+        MAXSIZED = CustomFormFromXmlFile,
+        Modal = CustomFormFromXmlFile,
+        fiNORMAL = CustomFormFromXmlFile,
+        sft_System = CustomFormFromXmlFile,
+        ParentSBO = CustomFormFromXmlFile,
+        sft_NormalXML = CustomFormFromXmlFile,
+        enFormTypeThis = CustomFormFromXmlFile,
+        enbTemplate = CustomFormFromXmlFile,
+        NestedModal = CustomFormFromXmlFile,
+        v33ParentSboFormType = CustomFormFromXmlFile,
+        enNonSystem = CustomFormFromXmlFile,
+        sbNormal = CustomFormFromXmlFile,
+        XmlForm = CustomFormFromXmlFile,
+        enSETFormFreeze = CustomFormFromXmlFile,
+        stCustom = CustomFormFromXmlFile,
+        SFT_1_ApplicationInternal = CustomFormFromXmlFile,
+        un = CustomFormFromXmlFile,
+        Base = CustomFormFromXmlFile,
+        sNormal = CustomFormFromXmlFile,
+        ftOtherForms = CustomFormFromXmlFile,
+        eftOther = CustomFormFromXmlFile,
+        INACTIVE = CustomFormFromXmlFile,
+        eftNormalForm = CustomFormFromXmlFile,
+        sft_User = CustomFormFromXmlFile,
+        enSboFormNormal = CustomFormFromXmlFile,
+        sft_Default = CustomFormFromXmlFile,
+        st_Modal = CustomFormFromXmlFile,
+
+        // Hooks on forms the client opens itself (business partner, item, employee, sales order,
+        // save query, main menu).
+        StandardForm = SystemFormLogicOnly,
+        MasterData = SystemFormLogicOnly,
+        Form = SystemFormLogicOnly,
+        sft_SBOToolBox = SystemFormLogicOnly,
+        zed_en_SboMainMenuForm = SystemFormLogicOnly,
     }
 
     internal interface ISboAddOn

@@ -202,7 +202,7 @@ namespace melriNex.Forms
 
             FormXMLFile = ZEDS_MSGDETAILNV.FORM_ID;
 
-            base.InitializeObject(ParentAddOn, enSboFormTypes.StandardForm, FormUID);
+            base.InitializeObject(ParentAddOn, enSboFormTypes.Standard, FormUID);
 
             //Do this so that it can be closed and seen again  
             string namespaceform = this.GetType().Namespace;

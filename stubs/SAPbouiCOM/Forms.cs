@@ -1,0 +1,655 @@
+// Stand-in for the SAP Business One UI API (SAPbouiCOM): forms, items and data sources, written
+// from their callers. A form is built from the form XML of a batch (.srf): its attributes, its
+// user and database data sources, data tables, choose-from-lists and items with their specifics.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Xml;
+
+namespace SAPbouiCOM
+{
+    /// <summary>The open forms of the client.</summary>
+    public class Forms
+    {
+        private readonly Application application;
+        internal readonly List<Form> List = new List<Form>();
+
+        internal Forms(Application application)
+        {
+            this.application = application;
+        }
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        /// <summary>The form last opened or selected.</summary>
+        public Form ActiveForm
+        {
+            get
+            {
+                if (List.Count == 0)
+                {
+                    throw new COMException("No form is open.", -7010);
+                }
+                return List[List.Count - 1];
+            }
+        }
+
+        public Form Item(object Index)
+        {
+            Form form = Index is string uid ? List.FirstOrDefault(f => f.UniqueID == uid) : (Convert.ToInt32(Index) < List.Count ? List[Convert.ToInt32(Index)] : null);
+            if (form == null)
+            {
+                throw new COMException("Form - Invalid Form: " + Index, -7010);
+            }
+            return form;
+        }
+
+        /// <summary>The count-th open form of the type (1 is the first).</summary>
+        public Form GetForm(string Type, int Count)
+        {
+            List<Form> ofType = List.Where(f => f.TypeEx == Type).ToList();
+            int index = Count < 1 ? ofType.Count - 1 : Count - 1;
+            if (index < 0 || index >= ofType.Count)
+            {
+                throw new COMException("Form - Not found: type " + Type + ", count " + Count, -7010);
+            }
+            return ofType[index];
+        }
+
+        public Form GetFormByTypeAndCount(int Type, int TypeCount)
+        {
+            return GetForm(Type.ToString(CultureInfo.InvariantCulture), TypeCount);
+        }
+
+        internal void Load(string actionType, XmlElement xml)
+        {
+            string uid = xml.GetAttribute("uid");
+            Form form = List.FirstOrDefault(f => f.UniqueID == uid);
+            if (actionType == "update")
+            {
+                if (form == null)
+                {
+                    throw new COMException("Form - Invalid Form: " + uid, -7010);
+                }
+                form.Read(xml);
+                return;
+            }
+            if (string.IsNullOrEmpty(uid))
+            {
+                throw new COMException("The form has no uid.", -7010);
+            }
+            if (form != null)
+            {
+                throw new COMException("Form - Already exists: " + uid, -7010);
+            }
+            string type = xml.HasAttribute("FormType") ? xml.GetAttribute("FormType") : xml.GetAttribute("appformnumber");
+            form = new Form(application, uid, type, List.Count(f => f.TypeEx == type) + 1);
+            List.Add(form);
+            form.Read(xml);
+            application.RaiseItem(form, new ItemEvent { EventType = BoEventTypes.et_FORM_LOAD, ActionSuccess = true });
+        }
+    }
+
+    /// <summary>Named by the callers in a cast to read UniqueID.</summary>
+    public interface IForm
+    {
+        string UniqueID { get; }
+    }
+
+    public class Form : IForm
+    {
+        private readonly Application application;
+
+        internal Form(Application application, string uid, string type, int typeCount)
+        {
+            this.application = application;
+            UniqueID = uid;
+            TypeEx = type;
+            TypeCount = typeCount;
+            Items = new Items(this);
+            DataSources = new DataSources(this);
+            ChooseFromLists = new ChooseFromLists();
+            Mode = BoFormMode.fm_OK_MODE;
+        }
+
+        internal Application Application
+        {
+            get { return application; }
+        }
+
+        public string UniqueID { get; private set; }
+        public string TypeEx { get; private set; }
+        public int TypeCount { get; private set; }
+        public int Type
+        {
+            get { return int.TryParse(TypeEx, out int type) ? type : 0; }
+        }
+
+        public string Title { get; set; }
+        public BoFormMode Mode { get; set; }
+        public bool Visible { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int ClientWidth { get; set; }
+        public int ClientHeight { get; set; }
+        public int PaneLevel { get; set; }
+        public string DefButton { get; set; }
+        public string ActiveItem { get; set; }
+        public bool AutoManaged { get; set; }
+        public int SupportedModes { get; set; }
+        public bool Frozen { get; private set; }
+        public bool Selected { get; private set; }
+        public Items Items { get; private set; }
+        public DataSources DataSources { get; private set; }
+        public ChooseFromLists ChooseFromLists { get; private set; }
+        internal readonly Dictionary<string, bool> MenuStates = new Dictionary<string, bool>();
+
+        public void Freeze(bool newVal)
+        {
+            Frozen = newVal;
+        }
+
+        public void Refresh()
+        {
+        }
+
+        public void Update()
+        {
+        }
+
+        /// <summary>Brings the form to the front: it becomes the active form.</summary>
+        public void Select()
+        {
+            application.Forms.List.Remove(this);
+            application.Forms.List.Add(this);
+            Selected = true;
+        }
+
+        public void EnableMenu(string MenuUID, bool EnableFlag)
+        {
+            MenuStates[MenuUID] = EnableFlag;
+        }
+
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD.</summary>
+        public void Close()
+        {
+            if (!application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, BeforeAction = true }))
+            {
+                return;
+            }
+            application.Forms.List.Remove(this);
+            application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, ActionSuccess = true });
+            application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_UNLOAD, ActionSuccess = true });
+        }
+
+        /// <summary>Raises a form data event (add, update, load) for the form's business object.</summary>
+        public bool RaiseDataEvent(BoEventTypes EventType, string ObjectKey, bool BeforeAction)
+        {
+            var info = new BusinessObjectInfo { FormUID = UniqueID, FormTypeEx = TypeEx, EventType = EventType, ObjectKey = ObjectKey, BeforeAction = BeforeAction, ActionSuccess = !BeforeAction };
+            return application.RaiseFormData(info, TypeEx);
+        }
+
+        /// <summary>Reads the form element of a batch (.srf): attributes, data sources, choose-from-lists, items.</summary>
+        internal void Read(XmlElement xml)
+        {
+            Title = Attr(xml, "title", Title);
+            Visible = Attr(xml, "visible", Visible ? "1" : "0") != "0";
+            Left = Number(xml, "left", Left);
+            Top = Number(xml, "top", Top);
+            Width = Number(xml, "width", Width);
+            Height = Number(xml, "height", Height);
+            ClientWidth = Number(xml, "client_width", ClientWidth);
+            ClientHeight = Number(xml, "client_height", ClientHeight);
+            PaneLevel = Number(xml, "pane", PaneLevel);
+            DefButton = Attr(xml, "default_button", DefButton);
+            AutoManaged = Attr(xml, "AutoManaged", AutoManaged ? "1" : "0") == "1";
+            SupportedModes = Number(xml, "SupportedModes", SupportedModes);
+            if (xml.HasAttribute("mode"))
+            {
+                Mode = (BoFormMode)Number(xml, "mode", 1);
+            }
+            foreach (XmlElement ds in xml.SelectNodes("datasources/userdatasources/action[@type='add']/datasource"))
+            {
+                DataSources.UserDataSources.Add(ds.GetAttribute("uid"), (BoDataType)Number(ds, "type", (int)BoDataType.dt_SHORT_TEXT), Number(ds, "size", 0));
+            }
+            foreach (XmlElement ds in xml.SelectNodes("datasources/dbdatasources/action[@type='add']/datasource"))
+            {
+                DataSources.DBDataSources.Add(ds.GetAttribute("tablename"));
+            }
+            foreach (XmlElement dt in xml.SelectNodes("datasources/DataTables/DataTable"))
+            {
+                DataTable table = DataSources.DataTables.Add(dt.GetAttribute("Uid"));
+                foreach (XmlElement column in dt.SelectNodes("Columns/Column"))
+                {
+                    table.Columns.Add(column.GetAttribute("Uid"), (BoFieldsType)Number(column, "Type", 1), Number(column, "MaxLength", 0));
+                }
+                XmlNode query = dt.SelectSingleNode("Query");
+                if (query != null && query.InnerText.Trim().Length > 0)
+                {
+                    table.ExecuteQuery(query.InnerText);
+                }
+            }
+            foreach (XmlElement cfl in xml.SelectNodes("ChooseFromListCollection/action[@type='add']/ChooseFromList"))
+            {
+                ChooseFromLists.Add(cfl.GetAttribute("UniqueID"), cfl.GetAttribute("ObjectType"));
+            }
+            foreach (XmlElement itemXml in xml.SelectNodes("items/action[@type='add']/item"))
+            {
+                Item item = Items.Add(itemXml.GetAttribute("uid"), (BoFormItemTypes)Number(itemXml, "type", (int)BoFormItemTypes.it_STATIC));
+                item.Read(itemXml);
+            }
+            foreach (XmlElement itemXml in xml.SelectNodes("items/action[@type='update']/item"))
+            {
+                Items.Item(itemXml.GetAttribute("uid")).Read(itemXml);
+            }
+            foreach (XmlElement itemXml in xml.SelectNodes("items/action[@type='remove']/item"))
+            {
+                Items.List.Remove(Items.Item(itemXml.GetAttribute("uid")));
+            }
+        }
+
+        internal static string Attr(XmlElement xml, string name, string current)
+        {
+            return xml.HasAttribute(name) ? xml.GetAttribute(name) : current;
+        }
+
+        internal static int Number(XmlElement xml, string name, int current)
+        {
+            return int.TryParse(xml.GetAttribute(name), NumberStyles.Integer, CultureInfo.InvariantCulture, out int value) ? value : current;
+        }
+    }
+
+    public class Items
+    {
+        private readonly Form form;
+        internal readonly List<Item> List = new List<Item>();
+
+        internal Items(Form form)
+        {
+            this.form = form;
+        }
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        public Item Item(object Index)
+        {
+            Item item = Index is string uid ? List.FirstOrDefault(i => i.UniqueID == uid) : (Convert.ToInt32(Index) < List.Count ? List[Convert.ToInt32(Index)] : null);
+            if (item == null)
+            {
+                throw new COMException("Item - Invalid item: " + Index, -7020);
+            }
+            return item;
+        }
+
+        public Item Add(string UniqueID, BoFormItemTypes Type)
+        {
+            if (List.Any(i => i.UniqueID == UniqueID))
+            {
+                throw new COMException("Item - Already exists: " + UniqueID, -7020);
+            }
+            var item = new Item(form, UniqueID, Type);
+            List.Add(item);
+            return item;
+        }
+    }
+
+    /// <summary>An item of a form; Specific gives the typed control.</summary>
+    public class Item
+    {
+        internal Item(Form form, string uid, BoFormItemTypes type)
+        {
+            Form = form;
+            UniqueID = uid;
+            Type = type;
+            Visible = true;
+            Enabled = true;
+            Specific = Control.Create(this);
+        }
+
+        internal Form Form { get; private set; }
+        public string UniqueID { get; private set; }
+        public BoFormItemTypes Type { get; private set; }
+        public dynamic Specific { get; private set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool Visible { get; set; }
+        public bool Enabled { get; set; }
+        public int FromPane { get; set; }
+        public int ToPane { get; set; }
+        public bool AffectsFormMode { get; set; }
+        public string LinkTo { get; set; }
+        public string Description { get; set; }
+        public bool DisplayDesc { get; set; }
+        public bool RightJustified { get; set; }
+        public int TextStyle { get; set; }
+        public int FontSize { get; set; }
+        public int ForeColor { get; set; }
+        public int BackColor { get; set; }
+
+        /// <summary>Clicks the item as the user would: et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
+        {
+            if (!Enabled)
+            {
+                return;
+            }
+            if (!Press(BoEventTypes.et_CLICK, -1, string.Empty))
+            {
+                return;
+            }
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
+            {
+                if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
+                {
+                    return;
+                }
+                (Specific as Control)?.Pressed();
+                Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
+            }
+        }
+
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true)
+        {
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before };
+            bool bubble = Form.Application.RaiseItem(Form, itemEvent);
+            if (type == BoEventTypes.et_CLICK && before && bubble)
+            {
+                Form.Application.RaiseItem(Form, new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, ActionSuccess = true });
+            }
+            return bubble;
+        }
+
+        public void Refresh()
+        {
+        }
+
+        public void Update()
+        {
+        }
+
+        /// <summary>Reads an item element of a form's XML.</summary>
+        internal void Read(XmlElement xml)
+        {
+            Left = Form.Number(xml, "left", Left);
+            Top = Form.Number(xml, "top", Top);
+            Width = Form.Number(xml, "width", Width);
+            Height = Form.Number(xml, "height", Height);
+            Visible = Form.Attr(xml, "visible", Visible ? "1" : "0") != "0";
+            Enabled = Form.Attr(xml, "enabled", Enabled ? "1" : "0") != "0";
+            FromPane = Form.Number(xml, "from_pane", FromPane);
+            ToPane = Form.Number(xml, "to_pane", ToPane);
+            AffectsFormMode = Form.Attr(xml, "AffectsFormMode", AffectsFormMode ? "1" : "0") == "1";
+            LinkTo = Form.Attr(xml, "linkto", LinkTo);
+            Description = Form.Attr(xml, "description", Description);
+            DisplayDesc = Form.Attr(xml, "disp_desc", DisplayDesc ? "1" : "0") == "1";
+            RightJustified = Form.Attr(xml, "right_just", RightJustified ? "1" : "0") == "1";
+            ((Control)Specific).Read(xml);
+        }
+    }
+
+    public class DataSources
+    {
+        internal DataSources(Form form)
+        {
+            UserDataSources = new UserDataSources();
+            DBDataSources = new DBDataSources(form);
+            DataTables = new DataTables(form);
+        }
+
+        public UserDataSources UserDataSources { get; private set; }
+        public DBDataSources DBDataSources { get; private set; }
+        public DataTables DataTables { get; private set; }
+    }
+
+    public class UserDataSources
+    {
+        internal readonly List<UserDataSource> List = new List<UserDataSource>();
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        public UserDataSource Item(object Index)
+        {
+            UserDataSource ds = Index is string uid ? List.FirstOrDefault(d => d.UID == uid) : (Convert.ToInt32(Index) < List.Count ? List[Convert.ToInt32(Index)] : null);
+            if (ds == null)
+            {
+                throw new COMException("Data source not found: " + Index, -7030);
+            }
+            return ds;
+        }
+
+        public UserDataSource Add(string UID, BoDataType DataType, int Length = 0)
+        {
+            var ds = new UserDataSource(UID, DataType, Length);
+            List.Add(ds);
+            return ds;
+        }
+    }
+
+    /// <summary>A named value of a form; items bound to it show and set it.</summary>
+    public class UserDataSource
+    {
+        internal UserDataSource(string uid, BoDataType type, int length)
+        {
+            UID = uid;
+            DataType = type;
+            Length = length;
+            Value = string.Empty;
+        }
+
+        public string UID { get; private set; }
+        public BoDataType DataType { get; private set; }
+        public int Length { get; private set; }
+
+        public string Value { get; set; }
+
+        public string ValueEx
+        {
+            get { return Value; }
+            set { Value = value; }
+        }
+    }
+
+    public class DBDataSources
+    {
+        private readonly Form form;
+        internal readonly List<DBDataSource> List = new List<DBDataSource>();
+
+        internal DBDataSources(Form form)
+        {
+            this.form = form;
+        }
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        public DBDataSource Item(object Index)
+        {
+            DBDataSource ds = Index is string table ? List.FirstOrDefault(d => d.TableName.Equals(table, StringComparison.OrdinalIgnoreCase)) : (Convert.ToInt32(Index) < List.Count ? List[Convert.ToInt32(Index)] : null);
+            if (ds == null)
+            {
+                throw new COMException("Data source not found: " + Index, -7030);
+            }
+            return ds;
+        }
+
+        public DBDataSource Add(string TableName)
+        {
+            var ds = new DBDataSource(form, TableName);
+            List.Add(ds);
+            return ds;
+        }
+    }
+
+    /// <summary>Rows of a company table, read through the DI stand-in (Query) and kept in memory.</summary>
+    public class DBDataSource
+    {
+        private readonly Form form;
+        internal readonly DataTable Rows;
+
+        internal DBDataSource(Form form, string table)
+        {
+            this.form = form;
+            TableName = table;
+            Rows = new DataTable(form, table);
+        }
+
+        public string TableName { get; private set; }
+        public int Offset { get; set; }
+
+        public int Size
+        {
+            get { return Rows.Rows.Count; }
+        }
+
+        /// <summary>Reads the table's rows that meet the conditions (all rows without).</summary>
+        public void Query(Conditions Conditions = null)
+        {
+            string sql = "SELECT * FROM \"" + TableName.Replace("\"", "\"\"") + "\"";
+            if (Conditions != null && Conditions.Count > 0)
+            {
+                sql += " WHERE " + Conditions.ToSql();
+            }
+            Rows.ExecuteQuery(sql);
+            Offset = 0;
+        }
+
+        public string GetValue(object Index, int RecordNumber)
+        {
+            return Convert.ToString((object)Rows.GetValue(Index, RecordNumber), CultureInfo.InvariantCulture);
+        }
+
+        public void SetValue(object Index, int RecordNumber, string NewVal)
+        {
+            Rows.SetValue(Index, RecordNumber, NewVal);
+        }
+
+        public void InsertRecord(int RecordNumber)
+        {
+            Rows.Rows.Insert(RecordNumber);
+        }
+
+        public void RemoveRecord(int RecordNumber)
+        {
+            Rows.Rows.Remove(RecordNumber);
+        }
+
+        public void Clear()
+        {
+            Rows.Rows.Clear();
+        }
+    }
+
+    public class ChooseFromLists
+    {
+        internal readonly List<ChooseFromList> List = new List<ChooseFromList>();
+
+        public ChooseFromList Item(object Index)
+        {
+            ChooseFromList cfl = Index is string uid ? List.FirstOrDefault(c => c.UniqueID == uid) : List[Convert.ToInt32(Index)];
+            if (cfl == null)
+            {
+                throw new COMException("Choose from list not found: " + Index, -7040);
+            }
+            return cfl;
+        }
+
+        internal ChooseFromList Add(string uid, string objectType)
+        {
+            var cfl = new ChooseFromList(uid, objectType);
+            List.Add(cfl);
+            return cfl;
+        }
+    }
+
+    public class ChooseFromList
+    {
+        private Conditions conditions = new Conditions();
+
+        internal ChooseFromList(string uid, string objectType)
+        {
+            UniqueID = uid;
+            ObjectType = objectType;
+        }
+
+        public string UniqueID { get; private set; }
+        public string ObjectType { get; private set; }
+
+        public Conditions GetConditions()
+        {
+            return conditions;
+        }
+
+        public void SetConditions(Conditions Conditions)
+        {
+            conditions = Conditions ?? new Conditions();
+        }
+    }
+
+    public class Conditions
+    {
+        internal readonly List<Condition> List = new List<Condition>();
+
+        public int Count
+        {
+            get { return List.Count; }
+        }
+
+        public Condition Add()
+        {
+            var condition = new Condition();
+            List.Add(condition);
+            return condition;
+        }
+
+        public Condition Item(int Index)
+        {
+            return List[Index];
+        }
+
+        /// <summary>The conditions as an SQL condition, values quoted.</summary>
+        internal string ToSql()
+        {
+            var sql = new System.Text.StringBuilder();
+            for (int i = 0; i < List.Count; i++)
+            {
+                Condition c = List[i];
+                sql.Append("\"" + c.Alias.Replace("\"", "\"\"") + "\"" + (c.Operation == BoConditionOperation.co_NOT_EQUAL ? " <> " : " = ") + "'" + (c.CondVal ?? string.Empty).Replace("'", "''") + "'");
+                if (i < List.Count - 1)
+                {
+                    sql.Append(c.Relationship == BoConditionRelationship.cr_OR ? " OR " : " AND ");
+                }
+            }
+            return sql.ToString();
+        }
+    }
+
+    public class ConditionsClass : Conditions
+    {
+    }
+
+    public class Condition
+    {
+        public string Alias { get; set; }
+        public BoConditionOperation Operation { get; set; }
+        public string CondVal { get; set; }
+        public BoConditionRelationship Relationship { get; set; }
+    }
+}
