@@ -50,6 +50,11 @@ namespace B1WebClientAPI.DAL
             uri = uriNode.InnerText;
             string statusStr = responseDocument.SelectSingleNode("/b1Reply:response/b1Reply:status", manager).InnerText;
             status = (B1Status)Enum.Parse(typeof(B1Status), statusStr, true);
+            if (status == B1Status.NOT_LICENSED)
+            {
+                // The enabler refused the request for want of a licence; its payload holds why.
+                throw new B1WebClientException(responseDocument.SelectSingleNode("/b1Reply:response/b1Reply:payload", manager).InnerText);
+            }
             XmlNode errorNode = responseDocument.SelectSingleNode("/b1Reply:response/b1Reply:error", manager);
             errorXml = errorNode.InnerXml;
             // An empty error element means success, so only then is the payload loaded. On error
@@ -87,6 +92,10 @@ namespace B1WebClientAPI.DAL
             uri = responseToken["uri"].ToString();
             string statusStr = responseToken["status"].ToString();
             status = (B1Status)Enum.Parse(typeof(B1Status), statusStr, true);
+            if (status == B1Status.NOT_LICENSED)
+            {
+                throw new B1WebClientException(responseToken["payload"]["message"].ToString());
+            }
             if (status == B1Status.ERROR)
             {
                 errorMessage = responseToken["error"]["message"].ToString();

@@ -5,6 +5,6 @@ namespace B1WebClientAPI.DAL
     /// </summary>
     public enum B1Status
     {
-        OK, ERROR
+        OK, ERROR, NOT_LICENSED
     }
 }

@@ -1,18 +1,14 @@
 using System.Collections.Generic;
 using B1WebClientAPI;
 using B1WebClientAPI.DOL;
-using B1WebClientAPI.Enums;
 using B1WebClientAPI.Utilities;
 using B1WebClientAPI.DAL.Caching;
-using B1WebClientAPI.Exceptions;
 using B1WebClientAPI.Utilities.Parsers;
 using System.Data;
 using B1WebClientAPI.DAL.Transaction;
-using B1WebClientAPI.Utilities.Wcf;
 using B1WebClientAPI.Utilities.Serializers;
 using B1ServerEnabler.Utils.DTO;
 using log4net;
-using B1WebClientAPI.Utilities.Cache;
 using B1ServerEnabler.Utils.DTO.UOW;
 
 namespace B1WebClientAPI.DAL

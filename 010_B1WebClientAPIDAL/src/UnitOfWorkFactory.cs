@@ -1,5 +1,3 @@
-using B1WebClientAPI.Exceptions;
-using B1WebClientAPI.Utilities.Wcf;
 using log4net;
 
 namespace B1WebClientAPI.DAL

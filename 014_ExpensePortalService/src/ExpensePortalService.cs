@@ -20,6 +20,7 @@ using B1ExpensePortal.DOL.Models;
 using B1ExpensePortal.DOL.Interfaces;
 
 using ExpensePortalService.objects;
+using Attachment = B1ExpensePortal.DOL.Attachment;
 
 namespace ExpensePortalService
 {
@@ -121,6 +122,9 @@ namespace ExpensePortalService
 
             // -- Force the service client (connect to B1B) to use TLS 1.2 protocol.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+
+            // -- The enabler's host and login come from the B1ClientEnablerConfiguration section.
+            B1ClientEnabler.Core.B1ClientRegistry.UOWManager = new B1ClientEnabler.Core.UOW.SessionUOWManager();
 
             log.Debug("Service Started - B1IntegrationService");
 
@@ -301,7 +305,7 @@ namespace ExpensePortalService
                 // -- Verify the UOW has been initialized.
                 if (_gLAPI.Initialized == false)
                 {
-                    throw new ExpenseException("GLDeterminationAPI not initialized. ", null, ExpenseException.ExceptionType.SYSTEM_ERROR);
+                    throw new ExpenseException("GLDeterminationAPI not initialized. ", null, ExpenseException.ExceptionType.GlAccountDeterminationNotInitialized);
                 }
 
 
@@ -372,7 +376,7 @@ namespace ExpensePortalService
 
                 if (!result.ContainsKey(docEntry))
                 {
-                    ExpenseRequest parent = this.uow.RetrieveUdoObject<ExpenseRequest>("BRASANIX_EXPREQUEST", docEntry);
+                    ExpenseRequest parent = this.uow.RetrieveUdoObject<ExpenseRequest>("ZEDS_EXPREQUEST", docEntry);
                     result.Add(docEntry, parent);
                 }
             }
@@ -384,7 +388,7 @@ namespace ExpensePortalService
         {
             try
             {
-                string udoName = "BRASANIX_EXPCLAIM";
+                string udoName = "ZEDS_EXPCLAIM";
 
                 System.Data.DataSet ds = uow.QueryAsDataset(queryString, parms.ToArray());
 
@@ -482,12 +486,12 @@ namespace ExpensePortalService
 
             B1Data creationResult = _unitOfWork.InsertB1Object<T>(formObj, B1ObjectActionType.FullRecord);
 
-            if (creationResult.Status != B1Status.Error)
+            if (creationResult.Status != B1Status.ERROR)
             {
                 nextDocEntry = creationResult.GetXPathValueFromPayload("uow/key");
                 log.Debug(string.Format("Created {0} {1}: ", formObj.GetType().Name, nextDocEntry));
             }
-            else if (creationResult.Status == B1Status.Error)
+            else if (creationResult.Status == B1Status.ERROR)
             {
                 log.Debug(string.Format("Failed to create {0}. Error: {1}: ", formObj.GetType().Name, creationResult.ErrorMessage));
             }
@@ -592,7 +596,7 @@ namespace ExpensePortalService
                     // to the selected line.
                     B1Data updtRecord = this.uow.UpdateUdoObject<ExpenseRequest>(expenseRecord.ParentObject, expenseRecord.ParentObject.UdoName, expenseRecord.DocEntry.ToString());
 
-                    if (updtRecord.Status == B1Status.Error)
+                    if (updtRecord.Status == B1Status.ERROR)
                     {
                         log.Error("Failed to update Expense Request + " + expenseRecord.DocEntry.ToString() + " with error " + updtRecord.ErrorXML);
                     }
@@ -787,7 +791,7 @@ namespace ExpensePortalService
                 // Writes back the whole claim, including line changes made by UpdateClaimLines.
                 B1Data updtRecord = this.uow.UpdateUdoObject<ExpenseClaim>(expenseRecord.ParentObject, expenseRecord.ParentObject.UdoName, expenseRecord.DocEntry.ToString());
 
-                if (updtRecord.Status == B1Status.Error)
+                if (updtRecord.Status == B1Status.ERROR)
                 {
                     log.Error("Failed to update Expense Claim + " + expenseRecord.DocEntry.ToString() + " with error " + updtRecord.ErrorXML);
                 }
@@ -829,7 +833,7 @@ namespace ExpensePortalService
                 // -- Prepare the comment for this purchase order, which includes a comment about the approvers for this PO.
                 string basePOComment = $"Based on Expense Request #{expenseInfo.DocEntry}: {expenseInfo.ParentObject.Purpose}";
 
-                string approverNameString = LookupApprovalComment(expenseInfo.DocEntry, @"BRASANIX_EXPREQUEST");
+                string approverNameString = LookupApprovalComment(expenseInfo.DocEntry, @"ZEDS_EXPREQUEST");
 
                 string approverComment = $", approved by {approverNameString}";
 
@@ -843,8 +847,8 @@ namespace ExpensePortalService
 
                 // -- Add employee name and reference from the claims table.
                 poExpense.NumAtCard = expenseInfo.EmployeeName + selectedLine.RefNum;
-                poExpense.U_BRASANIX_EmpComments = expenseInfo.ParentObject.EmpComments;
-                poExpense.U_BRASANIX_ManComments = expenseInfo.ParentObject.ManComments;
+                poExpense.U_ZEDS_EmpComments = expenseInfo.ParentObject.EmpComments;
+                poExpense.U_ZEDS_ManComments = expenseInfo.ParentObject.ManComments;
 
                 // The static collection is replaced and reloaded on each call, so the lookup sees
                 // the categories B1 currently returns.
@@ -1034,11 +1038,11 @@ namespace ExpensePortalService
                     }
 
                     // -- assign with appropriate lengths.
-                    poLineItem.U_BRASANIX_Comments = commentSanitized + " Paid By " + paidBy;
+                    poLineItem.U_ZEDS_Comments = commentSanitized + " Paid By " + paidBy;
 
                     if (selectedLine.U_BillBack != null)
                     {
-                        poLineItem.U_BRASANIX_BillBack = selectedLine.U_BillBack;
+                        poLineItem.U_ZEDS_BillBack = selectedLine.U_BillBack;
                     }
 
                     poExpense.Lines.Add(poLineItem);
@@ -1098,7 +1102,7 @@ namespace ExpensePortalService
             poExpense.Series = expenseInfo.ParentObject.Series ?? "";
             poExpense.Branch = expenseInfo.ParentObject.Branch ?? "";
 
-            string approverNameString = LookupApprovalComment(expenseInfo.DocEntry, @"BRASANIX_EXPCLAIM");
+            string approverNameString = LookupApprovalComment(expenseInfo.DocEntry, @"ZEDS_EXPCLAIM");
 
             string comments = string.Format("Based on zed Expense Portal Claim # {0}, approved by {1}.", expenseInfo.DocEntry.ToString(), approverNameString);
 
@@ -1115,8 +1119,8 @@ namespace ExpensePortalService
             }
 
             poExpense.NumAtCard = reference;
-            poExpense.U_BRASANIX_EmpComments = expenseInfo.ParentObject.EmpComments;
-            poExpense.U_BRASANIX_ManComments = expenseInfo.ParentObject.ManComments;
+            poExpense.U_ZEDS_EmpComments = expenseInfo.ParentObject.EmpComments;
+            poExpense.U_ZEDS_ManComments = expenseInfo.ParentObject.ManComments;
 
             log.Debug("Num Lines: " + selectedLines.Count);
 
@@ -1332,11 +1336,11 @@ namespace ExpensePortalService
                         log.Debug("Comments are null");
                     }
 
-                    poLineItem.U_BRASANIX_Comments = itemComments;
+                    poLineItem.U_ZEDS_Comments = itemComments;
 
                     if (currLine.U_BillBack != null)
                     {
-                        poLineItem.U_BRASANIX_BillBack = currLine.U_BillBack;
+                        poLineItem.U_ZEDS_BillBack = currLine.U_BillBack;
                     }
 
                     string taxCode = string.Empty;

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Claim Attachment object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPFORMATT")]
+    [UdoObject(ElementName = "ZEDS_EXPFORMATT")]
     public class ExpenseClaimAttachment : UdoObject, IExpenseAttachment
     {
         [B1ObjectColumn(IsReadOnly = true)]
@@ -75,7 +75,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPFORMATTCollection";
+                return "ZEDS_EXPFORMATTCollection";
             }
         }
 

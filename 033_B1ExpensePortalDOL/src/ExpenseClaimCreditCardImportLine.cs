@@ -7,7 +7,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Claim Credit Card Import object
     /// </summary>
-    [UdtObject(ElementName = "BRASANIX_EXPCCIMPRTLIN")]
+    [UdtObject(ElementName = "ZEDS_EXPCCIMPRTLIN")]
     public class ExpenseClaimCreditCardImportLine : UdtObject
     {
         /// <summary>
@@ -18,7 +18,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPCCIMPRTLIN";
+                return "ZEDS_EXPCCIMPRTLIN";
             }
         }
 

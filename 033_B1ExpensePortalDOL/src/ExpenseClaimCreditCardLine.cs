@@ -7,7 +7,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Claim Credit Card object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPFORMCCLINES")]
+    [UdoObject(ElementName = "ZEDS_EXPFORMCCLINES")]
     public class ExpenseClaimCreditCardLine : UdoObject
     {
         [B1ObjectColumn(IsReadOnly = true)]
@@ -61,7 +61,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPFORMCCLINESCollection";
+                return "ZEDS_EXPFORMCCLINESCollection";
             }
         }
 

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Claim GL Allocation object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPFORMGLALLOC")]
+    [UdoObject(ElementName = "ZEDS_EXPFORMGLALLOC")]
     public class ExpenseClaimGLAllocation : UdoObject, IExpenseGLAllocation
     {
         /// <summary>
@@ -126,7 +126,7 @@ namespace B1ExpensePortal.DOL
             {
                 // This name must match the collection element the parent claim uses, or the rows
                 // are not placed under it.
-                return "BRASANIX_EXPFORMGLALLOCCollection";
+                return "ZEDS_EXPFORMGLALLOCCollection";
             }
         }
     }

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Claim Line Attachment object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPFORMATTLINE")]
+    [UdoObject(ElementName = "ZEDS_EXPFORMATTLINE")]
     public class ExpenseClaimLineAttachment : UdoObject, IExpenseLineAttachment
     {
         [B1ObjectColumn(IsReadOnly = true)]
@@ -44,7 +44,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPFORMATTLINECollection";
+                return "ZEDS_EXPFORMATTLINECollection";
             }
         }
 

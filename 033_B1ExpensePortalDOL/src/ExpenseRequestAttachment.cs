@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Request Attachment object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPREQATT")]
+    [UdoObject(ElementName = "ZEDS_EXPREQATT")]
     public class ExpenseRequestAttachment : UdoObject, IExpenseAttachment
     {
         [B1ObjectColumn(IsReadOnly = true)]
@@ -75,7 +75,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPREQATTCollection";
+                return "ZEDS_EXPREQATTCollection";
             }
         }
 

@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Request GL Allocation object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPREQGLALLOC")]
+    [UdoObject(ElementName = "ZEDS_EXPREQGLALLOC")]
     public class ExpenseRequestGLAllocation : UdoObject, IExpenseGLAllocation
     {
         /// <summary>
@@ -127,7 +127,7 @@ namespace B1ExpensePortal.DOL
             {
                 // This name must match the collection element the parent request uses, or the rows
                 // are not placed under it.
-                return "BRASANIX_EXPREQGLALLOCCollection";
+                return "ZEDS_EXPREQGLALLOCCollection";
             }
         }
     }

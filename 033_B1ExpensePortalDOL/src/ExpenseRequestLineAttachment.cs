@@ -8,7 +8,7 @@ namespace B1ExpensePortal.DOL
     /// <summary>
     /// Business One Expense Request Line Attachment object
     /// </summary>
-    [UdoObject(ElementName = "BRASANIX_EXPREQATTLINE")]
+    [UdoObject(ElementName = "ZEDS_EXPREQATTLINE")]
     public class ExpenseRequestLineAttachment : UdoObject, IExpenseLineAttachment
     {
         [B1ObjectColumn(IsReadOnly = true)]
@@ -45,7 +45,7 @@ namespace B1ExpensePortal.DOL
         {
             get
             {
-                return "BRASANIX_EXPREQATTLINECollection";
+                return "ZEDS_EXPREQATTLINECollection";
             }
         }
 

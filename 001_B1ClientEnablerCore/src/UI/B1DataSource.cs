@@ -417,7 +417,7 @@ namespace B1ClientEnabler.Core.UI {
 			else
 				r = uow.GetB1Data(uriRS, useB1Cache);
 
-			if (r.Status == B1Status.PROCESSED) {
+			if (r.Status == B1Status.OK) {
                 				
 				B1DataUtility.TestUserProfileSecurity(r, UserSecurityTestXPath, DataSecurityTestXPath);
 

@@ -158,7 +158,7 @@ namespace B1ClientEnabler.Core.UI
 							QueryData queryData = 
                                 (QueryData) uow.GetB1Data(choicesURI, this.UseB1Cache);
 							
-                        if (queryData.Status == B1Status.PROCESSED) {
+                        if (queryData.Status == B1Status.OK) {
 								this.DataSource = queryData.ReturnCodeList(this.valColumn, this.displayColumn);
 								this.DataTextField = "value";
 								this.DataValueField = "key";
@@ -189,7 +189,7 @@ namespace B1ClientEnabler.Core.UI
 							renderOrder);
 						if (codeSetURI.Length > 0) {
 							CodeSetData codeSetVar = (CodeSetData) uow.GetB1Data(codeSetURI, this.UseB1Cache);
-							if (codeSetVar.Status == B1Status.PROCESSED) {
+							if (codeSetVar.Status == B1Status.OK) {
 								this.DataSource = codeSetVar.ReturnCodeList();
 								this.DataTextField = "value";
 								this.DataValueField = "key";

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI;
-using ZedIT.B1Enabler.Utils;
 using System.Xml.XPath;
 using B1ClientEnabler.Core.Data;
 using B1ClientEnabler.Core.UI;

@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI.WebControls;
-using B1ClientEnabler.Core.Configuration.Section;
 using B1ClientEnabler.Core.Configuration;
 using B1ServerEnabler.Utils;
 using System.Web;

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Web.UI.WebControls;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.Security;
 using System.Web;
 using System.Web.Script.Serialization;
 using B1ClientEnabler.Core.Configuration;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.Security;
-using B1ClientEnabler.Core.Extension;
 using B1ClientEnabler.Core.Configuration;
 
 

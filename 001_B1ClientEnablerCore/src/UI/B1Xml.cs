@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Xml;
 using System.Xml.XPath;
-using ZedIT.B1Enabler.Utils;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using B1ClientEnabler.Core.Data;
@@ -167,7 +166,7 @@ namespace B1ClientEnabler.Core.UI
                 uow = GetUOW();
 
                 B1Data data = uow.GetB1Data(populatedUri, useB1Cache);
-                if (data.Status == B1DataStatus.Success)
+                if (data.Status == B1Status.OK)
                 {
                     B1DataUtility.TestUserProfileSecurity(data, UserSecurityTestXPath, DataSecurityTestXPath);
                     this.DocumentContent = data.PayloadXML;
@@ -196,7 +195,7 @@ namespace B1ClientEnabler.Core.UI
                             }
                             addUri += "DocEntry=" + paramParentEntry + "&CardCode=" + Uri.EscapeDataString(paramCardCode) + "&format=dataset";
                             var linkData = uow.GetB1Data(addUri, useB1Cache);
-                            if (linkData.Status == B1DataStatus.Success)
+                            if (linkData.Status == B1Status.OK)
                             {
                                nodeTree.Add(q.ParentNode, linkData.Payload.ChildNodes[0].InnerXml);
                             }

@@ -6,7 +6,6 @@ using B1WebClientAPI.DAL.Transaction;
 using B1WebClientAPI.Utilities.Uri;
 using B1WebClientAPI.Utilities.Serializers;
 using B1WebClientAPI.Utilities.Parsers;
-using B1WebClientAPI.Utilities.Helper;
 
 namespace B1WebClientAPI.DAL.Managers
 {

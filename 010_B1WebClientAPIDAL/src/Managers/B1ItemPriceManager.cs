@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using B1ServerEnabler.Utils.DTO;
 using B1WebClientAPI.Utilities.Uri;
-using B1ServerEnabler.Utils.Helper;
 using System.Xml.Linq;
 using B1WebClientAPI.DOL;
 using B1WebClientAPI.Utilities.Serializers;

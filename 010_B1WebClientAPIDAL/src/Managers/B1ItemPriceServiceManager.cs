@@ -4,7 +4,6 @@ using System.Linq;
 using B1WebClientAPI.Utilities.Uri;
 using B1ServerEnabler.Utils.DTO;
 using System.Xml.Linq;
-using B1ServerEnabler.Utils.Helper;
 using B1ServerEnabler.Utils.Extensions;
 
 namespace B1WebClientAPI.DAL.Managers

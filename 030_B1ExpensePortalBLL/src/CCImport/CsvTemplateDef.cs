@@ -73,20 +73,18 @@ namespace B1ExpensePortal.BLL.CCImport
         /// <returns></returns>
         public CsvConfiguration GetConfig()
         {
-            return new CsvConfiguration() {
+            // The header options (IgnoreHeaderWhiteSpace, IsHeaderCaseSensitive, TrimHeaders) and
+            // HasExcelSeparator have no CsvHelper setting any more; the loader reads by column number.
+            return new CsvConfiguration(System.Globalization.CultureInfo.CurrentCulture) {
                 AllowComments = this.Config.AllowComments ,
                 Comment = this.Config.CommentCharacter,
                 Delimiter = this.Config.Delimiter,
-                HasExcelSeparator = this.Config.HasExcelSeparator,
                 HasHeaderRecord = this.Config.HasHeaderRecord,
                 IgnoreBlankLines = this.Config.IgnoreBlankLines,
-                IgnoreHeaderWhiteSpace = this.Config.IgnoreHeaderWhiteSpace,
-                IgnoreQuotes = this.Config.IgnoreQuotes,
-                IsHeaderCaseSensitive = this.Config.IsHeaderCaseSensitive,
+                Mode = this.Config.IgnoreQuotes ? CsvHelper.CsvMode.NoEscape : CsvHelper.CsvMode.RFC4180,
                 Quote = this.Config.Quote,
-                SkipEmptyRecords = this.Config.SkipEmptyRecords,
-                TrimFields = this.Config.TrimFields,
-                TrimHeaders = this.Config.TrimHeaders
+                ShouldSkipRecord = a => this.Config.SkipEmptyRecords && System.Array.TrueForAll(a.Row.Parser.Record, string.IsNullOrEmpty),
+                TrimOptions = this.Config.TrimFields ? TrimOptions.Trim : TrimOptions.None
             };
         }
 

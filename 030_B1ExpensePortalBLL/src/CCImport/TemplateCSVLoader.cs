@@ -32,8 +32,8 @@ namespace B1ExpensePortal.BLL.CCImport
 
             CsvReader csv = new CsvReader(csvReader, cfg);
             int lineCount = 0;
-            // With a header record, CsvHelper consumes the header before the first Read, so
-            // lineCount counts data records starting at 0.
+            // The header record is read here, so lineCount counts data records starting at 0.
+            if (cfg.HasHeaderRecord) csv.Read();
             while (csv.Read())
             {
                 log.Debug(string.Format("TemplateCsvLoader: Loading line #{0}", lineCount));
@@ -71,7 +71,7 @@ namespace B1ExpensePortal.BLL.CCImport
             {
                 // A single field usually means the delimiter did not split the row. The row is
                 // marked as Fail rather than parsed.
-                if (csv.Parser.FieldCount == 1)
+                if (csv.Parser.Count == 1)
                     throw new CreditCardImportException($"Failed to find any columns in the current row.  Check to see that the delimiter is specified correctly.");
 
                 if(ShouldProcessLine(csv))
@@ -106,11 +106,11 @@ namespace B1ExpensePortal.BLL.CCImport
             {
                 // The bound check uses > rather than >=, so ColumnNumber equal to FieldCount gets
                 // past it. GetField then throws, and the catch below reports it.
-                if(rule.ColumnNumber > csv.Parser.FieldCount)
+                if(rule.ColumnNumber > csv.Parser.Count)
                 {
                     throw new CreditCardImportException(
                         string.Format("SkipRowRule #{0} references column number {1} which exceeds the available column count of {2}.",
-                        i, rule.ColumnNumber, csv.Parser.FieldCount));
+                        i, rule.ColumnNumber, csv.Parser.Count));
 
                 }
                 try

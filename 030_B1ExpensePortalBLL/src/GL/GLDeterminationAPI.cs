@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using welnoTra.BLL.Objects.QueryPortalConfig;
+using static welnoTra.BLL.Objects.QueryPortalConfig;
 
 namespace B1ExpensePortal.BLL.GL
 {

@@ -5,13 +5,9 @@ using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.UI.HtmlControls;
-using Microsoft.Practices.Unity;
 using B1ClientEnabler.Core.Data;
-using B1WebClientAPI.BLL;
 using B1WebClientAPI.DAL;
 using B1WebClientAPI.MVC.Models;
-using B1WebClientAPI.BLL.MetaData;
-using B1WebClientAPI.MVC.Auth;
 using System.Data;
 
 namespace B1WebClientAPI.MVC.Controllers
@@ -345,13 +341,10 @@ namespace B1WebClientAPI.MVC.Controllers
     using System.Web.UI.WebControls;
     using B1ClientEnabler.Core.Data;
 
-    using B1WebClientAPI.BLL;
     using B1WebClientAPI.DAL;
     using B1WebClientAPI.MVC.Models;
     
 
-    using Microsoft.Practices.Unity;
-    using B1WebClientAPI.BLL.MetaData;
 
     #region Helper Methods
 

@@ -2,15 +2,12 @@ using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using B1WebClientAPI.DAL;
-using B1WebClientAPI.BLL;
 
 namespace B1WebClientAPI.MVC.Controllers
 {
     using System.Xml.Serialization;
     using System.Xml.XPath;
 	using System.Web.Mvc;
-    using Microsoft.Practices.Unity;
-	using B1WebClientAPI.BLL.MetaData;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
 

@@ -3,7 +3,6 @@ namespace B1WebClientAPI.MVC.Models
 	using System.Web;
 
 	using B1WebClientAPI.DAL;
-	using SelriRo.B1Enabler.Utils;
 
 	using Resources;
 

@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Linq;
+using System.Web;
+using System.Xml.Linq;
+using B1ClientEnabler.Core;
+using B1ClientEnabler.Core.UOW;
+using B1WebClientAPI.DAL;
+using Xunit;
+
+namespace Suite.Tests.Client
+{
+    [Collection("B1ClientRegistry")]
+    public class EnablerQueryTests
+    {
+        // Answers on 127.0.0.1 as the enabler does: Basic authentication, then the reply envelope
+        // with the stored query's querydata, or with format=dataset the DataSet and its schema.
+        private static string Answer(HttpListenerContext context, List<string> requests)
+        {
+            var identity = (HttpListenerBasicIdentity)context.User.Identity;
+            requests.Add(identity.Name + ":" + identity.Password + " " + context.Request.Url.PathAndQuery);
+
+            var rows = new DataTable("Table");
+            rows.Columns.Add("CardCode");
+            rows.Columns.Add("CardName");
+            rows.Rows.Add("C20000", "Norm Thompson");
+            rows.Rows.Add("C30000", "Microchips");
+            string payload;
+            if (context.Request.QueryString["format"] == "dataset")
+            {
+                var set = new DataSet("NewDataSet");
+                set.Tables.Add(rows);
+                var writer = new StringWriter();
+                set.WriteXml(writer, XmlWriteMode.WriteSchema);
+                payload = writer.ToString();
+            }
+            else
+            {
+                payload = "<querydata xmlns:b1Link=\"http://www.vendor.example/v1.0/b1Link\"><columns><column name=\"CardCode\" type=\"string\" key=\"Y\" alias=\"Code\"/><column name=\"CardName\" type=\"string\" key=\"N\" alias=\"Name\"/></columns><data>"
+                    + "<row id=\"1\"><CardCode>C20000</CardCode><CardName>Norm Thompson</CardName></row><row id=\"2\"><CardCode>C30000</CardCode><CardName>Microchips</CardName></row></data></querydata>";
+            }
+            return EnablerReplies.Envelope("OK", payload, uri: HttpUtility.HtmlEncode(context.Request.Url.PathAndQuery));
+        }
+
+        [Fact]
+        public void StoredQueryIsReadAsXmlAndAsDataSet()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var requests = new List<string>();
+            var listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes(Answer(context, requests));
+                    context.Response.ContentType = "text/xml";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+
+            B1ClientRegistry.UOWManager = new SessionUOWManager();
+            try
+            {
+                ClientSessions.Start("query", "http://127.0.0.1:" + port + "/", "portal", "secret");
+                IUnitOfWork uow = UnitOfWorkFactory.StartNew();
+                var cardType = new KeyValuePair<string, object>("CardType", "C");
+
+                XElement xml = XElement.Parse(uow.QueryAsXML("Customers.aspx", cardType));
+                Assert.Equal(new[] { "C20000", "C30000" }, xml.Element("data").Elements("row").Select(r => r.Element("CardCode").Value));
+
+                DataSet set = uow.QueryAsDataset("Customers.aspx", cardType);
+                Assert.Equal(2, set.Tables[0].Rows.Count);
+                Assert.Equal("Microchips", set.Tables[0].Rows[1]["CardName"]);
+
+                Assert.Equal(new[] { "portal:secret /query/Customers.aspx?CardType=C", "portal:secret /query/Customers.aspx?CardType=C&format=dataset" }, requests);
+            }
+            finally
+            {
+                B1ClientRegistry.UOWManager = null;
+                HttpContext.Current = null;
+                listener.Close();
+            }
+        }
+    }
+}

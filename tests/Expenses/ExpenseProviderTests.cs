@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using B1CustomerPortal.Expenses.Exceptions;
+using B1OrderPad.Expenses;
+using B1OrderPad.Expenses.Interfaces;
+using Newtonsoft.Json;
+using welnoTra.BLL.Objects.DOL.Expenses;
+using Xunit;
+
+namespace Suite.Tests.Expenses
+{
+    public class ExpenseProviderTests
+    {
+        // As the loader builds a provider from a rate row: U_ImplementationDLL, U_Implementation,
+        // then Init(U_Definition, ProviderDefinition).
+        private static IExpenseProvider Load(string implementation, string definition, string providerDefinition = "")
+        {
+            var provider = (IExpenseProvider)Activator.CreateInstance("B1OrderPad.Expenses", implementation).Unwrap();
+            provider.Init(definition, providerDefinition);
+            return provider;
+        }
+
+        [Theory]
+        [InlineData(CriteriaType.Amount, 200, 0, 20.0)]      // the add-on's Amount charges on the subtotal
+        [InlineData(CriteriaType.Weight, 0, 3.333, 7.0)]     // 3.333 x 1.5 + 2 = 6.9995, rounded to 2 places
+        public void FactorRateChargesSubtotalOrWeight(CriteriaType type, double subTotal, double weight, double expected)
+        {
+            var factor = new Factor { Type = type, Rate = type == CriteriaType.Amount ? 0.05 : 1.5, BaseCharge = type == CriteriaType.Amount ? 10 : 2, Unit = "" };
+            var provider = Load("B1OrderPad.Expenses.FactorProvider", JsonConvert.SerializeObject(factor));
+
+            Expense expense = provider.Calculate(new ExpenseCalculationRequest { SubTotal = subTotal, Weight = weight, B1ExpenseCode = 3 });
+
+            Assert.Equal(expected, expense.LineTotal);
+            Assert.Equal(3, expense.B1ExpenseCode);
+        }
+
+        [Theory]
+        [InlineData(50, 7.0, true)]    // bounds are inclusive: the first tier wins
+        [InlineData(500, 14.0, true)]  // upper bound 0 means no limit
+        [InlineData(5, 0.0, false)]    // below every tier: does not qualify
+        public void TieredRateTakesFirstMatchingTier(double subTotal, double expected, bool qualifies)
+        {
+            string definition = @"{""Type"":0,""BaseCharge"":2,""Criteria"":[
+                {""Lower"":10,""Upper"":50,""Amount"":5},{""Lower"":50,""Upper"":100,""Amount"":8},{""Lower"":100,""Upper"":0,""Amount"":12}]}";
+            var provider = Load("B1OrderPad.Expenses.TieredProvider", definition);
+
+            Expense expense = provider.Calculate(new ExpenseCalculationRequest { SubTotal = subTotal });
+
+            Assert.Equal(expected, expense.LineTotal);
+            Assert.Equal(qualifies, expense.Qualifies);
+        }
+
+        [Theory]
+        [InlineData(true, false)]
+        [InlineData(false, true)]
+        public void NoRateChargesNothingAndMayStopTheOrder(bool allowCheckout, bool preventOrder)
+        {
+            var provider = Load("B1OrderPad.Expenses.NoRateProvider", "{\"AllowCheckout\":" + allowCheckout.ToString().ToLower() + "}");
+
+            Expense expense = provider.Calculate(new ExpenseCalculationRequest { SubTotal = 100 });
+
+            Assert.Equal(0.0, expense.LineTotal);
+            Assert.Equal(preventOrder, expense.PreventOrder);
+        }
+
+        [Fact]
+        public async Task RealtimeRateAsksTheCarrierInItsUnits()
+        {
+            using (var carrier = new HttpListener())
+            {
+                string server = "http://127.0.0.1:" + FreePort() + "/";
+                carrier.Prefixes.Add(server);
+                carrier.Start();
+                var provider = Load("B1OrderPad.Expenses.EzRateProvider", "{\"ServiceType\":0,\"PackageType\":0}",
+                    "{\"ProviderType\":\"epFedEx\",\"AccountNumber\":\"1\",\"Server\":\"" + server + "\"}");
+                var request = new ExpenseCalculationRequest
+                {
+                    WeightInMilligrams = 1000000,
+                    ShipFrom = new Address { ProvinceState = "ON", ZipPostCode = "K1A0B1" },
+                    ShipTo = new Address { ProvinceState = "NY", ZipPostCode = "10001" }
+                };
+
+                string asked = null;
+                Task answer = carrier.GetContextAsync().ContinueWith(t => asked = Reply(t.Result, "<RateReply><Service ListNetCharge=\"12.34\"/></RateReply>"));
+                Expense expense = provider.Calculate(request);
+                await answer;
+                Assert.Equal(12.34, expense.LineTotal);
+                Assert.Contains("Weight=\"2.2\"", asked); // 1 kg to FedEx is 2.2 lb
+
+                answer = carrier.GetContextAsync().ContinueWith(t => Reply(t.Result, "<RateReply/>"));
+                Assert.Throws<NoRatesReturnedException>(() => provider.Calculate(request));
+                await answer;
+            }
+        }
+
+        private static string Reply(HttpListenerContext context, string body)
+        {
+            string asked = new StreamReader(context.Request.InputStream).ReadToEnd();
+            using (var writer = new StreamWriter(context.Response.OutputStream))
+            {
+                writer.Write(body);
+            }
+            return asked;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
