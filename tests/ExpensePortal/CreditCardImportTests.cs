@@ -4,7 +4,7 @@ using System.Linq;
 using B1ExpensePortal.BLL.CCImport;
 using Xunit;
 
-namespace Suite.Tests.Expense
+namespace Suite.Tests.ExpensePortal
 {
     public class CreditCardImportTests
     {

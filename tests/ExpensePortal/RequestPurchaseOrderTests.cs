@@ -16,7 +16,7 @@ using ExpensePortalService.objects;
 using Xunit;
 using Service = ExpensePortalService.ExpensePortalService;
 
-namespace Suite.Tests.Expense
+namespace Suite.Tests.ExpensePortal
 {
     // The service reaches the enabler through B1ClientRegistry, which is process-wide.
     [Collection("B1ClientRegistry")]
