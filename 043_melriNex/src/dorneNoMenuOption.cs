@@ -317,7 +317,7 @@ namespace melriNex
 
             if (pVal.MenuUID == "ZEDSManageTranslations" && !CheckForOpenInstance("ZEDSManageTranslations"))
             {
-                ZEDS_ManageTranslations mTrans = new ZEDS_ManageTranslations();
+                BRASANIX_ManageTranslations mTrans = new BRASANIX_ManageTranslations();
                 mTrans.InitializeObject(m_ParentAddon, string.Empty);
             }
 
@@ -519,7 +519,7 @@ namespace melriNex
 
             if (pVal.MenuUID == "B2BShipRealTimeSetup")
             {
-                ZEDS_RealtimeCarrierConfig cConfig = new ZEDS_RealtimeCarrierConfig();
+                BRASANIX_RealtimeCarrierConfig cConfig = new BRASANIX_RealtimeCarrierConfig();
                 cConfig.InitializeObject(m_ParentAddon, string.Empty);
             }
 

@@ -424,9 +424,11 @@ namespace SAPbouiCOM
         {
             Columns = new GridColumns(this);
             Rows = new GridRows(this);
+            CommonSetting = new CommonSetting(this);
         }
 
         public GridColumns Columns { get; private set; }
+        public CommonSetting CommonSetting { get; private set; }
         public GridRows Rows { get; private set; }
         public BoMatrixSelect SelectionMode { get; set; }
         public int CollapseLevel { get; set; }
@@ -568,6 +570,27 @@ namespace SAPbouiCOM
         public void SetText(int RowIndex, string Text)
         {
             Table.SetValue(UniqueID, RowIndex, Text);
+        }
+    }
+
+    /// <summary>A grid's row settings; its rows are numbered from 1 here.</summary>
+    public class CommonSetting
+    {
+        private readonly Grid grid;
+        internal readonly Dictionary<int, int> RowBackColors = new Dictionary<int, int>();
+
+        internal CommonSetting(Grid grid)
+        {
+            this.grid = grid;
+        }
+
+        public void SetRowBackColor(int Row, int Color)
+        {
+            if (Row < 1 || Row > grid.Rows.Count)
+            {
+                throw new COMException("Row out of range: " + Row, -7060);
+            }
+            RowBackColors[Row] = Color;
         }
     }
 

@@ -209,7 +209,7 @@ namespace melriNex.Forms
         private LabelType labelType { get; set; }
 
         public StoreFrontLabelDetails LabelDetails { get; set; }
-        public BRASANIX_WEBSTORE WebstoreFather { get; set; }
+        public ZEDS_WEBSTORE WebstoreFather { get; set; }
         public BRASANIX_ManageTranslations TranslationsFather { get; set; }
 
         #endregion

@@ -16,10 +16,11 @@ using welnoTra.BLL.Objects.DOL.Menu;
 using welnoTra.BLL.Partials;
 using welnoTra.BLL.Objects.RestClients;
 using melriNex.Objects;
+using DataTable = SAPbouiCOM.DataTable;
 
 namespace melriNex.Forms
 {
-    public class BRASANIX_AddEditMenuItem : v33ParentSboForm, Forms.B1Forms.Interfaces.IMenuFather
+    public class ZEDS_AddEditMenuItem : v33ParentSboForm, Forms.B1Forms.Interfaces.IMenuFather
     {
         protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -138,7 +139,7 @@ namespace melriNex.Forms
         Item itmlblTmpProps;
         StaticText slblTmpProps;
 
-        BRASANIX_ManageMenus _father;
+        ZEDS_ManageMenus _father;
         string _menuId;
         string _selectedMenuId;
         string _parentId;
@@ -507,7 +508,7 @@ namespace melriNex.Forms
         /// throws inside the try, so the user gets the "Unable to load form" message. Top and Left
         /// must be boxed ints, because the cast does not convert.
         /// </summary>
-        public void PopulateControls(BRASANIX_ManageMenus father, melriNex.Objects.FormEditType actionType, Dictionary<string, object> parameters = null)
+        public void PopulateControls(ZEDS_ManageMenus father, melriNex.Objects.FormEditType actionType, Dictionary<string, object> parameters = null)
         {
             log.Debug("Populating BRASANIX_AddMenuEntry controls.");
             try
@@ -639,7 +640,7 @@ namespace melriNex.Forms
 
         private void LoadIconCombo()
         {
-            string iconListString = melriNex.Helpers.ResourceHelper.GetResourceValue("_BRASANIX_IconList");
+            string iconListString = melriNex.Helpers.ResourceHelper.GetResourceValue("_ZEDS_IconList");
             // The resource is expected as "code,name|code,name|...". An entry without a comma
             // makes split[1] throw, and a repeated code makes ToDictionary throw, so the combo
             // stays empty in either case. Both code and name are trimmed.
@@ -844,11 +845,11 @@ namespace melriNex.Forms
                     // it is put into the query.
                     if (ccmbType.Value.Trim() == "Collection")
                     {
-                        queryKey = melriNex.Helpers.QueryHelper.GetResourceQuery("_BRASANIX_MenuEntryCollectionLink", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
+                        queryKey = melriNex.Helpers.QueryHelper.GetResourceQuery("_ZEDS_MenuEntryCollectionLink", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
                     }
                     else
                     {
-                        queryKey = melriNex.Helpers.QueryHelper.GetResourceQuery("_BRASANIX_MenuEntryReportLink", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
+                        queryKey = melriNex.Helpers.QueryHelper.GetResourceQuery("_ZEDS_MenuEntryReportLink", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
                     }
 
                     rsDetails = v33ParentSboForm.GetNewRecordSet();
@@ -985,7 +986,7 @@ namespace melriNex.Forms
         }
         void LoadEditForm(ItemEvent pVal)
         {
-            BRASANIX_EditValue fEditValue = new BRASANIX_EditValue();
+            ZEDS_EditValue fEditValue = new ZEDS_EditValue();
             // The DataType column holds the numeric value of TemplateDataTypes. The text must
             // parse as an integer, or Convert throws.
             TemplateDataTypes dataType = (TemplateDataTypes)Convert.ToInt32(dDT_TMPPROP.GetValue(DATACOLUMN_DT_TMPPROP_DATATYPE, pVal.Row));
@@ -1117,7 +1118,7 @@ namespace melriNex.Forms
                 // reads.
                 if (ccmbType.Value.Trim() == "Collection")
                 {
-                    BRASANIX_CollectionDetails collectionAddEdit = new BRASANIX_CollectionDetails();
+                    ZEDS_CollectionDetails collectionAddEdit = new ZEDS_CollectionDetails();
                     collectionAddEdit.IsNew = true;
                     collectionAddEdit.PopulateControls(this, "");
                     fNewForm = collectionAddEdit;
@@ -1127,7 +1128,7 @@ namespace melriNex.Forms
                     paramsOnSelect.Add(this); //Father
                     paramsOnSelect.Add(string.Empty); //On Load Selected
 
-                    query = melriNex.Helpers.QueryHelper.GetGenericResourceQuery("_BRASANIX_LoadCollectionLinks");
+                    query = melriNex.Helpers.QueryHelper.GetGenericResourceQuery("_ZEDS_LoadCollectionLinks");
                     // The collection query is formatted here with the menu id, and formatted again
                     // below with the app id and type. Any remaining placeholders must therefore be
                     // numbered to fit that second pass.
@@ -1136,7 +1137,7 @@ namespace melriNex.Forms
                 else
                 {
                     //MenuEntry Report or Type
-                    query = melriNex.Helpers.QueryHelper.GetResourceQuery("_BRASANIX_LoadMenuLinks", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
+                    query = melriNex.Helpers.QueryHelper.GetResourceQuery("_ZEDS_LoadMenuLinks", this.SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
 
                     //New
                     paramsOnAdd.Add(_appId); //ApplicationID

@@ -52,7 +52,7 @@ namespace melriNex.Forms
         private SAPbouiCOM.Button bbtCANCEL;
 
         private List<PortalCollectionStorefront> _storeFronts;
-        private BRASANIX_CollectionDetails _parentForm;
+        private ZEDS_CollectionDetails _parentForm;
 
         protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -267,7 +267,7 @@ namespace melriNex.Forms
         /// overload loads the screen, and PopulateControls reads _storeFronts straight away, so a
         /// null list would throw there.
         /// </summary>
-        public void InitializeObject(melreTro.v33ParentSboAddOn ParentAddOn, string FormUID, List<PortalCollectionStorefront> storeFronts, BRASANIX_CollectionDetails parentForm)
+        public void InitializeObject(melreTro.v33ParentSboAddOn ParentAddOn, string FormUID, List<PortalCollectionStorefront> storeFronts, ZEDS_CollectionDetails parentForm)
         {
             _storeFronts = storeFronts;
             _parentForm = parentForm;
@@ -434,7 +434,7 @@ namespace melriNex.Forms
 
             try
             {
-                string sql = "SELECT \"Code\", \"U_Name\" FROM \"@BRASANIX_WEBSTORE\"";
+                string sql = "SELECT \"Code\", \"U_Name\" FROM \"@ZEDS_WEBSTORE\"";
 
                 recCollections = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
                 recCollections.DoQuery(sql);

@@ -23,7 +23,6 @@ using Button = SAPbouiCOM.Button;
 using ListBoxColumns = System.Windows.Forms.ColumnHeader;
 using log4net;
 using melreTro;
-using RenvaVo;
 #endregion
 
 
@@ -34,7 +33,7 @@ namespace melriNex.Forms
     /// button and a link that opens a faulty expense type. It is filled from a DataTable whose rows
     /// carry Type, Key, Name, DimSeg and DSName columns.
     /// </summary>
-    public class BRASANIX_ExpUserVal : v33ParentSboForm
+    public class ZEDS_ExpUserVal : v33ParentSboForm
     {
         #region vars
         public const string FORM_ID = "BRASANIX_ExpUserVal";
@@ -109,7 +108,7 @@ namespace melriNex.Forms
         #endregion
         private welnoTra_QPSetup Father;
 
-        public BRASANIX_ExpUserVal()
+        public ZEDS_ExpUserVal()
         {
         }
 

@@ -7,7 +7,7 @@ using SAPbobsCOM;
 
 namespace melriNex.Forms
 {
-	public class BRASANIX_ExpenseCategory : melreTro.v33ParentSboForm
+	public class ZEDS_ExpenseCategory : melreTro.v33ParentSboForm
 	{
 		protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         public const string FORM_ID = "BRASANIX_ExpenseCategory";
@@ -47,7 +47,7 @@ namespace melriNex.Forms
         private SAPbouiCOM.Item itmUpCBtn;
         private SAPbouiCOM.Button bUpCBtn;
 
-        public BRASANIX_ExpenseCategory()
+        public ZEDS_ExpenseCategory()
         {
 
         }
@@ -580,7 +580,7 @@ namespace melriNex.Forms
             log.Debug("BUTTON_ADDCBTN_PRESSED_EVENT_AFTER");
             try
             {
-                BRASANIX_ExpCategoryAddUdp brasanix_ExpCategoryAddUpd = new BRASANIX_ExpCategoryAddUdp();
+                ZEDS_ExpCategoryAddUdp brasanix_ExpCategoryAddUpd = new ZEDS_ExpCategoryAddUdp();
                 brasanix_ExpCategoryAddUpd.InitializeObject(this.m_ParentAddon, string.Empty);
                 brasanix_ExpCategoryAddUpd.PopulateControls(this, 0, "", "", "Add");
                 return true;
@@ -646,7 +646,7 @@ namespace melriNex.Forms
                 // pVal.Row is 1-based, so the data table index is Row - 1.
                 etcCode = dDTMtx.GetValue(DATACOLUMN_DTMTX_CATID, selectedRow - 1).ToString();
                 etcName = dDTMtx.GetValue(DATACOLUMN_DTMTX_CAT, selectedRow - 1).ToString();
-                BRASANIX_ExpCategoryAddUdp brasanix_ExpTypeAddUpd = new BRASANIX_ExpCategoryAddUdp();
+                ZEDS_ExpCategoryAddUdp brasanix_ExpTypeAddUpd = new ZEDS_ExpCategoryAddUdp();
                 brasanix_ExpTypeAddUpd.InitializeObject(this.m_ParentAddon, string.Empty);
                 brasanix_ExpTypeAddUpd.PopulateControls(this, selectedRow, etcCode, etcName, "Update");
                 return true;
@@ -670,7 +670,7 @@ namespace melriNex.Forms
                 StringBuilder sqlLoadMtx = new StringBuilder();
                 sqlLoadMtx.Append("SELECT \"U_CategoryName\" AS \"");
                 sqlLoadMtx.Append(DATACOLUMN_DTMTX_CAT);
-                sqlLoadMtx.Append("\", (SELECT COUNT(*) AS \"Count\" FROM \"@BRASANIX_EXPTYPE\" WHERE \"U_ExpCatCode\"=T1.\"Code\") AS \"");
+                sqlLoadMtx.Append("\", (SELECT COUNT(*) AS \"Count\" FROM \"@ZEDS_EXPTYPE\" WHERE \"U_ExpCatCode\"=T1.\"Code\") AS \"");
                 sqlLoadMtx.Append(DATACOLUMN_DTMTX_NRO);
                 sqlLoadMtx.Append("\"");
                 sqlLoadMtx.Append(", \"Code\" AS \"");

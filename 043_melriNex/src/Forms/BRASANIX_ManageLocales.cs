@@ -11,7 +11,7 @@ namespace melriNex.Forms
     /// <summary>
     /// B1 Integration Manage Locales Form
     /// </summary>
-    public class BRASANIX_ManageLocales : melreTro.v33ParentSboForm
+    public class ZEDS_ManageLocales : melreTro.v33ParentSboForm
     {
         public const string FORM_ID = "BRASANIX_ManageLocales";
         
@@ -61,7 +61,7 @@ namespace melriNex.Forms
         #endregion "Variables"
 
         #region "Initialization"
-        public BRASANIX_ManageLocales()
+        public ZEDS_ManageLocales()
         {
         }
         
@@ -318,7 +318,7 @@ namespace melriNex.Forms
             {
                 // Table names take a configurable prefix, so queries must use these properties
                 // rather than literal table names.
-                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("BRASANIX_APPLOCALE");
+                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("ZEDS_APPLOCALE");
             }
         }
 
@@ -326,7 +326,7 @@ namespace melriNex.Forms
         {
             get
             {
-                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("BRASANIX_LOCALES");
+                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("ZEDS_LOCALES");
             }
 
         }
@@ -335,7 +335,7 @@ namespace melriNex.Forms
         {
             get
             {
-                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("BRASANIX_MENU");
+                return melriNex.Helpers.UDTComplianceHelper.GetUDTPrefix("ZEDS_MENU");
             }
         }
 
@@ -441,7 +441,7 @@ namespace melriNex.Forms
 
                 // A new Add/Edit form is opened in Add mode with an empty code; this form passes
                 // itself so the child can refresh this list.
-                BRASANIX_AddEditLocales brasanixAddEditLocaleForm = new BRASANIX_AddEditLocales();
+                ZEDS_AddEditLocales brasanixAddEditLocaleForm = new ZEDS_AddEditLocales();
                 brasanixAddEditLocaleForm.InitializeObject(m_ParentAddon, string.Empty);
                 brasanixAddEditLocaleForm.PopulateControls(this, string.Empty, "Add");
 
@@ -523,7 +523,7 @@ namespace melriNex.Forms
                 // in Update mode.
                 strLocaleID = dDTLocales.GetValue(DATACOLUMN_DTLOCALES_CODE, intRow - 1).ToString();
 
-                BRASANIX_AddEditLocales brasanixAddEditLocaleForm = new BRASANIX_AddEditLocales();
+                ZEDS_AddEditLocales brasanixAddEditLocaleForm = new ZEDS_AddEditLocales();
                 brasanixAddEditLocaleForm.InitializeObject(m_ParentAddon, string.Empty);
                 brasanixAddEditLocaleForm.PopulateControls(this, strLocaleID, "Update");
 

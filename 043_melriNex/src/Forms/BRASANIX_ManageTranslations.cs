@@ -1190,7 +1190,7 @@ namespace melriNex.Forms
 
         private void LoadApplicationsCombo()
         {
-            ControlHelper.LoadComboBoxFromQueryName(SBO_Company, ccbApp, "_BRASANIX_MenuManager_LoadLicensedApps", true);
+            ControlHelper.LoadComboBoxFromQueryName(SBO_Company, ccbApp, "_ZEDS_MenuManager_LoadLicensedApps", true);
             
             //Only one app -> select it
             if (ccbApp.ValidValues.Count == 2)
@@ -1370,7 +1370,7 @@ namespace melriNex.Forms
 
         private void LoadLanguagesToAddForm()
         {
-            BRASANIX_EditValue editValue = new BRASANIX_EditValue();
+            ZEDS_EditValue editValue = new ZEDS_EditValue();
 
             var distinctibleLanguages = new Dictionary<string, string>();
 
@@ -1415,7 +1415,7 @@ namespace melriNex.Forms
 
         private void LoadLanguagesToCopyFromForm(bool copyQueries = false)
         {
-            BRASANIX_EditValue editValue = new BRASANIX_EditValue();
+            ZEDS_EditValue editValue = new ZEDS_EditValue();
 
             List<KeyValuePair<string, string>> validValues = new List<KeyValuePair<string, string>>();
             languages.ForEach(x =>
@@ -1590,31 +1590,31 @@ namespace melriNex.Forms
             using (RecordSetReader reader = new RecordSetReader(SBO_Company))
             {
                 //Check the category does not already exist for another language version
-                var query = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_CheckCategoryExists");
+                var query = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_CheckCategoryExists");
                 var rs = reader.GetRecordSet(String.Format(query, categoryId, EscapeSqlValue(catName)));
 
                 //No category in query category table match catId and name, so add it
                 if (rs.EoF)
                 {
-                    reader.ExecuteQuery(String.Format(QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_AddMissingCategory"), categoryId, EscapeSqlValue(catName)));
+                    reader.ExecuteQuery(String.Format(QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_AddMissingCategory"), categoryId, EscapeSqlValue(catName)));
                 }
 
                 //Auth add
-                query = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_CheckB1Version");
+                query = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_CheckB1Version");
                 rs = reader.GetRecordSet(query);
 
                 //B1 Version 9.3
                 if (!rs.EoF && rs.Fields.Item("Version").Value.ToString().Length > 1 && rs.Fields.Item("Version").Value.ToString().Substring(0, 2) == "93")
                 {
                     //Get all the..authorisations in B1 and add the query category
-                    query = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_GetCategoryIDList");
+                    query = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_GetCategoryIDList");
                     rs = reader.GetRecordSet(String.Format(query, categoryId, EscapeSqlValue(catName)));
 
                     // One permission row is added for each authorisation group id returned, each
                     // linked to the new category number.
                     while (!rs.EoF)
                     {
-                        query = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_AddCategoryPermissions");
+                        query = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_AddCategoryPermissions");
                         reader.ExecuteQuery(String.Format(query, rs.Fields.Item(DATA_FIELD_CATEGORY_AUTH_ID).Value, categoryId));
                         rs.MoveNext();
                     }
@@ -1648,7 +1648,7 @@ namespace melriNex.Forms
                 {
                     using (RecordSetReader reader = new RecordSetReader(SBO_Company))
                     {
-                        string sqlFormat = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_CheckQueryExists");
+                        string sqlFormat = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_CheckQueryExists");
 
                         //Check the query does not already exist in the same category B1 Version (it's there but bollocksed up)
                         var existsRs = reader.GetRecordSet(String.Format(sqlFormat, categoryId, EscapeSqlValue(query.Name)));
@@ -1660,7 +1660,7 @@ namespace melriNex.Forms
                         if (existsRs.EoF)
                         {
                             var rs = reader.GetRecordSet(String.Format(sqlFormat, categoryId, EscapeSqlValue(query.Name)));
-                            sqlFormat = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_AddMissingQuery");
+                            sqlFormat = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_AddMissingQuery");
                             // The query text is quoted for the insert through an extension helper,
                             // while the update branches double single quotes inline; both embed
                             // the text in a SQL literal.
@@ -1668,7 +1668,7 @@ namespace melriNex.Forms
                         }
                         else
                         {
-                            sqlFormat = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_UpdateExistingQuery");
+                            sqlFormat = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_UpdateExistingQuery");
                             var updateRs = reader.GetRecordSet(String.Format(sqlFormat, query.QueryString.Replace("'", "''"), existsRs.Fields.Item("IntrnalKey").Value));
                         }
 
@@ -1687,7 +1687,7 @@ namespace melriNex.Forms
                     {
                         using (RecordSetReader reader = new RecordSetReader(SBO_Company))
                         {
-                            string sqlFormat = QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_UpdateExistingQuery");
+                            string sqlFormat = QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_UpdateExistingQuery");
                             var updateRs = reader.GetRecordSet(String.Format(sqlFormat, query.QueryString.Replace("'", "''"), internalKey));
                         }
                     }
@@ -1701,7 +1701,7 @@ namespace melriNex.Forms
             using (RecordSetReader reader = new RecordSetReader(SBO_Company))
             {
                 Recordset rs = reader.GetRecordSet(
-                    QueryHelper.GetResourceQuery("BRASANIX_ManageTranslations_GetNextCategoryNo",
+                    QueryHelper.GetResourceQuery("ZEDS_ManageTranslations_GetNextCategoryNo",
                     SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB)
                 );
 
@@ -1720,7 +1720,7 @@ namespace melriNex.Forms
             using (RecordSetReader reader = new RecordSetReader(SBO_Company))
             {
                 Recordset rs = reader.GetRecordSet(
-                    QueryHelper.GetResourceQuery("BRASANIX_ManageTranslations_GetNextQueryNo", 
+                    QueryHelper.GetResourceQuery("ZEDS_ManageTranslations_GetNextQueryNo", 
                     SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB)
                 );
 
@@ -1885,7 +1885,7 @@ namespace melriNex.Forms
         {
             using (RecordSetReader reader = new RecordSetReader(SBO_Company))
             {
-                Recordset rs = reader.GetRecordSet(String.Format(QueryHelper.GetGenericResourceQuery("BRASANIX_ManageTranslations_LoadUpdatableQueries"), queries));
+                Recordset rs = reader.GetRecordSet(String.Format(QueryHelper.GetGenericResourceQuery("ZEDS_ManageTranslations_LoadUpdatableQueries"), queries));
 
                 // An empty result is treated as an error before the old list is cleared, so the
                 // previous list stays intact when this throws.

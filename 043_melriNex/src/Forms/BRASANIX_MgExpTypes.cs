@@ -6,13 +6,11 @@ using SAPbouiCOM;
 using SAPbobsCOM;
 using Spring.Context.Support;
 using melreTro;
-using melriNex.Base;
-using melriNex.DataAccess;
 using melriNex.Helpers;
 
 namespace melriNex.Forms
 {
-    public class BRASANIX_MgExpTypes : v33ParentSboForm
+    public class ZEDS_MgExpTypes : v33ParentSboForm
     {
 
         #region Declaration
@@ -21,8 +19,8 @@ namespace melriNex.Forms
 
         public const string FORM_ID = "BRASANIX_MgExpTypes";
 
-        private const string UDT_EXPENSE_TYPE = "BRASANIX_EXPTYPE";
-        private const string UDT_EXPENSE_CATEGORY = "BRASANIX_EXPCATEGORY";
+        private const string UDT_EXPENSE_TYPE = "ZEDS_EXPTYPE";
+        private const string UDT_EXPENSE_CATEGORY = "ZEDS_EXPCATEGORY";
         
         #region Data Table
 
@@ -105,7 +103,7 @@ namespace melriNex.Forms
 
         #region Class Constructor
 
-        public BRASANIX_MgExpTypes()
+        public ZEDS_MgExpTypes()
         {
 
         }
@@ -553,7 +551,7 @@ namespace melriNex.Forms
 
                 // Get the query
                 var query = QueryHelper.GetResourceQuery(
-                    "BRASANIX_MgExpTypes_LoadManageExpenseTypesMatrix",
+                    "ZEDS_MgExpTypes_LoadManageExpenseTypesMatrix",
                     bIsHanaDB);
 
                 // Run Query
@@ -946,7 +944,7 @@ namespace melriNex.Forms
 
                 // Get the query
                 var query = QueryHelper.GetResourceQuery(
-                    "BRASANIX_MgExpTypes_CheckETWithOutSortOrder",
+                    "ZEDS_MgExpTypes_CheckETWithOutSortOrder",
                     bIsHanaDB);
 
                 // Run Query
@@ -1052,7 +1050,7 @@ namespace melriNex.Forms
 
                 // Get the query
                 var query = QueryHelper.GetResourceQuery(
-                    "BRASANIX_MgExpTypes_GetNextOrder",
+                    "ZEDS_MgExpTypes_GetNextOrder",
                     bIsHanaDB);
 
                 // Run Query

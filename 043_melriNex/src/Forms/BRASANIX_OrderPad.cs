@@ -12,7 +12,7 @@ using melriNex.Helpers;
 using melriNex.Objects.B2B;
 using melriNex.Utils;
 using welnoTra.BLL.Objects;
-using welnoTra.DAL.welnoTraService;
+using static welnoTra.DAL.welnoTraService;
 
 namespace melriNex.Forms
 {
@@ -22,7 +22,7 @@ namespace melriNex.Forms
     /// and the configuration is written as one serialized value into a row of the portal config
     /// user table.
     /// </summary>
-    public class BRASANIX_OrderPad : v33ParentSboForm
+    public class ZEDS_OrderPad : v33ParentSboForm
     {
         protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -46,7 +46,7 @@ namespace melriNex.Forms
         {
             // Table holding the additional header and line fields. The SQL here puts "@" in front
             // of the name when it queries it, and the add/edit child form receives the same name.
-            get { return UDTComplianceHelper.GetUDTPrefix("BRASANIX_CPORDERPADUDFS"); }
+            get { return UDTComplianceHelper.GetUDTPrefix("ZEDS_CPORDERPADUDFS"); }
         }
 
         private const string CUSTOMER_PORTAL_CONFIG = "ZCPCFG1";
@@ -448,7 +448,7 @@ namespace melriNex.Forms
 
         #region Constructors
 
-        public BRASANIX_OrderPad()
+        public ZEDS_OrderPad()
         {
         }
 

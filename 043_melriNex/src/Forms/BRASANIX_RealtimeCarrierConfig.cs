@@ -313,7 +313,7 @@ namespace melriNex.Forms
         private void LoadCarrierData()
         {
 
-            SAPbobsCOM.Recordset LoadRS = v33SboForm.GetNewRecordSet();
+            SAPbobsCOM.Recordset LoadRS = v33ParentSboForm.GetNewRecordSet();
 
             // Freezing stops the grid from redrawing for every column change; the finally block
             // always unfreezes, even if the query throws, otherwise the form would stay frozen.
@@ -435,7 +435,7 @@ namespace melriNex.Forms
 
         private void LoadEditRealtimeCarrierFormForAdd()
         {
-            BRASANIX_EditRealtimeCarrier brasaNix_EditRealtimeCarrier = new BRASANIX_EditRealtimeCarrier();
+            ZEDS_EditRealtimeCarrier brasaNix_EditRealtimeCarrier = new ZEDS_EditRealtimeCarrier();
 
             // LoadCarrierData is passed as the callback so the grid reloads after the edit screen
             // saves; a null code opens it in add mode.
@@ -444,7 +444,7 @@ namespace melriNex.Forms
 
         private void LoadEditRealtimeCarrierFormForEdit(SAPbouiCOM.ItemEvent pVal)
         {
-            BRASANIX_EditRealtimeCarrier brasaNix_EditRealtimeCarrier = new BRASANIX_EditRealtimeCarrier();
+            ZEDS_EditRealtimeCarrier brasaNix_EditRealtimeCarrier = new ZEDS_EditRealtimeCarrier();
 
             // pVal.Row indexes the data table directly, which holds while the grid shows rows in
             // data-table order.
@@ -466,7 +466,7 @@ namespace melriNex.Forms
             string carrierName = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERNAME, ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder)).ToString();
             string carrierCode = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERCODE, ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder)).ToString();
 
-            SAPbobsCOM.Recordset oR = v33SboForm.GetNewRecordSet();
+            SAPbobsCOM.Recordset oR = v33ParentSboForm.GetNewRecordSet();
             try
             {
                 string query = QueryHelper.GetResourceQuery("SQL_GetProviderRateCodes", SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);

@@ -59,7 +59,7 @@ namespace melriNex.Forms
         /// </summary>
         private const int CPCONFIG_PANEL = 220;
 
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
         /// <summary>
         /// Application code passed to the license check; without a valid license the portal tab
         /// stays hidden and its controls are never bound.
@@ -321,19 +321,19 @@ namespace melriNex.Forms
                     LoadCboShippingGroup();
                     // Valid values are loaded before binding, so the bound field's stored code can
                     // be shown with its description.
-                    cboShip.DataBind.SetBound(true, "OCRD", "U_weltevia_DfltShipGrp");
+                    cboShip.DataBind.SetBound(true, "OCRD", "U_zed_DfltShipGrp");
 
                     /// > populate store front data source
                     LoadCboStoreFront();
-                    cboSFront.DataBind.SetBound(true, "OCRD", "U_weltevia_DfltStoreFront");
+                    cboSFront.DataBind.SetBound(true, "OCRD", "U_zed_DfltStoreFront");
 
                     /// > link option buttons with UDF value
-                    optDef.DataBind.SetBound(true, "OCRD", "U_weltevia_PaymentOpt");
-                    optCustom.DataBind.SetBound(true, "OCRD", "U_weltevia_PaymentOpt");
+                    optDef.DataBind.SetBound(true, "OCRD", "U_zed_PaymentOpt");
+                    optCustom.DataBind.SetBound(true, "OCRD", "U_zed_PaymentOpt");
 
-                    /// > creddit card and on account CB changes U_weltevia_OnAccount and U_weltevia_CreditCard
-                    chkOnAcc.DataBind.SetBound(true, "OCRD", "U_weltevia_OnAccount");
-                    chkCrCard.DataBind.SetBound(true, "OCRD", "U_weltevia_CreditCard");
+                    /// > creddit card and on account CB changes U_zed_OnAccount and U_zed_CreditCard
+                    chkOnAcc.DataBind.SetBound(true, "OCRD", "U_zed_OnAccount");
+                    chkCrCard.DataBind.SetBound(true, "OCRD", "U_zed_CreditCard");
                 }
                 else
                 {

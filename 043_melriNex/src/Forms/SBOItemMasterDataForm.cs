@@ -7,6 +7,7 @@ using SAPbouiCOM;
 using melreTro;
 using melriNex.Objects;
 using melriNex.Objects.B2B;
+using melriNex.Helpers;
 
 namespace melriNex.Forms
 {

@@ -7,7 +7,6 @@ namespace melriNex.Forms
     using System.Text;
 
     using SAPbouiCOM;
-    using welnoTra.BLL.Extensions;
     using welnoTra.BLL.Objects.B2B;
     using welnoTra.BLL.Objects.RestClients;
 

@@ -20,7 +20,7 @@ namespace melriNex.Forms
     /// through row 0 of the dtFields data table. OK writes that row to the order pad field table
     /// and refreshes the calling order pad.
     /// </summary>
-    public class ZEDS_AddEditAdditionalFields : v33ParentSboForm
+    public class BRASANIX_AddEditAdditionalFields : v33ParentSboForm
     {
         #region ** Controls Declaration **
         #region ** Form **
@@ -142,7 +142,7 @@ namespace melriNex.Forms
         protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         #region ** Constructor **
-        public ZEDS_AddEditAdditionalFields()
+        public BRASANIX_AddEditAdditionalFields()
         {
 
         }
@@ -153,7 +153,7 @@ namespace melriNex.Forms
         {
             log.Debug("Initialise ZEDS_AddEditAdditionalFields Form.");
 
-            FormXMLFile = ZEDS_AddEditAdditionalFields.FORM_ID;
+            FormXMLFile = BRASANIX_AddEditAdditionalFields.FORM_ID;
 
             //Initialize the base object
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.sft_Other, FormUID);

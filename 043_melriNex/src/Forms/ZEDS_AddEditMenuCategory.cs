@@ -627,7 +627,7 @@ namespace melriNex.Forms
                 }
             }
             
-            if (etxtName.Value.Trim().HasInvalidCharacters())
+            if (ValidationHelper.HasInvalidCharacters(etxtName.Value.Trim()))
             {
                 SBO_Application.SetStatusBarMessage(ValidationHelper.InvalidCharactersMessage, BoMessageTime.bmt_Medium, true);
                 SBO_Application.MessageBox(ValidationHelper.InvalidCharactersMessage);

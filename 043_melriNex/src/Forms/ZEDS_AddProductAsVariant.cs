@@ -9,7 +9,6 @@ using SAPbobsCOM;
 using melreTro;
 using melriNex.Helpers;
 using melriNex.Objects;
-using welnoTra.BLL.Helpers;
 
 namespace melriNex.Forms
 {

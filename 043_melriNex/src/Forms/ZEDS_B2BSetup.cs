@@ -7,7 +7,6 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 using System.Reflection;
 using melreTro;
-using melriNex.UDT;
 using System.Text.RegularExpressions;
 using welnoTra.BLL.Objects;
 using melriNex.Helpers;

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Text;
 using melreTro;
 using SAPbouiCOM;
-using v33;
 using SAPbobsCOM;
-using welnotra.data;
 using System.Reflection;
 
 namespace melriNex.Forms

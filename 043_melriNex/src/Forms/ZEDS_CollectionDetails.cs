@@ -16,9 +16,7 @@ namespace melriNex.Forms
     using melriNex.Utils;
     using welnoTra.BLL.Objects;
     using welnoTra.BLL.Objects.B2B;
-    using welnoTra.BLL.Objects.Doc;
     using welnoTra.BLL.Objects.RestClients;
-    using welnoTra.BLL.Objects.RestClients.Interfaces;
 
     public class ZEDS_CollectionDetails : v33ParentSboForm, ICFLQueryNew
     {
@@ -1942,7 +1940,7 @@ namespace melriNex.Forms
 
         private void LoadStoreFrontForm()
         {
-            ZEDS_AssignStoreFronts assignStores = new ZEDS_AssignStoreFronts();
+            BRASANIX_AssignStoreFronts assignStores = new BRASANIX_AssignStoreFronts();
             assignStores.InitializeObject(this.m_ParentAddon, "", _collection.Stores, this);
         }
 
@@ -1950,7 +1948,7 @@ namespace melriNex.Forms
         {
             log.Debug("HANDLE_LINDEDBUTTON_EDIMG_CLICK");
             ZEDS_PortalViewer portalViewer = new ZEDS_PortalViewer();
-            portalViewer.BrowserMode = weltevia_BrowserMode.weltevia_en_FileBrowse;
+            portalViewer.BrowserMode = zed_BrowserMode.zed_en_FileBrowse;
             portalViewer.SetHTMLField = this.SetHTMLDesc;
             portalViewer.RestrictFileTypes(AllowedFileTypes.Image);
             // udSignalControl tells SetHTMLDesc which data source receives the result. The cached
@@ -1964,7 +1962,7 @@ namespace melriNex.Forms
         {
             log.Debug("HANDLE_LINDEDBUTTONEDDESC_CLICK");
             ZEDS_PortalViewer portalViewer = new ZEDS_PortalViewer();
-            portalViewer.BrowserMode = weltevia_BrowserMode.weltevia_en_HTMLEdit;
+            portalViewer.BrowserMode = zed_BrowserMode.zed_en_HTMLEdit;
             portalViewer.SetHTMLField = this.SetHTMLDesc;
             // The HTML editor opens on the current description text.
             portalViewer.Content = uDesc.Value.Trim();

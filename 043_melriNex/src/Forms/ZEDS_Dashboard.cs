@@ -11,8 +11,6 @@ using SAPbouiCOM;
 using SAPbobsCOM;
 
 using melreTro;
-using ZedData;
-using ZedIT.B1Enabler.Utils;
 using B1ServerEnabler.Utils;
 using welnoTra.BLL.Objects;
 using melriNex.Helpers;
@@ -388,7 +386,7 @@ namespace melriNex.Forms
                 // The hashed text is the current UTC time of day plus a fresh GUID, and the user's
                 // email bytes are passed as the third argument. Each call therefore yields a
                 // different token even for the same user.
-                sSSOToken = Utility.ComputeHash(token + salt, "MD5", Encoding.ASCII.GetBytes(sEmail.ToCharArray()));
+                sSSOToken = B1ServerEnabler.Utils.Utility.ComputeHash(token + salt, "MD5", Encoding.ASCII.GetBytes(sEmail.ToCharArray()));
 
                 UpdateSSOToken(sSSOToken);
             }

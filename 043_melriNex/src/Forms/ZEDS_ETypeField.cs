@@ -67,7 +67,7 @@ namespace melriNex.Forms
         private string sFieldID = string.Empty;
         private int iRow = 0;
 
-        private ZEDS_ExpenseType Father;
+        private BRASANIX_ExpenseType Father;
 
         private string sExpenseTypeFather = string.Empty;
         protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -359,7 +359,7 @@ namespace melriNex.Forms
         /// "row" of the parent. sConfiguredUDFs lists the field names the expense type already
         /// uses, and they are left out of the combo.
         /// </summary>
-        public void PopulateControls(ZEDS_ExpenseType father, int row, string sExpTypeID, string sExpTypeFieldID, string actionType, string sFName = "", string sLabel = "", string sReq = "", string sAComp = "", string sConfiguredUDFs = "")
+        public void PopulateControls(BRASANIX_ExpenseType father, int row, string sExpTypeID, string sExpTypeFieldID, string actionType, string sFName = "", string sLabel = "", string sReq = "", string sAComp = "", string sConfiguredUDFs = "")
         {
             log.Debug("Populating ZEDS_ETypeField controls.");
             // The dialog is registered as modal before anything else. If a later step fails, the

@@ -4,9 +4,7 @@ using System.Reflection;
 
 using melreTro;
 using log4net;
-using melriNex.DAL;
 using System.Collections.Generic;
-using melriNex.EventHandlers;
 using welnoTra.BLL.Objects.DOL.Expenses;
 using SAPbouiCOM;
 using SAPbobsCOM;

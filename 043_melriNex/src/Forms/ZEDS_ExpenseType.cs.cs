@@ -9,7 +9,7 @@ using SAPbouiCOM;
 
 namespace melriNex.Forms
 {
-    public class ZEDS_ExpenseType : melreTro.v33ParentSboForm
+    public class BRASANIX_ExpenseType : melreTro.v33ParentSboForm
     {
         public const string FORM_ID = "ZEDS_ExpenseType";
 
@@ -160,7 +160,7 @@ namespace melriNex.Forms
         private const string UDT_EXPENSE_TYPE = "ZEDS_EXPTYPE";
         private const string UDT_EXPENSE_CATEGORY = "ZEDS_EXPCATEGORY";
         private const string UDT_EXPENSE_AVAILABLE_UDFS = "ZEDS_EXPAVAILUDFS";
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
         private const string UDF_APPLICATIONID = "U_ApplicationID";
         #endregion
 
@@ -171,7 +171,7 @@ namespace melriNex.Forms
 
         #region Constructors
 
-        public ZEDS_ExpenseType()
+        public BRASANIX_ExpenseType()
         {
         }
 
@@ -2616,7 +2616,7 @@ namespace melriNex.Forms
                 // The matrix row is 1-based, and the data-table index is 0-based.
                 iRow = pVal.Row - 1;
 
-                ZEDS_ETMatchRule objExpTypeMatchRule = new ZEDS_ETMatchRule();
+                BRASANIX_ETMatchRule objExpTypeMatchRule = new BRASANIX_ETMatchRule();
                 objExpTypeMatchRule.InitializeObject(m_ParentAddon, string.Empty);
                 objExpTypeMatchRule.PopulateControls(this, iRow, dDTRMtx.GetValue(DATACOLUMN_DTRMTX_CODE, iRow).ToString(), dDTRMtx.GetValue(DATACOLUMN_DTRMTX_TYPE, iRow).ToString(),
                     dDTRMtx.GetValue(DATACOLUMN_DTRMTX_SEGDIM, iRow).ToString(), dDTRMtx.GetValue(DATACOLUMN_DTRMTX_RULE, iRow).ToString(), dDTRMtx.GetValue(DATACOLUMN_DTRMTX_DEFVAL, iRow).ToString(), dDTRMtx.GetValue(DATACOLUMN_DTRMTX_DVCODE, iRow).ToString());

@@ -1,5 +1,4 @@
 using System;
-using B1WebAPI;
 using melreTro;
 
 

@@ -2,10 +2,8 @@ using System;
 using SAPbouiCOM;
 using System.Collections.Generic;
 using System.Reflection;
-using melriNex.Items;
 using melriNex.Objects;
 using SAPbobsCOM;
-using melriNex._Lib.UIHelpers;
 
 namespace melriNex.Forms
 {

@@ -10,8 +10,6 @@ namespace melriNex.Forms
     using System.Runtime.InteropServices;
     using welnoTra.BLL.Objects;
     using welnoTra.BLL;
-    using welnoTra.BLL.Common;
-    using welnoTra.BLL.Common.DTO.Portal;
     using SAPbobsCOM;
     using System.Net;
     using melriNex.Helpers;

@@ -20,7 +20,7 @@ using melriNex.Objects;
 using log4net;
 using melriNex.Utils;
 using System.IO;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 using System.Net;
 
 #endregion
@@ -163,7 +163,7 @@ namespace melriNex.Forms
         /// <summary>
         /// These config field names are not read in this form.
         /// </summary>
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
         private const string UDF_WELTEVIA_SSOTIMESTAMP = "U_TimeStamp";
         private const string UDF_LOGIN_ENABLED = "U_evbera_IsLoginEnabled";
 

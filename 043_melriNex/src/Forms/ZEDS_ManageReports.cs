@@ -1,5 +1,6 @@
 #pragma warning disable 612
 using SAPbouiCOM;
+using SAPbobsCOM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +13,6 @@ using Matrix = SAPbouiCOM.Matrix;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using melriNex.Helpers;
-using melriNex.DAL;
 using melriNex.Objects;
 
 namespace melriNex.Forms

@@ -103,7 +103,7 @@ namespace melriNex.Forms
         /// This is the user field in the portal config table that holds the serialized B2B
         /// configuration.
         /// </summary>
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
 
         protected static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -964,7 +964,7 @@ namespace melriNex.Forms
         {
             // Only event types listed in FormEventTypes are blocked while a child form is modal.
             // All other events go through as usual.
-            if (v33ParentSboForm.FormEventTypes.Contains(pVal.EventType))
+            if (FormEventTypes.Contains(pVal.EventType))
             {
                 // While a modal child is open, the event is cancelled and focus moves to the child
                 // form, unless overrideModalWarning is set.

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using ZedEnabler = B1ServerEnabler.Utils;
 using melriNex.Utils;
 using System.Linq;
-using static welnoTra.BLL.Objects.SAPDI.SAPDICommon;
 
 namespace melriNex.Forms
 {

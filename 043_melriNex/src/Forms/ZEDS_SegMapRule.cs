@@ -7,7 +7,6 @@ using SAPbobsCOM;
 using SAPbouiCOM;
 
 using melreTro;
-using v33ZedBasic;
 
 namespace melriNex.Forms
 {

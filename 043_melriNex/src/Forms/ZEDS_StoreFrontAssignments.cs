@@ -7,7 +7,6 @@ using System.Reflection;
 using melriNex.Helpers;
 
 using melreTro;
-using B1IntegrationManager;
 using SAPbouiCOM;
 using SAPbobsCOM;
 

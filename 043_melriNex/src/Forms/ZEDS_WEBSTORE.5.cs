@@ -11,7 +11,6 @@ using melriNex.Utils;
 using System.Linq;
 using melriNex.Helpers;
 using melriNex.Objects;
-using welnoTra.BLL.Objects.RestClients.API;
 
 namespace melriNex.Forms
 {
@@ -565,7 +564,7 @@ namespace melriNex.Forms
                 // The freeze is always released in finally, also when creating the form fails.
                 SboForm.Freeze(true);
 
-                ZEDS_AddEditLabels labelsForm = new ZEDS_AddEditLabels();
+                BRASANIX_AddEditLabels labelsForm = new BRASANIX_AddEditLabels();
                 labelsForm.WebstoreFather = this;
                 labelsForm.LabelDetails = new StoreFrontLabelDetails();
                 labelsForm.InitializeObject(m_ParentAddon, string.Empty);

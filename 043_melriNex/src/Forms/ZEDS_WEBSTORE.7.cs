@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using SAPbobsCOM;
 using melriNex.Helpers;
-using melriNex.Fields;
 using melriNex.Utils;
 using Newtonsoft.Json;
 using SAPbouiCOM;
@@ -12,7 +11,6 @@ using System.Linq;
 using System.Collections;
 using System.Dynamic;
 using System.Reflection;
-using melriNex.Helpers.Lookups;
 using melriNex.Objects;
 
 namespace melriNex.Forms
@@ -27,7 +25,7 @@ namespace melriNex.Forms
             // Kept so that SetHTMLDesc, which the portal viewer calls back once an image is
             // picked, knows which grid row to rewrite. It is reset to -1 after that callback.
             _selectedLabel = iRow;
-            ZEDS_AddEditLabels frm = new ZEDS_AddEditLabels();
+            BRASANIX_AddEditLabels frm = new BRASANIX_AddEditLabels();
             frm.LabelDetails = new Objects.StoreFrontLabelDetails()
             {
                 Name = dDT_Labels.GetValue("Name", iRow).ToString(),

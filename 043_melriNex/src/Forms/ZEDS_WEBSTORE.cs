@@ -335,7 +335,6 @@ namespace melriNex.Forms
         /// existing key through Add throws.
         /// </summary>
         private System.Collections.Generic.IDictionary<string, object> _labelsCache = new System.Dynamic.ExpandoObject();
-        protected static readonly log4net.ILog log;
         public void InitializeObject(melreTro.v33ParentSboAddOn ParentAddOn, string FormUID)
         {
             log.Debug("Initialise ZEDS_WEBSTORE Form.");

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using melreTro;
 using SAPbouiCOM;
-using ZEDS_SDK;
 using System.Runtime.InteropServices;
 using SAPbobsCOM;
 

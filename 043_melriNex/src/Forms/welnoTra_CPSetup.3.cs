@@ -1,11 +1,9 @@
 using log4net;
-using zedData.DataSet;
 using welnoTra.BLL;
 using System.Web.Script.Serialization;
 using System.Net.Mail;
 using System.Net.Security;
 using melreTro;
-using welnoTra.DAL.Abstract;
 
 namespace melriNex.Forms {
 	public partial class welnoTra_CPSetup : v33ParentSboForm {

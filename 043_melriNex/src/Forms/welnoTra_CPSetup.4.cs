@@ -11,7 +11,6 @@ using welnoTra.BLL.Objects;
 using welnoTra.LicenseAPI;
 using System.Text;
 using melriNex.Helpers;
-using ZedIT.B1Enabler.Utils;
 
 namespace melriNex.Forms
 {

@@ -90,7 +90,7 @@ namespace melriNex.Forms
             // always lives in this one row; other code reading the config must use the same key.
             if (oCPConfig.GetByKey("ZCPCFG1"))
             {
-                currentVal = ((object)oCPConfig.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value).ToString();
+                currentVal = ((object)oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value).ToString();
             }
 
             // if config is empty, add new else update
@@ -100,7 +100,7 @@ namespace melriNex.Forms
                 // and only the serialized value changes.
                 oCPConfig.Code = "ZCPCFG1";
                 oCPConfig.Name = "ZCPCFG1";
-                oCPConfig.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value = Whole;
+                oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = Whole;
 
                 // The return codes of Add and Update are not checked here, so a failed write still
                 // reaches the reset call and the method still returns true.
@@ -108,7 +108,7 @@ namespace melriNex.Forms
             }
             else
             {
-                oCPConfig.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value = Whole;
+                oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = Whole;
 
                 oCPConfig.Update();
             }

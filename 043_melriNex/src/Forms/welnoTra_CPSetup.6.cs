@@ -4,18 +4,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using welnoTra.BLL.Managers;
 using welnoTra.BLL.Objects;
-using welnoTra.DAL.Managers;
-using welnoTra.DAL.Objects;
 using System.IO;
 using System.Xml.Serialization;
-using Application = SAPbouiCOM.Framework.Application;
 using System.Diagnostics;
-using welnoTra.BLL.Objects.DataTables;
 using System.ComponentModel;
 using melriNex.Utils;
-using static melriNex.Utils.Constants;
 #endregion
 
 namespace melriNex.Forms

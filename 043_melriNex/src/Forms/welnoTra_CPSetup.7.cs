@@ -5,23 +5,11 @@ using System.Text;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using melreTro;
-using ZedData.Model;
-using ZedIT.B1Enabler.Utils;
-using melriNex.Core;
-using melriNex.Data.B1Core;
-using melriNex.Data.B2B;
-using melriNex.Execution;
-using melriNex.Lib.Messaging;
 using melriNex.Objects;
 using melriNex.Objects.B2B;
 using melriNex.Properties;
-using melriNex.Service;
 using welnoTra.BLL;
-using welnoTra.BLL.BOManager;
-using welnoTra.BLL.Models;
 using welnoTra.DAL;
-using welnoTra.DAL.Repository;
-using welnoTra.DAL.UnitOfWorks;
 
 namespace melriNex.Forms
 {

@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using melriNex.Helpers;
 using melriNex.Objects.B2B;
-using welnoTra.BLL.DataAccess;
-using welnoTra.BLL.Helpers;
 using welnoTra.BLL.Objects;
-using welnoTra.DAL.Helpers;
 
 namespace melriNex.Forms
 {

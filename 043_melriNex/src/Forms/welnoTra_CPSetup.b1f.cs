@@ -6,8 +6,6 @@ using System.Xml.Linq;
 using log4net;
 using SAPbouiCOM;
 using melriNex.Helpers;
-using B1IntegrationDAL;
-using B1IntegrationDAL.DAL;
 using welnoTra.BLL.Objects;
 using melriNex.Objects;
 using melriNex.Objects.B2B;

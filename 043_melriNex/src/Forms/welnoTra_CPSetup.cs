@@ -3,9 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
 using System.Windows.Forms;
-using melriNex.Class;
-using zs = welnoTra.BLL.Utility;
-using zdl = zedData.B1IntegrationDAL.DataLayer.BLL;
 namespace melriNex.Forms
 {
     public partial class welnoTra_CPSetup : melreTro.v33ParentSboForm

@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using melreTro;
-using WelteviaIT.B1Enabler.Utils;
 
 namespace melriNex.Forms
 {

@@ -182,7 +182,7 @@ namespace melriNex.Forms
         private const string UDF_ALLOW_EXPENSE_USER = "U_ZEDS_AllowExpUser";
         private const string UDF_DEF_EXP_CATEGORY = "U_ZEDS_DfltExpCat";
         private const string UDF_WEB_ROLES = "U_v33_B1WebRoles";
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
 
         private const string sDTExpenseUserRole = "ZQP";
         private const string sExpenseUserRole = "Expense User";
@@ -1319,7 +1319,7 @@ namespace melriNex.Forms
                 // Flushes the roles currently shown so their ticks are included when all the role
                 // tables are gathered.
                 mRolesMtx.FlushToDataSource();
-                SboApplication.StatusBar.SetText("Updating BP Contact...", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_None);
+                SBO_Application.StatusBar.SetText("Updating BP Contact...", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_None);
                 SboForm.Freeze(true);
 
                 // Collects the ticked roles from every application into one comma-separated list,
@@ -1371,14 +1371,14 @@ namespace melriNex.Forms
                 {
                     sErrDesc = SBO_Company.GetLastErrorDescription();
                     SboForm.Freeze(false);
-                    SboApplication.StatusBar.SetText("Error Updating Contact: " + sErrDesc, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SBO_Application.StatusBar.SetText("Error Updating Contact: " + sErrDesc, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
 
                     return false;
                 }
                 else
                 {
                     SboForm.Freeze(false);
-                    SboApplication.StatusBar.SetText("BP Contact Updated", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
+                    SBO_Application.StatusBar.SetText("BP Contact Updated", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
                     return true;
                 }
             }
@@ -1425,7 +1425,7 @@ namespace melriNex.Forms
                 }
 
                 mRolesMtx.FlushToDataSource();
-                SboApplication.StatusBar.SetText("Updating Employee...", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_None);
+                SBO_Application.StatusBar.SetText("Updating Employee...", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_None);
 
                 //
                 //-- check if enable expense user is checked, then vendor is mandatory
@@ -1434,7 +1434,7 @@ namespace melriNex.Forms
                 {
                     if (((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_EVENDOR, 0)).Trim() == "")
                     {
-                        SboApplication.StatusBar.SetText("Must insert the Employee Vendor", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                        SBO_Application.StatusBar.SetText("Must insert the Employee Vendor", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                         return false;
                     }
                 }
@@ -1473,7 +1473,7 @@ namespace melriNex.Forms
                         // expense user without a licence.
                         if (!CheckExpensePortalLicenseQtyAndAssigned(sEmailID))
                         {
-                            SboApplication.StatusBar.SetText("No license availables for Expense Portal. Please uncheck the Enabled Expend User check box to continue.", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                            SBO_Application.StatusBar.SetText("No license availables for Expense Portal. Please uncheck the Enabled Expend User check box to continue.", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                             return false;
                         }
 
@@ -1527,7 +1527,7 @@ namespace melriNex.Forms
                 if (iRetCode != 0)
                 {
                     sErrDesc = SBO_Company.GetLastErrorDescription();
-                    SboApplication.StatusBar.SetText("Error Updating Employee: " + sErrDesc, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                    SBO_Application.StatusBar.SetText("Error Updating Employee: " + sErrDesc, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                     return false;
                 }
 
@@ -1570,8 +1570,8 @@ namespace melriNex.Forms
                     if (licenseManager.CheckAvailableAssignments(moduleToCheck, "P") != 0)
                     {
                         itmEEUsLbl.Visible = false;
-                        licenseManager.AssignUser(moduleToCheck, sEmailID, SboApplication.Company.DatabaseName, "P");
-                        if(licenseManager.IsUserAssigned(moduleToCheck, sEmailID, SboApplication.Company.DatabaseName, "P"))
+                        licenseManager.AssignUser(moduleToCheck, sEmailID, SBO_Application.Company.DatabaseName, "P");
+                        if(licenseManager.IsUserAssigned(moduleToCheck, sEmailID, SBO_Application.Company.DatabaseName, "P"))
                         {
                         }
                     }
@@ -1585,11 +1585,11 @@ namespace melriNex.Forms
                 {
                     if(IsModuleInstalled)
                     {
-                        licenseManager.UnassignUser(moduleToCheck, sEmailID, SboApplication.Company.DatabaseName, "P");
+                        licenseManager.UnassignUser(moduleToCheck, sEmailID, SBO_Application.Company.DatabaseName, "P");
                     }
                 }
 
-                SboApplication.StatusBar.SetText("Employee Updated", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
+                SBO_Application.StatusBar.SetText("Employee Updated", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
 
                 return true;
             }
@@ -1643,7 +1643,7 @@ namespace melriNex.Forms
                 }
                 else
                 {
-                    if (licenseManager.IsUserAssigned(moduleToCheck, sUserID, SboApplication.Company.DatabaseName, "P"))
+                    if (licenseManager.IsUserAssigned(moduleToCheck, sUserID, SBO_Application.Company.DatabaseName, "P"))
                     {
                         bReturn = true;
                     }

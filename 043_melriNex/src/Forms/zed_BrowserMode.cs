@@ -1,11 +1,8 @@
 using melriNex.Objects;
 using welnoTra.BLL;
 using System.Windows.Forms;
-using SelriRo.B1Enabler.Utils;
 using melreTro;
-using System.Data.Entity;
 using melriNex.Forms.B1Forms.Interfaces;
-using B1IntegrationDAL;
 
 namespace melriNex.Forms
 {

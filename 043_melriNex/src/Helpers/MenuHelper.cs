@@ -1,7 +1,7 @@
 using log4net;
 using System;
 using welnoTra.BLL.Partials;
-using welnoTra.DAL.welnoTraService;
+using static welnoTra.DAL.welnoTraService;
 using melriNex.Utils;
 
 namespace melriNex.Helpers

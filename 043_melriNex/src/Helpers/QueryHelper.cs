@@ -5,7 +5,7 @@ using System.Text;
 using System.Resources;
 using System.Reflection;
 using welnoTra.BLL.Partials;
-using welnoTra.DAL.welnoTraService;
+using static welnoTra.DAL.welnoTraService;
 using welnoTra.BLL.Objects;
 
 namespace melriNex.Helpers

@@ -13,8 +13,8 @@ namespace melriNex.Helpers
     {
         #region Members
 
-        private const string UDF_SEQ_NEXT_KEY = "U_weltevia_NextKeyVal";
-        private const string UDF_UDT_TABLENAME = "U_weltevia_UDTTableName";
+        private const string UDF_SEQ_NEXT_KEY = "U_zed_NextKeyVal";
+        private const string UDF_UDT_TABLENAME = "U_zed_UDTTableName";
         private static string UDT_Z_UDT_SEQUENCER { get { return UDTComplianceHelper.GetUDTPrefix("Z_UDT_SEQUENCER"); } }
         private static string SequencePrefix { get { return ConfigurationManager.AppSettings["SequencePrefix"]; } }
 

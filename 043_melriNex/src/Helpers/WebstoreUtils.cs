@@ -12,7 +12,7 @@ namespace melriNex.Helpers
     /// </summary>
     public class WebstoreUtils
     {
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
 
         private static string UDT_PORTAL_CONFIG { get { return UDTComplianceHelper.GetUDTPrefix("Z_PORTAL_CONFIG"); } }
 

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using melriNex.Helpers;
-using melriNex.Models.DTO;
-using melriNex.Models.Variant;
 using Recordset = SAPbobsCOM.Recordset;
 
 namespace melriNex.Objects

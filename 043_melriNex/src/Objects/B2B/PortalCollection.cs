@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using SAPbobsCOM;
-using melriNex.Classes;
 using melriNex.Helpers;
 using melriNex.Objects.B2B;
 using welnoTra.BLL.Objects.B2B;

@@ -10,7 +10,7 @@ namespace melriNex.Objects.B2B
     /// </summary>
     public class PortalConfig
     {
-        private const string UDF_WELTEVIA_CONFIG = "U_weltevia_Config";
+        private const string UDF_WELTEVIA_CONFIG = "U_zed_Config";
 
         /// <summary>
         /// The table name is built through the compliance prefix helper, so the bare name is never

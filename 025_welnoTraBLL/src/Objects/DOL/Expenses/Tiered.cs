@@ -13,6 +13,11 @@ namespace welnoTra.BLL.Objects.DOL.Expenses
         public double BaseCharge { get; set; }
 
         public List<Criterion> Criteria { get; set; }
+
+        /// <summary>
+        /// For an optional (handling) charge only: whether the customer is asked to allow it.
+        /// </summary>
+        public bool? PromptAllowCharge { get; set; }
     }
 
     public class Criterion
