@@ -1,4 +1,5 @@
 using B1ServerEnabler;
+using B1ServerEnabler.UOW;
 using B1WebAPI.WorkFlow.DAL.Entity;
 using B1WebAPI.WorkFlow.DAL.MessageSources;
 using B1WebAPI.WorkFlow.DAL.Utility;
@@ -22,7 +23,7 @@ namespace B1WebAPI.WorkFlow.DAL
         protected static ILog log;
         private List<WorkFlowMessage> messages;
 
-        public zedWorkFlowService Service { get; set; }
+        public welteviaWorkFlowService Service { get; set; }
         public RunnerFactory Runner { get; set; }
         public UnitOfWork UOW { get; set; }
         public Dictionary<string, MessageSourceConfig> Configurations { get; set; }

@@ -46,6 +46,14 @@ namespace B1WebAPI.XSLT.BaseExtension
 		#region Properties
 
 		/// <summary>
+		/// The XSLT calls these functions under urn:zed.
+		/// </summary>
+		public override string NamespaceUri
+		{
+			get { return "urn:zed"; }
+		}
+
+		/// <summary>
 		/// This field will set the folder that should be delivered.  If the Folder is not set
 		/// the message will be delivered to the normal outbox
 		/// </summary>

@@ -26,6 +26,11 @@ namespace B1WebAPI.XSLT.BaseExtension
 		/// The Enabler Company
 		/// </summary>
 		public string EnablerCompany { get; set; }
+
+		/// <summary>
+		/// The namespace the XSLT calls the extension's functions under.
+		/// </summary>
+		public abstract string NamespaceUri { get; }
 		#endregion
 		#region Functions
 		/// <summary>

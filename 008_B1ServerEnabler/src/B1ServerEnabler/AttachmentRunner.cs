@@ -1,11 +1,7 @@
 using System.IO;
 using B1ServerEnabler.Util;
 using B1ServerEnabler.Config;
-using B1ServerEnabler.OperationSupport;
-using B1ServerEnabler.BaseHandlers;
 using System.Web;
-using B1ZEDDataAccessLayer;
-
 namespace B1ServerEnabler
 {
     public class AttachmentRunner

@@ -522,7 +522,7 @@ namespace B1ServerEnabler
                     success = false;
                 }
 
-                RenderOutputAsHttpResponse(app, renderedOutput, success, false);
+                RenderOutputAsHttpResponse(app, payload, success, false);
                 return;
             }
 

@@ -59,7 +59,7 @@ namespace B1ServerEnabler
         @"<b1webuser><userinfo>{0}</userinfo><loginhistory>{1}</loginhistory></b1webuser>";
         #endregion
         #region Authentication Result Xml template
-        const string AUTHENTICATION_RESULT_TEMPLATE = @"<authenticationresult xmlns:b1Link=""http://www.zeditsolutions.com/v1.0/b1Link""><Status>{0}</Status><Reason>{1}</Reason><AuthenticationUTCTime>{2}</AuthenticationUTCTime><B1WebUserName>{3}</B1WebUserName><UserType>{8}</UserType><UserRoles>{4}</UserRoles><NamedUserLicenses>{12}</NamedUserLicenses><LinkedB1Profile>{5}</LinkedB1Profile><B1WebDisplayName>{6}</B1WebDisplayName><B1WebID>{7}</B1WebID><SecurityQuestion>{9}</SecurityQuestion><SecurityAnswer>{10}</SecurityAnswer><B1TempPassword>{11}</B1TempPassword></authenticationresult>";
+        const string AUTHENTICATION_RESULT_TEMPLATE = @"<authenticationresult xmlns:b1Link=""" + WireNamespaces.B1Link + @"""><Status>{0}</Status><Reason>{1}</Reason><AuthenticationUTCTime>{2}</AuthenticationUTCTime><B1WebUserName>{3}</B1WebUserName><UserType>{8}</UserType><UserRoles>{4}</UserRoles><NamedUserLicenses>{12}</NamedUserLicenses><LinkedB1Profile>{5}</LinkedB1Profile><B1WebDisplayName>{6}</B1WebDisplayName><B1WebID>{7}</B1WebID><SecurityQuestion>{9}</SecurityQuestion><SecurityAnswer>{10}</SecurityAnswer><B1TempPassword>{11}</B1TempPassword></authenticationresult>";
         #endregion
 
         /// <summary>

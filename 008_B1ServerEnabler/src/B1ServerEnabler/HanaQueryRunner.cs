@@ -84,7 +84,7 @@ namespace B1ServerEnabler
         private const string GET_NEXT_UDT_ENTRY_KEY_SQL = "CALL GET_NEXT_UDT_ENTRY_KEY_SQL(?)";
         private const string ADD_UDT_ENTRY_KEY_SQL = "INSERT INTO \"@{0}\" (\"Code\", \"Name\", \"U_zed_NextKeyVal\", \"U_zed_UDTTableName\") VALUES (?, ?, ?, ?)";
 
-        private const string UPDATE_UDT_RESULT_XML = "<UDTEntryUpdate xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\" " +
+        private const string UPDATE_UDT_RESULT_XML = "<UDTEntryUpdate xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\" " +
                                                     "b1Link:editLink=\"/udt/{0}/{1}.aspx\"><action>{2}</action>" +
                                                     "<status>{3}</status><statusReason>{4}</statusReason></UDTEntryUpdate>";
 
@@ -95,7 +95,7 @@ namespace B1ServerEnabler
                                                         "ORDER BY T0.\"Line\"";
 
 
-        private const string INSERT_UDT_RESULT_XML = "<UDTEntryUpdate xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\" " +
+        private const string INSERT_UDT_RESULT_XML = "<UDTEntryUpdate xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\" " +
                                                     "b1Link:editLink=\"/udt/{0}/{1}.aspx\"><key>{1}</key>" +
                                                       "<action>{2}</action>" +
                                                       "<status>{3}</status><statusReason>{4}</statusReason></UDTEntryUpdate>";
@@ -121,12 +121,12 @@ namespace B1ServerEnabler
         private const int MAXRETRIES = 3;
         private const int LOCKOUTINMINUTES = 15;
         private const string USERNAME_EXISTS = "USERNAME_ALREADY_EXISTS";
-        private const string AUTHENTICATION_RESULT_TEMPLATE = "<authenticationresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><AuthenticationUTCTime>{1}</AuthenticationUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></authenticationresult>";
-        private const string UPDATEPASSWORD_RESULT_TEMPLATE = "<passwordupdateresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><UpdateUTCTime>{1}</UpdateUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></passwordupdateresult>";
-        private const string UPDATEUSER_RESULT_TEMPLATE = "<userupdateresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><UpdateUTCTime>{1}</UpdateUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></userupdateresult>";
-        private const string INSERTUSER_RESULT_TEMPLATE = "<userinsertresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><InsertUTCTime>{1}</InsertUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></userinsertresult>";
-        private const string DELETE_RESULT_TEMPLATE = "<deleteresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><DeleteUTCTime>{1}</DeleteUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></deleteresult>";
-        private const string ADD_ROLE_RESULT_TEMPLATE = "<addroleresult xmlns:b1Link=\"http://b1link.example/v1.0/b1Link\"><Status>{0}</Status><AddUTCTime>{1}</AddUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></addroleresult>";
+        private const string AUTHENTICATION_RESULT_TEMPLATE = "<authenticationresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><AuthenticationUTCTime>{1}</AuthenticationUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></authenticationresult>";
+        private const string UPDATEPASSWORD_RESULT_TEMPLATE = "<passwordupdateresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><UpdateUTCTime>{1}</UpdateUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></passwordupdateresult>";
+        private const string UPDATEUSER_RESULT_TEMPLATE = "<userupdateresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><UpdateUTCTime>{1}</UpdateUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></userupdateresult>";
+        private const string INSERTUSER_RESULT_TEMPLATE = "<userinsertresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><InsertUTCTime>{1}</InsertUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></userinsertresult>";
+        private const string DELETE_RESULT_TEMPLATE = "<deleteresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><DeleteUTCTime>{1}</DeleteUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></deleteresult>";
+        private const string ADD_ROLE_RESULT_TEMPLATE = "<addroleresult xmlns:b1Link=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Link + "\"><Status>{0}</Status><AddUTCTime>{1}</AddUTCTime><B1PortalUserName b1Link:linkType=\"object\" b1Link:choices=\"/query/GetAllB1PortalUsers.aspx\" b1Link:displayLink=\"/user/{2}.aspx\" b1Link:editLink=\"/user/{2}.aspx\">{2}</B1PortalUserName></addroleresult>";
         private const string QUERY_DEFN_TEMPLATE = "<querydefinition><sql><![CDATA[{0}]]></sql></querydefinition>";
 
         private CompanyConnectionInfo CCI;
@@ -371,7 +371,7 @@ namespace B1ServerEnabler
                 DataTable schemaTable = reader.GetSchemaTable();
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("UDTdata");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
 
 
                 while (reader.Read())
@@ -430,7 +430,7 @@ namespace B1ServerEnabler
                 DataTable schemaTable = reader.GetSchemaTable();
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement(TAGNAME_UDT_ENTRY);
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 if (reader.Read())
                 {
                     // write out link stuff childnode for the UDT Entry
@@ -503,7 +503,7 @@ namespace B1ServerEnabler
                 reader = sapCommand.ExecuteReader(CommandBehavior.KeyInfo);
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("querydata");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 string paramString = GenerateParamString(parameters);
                 writer.WriteAttributeString("queryName", "/query/" + queryName + ".aspx" + "?" + paramString);
                 // write column headers
@@ -864,6 +864,11 @@ namespace B1ServerEnabler
         #endregion query search methods
 
         #region Query Management Methods
+        public string UpdateQuery(string category, int[] queryKey, string dataXML)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
         public string GetQueryDefinition(string category, string queryName)
         {
             string definition = null;
@@ -1190,7 +1195,7 @@ namespace B1ServerEnabler
 
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("UDOList");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 // dump out the results
                 int id = 1;
                 while (reader.Read())
@@ -1246,7 +1251,7 @@ namespace B1ServerEnabler
 
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("UDTList");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 // dump out the results
                 int id = 1;
                 while (reader.Read())
@@ -1299,7 +1304,7 @@ namespace B1ServerEnabler
 
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("UDFTableList");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 // dump out the results
                 int id = 1;
                 while (reader.Read())
@@ -1350,7 +1355,7 @@ namespace B1ServerEnabler
 
                 XmlWriter writer = new XmlTextWriter(new StringWriter(strBuilder));
                 writer.WriteStartElement("udts");
-                writer.WriteAttributeString("xmlns", "b1Link", null, "http://b1link.example/v1.0/b1Link");
+                writer.WriteAttributeString("xmlns", "b1Link", null, B1ServerEnabler.Utils.WireNamespaces.B1Link);
                 // dump out the results
                 int id = 1;
                 while (reader.Read())

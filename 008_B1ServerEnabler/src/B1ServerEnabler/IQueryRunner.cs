@@ -14,16 +14,8 @@ namespace B1ServerEnabler
         /// Whether the connected database is SAP HANA rather than SQL Server.
         /// </summary>
         bool IsHana();
-		string AddB1PortalUserRole(string userName, NameValueCollection parameters);
-
-		string AuthenticateB1PortalUser(string userName, NameValueCollection parameters);
-		
 		List<string> ColNames { get; set; }
 		string ConnectionString { get; set; }
-
-		string DeleteB1PortalUser(string userName, NameValueCollection parameters);
-
-		string DeleteB1PortalUserRole(string userName, NameValueCollection parameters);
 
 		Dictionary<string, int> DocEntryColumns { get; set; }
 
@@ -35,12 +27,6 @@ namespace B1ServerEnabler
         string GetAttachmentInfo(string absoluteEntry, string line);
 		
 		string GetB1ObjectChoices(string b1ObjectTypeString, NameValueCollection parameters);
-
-		string GetB1PortalUserForEdit(string userName, NameValueCollection parameters);
-
-		string GetB1PortalUserForInsert(NameValueCollection parameters);
-
-		string GetB1PortalUserXML(string userName);
 
 		string GetCategories();
         string GetViewDefintion(string viewname);
@@ -69,7 +55,6 @@ namespace B1ServerEnabler
 
 		string GetUDTRecordXML(string udtName, string key);
 
-		string InsertB1PortalUser(string userName, NameValueCollection parameters, string datasetStr);
 		/// <summary>
 		/// An empty udtCode is the default when the caller gives no record code.
 		/// </summary>
@@ -94,10 +79,6 @@ namespace B1ServerEnabler
 		object RunSQLQueryScalar(string preparedQuery, NameValueCollection parameters);
 
 		int RunUpdateSql(string preparedSql, NameValueCollection parameters);
-
-		string UpdateB1PortalUser(string userName, NameValueCollection parameters, string datasetStr);
-
-		string UpdateB1PortalUserPassword(string userName, NameValueCollection parameters);
 
 		string UpdateQuery(string category, int[] queryKey, string dataXML);
 

@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 
 using SAPbobsCOM;
 using System.Xml.Linq;
-using LicenseAPI.Entity;
-
 namespace B1ServerEnabler
 {
     /// <summary>

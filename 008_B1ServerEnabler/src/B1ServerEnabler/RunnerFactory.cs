@@ -155,7 +155,7 @@ namespace B1ServerEnabler
                 {
                     if (!companyMap.ContainsKey(cacheKey))
                     {
-                        SAPbobsCOM.Company sboCompany = (SAPbobsCOM.Company)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("632F4591-AA62-4219-8FB6-22BCF5F60100")));
+                        SAPbobsCOM.Company sboCompany = new SAPbobsCOM.Company();
                         sboCompany.Server = cci.Server;
                         sboCompany.CompanyDB = cci.CompanyDb;
                         sboCompany.UserName = cci.B1UserName;
@@ -400,7 +400,7 @@ namespace B1ServerEnabler
         public SAPbobsCOM.Company GetWorkFlowCompany(string lang)
         {
             CompanyConnectionInfo cci = this.CurrentCompanyConnectionInfo;
-            SAPbobsCOM.Company sboCompany = (SAPbobsCOM.Company)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("632F4591-AA62-4219-8FB6-22BCF5F60100")));
+            SAPbobsCOM.Company sboCompany = new SAPbobsCOM.Company();
             sboCompany.Server = cci.Server;
             sboCompany.CompanyDB = cci.CompanyDb;
             sboCompany.UserName = cci.B1UserName;

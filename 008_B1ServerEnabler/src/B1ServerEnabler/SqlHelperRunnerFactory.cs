@@ -1,4 +1,3 @@
-using SelriRo.B1Enabler.Util;
 using B1ServerEnabler.Util;
 
 

@@ -6,13 +6,13 @@ using System.Text;
 using System.Reflection;
 
 using ZedData;
-using SelriRo.B1Enabler.Utils;
 using B1ServerEnabler.Utils;
 using log4net;
 using Ionic.Zip;
 using SAPbobsCOM;
 
 using B1IntegrationDAL.Messages;
+using Message = B1IntegrationDAL.Messages.Message;
 
 namespace B1ServerEnabler
 {
@@ -188,7 +188,7 @@ namespace B1ServerEnabler
                 }
                 else
                 {
-                    existingmessage.Folder = this.foldMan.FindFolderById(Convert.ToInt32(Folder.FolderType.NewDocument));
+                    existingmessage.Folder = this.foldMan.FindFolderById(Convert.ToInt32(Folder.FolderType.New));
                 }
 
                 existingmessage.MessageType = this.msgtype;

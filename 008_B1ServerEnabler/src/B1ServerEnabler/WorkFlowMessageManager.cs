@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using B1WebAPI.WorkFlow.DAL;
 using B1WebAPI.WorkFlow.DAL.Entity;
 using System.Xml;
 using log4net;
@@ -17,7 +18,7 @@ namespace B1ServerEnabler
 
         private string companyName;
         private RunnerFactory rf;
-        private zedWorkFlowService service;
+        private welteviaWorkFlowService service;
 
         /// <summary>
         /// With this constructor no runner factory or service is created, so
@@ -36,7 +37,7 @@ namespace B1ServerEnabler
         {
             log.Debug("Creating runner factory and UOW objects.");
             this.rf = new RunnerFactory(this.companyName);
-            this.service = new zedWorkFlowService(this.rf.GenerateConnectionString());
+            this.service = new welteviaWorkFlowService(this.rf.GenerateConnectionString());
             log.Debug("Successfully created runner factory and UOW objects.");
         }
 

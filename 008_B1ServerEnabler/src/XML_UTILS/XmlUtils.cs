@@ -232,7 +232,7 @@ namespace XML_UTILS
             }
             return null;
         }
-        public static string GetNodeInnerValue(XmlNode xml, string nodepath, InnerNodeValueType valuetype, XmlNamespaceManager nsMgr)
+        public static string GetNodeInnerValue(XmlNode xml, string nodepath, InnerNodeValueType valuetype = InnerNodeValueType.invt_text, XmlNamespaceManager nsMgr = null)
         {
             XmlNode node;
             if (xml == null)

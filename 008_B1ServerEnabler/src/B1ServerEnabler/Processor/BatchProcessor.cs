@@ -26,6 +26,7 @@ namespace B1ServerEnabler.Processor {
 			EnsureInitialized();
 
 			XDocument xmlBatch = XDocument.Parse(xml);
+			BatchXMLString = xml;
 
 			using (SqlConnection conn = new SqlConnection(QueryRun.ConnectionString)) {
 

@@ -1,8 +1,6 @@
 using System;
-using SelriRo.B1Enabler.Utils;
 using System.Reflection;
 using log4net;
-using B1ServerEnabler.Exceptions;
 using B1ServerEnabler.UOW;
 using B1ServerEnabler.Utils.DTO.UOW;
 using B1ServerEnabler.Utils.DTO;

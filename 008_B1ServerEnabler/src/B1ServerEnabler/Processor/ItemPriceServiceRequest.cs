@@ -5,8 +5,6 @@ using System.Reflection;
 using B1ServerEnabler.Util;
 using B1ServerEnabler.Utils.DTO;
 using log4net;
-using B1ServerEnabler.CacheManager;
-
 namespace B1ServerEnabler.Processor {
 	/// <summary>
 	/// Class to process Item Price requests.

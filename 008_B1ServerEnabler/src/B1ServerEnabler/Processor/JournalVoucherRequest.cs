@@ -1,15 +1,7 @@
 using System;
 using System.Reflection;
-using SelriRo.B1Enabler.Utils;
-using B1ServerEnabler.Login;
-using B1ServerEnabler.Dispatch.OLogin;
 using log4net;
-using B1ServerEnabler.Crypto;
 using B1ServerEnabler.Objects;
-using B1ServerEnabler.UDT;
-using B1ServerEnabler.DTO;
-using B1ServerEnabler.Exceptions;
-
 namespace B1ServerEnabler.Processor
 {
     public class JournalVoucherRequest : B1Request

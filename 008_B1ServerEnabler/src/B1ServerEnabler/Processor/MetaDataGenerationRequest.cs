@@ -1,13 +1,9 @@
 using System;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using B1ServerEnabler.Dispatch.OLogin;
-using B1ServerEnabler.Exceptions;
 using B1ServerEnabler.Objects;
 using B1ServerEnabler.Util;
-using B1ServerEnabler.UDT;
 using log4net;
-using B1ServerEnabler.Crypto;
 using B1ServerEnabler.Utils;
 using Ionic.Zip;
 using B1ServerEnabler.Metadatainstaller;

@@ -1,4 +1,3 @@
-using SelriRo.B1Enabler.Utils;
 using System;
 using System.Reflection;
 using log4net;

@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.Xml;
-using B1ServerEnabler.Dispatch.OLogin;
 using B1ServerEnabler.Objects;
 using B1ServerEnabler.Utils;
 

@@ -1,5 +1,4 @@
 using B1ServerEnabler.UOW;
-using SelriRo.B1Enabler.Utils;
 using log4net;
 using System.Reflection;
 

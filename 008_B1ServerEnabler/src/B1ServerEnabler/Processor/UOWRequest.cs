@@ -4,7 +4,6 @@
  * **************************************************/
 using System;
 using System.Collections.Generic;
-using B1Info = SelriRo.B1Enabler.Utils.DTO.B1Core;
 using System.Reflection;
 using log4net;
 using B1ServerEnabler.Util;

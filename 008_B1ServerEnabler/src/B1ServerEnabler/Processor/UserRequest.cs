@@ -3,7 +3,6 @@
  * relevant to authentication and users
  * **************************************************/
 using System;
-using B1Info = SelriRo.B1Enabler.Utils.DTO.B1Core;
 using System.Reflection;
 using log4net;
 using B1ServerEnabler.Util;

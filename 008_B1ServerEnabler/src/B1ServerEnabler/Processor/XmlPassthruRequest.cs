@@ -3,7 +3,6 @@
  *          from the UI. The request is directed to files being
  *          read from the hard drive.
  * **************************************************/
-using B1Info = SelriRo.B1Enabler.Utils.DTO.B1Core;
 using System.Xml;
 using System.Reflection;
 using log4net;

@@ -5,7 +5,6 @@ using log4net;
 using B1ServerEnabler.B1ObjectXMLProcessor;
 using B1ServerEnabler.Utils.DTO.UOW;
 using B1ServerEnabler.Utils;
-using SelriRo.B1Enabler;
 using B1ServerEnabler.Mappers;
 
 namespace B1ServerEnabler.UOW

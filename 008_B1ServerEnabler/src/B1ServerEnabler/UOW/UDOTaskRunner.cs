@@ -3,9 +3,7 @@ using System.Collections.Specialized;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using B1ServerEnabler.Utils;
-using B1ServerEnabler.Utils.DTO.Query;
 using B1ServerEnabler.Utils.DTO.UOW;
-using B1ServerEnabler.Utils.SDK;
 using SAPbobsCOM;
 
 using log4net;

@@ -3,9 +3,6 @@ using System.Reflection;
 using B1ServerEnabler.Utils;
 using B1ServerEnabler.Utils.DTO.UOW;
 using log4net;
-using B1ServerEnabler.Utils.DTO.Query;
-using B1ServerEnabler.Utils.SDK;
-
 namespace B1ServerEnabler.UOW {
   /// <summary>
   /// Runs steps against user-defined tables through the query runner inside the open database

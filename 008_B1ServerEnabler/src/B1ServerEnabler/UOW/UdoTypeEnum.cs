@@ -10,9 +10,16 @@
 
 namespace B1ServerEnabler.UOW {
 
+    /// <summary>
+    /// The two kinds of UDO, valued as BoUDOObjType; the other names are the ones its callers use.
+    /// </summary>
     public enum UDOTypeEnum {
-        Document,
+        Document = 3,
 
-        Master,
+        Master = 1,
+
+        MasterData = Master,
+        User_Object_MD = Master,
+        User_Object_Doc = Document,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using SAPbobsCOM;
 using log4net;
-using SelriRo.B1Enabler;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using B1ServerEnabler.Utils.DTO.UOW;
 using B1ServerEnabler.B1ObjectXMLProcessor;
@@ -310,7 +309,7 @@ namespace B1ServerEnabler.UOW
 
                     // Document-type UDOs are keyed by DocEntry and other types by Code, so the
                     // returned key depends on the UDO type.
-                    if (rf.GetObjectRunner().GetUDOType(udoType) == BoUDOObjType.boud_Document)
+                    if (rf.GetObjectRunner().GetUDOType(udoType) == UDOTypeEnum.Document)
                     {
                         sapKey = ((int)param.GetProperty("DocEntry")).ToString();
                     }

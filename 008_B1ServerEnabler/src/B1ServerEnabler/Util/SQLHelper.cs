@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using log4net;
 using log4net.Appender;
 using System.Reflection;
-using SelriRo.B1Enabler.Utils;
 using B1ServerEnabler.Config;
 using ZedData;
 

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using B1ServerEnabler;
+using B1ServerEnabler.Processor;
+using SAPbobsCOM;
+using Xunit;
+
+namespace Suite.Tests.Enabler
+{
+	/// <summary>
+	/// The enabler (008 with 009): its own path parsing and dispatch (B1RequestFactory and the
+	/// handlers, which the module runs once the licence check has passed) over the DI stand-in's
+	/// company database, and the module itself refusing a request when no licence is installed.
+	/// </summary>
+	[Collection("SBO_DATA_DIR")]
+	public class EnablerTests : IClassFixture<EnablerTests.EnablerFolder>
+	{
+		private readonly EnablerFolder folder;
+
+		public EnablerTests(EnablerFolder folder)
+		{
+			this.folder = folder;
+		}
+
+		private Enabler enabler
+		{
+			get { return folder.Enabler; }
+		}
+
+		[Fact]
+		public void XmlPathWithCompanyServesTheStaticFile()
+		{
+			Assert.Equal(new[] { "XmlPassthruRequest", "SBODEMO", "xml|Hello", "<hello>world</hello>" }, enabler.Run("SBODEMO/xml/Hello", "GET", null));
+		}
+
+		[Fact]
+		public void ObjectDisplayReadsTheItemFromTheCompanyDatabase()
+		{
+			enabler.AddItem("A100", "Widget");
+
+			string[] reply = enabler.Run("object/display/oItems/A100", "GET", null);
+
+			Assert.Equal("ObjectRequest", reply[0]);
+			Assert.Contains("<ItemName>Widget</ItemName>", reply[3]);
+		}
+
+		[Fact]
+		public void ActivityInsertWritesTheActivityToTheCompanyDatabase()
+		{
+			string[] reply = enabler.Run("activity/insert", "POST", "<Activity><Details>Call back</Details></Activity>");
+
+			Assert.Equal("ActivityRequest", reply[0]);
+			Assert.Equal("Call back", enabler.Scalar("SELECT Details FROM OCLG WHERE ActivityCode = " + System.Xml.Linq.XElement.Parse(reply[3]).Element("transactionId").Value));
+		}
+
+		[Fact]
+		public void UdfMetaWithoutTableIsAnError()
+		{
+			Assert.Equal("B1ServerEnabler.B1EnablerException: Invalid URL.  '/udfmeta.aspx' is not supported.", enabler.Run("udfmeta", "GET", null)[3]);
+		}
+
+		[Fact]
+		public void PathWithoutRequestTypeIsLeftToTheSite()
+		{
+			Assert.Null(enabler.Run("Default", "GET", null));
+		}
+
+		[Fact]
+		public void RequestIsRefusedAsNotLicensedWhenNoLicenceIsInstalled()
+		{
+			string bin = Path.Combine(folder.Path, "bin");
+			Directory.CreateDirectory(bin);
+			foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+			{
+				File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+			}
+			Site site = (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path);
+
+			string reply = site.Get("xml/Hello.aspx");
+
+			Assert.Contains("<b1Reply:status>NOT_LICENSED</b1Reply:status>", reply);
+			Assert.DoesNotContain("world", reply);
+		}
+
+		/// <summary>
+		/// The enabler in an application domain of its own, configured from a folder made for it:
+		/// the enabler's config, the company database, static XML and a mapper file.
+		/// </summary>
+		public class EnablerFolder : IDisposable
+		{
+			public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "enabler-" + Guid.NewGuid().ToString("N"));
+			private readonly AppDomain domain;
+
+			public EnablerFolder()
+			{
+				Directory.CreateDirectory(System.IO.Path.Combine(Path, "xml"));
+				Directory.CreateDirectory(System.IO.Path.Combine(Path, "mappers"));
+				File.WriteAllText(System.IO.Path.Combine(Path, "SBODEMO.db"), string.Empty);
+				File.WriteAllText(System.IO.Path.Combine(Path, "xml", "Hello.xml"), "<hello>world</hello>");
+				File.WriteAllText(System.IO.Path.Combine(Path, "mappers", "oItems.xml"),
+					"<b1Object type=\"oItems\" keypattern=\"{0}\" choicesQuery=\"SELECT ItemCode, ItemName FROM OITM\"><mappers/></b1Object>");
+				File.WriteAllText(System.IO.Path.Combine(Path, "EnablerConfig.xml"),
+					"<EnablerConfig><FilePaths><FeedBasePath>/</FeedBasePath><StaticXmlBasePath>" + Path + "/xml/</StaticXmlBasePath>" +
+					"<MapperFileLocation>" + Path + "/mappers/</MapperFileLocation></FilePaths><URLExtension>.aspx</URLExtension>" +
+					"<CompanyList><CompanyConnectionInfo><Name>SBODEMO</Name><Server>127.0.0.1</Server><CompanyDb>SBODEMO</CompanyDb>" +
+					"<B1UserName>manager</B1UserName><IsHana>false</IsHana><ZedServer>127.0.0.1</ZedServer><ZedDb>SBODEMO</ZedDb>" +
+					"<ZedLicenseServer>127.0.0.1</ZedLicenseServer></CompanyConnectionInfo></CompanyList></EnablerConfig>");
+				File.WriteAllText(System.IO.Path.Combine(Path, "web.config"),
+					"<configuration><appSettings><add key=\"enabler.config.key\" value=\"" + Path + "/EnablerConfig.xml\" /></appSettings>" +
+					"<system.web><httpModules><add name=\"B1EnablerModule\" type=\"B1ServerEnabler.B1EnablerModule, B1ServerEnabler\" /></httpModules></system.web></configuration>");
+				Environment.SetEnvironmentVariable("SBO_DATA_DIR", Path);
+
+				domain = AppDomain.CreateDomain(Path, null, new AppDomainSetup
+				{
+					ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+					ConfigurationFile = System.IO.Path.Combine(Path, "web.config")
+				});
+				Enabler = (Enabler)domain.CreateInstanceAndUnwrap(typeof(Enabler).Assembly.FullName, typeof(Enabler).FullName);
+			}
+
+			public Enabler Enabler { get; private set; }
+
+			public void Dispose()
+			{
+				AppDomain.Unload(domain);
+				Environment.SetEnvironmentVariable("SBO_DATA_DIR", null);
+				Directory.Delete(Path, true);
+			}
+		}
+
+		/// <summary>The enabler in its test domain.</summary>
+		public class Enabler : MarshalByRefObject
+		{
+			/// <summary>
+			/// Dispatches the path as the module does once the licence check has passed: the handler's
+			/// class, company, tokens and reply (or its exception), or null when no handler takes it.
+			/// </summary>
+			public string[] Run(string path, string method, string body)
+			{
+				B1Request request = B1RequestFactory.GetRequest(path, new NameValueCollection(), method, body, "text/xml", "text/xml");
+				if (request == null)
+				{
+					return null;
+				}
+				string reply;
+				try
+				{
+					reply = request.ProcessRequest();
+				}
+				catch (Exception ex)
+				{
+					reply = ex.GetType().FullName + ": " + ex.Message;
+				}
+				return new[] { request.GetType().Name, request.Company, string.Join("|", request.Tokens), reply };
+			}
+
+			public void AddItem(string code, string name)
+			{
+				Items item = (Items)new RunnerFactory().GetCompany().GetBusinessObject(BoObjectTypes.oItems);
+				item.ItemCode = code;
+				item.ItemName = name;
+				Assert.Equal(0, item.Add());
+			}
+
+			public string Scalar(string sql)
+			{
+				Recordset records = (Recordset)new RunnerFactory().GetCompany().GetBusinessObject(BoObjectTypes.BoRecordset);
+				records.DoQuery(sql);
+				return records.Fields.Item(0).Value.ToString();
+			}
+		}
+
+		/// <summary>The enabler's site: a request through the ASP.NET pipeline and its modules.</summary>
+		public class Site : MarshalByRefObject
+		{
+			public string Get(string page)
+			{
+				StringWriter output = new StringWriter();
+				HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, string.Empty, output));
+				return output.ToString();
+			}
+		}
+	}
+}
