@@ -17,10 +17,23 @@ namespace Suite.Tests.Client
             // The first request built starts Mono's HttpRuntime, which puts the web configuration
             // system in place of the application's (App.config) for the whole process; the tests
             // run outside a site, so the application's is put back.
+            KeepAppConfig(() => new HttpRequest("", "http://127.0.0.1/", ""));
+        }
+
+        // Runs what starts Mono's HttpRuntime (a request, an application host) and puts the
+        // application's configuration back.
+        public static T KeepAppConfig<T>(System.Func<T> start)
+        {
             FieldInfo configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
             object appConfig = configSystem.GetValue(null);
-            new HttpRequest("", "http://127.0.0.1/", "");
-            configSystem.SetValue(null, appConfig);
+            try
+            {
+                return start();
+            }
+            finally
+            {
+                configSystem.SetValue(null, appConfig);
+            }
         }
 
         public static HttpContext Start(string sessionId, string enablerHost, string user = "portal", string password = "secret")

@@ -77,7 +77,7 @@ namespace Suite.Tests.Enabler
 			{
 				File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
 			}
-			Site site = (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path);
+			Site site = Client.ClientSessions.KeepAppConfig(() => (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path));
 
 			string reply = site.Get("xml/Hello.aspx");
 
