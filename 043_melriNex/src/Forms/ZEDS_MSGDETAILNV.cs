@@ -865,7 +865,7 @@ namespace melriNex.Forms
         /// Reads the customer reference (NumAtCard, or U_PONumber for ASN) of the linked document.
         /// Returns an empty string when nothing is found or an error occurs.
         /// </summary>
-        private string GetSPSPO()
+        internal string GetSPSPO()
         {
             log.Debug("GetXML");
             SAPbobsCOM.Recordset oRSTemp = null;
@@ -955,7 +955,7 @@ namespace melriNex.Forms
         /// Gets XML document from WorkFlowMessages
         /// </summary>
         /// <returns></returns>
-        private string GetXML()
+        internal string GetXML()
         {
             log.Debug("GetXML");
 
@@ -983,7 +983,7 @@ namespace melriNex.Forms
         /// </summary>
         /// <param name="xml"></param>
         /// <returns></returns>
-        private string IndentXMLString(string xml)
+        internal string IndentXMLString(string xml)
         {
             log.Debug("IndentXMLString");
 

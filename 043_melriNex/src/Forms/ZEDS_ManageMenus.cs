@@ -360,6 +360,44 @@ namespace melriNex.Forms
             PopulateControls();
         }
 
+        /// <summary>
+        /// Sets the button icons, the header row and the initial button states, then loads the
+        /// applications combo. The menus combo and the matrix follow the combo selections.
+        /// </summary>
+        private void PopulateControls()
+        {
+            log.Debug("Populating ZEDS_ManageMenus controls.");
+            try
+            {
+                this.SboForm.Freeze(true);
+
+                bbtnAddM.Image = ImageIcons.PlusIcon;
+                bbtnDelM.Image = ImageIcons.MinusIcon;
+                bbtnUpM.Image = ImageIcons.UpIcon;
+                bbtnDwnM.Image = ImageIcons.DownIcon;
+                bbtnLeftM.Image = ImageIcons.LeftIcon;
+                bbtnRightM.Image = ImageIcons.RightIcon;
+
+                // The header table needs one row: the application combo handler writes the Menu
+                // value to row 0.
+                ddtHeader.Rows.Add(1);
+
+                IsDirty = false;
+                ShowHideButtons(false);
+                ResetDeletePinButton();
+
+                LoadApplicationsCombo(ccmbApp, itmcmbApp);
+            }
+            catch (Exception ex)
+            {
+                this.HandleException("Error populating form", ex);
+            }
+            finally
+            {
+                this.SboForm.Freeze(false);
+            }
+        }
+
         private void Release()
         {
             try

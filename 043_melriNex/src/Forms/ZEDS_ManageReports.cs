@@ -611,10 +611,10 @@ namespace melriNex.Forms
             if (ValidateNew() && ValidateCategory())
             {
                 welnoTra_MenuEntry welnoTraMenuEntry = new welnoTra_MenuEntry();
-                welnoTraMenuEntry.InitializeObject(m_ParentAddon);
+                welnoTraMenuEntry.InitializeObject(m_ParentAddon, string.Empty);
                 // Row 0 and "Add" open the menu entry form in add mode for the selected
                 // application and category.
-                welnoTraMenuEntry.PopulateControls(this.ccmbApp.Value.Trim(), this, 0, "Add", this.ccmbCat.Value.Trim());
+                welnoTraMenuEntry.PopulateControls(this.ccmbApp.Value.Trim(), this, 0, "Add", this.ccmbCat.Value.Trim(), string.Empty, string.Empty);
                 return true;
             }
 
@@ -969,7 +969,7 @@ namespace melriNex.Forms
 
             ZEDS_AddEditMenuCategory zEDS_AddEditMenuCategory = new ZEDS_AddEditMenuCategory();
 
-            zEDS_AddEditMenuCategory.InitializeObject(m_ParentAddon);
+            zEDS_AddEditMenuCategory.InitializeObject(m_ParentAddon, string.Empty);
             zEDS_AddEditMenuCategory.PopulateControls(this, this.ccmbApp.Value.Trim(), this.ccmbCat.Value.Trim(), this.SboForm.Top, this.SboForm.Left);
 
             // The combo is reset from "New" after the category form opens, so the next selection
@@ -1021,10 +1021,10 @@ namespace melriNex.Forms
                         string sApplicationID = this.ddtReports.GetValue(DATACOLUMN_DTREPORTS_APPLICATIONID, row - 1).ToString();
 
                         welnoTra_MenuEntry welnoTraMenuEntry = new welnoTra_MenuEntry();
-                        welnoTraMenuEntry.InitializeObject(m_ParentAddon);
+                        welnoTraMenuEntry.InitializeObject(m_ParentAddon, string.Empty);
                         // An empty category is passed in update mode. The child form is expected
                         // to take the category from the report code.
-                        welnoTraMenuEntry.PopulateControls(sApplicationID, this, row, "Update", string.Empty, sCode);
+                        welnoTraMenuEntry.PopulateControls(sApplicationID, this, row, "Update", string.Empty, sCode, string.Empty);
                         break;
                 }
 

@@ -544,14 +544,14 @@ namespace melriNex.Forms
             // callback, and only sees the new name.
             iCurrentGridRow = pVal.Row;
             // The current group name is passed to the dialog as its starting value.
-            oFrm.InitializeObject(m_ParentAddon, "", EditFormValueType.ShortText, this, UpdateShippingGroup, dDT_SHIPGRP.GetValue(DATACOLUMN_DT_SHIPGRP_GROUPNAME, pVal.Row));
+            oFrm.InitializeObject(m_ParentAddon, "", EditFormValueType.ShortText, this, UpdateShippingGroup, dDT_SHIPGRP.GetValue(DATACOLUMN_DT_SHIPGRP_GROUPNAME, pVal.Row), null);
             oFrm.FormTitle = "Edit Shipping Group";
         }
 
         private void DoAddGroup(SAPbouiCOM.ItemEvent pVal)
         {
             ZEDS_EditValue oFrm = new ZEDS_EditValue();
-            oFrm.InitializeObject(m_ParentAddon, "", EditFormValueType.ShortText, this, AddNewShippingGroup, "");
+            oFrm.InitializeObject(m_ParentAddon, "", EditFormValueType.ShortText, this, AddNewShippingGroup, "", null);
             oFrm.FormTitle = "Add Shipping Group";
         }
 

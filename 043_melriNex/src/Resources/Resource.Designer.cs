@@ -2051,6 +2051,30 @@ namespace melriNex.Resources {
             }
         }
         
+        internal static string ZEDS_WXML_GetSPSPO {
+            get {
+                return ResourceManager.GetString("ZEDS_WXML_GetSPSPO", resourceCulture);
+            }
+        }
+        
+        internal static string ZEDS_WXML_GetSPSPO_HANA {
+            get {
+                return ResourceManager.GetString("ZEDS_WXML_GetSPSPO_HANA", resourceCulture);
+            }
+        }
+        
+        internal static string ZEDS_WXML_GetSPSPO_OPKL {
+            get {
+                return ResourceManager.GetString("ZEDS_WXML_GetSPSPO_OPKL", resourceCulture);
+            }
+        }
+        
+        internal static string ZEDS_WXML_GetSPSPO_OPKL_HANA {
+            get {
+                return ResourceManager.GetString("ZEDS_WXML_GetSPSPO_OPKL_HANA", resourceCulture);
+            }
+        }
+        
         internal static string welnoTra_CategoryMenu_GetNextOrder {
             get {
                 return ResourceManager.GetString("welnoTra_CategoryMenu_GetNextOrder", resourceCulture);
