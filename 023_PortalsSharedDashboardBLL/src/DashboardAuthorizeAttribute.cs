@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using log4net;
 using System.Web.Mvc;
 using System.Security.Cryptography;
-using B1ClientEnabler.Utils;
 using B1WebClientAPI.MVC;
 using B1ClientEnabler.Core.Data;
 

@@ -7,7 +7,6 @@ using welnoTra.BLL;
 using welnoTra.BLL.Objects;
 using System.Configuration;
 using System.Xml.Serialization;
-using B1ClientEnabler.Utils;
 
 namespace Portals.Shared.Dashboard.BLL
 {

@@ -10,7 +10,8 @@ using log4net;
 using Portals.Shared.Dashboard.DOL;
 using B1WebClientAPI.DAL;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.Service;
+using B1Data = B1WebClientAPI.DAL.B1Data;
+using B1Status = B1WebClientAPI.DAL.B1Status;
 using welnoTra.BLL.Objects.Dashboard;
 using AutoMapper;
 using Portals.Shared.Utility;
@@ -198,7 +199,7 @@ namespace Portals.Shared.Dashboard.BLL
                     model.DashboardID = DashboardID;
                     model.Layout = null;
 
-                    B1Data insert = UOW.InsertUdtObject(model, model.UdtName);
+                    B1Data insert = UOW.InsertUdtObject(model, model.UdtName, layout.Code);
 
                     log.Debug("Update Layout repsonse: " + insert.PayloadXML);
 
@@ -216,7 +217,7 @@ namespace Portals.Shared.Dashboard.BLL
 
                         B1Data update = UOW.UpdateUdtObject<ZEDS_DBLAYOUTS>(model, model.UdtName, layout.Code);
 
-                        if (update.Status == B1Status.Error)
+                        if (update.Status == B1Status.ERROR)
                         {
                             log.Error(string.Format("Unable to update layout {0} for dashboard {1}. {2}", newLayoutID, DashboardID, update.ErrorXML));
 
@@ -250,7 +251,7 @@ namespace Portals.Shared.Dashboard.BLL
 
                     B1Data update = UOW.UpdateUdtObject<ZEDS_DBLAYOUTS>(model, model.UdtName, layout.Code);
 
-                    if (update.Status == B1Status.Error)
+                    if (update.Status == B1Status.ERROR)
                     {
                         log.Error(string.Format("Unable to update layout {0} for dashboard {1}. {2}", layout.Code, DashboardID, update.ErrorXML));
 
@@ -762,14 +763,17 @@ namespace Portals.Shared.Dashboard.BLL
         private static void LoadWidgetsByDashboard(DashboardView dashboardView, DashboardLayout layout)
         {
             // setup automapper settings
-            Mapper.CreateMap<Widget, Widget>();
-            Mapper.CreateMap<WidgetMeta, WidgetMeta>();
-            Mapper.CreateMap<WidgetType, WidgetType>();
-            Mapper.CreateMap<WidgetEventSubscription, WidgetEventSubscription>();
-            Mapper.CreateMap<WidgetParam, WidgetParam>();
-            Mapper.CreateMap<WidgetParamChoice, WidgetParamChoice>();
-            Mapper.CreateMap<WidgetParamMeta, WidgetParamMeta>();
-            Mapper.CreateMap<WidgetParamChoicesMeta, WidgetParamChoicesMeta>();
+            IMapper Mapper = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<Widget, Widget>();
+                cfg.CreateMap<WidgetMeta, WidgetMeta>();
+                cfg.CreateMap<WidgetType, WidgetType>();
+                cfg.CreateMap<WidgetEventSubscription, WidgetEventSubscription>();
+                cfg.CreateMap<WidgetParam, WidgetParam>();
+                cfg.CreateMap<WidgetParamChoice, WidgetParamChoice>();
+                cfg.CreateMap<WidgetParamMeta, WidgetParamMeta>();
+                cfg.CreateMap<WidgetParamChoicesMeta, WidgetParamChoicesMeta>();
+            }).CreateMapper();
 
             // build widget collection by layout
             foreach (Widget widget in Widgets.Where(x => x.DashboardID == dashboardView.ID))

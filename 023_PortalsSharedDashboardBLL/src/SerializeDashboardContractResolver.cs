@@ -14,7 +14,7 @@ namespace Portals.Shared.Dashboard.BLL
     {
         private readonly Boolean _isDisplay;
 
-        public SerializeDashboardContractResolver(Boolean isDisplay)
+        public SerializeDashboardContractResolver(Boolean isDisplay = false)
         {
             _isDisplay = isDisplay;
         }

@@ -1,4 +1,5 @@
 using B1WebClientAPI.DOL;
+using B1WebClientAPI.DOL.Attributes;
 
 namespace Portals.Shared.Dashboard.DOL
 {
@@ -19,10 +20,15 @@ namespace Portals.Shared.Dashboard.DOL
             }
         }
       
+        [UdtObjectColumn(ElementName = "Code")]
         public string Code { get; set; }
+        [UdtObjectColumn(ElementName = "Name")]
         public string Name { get; set; }
+        [UdtObjectColumn(ElementName = "U_DashboardID")]
         public string DashboardID { get; set; }
+        [UdtObjectColumn(ElementName = "U_UserID")]
         public string UserID { get; set; }
+        [UdtObjectColumn(ElementName = "U_Layout")]
         public string Layout { get; set; }
         public string LayoutID { get; set; }
 

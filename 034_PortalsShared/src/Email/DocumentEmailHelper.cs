@@ -19,10 +19,8 @@ using Portals.Shared.Language;
 using Portals.Shared.Models;
 using Portals.Shared.Notifications;
 using Portals.Shared.Utility;
-using Portals.Shared.Xml;
 using welnoTra.B1Enabler.Utils.Extensions;
 using welnoTra.BLL.Objects;
-using welnoTra.BLL.Objects.Factories.Interfaces;
 
 namespace Portals.Shared.Email
 {
@@ -41,9 +39,8 @@ namespace Portals.Shared.Email
             _config = config;
             _smtpConfig = EmailUtility.GetPortalSMTPConfig(config);
             _smtpClientFactory = new SmtpClientFactory();
-            // The SMTP client sends on a background thread, so Send below may return before
-            // delivery finishes or fails.
-            _smtpClient = _smtpClientFactory.Create(_smtpConfig, useBackgroundThread: true);
+            // Send failures are rethrown, so the controller can report them.
+            _smtpClient = _smtpClientFactory.Create(_smtpConfig, rethrowExceptions: true);
             _documentMailer = new DocumentMailer();
             _uow = uow;
         }

@@ -7,7 +7,6 @@ using System.Web;
 using System.Web.UI;
 using B1ClientEnabler.Core.UI;
 using Portal.Shared.Controls;
-using Portals.Shared.Controls.Data;
 using Portals.Shared.Utility;
 
 namespace Portals.Shared.Email

@@ -61,7 +61,7 @@ namespace Portals.Shared.Menu
             // tighter than ||, so the role check applies only to non-collection items.
             var mainParents = data.AsEnumerable()
                 .Where(r => string.IsNullOrWhiteSpace(r["U_ParentEntry"].ToString()))
-                .Select(r => MenuHelper.NewMenuItemFromRow(r))
+                .Select(r => (IMenuItem)MenuHelper.NewMenuItemFromRow(r))
                 .ToList()
                 .SortByPreviousSibling()
                 .Where(x => HasRole(x.Key, authData.Roles.ToList(), x.AvailableAll) && x.Type != "Collection" || x.IsCategory() || x.Type == "Category" ||
@@ -142,7 +142,7 @@ namespace Portals.Shared.Menu
                 // before sibling sorting, so the sort sees each entry once.
                 var subMenu = (from r in t.AsEnumerable()
                                where r["U_ParentEntry"].ToString() == parent.Code
-                               select MenuHelper.NewMenuItemFromRow(r)).ToList().RemoveDuplicates().ToList().SortByPreviousSibling().Where(x => HasRole(x.Key, authData.Roles.ToList(), x.AvailableAll) && x.Type != "Collection" ||
+                               select (IMenuItem)MenuHelper.NewMenuItemFromRow(r)).ToList().RemoveDuplicates().ToList().SortByPreviousSibling().Where(x => HasRole(x.Key, authData.Roles.ToList(), x.AvailableAll) && x.Type != "Collection" ||
                 (x.Type == "Collection" && CollectionAssigned(x.Key, authData)) || x.IsCategory())
                     .ToList();
 

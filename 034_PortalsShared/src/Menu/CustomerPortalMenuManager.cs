@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using B1ClientEnabler.Core.Data;
+using B1Data = B1ClientEnabler.Core.Data.B1Data;
 using B1WebClientAPI.DAL;
 using log4net;
 using Newtonsoft.Json;

@@ -15,7 +15,7 @@ namespace Portals.Shared.Menu {
 	/// <summary>
 	/// Static helpers that order, filter, search and link the menu entries of a portal.
 	/// </summary>
-	public class MenuHelper {
+	public static class MenuHelper {
 
 		readonly static ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -24,7 +24,7 @@ namespace Portals.Shared.Menu {
 		/// a blank PreviousSibling lead, in input order. Only entries with Active "Y" are returned,
 		/// so the result can be shorter than the input.
 		/// </summary>
-		public static List<IMenuItem> SortByPreviousSibling(List<IMenuItem> toSort) {
+		public static List<IMenuItem> SortByPreviousSibling(this List<IMenuItem> toSort) {
 			var sortedMenu = new List<IMenuItem>();
 
 			try
@@ -223,7 +223,7 @@ namespace Portals.Shared.Menu {
 		/// Code but a different field is still kept, compared only with the first item of that
 		/// code.
 		/// </summary>
-		public static List<IMenuItem> RemoveDuplicates(List<IMenuItem> input) {
+		public static List<IMenuItem> RemoveDuplicates(this List<IMenuItem> input) {
 			var filtered = new List<IMenuItem>();
 
 			foreach (var item in input) {
@@ -246,7 +246,7 @@ namespace Portals.Shared.Menu {
 		/// <summary>
 		/// An entry with neither a link key nor a link type counts as a category heading.
 		/// </summary>
-		public static bool IsCategory(IMenuItem currentItem) {
+		public static bool IsCategory(this IMenuItem currentItem) {
 			if (string.IsNullOrWhiteSpace(currentItem.Key) && string.IsNullOrWhiteSpace(currentItem.Type))
 				return true;
 

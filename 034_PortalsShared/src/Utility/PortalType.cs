@@ -8,6 +8,10 @@ namespace Portals.Shared.Utility
         EMPLOYEE=0,
         CUSTOMER=1,
         VENDOR=2,
+        /// <summary>
+        /// The employee (query) portal under the name the e-mail code uses for it.
+        /// </summary>
+        HOME=EMPLOYEE,
         UNKNOWN=3
     }
 }

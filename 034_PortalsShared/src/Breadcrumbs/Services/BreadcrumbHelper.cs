@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using Portals.Shared.Breadcrumbs.Services.Interfaces;
 using Portals.Shared.Menu;
 using System.Configuration;
-using Portals.Shared.ErrorLogging.Services;
 using System.Text.RegularExpressions;
 using System.Web.Mvc;
 
@@ -25,6 +24,14 @@ namespace Portals.Shared.Breadcrumbs.Services
 
 
         #region Helper Globals
+
+        /// <summary>
+        /// Commands a request can give in breadcrumbType; RESET starts the trail again.
+        /// </summary>
+        public enum BreadcrumbCommand
+        {
+            RESET
+        }
 
         public static readonly string BREADCRUMB_TAB_ID_QRY_PARAM_NAME = "tabId";
         #endregion
@@ -894,7 +901,7 @@ namespace Portals.Shared.Breadcrumbs.Services
 
             // The entry was already found in the flattened menu, so the parent lookup is told not
             // to flatten again.
-            return GetBreadcrumbForMenuEntry(menu, menuEntry, false);
+            return GetBreadcrumbForMenuEntry(menuToSearch, menuEntry, false);
         }
 
         public static string GetBreadcrumbForMenuEntry(List<IMenuItem> menu, IMenuItem menuEntry, bool flattenMenu = true)

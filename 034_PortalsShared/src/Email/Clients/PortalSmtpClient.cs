@@ -2,7 +2,7 @@ using log4net;
 using Mvc.Mailer;
 using Portals.Shared.Notifications.Interfaces.Email;
 using Portals.Shared.Notifications.Services.Email;
-using Portals.Shared.Resources;
+using Resources;
 using System;
 using System.Linq;
 using System.Net.Mail;

@@ -6,5 +6,6 @@ namespace Portals.Shared.Email.Models
     public enum DocumentEmailDocumentType
     {
         BillingStatement,
+        SELECTEDINVOICES = BillingStatement,
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using B1ServerEnabler.Utils.Utility;
+using static B1ServerEnabler.Utils.Utility;
 
 namespace Portals.Shared.PushClient
 {

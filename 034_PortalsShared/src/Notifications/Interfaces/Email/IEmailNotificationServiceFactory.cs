@@ -1,0 +1,7 @@
+namespace Portals.Shared.Notifications.Interfaces.Email
+{
+    public interface IEmailNotificationServiceFactory
+    {
+        IEmailNotificationService Create(IEmailNotificationServiceConfig config);
+    }
+}

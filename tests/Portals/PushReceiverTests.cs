@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using B1Push.Client.Hubs;
+using B1Push.DTO;
+using Microsoft.AspNet.SignalR;
+using Portals.Shared.Dashboard.BLL;
+using Portals.Shared.PushClient;
+using Portals.Shared.PushClient.Dashboards;
+using welnoTra.BLL.Objects.Dashboard;
+using Xunit;
+using static B1ServerEnabler.Utils.Utility;
+
+namespace Suite.Tests.Portals
+{
+    [Collection("B1ClientRegistry")]
+    public class PushReceiverTests
+    {
+        private static Widget Widget(string id, int objectType, string transactionType)
+        {
+            return new Widget
+            {
+                DashboardID = "D1",
+                ID = id,
+                Meta = new WidgetMeta
+                {
+                    EventSubscriptionsEnabled = true,
+                    EventSubscriptions = new List<WidgetEventSubscription> { new WidgetEventSubscription { ObjectType = objectType, TransactionType = transactionType } }
+                }
+            };
+        }
+
+        [Fact]
+        public void B1EventGoesToTheGroupsOfTheWidgetsSubscribedToIt()
+        {
+            PortalSites.UseApplication("ZQP");
+            DashboardManager.Dashboards = new List<DashboardView> { new DashboardView { ID = "D1", ApplicationId = "ZQP" } };
+            DashboardManager.Widgets = new List<Widget> { Widget("orders", 17, "A"), Widget("invoices", 13, "A"), Widget("closedOrders", 17, "L") };
+
+            // A page on the dashboard joins the groups of the widgets it shows.
+            var received = new List<DashboardEvent>();
+            using (var page = InProcessConnection.Connect<DashboardHub>((method, args) => received.Add((DashboardEvent)args[0])))
+            {
+                page.Invoke("Subscribe", new List<string> { "orders", "invoices", "closedOrders" });
+
+                B1PushReceiver.ReceiveEvent(new B1Event { ObjectType = 17, TransactionType = SBOTransactionTypeEnum.A, KeyVals = "412" });
+            }
+
+            var dashboardEvent = Assert.Single(received);
+            Assert.Equal("orders", dashboardEvent.Group);
+            Assert.Equal("412", dashboardEvent.DocEntry);
+            Assert.Equal(SBOTransactionTypeEnum.A, dashboardEvent.TransactionType);
+        }
+    }
+}
