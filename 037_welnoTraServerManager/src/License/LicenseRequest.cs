@@ -19,6 +19,15 @@ namespace welnoTra.ServerManager.License
         {
         }
 
+        /// <summary>
+        /// Opened from the add-on (043) in the B1 client: the hardware key is the one the licence
+        /// manager takes from the add-on's connection string (its server).
+        /// </summary>
+        public LicenseRequest(SAPbouiCOM.Application sboApplication, string connectionString)
+            : this(new welnoTra.LicenseAPI.LicenseManager(connectionString, false).KeyManager.Key)
+        {
+        }
+
         public LicenseRequest(string hardwareKey)
         {
             try

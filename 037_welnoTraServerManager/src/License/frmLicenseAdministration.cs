@@ -27,6 +27,7 @@ using B1ServerEnabler.Config;
 using B1ServerEnabler.Util;
 using welnoTra.BLL;
 using welnoTra.LicenseAPI;
+using LicenseManager = welnoTra.LicenseAPI.LicenseManager;
 using welnoTra.ServerManager.TransactionMerger;
 using B1ServerEnabler.Utils;
 
@@ -72,6 +73,18 @@ namespace welnoTra.ServerManager.License
         {
             this.InitializeComponent();
             this.metaManager = MetaDataManager.InitializeManager();
+        }
+
+        /// <summary>
+        /// Opened from the add-on (043) in the B1 client: only the configured company whose
+        /// database the client is logged on to is offered; the connection string is the add-on's
+        /// company database connection.
+        /// </summary>
+        public frmLicenseAdministration(SAPbouiCOM.Application sboApplication, string connectionString)
+            : this()
+        {
+            this.enablerConfig = new EnablerConfig { CompanyList = B1EnablerConfigManager.EnablerConfig.CompanyList.Where(x => x.CompanyDb.Equals(sboApplication.Company.DatabaseName, StringComparison.OrdinalIgnoreCase)).ToList() };
+            this.connectionString = connectionString;
         }
 
         /// <summary>
@@ -146,7 +159,7 @@ namespace welnoTra.ServerManager.License
         {
             // Both strings come from the same company. This one serves DeletePortalApp; the
             // LicenseDatabase string below backs the licence manager.
-            this.connectionString = ConnectionStringUtil.BuildConnectionString(ConnectionStringUtil.ConnectionStringType.License, CurrentCompanyConnectionInfo);
+            this.connectionString = ConnectionStringUtil.BuildConnectionString(ConnectionStringUtil.ConnectionStringType.B1, CurrentCompanyConnectionInfo);
 
             this.licenseConnection = ConnectionStringUtil.BuildConnectionString(ConnectionStringUtil.ConnectionStringType.LicenseDatabase, this.CurrentCompanyConnectionInfo);
 
