@@ -1,4 +1,4 @@
-using MetaDataInstaller.Properties;
+using Resources = MetaDataInstaller.Properties.Resources;
 using welnoTra.ServerManager.TransactionMerger;
 using Xunit;
 
