@@ -1,4 +1,4 @@
-using Resources = MetaDataInstaller.Properties.Resources;
+using InstallerResources = MetaDataInstaller.Properties.Resources;
 using welnoTra.ServerManager.TransactionMerger;
 using Xunit;
 
@@ -18,7 +18,7 @@ namespace Suite.Tests.ServerManager
         [InlineData(true, "error_message := N'Ok';")]
         public void StockProcedureGetsTheHookAfterTheOkLine(bool hana, string okLine)
         {
-            string stock = hana ? Resources.HanaProcedureOriginalText : Resources.SQLProcedureOriginalText;
+            string stock = hana ? InstallerResources.HanaProcedureOriginalText : InstallerResources.SQLProcedureOriginalText;
             var merger = new MemoryMerger(stock, stock, okLine);
 
             merger.DoMerge();
@@ -29,7 +29,7 @@ namespace Suite.Tests.ServerManager
         [Fact]
         public void UserCodeAfterTheOkLineIsKeptAndTheHookMerged()
         {
-            string stock = Resources.SQLProcedureOriginalText;
+            string stock = InstallerResources.SQLProcedureOriginalText;
             string stored = stock.Replace("--\tADD\tYOUR\tCODE\tHERE", "--\tADD\tYOUR\tCODE\tHERE\nIF @object_type = '17' SELECT @error = 1");
             var merger = new MemoryMerger(stock, stored, SqlOkLine);
 
@@ -42,7 +42,7 @@ namespace Suite.Tests.ServerManager
         [Fact]
         public void ProcedureChangedBeforeTheOkLineIsRefused()
         {
-            string stock = Resources.SQLProcedureOriginalText;
+            string stock = InstallerResources.SQLProcedureOriginalText;
             var merger = new MemoryMerger(stock, stock.Replace("select @error = 0", "select @error = 5"), SqlOkLine);
 
             Assert.Throws<TransactionMergerException>(() => merger.DoMerge());
@@ -52,7 +52,7 @@ namespace Suite.Tests.ServerManager
         [Fact]
         public void ProcedureHoldingTheHookIsNotMergedAgain()
         {
-            string stock = Resources.SQLProcedureOriginalText;
+            string stock = InstallerResources.SQLProcedureOriginalText;
             var first = new MemoryMerger(stock, stock, SqlOkLine);
             first.DoMerge();
 
