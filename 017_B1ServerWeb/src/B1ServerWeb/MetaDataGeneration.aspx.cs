@@ -16,7 +16,6 @@ using B1X.Lib;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SelriRo.B1Enabler.Utils;
 using B1ServerEnabler.Config;
 using B1ServerEnabler;
 using B1ServerEnabler.Metadatainstaller;

@@ -12,7 +12,7 @@ namespace B1ServerWeb
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            CompanyConnections = B1ServerEnabler.Config.B1EnablerConfigManager.EnablerConfig.CompanyList;
+            CompanyConnections = B1ServerEnabler.Config.B1EnablerConfigManager.EnablerConfig.CompanyList.ToArray();
 
             if (!IsPostBack)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Text;
 using System.Net;
 using System.Web.UI;
@@ -14,7 +15,7 @@ namespace B1ServerWeb
             try
             {
                 WebClient Client = new WebClient();
-                byte[] res = Client.UploadFile("http://testhost.example:4033/files/testpost.pdf", "C:\\Users\\sample.user\\Documents\\BoardingPass.pdf");
+                byte[] res = Client.UploadFile(ConfigurationManager.AppSettings["PutTestUrl"], Server.MapPath(ConfigurationManager.AppSettings["PutTestFile"]));
                 string str = Encoding.UTF8.GetString(res);
                 Response.Write(str);
             }

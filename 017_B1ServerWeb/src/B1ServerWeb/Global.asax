@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.aspx.cs" Inherits="B1ServerWeb.Global" Language="C#" %>
