@@ -15,6 +15,7 @@ using melreTro;
 using melriNex;
 using melriNex.Forms;
 using melriNex.Helpers;
+using welnoTra.ServerManager.License;
 
 namespace melriNex
 {

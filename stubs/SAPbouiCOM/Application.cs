@@ -145,6 +145,8 @@ namespace SAPbouiCOM
         {
             Company = new UICompany(settings);
             Forms = new Forms(this);
+            // The client's main menu (form type 169) is open for the whole session.
+            Forms.List.Add(new Form(this, "MainMenu", "169", 1));
             Menus = new Menus(this, null);
             StatusBar = new StatusBar();
         }

@@ -64,7 +64,7 @@ namespace Suite.Tests.AddOn
             }
         }
 
-        private static string Run(string dir, string argument)
+        internal static string Run(string dir, string argument)
         {
             string bin = Path.GetDirectoryName(new Uri(typeof(AddOnHost).Assembly.CodeBase).LocalPath);
             var start = new ProcessStartInfo("mono", "AddOnHost.exe" + (argument == null ? "" : " \"" + argument + "\""))
@@ -87,15 +87,15 @@ namespace Suite.Tests.AddOn
             }
         }
 
-        /// <summary>Writes AddOnHost.exe, whose Main calls AddOnHost.Main.</summary>
-        private static void EmitHost(string dir)
+        /// <summary>Writes AddOnHost.exe, whose Main calls AddOnHost.Main (or the given Main).</summary>
+        internal static void EmitHost(string dir, MethodInfo hostMain = null)
         {
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("AddOnHost"), AssemblyBuilderAccess.Save, dir);
             TypeBuilder program = assembly.DefineDynamicModule("AddOnHost", "AddOnHost.exe").DefineType("Program");
             MethodBuilder main = program.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(int), new[] { typeof(string[]) });
             ILGenerator il = main.GetILGenerator();
             il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Call, typeof(AddOnHost).GetMethod("Main"));
+            il.Emit(OpCodes.Call, hostMain ?? typeof(AddOnHost).GetMethod("Main"));
             il.Emit(OpCodes.Ret);
             program.CreateType();
             assembly.SetEntryPoint(main, PEFileKinds.ConsoleApplication);
