@@ -2,7 +2,6 @@ using System;
 
 using System.Web;
 
-using zed.BLL;
 using Portals.Shared.ReportEnabler.Configuration;
 
 

@@ -15,7 +15,7 @@ using Portals.Shared.ReportEnabler.Email;
 using Portals.Shared.Email.Models;
 using Portals.Shared.ReportEnabler.Export;
 using B1ClientEnabler.Core.Data;
-using Resources;
+using Portals.Shared.ReportEnabler.Resources;
 
 namespace Portals.Shared.ReportEnabler
 {

@@ -8,9 +8,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.Script;
 using System.Xml.Serialization;
 using DevExpress.XtraPivotGrid;
-using Portals.Shared.Business;
 using Portals.Shared.ReportEnabler.Configuration;
-using Portals.Shared.ReportEnabler.PortalReportEnabler;
 
 namespace Portals.Shared.ReportEnabler.objects
 {

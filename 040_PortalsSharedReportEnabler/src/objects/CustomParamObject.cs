@@ -198,7 +198,7 @@ namespace Portals.Shared.ReportEnabler.objects
         public string GenerateInsertXML(CustomParamValue cpv)
         {
             // AN INSERT CARRIES NO CODE, BECAUSE THE PORTAL ASSIGNS IT AND RETURNS IT AS THE KEY.
-            return new WelnoTra.BLL.ZEDS_USERPARAMVAL {
+            return new ZEDS_USERPARAMVAL {
                 AssignedUser = cpv.AssignedUser,
                 ParamName = cpv.ParamName,
                 PortalQueryID = cpv.PortalQueryID,
@@ -212,7 +212,7 @@ namespace Portals.Shared.ReportEnabler.objects
         /// </summary>
         public string GenerateUpdateXML(CustomParamValue cpv)
         {
-            WelnoTra.BLL.ZEDS_USERPARAMVAL cpvObj = new WelnoTra.BLL.ZEDS_USERPARAMVAL();
+            ZEDS_USERPARAMVAL cpvObj = new ZEDS_USERPARAMVAL();
             cpvObj.Code = cpv.Code;
             // THIS VALUE IS OVERWRITTEN BY CPV.VALUE FURTHER DOWN, SO THE POSTED VALUE IS ALWAYS
             // CPV.VALUE.

@@ -17,8 +17,6 @@ using log4net.Appender;
 
 using B1ClientEnabler.Core;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.Library;
-using B1ClientEnabler.Core.Localization;
 
 using DevExpress.Web;
 

@@ -1,9 +1,7 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web;
-using Portals.Shared.ReportEnabler.Model;
 using DevExpress.Web;
-using Portals.Shared.ReportEnabler.Model.Interfaces;
 using Portals.Shared.ReportEnabler.Configuration;
 
 namespace Portals.Shared.ReportEnabler.widgets

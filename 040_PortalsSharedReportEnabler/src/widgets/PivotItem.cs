@@ -1,5 +1,4 @@
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Data.Business;
 using DevExpress.Web;
 using DevExpress.Web.ASPxPivotGrid;
 using DevExpress.XtraCharts;
@@ -25,8 +24,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Utils = Portals.Shared.ReportEnabler.objects.Utils;
 using welnoTra.BLL.Objects;
-using B1WebClientAPI.Functions;
-using CurrencyList = welnoTra.BLL.Functions.CurrencyList;
 
 namespace Portals.Shared.ReportEnabler.widgets
 {
