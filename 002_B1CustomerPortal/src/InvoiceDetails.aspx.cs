@@ -3,7 +3,6 @@ using System.Linq;
 using System.Web.UI.WebControls;
 using B1ClientEnabler.Core.UI;
 using B1ClientEnabler.Core.UOW;
-using B1CustomerPortal.DocumentPrinter.BL;
 using Portals.Shared.Email;
 using Resources;
 using welnoTra.BLL;

@@ -1,4 +1,3 @@
-using B1ClientEnabler.Core.Client;
 using System;
 using System.Web;
 using System.Web.UI;

@@ -5,9 +5,7 @@ using System.Web.UI.WebControls;
 using B1ClientEnabler;
 using B1ClientEnabler.Core;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.SboObjects;
 using B1CustomerPortal;
-using B1ClientEnabler.Core.Navigation;
 
 namespace B1CustomerPortal
 {

@@ -13,7 +13,6 @@ using Resources;
 using DevExpress.Web;
 using DevExpress.Web.Internal;
 using B1ClientEnabler.Core.UI;
-using B1ClientEnabler.Core.Controller;
 using System.Globalization;
 
 namespace B1CustomerPortal

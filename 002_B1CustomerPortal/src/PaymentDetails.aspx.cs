@@ -1,11 +1,8 @@
 using B1ClientEnabler.Core;
-using B1ClientEnabler.Core.Client;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.UB;
 using B1ClientEnabler.Core.UI;
 using B1ClientEnabler.Core.UOW;
 using B1CustomerPortal.controls;
-using Common.Logging;
 using Portals.Shared;
 using Portals.Shared.Email;
 using System;

@@ -5,11 +5,9 @@ using B1ClientEnabler.Core.UI;
 using B1ClientEnabler.Core.UOW;
 using B1ClientEnabler.Core.Data;
 using DevExpress.Web;
-using B1ClientEnabler.Core.Config;
 using Resources;
 using welnoTra.BLL;
 using welnoTra.BLL.Objects;
-using welnoTra.BLL.Objects.ColorModule;
 using System.Xml.Xsl;
 using Portals.Shared.Email;
 

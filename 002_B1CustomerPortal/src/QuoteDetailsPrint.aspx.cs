@@ -1,9 +1,7 @@
 using System;
 using System.Web.UI;
 using B1ClientEnabler.Core;
-using B1ClientEnabler.Core.Client;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.UB;
 using B1ClientEnabler.Core.UI;
 using B1ClientEnabler.Core.UOW;
 using System.Security.Policy;

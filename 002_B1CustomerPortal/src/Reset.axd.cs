@@ -1,5 +1,3 @@
-using Portal.Shared.Dashboard.BLL;
-using Portal.Shared.OrderPadHelper;
 using System;
 using System.Net.Http;
 using System.Net.Http.Formatting;

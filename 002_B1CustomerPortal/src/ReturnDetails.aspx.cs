@@ -4,9 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml.Xsl;
 using Portal.Shared;
-using Portal.Shared.Dashboard.BLL;
-using Portal.Shared.Dashboard.BLL.Base;
-using Portal.Shared.Models.Telemetry;
 using Portals.Shared.Email;
 
 using welnoTra.BLL.Objects;
@@ -16,7 +13,6 @@ using B1ClientEnabler.Core;
 using B1ClientEnabler.Core.UI;
 using B1ClientEnabler.Core.UOW;
 using B1ClientEnabler.Core.Data;
-using B1ClientEnabler.Core.SboObjects;
 
 namespace B1CustomerPortal
 {

@@ -4,8 +4,6 @@ using System.IO;
 using System.Web.UI.WebControls;
 using System.Xml;
 using Portal.Shared;
-using Portal.Shared.Dashboard.BLL.Base;
-using Portal.Shared.Models.Telemetry;
 using System.Xml.Xsl;
 using Portals.Shared.Email;
 

@@ -1,5 +1,4 @@
 using System;
-using B1CustomerPortal.Resources;
 using B1ClientEnabler.Core.Data;
 using B1ClientEnabler.Core.UI;
 using System.Web.Mvc;

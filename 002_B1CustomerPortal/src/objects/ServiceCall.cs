@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using B1CustomerPortal.objects.Services;
-using Portals.Shared.Extentions;
-using Portals.Shared.zedET.BLL;
 
 namespace B1CustomerPortal.objects
 {

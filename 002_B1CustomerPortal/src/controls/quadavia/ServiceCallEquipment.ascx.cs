@@ -1,4 +1,3 @@
-using B1CustomerPortal.helpers.New_Service_Call_Extensions;
 using B1CustomerPortal.objects;
 using System;
 using System.Web;

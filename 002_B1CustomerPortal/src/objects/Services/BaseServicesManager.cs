@@ -26,10 +26,10 @@ namespace B1CustomerPortal.objects.Services
             StrategicPartnerName = "";
             StrategicPartnerName = PortalUtility.GetStrategicPartnerName();
             
-            // A partner name of "X" gives "B1CustomerPortal.objects.X" and "~/controls/X"; an
-            // empty name keeps the defaults.
+            // A partner name of "X" gives "B1CustomerPortal.objects.X" and "~/controls/x" (the
+            // partner's controls folder is lower case); an empty name keeps the defaults.
             ObjectsPath = string.IsNullOrEmpty(StrategicPartnerName) ? DefaultObjectsPath : string.Format("{0}.{1}", DefaultObjectsPath, StrategicPartnerName);
-            ControlsPath = string.IsNullOrEmpty(StrategicPartnerName) ? DefaultControlsPath : string.Format("{0}/{1}", DefaultControlsPath, StrategicPartnerName);
+            ControlsPath = string.IsNullOrEmpty(StrategicPartnerName) ? DefaultControlsPath : string.Format("{0}/{1}", DefaultControlsPath, StrategicPartnerName.ToLower());
             UserControlEnabled = !string.IsNullOrEmpty(StrategicPartnerName);
         }
 

@@ -10,7 +10,6 @@ using System.Xml;
 using System.IO;
 using DevExpress.Web;
 using System.Web.UI.WebControls;
-using B1ClientEnabler.Core.DAL;
 using log4net;
 using B1CustomerPortal.controls;
 

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.UI.WebControls;
 using B1ClientEnabler.Core.UI;
-using B1ClientEnabler.Core.DAL;
 using B1CustomerPortal.utility;
 using log4net;
 using DevExpress.Web;
 using System.Web.UI;
-using B1CustomerPortal.controls.ServiceCall;
 
 namespace B1CustomerPortal.objects.Services
 {

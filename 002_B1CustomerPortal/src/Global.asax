@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="B1CustomerPortal.Global" %>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="B1CustomerPortal.content.changePassWordMainContent" %>
+<p>Choose a new password.</p>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="B1CustomerPortal.content.newServiceCallsMainContent" %>
+<asp:Literal ID="ltlServerCallsMain" runat="server" Text="Open a new service call." />

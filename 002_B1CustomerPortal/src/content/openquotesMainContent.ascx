@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="B1CustomerPortal.content.openquotesMainContent" %>
+<asp:Literal ID="ltlOpenQuotesMain" runat="server" Text="Your open quotes." />
