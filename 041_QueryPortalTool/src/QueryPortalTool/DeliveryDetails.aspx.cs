@@ -1,6 +1,6 @@
 namespace QueryPortalTool
 {
-    using QueryPortalTool.Resources;
+    using Resources;
     using System;
     using System.Xml.Xsl;
     using welnoTra.BLL.Objects;

@@ -7,7 +7,7 @@ namespace QueryPortalTool
     {
         protected System.Web.UI.WebControls.Literal ltlTitle;
         protected B1ClientEnabler.Core.UI.B1Validator B1Validator1;
-        protected System.Web.UI.HtmlControls.HtmlIframe iframe;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl iframe;
 
         protected void Page_Load(object sender, EventArgs e)
         {

@@ -1,12 +1,10 @@
 namespace QueryPortalTool
 {
     using QueryPortalTool.content;
-    using QueryPortalTool.Resources;
+    using Resources;
     using System;
     using System.Xml.XPath;
     using System.Xml.Xsl;
-    using welnoTra.BLL.Items;
-    using welnoTra.BLL.Managers;
     using welnoTra.BLL.Objects;
     using Portals.Shared.Email;
 

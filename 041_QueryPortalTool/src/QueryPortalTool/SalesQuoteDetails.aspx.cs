@@ -4,9 +4,7 @@ namespace QueryPortalTool
     using System.Xml.XPath;
     using System.Xml.Xsl;
     using QueryPortalTool.content;
-    using QueryPortalTool.Resources;
-    using welnoTra.BLL.Items;
-    using welnoTra.BLL.Managers;
+    using Resources;
     using welnoTra.BLL.Objects;
     using Portals.Shared.Email;
 

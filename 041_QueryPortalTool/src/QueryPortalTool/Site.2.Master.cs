@@ -4,19 +4,14 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Portals.Shared.Utility;
-using B1ClientEnabler.Core.Service;
-using B1ClientEnabler.Core.Data.B1i;
 using Portals.Shared;
-using Portals.Shared.Comms;
-using Portals.Shared.CustomConfirmDialogBox;
-using welnoTra.BLL.Helpers;
 using System.Web.UI.HtmlControls;
 using Portals.Shared.Locale;
 using QueryPortalTool.objects;
 
 namespace QueryPortalTool
 {
-    public partial class QueryPortalTool : System.Web.UI.MasterPage
+    public partial class QueryPortalToolMaster : System.Web.UI.MasterPage
     {
         B1ClientEnabler.Core.Data.B1AuthenticationResultData currentUser;
         private string _webRoot = String.Empty;

@@ -1,6 +1,6 @@
 namespace QueryPortalTool
 {
-    public partial class QueryPortalTool
+    public partial class QueryPortalToolMaster
     {
         protected global::System.Web.UI.WebControls.Literal litSnippetHdr;
         protected global::System.Web.UI.HtmlControls.HtmlMeta viewport;

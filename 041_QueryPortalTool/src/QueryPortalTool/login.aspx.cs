@@ -5,7 +5,6 @@ using log4net;
 using Newtonsoft.Json;
 using Portals.Shared;
 using Portals.Shared.Breadcrumbs.Services;
-using Portals.Shared.Dashboard.BLL.Services;
 using Portals.Shared.PushClient;
 using QueryPortalTool.login;
 using QueryPortalTool.objects;
@@ -19,6 +18,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using welnoTra.BLL.Objects;
 using HttpUtility = System.Web.HttpUtility;
+using B1Status = B1ClientEnabler.Core.Data.B1Status;
+using EventHubProxy = Microsoft.AspNet.SignalR.Client.IHubProxy;
 
 namespace QueryPortalTool
 {
@@ -27,7 +28,7 @@ namespace QueryPortalTool
         protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly SSOWSConfiguration _ssoConfig = Global.QueryPortalConfig.SSOWSConfig;
 
-        private IUnitOfWork _uow;
+        private IUnitOfWork _uow = UnitOfWorkFactory.StartNew();
 
         protected Literal ltlTitle;
         protected B1ClientEnabler.Core.UI.B1Login b1LoginControl;
@@ -56,20 +57,20 @@ namespace QueryPortalTool
         {
             B1ClientEnabler.Core.UI.B1Login myLogin = sender as B1ClientEnabler.Core.UI.B1Login;
 
-            // B1Status.Success here only means the authentication call itself completed. The
+            // B1Status.OK here only means the authentication call itself completed. The
             // authResult checks below decide which failure text to show, and
             // DoPostAuthenticationSetup checks the stored result status again.
-            if (e.status == B1Status.Success)
+            if (e.status == B1Status.OK)
             {
-                if (e.authResult == AuthenticationResultsEnum.InvalidPassword || e.authResult == AuthenticationResultsEnum.InvalidUser)
+                if (e.authResult == AuthenticationResultsEnum.InvalidPasswordPassed || e.authResult == AuthenticationResultsEnum.UserNotFound)
                     myLogin.FailureText = Resources.AppStrings.LblInvalidUserPassword;
-                else if (e.authResult == AuthenticationResultsEnum.UserIsDisabled)
+                else if (e.authResult == AuthenticationResultsEnum.LOCKED)
                     myLogin.FailureText = Resources.AppStrings.LblAccountLocked;
-                else if (e.authResult == AuthenticationResultsEnum.NotActive)
+                else if (e.authResult == AuthenticationResultsEnum.INACTIVE)
                     myLogin.FailureText = Resources.AppStrings.LblAccountInactive;
-                else if (e.authResult == AuthenticationResultsEnum.UserMissingConfiguration)
+                else if (e.authResult == AuthenticationResultsEnum.INVALIDACCOUNT)
                     myLogin.FailureText = Resources.AppStrings.LblAccountNotConfigured;
-                else if (e.authResult == AuthenticationResultsEnum.InvalidLicense)
+                else if (e.authResult == AuthenticationResultsEnum.AUTH_FAIL_CPORTAL_LICENSE_INVALID)
                     myLogin.FailureText = Resources.AppStrings.LblAccountInvalid;
 
                 // Uses the current authentication result rather than anything carried on the event
@@ -82,7 +83,7 @@ namespace QueryPortalTool
         {
             // A null userData gets past this check and is still put in the session. The hub
             // notification that follows would then throw, and the catch below only logs it.
-            if (userData != null && userData.Status != B1Status.Success)
+            if (userData != null && userData.Status != B1Status.OK)
             {
                 log.Debug(string.Format("User authentication failed for {0}.", userData.B1WebUserName));
                 return false;
@@ -210,10 +211,9 @@ namespace QueryPortalTool
             //pending SSO enabled.  callback from external SA Platform.  query string will exist.
             if (!IsPostBack && Request.QueryString["code"] != null && _ssoConfig.EnableSSO)
             {
-                Page.RegisterAsyncTask(new PageAsyncTask(PageLoadAsync));
-                // Runs the registered task immediately, so the redirect or the failure text is in
-                // place before the rest of Page_Load runs.
-                Page.ExecuteRegisteredAsyncTasks();
+                // Runs the task to its end here, so the redirect or the failure text is in place
+                // before the rest of Page_Load runs.
+                PageLoadAsync().GetAwaiter().GetResult();
             }
 
             if (Request.QueryString["ReturnURL"] != null)
@@ -295,7 +295,7 @@ namespace QueryPortalTool
                         ssoDatasource.URI = string.Format("/user/ssologin.aspx?username={0}&loginobjecttype=oEmployeesInfo", userName);
                         ssoDatasource.DataBind();
                         B1AuthenticationResultData ssoResult = (B1AuthenticationResultData)ssoDatasource.B1Data;
-                        if (ssoResult.Status == B1Status.Success)
+                        if (ssoResult.Status == B1Status.OK)
                         {
                             log.Debug("SSO Complete.");
 

@@ -1508,12 +1508,6 @@ namespace Resources {
             }
         }
         
-        internal static string RequestAddedToDashboard {
-            get {
-                return ResourceManager.GetString("RequestAddedToDashboard", resourceCulture);
-            }
-        }
-        
         internal static string RequestAlreadyContainsGLAllocations {
             get {
                 return ResourceManager.GetString("RequestAlreadyContainsGLAllocations", resourceCulture);
@@ -1526,33 +1520,15 @@ namespace Resources {
             }
         }
 
-        internal static string RequestApproved {
-            get {
-                return ResourceManager.GetString("RequestApproved", resourceCulture);
-            }
-        }
-        
         internal static string RequestCopiedAsClaim {
             get {
                 return ResourceManager.GetString("RequestCopiedAsClaim", resourceCulture);
             }
         }
         
-        internal static string RequestRejected {
-            get {
-                return ResourceManager.GetString("RequestRejected", resourceCulture);
-            }
-        }
-        
         internal static string RequestSubmittedForApproval {
             get {
                 return ResourceManager.GetString("RequestSubmittedForApproval", resourceCulture);
-            }
-        }
-        
-        internal static string RequestSuccessfullySubmitted {
-            get {
-                return ResourceManager.GetString("RequestSuccessfullySubmitted", resourceCulture);
             }
         }
         

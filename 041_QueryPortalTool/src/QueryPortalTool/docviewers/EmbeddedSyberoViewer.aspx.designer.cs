@@ -6,7 +6,7 @@ namespace QueryPortalTool.docviewers
 
         protected global::B1ClientEnabler.Core.UI.B1Validator B1Validator1;
 
-        protected global::System.Web.UI.HtmlControls.HtmlIframe iframe;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl iframe;
 
         protected global::System.Web.UI.WebControls.Panel MessagePanel;
     }

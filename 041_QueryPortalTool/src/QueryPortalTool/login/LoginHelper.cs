@@ -350,8 +350,8 @@ namespace QueryPortalTool.login
                 else
                 {
                     string msg = "B1WebAPI login request failed";
-                    if (ssoresultdata.Status == B1Status.Error) msg = $"B1WebAPI login request failed: {ssoresultdata.ErrorXML}";
-                    else if (ssoresultdata.Status == B1Status.Invalid) msg = $"B1WebAPI login request failed: {ssoresultdata.PayloadXML}";
+                    if (ssoresultdata.Status == B1Status.ERROR) msg = $"B1WebAPI login request failed: {ssoresultdata.ErrorXML}";
+                    else if (ssoresultdata.Status == B1Status.NOT_LICENSED) msg = $"B1WebAPI login request failed: {ssoresultdata.PayloadXML}";
                     log.Error(msg);
                     returnValue.Errors.Add(msg);
                     returnValue.Status = System.Net.HttpStatusCode.InternalServerError;
@@ -372,11 +372,10 @@ namespace QueryPortalTool.login
         {
             switch (authResult)
             {
-                case AuthenticationResultsEnum.Succeeded:
-                case AuthenticationResultsEnum.Onetimepassword:
-                case AuthenticationResultsEnum.Firsttimeuser:
-                case AuthenticationResultsEnum.Passwordexpired:
-                case AuthenticationResultsEnum.Passwordexpiringsoon:
+                case AuthenticationResultsEnum.SUCCESS:
+                case AuthenticationResultsEnum.SuccessTempPassword:
+                case AuthenticationResultsEnum.SuccessDirect:
+                case AuthenticationResultsEnum.SuccessPwdExpired: // also SuccessPwdReset
                     return true;
             }
             return false;
