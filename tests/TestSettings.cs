@@ -1,12 +1,14 @@
 using System;
 using System.Configuration;
+using System.Net;
 using System.Reflection;
 using Xunit;
 using Xunit.Sdk;
 
 // Several tests start Mono's HttpRuntime, which swaps the process's configuration system, and others
 // set process-wide state (SBO_DATA_DIR, B1ClientRegistry): run one at a time, each with the
-// application's configuration (App.config) in place.
+// application's configuration (App.config) in place, and as many connections to a host as the
+// sites allow (017's web.config: maxconnection; the clients leave some replies open).
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: Suite.Tests.KeepAppConfig]
 
@@ -24,6 +26,7 @@ namespace Suite.Tests
 			{
 				ConfigurationManager.GetSection("appSettings");
 				appConfig = ConfigSystem.GetValue(null);
+				ServicePointManager.DefaultConnectionLimit = 48;
 			}
 			ConfigSystem.SetValue(null, appConfig);
 		}

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using System.Linq;
 using System.Web;
 using System.Xml.Linq;
@@ -50,31 +47,14 @@ namespace Suite.Tests.Client
         [Fact]
         public void StoredQueryIsReadAsXmlAndAsDataSet()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
             var requests = new List<string>();
-            var listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                for (int i = 0; i < 2; i++)
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    byte[] body = Encoding.UTF8.GetBytes(Answer(context, requests));
-                    context.Response.ContentType = "text/xml";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
+            string host;
+            HttpListener listener = ClientSessions.Listen(context => Answer(context, requests), out host);
 
             B1ClientRegistry.UOWManager = new SessionUOWManager();
             try
             {
-                ClientSessions.Start("query", "http://127.0.0.1:" + port + "/", "portal", "secret");
+                ClientSessions.Start("query", host, "portal", "secret");
                 IUnitOfWork uow = UnitOfWorkFactory.StartNew();
                 var cardType = new KeyValuePair<string, object>("CardType", "C");
 

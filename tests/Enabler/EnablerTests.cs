@@ -1,12 +1,20 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Net;
+using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
+using B1ClientEnabler.Core;
+using B1ClientEnabler.Core.UOW;
+using B1ExpensePortal.DOL;
 using B1ServerEnabler;
 using B1ServerEnabler.Processor;
+using B1WebClientAPI.DAL;
+using B1WebClientAPI.DOL;
 using SAPbobsCOM;
 using Xunit;
+using Suite.Tests.Client;
 
 namespace Suite.Tests.Enabler
 {
@@ -69,6 +77,43 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void ClientInsertsAPurchaseOrderAndReadsItBackThroughTheEnablersDispatch()
+		{
+			// The enabler's dispatch answers on 127.0.0.1 as the module does once its licence check
+			// has passed: the path without the feed base path and the URL extension.
+			string host;
+			HttpListener listener = ClientSessions.Listen(context =>
+			{
+				string path = context.Request.Url.AbsolutePath;
+				string body = context.Request.HttpMethod == "POST" ? new StreamReader(context.Request.InputStream).ReadToEnd() : null;
+				return enabler.Reply(path.Substring(1, path.Length - 1 - ".aspx".Length), context.Request.HttpMethod, body, context.Request.Url.PathAndQuery);
+			}, out host);
+			B1ClientRegistry.UOWManager = new SessionUOWManager();
+			try
+			{
+				ClientSessions.Start("order", host);
+				IUnitOfWork uow = UnitOfWorkFactory.StartNew();
+				var order = new PurchaseOrder { CardCode = "V10000", Comments = "Rush" };
+				order.Lines.Add(new PurchaseOrder.Line { ItemDescription = "Taxi", AccountCode = "_SYS00000000001", Quantity = 1 });
+
+				B1Data reply = uow.InsertB1Object(order, B1ObjectActionType.Insert);
+
+				Assert.Equal(B1Status.OK, reply.Status);
+				string key = reply.GetXPathValueFromPayload("/uow/key");
+				Assert.Equal("Rush", enabler.Scalar("SELECT Comments FROM OPOR WHERE DocEntry = " + key));
+				PurchaseOrder read = uow.RetrieveB1Object<PurchaseOrder>(B1ObjectActionType.Display, key);
+				Assert.Equal("V10000", read.CardCode);
+				Assert.Equal("Taxi", Assert.Single(read.Lines).ItemDescription);
+			}
+			finally
+			{
+				B1ClientRegistry.UOWManager = null;
+				HttpContext.Current = null;
+				listener.Close();
+			}
+		}
+
+		[Fact]
 		public void RequestIsRefusedAsNotLicensedWhenNoLicenceIsInstalled()
 		{
 			string bin = Path.Combine(folder.Path, "bin");
@@ -77,12 +122,25 @@ namespace Suite.Tests.Enabler
 			{
 				File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
 			}
-			Site site = Client.ClientSessions.KeepAppConfig(() => (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path));
+			Site site = ClientSessions.KeepAppConfig(() => (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path));
+			// The site, with the module, answers the client on 127.0.0.1.
+			string host;
+			HttpListener listener = ClientSessions.Listen(context => site.Get(context.Request.Url.AbsolutePath.TrimStart('/'), context.Request.Url.Query.TrimStart('?')), out host);
+			B1ClientRegistry.UOWManager = new SessionUOWManager();
+			try
+			{
+				ClientSessions.Start("unlicensed", host);
 
-			string reply = site.Get("xml/Hello.aspx");
+				var error = Assert.Throws<B1WebClientException>(() => new UnitOfWork().RetrieveB1ObjectForXML<PurchaseOrder>(B1ObjectActionType.Display, 1));
 
-			Assert.Contains("<b1Reply:status>NOT_LICENSED</b1Reply:status>", reply);
-			Assert.DoesNotContain("world", reply);
+				Assert.Contains("license could not be found", error.Message);
+			}
+			finally
+			{
+				B1ClientRegistry.UOWManager = null;
+				HttpContext.Current = null;
+				listener.Close();
+			}
 		}
 
 		/// <summary>
@@ -157,6 +215,31 @@ namespace Suite.Tests.Enabler
 				return new[] { request.GetType().Name, request.Company, string.Join("|", request.Tokens), reply };
 			}
 
+			/// <summary>
+			/// The module's reply once its licence check has passed: the dispatch in the module's own
+			/// XML envelope, with its error text when the handler throws.
+			/// </summary>
+			public string Reply(string path, string method, string body, string uri)
+			{
+				B1Request request = B1RequestFactory.GetRequest(path, new NameValueCollection(), method, body, "text/xml", "text/xml");
+				string status = "OK", payload, error = string.Empty;
+				try
+				{
+					payload = request.ProcessRequest();
+				}
+				catch (Exception ex)
+				{
+					status = "ERROR";
+					payload = error = string.Format(Module("ERROR_TEMPLATE"), HttpUtility.HtmlEncode(ex.Message), ex.GetType(), HttpUtility.HtmlEncode(ex.StackTrace));
+				}
+				return string.Format(Module("XML_ENVELOPE_TEMPLATE"), "schema", HttpUtility.HtmlEncode(uri), status, payload, error, string.Empty);
+			}
+
+			private static string Module(string template)
+			{
+				return (string)typeof(B1EnablerModule).GetField(template, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			}
+
 			public void AddItem(string code, string name)
 			{
 				Items item = (Items)new RunnerFactory().GetCompany().GetBusinessObject(BoObjectTypes.oItems);
@@ -176,10 +259,10 @@ namespace Suite.Tests.Enabler
 		/// <summary>The enabler's site: a request through the ASP.NET pipeline and its modules.</summary>
 		public class Site : MarshalByRefObject
 		{
-			public string Get(string page)
+			public string Get(string page, string query)
 			{
 				StringWriter output = new StringWriter();
-				HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, string.Empty, output));
+				HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, query, output));
 				return output.ToString();
 			}
 		}
