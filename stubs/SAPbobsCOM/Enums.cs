@@ -16,6 +16,7 @@ namespace SAPbobsCOM
         oPurchaseInvoices = 18,
         oPurchaseOrders = 22,
         oQuotations = 23,
+        oIncomingPayments = 24,
         oJournalVouchers = 28,
         oStockTakings = 31,
         oBankPages = 42,

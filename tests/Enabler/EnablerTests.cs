@@ -3,8 +3,10 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Hosting;
+using System.Xml.Linq;
 using B1ClientEnabler.Core;
 using B1ClientEnabler.Core.UOW;
 using B1ExpensePortal.DOL;
@@ -53,6 +55,27 @@ namespace Suite.Tests.Enabler
 
 			Assert.Equal("ObjectRequest", reply[0]);
 			Assert.Contains("<ItemName>Widget</ItemName>", reply[3]);
+		}
+
+		[Fact]
+		public void OrderInsertedThroughTheDispatchIsShapedByTheShippedMapper()
+		{
+			string key = XElement.Parse(enabler.Run("uow/insert/oOrders", "POST",
+				"<BOM><BO><AdmInfo><Object>17</Object></AdmInfo><Documents><row><CardCode>C20000</CardCode><DocType>dDocument_Items</DocType></row></Documents>" +
+				"<Document_Lines><row><ItemCode>A100</ItemCode><Quantity>2</Quantity></row></Document_Lines></BO></BOM>")[3]).Element("key").Value;
+			XNamespace link = "http://www.vendor.example/v1.0/b1Link";
+
+			XElement display = XElement.Parse(enabler.Run("object/display/oOrders/" + key, "GET", null)[3]).Element("BO").Element("Documents").Element("row");
+			XElement edit = XElement.Parse(enabler.Run("object/edit/oOrders/" + key, "GET", null)[3]).Element("BO").Element("Documents").Element("row");
+			XElement blank = XElement.Parse(enabler.Run("object/new/oOrders", "GET", null)[3]).Element("BO").Element("Documents").Element("row");
+
+			Assert.Equal("/object/display/oBusinessPartners/C20000.aspx", (string)display.Element("CardCode").Attribute(link + "displayLink"));
+			Assert.Equal("Item", (string)display.Element("DocType").Attribute(link + "displayText"));
+			Assert.Equal("/object/edit/oBusinessPartners/C20000.aspx", (string)edit.Element("CardCode").Attribute(link + "editLink"));
+			// A new order gets the fields the mapper names, empty, with their choices and code set.
+			Assert.Equal("/choices/oBusinessPartners.aspx", (string)blank.Element("CardCode").Attribute(link + "choices"));
+			Assert.Equal("/codeSet/BoDocumentTypes.aspx", (string)blank.Element("DocType").Attribute(link + "codeSet"));
+			Assert.Contains("<displayText>Service</displayText>", enabler.Run("codeSet/BoDocumentTypes", "GET", null)[3]);
 		}
 
 		[Fact]
@@ -145,7 +168,8 @@ namespace Suite.Tests.Enabler
 
 		/// <summary>
 		/// The enabler in an application domain of its own, configured from a folder made for it:
-		/// the enabler's config, the company database, static XML and a mapper file.
+		/// the enabler's config, the company database and static XML; the mapper files and code
+		/// sets are the ones 017's web root ships.
 		/// </summary>
 		public class EnablerFolder : IDisposable
 		{
@@ -154,15 +178,14 @@ namespace Suite.Tests.Enabler
 
 			public EnablerFolder()
 			{
+				string webRoot = WebRoot();
 				Directory.CreateDirectory(System.IO.Path.Combine(Path, "xml"));
-				Directory.CreateDirectory(System.IO.Path.Combine(Path, "mappers"));
 				File.WriteAllText(System.IO.Path.Combine(Path, "SBODEMO.db"), string.Empty);
 				File.WriteAllText(System.IO.Path.Combine(Path, "xml", "Hello.xml"), "<hello>world</hello>");
-				File.WriteAllText(System.IO.Path.Combine(Path, "mappers", "oItems.xml"),
-					"<b1Object type=\"oItems\" keypattern=\"{0}\" choicesQuery=\"SELECT ItemCode, ItemName FROM OITM\"><mappers/></b1Object>");
 				File.WriteAllText(System.IO.Path.Combine(Path, "EnablerConfig.xml"),
 					"<EnablerConfig><FilePaths><FeedBasePath>/</FeedBasePath><StaticXmlBasePath>" + Path + "/xml/</StaticXmlBasePath>" +
-					"<MapperFileLocation>" + Path + "/mappers/</MapperFileLocation></FilePaths><URLExtension>.aspx</URLExtension>" +
+					"<MapperFileLocation>" + webRoot + "/mappers/</MapperFileLocation><CodeSetBasePath>" + webRoot + "/codesets/</CodeSetBasePath>" +
+					"</FilePaths><URLExtension>.aspx</URLExtension>" +
 					"<CompanyList><CompanyConnectionInfo><Name>SBODEMO</Name><Server>127.0.0.1</Server><CompanyDb>SBODEMO</CompanyDb>" +
 					"<B1UserName>manager</B1UserName><IsHana>false</IsHana><ZedServer>127.0.0.1</ZedServer><ZedDb>SBODEMO</ZedDb>" +
 					"<ZedLicenseServer>127.0.0.1</ZedLicenseServer></CompanyConnectionInfo></CompanyList></EnablerConfig>");
@@ -180,6 +203,12 @@ namespace Suite.Tests.Enabler
 			}
 
 			public Enabler Enabler { get; private set; }
+
+			/// <summary>017's web root, found from this file's place in the repository.</summary>
+			private static string WebRoot([CallerFilePath] string testFile = "")
+			{
+				return System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(testFile), "../../017_B1ServerWeb/src/B1ServerWeb"));
+			}
 
 			public void Dispose()
 			{
