@@ -35,7 +35,7 @@ namespace welnoTra.ServerManager
 
         /// <summary>
         /// Reads the enabler configuration (the file the appSetting enabler.config.key names) and
-        /// lists its companies, then watches the MetaData folder beside the program.
+        /// lists its companies, then watches the Metadata folder beside the program.
         /// </summary>
         private void LaunchScreen_Load(object sender, EventArgs e)
         {
@@ -65,12 +65,12 @@ namespace welnoTra.ServerManager
 
             try
             {
-                // New metadata copied into the MetaData folder is checked at once.
+                // New metadata copied into the Metadata folder is checked at once.
                 this.metaManager.CreateFileWatcher(this.MetaData_Changed);
             }
             catch (Exception ex)
             {
-                log.Warn("The MetaData folder beside the program cannot be watched.", ex);
+                log.Warn("The Metadata folder beside the program cannot be watched.", ex);
             }
         }
 

@@ -61,7 +61,7 @@ namespace welnoTra.ServerManager
                 moduleName = "zIC";
 
             Version v = new Version();
-            var metaFile = Path.GetDirectoryName(Application.ExecutablePath) + string.Format("\\\\MetaData\\{0}\\ConfigXML\\_AddonCfg_ConfigRecs.xml", moduleName);
+            var metaFile = Path.GetDirectoryName(Application.ExecutablePath) + string.Format("\\\\Metadata\\{0}\\ConfigXML\\_AddonCfg_ConfigRecs.xml", moduleName);
             // Serialises file reads within this instance. The exclusive FileShare.None open in
             // WaitForReadOnFile would otherwise make concurrent callers fail and retry against
             // each other.
@@ -259,9 +259,9 @@ namespace welnoTra.ServerManager
             FileSystemWatcher myWatcher;
 
 
-            // Watches every subfolder of MetaData beside the executable. The watcher is not
+            // Watches every subfolder of Metadata beside the executable. The watcher is not
             // stored, so it may be collected, and then it stops raising events.
-            myWatcher = new System.IO.FileSystemWatcher(Path.GetDirectoryName(Application.ExecutablePath) + "\\MetaData\\");
+            myWatcher = new System.IO.FileSystemWatcher(Path.GetDirectoryName(Application.ExecutablePath) + "\\Metadata\\");
             myWatcher.IncludeSubdirectories = true;
             myWatcher.EnableRaisingEvents = true;
 

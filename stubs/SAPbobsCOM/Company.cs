@@ -4,7 +4,8 @@
 //
 // Setting: the environment variable SBO_DATA_DIR names the folder of the company database files.
 // Company.Connect opens <SBO_DATA_DIR>/<CompanyDB>.db; the file must exist (an empty file is an
-// empty company). Server, UserName, passwords, language and licence server are kept as given.
+// empty company, which gets the metadata catalogue: OUTB, CUFD, UFD1, OUDO, UDO1, OQCN, OUQR).
+// Server, UserName, passwords, language and licence server are kept as given.
 // SQL given to Recordset.DoQuery runs as it is; SQLite reads both [bracket] and "quoted" names.
 // Business objects, user tables and metadata are stored in tables named as in a company database
 // (OCRD, OITM, @UDT, CUFD, OUDO ...), with a column per field name; missing tables and columns
@@ -121,6 +122,7 @@ namespace SAPbobsCOM
                 var conn = new SqliteConnection("Data Source=" + DatabaseFile + ";Version=3");
                 conn.Open();
                 db = conn;
+                CreateCatalogue();
                 return 0;
             }
             catch (Exception ex)
@@ -393,6 +395,21 @@ namespace SAPbobsCOM
         internal static string Quote(string name)
         {
             return "\"" + name.Replace("\"", "\"\"") + "\"";
+        }
+
+        /// <summary>
+        /// The metadata catalogue every company database has (user tables, fields and their valid
+        /// values, objects, query categories and queries): a new, empty company gets it here.
+        /// </summary>
+        private void CreateCatalogue()
+        {
+            EnsureColumns("OUTB", UserFieldsMD.Pairs("TableName TEXT", "Descr TEXT", "ObjectType INTEGER", "UsedInObj TEXT"));
+            EnsureColumns("CUFD", UserFieldsMD.Pairs("TableID TEXT", "FieldID INTEGER", "AliasID TEXT", "Descr TEXT", "TypeID TEXT", "EditType TEXT", "SizeID INTEGER", "EditSize INTEGER", "Dflt TEXT", "NotNull TEXT", "IndexID TEXT", "RTable TEXT", "RField TEXT"));
+            EnsureColumns("UFD1", UserFieldsMD.Pairs("TableID TEXT", "FieldID INTEGER", "IndexID INTEGER", "FldValue TEXT", "Descr TEXT"));
+            EnsureColumns("OUDO", UserFieldsMD.Pairs("Code TEXT", "Name TEXT", "TableName TEXT", "TYPE INTEGER"));
+            EnsureColumns("UDO1", UserFieldsMD.Pairs("Code TEXT", "SonNum INTEGER", "TableName TEXT"));
+            EnsureColumns("OQCN", UserFieldsMD.Pairs("CategoryId INTEGER", "CatName TEXT", "PermMask TEXT"));
+            EnsureColumns("OUQR", UserFieldsMD.Pairs("IntrnalKey INTEGER", "QCategory INTEGER", "QName TEXT", "QString TEXT"));
         }
 
         private string ReadSetting(string table, string column)

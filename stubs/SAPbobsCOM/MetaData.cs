@@ -170,7 +170,7 @@ namespace SAPbobsCOM
             }
             company.EnsureColumns("CUFD", Pairs("TableID TEXT", "FieldID INTEGER", "AliasID TEXT", "Descr TEXT", "TypeID TEXT", "EditType TEXT", "SizeID INTEGER", "EditSize INTEGER", "Dflt TEXT", "NotNull TEXT", "IndexID TEXT", "RTable TEXT", "RField TEXT"));
             Set("FieldID", Convert.ToInt32(company.Scalar("SELECT IFNULL(MAX(\"FieldID\") + 1, 0) FROM \"CUFD\" WHERE \"TableID\" = @p0", table)));
-            company.EnsureColumns(table, new[] { new KeyValuePair<string, string>("U_" + Name, "TEXT INTEGER REAL DATETIME TEXT".Split(' ')["MNBD".IndexOf(S("TypeID")) + 1]) });
+            company.EnsureColumns(table, new[] { new KeyValuePair<string, string>("U_" + Name, "TEXT INTEGER REAL DATETIME TEXT".Split(' ')["NBDM".IndexOf(S("TypeID")) + 1]) });
             Save();
             loaded = true;
             return 0;
