@@ -37,7 +37,7 @@ namespace Suite.Tests.QueryPortal
 				: path.Contains("/udt/") ? "<UDTEntry />"
 				: "<Applications />", out host))
 			{
-				Site site = StartSite(host);
+				Site site = StartSite<Site>(root, host);
 				string form = site.Request("login.aspx", null);
 				string fields = string.Join("&", Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
 					.Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value))));
@@ -61,30 +61,36 @@ namespace Suite.Tests.QueryPortal
 				: path.Contains("/udt/") ? "<UDTEntry />"
 				: "<Applications />", out host))
 			{
-				string page = StartSite(host).Request("login.aspx", null);
+				string page = StartSite<Site>(root, host).Request("login.aspx", null);
 
 				Assert.Contains("id=\"ctl00_forgotLink\"", page);
 			}
 		}
 
 		/// <summary>
-		/// Copies the site's web root and its bin (found from this file's place in the repository),
-		/// names the enabler in web.config, and starts it in an application domain of its own.
+		/// Copies the site's web root and its bin (found from this file's place in the repository)
+		/// into root, names the enabler in web.config (and adds the settings given), and starts it
+		/// in an application domain of its own, with T as the site's side.
 		/// </summary>
-		private Site StartSite(string enablerHost, [CallerFilePath] string testFile = "")
+		internal static T StartSite<T>(string root, string enablerHost, XElement settings = null, [CallerFilePath] string testFile = "")
 		{
 			string webRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "../../041_QueryPortalTool/src/QueryPortalTool"));
+			foreach (string folder in Directory.GetDirectories(webRoot, "*", SearchOption.AllDirectories))
+			{
+				Directory.CreateDirectory(Path.Combine(root, folder.Substring(webRoot.Length + 1)));
+			}
 			foreach (string file in Directory.GetFiles(webRoot, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".cs") && !f.Contains("/logs/")))
 			{
 				string target = Path.Combine(root, file.Substring(webRoot.Length + 1));
 				Directory.CreateDirectory(Path.GetDirectoryName(target));
 				File.Copy(file, target);
 			}
-			File.Copy(typeof(Site).Assembly.Location, Path.Combine(root, "bin", Path.GetFileName(typeof(Site).Assembly.Location)));
+			File.Copy(typeof(T).Assembly.Location, Path.Combine(root, "bin", Path.GetFileName(typeof(T).Assembly.Location)));
 			XDocument config = XDocument.Load(Path.Combine(root, "web.config"));
 			config.Root.Element("B1ClientEnablerConfiguration").SetAttributeValue("enablerHost", enablerHost.TrimEnd('/'));
+			config.Root.Add(settings);
 			config.Save(Path.Combine(root, "web.config"));
-			return Client.ClientSessions.KeepAppConfig(() => (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", root));
+			return Client.ClientSessions.KeepAppConfig(() => (T)ApplicationHost.CreateApplicationHost(typeof(T), "/", root));
 		}
 
 		/// <summary>The site: a GET, or a form POST, through the ASP.NET pipeline and the page.</summary>
@@ -98,7 +104,7 @@ namespace Suite.Tests.QueryPortal
 			}
 		}
 
-		private class FormRequest : SimpleWorkerRequest
+		internal class FormRequest : SimpleWorkerRequest
 		{
 			private readonly byte[] body;
 
