@@ -93,8 +93,8 @@ namespace melriNex
         }
 
         /// <summary>
-        /// The Business One forms the add-on extends; the main menu form (169) is open for the
-        /// whole session, so its handler is made here.
+        /// The Business One forms the add-on extends and the forms it opens; the main menu form
+        /// (169) is open for the whole session, so its handler is made here.
         /// </summary>
         protected override void LoadRegisteredForms()
         {
@@ -116,10 +116,110 @@ namespace melriNex
             form = AppendRegisteredForm(SBOSaveQuery.FORM_ID.ToString(), "SBOSaveQuery", typeof(SBOSaveQuery).FullName, assembly);
             form.AddEventType(BoEventTypes.et_FORM_CLOSE);
 
+            // The add-on's own forms, under the FormType their layout XML\<FormXMLFile>.srf carries
+            // (its file name, except ZEDS_ManageMenuEntries and ZEDS_MSGDETAILB1F, so that no
+            // FormType is the start of another: InitializeObject matches registrations by prefix).
+            // WP1 web users, roles, login history, dialogs, dashboards, integration messages
+            AppendXmlForm<ZEDS_AddEditDashboards>("ZEDS_AddEditDashboards", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_AddEditWidgets>("ZEDS_AddEditWidgets", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_BATCHLOG>("ZEDS_BATCHLOG", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_CONFTYPE_STP>("ZEDS_CONFTYPE_STP", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_VALIDATE);
+            AppendXmlForm<ZEDS_Confirmation>("ZEDS_Confirmation", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_KEY_DOWN);
+            AppendXmlForm<ZEDS_Dashboard>("ZEDS_Dashboard", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_RESIZE);
+            AppendXmlForm<ZEDS_EditValue>("ZEDS_EditValue", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_INT_CONFIG>("ZEDS_INT_CONFIG", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_VALIDATE);
+            AppendXmlForm<ZEDS_MESSAGEMGR>("ZEDS_MESSAGEMGR", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_MSGDETAIL>("ZEDS_MSGDETAILB1F", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_MSGDETAILNV>("ZEDS_MSGDETAILNV", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ManageDashboards>("ZEDS_ManageDashboards", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_VRULES_CONFIG>("ZEDS_VRULES_CONFIG", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_WebUserSegDim>("ZEDS_WebUserSegDim", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_WidgetParam>("ZEDS_WidgetParam", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_ListUsers>("ZEDS_ListUsers", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_KEY_DOWN);
+            AppendXmlForm<welnoTra_LoginHistory>("ZEDS_LoginHistory", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_WebRoleNew>("BRASANIX_WebRoleNew", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_WebRoles>("ZEDS_WebRoles", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_WebUserBP>("ZEDS_WebUserBP", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
+            // WP2 customer portal setup, payment gateways, locales, portal viewer, order pad
+            AppendXmlForm<ZEDS_AddEditLocales>("ZEDS_AddEditLocales", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ManageLocales>("BRASANIX_ManageLocales", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_OrderPad>("BRASANIX_OrderPad", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_PayGateway>("ZEDS_PayGateway", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_PortalViewer>("ZEDS_PortalViewer", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_FORM_RESIZE);
+            AppendXmlForm<welnoTra_CPSetup>("ZEDS_CPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_FORM_RESIZE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_RIGHT_CLICK, BoEventTypes.et_VALIDATE);
+            // WP3 query and vendor portal setups, expense types and categories
+            AppendXmlForm<BRASANIX_ETMatchRule>("BRASANIX_ETMatchRule", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<BRASANIX_ExpenseType>("ZEDS_ExpenseType", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
+            AppendXmlForm<ZEDS_ETypeField>("ZEDS_ETypeField", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ExpCategoryAddUdp>("ZEDS_ExpCategoryAddUdp", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ExpUserVal>("BRASANIX_ExpUserVal", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ExpenseCategory>("BRASANIX_ExpenseCategory", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_MgExpTypes>("BRASANIX_MgExpTypes", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_SegMapRule>("ZEDS_SegMapRule", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_VPSetup>("ZEDS_VPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_QPSetup>("ZEDS_QPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
+            // WP4 portal menus, menu entries, reports, translations
+            AppendXmlForm<BRASANIX_AddEditLabels>("BRASANIX_AddEditLabels", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<BRASANIX_CFLQuery>("BRASANIX_CFLQuery", BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<BRASANIX_ManageTranslations>("BRASANIX_ManageTranslations", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_AddEditMenuCategory>("ZEDS_AddEditMenuCategory", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_AddEditMenuItem>("BRASANIX_AddEditMenuItem", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_MEPProfile>("ZEDS_MEPProfile", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_MEPUser>("ZEDS_MEPUser", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ManageMenus>("ZEDS_ManageMenus", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ManageReports>("ZEDS_ManageReports", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<welnoTra_CategoryMenu>("BRASANIX_CategoryMenu", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<welnoTra_ManageMenu>("ZEDS_ManageMenuEntries", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<welnoTra_MenuEntry>("ZEDS_MenuEntry", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            // WP5 B2B setup, storefronts, collections, additional fields
+            AppendXmlForm<BRASANIX_AddEditAdditionalFields>("ZEDS_AddEditAdditionalFields", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<BRASANIX_AssignStoreFronts>("BRASANIX_AssignStoreFronts", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_AddCollectionFilter>("ZEDS_AddCollectionFilter", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_AddProductToCollection>("ZEDS_AddProductToCollection", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_KEY_DOWN);
+            AppendXmlForm<ZEDS_B2BSetup>("ZEDS_B2BSetup", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_CollectionDetails>("ZEDS_CollectionDetails", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_DesignPresets>("ZEDS_DesignPresets", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_ManageAdditionalFields>("ZEDS_ManageAdditionalFields", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ManageCollections>("ZEDS_ManageCollections", BoEventTypes.et_CLICK, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ManageStoreFronts>("ZEDS_ManageStoreFronts", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_PortalsAdditionalFields>("ZEDS_PortalsAdditionalFields", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_SmartFilterResults>("ZEDS_SmartFilterResults", BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_StoreFrontAssignments>("ZEDS_StoreFrontAssignments", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_WEBSTORE>("ZEDS_WEBSTORE", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            // WP6 web products, variants, shipping and handling, carriers, pre-authorised payments
+            AppendXmlForm<BRASANIX_RealtimeCarrierConfig>("BRASANIX_RealtimeCarrierConfig", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_AddEditVariantType>("ZEDS_AddEditVariantType", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_AddProductAsVariant>("ZEDS_AddProductAsVariant", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_KEY_DOWN);
+            AppendXmlForm<ZEDS_EditRealtimeCarrier>("ZEDS_EditRealtimeCarrier", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_VALIDATE);
+            AppendXmlForm<ZEDS_EditShippingHandlingRate>("ZEDS_EditShippingHandlingRate", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_EditShippingHandlingZone>("ZEDS_EditShippingHandlingZone", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE);
+            AppendXmlForm<ZEDS_EditWebProducts>("ZEDS_EditWebProducts", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_LOST_FOCUS, BoEventTypes.et_VALIDATE);
+            AppendXmlForm<ZEDS_ManageShippingHandling>("ZEDS_ManageShippingHandling", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ManageVariantTypes>("ZEDS_ManageVariantTypes", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ManageWebCats>("ZEDS_ManageWebCats", BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_PreAuthSummary>("ZEDS_PreAuthSummary", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_GOT_FOCUS, BoEventTypes.et_KEY_DOWN, BoEventTypes.et_LOST_FOCUS);
+            AppendXmlForm<ZEDS_ShippingGroups>("ZEDS_ShippingGroups", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
+            AppendXmlForm<ZEDS_ValidateProducts>("ZEDS_ValidateProducts", BoEventTypes.et_FORM_CLOSE);
+
             AppendRegisteredForm("169", "dorneNoMenuOption", typeof(dorneNoMenuOption).FullName, assembly);
             dorneNoMenuOption menuOption = new dorneNoMenuOption();
             menuOption.InitializeObject(this, SboApplication.Forms.GetForm("169", -1).UniqueID);
             m_SBOForms.Add(menuOption.UniqueID + ";" + assembly, menuOption);
+        }
+
+        /// <summary>
+        /// Registers a form the add-on opens from its .srf layout, with the event types beyond the
+        /// defaults that its handlers use. The form hooks itself up when it loads its layout, so
+        /// form load is left out: it would make the framework add a second, empty handler.
+        /// </summary>
+        private void AppendXmlForm<T>(string formType, params BoEventTypes[] eventTypes) where T : v33ParentSboForm
+        {
+            RegisteredForm form = AppendRegisteredForm(formType, typeof(T).Name, typeof(T).FullName, GetType().Assembly.GetName().Name);
+            form.RemoveEventType(BoEventTypes.et_FORM_LOAD);
+            foreach (BoEventTypes eventType in eventTypes)
+            {
+                form.AddEventType(eventType);
+            }
         }
 
         /// <summary>

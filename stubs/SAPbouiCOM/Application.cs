@@ -149,6 +149,7 @@ namespace SAPbouiCOM
             Forms.List.Add(new Form(this, "MainMenu", "169", 1));
             Menus = new Menus(this, null);
             StatusBar = new StatusBar();
+            ClientMenus.Load(this);
         }
 
         public event _IApplicationEvents_ItemEventEventHandler ItemEvent;
@@ -229,7 +230,11 @@ namespace SAPbouiCOM
             return lastBatchResults;
         }
 
-        /// <summary>Clicks the menu: the menu event before and after its action.</summary>
+        /// <summary>
+        /// Clicks the menu: the menu event before, the client's own action for its menus (see
+        /// ClientMenus), the menu event after. A menu the active form disabled (Form.EnableMenu)
+        /// does nothing.
+        /// </summary>
         public void ActivateMenuItem(string MenuUID)
         {
             MenuItem menu = Menus.Find(MenuUID);
@@ -237,15 +242,45 @@ namespace SAPbouiCOM
             {
                 throw new COMException("Menu not found: " + MenuUID, -7000);
             }
-            if (!menu.Enabled)
+            if (!menu.Enabled || (Forms.ActiveForm.MenuStates.TryGetValue(MenuUID, out bool enabled) && !enabled))
             {
                 return;
             }
             var before = new MenuEvent(MenuUID, true);
             if (RaiseMenu(before))
             {
+                menu.Run?.Invoke();
                 RaiseMenu(new MenuEvent(MenuUID, false));
             }
+        }
+
+        /// <summary>The rows of the SQL, run against the company database; names gets the column names.</summary>
+        internal List<object[]> Query(string sql, List<string> names = null)
+        {
+            var company = (SAPbobsCOM.Company)Company.GetDICompany();
+            var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+            rs.DoQuery(sql);
+            for (int i = 0; names != null && i < rs.Fields.Count; i++)
+            {
+                names.Add(rs.Fields.Item(i).Name);
+            }
+            var rows = new List<object[]>();
+            for (; !rs.EoF; rs.MoveNext())
+            {
+                var row = new object[rs.Fields.Count];
+                for (int i = 0; i < row.Length; i++)
+                {
+                    row[i] = rs.Fields.Item(i).Value;
+                }
+                rows.Add(row);
+            }
+            return rows;
+        }
+
+        /// <summary>Whether the company database holds the table yet (the DI stand-in makes a table when it is first written).</summary>
+        internal bool TableExists(string table)
+        {
+            return Convert.ToInt32(Query("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = '" + table.Replace("'", "''") + "' COLLATE NOCASE")[0][0]) > 0;
         }
 
         /// <summary>Right-clicks an item of a form (the add-on's RightClickEvent).</summary>
@@ -467,6 +502,11 @@ namespace SAPbouiCOM
             this.owner = owner;
         }
 
+        internal Application Application
+        {
+            get { return application; }
+        }
+
         public int Count
         {
             get { return List.Count; }
@@ -594,22 +634,40 @@ namespace SAPbouiCOM
     public class MenuItem
     {
         private readonly Application application;
+        private readonly Menus subMenus;
 
         internal MenuItem(Application application, Menus parent, string uid)
         {
             this.application = application;
             Parent = parent;
             UID = uid;
-            SubMenus = new Menus(application, this);
+            subMenus = new Menus(application, this);
         }
 
         internal Menus Parent { get; private set; }
+
+        /// <summary>What the client does when its own menu is clicked (none for the add-on's).</summary>
+        internal Action Run;
+
+        /// <summary>Fills the sub-menus from the company when they are first looked at.</summary>
+        internal Action<Menus> Fill;
+
         public string UID { get; private set; }
         public string String { get; set; }
         public int Type { get; set; }
         public bool Enabled { get; set; }
         public bool Checked { get; set; }
-        public Menus SubMenus { get; private set; }
+
+        public Menus SubMenus
+        {
+            get
+            {
+                Action<Menus> fill = Fill;
+                Fill = null;
+                fill?.Invoke(subMenus);
+                return subMenus;
+            }
+        }
 
         public void Activate()
         {

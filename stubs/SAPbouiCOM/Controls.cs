@@ -223,6 +223,15 @@ namespace SAPbouiCOM
             Image = Form.Attr(specific, "image", Image);
             ChooseFromListUID = Form.Attr(specific, "ChooseFromListUID", ChooseFromListUID);
         }
+
+        /// <summary>Button "1" of a form in find mode finds the record (Form.Find).</summary>
+        internal override void Pressed()
+        {
+            if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_FIND_MODE)
+            {
+                Item.Form.Find();
+            }
+        }
     }
 
     public class ValidValue

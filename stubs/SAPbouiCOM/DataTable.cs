@@ -72,24 +72,20 @@ namespace SAPbouiCOM
         /// <summary>Replaces the columns and rows with the result of the SQL, run against the company database.</summary>
         public void ExecuteQuery(string Query)
         {
-            var company = (SAPbobsCOM.Company)form.Application.Company.GetDICompany();
-            var rs = (SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-            rs.DoQuery(Query);
+            var names = new List<string>();
+            Fill(names, form.Application.Query(Query, names));
+        }
+
+        /// <summary>Replaces the columns and rows with those given.</summary>
+        internal void Fill(List<string> names, List<object[]> rows)
+        {
             Columns.List.Clear();
             Data.Clear();
-            for (int i = 0; i < rs.Fields.Count; i++)
+            foreach (string name in names)
             {
-                Columns.List.Add(new DataColumn(this, rs.Fields.Item(i).Name, BoFieldsType.ft_AlphaNumeric, 0));
+                Columns.List.Add(new DataColumn(this, name, BoFieldsType.ft_AlphaNumeric, 0));
             }
-            for (; !rs.EoF; rs.MoveNext())
-            {
-                var row = new object[Columns.List.Count];
-                for (int i = 0; i < row.Length; i++)
-                {
-                    row[i] = rs.Fields.Item(i).Value;
-                }
-                Data.Add(row);
-            }
+            Data.AddRange(rows);
         }
 
         /// <summary>The cell's value; an unset cell reads as its column type's empty value.</summary>

@@ -189,6 +189,46 @@ namespace SAPbouiCOM
             application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_UNLOAD, ActionSuccess = true });
         }
 
+        /// <summary>
+        /// What button "1" does in find mode: finds the rows of the first database data source whose
+        /// fields equal the values of the items bound to it that hold one, and shows the first in OK
+        /// mode; with none the status bar says so and the form stays in find mode.
+        /// </summary>
+        internal void Find()
+        {
+            DBDataSource source = DataSources.DBDataSources.List.FirstOrDefault();
+            if (source == null)
+            {
+                return;
+            }
+            var conditions = new Conditions();
+            foreach (Control control in Items.List.Select(i => i.Specific).OfType<Control>().Where(c => c.DataBind.DataBound && source.TableName.Equals(c.DataBind.TableName, StringComparison.OrdinalIgnoreCase)))
+            {
+                string value = control.RawValue;
+                if (value.Length > 0)
+                {
+                    Condition condition = conditions.Add();
+                    condition.Alias = control.DataBind.Alias;
+                    condition.CondVal = value;
+                    condition.Operation = BoConditionOperation.co_EQUAL;
+                }
+            }
+            if (application.TableExists(source.TableName))
+            {
+                source.Query(conditions);
+            }
+            else
+            {
+                source.Clear();
+            }
+            if (source.Size == 0)
+            {
+                application.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            Mode = BoFormMode.fm_OK_MODE;
+        }
+
         /// <summary>Raises a form data event (add, update, load) for the form's business object.</summary>
         public bool RaiseDataEvent(BoEventTypes EventType, string ObjectKey, bool BeforeAction)
         {
@@ -338,13 +378,14 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would: et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
             {
                 return;
             }
+            Form.ActiveItem = UniqueID;
             if (!Press(BoEventTypes.et_CLICK, -1, string.Empty))
             {
                 return;
@@ -504,11 +545,16 @@ namespace SAPbouiCOM
         private readonly Form form;
         internal readonly DataTable Rows;
 
+        /// <summary>The data source has the table's fields, and no rows until queried; a table the company does not hold yet has none.</summary>
         internal DBDataSource(Form form, string table)
         {
             this.form = form;
             TableName = table;
             Rows = new DataTable(form, table);
+            if (form.Application.TableExists(table))
+            {
+                Rows.ExecuteQuery("SELECT * FROM \"" + table.Replace("\"", "\"\"") + "\" WHERE 1 = 0");
+            }
         }
 
         public string TableName { get; private set; }

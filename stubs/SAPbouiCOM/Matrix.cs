@@ -378,6 +378,7 @@ namespace SAPbouiCOM
         /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
+            matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
             if (matrix.Item.Press(BoEventTypes.et_CLICK, row, column.UniqueID) && matrix.SelectionMode == BoMatrixSelect.ms_Auto)
             {
                 matrix.SelectRow(row, true, false);

@@ -333,7 +333,7 @@ namespace melriNex.Forms
                 //Set the icons of the buttons
                 string assemblyFolder = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Keep only the directory part of the assembly path, dropping the file name.
-                assemblyFolder = assemblyFolder.Substring(0, assemblyFolder.LastIndexOf("\\"));
+                assemblyFolder = System.IO.Path.GetDirectoryName(assemblyFolder);
                 bAddCBtn.Image = assemblyFolder + "\\Resources\\plus.png";
                 bDelCBtn.Image = assemblyFolder + "\\Resources\\minus.png";
                 bDwnCBtn.Image = assemblyFolder + "\\Resources\\down-arrow.png";

@@ -353,7 +353,7 @@ namespace melriNex.Forms
                 string strPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // The image paths are built from the folder of the running assembly, so the
                 // Resources folder must sit next to the add-on DLL.
-                strPath = strPath.Substring(0, strPath.LastIndexOf("\\"));
+                strPath = System.IO.Path.GetDirectoryName(strPath);
                 bALocaleBtn.Image = strPath + "\\Resources\\plus.png";
                 bRLocaleBtn.Image = strPath + "\\Resources\\minus.png";
                 LoadLocalesMatrix();

@@ -354,7 +354,7 @@ namespace melriNex.Forms
                 string strLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // The button images are loaded from the Resources folder next to the add-on
                 // assembly.
-                strLocation = strLocation.Substring(0, strLocation.LastIndexOf("\\"));
+                strLocation = System.IO.Path.GetDirectoryName(strLocation);
                 bAddETBtn.Image = strLocation + "\\Resources\\plus.png";
                 bDelETBtn.Image = strLocation + "\\Resources\\minus.png";
                 bUpBtn.Image = strLocation + "\\Resources\\up-arrow.png";

@@ -293,7 +293,7 @@ namespace melriNex.Forms
                 string picPath = Assembly.GetExecutingAssembly().Location;
                 // Strips the file name from the assembly path, leaving its folder, so the icons
                 // load from a Resources folder beside the DLL.
-                picPath = picPath.Substring(0, picPath.LastIndexOf("\\"));
+                picPath = System.IO.Path.GetDirectoryName(picPath);
 
                 ppicAdd.Picture = picPath + "\\Resources\\plus.png";
 

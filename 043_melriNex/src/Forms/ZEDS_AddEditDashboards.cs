@@ -832,7 +832,7 @@ namespace melriNex.Forms
                 string assemblyLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Takes the folder part of the add-in's assembly path, where the button images are
                 // stored.
-                assemblyLocation = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf("\\"));
+                assemblyLocation = System.IO.Path.GetDirectoryName(assemblyLocation);
                 bAddCBtn.Image = assemblyLocation + "\\Resources\\plus.png";
                 bDelCBtn.Image = assemblyLocation + "\\Resources\\minus.png";
 

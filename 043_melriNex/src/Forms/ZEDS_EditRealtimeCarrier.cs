@@ -639,7 +639,7 @@ namespace melriNex.Forms
 				string assemblyLoc = System.Reflection.Assembly.GetExecutingAssembly().Location;
 				// Keeps only the assembly's folder, so the icons resolve from the Resources
 				// subfolder beside the DLL.
-				assemblyLoc = assemblyLoc.Substring(0,assemblyLoc.LastIndexOf("\\"));
+				assemblyLoc = System.IO.Path.GetDirectoryName(assemblyLoc);
 				ppicAdd.Picture = assemblyLoc+"\\Resources\\plus.png";
 				ppicDel.Picture = assemblyLoc+"\\Resources\\minus.png";
 

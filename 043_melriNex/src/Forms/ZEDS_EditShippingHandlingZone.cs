@@ -498,7 +498,7 @@ namespace melriNex.Forms
                 // The button images are loaded from a Resources folder next to the add-on
                 // assembly, not from the working directory.
                 string pathAssembly = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                pathAssembly = pathAssembly.Substring(0, pathAssembly.LastIndexOf("\\"));
+                pathAssembly = System.IO.Path.GetDirectoryName(pathAssembly);
                 ppicAddReg.Picture = pathAssembly + "\\Resources\\plus.png";
                 ppicDelReg.Picture = pathAssembly + "\\Resources\\minus.png";
 

@@ -701,7 +701,7 @@ namespace melriNex.Forms
                 mRuleMtx.Columns.Item(MATRIXCOLUMN_RULEMTX_DEFVAL).Width = itmRuleMtx.Width - mRuleMtx.Columns.Item(MATRIXCOLUMN_RULEMTX_TYPE).Width - mRuleMtx.Columns.Item(MATRIXCOLUMN_RULEMTX_SEGDIM).Width - mRuleMtx.Columns.Item(MATRIXCOLUMN_RULEMTX_RULE).Width;
                 string sAppPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Button images are loaded from a Resources folder next to the add-on assembly.
-                sAppPath = sAppPath.Substring(0, sAppPath.LastIndexOf("\\"));
+                sAppPath = System.IO.Path.GetDirectoryName(sAppPath);
                 bUpBtn.Image = sAppPath + "\\Resources\\up-arrow.png";
                 bDownBtn.Image = sAppPath + "\\Resources\\down-arrow.png";
                 bAddBtn.Image = sAppPath + "\\Resources\\plus.png";

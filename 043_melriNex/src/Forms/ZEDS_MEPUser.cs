@@ -1223,7 +1223,7 @@ namespace melriNex.Forms
                 }
 
                 string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                path = path.Substring(0, path.LastIndexOf("\\"));
+                path = System.IO.Path.GetDirectoryName(path);
 
                 bAddText.Image = path + "\\Resources\\plus.png"; 
                 bDelText.Image = path + "\\Resources\\minus.png";

@@ -408,7 +408,7 @@ namespace melriNex.Forms
                 dDTHeader.Rows.Add(1);
                 // Button images are loaded from a Resources folder next to the add-on's assembly.
                 string basedir = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                basedir = basedir.Substring(0, basedir.LastIndexOf("\\"));
+                basedir = System.IO.Path.GetDirectoryName(basedir);
                 bAddCBtn.Image = basedir + @"\Resources\plus.png";
                 bDelCBtn.Image = basedir + @"\Resources\minus.png";
                 bDwnCBtn.Image = basedir + @"\Resources\down-arrow.png";

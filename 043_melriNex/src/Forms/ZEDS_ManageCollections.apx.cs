@@ -304,10 +304,8 @@ namespace melriNex.Forms
             try
             {
                 string iconPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                // The icons are loaded from a Resources folder next to the add-on assembly. The
-                // path is cut at the last backslash, so the assembly location must be a Windows
-                // path.
-                iconPath = iconPath.Substring(0, iconPath.LastIndexOf("\\"));
+                // The icons are loaded from a Resources folder next to the add-on assembly.
+                iconPath = System.IO.Path.GetDirectoryName(iconPath);
                 ppicAdd.Picture = iconPath + @"\Resources\plus.png";
                 ppicDelete.Picture = iconPath + @"\Resources\minus.png";
 

@@ -419,7 +419,7 @@ namespace melriNex.Forms
                 //Load Images:
                 string sAssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Images are resolved from the Resources folder next to the add-on assembly.
-                sAssemblyPath = sAssemblyPath.Substring(0, sAssemblyPath.LastIndexOf("\\"));
+                sAssemblyPath = System.IO.Path.GetDirectoryName(sAssemblyPath);
                 bAddCBtn.Image = sAssemblyPath + "\\Resources\\plus.png";
                 bDelCBtn.Image = sAssemblyPath + "\\Resources\\minus.png";
                 bDwnCBtn.Image = sAssemblyPath + "\\Resources\\down-arrow.png";

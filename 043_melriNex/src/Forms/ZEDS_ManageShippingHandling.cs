@@ -410,7 +410,7 @@ namespace melriNex.Forms
                 string rootDir = System.Reflection.Assembly.GetExecutingAssembly().Location;
                 // Pictures are loaded from a Resources folder next to the add-on assembly, for
                 // example "C:\AddOn\zed.dll" gives "C:\AddOn\Resources\plus.png".
-                rootDir = rootDir.Substring(0, rootDir.LastIndexOf("\\"));
+                rootDir = System.IO.Path.GetDirectoryName(rootDir);
                 ppicAddGrp.Picture = rootDir + "\\Resources\\plus.png";
                 ppicRemZon.Picture = rootDir + "\\Resources\\minus.png";
                 ppicAddZon.Picture = rootDir + "\\Resources\\plus.png";

@@ -400,9 +400,9 @@ namespace melriNex.Forms
             try
             {
                 string vAssemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                // The path is cut at the last backslash to get the add-on's install folder, and
+                // The folder of the path is the add-on's install folder, and
                 // the button images are loaded from its Resources subfolder.
-                vAssemblyPath = vAssemblyPath.Substring(0, vAssemblyPath.LastIndexOf("\\"));
+                vAssemblyPath = System.IO.Path.GetDirectoryName(vAssemblyPath);
                 bbtnAdd.Image = vAssemblyPath + @"\Resources\plus.png";
                 bbtnDelete.Image = vAssemblyPath + @"\Resources\minus.png";
                 bbtnUp.Image = vAssemblyPath + @"\Resources\up-arrow.png";

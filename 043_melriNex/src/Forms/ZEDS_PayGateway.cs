@@ -839,7 +839,7 @@ namespace melriNex.Forms
                 // Button images are loaded from a Resources folder next to the add-on assembly,
                 // not from the working directory.
                 string startupPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                startupPath = startupPath.Substring(0, startupPath.LastIndexOf("\\"));
+                startupPath = System.IO.Path.GetDirectoryName(startupPath);
 
                 bS_PLUSBTN.Image = startupPath + "\\Resources\\plus.png";
                 bS_MINBTN.Image = startupPath + "\\Resources\\minus.png";

@@ -325,7 +325,7 @@ namespace melriNex.Forms
                 try
                 {
                     string executableLocation = Assembly.GetExecutingAssembly().Location;
-                    executableLocation = executableLocation.Substring(0, executableLocation.LastIndexOf("\\"));
+                    executableLocation = System.IO.Path.GetDirectoryName(executableLocation);
                     // The images are loaded from a Resources folder next to the add-on assembly,
                     // not from the working directory.
                     ppicAdd.Picture = (executableLocation + "\\Resources\\plus.png");

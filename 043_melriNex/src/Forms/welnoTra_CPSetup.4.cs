@@ -551,7 +551,7 @@ namespace melriNex.Forms
                 // Removes the file name from the assembly path, leaving its folder. For example,
                 // C:\AddOn\X.dll becomes C:\AddOn. The button images are expected in a Resources
                 // subfolder there.
-                sPath = sPath.Substring(0, sPath.LastIndexOf("\\"));
+                sPath = System.IO.Path.GetDirectoryName(sPath);
                 bP_NCURRBTN.Image = sPath + "\\Resources\\plus.png";
                 bP_DCURRBTN.Image = sPath + "\\Resources\\minus.png";
                 bP_ACHPLUSBTN.Image = sPath + "\\Resources\\plus.png";

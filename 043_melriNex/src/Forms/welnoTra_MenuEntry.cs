@@ -1328,7 +1328,7 @@ namespace melriNex.Forms
 
                 //Location of the assemblies and the resources 
                 string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                path = path.Substring(0, path.LastIndexOf("\\"));
+                path = System.IO.Path.GetDirectoryName(path);
 
                 //Modification of the Picture Buttons
                 (this.bUpParam).Image = path + @"\Resources\up-arrow.png";

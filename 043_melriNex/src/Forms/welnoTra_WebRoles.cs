@@ -277,7 +277,7 @@ namespace melriNex.Forms
                 var sFormPath = Assembly.GetExecutingAssembly().Location;
                 // Keeps only the folder of the add-on assembly; the button images are expected in
                 // its Resources subfolder.
-                sFormPath = sFormPath.Substring(0, sFormPath.LastIndexOf("\\"));
+                sFormPath = System.IO.Path.GetDirectoryName(sFormPath);
                 bAddBtn.Image = sFormPath + "\\Resources\\plus.png";
                 bDelBtn.Image = sFormPath + "\\Resources\\minus.png";
 

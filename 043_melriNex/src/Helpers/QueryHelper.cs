@@ -160,9 +160,9 @@ namespace melriNex.Helpers
     public static string GetResourceQuery(string resource, bool isHana)
     {
       string assemblyLocation = Assembly.GetExecutingAssembly().Location;
-      assemblyLocation = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf("\\"));
+      assemblyLocation = System.IO.Path.GetDirectoryName(assemblyLocation);
 
-      string inputFile = assemblyLocation + "\\Resources\\Resource.resx";
+      string inputFile = System.IO.Path.Combine(assemblyLocation, "Resources", "Resource.resx");
 
       string queryString = string.Empty;
 
@@ -213,9 +213,9 @@ namespace melriNex.Helpers
     public static string GetGenericResourceQuery(string resource)
     {
       string assemblyLocation = Assembly.GetExecutingAssembly().Location;
-      assemblyLocation = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf("\\"));
+      assemblyLocation = System.IO.Path.GetDirectoryName(assemblyLocation);
 
-      string inputFile = assemblyLocation + "\\Resources\\Resource.resx";
+      string inputFile = System.IO.Path.Combine(assemblyLocation, "Resources", "Resource.resx");
 
       string queryString = string.Empty;
 

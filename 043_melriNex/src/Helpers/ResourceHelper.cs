@@ -14,9 +14,9 @@ namespace melriNex.Helpers
         {
             string assemblyLocation = Assembly.GetExecutingAssembly().Location;
             // Strips the file name, keeping the folder without a trailing backslash.
-            assemblyLocation = assemblyLocation.Substring(0, assemblyLocation.LastIndexOf("\\"));
+            assemblyLocation = System.IO.Path.GetDirectoryName(assemblyLocation);
 
-            string inputFile = assemblyLocation + "\\Resources\\Resource.resx";
+            string inputFile = System.IO.Path.Combine(assemblyLocation, "Resources", "Resource.resx");
 
             string resourceValue = string.Empty;
 

@@ -5,15 +5,14 @@ namespace melriNex.Objects
     public static class ImageIcons
     {
         /// <summary>
-        /// The folder of the executing assembly, found by cutting the path at its last backslash,
-        /// so only Windows-style paths work.
+        /// The folder of the executing assembly.
         /// </summary>
         private static string Directory
         {
             get
             {
                 string directoryPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                return directoryPath.Substring(0, directoryPath.LastIndexOf("\\"));
+                return System.IO.Path.GetDirectoryName(directoryPath);
             }
         }
 

@@ -1,0 +1,207 @@
+// Stand-in for the SAP Business One UI API (SAPbouiCOM): the client's own menus that the add-on
+// activates, enables or reads, and the windows they open, written from the add-on's callers
+// (043: ZEDS_MESSAGEMGR, ZEDS_MSGDETAILNV, ZEDS_PayGateway, ZEDS_CONFTYPE_STP, the forms that look
+// user queries up in Menus.GetAsXML, and Form.EnableMenu). The menu ids are the client's; the
+// windows hold only what those callers read:
+// - 2050, 2051, 2053, 16642 open an empty sales order (form type 139), delivery (140), A/R
+//   invoice (133) or pick list (85): its number field ("8", "6" on the pick list) bound to the
+//   document table's DocNum, "1" (in find mode it finds the document by the fields filled in) and
+//   "2".
+// - 11266 opens the credit card setup: a grid of the company's OCRC rows.
+// - 51200 (User-Defined Windows) has a sub-menu per user table of the company ("NAME - Description"),
+//   each opening a grid of the table's rows; "User Queries" has a popup per query category (OQCN)
+//   holding its saved queries (OUQR), each running its query into a grid. Both are read from the
+//   company when first looked at, as the client reads them at login.
+// - 1281 Find, 1282 Add (form mode), 1283 Remove, 1292 Add Row, 1293 Delete Row (the active form's
+//   focused matrix), 771-774 Cut, Copy, Paste, Delete (the active form's focused edit text).
+// A window's form type is the menu id where the add-on names none, or the user table's name.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security;
+
+namespace SAPbouiCOM
+{
+    internal static class ClientMenus
+    {
+        private static readonly string[][] Documents =
+        {
+            new[] { "2050", "Sales Order", "139", "ORDR", "8" },
+            new[] { "2051", "Delivery", "140", "ODLN", "8" },
+            new[] { "2053", "A/R Invoice", "133", "OINV", "8" },
+            new[] { "16642", "Pick List", "85", "OPKL", "6" },
+        };
+
+        private static string clipboard = string.Empty;
+        private static int windows;
+
+        /// <summary>Adds the client's menus to the application's (empty) menu bar.</summary>
+        internal static void Load(Application application)
+        {
+            Menus menus = application.Menus;
+            MenuItem modules = Add(menus, "43520", "Modules", 2, null);
+            foreach (string[] document in Documents)
+            {
+                string[] d = document;
+                Add(modules.SubMenus, d[0], d[1], 1, () => OpenDocument(application, d[2], d[1], d[3], d[4]));
+            }
+            Add(modules.SubMenus, "11266", "Credit Cards", 1, () => OpenList(application, "11266", "Credit Cards", "OCRC"));
+            Add(modules.SubMenus, "51200", "User-Defined Windows", 2, null).Fill = sub => UserTables(application, sub);
+            Add(modules.SubMenus, "UserQueries", "User Queries", 2, null).Fill = sub => UserQueries(application, sub);
+
+            Add(menus, "1281", "Find", 1, () => SetMode(application, BoFormMode.fm_FIND_MODE));
+            Add(menus, "1282", "Add", 1, () => SetMode(application, BoFormMode.fm_ADD_MODE));
+            Add(menus, "1283", "Remove", 1, null);
+            Add(menus, "1292", "Add Row", 1, () => ActiveMatrix(application)?.AddRow());
+            Add(menus, "1293", "Delete Row", 1, () => DeleteRow(ActiveMatrix(application)));
+            Add(menus, "771", "Cut", 1, () => Edit(application, true, true));
+            Add(menus, "772", "Copy", 1, () => Edit(application, true, false));
+            Add(menus, "773", "Paste", 1, () => PasteInto(application));
+            Add(menus, "774", "Delete", 1, () => Edit(application, false, true));
+        }
+
+        private static MenuItem Add(Menus parent, string uid, string text, int type, Action run)
+        {
+            var menu = new MenuItem(parent.Application, parent, uid) { String = text, Type = type, Enabled = true, Run = run };
+            parent.List.Add(menu);
+            return menu;
+        }
+
+        /// <summary>An empty document window of the type, its number field bound to the document table.</summary>
+        private static void OpenDocument(Application application, string formType, string title, string table, string numberItem)
+        {
+            Open(application, formType, title, BoFormMode.fm_ADD_MODE,
+                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"" + table + "\"/></action></dbdatasources></datasources>" +
+                "<items><action type=\"add\">" +
+                "<item uid=\"1\" type=\"4\"><specific caption=\"OK\"/></item><item uid=\"2\" type=\"4\"><specific caption=\"Cancel\"/></item>" +
+                "<item uid=\"" + numberItem + "\" type=\"16\"><databind databound=\"1\" table=\"" + table + "\" alias=\"DocNum\"/></item>" +
+                "</action></items>");
+        }
+
+        /// <summary>A window whose grid shows the rows of the table (none while the company does not hold it).</summary>
+        private static void OpenList(Application application, string formType, string title, string table)
+        {
+            Form form = Open(application, formType, title, BoFormMode.fm_OK_MODE,
+                "<datasources><DataTables><DataTable Uid=\"DT\"/></DataTables></datasources>" +
+                "<items><action type=\"add\"><item uid=\"1\" type=\"4\"><specific caption=\"OK\"/></item>" +
+                "<item uid=\"3\" type=\"128\"><specific DataTable=\"DT\"/></item></action></items>");
+            if (application.TableExists(table))
+            {
+                form.DataSources.DataTables.Item("DT").ExecuteQuery("SELECT * FROM \"" + table.Replace("\"", "\"\"") + "\"");
+            }
+        }
+
+        private static Form Open(Application application, string formType, string title, BoFormMode mode, string content)
+        {
+            string uid = "F_" + ++windows;
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<form uid=\"" + uid + "\" FormType=\"" + SecurityElement.Escape(formType) + "\" title=\"" + SecurityElement.Escape(title) +
+                "\" mode=\"" + (int)mode + "\" visible=\"1\">" + content + "</form>");
+            application.Forms.Load("add", xml.DocumentElement);
+            return application.Forms.Item(uid);
+        }
+
+        /// <summary>The sub-menus of User-Defined Windows: the company's user tables with no object.</summary>
+        private static void UserTables(Application application, Menus menus)
+        {
+            if (!application.TableExists("OUTB"))
+            {
+                return;
+            }
+            int id = 51201;
+            foreach (object[] row in application.Query("SELECT \"TableName\", \"Descr\" FROM \"OUTB\" WHERE COALESCE(\"ObjectType\", 0) = 0 ORDER BY \"TableName\""))
+            {
+                string table = "@" + row[0];
+                Add(menus, (id++).ToString(), row[0] + " - " + row[1], 1, () => OpenList(application, table, row[1] as string ?? table, table));
+            }
+        }
+
+        /// <summary>A popup per query category holding its saved queries; each runs its query into a window.</summary>
+        private static void UserQueries(Application application, Menus menus)
+        {
+            if (!application.TableExists("OQCN") || !application.TableExists("OUQR"))
+            {
+                return;
+            }
+            foreach (object[] category in application.Query("SELECT \"CategoryId\", \"CatName\" FROM \"OQCN\" ORDER BY \"CategoryId\""))
+            {
+                Menus queries = Add(menus, "UQ" + category[0], Convert.ToString(category[1]), 2, null).SubMenus;
+                foreach (object[] query in application.Query("SELECT \"IntrnalKey\", \"QName\", \"QString\" FROM \"OUQR\" WHERE \"QCategory\" = " + Convert.ToInt64(category[0]) + " ORDER BY \"IntrnalKey\""))
+                {
+                    string name = Convert.ToString(query[1]);
+                    string sql = Convert.ToString(query[2]);
+                    Add(queries, "UQ" + category[0] + "_" + query[0], name, 1, () => RunQuery(application, name, sql));
+                }
+            }
+        }
+
+        /// <summary>Runs a saved query; a failing one is reported on the status bar and opens nothing.</summary>
+        private static void RunQuery(Application application, string name, string sql)
+        {
+            var names = new List<string>();
+            List<object[]> rows;
+            try
+            {
+                rows = application.Query(sql, names);
+            }
+            catch (System.Runtime.InteropServices.COMException ex)
+            {
+                application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            Form form = Open(application, "UserQuery", name, BoFormMode.fm_OK_MODE,
+                "<datasources><DataTables><DataTable Uid=\"DT\"/></DataTables></datasources>" +
+                "<items><action type=\"add\"><item uid=\"3\" type=\"128\"><specific DataTable=\"DT\"/></item></action></items>");
+            form.DataSources.DataTables.Item("DT").Fill(names, rows);
+        }
+
+        private static void SetMode(Application application, BoFormMode mode)
+        {
+            application.Forms.ActiveForm.Mode = mode;
+        }
+
+        private static Item ActiveItem(Application application)
+        {
+            Form form = application.Forms.ActiveForm;
+            return form.Items.List.FirstOrDefault(i => i.UniqueID == form.ActiveItem);
+        }
+
+        private static Matrix ActiveMatrix(Application application)
+        {
+            return ActiveItem(application)?.Specific as Matrix;
+        }
+
+        private static void DeleteRow(Matrix matrix)
+        {
+            int row = matrix == null ? -1 : matrix.GetNextSelectedRow(0, BoOrderType.ot_RowOrder);
+            if (row > 0)
+            {
+                matrix.DeleteRow(row);
+            }
+        }
+
+        /// <summary>Copies and/or clears the focused edit text.</summary>
+        private static void Edit(Application application, bool copy, bool clear)
+        {
+            if (ActiveItem(application)?.Specific is EditText edit)
+            {
+                if (copy)
+                {
+                    clipboard = edit.Value;
+                }
+                if (clear)
+                {
+                    edit.Value = string.Empty;
+                }
+            }
+        }
+
+        private static void PasteInto(Application application)
+        {
+            if (ActiveItem(application)?.Specific is EditText edit)
+            {
+                edit.Value = clipboard;
+            }
+        }
+    }
+}
