@@ -418,7 +418,7 @@ namespace SAPbouiCOM
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
         public bool ActionSuccess { get; internal set; }
-        public bool PopUpIndicator { get; internal set; }
+        public int PopUpIndicator { get; internal set; }
         public bool InnerEvent { get; internal set; }
     }
 

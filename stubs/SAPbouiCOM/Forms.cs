@@ -401,10 +401,27 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
-        internal bool Press(BoEventTypes type, int row, string column, bool before = true)
+        /// <summary>
+        /// What the user does to the item beyond a click (no client API call does it): raises the
+        /// event before, makes the change when the add-on lets it, then raises the event after;
+        /// false when the add-on stopped it. E.g. et_COMBO_SELECT around choosing a valid value
+        /// (PopUpIndicator its index), et_VALIDATE after typing a value.
+        /// </summary>
+        public bool UserAction(BoEventTypes EventType, Action Change = null, int Row = -1, string ColUID = "", int PopUpIndicator = 0)
         {
-            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before };
+            if (!Press(EventType, Row, ColUID ?? string.Empty, true, PopUpIndicator))
+            {
+                return false;
+            }
+            Change?.Invoke();
+            Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
+            return true;
+        }
+
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0)
+        {
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
             if (type == BoEventTypes.et_CLICK && before && bubble)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -64,7 +65,7 @@ namespace Suite.Tests.AddOn
             }
         }
 
-        internal static string Run(string dir, string argument)
+        internal static string Run(string dir, string argument, IDictionary<string, string> environment = null)
         {
             string bin = Path.GetDirectoryName(new Uri(typeof(AddOnHost).Assembly.CodeBase).LocalPath);
             var start = new ProcessStartInfo("mono", "AddOnHost.exe" + (argument == null ? "" : " \"" + argument + "\""))
@@ -77,6 +78,10 @@ namespace Suite.Tests.AddOn
             start.EnvironmentVariables["MONO_PATH"] = bin;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["SBO_DATA_DIR"] = dir;
+            foreach (KeyValuePair<string, string> variable in environment ?? new Dictionary<string, string>())
+            {
+                start.EnvironmentVariables[variable.Key] = variable.Value;
+            }
             using (Process process = Process.Start(start))
             {
                 var stderr = process.StandardError.ReadToEndAsync();

@@ -1,114 +1,50 @@
-using System;
-using System.IO;
-using melreTro;
-using melriNex;
-using SAPbobsCOM;
-using Suite.Tests.AddOn;
+using System.Linq;
 using Xunit;
 
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// The add-on (043) in a child process, as 042's start tests run an add-on, with the add-on's
-    /// own settings (melriNex.exe.config: Spring's debugConnection names the company SBODEMO).
+    /// The add-on (043) on a company from the metadata package, through the harness (AddOnSession):
+    /// its start refused at the licensing check, then its menus opening its forms with their
+    /// shipped layouts (XML\*.srf).
     /// </summary>
     public class AddOnFormsTests
     {
         [Fact]
-        public void StartIsRefusedWhenTheLicensingDatabaseCannotBeReached()
+        public void StartIsRefusedAtTheLicensingCheckAfterTheMenusAreLoaded()
         {
-            Assert.Equal("refused LicensingDBConnectionFailed|message Error connecting to Licensing Database.|" +
-                "Please verify the database is installed and running, then restart the Add-on.", Run("RefusedStart", null));
+            Assert.Equal("message Error connecting to Licensing Database.|Please verify the database is installed and running, then restart the Add-on.|" +
+                "menus 42", AddOnSession.Run(typeof(AddOnFormsTests), nameof(RefusedStart)));
+        }
+
+        public static void RefusedStart(AddOnSession addOn)
+        {
+            addOn.Write(addOn.Application.MessageBoxes.Select(m => "message " + m));
+            addOn.Write("menus", addOn.Application.Menus.Item("ZEDSRoot").SubMenus.Count);
         }
 
         [Fact]
-        public void MenuOpensItsFormThroughTheAddOnsMenuHandler()
+        public void ViewLoginHistoryListsTheCompanysWebLogins()
         {
-            // The layout holds what the form reads; the add-on's own .srf files are not shipped.
-            string layout = "<Application><forms><action type=\"add\"><form FormType=\"ZEDS_LoginHistory\" uid=\"\" title=\"Login History\">" +
-                "<datasources><DataTables><DataTable Uid=\"QueryDS\"><Columns><Column Uid=\"RowNo\"/><Column Uid=\"UserName\"/><Column Uid=\"LoginTime\"/>" +
-                "<Column Uid=\"Status\"/><Column Uid=\"Action\"/><Column Uid=\"UserType\"/></Columns></DataTable></DataTables></datasources>" +
-                "<items><action type=\"add\"><item uid=\"Query\" type=\"127\"><specific><columns><action type=\"add\"><column uid=\"Blank\"/>" +
-                "<column uid=\"UserName\"/><column uid=\"LoginTime\"/><column uid=\"Status\"/><column uid=\"Action\"/><column uid=\"UserType\"/>" +
-                "</action></columns></specific></item><item uid=\"Close\" type=\"4\"/><item uid=\"Show All\" type=\"4\"/></action></items>" +
-                "</form></action></forms></Application>";
-
-            Assert.Equal("form ZEDS_LoginHistory melriNex.Forms.welnoTra_LoginHistory", Run("MenuForm", layout));
+            // The form's first query is the SQL Server's (SELECT TOP 100), which the company's
+            // SQLite refuses; Show All runs without TOP.
+            Assert.Equal("form ZEDS_LoginHistory Web Login History|message Error populating form: SQLite error|near \"100\": syntax error; |" +
+                "bob;2024-05-02 09:30;Failed;Login;C|alice;2024-05-01 08:00;Success;Login;E",
+                AddOnSession.Run(typeof(AddOnFormsTests), nameof(ViewLoginHistory)));
         }
 
-        private static string Run(string host, string layout)
+        public static void ViewLoginHistory(AddOnSession addOn)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "addonforms-" + Guid.NewGuid().ToString("N"));
-            string bin = Path.GetDirectoryName(new Uri(typeof(dorneNo_AddOn).Assembly.CodeBase).LocalPath);
-            Directory.CreateDirectory(Path.Combine(dir, "XML"));
-            File.WriteAllText(Path.Combine(dir, "SBODEMO.db"), "");
-            File.Copy(Path.Combine(bin, "melriNex.exe.config"), Path.Combine(dir, "AddOnHost.exe.config"));
-            if (layout != null)
-            {
-                File.WriteAllText(Path.Combine(dir, "XML", "ZEDS_LoginHistory.srf"), layout);
-            }
-            AddOnStartTests.EmitHost(dir, typeof(AddOnFormsHost).GetMethod(host));
-            try
-            {
-                return AddOnStartTests.Run(dir, null);
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
-        }
-    }
+            addOn.AddRow("V33_WEBLOGINAUDIT", "1", "U_v33_UserName", "alice", "U_v33_LoginTimeStamp", "2024-05-01 08:00",
+                "U_v33_LoginStatus", "Success", "U_v33_LoginAction", "Login", "U_v33_WebUserType", "E");
+            addOn.AddRow("V33_WEBLOGINAUDIT", "2", "U_v33_UserName", "bob", "U_v33_LoginTimeStamp", "2024-05-02 09:30",
+                "U_v33_LoginStatus", "Failed", "U_v33_LoginAction", "Login", "U_v33_WebUserType", "C");
 
-    public static class AddOnFormsHost
-    {
-        /// <summary>
-        /// Starts the add-on on a company whose connections table (ZEDS_CONNECTIONS, from the
-        /// metadata installer) names no licensing database.
-        /// </summary>
-        public static int RefusedStart(string[] args)
-        {
-            var company = new Company { CompanyDB = "SBODEMO" };
-            company.Connect();
-            var table = (UserTablesMD)company.GetBusinessObject(BoObjectTypes.oUserTables);
-            table.TableName = "ZEDS_CONNECTIONS";
-            table.Add();
-            company.Disconnect();
-
-            v33ParentSboAddOn.SetContext(Spring.Context.Support.ContextRegistry.GetContext());
-            try
-            {
-                new dorneNo_AddOn(AppDomain.CurrentDomain.BaseDirectory, new v33SplashScreen());
-                Console.WriteLine("started");
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("refused " + ex.Message);
-            }
-            foreach (string message in dorneNoMenuOption.oThisApplication.MessageBoxes)
-            {
-                Console.WriteLine("message " + message);
-            }
-            return 0;
-        }
-
-        /// <summary>
-        /// On a started base add-on, the add-on's menu handler on the client's main menu form (as
-        /// dorneNo_AddOn registers it) gets the click on "View Login History".
-        /// </summary>
-        public static int MenuForm(string[] args)
-        {
-            v33ParentSboAddOn.SetContext(Spring.Context.Support.ContextRegistry.GetContext());
-            v33ParentSboAddOn addOn = new TestAddOn(AppDomain.CurrentDomain.BaseDirectory, new v33SplashScreen());
-            var menuOption = new dorneNoMenuOption();
-            menuOption.InitializeObject(addOn, addOn.SboApplication.Forms.GetForm("169", -1).UniqueID);
-            addOn.SBOForms.Add(menuOption.UniqueID + ";melriNex", menuOption);
-            string menu = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"ZEDSB1ViewHistory\" String=\"View Login History\" Type=\"1\"/></action></Menus></Application>";
-            addOn.SboApplication.LoadBatchActions(ref menu);
-
-            addOn.SboApplication.ActivateMenuItem("ZEDSB1ViewHistory");
-            SAPbouiCOM.Form form = addOn.SboApplication.Forms.ActiveForm;
-            Console.WriteLine("form " + form.TypeEx + " " + addOn.SBOForms[form.UniqueID + ";melriNex"]);
-            return 0;
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSB1ViewHistory");
+            addOn.Write("form", form.TypeEx, form.Title);
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Press("Show All");
+            addOn.Write(addOn.Rows("Query", "UserName", "LoginTime", "Status", "Action", "UserType"));
         }
     }
 }
