@@ -11,7 +11,8 @@
 //
 // What the user would do is done through the client's own API calls: Application.ActivateMenuItem
 // (a menu click), Item.Click (an item press), ComboBox.Select, Form.Close, and, for the events with
-// no such call, Application.RightClick, Application.RaiseAppEvent and Form.RaiseDataEvent.
+// no such call, Application.RightClick, Application.RaiseAppEvent, Form.RaiseDataEvent and
+// Item.UserAction. The client's own menus and the windows they open are in ClientMenus.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,8 +8,8 @@
 //   document table's DocNum, "1" (in find mode it finds the document by the fields filled in) and
 //   "2".
 // - 11266 opens the credit card setup: a grid of the company's OCRC rows.
-// - 51200 (User-Defined Windows) has a sub-menu per user table of the company ("NAME - Description"),
-//   each opening a grid of the table's rows; "User Queries" has a popup per query category (OQCN)
+// - 51200 (User-Defined Windows) has a sub-menu per user table with no object and per object with a
+//   default form ("NAME - Description"), each opening a grid of the table's rows; "User Queries" has a popup per query category (OQCN)
 //   holding its saved queries (OUQR), each running its query into a grid. Both are read from the
 //   company when first looked at, as the client reads them at login.
 // - 1281 Find, 1282 Add (form mode), 1283 Remove, 1292 Add Row, 1293 Delete Row (the active form's
@@ -101,18 +101,29 @@ namespace SAPbouiCOM
             return application.Forms.Item(uid);
         }
 
-        /// <summary>The sub-menus of User-Defined Windows: the company's user tables with no object.</summary>
+        /// <summary>
+        /// The sub-menus of User-Defined Windows: the company's user tables with no object, and its
+        /// user-defined objects with a default form (form type UDO_FT_ and the object's code), each
+        /// listing the rows of its table.
+        /// </summary>
         private static void UserTables(Application application, Menus menus)
         {
-            if (!application.TableExists("OUTB"))
-            {
-                return;
-            }
             int id = 51201;
-            foreach (object[] row in application.Query("SELECT \"TableName\", \"Descr\" FROM \"OUTB\" WHERE COALESCE(\"ObjectType\", 0) = 0 ORDER BY \"TableName\""))
+            if (application.TableExists("OUTB"))
             {
-                string table = "@" + row[0];
-                Add(menus, (id++).ToString(), row[0] + " - " + row[1], 1, () => OpenList(application, table, row[1] as string ?? table, table));
+                foreach (object[] row in application.Query("SELECT \"TableName\", \"Descr\" FROM \"OUTB\" WHERE COALESCE(\"ObjectType\", 0) = 0 ORDER BY \"TableName\""))
+                {
+                    string table = "@" + row[0];
+                    Add(menus, (id++).ToString(), row[0] + " - " + row[1], 1, () => OpenList(application, table, Convert.ToString(row[1]), table));
+                }
+            }
+            if (application.TableExists("OUDO"))
+            {
+                foreach (object[] row in application.Query("SELECT \"Code\", \"Name\", \"TableName\" FROM \"OUDO\" WHERE \"CanDefForm\" = 'Y' ORDER BY \"Code\""))
+                {
+                    string table = "@" + row[2];
+                    Add(menus, (id++).ToString(), row[0] + " - " + row[1], 1, () => OpenList(application, "UDO_FT_" + row[0], Convert.ToString(row[1]), table));
+                }
             }
         }
 

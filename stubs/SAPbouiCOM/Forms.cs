@@ -599,8 +599,13 @@ namespace SAPbouiCOM
             return Convert.ToString((object)Rows.GetValue(Index, RecordNumber), CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Sets a field of the record; a field the company's table does not hold yet is added to the data source.</summary>
         public void SetValue(object Index, int RecordNumber, string NewVal)
         {
+            if (Index is string field && !Rows.Columns.List.Any(c => c.Name == field))
+            {
+                Rows.Columns.Add(field, BoFieldsType.ft_AlphaNumeric);
+            }
             Rows.SetValue(Index, RecordNumber, NewVal);
         }
 

@@ -33,6 +33,22 @@ namespace Suite.Tests.AddOnForms
                 AddOnSession.Run(typeof(AddOnFormsTests), nameof(ViewLoginHistory)));
         }
 
+        [Fact]
+        public void EveryClickOfAMenuOpensItsForm()
+        {
+            // The add-on's forms hook themselves up as they load their layout; a form load
+            // handled by the framework as well would leave an empty handler that fails the next
+            // menu event.
+            Assert.Equal("forms ZEDS_LoginHistory 2", AddOnSession.Run(typeof(AddOnFormsTests), nameof(OpenTwice)));
+        }
+
+        public static void OpenTwice(AddOnSession addOn)
+        {
+            addOn.ClickMenu("ZEDSB1ViewHistory");
+            addOn.ClickMenu("ZEDSB1ViewHistory");
+            addOn.Write("forms ZEDS_LoginHistory", Enumerable.Range(0, addOn.Application.Forms.Count).Count(i => addOn.Application.Forms.Item(i).TypeEx == "ZEDS_LoginHistory"));
+        }
+
         public static void ViewLoginHistory(AddOnSession addOn)
         {
             addOn.AddRow("V33_WEBLOGINAUDIT", "1", "U_v33_UserName", "alice", "U_v33_LoginTimeStamp", "2024-05-01 08:00",

@@ -216,9 +216,11 @@ namespace Suite.Tests.AddOnForms
 
         /// <summary>
         /// Runs the script (a public static method of the type taking an AddOnSession) in the
-        /// add-on's child process; returns its output lines joined with "|".
+        /// add-on's child process; returns its output lines joined with "|". The company has the
+        /// package Metadata\WELNOTRA and then each module's package named (Metadata\zIC, ZB2B,
+        /// ZPORC, ZQP ...), installed in that order as the licence administration installs them.
         /// </summary>
-        public static string Run(Type scripts, string script)
+        public static string Run(Type scripts, string script, params string[] modules)
         {
             string dir = Path.Combine(Path.GetTempPath(), "addonforms-" + Guid.NewGuid().ToString("N"));
             string bin = Path.GetDirectoryName(new Uri(typeof(dorneNo_AddOn).Assembly.CodeBase).LocalPath);
@@ -234,7 +236,7 @@ namespace Suite.Tests.AddOnForms
             AddOnStartTests.EmitHost(dir, typeof(AddOnSession).GetMethod(nameof(Main)));
             try
             {
-                return AddOnStartTests.Run(dir, null, new Dictionary<string, string> { { ScriptVariable, scripts.AssemblyQualifiedName + "|" + script } }).Replace("\r", string.Empty);
+                return AddOnStartTests.Run(dir, null, new Dictionary<string, string> { { ScriptVariable, string.Join("|", new[] { scripts.AssemblyQualifiedName, script }.Concat(modules)) } }).Replace("\r", string.Empty);
             }
             finally
             {
@@ -247,7 +249,7 @@ namespace Suite.Tests.AddOnForms
         {
             string[] script = Environment.GetEnvironmentVariable(ScriptVariable).Split('|');
             string bin = Path.GetDirectoryName(new Uri(typeof(dorneNo_AddOn).Assembly.CodeBase).LocalPath);
-            MakeCompany(Path.Combine(bin, "Metadata", "WELNOTRA"));
+            MakeCompany(new[] { "WELNOTRA" }.Concat(script.Skip(2)).Select(package => Path.Combine(bin, "Metadata", package)));
 
             v33ParentSboAddOn.SetContext(Spring.Context.Support.ContextRegistry.GetContext());
             Exception refusal = null;
@@ -272,8 +274,8 @@ namespace Suite.Tests.AddOnForms
             return 0;
         }
 
-        /// <summary>The company from the metadata package, as B1MetaInstaller installs it.</summary>
-        private static void MakeCompany(string package)
+        /// <summary>The company from the metadata packages, each installed as B1MetaInstaller installs it.</summary>
+        private static void MakeCompany(IEnumerable<string> packages)
         {
             CompanyConnectionInfo connection = B1EnablerConfigManager.EnablerConfig.CompanyList.First(c => c.CompanyDb == CompanyDb);
             var company = new Company { CompanyDB = CompanyDb, UserName = connection.B1UserName, Server = connection.Server };
@@ -281,14 +283,17 @@ namespace Suite.Tests.AddOnForms
             {
                 throw new InvalidOperationException(company.GetLastErrorDescription());
             }
-            new InstallRunner
+            foreach (string package in packages)
             {
-                FolderLocation = package + Path.DirectorySeparatorChar,
-                OCompany = company,
-                CurrentCompanyConnectionInfo = connection,
-                CompConnectionString = string.Empty,
-                Password = string.Empty,
-            }.Install(true);
+                new InstallRunner
+                {
+                    FolderLocation = package + Path.DirectorySeparatorChar,
+                    OCompany = company,
+                    CurrentCompanyConnectionInfo = connection,
+                    CompConnectionString = string.Empty,
+                    Password = string.Empty,
+                }.Install(true);
+            }
             company.Disconnect();
         }
     }
