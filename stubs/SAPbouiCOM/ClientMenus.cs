@@ -9,12 +9,14 @@
 //   "2".
 // - 11266 opens the credit card setup: a grid of the company's OCRC rows.
 // - 51200 (User-Defined Windows) has a sub-menu per user table with no object and per object with a
-//   default form ("NAME - Description"), each opening a grid of the table's rows; "User Queries" has a popup per query category (OQCN)
-//   holding its saved queries (OUQR), each running its query into a grid. Both are read from the
-//   company when first looked at, as the client reads them at login.
+//   default form ("NAME - Description"), each opening a grid of the table's rows; "User Queries"
+//   has a popup per query category (OQCN) holding its saved queries (OUQR), each running its query
+//   into a grid. Both are read from the company when first looked at, as the client reads them at
+//   login.
 // - 1281 Find, 1282 Add (form mode), 1283 Remove, 1292 Add Row, 1293 Delete Row (the active form's
 //   focused matrix), 771-774 Cut, Copy, Paste, Delete (the active form's focused edit text).
-// A window's form type is the menu id where the add-on names none, or the user table's name.
+// Where the add-on names no form type, a window's is the menu id, "@" and the user table's name,
+// UDO_FT_ and the object's code, or UserQuery.
 using System;
 using System.Collections.Generic;
 using System.Linq;
