@@ -189,6 +189,46 @@ namespace SAPbouiCOM
             application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_UNLOAD, ActionSuccess = true });
         }
 
+        /// <summary>
+        /// What button "1" does in find mode: finds the rows of the first database data source whose
+        /// fields equal the values of the items bound to it that hold one, and shows the first in OK
+        /// mode; with none the status bar says so and the form stays in find mode.
+        /// </summary>
+        internal void Find()
+        {
+            DBDataSource source = DataSources.DBDataSources.List.FirstOrDefault();
+            if (source == null)
+            {
+                return;
+            }
+            var conditions = new Conditions();
+            foreach (Control control in Items.List.Select(i => i.Specific).OfType<Control>().Where(c => c.DataBind.DataBound && source.TableName.Equals(c.DataBind.TableName, StringComparison.OrdinalIgnoreCase)))
+            {
+                string value = control.RawValue;
+                if (value.Length > 0)
+                {
+                    Condition condition = conditions.Add();
+                    condition.Alias = control.DataBind.Alias;
+                    condition.CondVal = value;
+                    condition.Operation = BoConditionOperation.co_EQUAL;
+                }
+            }
+            if (application.TableExists(source.TableName))
+            {
+                source.Query(conditions);
+            }
+            else
+            {
+                source.Clear();
+            }
+            if (source.Size == 0)
+            {
+                application.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return;
+            }
+            Mode = BoFormMode.fm_OK_MODE;
+        }
+
         /// <summary>Raises a form data event (add, update, load) for the form's business object.</summary>
         public bool RaiseDataEvent(BoEventTypes EventType, string ObjectKey, bool BeforeAction)
         {
@@ -338,13 +378,14 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would: et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
             {
                 return;
             }
+            Form.ActiveItem = UniqueID;
             if (!Press(BoEventTypes.et_CLICK, -1, string.Empty))
             {
                 return;
@@ -360,10 +401,27 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
-        internal bool Press(BoEventTypes type, int row, string column, bool before = true)
+        /// <summary>
+        /// What the user does to the item beyond a click (no client API call does it): raises the
+        /// event before, makes the change when the add-on lets it, then raises the event after;
+        /// false when the add-on stopped it. E.g. et_COMBO_SELECT around choosing a valid value
+        /// (PopUpIndicator its index), et_VALIDATE after typing a value.
+        /// </summary>
+        public bool UserAction(BoEventTypes EventType, Action Change = null, int Row = -1, string ColUID = "", int PopUpIndicator = 0)
         {
-            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before };
+            if (!Press(EventType, Row, ColUID ?? string.Empty, true, PopUpIndicator))
+            {
+                return false;
+            }
+            Change?.Invoke();
+            Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
+            return true;
+        }
+
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0)
+        {
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
             if (type == BoEventTypes.et_CLICK && before && bubble)
             {
@@ -504,11 +562,16 @@ namespace SAPbouiCOM
         private readonly Form form;
         internal readonly DataTable Rows;
 
+        /// <summary>The data source has the table's fields, and no rows until queried; a table the company does not hold yet has none.</summary>
         internal DBDataSource(Form form, string table)
         {
             this.form = form;
             TableName = table;
             Rows = new DataTable(form, table);
+            if (form.Application.TableExists(table))
+            {
+                Rows.ExecuteQuery("SELECT * FROM \"" + table.Replace("\"", "\"\"") + "\" WHERE 1 = 0");
+            }
         }
 
         public string TableName { get; private set; }
@@ -536,8 +599,13 @@ namespace SAPbouiCOM
             return Convert.ToString((object)Rows.GetValue(Index, RecordNumber), CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Sets a field of the record; a field the company's table does not hold yet is added to the data source.</summary>
         public void SetValue(object Index, int RecordNumber, string NewVal)
         {
+            if (Index is string field && !Rows.Columns.List.Any(c => c.Name == field))
+            {
+                Rows.Columns.Add(field, BoFieldsType.ft_AlphaNumeric);
+            }
             Rows.SetValue(Index, RecordNumber, NewVal);
         }
 
