@@ -6,7 +6,8 @@
 // Company.Connect opens <SBO_DATA_DIR>/<CompanyDB>.db; the file must exist (an empty file is an
 // empty company, which gets the metadata catalogue: OUTB, CUFD, UFD1, OUDO, UDO1, OQCN, OUQR).
 // Server, UserName, passwords, language and licence server are kept as given.
-// SQL given to Recordset.DoQuery runs as it is; SQLite reads both [bracket] and "quoted" names.
+// SQL given to Recordset.DoQuery runs as it is, but for the SQL Server forms SqlServerForms reads
+// (TOP n, ISNULL, GETDATE); SQLite reads both [bracket] and "quoted" names.
 // Business objects, user tables and metadata are stored in tables named as in a company database
 // (OCRD, OITM, @UDT, CUFD, OUDO ...), with a column per field name; missing tables and columns
 // are created when an object is first written.
@@ -38,6 +39,13 @@ namespace SAPbobsCOM
         internal const string DataDirVariable = "SBO_DATA_DIR";
 
         private SqliteConnection db;
+
+        static Company()
+        {
+            SqliteFunction.RegisterFunction(typeof(IsNullFunction));
+            SqliteFunction.RegisterFunction(typeof(GetDateFunction));
+        }
+
         private int lastErrorCode;
         private string lastErrorDescription = string.Empty;
         private string newObjectKey = string.Empty;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace SAPbobsCOM
@@ -53,7 +54,7 @@ namespace SAPbobsCOM
             }
             try
             {
-                using (SqliteCommand cmd = company.Command(QueryStr))
+                using (SqliteCommand cmd = company.Command(SqlServerForms(QueryStr)))
                 using (SqliteDataReader reader = cmd.ExecuteReader())
                 {
                     for (int i = 0; i < reader.FieldCount; i++)
@@ -77,6 +78,18 @@ namespace SAPbobsCOM
                 company.Fail(-1, ex.Message);
                 throw new COMException(ex.Message, -1);
             }
+        }
+
+        private static readonly Regex Top = new Regex(@"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>
+        /// The company database reads the SQL Server forms its callers write: a leading SELECT TOP n
+        /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions).
+        /// </summary>
+        internal static string SqlServerForms(string sql)
+        {
+            Match top = Top.Match(sql ?? string.Empty);
+            return top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
         }
 
         /// <summary>Makes the recordset one row of the values given.</summary>
@@ -287,6 +300,29 @@ namespace SAPbobsCOM
         {
             get { return source.Get(index); }
             set { source.Set(index, value); }
+        }
+    }
+}
+
+namespace SAPbobsCOM
+{
+    /// <summary>ISNULL(value, replacement) as SQL Server reads it.</summary>
+    [SqliteFunction(Name = "ISNULL", Arguments = 2, FuncType = FunctionType.Scalar)]
+    internal class IsNullFunction : SqliteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            return args[0] == null || args[0] is DBNull ? args[1] : args[0];
+        }
+    }
+
+    /// <summary>GETDATE(): the local date and time, in the form SQLite stores dates.</summary>
+    [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+    internal class GetDateFunction : SqliteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
     }
 }

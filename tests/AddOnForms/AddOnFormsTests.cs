@@ -26,9 +26,8 @@ namespace Suite.Tests.AddOnForms
         [Fact]
         public void ViewLoginHistoryListsTheCompanysWebLogins()
         {
-            // The form's first query is the SQL Server's (SELECT TOP 100), which the company's
-            // SQLite refuses; Show All runs without TOP.
-            Assert.Equal("form ZEDS_LoginHistory Web Login History|message Error populating form: SQLite error|near \"100\": syntax error; |" +
+            // The form lists the newest 100 logins first (SELECT TOP 100 ... ORDER BY time DESC).
+            Assert.Equal("form ZEDS_LoginHistory Web Login History|" +
                 "bob;2024-05-02 09:30;Failed;Login;C|alice;2024-05-01 08:00;Success;Login;E",
                 AddOnSession.Run(typeof(AddOnFormsTests), nameof(ViewLoginHistory)));
         }
@@ -59,7 +58,6 @@ namespace Suite.Tests.AddOnForms
             SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSB1ViewHistory");
             addOn.Write("form", form.TypeEx, form.Title);
             addOn.Write(addOn.Messages.Select(m => "message " + m));
-            addOn.Press("Show All");
             addOn.Write(addOn.Rows("Query", "UserName", "LoginTime", "Status", "Action", "UserType"));
         }
     }
