@@ -366,7 +366,8 @@ namespace SAPbobsCOM
             Company.ClearError();
             try
             {
-                if (NumberedKey && (row[KeyColumn] == null || Convert.ToString(row[KeyColumn]) == string.Empty))
+                // An object added or loaded before adds a new record under the next number.
+                if (NumberedKey && (row[KeyColumn] == null || Convert.ToString(row[KeyColumn]) == string.Empty || Equals(row[KeyColumn], loadedKey)))
                 {
                     row[KeyColumn] = NextNumber(Table, KeyColumn);
                     OnNumbered();

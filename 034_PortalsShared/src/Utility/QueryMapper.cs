@@ -6,13 +6,14 @@ namespace Portals.Shared.Utility
     public class QueryMapper
     {
         /// <summary>
-        /// The public properties of an object (usually anonymous) as stored query parameters, in
-        /// the order they are declared: new { CardCode = "C1" } gives CardCode=C1.
+        /// The public properties of an object (usually anonymous) as stored query parameters named
+        /// by their position, in the order they are declared, since callers of one query name them
+        /// differently: new { A = "x", B = "y" } gives 0=x&amp;1=y, read as [%0] and [%1].
         /// </summary>
         public static List<KeyValuePair<string, object>> MapToQueryParametersFrom(object parameters)
         {
             return parameters.GetType().GetProperties()
-                .Select(p => new KeyValuePair<string, object>(p.Name, p.GetValue(parameters, null)))
+                .Select((p, i) => new KeyValuePair<string, object>(i.ToString(), p.GetValue(parameters, null)))
                 .ToList();
         }
     }
