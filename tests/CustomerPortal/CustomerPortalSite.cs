@@ -8,6 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Compilation;
 using System.Web.Hosting;
+using System.Web.Routing;
 using System.Web.SessionState;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -16,13 +17,14 @@ using B1ClientEnabler.Core.Data;
 using B1ClientEnabler.Core.UOW;
 using B1CustomerPortal;
 using DevExpress.Web;
+using Suite.Tests.QueryPortal;
 using welnoTra.BLL.Objects;
 
 namespace Suite.Tests.CustomerPortal
 {
     /// <summary>
     /// The customer portal (002) in an application domain of its own: a copy of its web root
-    /// (markup, XSLT, web.config) with the assemblies in bin. Mono's pages read the web
+    /// (markup, XSLT, web.config, bin) with this assembly in bin. Mono's pages read the web
     /// configuration when made, so they are made there, from their markup, and taken through the
     /// steps their life runs after the licence check (B1BasePage.OnInit), which stays out: the
     /// enabler of these tests holds no licence.
@@ -35,17 +37,13 @@ namespace Suite.Tests.CustomerPortal
         {
             string webRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(testFile), "../../002_B1CustomerPortal/src"));
             foreach (string file in Directory.GetFiles(webRoot, "*", SearchOption.AllDirectories)
-                .Where(f => !f.EndsWith(".cs") && !f.Contains("/bin/") && !f.Contains("/obj/")))
+                .Where(f => !f.EndsWith(".cs") && !f.Contains("/obj/")))
             {
                 string target = Path.Combine(root, file.Substring(webRoot.Length + 1));
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
                 File.Copy(file, target);
             }
-            Directory.CreateDirectory(Path.Combine(root, "bin"));
-            foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
-            {
-                File.Copy(dll, Path.Combine(root, "bin", Path.GetFileName(dll)));
-            }
+            File.Copy(typeof(Host).Assembly.Location, Path.Combine(root, "bin", Path.GetFileName(typeof(Host).Assembly.Location)));
             Portal = Client.ClientSessions.KeepAppConfig(() => (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", root));
         }
 
@@ -65,7 +63,7 @@ namespace Suite.Tests.CustomerPortal
             /// </summary>
             public string InvoicePrint(string enablerHost, string query, string customerCurrency)
             {
-                HttpContext context = Visit(enablerHost, "docviewers/InvoiceDetailsPrint.aspx", query, customerCurrency);
+                HttpContext context = Visit(enablerHost, new SimpleWorkerRequest("docviewers/InvoiceDetailsPrint.aspx", query, new StringWriter()), customerCurrency);
                 Page page = Open(context, "~/docviewers/InvoiceDetailsPrint.aspx");
                 Control order = Get<Control>(page, "order");
                 Call(page, "Page_Load", page, EventArgs.Empty);
@@ -83,7 +81,7 @@ namespace Suite.Tests.CustomerPortal
             /// </summary>
             public Dictionary<string, string> AddressSelection(string enablerHost, string addressType, string pickedAddress)
             {
-                HttpContext context = Visit(enablerHost, "index.aspx", string.Empty, "$");
+                HttpContext context = Visit(enablerHost, new SimpleWorkerRequest("index.aspx", string.Empty, new StringWriter()), "$");
                 // The countries and states are no part of the stored settings (XmlIgnore).
                 var country = new Country { Code = "US", Name = "United States" };
                 country.States.Add("NY", new State { Code = "NY", Name = "New York" });
@@ -110,19 +108,33 @@ namespace Suite.Tests.CustomerPortal
             }
 
             /// <summary>
+            /// A form POST of an MVC path through the routes of the site's Global (started by the
+            /// first visit) and the controller they name, as PortalViewsTests' visits go;
+            /// documentHtml is the document viewer's HTML kept in session as doc1.
+            /// </summary>
+            public string Post(string enablerHost, string path, string form, string documentHtml)
+            {
+                if (RouteTable.Routes.Count == 0)
+                {
+                    HttpRuntime.ProcessRequest(new SimpleWorkerRequest("Denied.aspx", string.Empty, new StringWriter()));
+                }
+                return PortalViewsTests.Site.Route(path, form, documentHtml, request => Visit(enablerHost, request, "$"));
+            }
+
+            /// <summary>
             /// A visit's request with a session signed in as customer C001 (currency given) against
             /// the enabler, its unit of work made as the login makes it, and the portal's settings
             /// read as the site's start reads them.
             /// </summary>
-            private static HttpContext Visit(string enablerHost, string page, string query, string customerCurrency)
+            private static HttpContext Visit(string enablerHost, HttpWorkerRequest request, string customerCurrency)
             {
-                var context = new HttpContext(new SimpleWorkerRequest(page, query, new StringWriter()));
+                var context = new HttpContext(request);
                 SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer(Guid.NewGuid().ToString("N"),
                     new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
                 HttpContext.Current = context;
                 context.Session["B1ENABLERSETTINGS"] = new Dictionary<string, string> { { "HOST", enablerHost.TrimEnd('/') }, { "USERNAME", "portal" }, { "PASSWORD", "secret" } };
                 var user = new B1AuthenticationResultData();
-                user.Init(Client.EnablerReplies.Envelope("OK", "<authenticationresult><Status>Success</Status><B1WebUserName>jdoe</B1WebUserName>" +
+                user.Init(Client.EnablerReplies.Envelope("OK", "<authenticationresult><Status>Success</Status><Reason>SUCCESS</Reason><B1WebUserName>jdoe</B1WebUserName>" +
                     "<B1WebDisplayName>Jane Doe</B1WebDisplayName><B1WebID>5</B1WebID><UserRoles>B2B</UserRoles><LinkedB1Profile><BOM><BO><BusinessPartners><row>" +
                     "<CardCode>C001</CardCode><CardName>Acme Corp</CardName><Currency>" + customerCurrency + "</Currency></row></BusinessPartners></BO></BOM></LinkedB1Profile></authenticationresult>"));
                 context.Session["B1USERSESSIONDATA"] = user;

@@ -53,6 +53,7 @@ namespace Suite.Tests.QueryPortal
 			{
 				string page = LoginTests.StartSite<Site>(root, host).Visit("Page/GetMenu", null, "Sales");
 
+				Assert.Contains("<a href=\"#\" class=\"grouplink\" onclick=\"ExpandCategory(this);\">Sales</a>", page);
 				Assert.Contains("<a href=\"/reporting/viewer.aspx?TYPE=G&amp;QUERY=7&amp;b1datauri=/query/SalesByCustomer.aspx?format=dataset&amp;b1cachetime=60&amp;name=Sales+by+customer&amp;menuid=3&amp;SYSLEV=N\" target=\"\" onclick=\"SetSelectedItem(this);\">Sales by customer</a>", page);
 				Assert.Contains("<a href=\"http://vendor.example/\" target=\"_blank\" onclick=\"SetSelectedItem(this);\">Vendor site</a>", page);
 				Assert.DoesNotContain("Ledger", page);
@@ -127,7 +128,7 @@ namespace Suite.Tests.QueryPortal
 		}
 
 		// A mail server for one message: what the client sends, line by line.
-		private static string Receive(TcpListener smtp)
+		internal static string Receive(TcpListener smtp)
 		{
 			var conversation = new StringBuilder();
 			using (TcpClient client = smtp.AcceptTcpClient())
@@ -168,8 +169,14 @@ namespace Suite.Tests.QueryPortal
 			/// </summary>
 			public string Visit(string path, string form, string roles, string documentHtml = null)
 			{
+				return Route(path, form, documentHtml, visit => SignIn(visit, roles));
+			}
+
+			/// <summary>Visit's request, in the session that signIn makes for it (002 shares it).</summary>
+			internal static string Route(string path, string form, string documentHtml, Func<HttpWorkerRequest, HttpContext> signIn)
+			{
 				var output = new StringWriter();
-				HttpContext context = SignIn(new LoginTests.FormRequest(path, form, output), roles);
+				HttpContext context = signIn(new LoginTests.FormRequest(path, form, output));
 				if (documentHtml != null)
 				{
 					DocumentEmailSessionManager.AddSessionDocument(documentHtml, "doc1");

@@ -83,11 +83,11 @@ namespace B1WebClientAPI.MVC.Controllers
             FilterMenuData(AuthData, menuItems.Tables[0]);
 
             var orderedResult = new List<MenuItem>();
-            // Each distinct category becomes a group header; MenuCategoryComparer decides which
-            // rows count as the same category, and the first row's display name is the one used.
+            // Each distinct category becomes a group header, headed with the category's name;
+            // MenuCategoryComparer decides which rows count as the same category.
             foreach (var cat in menuItems.Tables[0].AsEnumerable().Select(r => new MenuItem
             {
-                Text = GetLocalizedMetaString(r["DisplayName"].ToString()),
+                Text = GetLocalizedMetaString(r["CategoryName"].ToString()),
                 AddMenuAttribute = new KeyValuePair<string, string>("onclick", "ExpandCategory(this);"),
                 Target = "",
                 CssClass = expandAll ? "grouplink" : "grouplink hide",
