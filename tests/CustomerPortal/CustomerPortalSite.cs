@@ -57,6 +57,12 @@ namespace Suite.Tests.CustomerPortal
         /// <summary>The site's side: one visit per call, signed in as customer C001.</summary>
         public class Host : MarshalByRefObject
         {
+            // The site's domain keeps this host for the whole test, however long a page takes to compile.
+            public override object InitializeLifetimeService()
+            {
+                return null;
+            }
+
             /// <summary>
             /// The print view of an invoice (docviewers/InvoiceDetailsPrint.aspx): its load, the
             /// document control's load, its pre-render, then the document control's HTML.

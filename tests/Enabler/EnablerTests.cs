@@ -221,6 +221,12 @@ namespace Suite.Tests.Enabler
 		/// <summary>The enabler in its test domain.</summary>
 		public class Enabler : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			/// <summary>
 			/// Dispatches the path as the module does once the licence check has passed: the handler's
 			/// class, company, tokens and reply (or its exception), or null when no handler takes it.
@@ -288,6 +294,12 @@ namespace Suite.Tests.Enabler
 		/// <summary>The enabler's site: a request through the ASP.NET pipeline and its modules.</summary>
 		public class Site : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			public string Get(string page, string query)
 			{
 				StringWriter output = new StringWriter();

@@ -96,6 +96,12 @@ namespace Suite.Tests.QueryPortal
 		/// <summary>The site: a GET, or a form POST, through the ASP.NET pipeline and the page.</summary>
 		public class Site : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			public string Request(string page, string form)
 			{
 				StringWriter output = new StringWriter();

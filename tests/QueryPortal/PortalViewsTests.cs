@@ -163,6 +163,12 @@ namespace Suite.Tests.QueryPortal
 		/// <summary>The site's side: one visit per call, signed in as jdoe with the roles given.</summary>
 		public class Site : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			/// <summary>
 			/// A GET, or a form POST, of an MVC path through the site's routes and the controller
 			/// they name; documentHtml is the document viewer's HTML kept in session as doc1.

@@ -116,6 +116,12 @@ namespace Suite.Tests.ReportEnabler
 		/// </summary>
 		public class Viewer : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			public void SaveFilteredSortedLayoutAs(string enablerHost, string layoutName)
 			{
 				GridItem grid = Open(enablerHost, REPORT, new StringWriter());

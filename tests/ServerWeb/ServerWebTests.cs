@@ -61,6 +61,12 @@ namespace Suite.Tests.ServerWeb
 		/// <summary>The site: a GET through the ASP.NET pipeline, its modules and the page.</summary>
 		public class Site : MarshalByRefObject
 		{
+			// The site's domain keeps this host for the whole test, however long a page takes to compile.
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
 			public string Get(string page)
 			{
 				StringWriter output = new StringWriter();
