@@ -1,0 +1,86 @@
+using System.Linq;
+using Xunit;
+
+namespace Suite.Tests.AddOnForms
+{
+    /// <summary>
+    /// Package WP1 of the add-on (043) through the harness (AddOnSession): web roles, web users, the
+    /// shared dialogs, dashboards and the integration forms, opened from their menus with their
+    /// shipped layouts and doing their jobs against the company.
+    /// </summary>
+    public class WebUsersAndIntegrationTests
+    {
+        [Fact]
+        public void WebRolesAddsARoleToTheChosenApplication()
+        {
+            Assert.Equal("form BRASANIX_WebRoleNew Employee Portal|roles Approver;N|company Approver;ZQP;N;00000001",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(AddRole), "ZQP"));
+        }
+
+        public static void AddRole(AddOnSession addOn)
+        {
+            addOn.ClickMenu("ZEDSB1UserRolesListMenu");
+            addOn.Set("AppCmb", "ZQP");
+            addOn.Press("AddBtn");
+            addOn.Write("form", addOn.Form.TypeEx, ((SAPbouiCOM.EditText)addOn.Form.Items.Item("AppTxt").Specific).Value);
+            addOn.Set("RoleTxt", "Approver");
+            addOn.Press("Ok");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("roles", string.Join(",", addOn.Rows("RolesMtx", "RoleName", "System")));
+            addOn.Write("company", string.Join(",", addOn.Query("SELECT \"Name\", \"U_ApplicationID\", \"U_SystemRole\", \"Code\" FROM \"@ZEDS_USERROLES\" WHERE \"Name\" = 'Approver'")));
+        }
+
+        [Fact]
+        public void WebRolesRefusesARoleNameAnyApplicationHolds()
+        {
+            // Role names are unique across the applications; the new-role form stays open.
+            Assert.Equal("message Cannot create role. A role with the name Approver already exists for the ZB1VP application.|" +
+                "form BRASANIX_WebRoleNew|company 00000001;ZB1VP",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(AddTakenRole), "ZQP"));
+        }
+
+        public static void AddTakenRole(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_USERROLES", "00000001", "U_ApplicationID", "ZB1VP", "U_SystemRole", "N");
+            addOn.Query("UPDATE \"@ZEDS_USERROLES\" SET \"Name\" = 'Approver'");
+            addOn.ClickMenu("ZEDSB1UserRolesListMenu");
+            addOn.Set("AppCmb", "ZQP");
+            addOn.Press("AddBtn");
+            addOn.Set("RoleTxt", "Approver");
+            addOn.Press("Ok");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("form", addOn.Form.TypeEx);
+            addOn.Write("company", string.Join(",", addOn.Query("SELECT \"Code\", \"U_ApplicationID\" FROM \"@ZEDS_USERROLES\"")));
+        }
+
+        [Fact]
+        public void WebRolesDeletesOnlyARoleNoUserHolds()
+        {
+            // A role an employee holds is refused; the other goes, with its menu entries, once the user confirms.
+            Assert.Equal("message This role is currently assigned to 1 user(s).  Please remove the role from these before deleting|" +
+                "message There are currently menu entries assigned to this role. Do you want to continue removing this role?|roles Buyer|company 00000001|menu roles 00000001",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(DeleteRoles), "ZQP"));
+        }
+
+        public static void DeleteRoles(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_USERROLES", "00000001", "U_ApplicationID", "ZQP", "U_SystemRole", "N");
+            addOn.AddRow("ZEDS_USERROLES", "00000002", "U_ApplicationID", "ZQP", "U_SystemRole", "N");
+            addOn.Query("UPDATE \"@ZEDS_USERROLES\" SET \"Name\" = CASE \"Code\" WHEN '00000001' THEN 'Buyer' ELSE 'Clerk' END");
+            addOn.AddRow("ZEDS_USERROLEMTX", "1", "U_RoleName", "00000001");
+            addOn.AddRow("ZEDS_USERROLEMTX", "2", "U_RoleName", "00000002");
+            addOn.Query("INSERT INTO OHEM (\"U_v33_B1WebRoles\") VALUES ('Buyer')");
+            addOn.ClickMenu("ZEDSB1UserRolesListMenu");
+            addOn.Set("AppCmb", "ZQP");
+            addOn.ClickCell("RolesMtx", "RoleName", 1);
+            addOn.Press("DelBtn");
+            addOn.ClickCell("RolesMtx", "RoleName", 2);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("DelBtn");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("roles", string.Join(",", addOn.Rows("RolesMtx", "RoleName")));
+            addOn.Write("company", string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_USERROLES\"")));
+            addOn.Write("menu roles", string.Join(",", addOn.Query("SELECT \"U_RoleName\" FROM \"@ZEDS_USERROLEMTX\"")));
+        }
+    }
+}
