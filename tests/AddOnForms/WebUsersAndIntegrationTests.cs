@@ -82,5 +82,64 @@ namespace Suite.Tests.AddOnForms
             addOn.Write("company", string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_USERROLES\"")));
             addOn.Write("menu roles", string.Join(",", addOn.Query("SELECT \"U_RoleName\" FROM \"@ZEDS_USERROLEMTX\"")));
         }
+
+        [Fact]
+        public void EmployeeUsersListsTheEmployeesFoundAndOpensTheChosenOnesWebUserBehindTheLicensingCheck()
+        {
+            // The web user form checks the licensing database as it opens and as it reads the
+            // employee: it refuses (twice) and closes.
+            const string refusal = "message Error connecting to Licensing Database. Please verify the database is installed and running, then restart the Add-on.|";
+            Assert.Equal("form ZEDS_ListUsers List Employees|1;Ann;Lee;ann@example.com;Y|2;Bob;Ray;bob@example.com;N|found 2;Bob;Ray|" + refusal + refusal +
+                "web user forms 0|employee 2 N",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(ListEmployeeUsers)));
+        }
+
+        public static void ListEmployeeUsers(AddOnSession addOn)
+        {
+            AddEmployee(addOn, "Ann", "Lee", "ann@example.com", "Y");
+            AddEmployee(addOn, "Bob", "Ray", "bob@example.com", "N");
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSB1EmployeeUsersListMenu");
+            addOn.Write("form", form.TypeEx, form.Title);
+            addOn.Write(addOn.Rows("Query", "EmpID", "FirstName", "LastName", "UserName", "LoginEnabled"));
+            addOn.Set("Find", "Ray");
+            form.Items.Item("Find").UserAction(SAPbouiCOM.BoEventTypes.et_KEY_DOWN);
+            addOn.Write("found", string.Join(",", addOn.Rows("Query", "EmpID", "FirstName", "LastName")));
+            addOn.ClickCell("Query", "FirstName", 1);
+            addOn.Press("Choose");
+            addOn.Write(addOn.Messages.Select(m => "message " + m.Replace("\n", " ")));
+            addOn.Write("web user forms", Enumerable.Range(0, addOn.Application.Forms.Count).Count(i => addOn.Application.Forms.Item(i).TypeEx == "ZEDS_WebUserBP"));
+            addOn.Write("employee", string.Join(",", addOn.Query("SELECT \"empID\", \"U_v33_IsLoginEnabled\" FROM OHEM WHERE \"lastName\" = 'Ray'")).Replace(";", " "));
+        }
+
+        private static void AddEmployee(AddOnSession addOn, string firstName, string lastName, string email, string loginEnabled)
+        {
+            var employee = (SAPbobsCOM.EmployeesInfo)addOn.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oEmployeesInfo);
+            employee.FirstName = firstName;
+            employee.LastName = lastName;
+            employee.eMail = email;
+            employee.UserFields.Fields.Item("U_v33_IsLoginEnabled").Value = loginEnabled;
+            Assert.Equal(0, employee.Add());
+        }
+
+        [Fact]
+        public void DefaultUserLanguageKeepsTheUsersChoiceInTheirPreferences()
+        {
+            Assert.Equal("form ZEDS_EditValue Edit User Working Language|choices en-US English,fr-FR French|preferences manager;fr-FR",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(ChooseLanguage)));
+        }
+
+        public static void ChooseLanguage(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_LOCALES", "en-US", "U_LanguageName", "English");
+            addOn.AddRow("ZEDS_LOCALES", "fr-FR", "U_LanguageName", "French");
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSDefUserLang");
+            addOn.Write("form", form.TypeEx, form.Title);
+            var combo = (SAPbouiCOM.ComboBox)form.Items.Item("cbValue").Specific;
+            addOn.Write("choices", string.Join(",", combo.ValidValues.Cast<SAPbouiCOM.ValidValue>().Select(v => v.Value + " " + v.Description)));
+            addOn.Set("cbValue", "fr-FR");
+            addOn.Press("btOK");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("preferences", string.Join(",", addOn.Query("SELECT \"Code\", \"U_DEFAULTLANG\" FROM \"@ZEDS_USERPREFS\"")));
+        }
     }
 }
