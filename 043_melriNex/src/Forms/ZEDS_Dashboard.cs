@@ -441,7 +441,7 @@ namespace melriNex.Forms
 
                 oSQLServerEnumObject = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
                 oSQLServerEnumObject.DoQuery(sSQLToken);
-                if (oSQLServerEnumObject.Fields.Count > 0)
+                if (!oSQLServerEnumObject.EoF)
                 {
                     oSQLServerEnumObject.MoveFirst();
 
