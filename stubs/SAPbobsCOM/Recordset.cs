@@ -84,12 +84,39 @@ namespace SAPbobsCOM
 
         /// <summary>
         /// The company database reads the SQL Server forms its callers write: a leading SELECT TOP n
-        /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions).
+        /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions);
+        /// a Unicode literal N'...' is a plain literal.
         /// </summary>
         internal static string SqlServerForms(string sql)
         {
-            Match top = Top.Match(sql ?? string.Empty);
+            sql = UnicodeLiterals(sql ?? string.Empty);
+            Match top = Top.Match(sql);
             return top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
+        }
+
+        /// <summary>Drops the N of each N'...' outside literals and quoted names.</summary>
+        private static string UnicodeLiterals(string sql)
+        {
+            var result = new System.Text.StringBuilder(sql.Length);
+            char quote = '\0';
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                if (quote != '\0')
+                {
+                    quote = c == quote ? '\0' : quote;
+                }
+                else if (c == '\'' || c == '"')
+                {
+                    quote = c;
+                }
+                else if ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\'' && (i == 0 || !(char.IsLetterOrDigit(sql[i - 1]) || sql[i - 1] == '_')))
+                {
+                    continue;
+                }
+                result.Append(c);
+            }
+            return result.ToString();
         }
 
         /// <summary>Makes the recordset one row of the values given.</summary>
