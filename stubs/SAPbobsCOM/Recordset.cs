@@ -80,16 +80,19 @@ namespace SAPbobsCOM
             }
         }
 
+        private static readonly Regex DateAndTime = new Regex(@"CONVERT\(\s*varchar\s*,\s*([^,()]+?)\s*,\s*101\s*\)\s*\+\s*' '\s*\+\s*CONVERT\(\s*varchar\s*,\s*\1\s*,\s*108\s*\)", RegexOptions.IgnoreCase);
+
         private static readonly Regex Top = new Regex(@"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         /// <summary>
         /// The company database reads the SQL Server forms its callers write: a leading SELECT TOP n
         /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions);
-        /// a Unicode literal N'...' is a plain literal.
+        /// a Unicode literal N'...' is a plain literal; a date and time written as
+        /// CONVERT(varchar, x, 101) + ' ' + CONVERT(varchar, x, 108) is strftime's.
         /// </summary>
         internal static string SqlServerForms(string sql)
         {
-            sql = UnicodeLiterals(sql ?? string.Empty);
+            sql = DateAndTime.Replace(UnicodeLiterals(sql ?? string.Empty), "strftime('%m/%d/%Y %H:%M:%S', $1)");
             Match top = Top.Match(sql);
             return top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
         }

@@ -75,7 +75,8 @@ namespace SAPbouiCOM
                         return db.Size == 0 ? string.Empty : db.GetValue(DataBind.Alias, db.Offset);
                     }
                     DataTable table = sources.DataTables.Item(DataBind.TableName);
-                    return table.Rows.Count == 0 ? string.Empty : Convert.ToString((object)table.GetValue(DataBind.Alias, 0), CultureInfo.InvariantCulture);
+                    object cell = table.Rows.Count == 0 ? null : (object)table.GetValue(DataBind.Alias, 0);
+                    return cell is DateTime date ? date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) : Convert.ToString(cell, CultureInfo.InvariantCulture);
                 }
                 return own;
             }

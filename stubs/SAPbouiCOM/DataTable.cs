@@ -115,9 +115,15 @@ namespace SAPbouiCOM
             }
         }
 
+        /// <summary>Sets the cell; a date column takes a date or its text (yyyyMMdd or ISO), an empty text clears it.</summary>
         public void SetValue(object Column, int rowIndex, object Value)
         {
-            Data[Row(rowIndex)][Columns.IndexOf(Column)] = Value;
+            int column = Columns.IndexOf(Column);
+            if (Columns.List[column].Type == BoFieldsType.ft_Date && Value is string text)
+            {
+                Value = text.Trim().Length == 0 ? null : (object)DateTime.ParseExact(text.Trim(), new[] { "yyyyMMdd", "yyyy-MM-dd", "yyyy-MM-dd HH:mm:ss" }, CultureInfo.InvariantCulture, DateTimeStyles.None);
+            }
+            Data[Row(rowIndex)][column] = Value;
         }
 
         public void Clear()

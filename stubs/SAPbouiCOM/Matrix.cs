@@ -375,7 +375,11 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically.</summary>
+        /// <summary>
+        /// Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when
+        /// the matrix selects automatically; a double click or the link arrow then raise
+        /// et_DOUBLE_CLICK or et_MATRIX_LINK_PRESSED before and after.
+        /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
@@ -383,13 +387,10 @@ namespace SAPbouiCOM
             {
                 matrix.SelectRow(row, true, false);
             }
-            if (ClickType == BoCellClickType.ct_Double)
+            BoEventTypes type = ClickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK : BoEventTypes.et_MATRIX_LINK_PRESSED;
+            if ((ClickType == BoCellClickType.ct_Double || ClickType == BoCellClickType.ct_Linked) && matrix.Item.Press(type, row, column.UniqueID))
             {
-                matrix.Item.Press(BoEventTypes.et_DOUBLE_CLICK, row, column.UniqueID);
-            }
-            else if (ClickType == BoCellClickType.ct_Linked)
-            {
-                matrix.Item.Press(BoEventTypes.et_MATRIX_LINK_PRESSED, row, column.UniqueID);
+                matrix.Item.Press(type, row, column.UniqueID, false);
             }
         }
 

@@ -101,6 +101,108 @@ namespace Suite.Tests.AddOnForms
             addOn.Write("values", string.Join(",", addOn.Query("SELECT \"U_TPID\", \"U_Parameter\", \"U_TextValue\" FROM \"@ZEDS_VALRULESCONFIG\"")));
         }
 
+        [Fact]
+        public void MessageManagerListsTheDaysFailedMessagesAndRetriesTheSelectedOnes()
+        {
+            Assert.Equal("folder 2 Fail|messages 10;Orders Export;oOrders;1001;Warehouse missing|retried 10;3|left 0",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(RetryMessage), "zIC"));
+        }
+
+        public static void RetryMessage(AddOnSession addOn)
+        {
+            Messages(addOn);
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSzICMesssageMGR");
+            var folder = (SAPbouiCOM.ComboBox)form.Items.Item("FolderCmb").Specific;
+            addOn.Write("folder", folder.Value, folder.Selected.Description);
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("messages", string.Join(",", addOn.Rows("Mtx", "Msg ID", "WorkFlow T", "B1ObjectTy", "DocNum", "System Mes")));
+            addOn.SetCell("Mtx", "Sel", 1, "Y");
+            addOn.Press("ProcBtn");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("retried", string.Join(",", addOn.Query("SELECT \"Id\", \"WorkFlowFolder_Id\" FROM \"zed_WorkFlowMessages\" WHERE \"NextRetry\" IS NOT NULL")));
+            addOn.Write("left", addOn.Rows("Mtx", "Msg ID").Count);
+        }
+
+        [Fact]
+        public void MessageOpensFromTheManagerWithItsRuleResultsAndLinksToItsDocument()
+        {
+            Assert.Equal("form ZEDS_MSGDETAILNV|header 10;FAILURE;oOrders;1;B-7;Warehouse missing|xml <Order>|rules 1;0;Warehouse missing;Error|" +
+                "document 139 1001 1",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(OpenMessage), "zIC"));
+        }
+
+        public static void OpenMessage(AddOnSession addOn)
+        {
+            Messages(addOn);
+            addOn.ClickMenu("ZEDSzICMesssageMGR");
+            addOn.ClickCell("Mtx", "Msg ID", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            SAPbouiCOM.Form form = addOn.Form;
+            addOn.Write("form", form.TypeEx);
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("header", string.Join(";", new[] { "TrnsTxt", "FolderTxt", "B1ObjTxt", "B1KeyTxt", "WFlowTxt", "SysErrTxt" }.Select(i => ((SAPbouiCOM.EditText)form.Items.Item(i).Specific).Value)));
+            addOn.Write("xml", ((SAPbouiCOM.EditText)form.Items.Item("RxmlTxt").Specific).Value.Split('\n')[0].Trim());
+            addOn.Write("rules", string.Join(";", new[] { "BRErrTxt", "WarTxt", "SummTxt", "TypeTxt" }.Select(i => ((SAPbouiCOM.EditText)form.Items.Item(i).Specific).Value)));
+            addOn.Press("B1Lnk");
+            SAPbouiCOM.Form order = addOn.Form;
+            addOn.Write("document", order.TypeEx, ((SAPbouiCOM.EditText)order.Items.Item("8").Specific).Value, (int)order.Mode);
+        }
+
+        [Fact]
+        public void MessageManagerOpensTheLogOfAMessagesBatch()
+        {
+            Assert.Equal("form ZEDS_BATCHLOG B-7|1;05/02/2024 10:00:01;INFO;Order read,2;05/02/2024 10:00:02;ERROR;Warehouse missing",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(OpenBatchLog), "zIC"));
+        }
+
+        public static void OpenBatchLog(AddOnSession addOn)
+        {
+            Messages(addOn);
+            addOn.Query("CREATE TABLE \"weltevia_log\" (\"Id\" INTEGER, \"Date\" TEXT, \"Thread\" TEXT, \"Level\" TEXT, \"Message\" TEXT, \"Exception\" TEXT, \"WorkFlowBatch\" TEXT)");
+            addOn.Query("INSERT INTO \"weltevia_log\" VALUES (2, '2024-05-02 10:00:02', '5', 'ERROR', 'Warehouse missing', '', 'B-7'), " +
+                "(1, '2024-05-02 10:00:01', '5', 'INFO', 'Order read', '', 'B-7'), (3, '2024-05-02 10:00:03', '6', 'INFO', 'Other batch', '', 'B-8')");
+            addOn.ClickMenu("ZEDSzICMesssageMGR");
+            addOn.ClickCell("Mtx", "Batch ID", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            SAPbouiCOM.Form form = addOn.Form;
+            addOn.Write("form", form.TypeEx, ((SAPbouiCOM.StaticText)form.Items.Item("lblBatchID").Specific).Caption);
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write(string.Join(",", addOn.Rows("mtxLog", "ID", "Date", "Level", "Message")));
+        }
+
+        /// <summary>
+        /// The workflow tables the enabler's workflows keep in the company database, with a sales
+        /// order's export that failed today (10), one that failed yesterday (11) and one sent (12),
+        /// and the business rule results of the failed batch.
+        /// </summary>
+        private static void Messages(AddOnSession addOn)
+        {
+            var order = (SAPbobsCOM.Documents)addOn.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oOrders);
+            order.CardCode = "C1";
+            order.DocNum = 1001;
+            Assert.Equal(0, order.Add());
+            foreach (string table in new[] { "ODLN", "OINV" })
+            {
+                addOn.Query("CREATE TABLE " + table + " (\"DocEntry\" INTEGER, \"DocNum\" INTEGER)");
+            }
+            addOn.Query("CREATE TABLE OPKL (\"AbsEntry\" INTEGER)");
+            addOn.Query("CREATE TABLE \"zed_WorkFlowFolders\" (\"Id\" INTEGER, \"Name\" TEXT, \"DisplayName\" TEXT)");
+            addOn.Query("INSERT INTO \"zed_WorkFlowFolders\" VALUES (1, 'OUTGOING', 'Outgoing'), (2, 'FAILURE', 'Fail'), (3, 'RETRY', 'Retry'), (4, 'SUCCESS', 'Success')");
+            addOn.Query("CREATE TABLE \"zed_WorkFlows\" (\"Id\" INTEGER, \"Name\" TEXT)");
+            addOn.Query("INSERT INTO \"zed_WorkFlows\" VALUES (1, 'Orders Export')");
+            addOn.Query("CREATE TABLE \"zed_WorkFlowMessages\" (\"Id\" INTEGER, \"MessageName\" TEXT, \"MessageXML\" TEXT, \"SystemMessage\" TEXT, \"B1ObjectType\" TEXT, " +
+                "\"B1ObjectKey\" TEXT, \"B1TransactionType\" TEXT, \"WorkFlowName\" TEXT, \"WorkFlowBatchID\" TEXT, \"WorkFlowFolder_Id\" INTEGER, \"WorkFlow_Id\" INTEGER, " +
+                "\"DateCreated\" TEXT, \"DateModified\" TEXT, \"NextRetry\" TEXT)");
+            string today = System.DateTime.Today.ToString("yyyyMMdd") + " 10:00:00";
+            string yesterday = System.DateTime.Today.AddDays(-1).ToString("yyyyMMdd") + " 10:00:00";
+            addOn.Query("INSERT INTO \"zed_WorkFlowMessages\" VALUES " +
+                "(10, 'order1.xml', '<Order><DocNum>1001</DocNum></Order>', 'Warehouse missing', 'oOrders', '1', 'A', 'Orders Export', 'B-7', 2, 1, '" + today + "', '" + today + "', NULL), " +
+                "(11, 'order0.xml', '<Order/>', 'Timeout', 'oOrders', '1', 'A', 'Orders Export', 'B-6', 2, 1, '" + yesterday + "', '" + yesterday + "', NULL), " +
+                "(12, 'order2.xml', '<Order/>', 'Sent', 'oOrders', '1', 'A', 'Orders Export', 'B-8', 4, 1, '" + today + "', '" + today + "', NULL)");
+            addOn.Query("CREATE TABLE \"zed_WorkFlowMessageLog\" (\"Id\" INTEGER, \"WorkFlowMessageId\" INTEGER, \"WorkFlowBatchId\" TEXT, \"ActionType\" TEXT, \"TransformedXML\" TEXT)");
+            addOn.Query("INSERT INTO \"zed_WorkFlowMessageLog\" VALUES (1, 10, 'B-7', 'B1WebAPI.WorkFlow.Actions.BusinessRulesAction', " +
+                "'&lt;Details&gt;&lt;Alerts&gt;&lt;Alert&gt;&lt;Message&gt;Warehouse missing&lt;/Message&gt;&lt;MessageDetails&gt;Line 1 has no warehouse&lt;/MessageDetails&gt;" +
+                "&lt;AlertType&gt;Error&lt;/AlertType&gt;&lt;/Alert&gt;&lt;/Alerts&gt;&lt;/Details&gt;')");
+        }
+
         /// <summary>The section SO with its parameter 1 (WHSE), and the trading partner TP1.</summary>
         private static void Sections(AddOnSession addOn)
         {

@@ -1173,9 +1173,9 @@ namespace melriNex.Forms
                 {
                     try
                     {
-                        // The folder combo values are folder Ids, and "Fail" is looked up by
-                        // value. A failed selection is reported but does not stop population.
-                        cFolderCmb.SelectExclusive("Fail", BoSearchKey.psk_ByValue);
+                        // The folder combo values are folder Ids, so the failure folder is chosen
+                        // by its display name. A failed selection is reported but does not stop population.
+                        cFolderCmb.SelectExclusive("Fail", BoSearchKey.psk_ByDescription);
                     }
                     catch (Exception ex)
                     {
@@ -1228,7 +1228,7 @@ namespace melriNex.Forms
                 {
                     try
                     {
-                        cTypeCmb.SelectExclusive("All", BoSearchKey.psk_ByValue);
+                        cTypeCmb.SelectExclusive("All", BoSearchKey.psk_ByDescription);
                     }
                     catch (Exception ex)
                     {
