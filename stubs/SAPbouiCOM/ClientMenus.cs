@@ -8,6 +8,12 @@
 //   document table's DocNum, "1" (in find mode it finds the document by the fields filled in) and
 //   "2".
 // - 11266 opens the credit card setup: a grid of the company's OCRC rows.
+// - 3073, 2561, 3590 open the item (150), business partner (134) and employee (60100) master data
+//   in find mode, for the add-on's hooks (043 SBOItemMasterDataForm, SBOBPForm, SBOEmployeeForm):
+//   the key field ("5" ItemCode, "5" CardCode, "33" empID) bound to the table, "1", "2", the items
+//   the hooks place theirs beside, and on the business partner its contact persons (matrix "112",
+//   the first column their code) and the first one's details (matrix "107": web login enabled,
+//   e-mail "8").
 // - 51200 (User-Defined Windows) has a sub-menu per user table with no object and per object with a
 //   default form ("NAME - Description"), each opening a grid of the table's rows; "User Queries"
 //   has a popup per query category (OQCN) holding its saved queries (OUQR), each running its query
@@ -48,6 +54,13 @@ namespace SAPbouiCOM
                 Add(modules.SubMenus, d[0], d[1], 1, () => OpenDocument(application, d[2], d[1], d[3], d[4]));
             }
             Add(modules.SubMenus, "11266", "Credit Cards", 1, () => OpenList(application, "11266", "Credit Cards", "OCRC"));
+            Add(modules.SubMenus, "3073", "Item Master Data", 1, () => OpenMasterData(application, "150", "Item Master Data", "OITM", "5", "ItemCode", "3 10"));
+            Add(modules.SubMenus, "2561", "Business Partner Master Data", 1, () => OpenMasterData(application, "134", "Business Partner Master Data", "OCRD", "5", "CardCode",
+                "3 9 43 44 45 46 50 61 395 115",
+                "<item uid=\"112\" type=\"127\"><specific SelectionMode=\"2\"><columns><action type=\"add\"><column uid=\"CntctCode\" type=\"16\"/><column uid=\"Name\" type=\"16\"/></action></columns></specific></item>" +
+                "<item uid=\"107\" type=\"127\"><specific><columns><action type=\"add\"><column uid=\"U_v33_IsLoginEnabled\" type=\"113\"><ValidValues><action type=\"add\">" +
+                "<ValidValue value=\"Y\" description=\"Yes\"/><ValidValue value=\"N\" description=\"No\"/></action></ValidValues></column><column uid=\"8\" type=\"16\"/></action></columns></specific></item>"));
+            Add(modules.SubMenus, "3590", "Employee Master Data", 1, () => OpenMasterData(application, "60100", "Employee Master Data", "OHEM", "33", "empID", "136"));
             Add(modules.SubMenus, "51200", "User-Defined Windows", 2, null).Fill = sub => UserTables(application, sub);
             Add(modules.SubMenus, "UserQueries", "User Queries", 2, null).Fill = sub => UserQueries(application, sub);
 
@@ -80,6 +93,18 @@ namespace SAPbouiCOM
                 "</action></items>");
         }
 
+        /// <summary>A master data window in find mode: its key field bound to the table, "1", "2", the other items named (static texts, a folder "9") and those given.</summary>
+        private static void OpenMasterData(Application application, string formType, string title, string table, string keyItem, string keyField, string others, string content = "")
+        {
+            Open(application, formType, title, BoFormMode.fm_FIND_MODE,
+                "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"" + table + "\"/></action></dbdatasources></datasources>" +
+                "<items><action type=\"add\">" +
+                "<item uid=\"1\" type=\"4\"><specific caption=\"Find\"/></item><item uid=\"2\" type=\"4\"><specific caption=\"Cancel\"/></item>" +
+                "<item uid=\"" + keyItem + "\" type=\"16\"><databind databound=\"1\" table=\"" + table + "\" alias=\"" + keyField + "\"/></item>" +
+                string.Concat(others.Split(' ').Select(uid => "<item uid=\"" + uid + "\" type=\"" + (uid == "9" ? "99" : uid == "115" ? "4" : "8") + "\"/>")) +
+                content + "</action></items>");
+        }
+
         /// <summary>A window whose grid shows the rows of the table (none while the company does not hold it).</summary>
         private static void OpenList(Application application, string formType, string title, string table)
         {
@@ -99,8 +124,7 @@ namespace SAPbouiCOM
             var xml = new System.Xml.XmlDocument();
             xml.LoadXml("<form uid=\"" + uid + "\" FormType=\"" + SecurityElement.Escape(formType) + "\" title=\"" + SecurityElement.Escape(title) +
                 "\" mode=\"" + (int)mode + "\" visible=\"1\">" + content + "</form>");
-            application.Forms.Load("add", xml.DocumentElement);
-            return application.Forms.Item(uid);
+            return application.Forms.Load("add", xml.DocumentElement);
         }
 
         /// <summary>

@@ -66,7 +66,8 @@ namespace SAPbouiCOM
             return GetForm(Type.ToString(CultureInfo.InvariantCulture), TypeCount);
         }
 
-        internal void Load(string actionType, XmlElement xml)
+        /// <summary>Adds or updates the form the XML describes; the form, though the add-on may have closed it as it loaded.</summary>
+        internal Form Load(string actionType, XmlElement xml)
         {
             string uid = xml.GetAttribute("uid");
             Form form = List.FirstOrDefault(f => f.UniqueID == uid);
@@ -77,7 +78,7 @@ namespace SAPbouiCOM
                     throw new COMException("Form - Invalid Form: " + uid, -7010);
                 }
                 form.Read(xml);
-                return;
+                return form;
             }
             if (string.IsNullOrEmpty(uid))
             {
@@ -92,6 +93,7 @@ namespace SAPbouiCOM
             List.Add(form);
             form.Read(xml);
             application.RaiseItem(form, new ItemEvent { EventType = BoEventTypes.et_FORM_LOAD, ActionSuccess = true });
+            return form;
         }
     }
 
