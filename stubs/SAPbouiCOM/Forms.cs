@@ -66,7 +66,8 @@ namespace SAPbouiCOM
             return GetForm(Type.ToString(CultureInfo.InvariantCulture), TypeCount);
         }
 
-        internal void Load(string actionType, XmlElement xml)
+        /// <summary>Adds or updates the form the XML describes; the form, though the add-on may have closed it as it loaded.</summary>
+        internal Form Load(string actionType, XmlElement xml)
         {
             string uid = xml.GetAttribute("uid");
             Form form = List.FirstOrDefault(f => f.UniqueID == uid);
@@ -77,7 +78,7 @@ namespace SAPbouiCOM
                     throw new COMException("Form - Invalid Form: " + uid, -7010);
                 }
                 form.Read(xml);
-                return;
+                return form;
             }
             if (string.IsNullOrEmpty(uid))
             {
@@ -92,6 +93,7 @@ namespace SAPbouiCOM
             List.Add(form);
             form.Read(xml);
             application.RaiseItem(form, new ItemEvent { EventType = BoEventTypes.et_FORM_LOAD, ActionSuccess = true });
+            return form;
         }
     }
 
@@ -177,7 +179,7 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a closed form is no longer valid.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form already closed throws.</summary>
         public void Close()
         {
             if (!application.Forms.List.Contains(this))
@@ -382,7 +384,7 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder; a linked button's arrow raises et_ITEM_PRESSED alone.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -390,17 +392,21 @@ namespace SAPbouiCOM
                 return;
             }
             Form.ActiveItem = UniqueID;
-            if (!Press(BoEventTypes.et_CLICK, -1, string.Empty))
+            if (Type != BoFormItemTypes.it_LINKED_BUTTON && !Press(BoEventTypes.et_CLICK, -1, string.Empty))
             {
                 return;
             }
-            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER || Type == BoFormItemTypes.it_LINKED_BUTTON)
             {
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {
                     return;
                 }
                 (Specific as Control)?.Pressed();
+                if (Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON)
+                {
+                    Edited();
+                }
                 Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
             }
         }
@@ -418,8 +424,21 @@ namespace SAPbouiCOM
                 return false;
             }
             Change?.Invoke();
+            if (EventType == BoEventTypes.et_VALIDATE || EventType == BoEventTypes.et_COMBO_SELECT || EventType == BoEventTypes.et_ITEM_PRESSED)
+            {
+                Edited();
+            }
             Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
             return true;
+        }
+
+        /// <summary>A value the user changed in an item that affects the form's mode puts a form in OK mode in update mode.</summary>
+        private void Edited()
+        {
+            if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Form.Mode = BoFormMode.fm_UPDATE_MODE;
+            }
         }
 
         /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
