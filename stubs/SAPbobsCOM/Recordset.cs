@@ -81,15 +81,18 @@ namespace SAPbobsCOM
         }
 
         private static readonly Regex Top = new Regex(@"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex OffsetFetch = new Regex(@"\bOFFSET\s+(\d+)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(\d+)\s+ROWS?\s+ONLY\b", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// The company database reads the SQL Server forms its callers write: a leading SELECT TOP n
-        /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions).
+        /// becomes LIMIT n, OFFSET m ROWS FETCH NEXT n ROWS ONLY becomes LIMIT n OFFSET m; ISNULL and
+        /// GETDATE are functions of the connection (SqlServerFunctions).
         /// </summary>
         internal static string SqlServerForms(string sql)
         {
             Match top = Top.Match(sql ?? string.Empty);
-            return top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
+            sql = top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
+            return sql == null ? null : OffsetFetch.Replace(sql, "LIMIT $2 OFFSET $1");
         }
 
         /// <summary>Makes the recordset one row of the values given.</summary>

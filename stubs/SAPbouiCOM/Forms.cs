@@ -177,9 +177,13 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form closed already is no longer valid.</summary>
         public void Close()
         {
+            if (!application.Forms.List.Contains(this))
+            {
+                throw new COMException("Form - Invalid Form: " + UniqueID, -7010);
+            }
             if (!application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, BeforeAction = true }))
             {
                 return;
@@ -397,6 +401,7 @@ namespace SAPbouiCOM
                     return;
                 }
                 (Specific as Control)?.Pressed();
+                ChangedByUser();
                 Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
             }
         }
@@ -414,8 +419,18 @@ namespace SAPbouiCOM
                 return false;
             }
             Change?.Invoke();
+            ChangedByUser();
             Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
             return true;
+        }
+
+        /// <summary>A form in OK mode goes to update mode when the user changes an item that affects the form mode.</summary>
+        private void ChangedByUser()
+        {
+            if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Form.Mode = BoFormMode.fm_UPDATE_MODE;
+            }
         }
 
         /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
