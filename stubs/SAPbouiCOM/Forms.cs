@@ -177,7 +177,7 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form closed already is no longer valid.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form already closed throws.</summary>
         public void Close()
         {
             if (!application.Forms.List.Contains(this))

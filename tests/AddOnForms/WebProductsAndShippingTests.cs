@@ -85,6 +85,85 @@ namespace Suite.Tests.AddOnForms
             }
         }
 
+        [Fact]
+        public void AShippingGroupIsSavedWithAZoneAndARate()
+        {
+            Assert.Equal("Standard;Shipping Factor;Ground|" +
+                "Retail|East;US;Y|NY|Standard;1;USD;1;{\"Type\":0,\"Rate\":0.1,\"Unit\":\"\",\"BaseCharge\":5.0}|en;Standard Shipping|" +
+                "Save changes?",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(SetUpShipping), "ZPORC"));
+        }
+
+        public static void SetUpShipping(AddOnSession addOn)
+        {
+            SeedShippingMasterData(addOn);
+            addOn.ClickMenu("B2BShipHandleSetup");
+            addOn.Press("picAddGrp");
+            addOn.Set("edShortStr", "Retail");
+            addOn.Press("btOK");
+            addOn.Press("btClose");
+            addOn.Set("cbShipGrp", "Retail");
+
+            addOn.Press("picAddZon");
+            addOn.Set("edZoneName", "East");
+            addOn.Set("cbCtry", "US");
+            addOn.Press("picAddReg");
+            addOn.Set("cbValue", "NY");
+            addOn.Press("btOK");
+            addOn.Press("btUpdate");
+
+            SelectGridRow(addOn, "grZone", 0);
+            addOn.Press("picAddShp");
+            addOn.Set("edRatNam", "Standard");
+            addOn.Set("cbLang", "en");
+            addOn.Set("edWebNam", "Standard Shipping");
+            addOn.Set("cbCurr", "US Dollar");
+            addOn.Set("cbType", "Shipping Factor");
+            addOn.Set("cbShpMet", "Ground");
+            addOn.Set("cbExpType", "Freight");
+            addOn.Set("edBasAmt", "5");
+            addOn.Set("edRatFct", "0.1");
+            addOn.Press("btUpdate");
+
+            addOn.Write(addOn.Rows("grMethods", "Method", "Type", "Shipping"));
+            addOn.Write(addOn.Query("SELECT G.\"U_Name\" FROM \"@ZEDS_ADDEXPGRP\" G INNER JOIN \"@ZEDS_ADDEXPGRPZONE\" L ON L.\"U_GroupCode\" = G.\"Code\""));
+            addOn.Write(addOn.Query("SELECT \"U_Name\", \"U_Country\", \"U_Active\" FROM \"@ZEDS_ADDEXPZONE\""));
+            addOn.Write(addOn.Query("SELECT \"U_Region\" FROM \"@ZEDS_ADDEXPZONEREG\""));
+            addOn.Write(addOn.Query("SELECT R.\"U_Name\", R.\"U_Type\", R.\"U_Currency\", R.\"U_SysShipMethod\", R.\"U_Definition\" FROM \"@ZEDS_ADDEXPRATE\" R " +
+                "INNER JOIN \"@ZEDS_ADDEXPZONERATE\" Z ON Z.\"U_Rate\" = R.\"Code\""));
+            addOn.Write(addOn.Query("SELECT \"U_Locale\", \"U_WebDispName\" FROM \"@ZEDS_ADDEXPRATEDTL\""));
+            addOn.Write(addOn.Messages);
+        }
+
+        /// <summary>The company's countries, states, currencies, shipping methods, freight types and portal language.</summary>
+        private static void SeedShippingMasterData(AddOnSession addOn)
+        {
+            Seed(addOn, "OCRY", "\"Code\", \"Name\"", "'US', 'United States'");
+            Seed(addOn, "OCST", "\"Code\", \"Name\", \"Country\"", "'NY', 'New York', 'US'", "'CA', 'California', 'US'");
+            Seed(addOn, "OCRN", "\"CurrCode\", \"CurrName\"", "'USD', 'US Dollar'");
+            Seed(addOn, "OSHP", "\"TrnspCode\", \"TrnspName\"", "1, 'Ground'");
+            Seed(addOn, "OEXD", "\"ExpnsCode\", \"ExpnsName\"", "1, 'Freight'");
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+        }
+
+        private static void Seed(AddOnSession addOn, string table, string columns, params string[] rows)
+        {
+            addOn.Query("CREATE TABLE \"" + table + "\" (" + columns + ")");
+            foreach (string row in rows)
+            {
+                addOn.Query("INSERT INTO \"" + table + "\" (" + columns + ") VALUES (" + row + ")");
+            }
+        }
+
+        /// <summary>Selects a grid row with a click on its row header.</summary>
+        private static void SelectGridRow(AddOnSession addOn, string gridUid, int row)
+        {
+            SAPbouiCOM.Item item = addOn.Form.Items.Item(gridUid);
+            ((Grid)item.Specific).Rows.SelectedRows.Clear();
+            ((Grid)item.Specific).Rows.SelectedRows.Add(row);
+            item.UserAction(BoEventTypes.et_CLICK, null, row, "RowsHeader");
+        }
+
         private static void AddBusinessPartner(AddOnSession addOn, string code, string name)
         {
             var partner = (BusinessPartners)addOn.Company.GetBusinessObject(BoObjectTypes.oBusinessPartners);

@@ -1082,9 +1082,9 @@ namespace melriNex.Forms
 
                 // Icons are loaded relative to the assembly location
                 string path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-                // Everything after the last backslash is cut off, leaving the assembly folder. The
-                // icons must be in a Resources subfolder next to the add-on.
-                path = path.Substring(0, path.LastIndexOf(@"\"));
+                // The assembly's folder: the icons must be in a Resources subfolder next to the
+                // add-on.
+                path = System.IO.Path.GetDirectoryName(path);
 
                 ppicAddTier.Picture = path + @"\Resources\plus.png";
                 ppicDelTier.Picture = path + @"\Resources\minus.png";
@@ -1945,7 +1945,7 @@ namespace melriNex.Forms
         private void PopulateCombo(Recordset rs, string query, SAPbouiCOM.ComboBox combo, string valueColumn, string descColumn, bool addEmptyRow = false)
         {
             ClearComboBox(combo);
-            ControlHelper.LoadComboBoxFromQuery(SBO_Company, combo, query, addEmptyRow, descColumn, valueColumn);
+            ControlHelper.LoadComboBoxFromQuery(SBO_Company, combo, query, addEmptyRow, valueColumn, descColumn);
 
         }
 
