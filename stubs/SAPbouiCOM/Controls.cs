@@ -224,12 +224,23 @@ namespace SAPbouiCOM
             ChooseFromListUID = Form.Attr(specific, "ChooseFromListUID", ChooseFromListUID);
         }
 
-        /// <summary>Button "1" of a form in find mode finds the record (Form.Find).</summary>
+        /// <summary>
+        /// Button "1" of a form in find mode finds the record (Form.Find); in update mode, the update
+        /// done, the form is in OK mode. Button "2" (Cancel) closes the form.
+        /// </summary>
         internal override void Pressed()
         {
             if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_FIND_MODE)
             {
                 Item.Form.Find();
+            }
+            else if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_UPDATE_MODE)
+            {
+                Item.Form.Mode = BoFormMode.fm_OK_MODE;
+            }
+            else if (Item.UniqueID == "2" && Item.Form.Application.Forms.List.Contains(Item.Form))
+            {
+                Item.Form.Close();
             }
         }
     }

@@ -21,6 +21,118 @@ namespace Suite.Tests.AddOnForms
     public class WebProductsAndShippingTests
     {
         [Fact]
+        public void AWebProductFoundByTheSearchIsEditedAndReindexed()
+        {
+            Assert.Equal("A100;Blue Shirt;Shirt;Y|ZEDS_EditWebProducts en Shirt summer Product|" +
+                "Blue Oxford Shirt;summer|GET /api/TemplateMeta/GetAllTemplateMeta|GET /api/items/A100/rebuild|A100;Blue Shirt;Blue Oxford Shirt;Y",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(EditWebProduct), "ZPORC", "ZB2B"));
+        }
+
+        public static void EditWebProduct(AddOnSession addOn)
+        {
+            using (LocalService portal = StartPortal(addOn))
+            {
+                AddItem(addOn, "A100", "Blue Shirt");
+                AddItem(addOn, "B200", "Red Hat");
+                AddWebProduct(addOn, "1", "A100", "Shirt");
+                addOn.Query("INSERT INTO \"@ZEDS_WEBITEMTAGS\" (\"Code\", \"LineId\", \"U_TAG\") VALUES ('1', 1, 'summer')");
+
+                addOn.ClickMenu("ZEDSManageProd");
+                addOn.Set("edFind", "Shirt");
+                addOn.Press("btFind");
+                addOn.Write(addOn.Rows("grProd", "ItemCode", "ItemName", "WebName", "Active"));
+
+                addOn.Form.Items.Item("grProd").UserAction(BoEventTypes.et_DOUBLE_CLICK, null, 0, "ItemCode");
+                SAPbouiCOM.Form product = addOn.Form;
+                addOn.Write(product.TypeEx, product.DataSources.UserDataSources.Item("language").Value, product.DataSources.UserDataSources.Item("webName").Value,
+                    addOn.Rows("grTags", "Tag").Single(), ((ComboBox)product.Items.Item("cbDetTemp").Specific).Selected.Description);
+                addOn.Set("edWebName", "Blue Oxford Shirt");
+                addOn.Press("1");
+                addOn.Write(addOn.Query("SELECT D.\"U_WEBNAME\", T.\"U_TAG\" FROM \"@ZEDS_WEBITEMDTL\" D INNER JOIN \"@ZEDS_WEBITEMTAGS\" T ON T.\"Code\" = D.\"Code\""));
+                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Press("1");
+                addOn.Write(addOn.Rows("grProd", "ItemCode", "ItemName", "WebName", "Active"));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
+        public void AVariantTypeIsDefinedWithItsAttributes()
+        {
+            Assert.Equal("Shirt Sizes;variant-grid.cshtml;0|" +
+                "Shirt Sizes;variant-grid.cshtml|en;U_Var_Attrib_1 Size;U_Var_Attrib_2 Colour",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(DefineVariantType), "ZPORC", "ZB2B"));
+        }
+
+        public static void DefineVariantType(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
+
+            addOn.ClickMenu("ZEDSManageVariantTypes");
+            addOn.Press("btnAdd");
+            addOn.Set("edVarType", "Shirt Sizes");
+            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
+            addOn.Set("cmbLang", "en");
+            addOn.Set("cmbField1", "U_Var_Attrib_1");
+            addOn.Set("edName1", "Size");
+            addOn.Set("cmbField2", "U_Var_Attrib_2");
+            addOn.Set("edName2", "Colour");
+            addOn.Press("1");
+            addOn.Press("2");
+            addOn.Write(addOn.Rows("grVarTypes", "Name", "WebTemplate", "NumProducts"));
+
+            addOn.Write(addOn.Query("SELECT \"U_VARIANTNAME\", \"U_WEBTEMPLATE\" FROM \"@ZEDS_VARIANTS\""));
+            string[] details = addOn.Query("SELECT T.\"U_Language\", T.\"U_Details\" FROM \"@ZEDS_VARIANTTYPES\" T INNER JOIN \"@ZEDS_VARIANTS\" V ON V.\"Code\" = T.\"U_VARIANTCODE\"").Single().Split(new[] { ';' }, 2);
+            var attributes = Newtonsoft.Json.Linq.JObject.Parse(details[1]);
+            addOn.Write(details[0] + ";" + string.Join(";", Enumerable.Range(1, 4).Select(i => attributes["Attribute" + i]).Where(a => !string.IsNullOrEmpty((string)a["Field"])).Select(a => a["Field"] + " " + a["Name"])));
+            addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
+        public void AProductIsAddedAsAVariantOfAWebProduct()
+        {
+            Assert.Equal("A100;Shirt S;S;Blue|A101;Shirt M|A100;Shirt S;S;Blue|A101;Shirt M;M;Blue|2;V1;A100,A101|GET /api/items/A100/rebuild",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(AddProductAsVariant), "ZPORC", "ZB2B"));
+        }
+
+        public static void AddProductAsVariant(AddOnSession addOn)
+        {
+            using (LocalService portal = StartPortal(addOn))
+            {
+                AddItem(addOn, "A100", "Shirt S", "S", "Blue");
+                AddItem(addOn, "A101", "Shirt M", "M", "Blue");
+                AddItem(addOn, "B200", "Red Hat", "L", "Red");
+                AddWebProduct(addOn, "1", "A100", "Shirt");
+                AddVariantType(addOn, "V1", "Shirt Sizes");
+
+                addOn.ClickMenu("ZEDSManageProd");
+                addOn.Set("edFind", "A100");
+                addOn.Press("btFind");
+                addOn.Form.Items.Item("grProd").UserAction(BoEventTypes.et_DOUBLE_CLICK, null, 0, "ItemCode");
+                addOn.Press("opVariant");
+                addOn.Set("cbVarType", "V1");
+                addOn.Write(addOn.Rows("grVarType", "ItemCode", "ItemName", "Attrib1", "Attrib2"));
+
+                addOn.Press("btAddVar");
+                addOn.Set("txtFilter", "Shirt");
+                addOn.Press("btnLoad");
+                addOn.Write(addOn.Rows("grProducts", "ItemCode", "ItemName"));
+                SAPbouiCOM.Item products = addOn.Form.Items.Item("grProducts");
+                products.UserAction(BoEventTypes.et_CLICK, () => ((Grid)products.Specific).DataTable.SetValue("Select", 0, "Y"), 0, "Select");
+                addOn.Press("btAdd");
+                addOn.Write(addOn.Rows("grVarType", "ItemCode", "ItemName", "Attrib1", "Attrib2"));
+
+                portal.Requests.Clear();
+                addOn.Press("1");
+                addOn.Write(addOn.Query("SELECT W.\"U_TYPE\", W.\"U_VARIANTTYPE\" FROM \"@ZEDS_WEBITEMS\" W").Single() + ";" +
+                    string.Join(",", addOn.Query("SELECT \"U_OITMCODE\" FROM \"@ZEDS_WEBITEMVARS\" ORDER BY \"U_OITMCODE\"")));
+                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
         public void PreAuthorisedPaymentsAreListedAndTheTickedOneMarkedProcessed()
         {
             Assert.Equal("Found: 2 items. Page 1 of 1|AUTH-2;Acme Ltd;N|AUTH-1;Acme Ltd;N|" +
@@ -164,6 +276,46 @@ namespace Suite.Tests.AddOnForms
             item.UserAction(BoEventTypes.et_CLICK, null, row, "RowsHeader");
         }
 
+        /// <summary>The customer portal and the search engine on this machine, named by the portal configuration.</summary>
+        private static LocalService StartPortal(AddOnSession addOn)
+        {
+            var portal = new LocalService(request => request.Path.Contains("TemplateMeta")
+                ? "[{\"FileName\":\"product.cshtml\",\"FriendlyName\":\"Product\",\"TemplateContext\":\"Category,ProductDetails\"}]" : string.Empty);
+            addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config", "<CustomerPortalConfig><CustomerPortalAddress>" + portal.Url +
+                "</CustomerPortalAddress><SearchEngineServiceAddress>" + portal.Url + "</SearchEngineServiceAddress></CustomerPortalConfig>");
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+            return portal;
+        }
+
+        private static void AddItem(AddOnSession addOn, string code, string name, params string[] attributes)
+        {
+            var item = (SAPbobsCOM.Items)addOn.Company.GetBusinessObject(BoObjectTypes.oItems);
+            item.ItemCode = code;
+            item.ItemName = name;
+            for (int i = 0; i < attributes.Length; i++)
+            {
+                item.UserFields.Fields.Item("U_Var_Attrib_" + (i + 1)).Value = attributes[i];
+            }
+            Assert.Equal(0, item.Add());
+        }
+
+        /// <summary>A web product of the item, in English.</summary>
+        private static void AddWebProduct(AddOnSession addOn, string code, string itemCode, string webName)
+        {
+            addOn.Query("INSERT INTO \"@ZEDS_WEBITEMS\" (\"Code\", \"Name\", \"U_ITEMCODE\", \"U_ACTIVE\", \"U_TYPE\", \"U_VARIANTTYPE\") VALUES ('" + code + "', '" + code + "', '" + itemCode + "', 'Y', '1', '')");
+            addOn.Query("INSERT INTO \"@ZEDS_WEBITEMDTL\" (\"Code\", \"LineId\", \"U_LOCALECODE\", \"U_WEBNAME\", \"U_WEBDESCRIPTION\", \"U_PRIMEIMAGE\", \"U_THUMBNAILIMAGE\", " +
+                "\"U_ADDITIONALMEDIA\", \"U_TEMPLATE\") VALUES ('" + code + "', 1, 'en', '" + webName + "', '', '', '', '', 'product.cshtml')");
+        }
+
+        /// <summary>A variant type whose English attributes are the items' size and colour.</summary>
+        private static void AddVariantType(AddOnSession addOn, string code, string name)
+        {
+            addOn.AddRow("ZEDS_VARIANTS", code, "U_VARIANTNAME", name, "U_WEBTEMPLATE", "variant-grid.cshtml");
+            addOn.AddRow("ZEDS_VARIANTTYPES", code + "EN", "U_VARIANTCODE", code, "U_Language", "en", "U_Details",
+                "{\"Attribute1\":{\"Field\":\"U_Var_Attrib_1\",\"Name\":\"Size\"},\"Attribute2\":{\"Field\":\"U_Var_Attrib_2\",\"Name\":\"Colour\"}," +
+                "\"Attribute3\":{\"Field\":\"\",\"Name\":\"\"},\"Attribute4\":{\"Field\":\"\",\"Name\":\"\"}}");
+        }
+
         private static void AddBusinessPartner(AddOnSession addOn, string code, string name)
         {
             var partner = (BusinessPartners)addOn.Company.GetBusinessObject(BoObjectTypes.oBusinessPartners);
@@ -206,7 +358,7 @@ namespace Suite.Tests.AddOnForms
                         {
                             return;
                         }
-                        var request = new Request { Path = context.Request.Url.PathAndQuery, Body = new StreamReader(context.Request.InputStream).ReadToEnd() };
+                        var request = new Request { Method = context.Request.HttpMethod, Path = context.Request.Url.PathAndQuery, Body = new StreamReader(context.Request.InputStream).ReadToEnd() };
                         lock (Requests)
                         {
                             Requests.Add(request);
@@ -231,6 +383,7 @@ namespace Suite.Tests.AddOnForms
 
         private sealed class Request
         {
+            public string Method;
             public string Path;
             public string Body;
         }
