@@ -57,6 +57,37 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AWebProductDuplicatedForAnItemIsListedAndTheExtraOneDeleted()
+        {
+            Assert.Equal("ZEDS_ValidateProducts Results: The following items have duplicate ItemCodes|1;A100|2;A100|" +
+                "Results: No duplicate ItemCodes found.|1;Shirt|GET /api/items/A100/rebuild|" +
+                "There are duplicate web items for this product, please remove the invalid item.|Are you sure you want to delete web product?",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(RemoveDuplicateWebProduct), "ZPORC", "ZB2B"));
+        }
+
+        public static void RemoveDuplicateWebProduct(AddOnSession addOn)
+        {
+            using (LocalService portal = StartPortal(addOn))
+            {
+                AddItem(addOn, "A100", "Blue Shirt");
+                AddWebProduct(addOn, "1", "A100", "Shirt");
+                AddWebProduct(addOn, "2", "A100", "Shirt copy");
+
+                addOn.ClickMenu("ZEDSManageProd");
+                addOn.Form.Items.Item("grProd").UserAction(BoEventTypes.et_DOUBLE_CLICK, null, 0, "ItemCode");
+                addOn.Write(addOn.Form.TypeEx, ((StaticText)addOn.Form.Items.Item("lblResult").Specific).Caption);
+                addOn.Write(addOn.Rows("grResults", "Code", "U_ITEMCODE"));
+                portal.Requests.Clear();
+                SelectGridRow(addOn, "grResults", 1);
+                addOn.Press("btnDelete");
+                addOn.Write(((StaticText)addOn.Form.Items.Item("lblResult").Specific).Caption);
+                addOn.Write(addOn.Query("SELECT W.\"Code\", D.\"U_WEBNAME\" FROM \"@ZEDS_WEBITEMS\" W LEFT OUTER JOIN \"@ZEDS_WEBITEMDTL\" D ON D.\"Code\" = W.\"Code\""));
+                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
         public void AVariantTypeIsDefinedWithItsAttributes()
         {
             Assert.Equal("Shirt Sizes;variant-grid.cshtml;0|" +
