@@ -121,6 +121,44 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AVariantTypeInUseOrANameTakenIsKept()
+        {
+            // Web products use Shirt Sizes: it stays; Hat Sizes goes with its languages; a new
+            // type may not take a name in use.
+            Assert.Equal("Shirt Sizes;1|V1;Shirt Sizes|V1EN|" +
+                "Are you sure you want to delete this variant type: Hat Sizes?|" +
+                "Are you sure you want to delete this variant type: Shirt Sizes?|This variant type has products associated with it and cannot be removed.|" +
+                "Variant type already exists.|Please change the type and try again or update the existing type.",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(KeepVariantTypes), "ZPORC", "ZB2B"));
+        }
+
+        public static void KeepVariantTypes(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
+            AddVariantType(addOn, "V1", "Shirt Sizes");
+            AddVariantType(addOn, "V2", "Hat Sizes");
+            AddWebProduct(addOn, "1", "A100", "Shirt");
+            addOn.Query("UPDATE \"@ZEDS_WEBITEMS\" SET \"U_TYPE\" = '2', \"U_VARIANTTYPE\" = 'V1'");
+
+            addOn.ClickMenu("ZEDSManageVariantTypes");
+            SelectGridRow(addOn, "grVarTypes", 0);
+            addOn.Press("btnDelete");
+            SelectGridRow(addOn, "grVarTypes", 0);
+            addOn.Press("btnDelete");
+            addOn.Write(addOn.Rows("grVarTypes", "Name", "NumProducts"));
+
+            addOn.Press("btnAdd");
+            addOn.Set("edVarType", "Shirt Sizes");
+            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
+            addOn.Set("cmbLang", "en");
+            addOn.Press("1");
+            addOn.Write(addOn.Query("SELECT \"Code\", \"U_VARIANTNAME\" FROM \"@ZEDS_VARIANTS\""));
+            addOn.Write(addOn.Query("SELECT \"Code\" FROM \"@ZEDS_VARIANTTYPES\""));
+            addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
         public void AProductIsAddedAsAVariantOfAWebProduct()
         {
             Assert.Equal("A100;Shirt S;S;Blue|A101;Shirt M|A100;Shirt S;S;Blue|A101;Shirt M;M;Blue|2;V1;A100,A101|GET /api/items/A100/rebuild",
@@ -185,6 +223,30 @@ namespace Suite.Tests.AddOnForms
             addOn.Press("btnProces");
             addOn.Write(addOn.Query("SELECT \"U_AuthRef\", \"U_ProcessingStatus\" FROM \"@ZEDS_PREAUTHPAY\" ORDER BY \"Code\""));
             addOn.Write(addOn.Rows("grPreAuth", "AuthRef", "BPName", "Select"));
+            addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
+        public void APreAuthorisationSearchFindsAnyStatusAndProcessesNone()
+        {
+            Assert.Equal("AUTH-3;Processed|False|AUTH-3;Processed",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(SearchPreAuthorisation), "ZPORC"));
+        }
+
+        public static void SearchPreAuthorisation(AddOnSession addOn)
+        {
+            AddBusinessPartner(addOn, "C001", "Acme Ltd");
+            AddPreAuthorisation(addOn, "1", "AUTH-1", "2024-05-01 10:00:00", "Pending");
+            AddPreAuthorisation(addOn, "3", "AUTH-3", "2024-04-30 09:00:00", "Processed");
+
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSPreAuthPaymentsSummary");
+            addOn.Set("txtSearch", "AUTH-3");
+            addOn.Press("btSearch");
+            addOn.Write(addOn.Rows("grPreAuth", "AuthRef", "B1PayStat").Select(r => r.Split(';')[0] + ";" + addOn.Query("SELECT \"U_ProcessingStatus\" FROM \"@ZEDS_PREAUTHPAY\" WHERE \"U_AuthRef\" = '" + r.Split(';')[0] + "'").Single()));
+            addOn.Write(form.Items.Item("btnProces").Enabled);
+            ((Grid)form.Items.Item("grPreAuth").Specific).DataTable.SetValue("Select", 0, "Y");
+            addOn.Press("btnProces");
+            addOn.Write(addOn.Query("SELECT \"U_AuthRef\", \"U_ProcessingStatus\" FROM \"@ZEDS_PREAUTHPAY\" WHERE \"U_AuthRef\" = 'AUTH-3'"));
             addOn.Write(addOn.Messages);
         }
 
@@ -276,6 +338,58 @@ namespace Suite.Tests.AddOnForms
                 "INNER JOIN \"@ZEDS_ADDEXPZONERATE\" Z ON Z.\"U_Rate\" = R.\"Code\""));
             addOn.Write(addOn.Query("SELECT \"U_Locale\", \"U_WebDispName\" FROM \"@ZEDS_ADDEXPRATEDTL\""));
             addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
+        public void ShippingSetupInUseIsKeptAndARateWithoutFreightTypeRefused()
+        {
+            Assert.Equal("Unable to delete a Shipping Group that has been assigned to customers.|" +
+                "There are rates associated with this zone. Please delete all zone rates before deleting the zone.|" +
+                "Save changes?|Please select an Expense type.|A carrier with additional expense rates cannot be deleted.|" +
+                "1;1;1;1;1",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(KeepShippingSetup), "ZPORC"));
+        }
+
+        public static void KeepShippingSetup(AddOnSession addOn)
+        {
+            SeedShippingMasterData(addOn);
+            addOn.AddRow("ZEDS_ADDEXPGRP", "1", "U_Name", "Retail");
+            addOn.AddRow("ZEDS_ADDEXPZONE", "1", "U_Name", "East", "U_Country", "US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_ADDEXPGRPZONE", "1", "U_GroupCode", "1", "U_ZoneCode", "1");
+            addOn.AddRow("ZEDS_ADDEXPPROVIDER", "1", "U_Type", "FEDEX", "U_Active", "Y", "U_Definition", "{\"ProviderType\":\"0\"}");
+            addOn.Query("INSERT INTO \"@ZEDS_ADDEXPRATE\" (\"Code\", \"Name\", \"U_Name\", \"U_Type\", \"U_Provider\") VALUES ('R1', 'R1', 'Express', '5', '1')");
+            addOn.AddRow("ZEDS_ADDEXPZONERATE", "1", "U_Rate", "R1", "U_Zone", "1");
+            var partner = (BusinessPartners)addOn.Company.GetBusinessObject(BoObjectTypes.oBusinessPartners);
+            partner.CardCode = "C001";
+            partner.CardName = "Acme Ltd";
+            partner.UserFields.Fields.Item("U_zed_DfltShipGrp").Value = "1";
+            Assert.Equal(0, partner.Add());
+
+            addOn.ClickMenu("B2BShippingGroups");
+            SelectGridRow(addOn, "grGroups", 0);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("picDel");
+            addOn.Press("btClose");
+
+            addOn.ClickMenu("B2BShipHandleSetup");
+            SelectGridRow(addOn, "grZone", 0);
+            addOn.Press("picRemZon");
+            addOn.Press("picAddShp");
+            addOn.Set("edRatNam", "Standard");
+            addOn.Set("cbLang", "en");
+            addOn.Set("cbCurr", "US Dollar");
+            addOn.Set("cbType", "Shipping Factor");
+            addOn.Set("cbShpMet", "Ground");
+            addOn.Set("edBasAmt", "5");
+            addOn.Set("edRatFct", "0.1");
+            addOn.Press("btUpdate");
+
+            addOn.ClickMenu("B2BShipRealTimeSetup");
+            SelectGridRow(addOn, "grCarrier", 0);
+            addOn.Press("picDel");
+            addOn.Write(addOn.Messages.Where(m => !m.StartsWith("Are you sure")));
+            addOn.Write(addOn.Query("SELECT (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPGRP\"), (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPZONE\"), " +
+                "(SELECT COUNT(*) FROM \"@ZEDS_ADDEXPGRPZONE\"), (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPPROVIDER\"), (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPRATE\")"));
         }
 
         /// <summary>The company's countries, states, currencies, shipping methods, freight types and portal language.</summary>
