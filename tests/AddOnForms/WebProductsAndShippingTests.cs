@@ -426,8 +426,11 @@ namespace Suite.Tests.AddOnForms
         {
             var portal = new LocalService(request => request.Path.Contains("TemplateMeta")
                 ? "[{\"FileName\":\"product.cshtml\",\"FriendlyName\":\"Product\",\"TemplateContext\":\"Category,ProductDetails\"}]" : string.Empty);
-            addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config", "<CustomerPortalConfig><CustomerPortalAddress>" + portal.Url +
-                "</CustomerPortalAddress><SearchEngineServiceAddress>" + portal.Url + "</SearchEngineServiceAddress></CustomerPortalConfig>");
+            UserTable config = addOn.Company.UserTables.Item("ZEDS_PORTAL_CONFIG");
+            Assert.True(config.GetByKey("ZCPCFG1"));
+            config.UserFields.Fields.Item("U_zed_Config").Value = "<CustomerPortalConfig><CustomerPortalAddress>" + portal.Url +
+                "</CustomerPortalAddress><SearchEngineServiceAddress>" + portal.Url + "</SearchEngineServiceAddress></CustomerPortalConfig>";
+            Assert.Equal(0, config.Update());
             addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
             return portal;
         }
