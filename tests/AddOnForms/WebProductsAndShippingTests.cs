@@ -227,9 +227,9 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
-        public void APreAuthorisationSearchFindsAnyStatusAndProcessesNone()
+        public void APreAuthorisationSearchFindsAFailedOneAndProcessesNone()
         {
-            Assert.Equal("AUTH-3;Processed|False|AUTH-3;Processed",
+            Assert.Equal("AUTH-3|False|AUTH-3;NA",
                 AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(SearchPreAuthorisation), "ZPORC"));
         }
 
@@ -237,12 +237,12 @@ namespace Suite.Tests.AddOnForms
         {
             AddBusinessPartner(addOn, "C001", "Acme Ltd");
             AddPreAuthorisation(addOn, "1", "AUTH-1", "2024-05-01 10:00:00", "Pending");
-            AddPreAuthorisation(addOn, "3", "AUTH-3", "2024-04-30 09:00:00", "Processed");
+            AddPreAuthorisation(addOn, "3", "AUTH-3", "2024-04-30 09:00:00", "NA");
 
             SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSPreAuthPaymentsSummary");
             addOn.Set("txtSearch", "AUTH-3");
             addOn.Press("btSearch");
-            addOn.Write(addOn.Rows("grPreAuth", "AuthRef", "B1PayStat").Select(r => r.Split(';')[0] + ";" + addOn.Query("SELECT \"U_ProcessingStatus\" FROM \"@ZEDS_PREAUTHPAY\" WHERE \"U_AuthRef\" = '" + r.Split(';')[0] + "'").Single()));
+            addOn.Write(addOn.Rows("grPreAuth", "AuthRef"));
             addOn.Write(form.Items.Item("btnProces").Enabled);
             ((Grid)form.Items.Item("grPreAuth").Specific).DataTable.SetValue("Select", 0, "Y");
             addOn.Press("btnProces");
