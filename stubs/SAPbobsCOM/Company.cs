@@ -4,7 +4,8 @@
 //
 // Setting: the environment variable SBO_DATA_DIR names the folder of the company database files.
 // Company.Connect opens <SBO_DATA_DIR>/<CompanyDB>.db; the file must exist (an empty file is an
-// empty company, which gets the metadata catalogue: OUTB, CUFD, UFD1, OUDO, UDO1, OQCN, OUQR).
+// empty company, which gets the metadata catalogue: OUTB, CUFD, UFD1, OUDO, UDO1, OQCN, OUQR, and
+// the system tables the add-on's forms read: OACT, OASG, OASC, ODIM, OOCR, NNM1, OCLT, OCLS).
 // Server, UserName, passwords, language and licence server are kept as given.
 // SQL given to Recordset.DoQuery runs as it is, but for the SQL Server forms SqlServerForms reads
 // (TOP n, ISNULL, GETDATE); SQLite reads both [bracket] and "quoted" names.
@@ -418,6 +419,17 @@ namespace SAPbobsCOM
             EnsureColumns("UDO1", UserFieldsMD.Pairs("Code TEXT", "SonNum INTEGER", "TableName TEXT"));
             EnsureColumns("OQCN", UserFieldsMD.Pairs("CategoryId INTEGER", "CatName TEXT", "PermMask TEXT"));
             EnsureColumns("OUQR", UserFieldsMD.Pairs("IntrnalKey INTEGER", "QCategory INTEGER", "QName TEXT", "QString TEXT"));
+            // The system tables the add-on's forms read (the columns they read): the chart of
+            // accounts and its segments, the cost accounting dimensions and their distribution
+            // rules, the numbering series, activity types and subjects.
+            EnsureColumns("OACT", UserFieldsMD.Pairs("AcctCode TEXT", "AcctName TEXT", "FormatCode TEXT", "Segment_0 TEXT"));
+            EnsureColumns("OASG", UserFieldsMD.Pairs("AbsId INTEGER", "Name TEXT"));
+            EnsureColumns("OASC", UserFieldsMD.Pairs("SegmentId INTEGER", "Code TEXT", "Name TEXT"));
+            EnsureColumns("ODIM", UserFieldsMD.Pairs("DimCode INTEGER", "DimDesc TEXT", "DimActive TEXT"));
+            EnsureColumns("OOCR", UserFieldsMD.Pairs("OcrCode TEXT", "OcrName TEXT", "DimCode INTEGER"));
+            EnsureColumns("NNM1", UserFieldsMD.Pairs("ObjectCode TEXT", "Series INTEGER", "SeriesName TEXT", "DocSubType TEXT"));
+            EnsureColumns("OCLT", UserFieldsMD.Pairs("Code INTEGER", "Name TEXT"));
+            EnsureColumns("OCLS", UserFieldsMD.Pairs("Code INTEGER", "Name TEXT", "Type INTEGER"));
         }
 
         private string ReadSetting(string table, string column)

@@ -11,8 +11,9 @@
 //
 // What the user would do is done through the client's own API calls: Application.ActivateMenuItem
 // (a menu click), Item.Click (an item press), ComboBox.Select, Form.Close, and, for the events with
-// no such call, Application.RightClick, Application.RaiseAppEvent, Form.RaiseDataEvent and
-// Item.UserAction. The client's own menus and the windows they open are in ClientMenus.cs.
+// no such call, Application.RightClick, Application.RaiseAppEvent, Form.RaiseDataEvent,
+// Item.UserAction and Item.ChooseFromList; Application.AnswerMessageBox gives the user's answer to the
+// next message box. The client's own menus and the windows they open are in ClientMenus.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -168,11 +169,19 @@ namespace SAPbouiCOM
         /// <summary>The texts of the message boxes shown, oldest first.</summary>
         public List<string> MessageBoxes { get; } = new List<string>();
 
-        /// <summary>With no user to answer, the box returns its default button.</summary>
+        private readonly Queue<int> answers = new Queue<int>();
+
+        /// <summary>The user's answer to the next message box: the button pressed (1 is the first).</summary>
+        public void AnswerMessageBox(int Button)
+        {
+            answers.Enqueue(Button);
+        }
+
+        /// <summary>The box returns the button the user answered with (AnswerMessageBox); with no answer given, its default button.</summary>
         public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
         {
             MessageBoxes.Add(Text);
-            return DefaultBtn;
+            return answers.Count > 0 ? answers.Dequeue() : DefaultBtn;
         }
 
         public void SetStatusBarMessage(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Short, bool IsError = true)

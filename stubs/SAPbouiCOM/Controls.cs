@@ -338,15 +338,26 @@ namespace SAPbouiCOM
         public bool Active { get; set; }
         public int TabOrder { get; set; }
 
+        /// <summary>
+        /// Selects the valid value. A selection the add-on's code makes in a combo item raises
+        /// et_COMBO_SELECT as the user's does (an inner event), when it changes the value.
+        /// </summary>
         public void Select(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index)
         {
-            RawValue = ValidValues.List[ValidValues.IndexOf(Index, SearchKey)].Value;
+            int index = ValidValues.IndexOf(Index, SearchKey);
+            string value = ValidValues.List[index].Value;
+            if (Item == null || Item.Acting == BoEventTypes.et_COMBO_SELECT || value == RawValue)
+            {
+                RawValue = value;
+                return;
+            }
+            Item.Act(BoEventTypes.et_COMBO_SELECT, () => RawValue = value, -1, string.Empty, index, true);
         }
 
-        /// <summary>Selects as Select does (the client would raise no combo event for it).</summary>
+        /// <summary>Selects the valid value (the client raises no combo event for it).</summary>
         public void SelectExclusive(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index)
         {
-            Select(Index, SearchKey);
+            RawValue = ValidValues.List[ValidValues.IndexOf(Index, SearchKey)].Value;
         }
 
         internal override void ReadSpecific(XmlElement specific)

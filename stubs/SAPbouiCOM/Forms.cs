@@ -177,9 +177,13 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD. A closed form is no longer valid.</summary>
         public void Close()
         {
+            if (!application.Forms.List.Contains(this))
+            {
+                throw new COMException("Form - Invalid Form: " + UniqueID, -7010);
+            }
             if (!application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, BeforeAction = true }))
             {
                 return;
@@ -378,7 +382,12 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>
+        /// Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for
+        /// a button, check box, option button or folder. Then the client's own buttons act: "2"
+        /// (Cancel), and "1" pressed in OK mode, close the form; "1" pressed in update mode returns it
+        /// to OK mode.
+        /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -392,12 +401,37 @@ namespace SAPbouiCOM
             }
             if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
             {
+                BoFormMode mode = Form.Mode;
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {
                     return;
                 }
                 (Specific as Control)?.Pressed();
+                if (Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON)
+                {
+                    Changed();
+                }
                 Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
+                if (Type == BoFormItemTypes.it_BUTTON && Form.Application.Forms.List.Contains(Form))
+                {
+                    if (UniqueID == "2" || (UniqueID == "1" && mode == BoFormMode.fm_OK_MODE))
+                    {
+                        Form.Close();
+                    }
+                    else if (UniqueID == "1" && mode == BoFormMode.fm_UPDATE_MODE && Form.Mode == BoFormMode.fm_UPDATE_MODE)
+                    {
+                        Form.Mode = BoFormMode.fm_OK_MODE;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The user changed the item's value: a form in OK mode goes to update mode when the item affects it.</summary>
+        internal void Changed()
+        {
+            if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Form.Mode = BoFormMode.fm_UPDATE_MODE;
             }
         }
 
@@ -405,23 +439,76 @@ namespace SAPbouiCOM
         /// What the user does to the item beyond a click (no client API call does it): raises the
         /// event before, makes the change when the add-on lets it, then raises the event after;
         /// false when the add-on stopped it. E.g. et_COMBO_SELECT around choosing a valid value
-        /// (PopUpIndicator its index), et_VALIDATE after typing a value.
+        /// (PopUpIndicator its index), et_VALIDATE after typing a value (the value changed as
+        /// Changed says).
         /// </summary>
         public bool UserAction(BoEventTypes EventType, Action Change = null, int Row = -1, string ColUID = "", int PopUpIndicator = 0)
         {
-            if (!Press(EventType, Row, ColUID ?? string.Empty, true, PopUpIndicator))
+            return Act(EventType, Change, Row, ColUID, PopUpIndicator, false);
+        }
+
+        /// <summary>The event of an action in progress on the item (its change is being made).</summary>
+        internal BoEventTypes? Acting { get; private set; }
+
+        /// <summary>UserAction, or with inner the same action made by the add-on's code (InnerEvent).</summary>
+        internal bool Act(BoEventTypes type, Action change, int row, string column, int popUp, bool inner)
+        {
+            if (!Press(type, row, column ?? string.Empty, true, popUp, inner))
             {
                 return false;
             }
-            Change?.Invoke();
-            Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
+            BoEventTypes? outer = Acting;
+            Acting = type;
+            try
+            {
+                change?.Invoke();
+            }
+            finally
+            {
+                Acting = outer;
+            }
+            if (!inner && (type == BoEventTypes.et_VALIDATE || type == BoEventTypes.et_COMBO_SELECT || (type == BoEventTypes.et_ITEM_PRESSED && row > 0)))
+            {
+                Changed();
+            }
+            Press(type, row, column ?? string.Empty, false, popUp, inner);
             return true;
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
-        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0)
+        /// <summary>
+        /// What the user does with the item's choose-from-list (the ChooseFromListUID of its edit
+        /// text or button): et_CHOOSE_FROM_LIST before; when the add-on lets the list open, the user
+        /// picks the rows of the list's object with these keys (among those its conditions let
+        /// through), and the event after carries them as SelectedObjects (null when none is found);
+        /// false when the add-on stopped it.
+        /// </summary>
+        public bool ChooseFromList(params string[] Keys)
         {
-            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp };
+            string uid = Specific is EditText edit ? edit.ChooseFromListUID : ((Button)Specific).ChooseFromListUID;
+            ChooseFromList list = Form.ChooseFromLists.Item(uid);
+            if (!Form.Application.RaiseItem(Form, new ChooseFromListEvent { ItemUID = UniqueID, EventType = BoEventTypes.et_CHOOSE_FROM_LIST, BeforeAction = true, ChooseFromListUID = uid }))
+            {
+                return false;
+            }
+            string[] source = ChooseFromListObjects[list.ObjectType];
+            string sql = "SELECT * FROM \"" + source[0] + "\" WHERE \"" + source[1] + "\" IN ('" + string.Join("', '", Keys.Select(k => k.Replace("'", "''"))) + "')";
+            Conditions conditions = list.GetConditions();
+            var chosen = new DataTable(Form, uid);
+            chosen.ExecuteQuery(conditions.Count > 0 ? sql + " AND (" + conditions.ToSql() + ")" : sql);
+            Form.Application.RaiseItem(Form, new ChooseFromListEvent { ItemUID = UniqueID, EventType = BoEventTypes.et_CHOOSE_FROM_LIST, ActionSuccess = true, ChooseFromListUID = uid, SelectedObjects = chosen.Rows.Count > 0 ? chosen : null });
+            return true;
+        }
+
+        /// <summary>The table and key of the objects the layouts' choose-from-lists name: 1 the chart of accounts.</summary>
+        private static readonly Dictionary<string, string[]> ChooseFromListObjects = new Dictionary<string, string[]>
+        {
+            { "1", new[] { "OACT", "AcctCode" } },
+        };
+
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool inner = false)
+        {
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp, InnerEvent = inner };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
             if (type == BoEventTypes.et_CLICK && before && bubble)
             {
@@ -507,7 +594,9 @@ namespace SAPbouiCOM
             UID = uid;
             DataType = type;
             Length = length;
-            Value = string.Empty;
+            // A number starts at zero, as the client shows it.
+            Value = type == BoDataType.dt_LONG_NUMBER ? "0"
+                : type >= BoDataType.dt_SUM && type <= BoDataType.dt_PERCENT ? "0.0" : string.Empty;
         }
 
         public string UID { get; private set; }

@@ -375,7 +375,7 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically.</summary>
+        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically; a double click or a press of the link arrow raises its event before and after.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
@@ -385,11 +385,11 @@ namespace SAPbouiCOM
             }
             if (ClickType == BoCellClickType.ct_Double)
             {
-                matrix.Item.Press(BoEventTypes.et_DOUBLE_CLICK, row, column.UniqueID);
+                matrix.Item.UserAction(BoEventTypes.et_DOUBLE_CLICK, null, row, column.UniqueID);
             }
             else if (ClickType == BoCellClickType.ct_Linked)
             {
-                matrix.Item.Press(BoEventTypes.et_MATRIX_LINK_PRESSED, row, column.UniqueID);
+                matrix.Item.UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, row, column.UniqueID);
             }
         }
 

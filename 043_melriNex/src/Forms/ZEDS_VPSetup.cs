@@ -1110,14 +1110,13 @@ namespace melriNex.Forms
                     uRptViewDS.Value = portalConfiguration.AllowLayoutEdit ? "Y" : "N";
                     eWebAddress.Value = portalConfiguration.WebPortalAddress;
 
-                    // Matches by value (the role Code). If the stored text matches no valid value,
-                    // Select throws. The catch then reports it, and the email fields below are
-                    // left unfilled.
-                    cLmtRptCb.Select(portalConfiguration.LayoutEditRole, SAPbouiCOM.BoSearchKey.psk_ByValue);
+                    // Roles are stored by name (SaveSettings keeps the description), so they are
+                    // selected by description. A role renamed since the save will not be found.
+                    cLmtRptCb.Select(portalConfiguration.LayoutEditRole, SAPbouiCOM.BoSearchKey.psk_ByDescription);
                     // Shows the role's Name in the combo instead of its Code.
                     itmLmtRptCb.DisplayDesc = true;
 
-                    cRptVwAdm.Select(portalConfiguration.ViewAdminRole, SAPbouiCOM.BoSearchKey.psk_ByValue);
+                    cRptVwAdm.Select(portalConfiguration.ViewAdminRole, SAPbouiCOM.BoSearchKey.psk_ByDescription);
                     itmRptVwAdm.DisplayDesc = true;
                     // Must follow the uRptViewDS assignment above, because the combos' enabled
                     // state is read from it.
