@@ -53,15 +53,207 @@ namespace Suite.Tests.AddOnForms
             }
         }
 
+        [Fact]
+        public void QueryPortalSetupSavesItsSettingsAndMappingRulesAndReadsThemBack()
+        {
+            Assert.Equal("rules 1;Seg;Department;|2;Dim;Cost Centre;|rule form Segment Mapping Rule|Department;From Type;Type Specific;Type Specific|" +
+                "1;Seg;Department;From Type;Type Specific;Type Specific|2;Dim;Cost Centre;;;|reloads 1|message Site configuration successfully refreshed.|setups open 0|" +
+                "GLSegChk Y|CCDimChk Y|RMERChk Y|RMERTxt 250|EnblRptEdt Y|role Manager|" +
+                "1;Seg;Department;From Type;Type Specific;Type Specific|2;Dim;Cost Centre;;;",
+                Run(nameof(QueryPortalSettings)));
+        }
+
+        public static void QueryPortalSettings(AddOnSession addOn)
+        {
+            Company(addOn);
+            using (var portal = new Portal())
+            {
+                Form form = addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Set("WebAddress", portal.Address);
+                addOn.Press("ReportView");
+                addOn.Set("EnblRptEdt", "Y");
+                addOn.Set("LmtRptCb", "ZQPMGR");
+                addOn.Press("ExpPSetup");
+                addOn.Set("RMERChk", "Y");
+                addOn.Set("RMERTxt", "250");
+                addOn.Press("ExpGL");
+                addOn.Set("GLSegChk", "Y");
+                addOn.Set("CCDimChk", "Y");
+                addOn.Write("rules " + string.Join("|", addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source")));
+                addOn.ClickCell("SRulesMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+                addOn.Write("rule form", addOn.Form.Title);
+                addOn.Set("SrcCmb", "From Type");
+                addOn.Write(string.Join(";", new[] { "SegTxt", "SrcCmb", "RuleCmb", "DefValCmb" }.Select(i => Text(addOn.Form, i))));
+                addOn.Press("1");
+                addOn.Write(addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source", "Rule", "ValueDes"));
+                addOn.Press("1");
+                addOn.Write("reloads", portal.Requests);
+                addOn.Write(addOn.Messages.Select(m => "message " + m));
+                addOn.Write("setups open", Open(addOn, "ZEDS_QPSetup"));
+
+                form = addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Write(new[] { "GLSegChk", "CCDimChk", "RMERChk", "RMERTxt", "EnblRptEdt" }.Select(i => i + " " + Text(form, i)));
+                addOn.Write("role", ((ComboBox)form.Items.Item("LmtRptCb").Specific).Selected.Description);
+                addOn.Write(addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source", "Rule", "ValueDes"));
+            }
+        }
+
+        [Fact]
+        public void QueryPortalSetupIsNotSavedWithASegmentRuleLeftUnset()
+        {
+            Assert.Equal("message Before save you need configure the follows Segments\\Dimesions: Type: Seg, Seg\\Dim: Department.|" +
+                "setups open 1|saved 0", Run(nameof(SegmentRuleLeftUnset)));
+        }
+
+        public static void SegmentRuleLeftUnset(AddOnSession addOn)
+        {
+            Company(addOn);
+            addOn.ClickMenu("ZEDSQueryConfig");
+            addOn.Press("ExpGL");
+            addOn.Set("GLSegChk", "Y");
+            addOn.Press("1");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("setups open", Open(addOn, "ZEDS_QPSetup"));
+            addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_PORTAL_CONFIG\"").Single());
+        }
+
+        [Fact]
+        public void ConfigurationCheckListsTheExpenseTypesMissingARuleValueUntilTheyAreSet()
+        {
+            Assert.Equal("check We discovered issues in the setup of Expense Types.|Expense;7;Mileage;Seg;Department|Expense;7;Mileage;Dim;Cost Centre|" +
+                "type Expense Type - Edit Mileage|Seg;Department;;Type Specific|Dim;Cost Centre;;Type Specific|" +
+                "checked 0|7;1;Fixed for Type;100;2;User Selected;CC1",
+                Run(nameof(ConfigurationCheck)));
+        }
+
+        public static void ConfigurationCheck(AddOnSession addOn)
+        {
+            MappingRules(addOn);
+            addOn.AddRow("ZEDS_EXPTYPE", "7", "U_Type", "Mileage", "U_ExpCatCode", "1", "U_SortOrder", "1", "U_IsMapped", "Y", "U_NatAcct", "6100", "U_Active", "Y");
+            addOn.Query("UPDATE \"@ZEDS_EXPTYPE\" SET \"Name\" = 'Mileage'");
+            addOn.ClickMenu("ZEDSQueryConfig");
+            addOn.Write("check", Caption(addOn.Form, "Msg2Lbl"));
+            addOn.Write(addOn.Rows("6", "Type", "Key", "Name", "DimSeg", "DSName"));
+            addOn.ClickCell("6", "Key", 1, BoCellClickType.ct_Linked);
+            addOn.Write("type", addOn.Form.Title, Text(addOn.Form, "NameTxt"));
+            addOn.Write(addOn.Rows("RuleMtx", "Type", "SegDim", "Rule", "DefVal"));
+            MatchRule(addOn, 1, "100");
+            MatchRule(addOn, 2, "CC1");
+            addOn.Press("1");
+            addOn.Press("RefreshBtn");
+            addOn.Write("checked", addOn.Rows("6", "Key").Count);
+            addOn.Write(addOn.Query("SELECT \"Code\", \"U_Segment_1\", \"U_RuleSeg_1\", \"U_ValSeg_1\", \"U_Dimension_2\", \"U_RuleDim_2\", \"U_ValDim_2\" FROM \"@ZEDS_EXPTYPE\""));
+        }
+
+        [Fact]
+        public void ExpenseTypeWithAFieldAndMatchRulesIsAddedAndListedInItsCategory()
+        {
+            Assert.Equal("type Expense Type - New Entry|Seg;Department;;Type Specific|Dim;Cost Centre;;Type Specific|6100 Travel Expenses|" +
+                "match rule Seg Department Fixed for Type|Seg;Department;Fixed for Type;Marketing|Dim;Cost Centre;User Selected;Head Office|" +
+                "field U_Miles|U_Vehicle;Vehicle;Y|Taxi;6200200;Taxi Fares;Y|Mileage;;;Y|" +
+                "1;Mileage;1;2;Y;6100;Fixed for Type;200;User Selected;CC1|1;U_Vehicle;Vehicle;Y;1;A",
+                Run(nameof(NewExpenseType)));
+        }
+
+        public static void NewExpenseType(AddOnSession addOn)
+        {
+            MappingRules(addOn);
+            addOn.AddRow("ZEDS_EXPAVAILUDFS", "1", "U_FieldName", "U_Miles", "U_Type", "N");
+            addOn.AddRow("ZEDS_EXPAVAILUDFS", "2", "U_FieldName", "U_Vehicle", "U_Type", "A");
+            addOn.AddRow("ZEDS_EXPTYPE", "9", "U_GLAcct", "_SYS00000000102", "U_ExpCatCode", "1", "U_SortOrder", "1", "U_IsMapped", "N", "U_Active", "Y");
+            addOn.Query("UPDATE \"@ZEDS_EXPTYPE\" SET \"Name\" = 'Taxi'");
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Press("AddETBtn");
+            addOn.Write("type", addOn.Form.Title);
+            addOn.Set("NameTxt", "Mileage");
+            addOn.Set("ActiveChk", "Y");
+            addOn.Press("MAccOpt");
+            addOn.Write(addOn.Rows("RuleMtx", "Type", "SegDim", "Rule", "DefVal"));
+            addOn.Form.Items.Item("NGLAccTxt").ChooseFromList("_SYS00000000101");
+            addOn.Write(addOn.Query("SELECT \"Segment_0\" FROM OACT WHERE \"AcctCode\" = '_SYS00000000101'").Single(), Text(addOn.Form, "NAccNTxt"));
+            addOn.ClickCell("RuleMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+            addOn.Write("match rule", Text(addOn.Form, "TypeTxt"), Text(addOn.Form, "SegDimTxt"), Text(addOn.Form, "RuleCmb"));
+            addOn.Set("ValueCmb", "200");
+            addOn.Press("1");
+            MatchRule(addOn, 2, "CC1");
+            addOn.Write(addOn.Rows("RuleMtx", "Type", "SegDim", "Rule", "DefVal"));
+            addOn.Press("AddBtn");
+            addOn.Write("field", Text(addOn.Form, "FNameCmb"));
+            addOn.Set("FNameCmb", "U_Vehicle");
+            addOn.Set("LabelTxt", "Vehicle");
+            addOn.Set("ReqChk", "Y");
+            addOn.Press("1");
+            addOn.Write(addOn.Rows("10", "FName", "Label", "Req"));
+            addOn.Press("1");
+            addOn.Write(addOn.Rows("Matrix", "Name", "GLAcc", "AccName", "Active"));
+            addOn.Write(addOn.Query("SELECT \"Code\", \"Name\", \"U_ExpCatCode\", \"U_SortOrder\", \"U_IsMapped\", \"U_NatAcct\", \"U_RuleSeg_1\", \"U_ValSeg_1\", \"U_RuleDim_2\", \"U_ValDim_2\" FROM \"@ZEDS_EXPTYPE\" WHERE \"Code\" <> '9'"));
+            addOn.Write(addOn.Query("SELECT \"U_ExpenseType\", \"U_FieldName\", \"U_Label\", \"U_Required\", \"U_Order\", \"U_Type\" FROM \"@ZEDS_EXPENSE_UDFS\""));
+        }
+
+        /// <summary>Sets the value of the expense type's matching rule in the row, through its matching rule form.</summary>
+        private static void MatchRule(AddOnSession addOn, int row, string value)
+        {
+            addOn.ClickCell("RuleMtx", "SegDim", row, BoCellClickType.ct_Linked);
+            addOn.Set("ValueCmb", value);
+            addOn.Press("1");
+        }
+
+        /// <summary>
+        /// The company's chart of accounts, its Department segment (1) and Cost Centre dimension (2)
+        /// with their values, an expense category and a query portal role.
+        /// </summary>
+        private static void Company(AddOnSession addOn)
+        {
+            addOn.Query("INSERT INTO OACT (\"AcctCode\", \"AcctName\", \"FormatCode\", \"Segment_0\") VALUES ('_SYS00000000101', 'Travel Expenses', '6100100', '6100'), ('_SYS00000000102', 'Taxi Fares', '6200200', '6200')");
+            addOn.Query("INSERT INTO OASG (\"AbsId\", \"Name\") VALUES (0, 'Natural Account'), (1, 'Department')");
+            addOn.Query("INSERT INTO OASC (\"SegmentId\", \"Code\", \"Name\") VALUES (1, '100', 'Sales'), (1, '200', 'Marketing')");
+            addOn.Query("INSERT INTO ODIM (\"DimCode\", \"DimDesc\", \"DimActive\") VALUES (1, 'Region', 'N'), (2, 'Cost Centre', 'Y')");
+            addOn.Query("INSERT INTO OOCR (\"OcrCode\", \"OcrName\", \"DimCode\", \"U_ZEDS_WebAbv\") VALUES ('CC1', 'Head Office', 2, 'Y'), ('CC2', 'Warehouse', 2, 'N')");
+            addOn.AddRow("ZEDS_EXPCATEGORY", "1", "U_CategoryName", "Travel", "U_SortOrder", "1");
+            addOn.AddRow("ZEDS_USERROLES", "ZQPMGR", "U_ApplicationID", "ZQP");
+            addOn.Query("UPDATE \"@ZEDS_USERROLES\" SET \"Name\" = 'Manager'");
+        }
+
+        /// <summary>The company, and the query portal setup saved with the Department segment and the Cost Centre dimension taken from the expense type.</summary>
+        private static void MappingRules(AddOnSession addOn)
+        {
+            Company(addOn);
+            using (var portal = new Portal())
+            {
+                addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Set("WebAddress", portal.Address);
+                addOn.Press("ExpGL");
+                addOn.Set("GLSegChk", "Y");
+                addOn.Set("CCDimChk", "Y");
+                for (int row = 1; row <= 2; row++)
+                {
+                    addOn.ClickCell("SRulesMtx", "SegDim", row, BoCellClickType.ct_Linked);
+                    addOn.Set("SrcCmb", "From Type");
+                    addOn.Press("1");
+                }
+                addOn.Press("1");
+            }
+        }
+
         private static string Run(string script)
         {
-            return AddOnSession.Run(typeof(QueryPortalSetupAndExpenseTests), script, "ZQP");
+            string output;
+            try { output = AddOnSession.Run(typeof(QueryPortalSetupAndExpenseTests), script, "ZQP"); }
+            catch (Exception ex) { System.IO.File.WriteAllText("/tmp/wp3/" + script + ".txt", ex.Message); throw; }
+            System.IO.File.WriteAllText("/tmp/wp3/" + script + ".txt", output.Replace("|", "\n"));
+            return output;
         }
 
         /// <summary>How many forms of the type are open.</summary>
         private static int Open(AddOnSession addOn, string formType)
         {
             return Enumerable.Range(0, addOn.Application.Forms.Count).Count(i => addOn.Application.Forms.Item(i).TypeEx == formType);
+        }
+
+        private static string Caption(Form form, string itemUid)
+        {
+            return ((StaticText)form.Items.Item(itemUid).Specific).Caption;
         }
 
         /// <summary>The value an item of the form shows (a check box's Y or N, a combo box's value).</summary>

@@ -452,10 +452,10 @@ namespace melriNex.Forms
                 }
                 else
                 {
-                    // Only cost centres flagged 'Y' in U_BRASANIX_WebAbv for this dimension are
+                    // Only cost centres flagged 'Y' in U_ZEDS_WebAbv for this dimension are
                     // listed. Both queries alias their columns to Code and Name, so the loop below
                     // can read either result.
-                    SQL = @"SELECT ""OcrCode"" AS ""Code"", ""OcrName"" AS ""Name"" FROM OOCR WHERE ""U_BRASANIX_WebAbv""='Y' AND ""DimCode""='" + dDTHdr.GetValue(DATACOLUMN_DTHDR_ROWID, 0).ToString().Trim().Replace("'", "''") + "'";
+                    SQL = @"SELECT ""OcrCode"" AS ""Code"", ""OcrName"" AS ""Name"" FROM OOCR WHERE ""U_ZEDS_WebAbv""='Y' AND ""DimCode""='" + dDTHdr.GetValue(DATACOLUMN_DTHDR_ROWID, 0).ToString().Trim().Replace("'", "''") + "'";
                 }
 
                 rst = (SAPbobsCOM.Recordset)SBO_Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
