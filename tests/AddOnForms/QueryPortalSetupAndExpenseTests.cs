@@ -191,6 +191,215 @@ namespace Suite.Tests.AddOnForms
             addOn.Write(addOn.Query("SELECT \"U_ExpenseType\", \"U_FieldName\", \"U_Label\", \"U_Required\", \"U_Order\", \"U_Type\" FROM \"@ZEDS_EXPENSE_UDFS\""));
         }
 
+        [Fact]
+        public void ExpenseTypeWithASingleAccountIsAddedWhileNoPortalSetupIsSaved()
+        {
+            // With no G/L mapping method on, the type takes a single account.
+            Assert.Equal("type Expense Type - New Entry|options False False|6200200 Taxi Fares|Parking;6200200;Taxi Fares;Y|" +
+                "Parking;1;1;N;_SYS00000000102;;Car parks and meters;Y",
+                Run(nameof(SingleAccountExpenseType)));
+        }
+
+        public static void SingleAccountExpenseType(AddOnSession addOn)
+        {
+            Company(addOn);
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Press("AddETBtn");
+            addOn.Write("type", addOn.Form.Title);
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("options", addOn.Form.Items.Item("SAccOpt").Enabled, addOn.Form.Items.Item("MAccOpt").Enabled);
+            addOn.Set("NameTxt", "Parking");
+            addOn.Set("HelpTxt", "Car parks and meters");
+            addOn.Set("ActiveChk", "Y");
+            addOn.Form.Items.Item("GLAccTxt").ChooseFromList("_SYS00000000102");
+            addOn.Write(Text(addOn.Form, "GLAccTxt"), Text(addOn.Form, "AccNTxt"));
+            addOn.Press("1");
+            addOn.Write(addOn.Rows("Matrix", "Name", "GLAcc", "AccName", "Active"));
+            addOn.Write(addOn.Query("SELECT \"Name\", \"U_ExpCatCode\", \"U_SortOrder\", \"U_IsMapped\", \"U_GLAcct\", \"U_NatAcct\", \"U_Help\", \"U_Active\" FROM \"@ZEDS_EXPTYPE\""));
+        }
+
+        [Fact]
+        public void ExpenseTypeIsNotSavedWithoutANameOrNaturalAccountOrWithATakenName()
+        {
+            Assert.Equal("Must enter the Name field|Must select the natural account|The Name already exist|types open 1|types 1",
+                Run(nameof(RefusedExpenseTypes)));
+        }
+
+        public static void RefusedExpenseTypes(AddOnSession addOn)
+        {
+            MappingRules(addOn);
+            addOn.AddRow("ZEDS_EXPTYPE", "9", "U_GLAcct", "_SYS00000000102", "U_ExpCatCode", "1", "U_SortOrder", "1", "U_IsMapped", "N", "U_Active", "Y");
+            addOn.Query("UPDATE \"@ZEDS_EXPTYPE\" SET \"Name\" = 'Taxi'");
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Press("AddETBtn");
+            addOn.Press("1");
+            addOn.Write(addOn.Application.StatusBar.Text);
+            addOn.Set("NameTxt", "Taxi");
+            addOn.Press("MAccOpt");
+            addOn.Press("1");
+            addOn.Write(addOn.Application.StatusBar.Text);
+            addOn.Press("SAccOpt");
+            addOn.Press("1");
+            addOn.Write(addOn.Application.StatusBar.Text);
+            addOn.Write("types open", Open(addOn, "ZEDS_ExpenseType"));
+            addOn.Write("types", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_EXPTYPE\"").Single());
+        }
+
+        [Fact]
+        public void ExpenseTypeFieldsAreRelabelledAndReordered()
+        {
+            Assert.Equal("U_Miles;Miles;N|U_Vehicle;Vehicle;Y|field Expense Type - Edit Field U_Miles False|U_Vehicle;Vehicle;Y|U_Miles;Miles driven;N|" +
+                "11;U_Vehicle;Vehicle;1|12;U_Miles;Miles driven;2",
+                Run(nameof(ReorderedFields)));
+        }
+
+        public static void ReorderedFields(AddOnSession addOn)
+        {
+            Company(addOn);
+            addOn.AddRow("ZEDS_EXPAVAILUDFS", "1", "U_FieldName", "U_Miles", "U_Type", "N");
+            addOn.AddRow("ZEDS_EXPAVAILUDFS", "2", "U_FieldName", "U_Vehicle", "U_Type", "A");
+            addOn.AddRow("ZEDS_EXPTYPE", "7", "U_GLAcct", "_SYS00000000101", "U_ExpCatCode", "1", "U_SortOrder", "1", "U_IsMapped", "N", "U_Active", "Y");
+            addOn.AddRow("ZEDS_EXPENSE_UDFS", "11", "U_ExpenseType", "7", "U_FieldName", "U_Vehicle", "U_Label", "Vehicle", "U_Required", "Y", "U_Order", "2", "U_Type", "A");
+            addOn.AddRow("ZEDS_EXPENSE_UDFS", "12", "U_ExpenseType", "7", "U_FieldName", "U_Miles", "U_Label", "Miles", "U_Required", "N", "U_Order", "1", "U_Type", "N");
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.ClickCell("Matrix", "Name", 1, BoCellClickType.ct_Linked);
+            addOn.Write(addOn.Rows("10", "FName", "Label", "Req"));
+            addOn.ClickCell("10", "FName", 1, BoCellClickType.ct_Linked);
+            addOn.Write("field", addOn.Form.Title, Text(addOn.Form, "FNameCmb"), addOn.Form.Items.Item("FNameCmb").Enabled);
+            addOn.Set("LabelTxt", "Miles driven");
+            addOn.Press("1");
+            addOn.ClickCell("10", "Blank", 2);
+            addOn.Press("UpBtn");
+            addOn.Write(addOn.Rows("10", "FName", "Label", "Req"));
+            addOn.Press("1");
+            addOn.Write(addOn.Query("SELECT \"Code\", \"U_FieldName\", \"U_Label\", \"U_Order\" FROM \"@ZEDS_EXPENSE_UDFS\" ORDER BY \"Code\""));
+        }
+
+        [Fact]
+        public void ExpenseTypesMoveUpAndDownInTheirCategoryAndAreRemovedWithTheirFields()
+        {
+            Assert.Equal("Taxi|Hotel|Meals|Taxi|Meals|Hotel|Meals|Taxi|Hotel|Meals;1|Taxi;2|Hotel;3|" +
+                "Meals|Hotel|types 2|fields 0", Run(nameof(ReorderedExpenseTypes)));
+        }
+
+        public static void ReorderedExpenseTypes(AddOnSession addOn)
+        {
+            ExpenseTypes(addOn);
+            addOn.AddRow("ZEDS_EXPENSE_UDFS", "11", "U_ExpenseType", "1", "U_FieldName", "U_Vehicle", "U_Label", "Vehicle", "U_Order", "1");
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Write(addOn.Rows("Matrix", "Name"));
+            addOn.ClickCell("Matrix", "Name", 3);
+            addOn.Press("UpBtn");
+            addOn.Write(addOn.Rows("Matrix", "Name"));
+            addOn.ClickCell("Matrix", "Name", 1);
+            addOn.Press("DownBtn");
+            addOn.Write(addOn.Rows("Matrix", "Name"));
+            addOn.Write(addOn.Query("SELECT \"Name\", \"U_SortOrder\" FROM \"@ZEDS_EXPTYPE\" ORDER BY \"U_SortOrder\""));
+
+            addOn.ClickCell("Matrix", "Name", 2);
+            addOn.Application.AnswerMessageBox(1);
+            addOn.Press("DelETBtn");
+            addOn.Write(addOn.Rows("Matrix", "Name"));
+            addOn.Write("types", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_EXPTYPE\"").Single());
+            addOn.Write("fields", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_EXPENSE_UDFS\"").Single());
+        }
+
+        [Fact]
+        public void ExpenseCategoryIsAddedAtTheEndOfTheOrderAndRenamedFromItsLink()
+        {
+            Assert.Equal("Travel;3|category Add Expense Type Category|Travel;3|Meals;0|1;Travel;1|2;Meals;2|" +
+                "category Expense Type Category - Edit Meals|Travel;3|Meals and Drinks;0|Travel|Meals and Drinks",
+                Run(nameof(NewCategory)));
+        }
+
+        public static void NewCategory(AddOnSession addOn)
+        {
+            ExpenseTypes(addOn);
+            addOn.ClickMenu("ZEDSB1ManageExpTypesCat");
+            addOn.Write(addOn.Rows("CatMtx", "Cat", "Nro"));
+            addOn.Press("AddCBtn");
+            addOn.Write("category", addOn.Form.Title);
+            addOn.Set("CatNameTxt", "Meals");
+            addOn.Press("1");
+            addOn.Write(addOn.Rows("CatMtx", "Cat", "Nro"));
+            addOn.Write(addOn.Query("SELECT \"Code\", \"U_CategoryName\", \"U_SortOrder\" FROM \"@ZEDS_EXPCATEGORY\" ORDER BY \"U_SortOrder\""));
+
+            addOn.ClickCell("CatMtx", "Cat", 2, BoCellClickType.ct_Linked);
+            addOn.Write("category", addOn.Form.Title, Text(addOn.Form, "CatNameTxt"));
+            addOn.Set("CatNameTxt", "Meals and Drinks");
+            addOn.Press("1");
+            addOn.Write(addOn.Rows("CatMtx", "Cat", "Nro"));
+            addOn.Write(addOn.Query("SELECT \"U_CategoryName\" FROM \"@ZEDS_EXPCATEGORY\" ORDER BY \"U_SortOrder\""));
+        }
+
+        [Fact]
+        public void ExpenseCategoriesMoveUpAndDown()
+        {
+            Assert.Equal("Travel|Office|Meals|Office|Travel|Meals|Office;1|Travel;2|Meals;3", Run(nameof(ReorderedCategories)));
+        }
+
+        public static void ReorderedCategories(AddOnSession addOn)
+        {
+            Categories(addOn);
+            addOn.ClickMenu("ZEDSB1ManageExpTypesCat");
+            addOn.ClickCell("CatMtx", "Cat", 3);
+            addOn.Press("UpCBtn");
+            addOn.Write(addOn.Rows("CatMtx", "Cat"));
+            addOn.ClickCell("CatMtx", "Cat", 1);
+            addOn.Press("DwnCBtn");
+            addOn.Write(addOn.Rows("CatMtx", "Cat"));
+            addOn.Write(addOn.Query("SELECT \"U_CategoryName\", \"U_SortOrder\" FROM \"@ZEDS_EXPCATEGORY\" ORDER BY \"U_SortOrder\""));
+        }
+
+        [Fact]
+        public void ExpenseCategoryIsRemovedOnlyWhenNoExpenseTypeOrUserHasIt()
+        {
+            // Travel holds an expense type, Meals is an employee's default category.
+            Assert.Equal("message The selected Expense Type Category cannot be removed because it has Expense Types and/or Users assigned|" +
+                "message The selected Expense Type Category cannot be removed because it has Expense Types and/or Users assigned|" +
+                "message Are you sure you want remove the Expense Type Category?|Travel|Meals",
+                Run(nameof(RemovedCategories)));
+        }
+
+        public static void RemovedCategories(AddOnSession addOn)
+        {
+            Categories(addOn);
+            addOn.Query("INSERT INTO OHEM (\"U_ZEDS_DfltExpCat\") VALUES ('3')");
+            addOn.ClickMenu("ZEDSB1ManageExpTypesCat");
+            foreach (int row in new[] { 1, 2, 3 })
+            {
+                addOn.ClickCell("CatMtx", "Cat", row);
+                addOn.Application.AnswerMessageBox(1);
+                addOn.Press("DelCBtn");
+            }
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write(addOn.Rows("CatMtx", "Cat"));
+        }
+
+        /// <summary>The categories Travel (holding an expense type), Meals and Office, in that order.</summary>
+        private static void Categories(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_EXPCATEGORY", "1", "U_CategoryName", "Travel", "U_SortOrder", "1");
+            addOn.AddRow("ZEDS_EXPCATEGORY", "3", "U_CategoryName", "Meals", "U_SortOrder", "2");
+            addOn.AddRow("ZEDS_EXPCATEGORY", "2", "U_CategoryName", "Office", "U_SortOrder", "3");
+            addOn.AddRow("ZEDS_EXPTYPE", "1", "U_ExpCatCode", "1", "U_SortOrder", "1");
+        }
+
+        /// <summary>The category Travel and its expense types Taxi, Hotel and Meals, in that order.</summary>
+        private static void ExpenseTypes(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_EXPCATEGORY", "1", "U_CategoryName", "Travel", "U_SortOrder", "1");
+            foreach (string[] type in new[] { new[] { "1", "Taxi" }, new[] { "2", "Hotel" }, new[] { "3", "Meals" } })
+            {
+                addOn.AddRow("ZEDS_EXPTYPE", type[0], "U_ExpCatCode", "1", "U_SortOrder", type[0], "U_Active", "Y");
+                addOn.Query("UPDATE \"@ZEDS_EXPTYPE\" SET \"Name\" = '" + type[1] + "' WHERE \"Code\" = '" + type[0] + "'");
+            }
+        }
+
         /// <summary>Sets the value of the expense type's matching rule in the row, through its matching rule form.</summary>
         private static void MatchRule(AddOnSession addOn, int row, string value)
         {
@@ -238,11 +447,7 @@ namespace Suite.Tests.AddOnForms
 
         private static string Run(string script)
         {
-            string output;
-            try { output = AddOnSession.Run(typeof(QueryPortalSetupAndExpenseTests), script, "ZQP"); }
-            catch (Exception ex) { System.IO.File.WriteAllText("/tmp/wp3/" + script + ".txt", ex.Message); throw; }
-            System.IO.File.WriteAllText("/tmp/wp3/" + script + ".txt", output.Replace("|", "\n"));
-            return output;
+            return AddOnSession.Run(typeof(QueryPortalSetupAndExpenseTests), script, "ZQP");
         }
 
         /// <summary>How many forms of the type are open.</summary>

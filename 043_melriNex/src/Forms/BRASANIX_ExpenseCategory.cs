@@ -448,7 +448,7 @@ namespace melriNex.Forms
                     sqlCount.Append("\" WHERE \"U_ExpCatCode\"='" + etc.Replace("'", "''") + "'");
 
                     sqlCount.Append(" UNION SELECT COUNT(*) as \"Cnt\" FROM OHEM WHERE ");
-                    sqlCount.Append("\"U_BRASANIX_DfltExpCat\"='" + etc.Replace("'", "''") + "') AS \"All\"");
+                    sqlCount.Append("\"U_ZEDS_DfltExpCat\"='" + etc.Replace("'", "''") + "') AS \"All\"");
 
                     oRecSet = (SAPbobsCOM.Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
                     oRecSet.DoQuery(sqlCount.ToString());
