@@ -56,7 +56,7 @@ namespace Suite.Tests.AddOnForms
         [Fact]
         public void QueryPortalSetupSavesItsSettingsAndMappingRulesAndReadsThemBack()
         {
-            Assert.Equal("rules 1;Seg;Department;|2;Dim;Cost Centre;|rule form Segment Mapping Rule|Department;From Type;Type Specific;Type Specific|" +
+            Assert.Equal("1;Seg;Department;|2;Dim;Cost Centre;|rule form Segment Mapping Rule|Department;From Type;Type Specific;Type Specific|" +
                 "1;Seg;Department;From Type;Type Specific;Type Specific|2;Dim;Cost Centre;;;|reloads 1|message Site configuration successfully refreshed.|setups open 0|" +
                 "GLSegChk Y|CCDimChk Y|RMERChk Y|RMERTxt 250|EnblRptEdt Y|role Manager|" +
                 "1;Seg;Department;From Type;Type Specific;Type Specific|2;Dim;Cost Centre;;;",
@@ -68,7 +68,7 @@ namespace Suite.Tests.AddOnForms
             Company(addOn);
             using (var portal = new Portal())
             {
-                Form form = addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.ClickMenu("ZEDSQueryConfig");
                 addOn.Set("WebAddress", portal.Address);
                 addOn.Press("ReportView");
                 addOn.Set("EnblRptEdt", "Y");
@@ -79,7 +79,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Press("ExpGL");
                 addOn.Set("GLSegChk", "Y");
                 addOn.Set("CCDimChk", "Y");
-                addOn.Write("rules " + string.Join("|", addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source")));
+                addOn.Write(addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source"));
                 addOn.ClickCell("SRulesMtx", "SegDim", 1, BoCellClickType.ct_Linked);
                 addOn.Write("rule form", addOn.Form.Title);
                 addOn.Set("SrcCmb", "From Type");
@@ -91,7 +91,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Write(addOn.Messages.Select(m => "message " + m));
                 addOn.Write("setups open", Open(addOn, "ZEDS_QPSetup"));
 
-                form = addOn.ClickMenu("ZEDSQueryConfig");
+                Form form = addOn.ClickMenu("ZEDSQueryConfig");
                 addOn.Write(new[] { "GLSegChk", "CCDimChk", "RMERChk", "RMERTxt", "EnblRptEdt" }.Select(i => i + " " + Text(form, i)));
                 addOn.Write("role", ((ComboBox)form.Items.Item("LmtRptCb").Specific).Selected.Description);
                 addOn.Write(addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source", "Rule", "ValueDes"));
