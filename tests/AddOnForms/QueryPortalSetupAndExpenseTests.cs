@@ -301,7 +301,7 @@ namespace Suite.Tests.AddOnForms
             addOn.Write(addOn.Query("SELECT \"Name\", \"U_SortOrder\" FROM \"@ZEDS_EXPTYPE\" ORDER BY \"U_SortOrder\""));
 
             addOn.ClickCell("Matrix", "Name", 2);
-            addOn.Application.AnswerMessageBox(1);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
             addOn.Press("DelETBtn");
             addOn.Write(addOn.Rows("Matrix", "Name"));
             addOn.Write("types", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_EXPTYPE\"").Single());
@@ -373,7 +373,7 @@ namespace Suite.Tests.AddOnForms
             foreach (int row in new[] { 1, 2, 3 })
             {
                 addOn.ClickCell("CatMtx", "Cat", row);
-                addOn.Application.AnswerMessageBox(1);
+                addOn.Application.MessageBoxAnswers.Enqueue(1);
                 addOn.Press("DelCBtn");
             }
             addOn.Write(addOn.Messages.Select(m => "message " + m));
@@ -392,6 +392,7 @@ namespace Suite.Tests.AddOnForms
         /// <summary>The category Travel and its expense types Taxi, Hotel and Meals, in that order.</summary>
         private static void ExpenseTypes(AddOnSession addOn)
         {
+            SystemTables(addOn);
             addOn.AddRow("ZEDS_EXPCATEGORY", "1", "U_CategoryName", "Travel", "U_SortOrder", "1");
             foreach (string[] type in new[] { new[] { "1", "Taxi" }, new[] { "2", "Hotel" }, new[] { "3", "Meals" } })
             {
@@ -414,6 +415,7 @@ namespace Suite.Tests.AddOnForms
         /// </summary>
         private static void Company(AddOnSession addOn)
         {
+            SystemTables(addOn);
             addOn.Query("INSERT INTO OACT (\"AcctCode\", \"AcctName\", \"FormatCode\", \"Segment_0\") VALUES ('_SYS00000000101', 'Travel Expenses', '6100100', '6100'), ('_SYS00000000102', 'Taxi Fares', '6200200', '6200')");
             addOn.Query("INSERT INTO OASG (\"AbsId\", \"Name\") VALUES (0, 'Natural Account'), (1, 'Department')");
             addOn.Query("INSERT INTO OASC (\"SegmentId\", \"Code\", \"Name\") VALUES (1, '100', 'Sales'), (1, '200', 'Marketing')");
@@ -422,6 +424,31 @@ namespace Suite.Tests.AddOnForms
             addOn.AddRow("ZEDS_EXPCATEGORY", "1", "U_CategoryName", "Travel", "U_SortOrder", "1");
             addOn.AddRow("ZEDS_USERROLES", "ZQPMGR", "U_ApplicationID", "ZQP");
             addOn.Query("UPDATE \"@ZEDS_USERROLES\" SET \"Name\" = 'Manager'");
+        }
+
+        /// <summary>
+        /// The company's system tables the forms read (the columns they read; the cost centres'
+        /// table has the package's web flag already): the chart of accounts and its segments, the
+        /// cost accounting dimensions and centres, the numbering series, activity types and subjects.
+        /// </summary>
+        private static void SystemTables(AddOnSession addOn)
+        {
+            foreach (string sql in new[]
+            {
+                "CREATE TABLE OACT (\"AcctCode\" TEXT, \"AcctName\" TEXT, \"FormatCode\" TEXT, \"Segment_0\" TEXT)",
+                "CREATE TABLE OASG (\"AbsId\" INTEGER, \"Name\" TEXT)",
+                "CREATE TABLE OASC (\"SegmentId\" INTEGER, \"Code\" TEXT, \"Name\" TEXT)",
+                "CREATE TABLE ODIM (\"DimCode\" INTEGER, \"DimDesc\" TEXT, \"DimActive\" TEXT)",
+                "ALTER TABLE OOCR ADD COLUMN \"OcrCode\" TEXT",
+                "ALTER TABLE OOCR ADD COLUMN \"OcrName\" TEXT",
+                "ALTER TABLE OOCR ADD COLUMN \"DimCode\" INTEGER",
+                "CREATE TABLE NNM1 (\"ObjectCode\" TEXT, \"Series\" INTEGER, \"SeriesName\" TEXT, \"DocSubType\" TEXT)",
+                "CREATE TABLE OCLT (\"Code\" INTEGER, \"Name\" TEXT)",
+                "CREATE TABLE OCLS (\"Code\" INTEGER, \"Name\" TEXT, \"Type\" INTEGER)",
+            })
+            {
+                addOn.Query(sql);
+            }
         }
 
         /// <summary>The company, and the query portal setup saved with the Department segment and the Cost Centre dimension taken from the expense type.</summary>
