@@ -148,7 +148,7 @@ namespace Suite.Tests.AddOnForms
         [Fact]
         public void ExpenseTypeWithAFieldAndMatchRulesIsAddedAndListedInItsCategory()
         {
-            Assert.Equal("type Expense Type - New Entry|Seg;Department;;Type Specific|Dim;Cost Centre;;Type Specific|6100 Travel Expenses|" +
+            Assert.Equal("type Expense Type - New Entry|Seg;Department;;Type Specific|Dim;Cost Centre;;Type Specific|_SYS00000000101 Travel Expenses|" +
                 "match rule Seg Department Fixed for Type|Seg;Department;Fixed for Type;Marketing|Dim;Cost Centre;User Selected;Head Office|" +
                 "field U_Miles|U_Vehicle;Vehicle;Y|Taxi;6200200;Taxi Fares;Y|Mileage;;;Y|" +
                 "1;Mileage;1;2;Y;6100;Fixed for Type;200;User Selected;CC1|1;U_Vehicle;Vehicle;Y;1;A",
@@ -171,7 +171,7 @@ namespace Suite.Tests.AddOnForms
             addOn.Press("MAccOpt");
             addOn.Write(addOn.Rows("RuleMtx", "Type", "SegDim", "Rule", "DefVal"));
             addOn.Form.Items.Item("NGLAccTxt").ChooseFromList("_SYS00000000101");
-            addOn.Write(addOn.Query("SELECT \"Segment_0\" FROM OACT WHERE \"AcctCode\" = '_SYS00000000101'").Single(), Text(addOn.Form, "NAccNTxt"));
+            addOn.Write(Text(addOn.Form, "NGLAccTxt"), Text(addOn.Form, "NAccNTxt"));
             addOn.ClickCell("RuleMtx", "SegDim", 1, BoCellClickType.ct_Linked);
             addOn.Write("match rule", Text(addOn.Form, "TypeTxt"), Text(addOn.Form, "SegDimTxt"), Text(addOn.Form, "RuleCmb"));
             addOn.Set("ValueCmb", "200");
