@@ -225,23 +225,12 @@ namespace SAPbouiCOM
             ChooseFromListUID = Form.Attr(specific, "ChooseFromListUID", ChooseFromListUID);
         }
 
-        /// <summary>
-        /// Button "1" of a form in find mode finds the record (Form.Find); in update mode, the update
-        /// done, the form is in OK mode. Button "2" (Cancel) closes the form.
-        /// </summary>
+        /// <summary>Button "1" of a form in find mode finds the record (Form.Find).</summary>
         internal override void Pressed()
         {
             if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_FIND_MODE)
             {
                 Item.Form.Find();
-            }
-            else if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_UPDATE_MODE)
-            {
-                Item.Form.Mode = BoFormMode.fm_OK_MODE;
-            }
-            else if (Item.UniqueID == "2" && Item.Form.Application.Forms.List.Contains(Item.Form))
-            {
-                Item.Form.Close();
             }
         }
     }
@@ -350,15 +339,26 @@ namespace SAPbouiCOM
         public bool Active { get; set; }
         public int TabOrder { get; set; }
 
+        /// <summary>
+        /// Selects the valid value. A selection the add-on's code makes in a combo item raises
+        /// et_COMBO_SELECT as the user's does (an inner event), when it changes the value.
+        /// </summary>
         public void Select(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index)
         {
-            RawValue = ValidValues.List[ValidValues.IndexOf(Index, SearchKey)].Value;
+            int index = ValidValues.IndexOf(Index, SearchKey);
+            string value = ValidValues.List[index].Value;
+            if (Item == null || Item.Acting == BoEventTypes.et_COMBO_SELECT || value == RawValue)
+            {
+                RawValue = value;
+                return;
+            }
+            Item.Act(BoEventTypes.et_COMBO_SELECT, () => RawValue = value, -1, string.Empty, index, true);
         }
 
-        /// <summary>Selects as Select does (the client would raise no combo event for it).</summary>
+        /// <summary>Selects the valid value (the client raises no combo event for it).</summary>
         public void SelectExclusive(object Index, BoSearchKey SearchKey = BoSearchKey.psk_Index)
         {
-            Select(Index, SearchKey);
+            RawValue = ValidValues.List[ValidValues.IndexOf(Index, SearchKey)].Value;
         }
 
         internal override void ReadSpecific(XmlElement specific)

@@ -375,11 +375,7 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>
-        /// Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when
-        /// the matrix selects automatically; a double click or the link arrow then raise
-        /// et_DOUBLE_CLICK or et_MATRIX_LINK_PRESSED before and after.
-        /// </summary>
+        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically; a double click or a press of the link arrow raises its event before and after.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
@@ -387,10 +383,13 @@ namespace SAPbouiCOM
             {
                 matrix.SelectRow(row, true, false);
             }
-            BoEventTypes type = ClickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK : BoEventTypes.et_MATRIX_LINK_PRESSED;
-            if ((ClickType == BoCellClickType.ct_Double || ClickType == BoCellClickType.ct_Linked) && matrix.Item.Press(type, row, column.UniqueID))
+            if (ClickType == BoCellClickType.ct_Double)
             {
-                matrix.Item.Press(type, row, column.UniqueID, false);
+                matrix.Item.UserAction(BoEventTypes.et_DOUBLE_CLICK, null, row, column.UniqueID);
+            }
+            else if (ClickType == BoCellClickType.ct_Linked)
+            {
+                matrix.Item.UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, row, column.UniqueID);
             }
         }
 
