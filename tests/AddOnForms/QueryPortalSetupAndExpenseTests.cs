@@ -74,6 +74,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Set("EnblRptEdt", "Y");
                 addOn.Set("LmtRptCb", "ZQPMGR");
                 addOn.Press("ExpPSetup");
+                addOn.Set("EnERChk", "Y");
                 addOn.Set("RMERChk", "Y");
                 addOn.Set("RMERTxt", "250");
                 addOn.Press("ExpGL");
@@ -114,7 +115,7 @@ namespace Suite.Tests.AddOnForms
             addOn.Press("1");
             addOn.Write(addOn.Messages.Select(m => "message " + m));
             addOn.Write("setups open", Open(addOn, "ZEDS_QPSetup"));
-            addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_PORTAL_CONFIG\"").Single());
+            addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_PORTAL_CONFIG\" WHERE \"U_zed_Config\" LIKE '%<GLAMethodGLSeg>true%'").Single());
         }
 
         [Fact]
@@ -192,7 +193,7 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
-        public void ExpenseTypeWithASingleAccountIsAddedWhileNoPortalSetupIsSaved()
+        public void ExpenseTypeWithASingleAccountIsAddedUnderThePortalSetupsDefaults()
         {
             // With no G/L mapping method on, the type takes a single account.
             Assert.Equal("type Expense Type - New Entry|options False False|6200200 Taxi Fares|Parking;6200200;Taxi Fares;Y|" +

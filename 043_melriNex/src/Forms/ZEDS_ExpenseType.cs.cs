@@ -718,10 +718,10 @@ namespace melriNex.Forms
                 oUDT = SBO_Company.UserTables.Item(UDT_PORTAL_CONFIG);
                 var sPortalConfig = string.Empty;
                 // The portal configuration is read from the config table's fixed key. If that key
-                // is missing, a new configuration's defaults (no mapping method) apply.
+                // is missing, an empty string is deserialized.
                 if(oUDT.GetByKey("ZQPCFG1"))
                     sPortalConfig = ((System.String)oUDT.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value).ToString();
-                var moConfig = sPortalConfig.Length == 0 ? new welnoTra.BLL.Objects.QueryPortalConfig() : welnoTra.BLL.Objects.BaseConfig<welnoTra.BLL.Objects.QueryPortalConfig>.Deserialize(sPortalConfig);
+                var moConfig = welnoTra.BLL.Objects.BaseConfig<welnoTra.BLL.Objects.QueryPortalConfig>.Deserialize(sPortalConfig);
                 // When neither mapping method is turned on in the configuration, the form is
                 // locked to a single account and both options are disabled.
                 if (moConfig.GLAMethodCCDim == false && moConfig.GLAMethodGLSeg == false)

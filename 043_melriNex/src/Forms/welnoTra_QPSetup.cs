@@ -1479,9 +1479,9 @@ namespace melriNex.Forms
                 ValidateDataAssumptions(true, null, false);
 
                 // The signature options are read through a separate helper rather than the config
-                // parsed above; with the row missing it gives null, and a new config's defaults load.
+                // parsed above, so they load even when the row is missing.
                 QueryPortalConfig EPConfig = melriNex.Utils.QPConfigUtils.GetEPConfig(SBO_Company);
-                LoadSignatureToCaptureOptions(EPConfig ?? new QueryPortalConfig());
+                LoadSignatureToCaptureOptions(EPConfig);
 
                 #endregion
 
