@@ -177,9 +177,13 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a closed form is no longer valid.</summary>
         public void Close()
         {
+            if (!application.Forms.List.Contains(this))
+            {
+                throw new COMException("Form - Invalid Form: " + UniqueID, -7010);
+            }
             if (!application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, BeforeAction = true }))
             {
                 return;

@@ -569,7 +569,7 @@ namespace melriNex.Forms
                 string path = Assembly.GetExecutingAssembly().Location;
                 // Image paths are resolved next to the add-on assembly, under its Resources
                 // folder.
-                path = path.Substring(0, path.LastIndexOf(@"\"));
+                path = System.IO.Path.GetDirectoryName(path);
 
                 this.bAddCBtn.Image = path + @"\Resources\plus.png";
                 this.bAddMEBtn.Image = path + @"\Resources\plus.png";

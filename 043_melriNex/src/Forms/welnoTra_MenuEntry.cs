@@ -1039,6 +1039,18 @@ namespace melriNex.Forms
                     return false;
                 }
 
+                // The portal menu entries form lists the entry saved in its category.
+                welnoTra_ManageMenu manageMenu = this.Father as welnoTra_ManageMenu;
+                if (manageMenu != null && this.SboForm.Mode != BoFormMode.fm_OK_MODE)
+                {
+                    string category = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_CATEGORY, 0).ToString().Trim();
+                    string name = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_MNAME, 0).ToString().Trim();
+                    if (this.SboForm.Mode == BoFormMode.fm_ADD_MODE)
+                        manageMenu.AddMenuEntry(category, this.sMenuEntryID, name, this.cTypeCmb.Selected.Description, this.sMenuOrder);
+                    else
+                        manageMenu.UpdateMenuEntry(category, this.sMenuEntryID, name, this.cTypeCmb.Selected.Description, this.sMenuOrder);
+                }
+
                 this.SboForm.Mode = BoFormMode.fm_UPDATE_MODE;
 
                 this.Father.ReLoadParentData(true);
