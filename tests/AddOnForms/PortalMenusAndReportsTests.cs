@@ -51,6 +51,110 @@ namespace Suite.Tests.AddOnForms
                 "JOIN OQCN T1 ON T1.\"CategoryId\" = T0.\"U_B1QueryCategory\" JOIN \"@ZEDS_MENUMASTER\" T2 ON T2.\"U_QueryMasterId\" = T0.\"Code\""));
         }
 
+        [Fact]
+        public void AReportIsAddedInANewCategoryWithItsRoles()
+        {
+            Assert.Equal("categories All;Finance;Add New Category|reports Open Orders;Grid;Finance;N|" +
+                "report Open Orders;ZQP;Finance;G|role Open Orders;ZQPMGR|query Open Orders",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(AddReport), "ZQP"));
+        }
+
+        public static void AddReport(AddOnSession addOn)
+        {
+            AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", "SELECT \"DocNum\" FROM ORDR");
+            addOn.AddRow("ZEDS_USERROLES", "ZQPMGR", "U_ApplicationID", "ZQP");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.Set("cmbCat", "New");
+            addOn.Set("txtName", "Finance");
+            addOn.Press("1");
+            addOn.Press("2");
+            addOn.Write("categories " + string.Join(";", Descriptions(addOn.Form, "cmbCat")));
+            addOn.Set("cmbCat", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_CATEGORIES\" WHERE \"Name\" = 'Finance'")[0]);
+            addOn.Press("btnNew");
+            addOn.Set("NameTxt", "Open Orders");
+            addOn.Set("TypeCmb", "G");
+            addOn.SetCell("RoleMtx", "Sel", 1, "Y");
+            addOn.Set("QCatCmb", addOn.Query("SELECT \"CategoryId\" FROM OQCN WHERE \"CatName\" = 'B1WebAPI_QueryPortal'")[0]);
+            addOn.Set("QueryCmb", addOn.Query("SELECT \"IntrnalKey\" FROM OUQR WHERE \"QName\" = 'Open Orders'")[0]);
+            addOn.Press("1");
+            addOn.Form.Close();
+            addOn.Write(addOn.Messages);
+            addOn.Write("reports " + string.Join("|", addOn.Rows("mxReports", "Name", "Type", "Category", "Active")));
+            addOn.Write(addOn.Query("SELECT 'report ' || T0.\"Name\" || ';' || T0.\"U_AppID\" || ';' || T1.\"Name\" || ';' || T0.\"U_DisplayType\" FROM \"@ZEDS_MENUMASTER\" T0 JOIN \"@ZEDS_CATEGORIES\" T1 ON T1.\"Code\" = T0.\"U_CategoryId\""));
+            addOn.Write(addOn.Query("SELECT 'role ' || T0.\"Name\" || ';' || T1.\"U_RoleName\" FROM \"@ZEDS_MENUMASTER\" T0 JOIN \"@ZEDS_USERROLEMTX\" T1 ON T1.\"U_PortalMenuID\" = T0.\"Code\""));
+            addOn.Write(addOn.Query("SELECT 'query ' || T0.\"U_B1QueryName\" FROM \"@ZEDS_QUERYMASTER\" T0 JOIN \"@ZEDS_MENUMASTER\" T1 ON T1.\"U_QueryMasterId\" = T0.\"Code\""));
+        }
+
+        [Fact]
+        public void DeletingAReportShowsItsLayoutsAndQueryLinksAndDeletesThemWithIt()
+        {
+            Assert.Equal("message Are you sure you wish to delete this report?|" +
+                "message The following configuration was detected for this report:|• Named Layout – 2 saved layouts|• Query Links – 1 query link|" +
+                "reports |left 0;0;0;0;0;0;0;0|kept Sales Report",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(DeleteReport), "ZQP"));
+        }
+
+        public static void DeleteReport(AddOnSession addOn)
+        {
+            AddReportRows(addOn);
+            addOn.AddRow("ZEDS_NAMEDLAYOUTS", "L1", "U_zed_PortalQueryID", "Q1", "U_zed_LayoutName", "Mine");
+            addOn.AddRow("ZEDS_NAMEDLAYOUTS", "L2", "U_zed_PortalQueryID", "Q1", "U_zed_LayoutName", "Shared");
+            addOn.AddRow("ZEDS_QUERYLINK", "K1", "U_PortalQueryID", "Q1", "U_LinkColumn", "DocNum");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.ClickCell("mxReports", "Name", 1);
+            addOn.Press("btnDel");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("reports " + string.Join("|", addOn.Rows("mxReports", "Name")));
+            addOn.Write("left " + string.Join(";", new[] { "ZEDS_MENUMASTER", "ZEDS_QUERYMASTER", "ZEDS_QUERYPARAM", "ZEDS_USERPARAMS", "ZEDS_USERPARAMLISTS", "ZEDS_USERPARAMVAL", "ZEDS_NAMEDLAYOUTS", "ZEDS_QUERYLINK" }
+                .Select(t => addOn.Query("SELECT COUNT(*) FROM \"@" + t + "\" WHERE \"Code\" NOT LIKE 'X%'")[0])));
+            addOn.Write(addOn.Query("SELECT 'kept ' || \"Name\" FROM \"@ZEDS_MENUMASTER\""));
+        }
+
+        [Fact]
+        public void AReportInAPortalMenuIsNotDeletedAndItsMenuEntriesAreShown()
+        {
+            Assert.Equal("message Are you sure you wish to delete this report?|" +
+                "message Report Open Orders can’t be deleted.|Ensure the following dependencies are removed before deleting this report:|• Menu Entry for Employee Portal – My Orders|" +
+                "reports Open Orders;Y|kept 1",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(DeleteReportInMenu), "ZQP"));
+        }
+
+        public static void DeleteReportInMenu(AddOnSession addOn)
+        {
+            AddReportRows(addOn);
+            addOn.AddRow("ZEDS_MENU", "M1", "U_MenuType", "1001", "U_Locale", "en-US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E1", "U_Menu", "M1", "U_WebDisplayName", "My Orders", "U_LinkType", "G", "U_LinkKey", "R1", "U_Active", "Y");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.ClickCell("mxReports", "Name", 1);
+            addOn.Press("btnDel");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("reports " + string.Join("|", addOn.Rows("mxReports", "Name", "Active")));
+            addOn.Write("kept", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_QUERYMASTER\" WHERE \"Code\" = 'Q1'")[0]);
+        }
+
+        /// <summary>A grid report of the employee portal on its portal query Q1, with a user parameter; another report (X) of another application.</summary>
+        private static void AddReportRows(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_MENUMASTER", "R1", "U_AppID", "ZQP", "U_DisplayType", "G", "U_QueryMasterId", "Q1", "U_PortalParentMenuID", "ZQP");
+            addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = 'Open Orders' WHERE \"Code\" = 'R1'");
+            addOn.AddRow("ZEDS_QUERYMASTER", "Q1", "U_B1QueryName", "Open Orders");
+            addOn.AddRow("ZEDS_QUERYPARAM", "P1", "U_PortalQueryID", "Q1", "U_ParamName", "CardCode", "U_ParamType", "X");
+            addOn.AddRow("ZEDS_USERPARAMS", "U1", "U_PortalQueryID", "Q1", "U_ParamName", "Status", "U_DataType", "List");
+            addOn.AddRow("ZEDS_USERPARAMLISTS", "V1", "U_ParamCode", "U1", "U_Text", "Open", "U_Value", "O");
+            addOn.AddRow("ZEDS_USERPARAMVAL", "W1", "U_PortalQueryID", "Q1", "U_ParamName", "Status", "U_Value", "O");
+            addOn.AddRow("ZEDS_MENUMASTER", "X1", "U_AppID", "ZB1VP", "U_DisplayType", "G", "U_QueryMasterId", "X2");
+            addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = 'Sales Report' WHERE \"Code\" = 'X1'");
+            addOn.AddRow("ZEDS_QUERYMASTER", "X2", "U_B1QueryName", "Sales Report");
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Descriptions(SAPbouiCOM.Form form, string combo)
+        {
+            return ((SAPbouiCOM.ComboBox)form.Items.Item(combo).Specific).ValidValues.Cast<SAPbouiCOM.ValidValue>().Select(v => v.Description);
+        }
+
         /// <summary>A stored query of the company (the client's query manager), in the category named.</summary>
         private static void AddQuery(AddOnSession addOn, string category, string name, string sql)
         {

@@ -421,6 +421,7 @@ namespace melriNex.Forms
                 ccmbCat.Select(0, BoSearchKey.psk_Index);
             }
             uCats.Value = null;
+            ControlHelper.ClearValidValues(ccmbCat);
             // Adds the entry "Create New Category" with value "New" besides the query rows. The
             // rest of the form recognises this sentinel value.
             ControlHelper.LoadComboBoxFromQuery(this.SBO_Company, ccmbCat, qCats, "Create New Category", "New");

@@ -976,7 +976,7 @@ namespace melriNex.Forms
             // of "New" fires the combo event again.
             if (this.ccmbCat.Selected != null && this.ccmbCat.Selected.Value == "New")
             {
-                this.ccmbCat.Select(0, BoSearchKey.psk_ByDescription);
+                this.ccmbCat.Select(0, BoSearchKey.psk_Index);
             }
 
 
