@@ -177,7 +177,7 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a closed form is no longer valid.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form already closed throws.</summary>
         public void Close()
         {
             if (!application.Forms.List.Contains(this))
@@ -382,7 +382,7 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button, folder or linked button.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -394,7 +394,7 @@ namespace SAPbouiCOM
             {
                 return;
             }
-            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER || Type == BoFormItemTypes.it_LINKED_BUTTON)
             {
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {

@@ -375,13 +375,21 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically.</summary>
+        /// <summary>
+        /// Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when
+        /// the matrix selects automatically, then et_ITEM_PRESSED (a check box cell's press is its
+        /// change, see Item.UserAction).
+        /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
             if (matrix.Item.Press(BoEventTypes.et_CLICK, row, column.UniqueID) && matrix.SelectionMode == BoMatrixSelect.ms_Auto)
             {
                 matrix.SelectRow(row, true, false);
+            }
+            if (column.Type != BoFormItemTypes.it_CHECK_BOX && matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID))
+            {
+                matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID, false);
             }
             if (ClickType == BoCellClickType.ct_Double)
             {

@@ -135,6 +135,69 @@ namespace Suite.Tests.AddOnForms
             addOn.Write("kept", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_QUERYMASTER\" WHERE \"Code\" = 'Q1'")[0]);
         }
 
+        [Fact]
+        public void APortalMenuIsRearrangedAndSavedAsTheMenuQueryReadsIt()
+        {
+            // Invoices moves up before Open Orders, Help moves in under Reports and News is
+            // removed; the saved entries keep their parents and previous siblings.
+            Assert.Equal("menus ;Employee Portal Menu - English|" +
+                "before Reports;Category;|-- Open Orders;Grid;Open Orders|-- Invoices;Grid;|Help;Static;|News;Static;|" +
+                "after Reports;Category;|-- Invoices;Grid;|-- Open Orders;Grid;Open Orders|-- Help;Static;|" +
+                "Are you sure you want remove the selected menu option and all its children (if any)?|" +
+                "saved E1;;|E2;E1;E3|E3;E1;|E4;E1;E2|button Ok",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(RearrangeMenu), "ZQP"));
+        }
+
+        public static void RearrangeMenu(AddOnSession addOn)
+        {
+            AddReportRows(addOn);
+            addOn.AddRow("ZEDS_MENU", "M1", "U_MenuType", "1001", "U_Locale", "en-US", "U_Active", "Y");
+            addOn.Query("UPDATE \"@ZEDS_MENU\" SET \"Name\" = 'English' WHERE \"Code\" = 'M1'");
+            addOn.AddRow("ZEDS_MENUENTRY", "E1", "U_Menu", "M1", "U_WebDisplayName", "Reports", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E2", "U_Menu", "M1", "U_WebDisplayName", "Open Orders", "U_LinkType", "G", "U_LinkKey", "R1", "U_ParentEntry", "E1", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E3", "U_Menu", "M1", "U_WebDisplayName", "Invoices", "U_LinkType", "G", "U_ParentEntry", "E1", "U_PrevSiblingEntry", "E2", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E4", "U_Menu", "M1", "U_WebDisplayName", "Help", "U_LinkType", "S", "U_PrevSiblingEntry", "E1", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E5", "U_Menu", "M1", "U_WebDisplayName", "News", "U_LinkType", "S", "U_PrevSiblingEntry", "E4", "U_Active", "Y");
+            addOn.ClickMenu("ZEDSManageMenu");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.Write("menus " + string.Join(";", Descriptions(addOn.Form, "cmbMenu")));
+            addOn.Set("cmbMenu", "M1");
+            addOn.Write("before " + string.Join("|", addOn.Rows("mtxEntries", "Name", "Type", "ItemName")));
+            addOn.ClickCell("mtxEntries", "Name", 3);
+            addOn.Press("btnUpM");
+            addOn.ClickCell("mtxEntries", "Name", 4);
+            addOn.Press("btnRightM");
+            addOn.ClickCell("mtxEntries", "Name", 5);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("btnDelM");
+            addOn.Write("after " + string.Join("|", addOn.Rows("mtxEntries", "Name", "Type", "ItemName")));
+            addOn.Press("btnUpdate");
+            addOn.Write(addOn.Messages);
+            addOn.Write("saved " + string.Join("|", addOn.Query("SELECT \"Code\" || ';' || COALESCE(\"U_ParentEntry\", '') || ';' || COALESCE(\"U_PrevSiblingEntry\", '') FROM \"@ZEDS_MENUENTRY\" ORDER BY \"Code\"")));
+            addOn.Write("button", ((SAPbouiCOM.Button)addOn.Form.Items.Item("btnUpdate").Specific).Caption);
+        }
+
+        [Fact]
+        public void AddingAPortalMenuEntryIsRefusedAtTheLicensingCheck()
+        {
+            Assert.Equal("Error connecting to Licensing Database.|Please verify the database is installed and running, then restart the Add-on.|" +
+                "Unable to open add/edit menu entry form.: LicensingDBConnectionFailed|entries 1",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(AddMenuEntry), "ZQP"));
+        }
+
+        public static void AddMenuEntry(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_MENU", "M1", "U_MenuType", "1001", "U_Locale", "en-US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E1", "U_Menu", "M1", "U_WebDisplayName", "Reports", "U_Active", "Y");
+            addOn.ClickMenu("ZEDSManageMenu");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.Set("cmbMenu", "M1");
+            addOn.ClickCell("mtxEntries", "Name", 1);
+            addOn.Press("btnAddM");
+            addOn.Write(addOn.Messages.Select(m => m.Split(';')[0]));
+            addOn.Write("entries", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_MENUENTRY\"")[0]);
+        }
+
         /// <summary>A grid report of the employee portal on its portal query Q1, with a user parameter; another report (X) of another application.</summary>
         private static void AddReportRows(AddOnSession addOn)
         {

@@ -505,6 +505,9 @@ namespace melriNex.Forms
                             case BUTTON_BTNDELETEPINS:
                                 BubbleEvent = BUTTON_BTNDELETEPINS_PRESSED_EVENT_AFTER(pVal);
                                 break;
+                            case MATRIX_MTXENTRIES:
+                                mmtxEntries_PressedAfter(itmmtxEntries, null);
+                                break;
                             default:
                                 HANDLE_EXPLICIT_ITEM_EVENT_AFTER(FormUID, ref pVal, ref BubbleEvent);
                                 break;
