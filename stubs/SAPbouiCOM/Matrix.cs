@@ -477,6 +477,7 @@ namespace SAPbouiCOM
 
     public class GridColumns
     {
+        private const string RowsHeader = "RowsHeader";
         private readonly Grid grid;
         private readonly Dictionary<string, GridColumn> columns = new Dictionary<string, GridColumn>();
 
@@ -490,14 +491,14 @@ namespace SAPbouiCOM
             get { return grid.DataTable == null ? 0 : grid.DataTable.Columns.Count; }
         }
 
-        /// <summary>The column of the grid's data table.</summary>
+        /// <summary>The column of the grid's data table, or the row headers' (RowsHeader).</summary>
         public GridColumn Item(object Index)
         {
             if (grid.DataTable == null)
             {
                 throw new COMException("The grid has no data table.", -7061);
             }
-            string name = grid.DataTable.Columns.Item(Index).Name;
+            string name = RowsHeader.Equals(Index) ? RowsHeader : grid.DataTable.Columns.Item(Index).Name;
             if (!columns.TryGetValue(name, out GridColumn column))
             {
                 column = new EditTextColumn(this, name);

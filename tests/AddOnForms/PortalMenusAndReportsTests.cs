@@ -198,6 +198,79 @@ namespace Suite.Tests.AddOnForms
             addOn.Write("entries", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_MENUENTRY\"")[0]);
         }
 
+        [Fact]
+        public void ATranslationLabelIsEditedAndSavedToThePortal()
+        {
+            Assert.Equal("languages ;de-DE|labels Logout;Abmelden;Sign out link|Welcome;Willkommen;Home page title|queries Open Orders;N|" +
+                "edit Welcome;Home page title;Willkommen|labels Logout;Abmelden;Sign out link|Welcome;Hallo;Home page title|" +
+                "saved {\"Language\":\"de-DE\",\"Resources\":{\"Welcome\":{\"Type\":\"System\",\"Value\":\"Hallo\",\"Comment\":\"Home page title\"}}}|update False",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(SaveLabel), "ZQP"));
+        }
+
+        public static void SaveLabel(AddOnSession addOn)
+        {
+            AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", "SELECT \"DocNum\" FROM ORDR");
+            addOn.AddRow("ZEDS_LOCALES", "DE", "U_IsoCode", "de-DE", "U_LanguageName", "German");
+            var saved = new System.Collections.Generic.List<string>();
+            using (var portal = new System.Net.HttpListener())
+            {
+                int port = FreePort();
+                portal.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                portal.Start();
+                // The customer portal's resource and query information service (Resource/*, Info/Queries).
+                new System.Threading.Thread(() =>
+                {
+                    while (portal.IsListening)
+                    {
+                        System.Net.HttpListenerContext context;
+                        try { context = portal.GetContext(); } catch (System.Net.HttpListenerException) { return; }
+                        string path = context.Request.Url.PathAndQuery;
+                        string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
+                        string answer = path == "/Info/Queries" ? "{\"Open Orders\":{\"Description\":\"A customer's open orders\",\"Requirements\":\"CardCode\"}}"
+                            : path == "/Resource/GetLanguages" ? "[\"de-DE\"]"
+                            : path.StartsWith("/Resource/GetResx") ? "{\"Logout\":{\"Value\":\"Abmelden\",\"Comment\":\"Sign out link\"},\"Welcome\":{\"Value\":\"Willkommen\",\"Comment\":\"Home page title\"}}"
+                            : "{}";
+                        if (path == "/Resource/AddOrUpdateResx")
+                        {
+                            saved.Add(body);
+                        }
+                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(answer);
+                        context.Response.ContentType = "application/json";
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+                addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config",
+                    welnoTra.BLL.Objects.CustomerPortalConfig.Serialize(new welnoTra.BLL.Objects.CustomerPortalConfig { CustomerPortalAddress = "http://127.0.0.1:" + port }));
+
+                addOn.ClickMenu("ZEDSManageTranslations");
+                addOn.Write("languages " + string.Join(";", ((SAPbouiCOM.ComboBox)addOn.Form.Items.Item("cbLang").Specific).ValidValues.Cast<SAPbouiCOM.ValidValue>().Select(v => v.Value)));
+                addOn.Set("cbLang", "de-DE");
+                addOn.Write("labels " + string.Join("|", addOn.Rows("grAppSet", "Name", "Value", "Comment")));
+                addOn.Write("queries " + string.Join("|", addOn.Rows("grQueries", "Query", "Exists")));
+                addOn.Form.Items.Item("grAppSet").UserAction(SAPbouiCOM.BoEventTypes.et_MATRIX_LINK_PRESSED, null, 1, "Name");
+                addOn.Write("edit", string.Join(";", new[] { "txName", "txComment", "txValue" }.Select(i => ((SAPbouiCOM.EditText)addOn.Form.Items.Item(i).Specific).Value)));
+                addOn.Set("txValue", "Hallo");
+                addOn.Press("1");
+                addOn.Write("labels " + string.Join("|", addOn.Rows("grAppSet", "Name", "Value", "Comment")));
+                addOn.Press("btUpdate");
+                addOn.Write(addOn.Messages);
+                addOn.Write("saved " + string.Join("|", saved));
+                addOn.Write("update", addOn.Form.Items.Item("btUpdate").Enabled);
+                portal.Stop();
+            }
+        }
+
+        /// <summary>A free port of this machine, taken and let go.</summary>
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         /// <summary>A grid report of the employee portal on its portal query Q1, with a user parameter; another report (X) of another application.</summary>
         private static void AddReportRows(AddOnSession addOn)
         {

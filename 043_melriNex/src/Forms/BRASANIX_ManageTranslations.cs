@@ -776,6 +776,7 @@ namespace melriNex.Forms
                 UpdateLocalCache(labelDetails);
 
                 //Update the grid
+                ClearRecreateGlobalGrid();
                 PopulateGlobalSettingsGrid();
 
                 //Make changed button available
