@@ -401,6 +401,10 @@ namespace SAPbouiCOM
                     return;
                 }
                 (Specific as Control)?.Pressed();
+                if (Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON)
+                {
+                    Edited();
+                }
                 Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
             }
         }
@@ -418,8 +422,21 @@ namespace SAPbouiCOM
                 return false;
             }
             Change?.Invoke();
+            if (EventType == BoEventTypes.et_VALIDATE || EventType == BoEventTypes.et_COMBO_SELECT || EventType == BoEventTypes.et_ITEM_PRESSED)
+            {
+                Edited();
+            }
             Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
             return true;
+        }
+
+        /// <summary>A value the user changed in an item that affects the form's mode puts a form in OK mode in update mode.</summary>
+        private void Edited()
+        {
+            if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Form.Mode = BoFormMode.fm_UPDATE_MODE;
+            }
         }
 
         /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>

@@ -391,13 +391,10 @@ namespace SAPbouiCOM
             {
                 matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID, false);
             }
-            if (ClickType == BoCellClickType.ct_Double)
+            BoEventTypes type = ClickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK : BoEventTypes.et_MATRIX_LINK_PRESSED;
+            if (ClickType != BoCellClickType.ct_Regular && matrix.Item.Press(type, row, column.UniqueID))
             {
-                matrix.Item.Press(BoEventTypes.et_DOUBLE_CLICK, row, column.UniqueID);
-            }
-            else if (ClickType == BoCellClickType.ct_Linked)
-            {
-                matrix.Item.Press(BoEventTypes.et_MATRIX_LINK_PRESSED, row, column.UniqueID);
+                matrix.Item.Press(type, row, column.UniqueID, false);
             }
         }
 

@@ -87,6 +87,48 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AReportsParametersComeFromTheUsersProfileOrTheUsersEntry()
+        {
+            // CardCode is read from the portal user's profile (an XPath parameter), Status is
+            // entered by the user with a text default; both are saved with the report's query.
+            Assert.Equal("parameters CardCode;X;–|Status;X;–|" +
+                "parameters CardCode;X;Customer Code|Status;U;Text|" +
+                "profile CardCode;X;X1|user Status;Order Status;Text;O;Y;1",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(ReportParameters), "ZQP"));
+        }
+
+        public static void ReportParameters(AddOnSession addOn)
+        {
+            AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", "SELECT \"DocNum\" FROM ORDR WHERE \"CardCode\" = '[%CardCode]' AND \"DocStatus\" = '[%Status]'");
+            addOn.AddRow("ZEDS_XPATHPARAMS", "X1", "U_XPath", "//CardCode");
+            addOn.Query("UPDATE \"@ZEDS_XPATHPARAMS\" SET \"Name\" = 'Customer Code'");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.Press("btnNew");
+            addOn.Set("NameTxt", "Open Orders");
+            addOn.Set("TypeCmb", "G");
+            addOn.Set("QCatCmb", addOn.Query("SELECT \"CategoryId\" FROM OQCN WHERE \"CatName\" = 'B1WebAPI_QueryPortal'")[0]);
+            addOn.Set("QueryCmb", addOn.Query("SELECT \"IntrnalKey\" FROM OUQR WHERE \"QName\" = 'Open Orders'")[0]);
+            addOn.Write("parameters " + string.Join("|", addOn.Rows("ParMtx", "Parameter", "ParType", "ParValue")));
+            addOn.ClickCell("ParMtx", "ParValue", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Set("ValueCmb", "X1");
+            addOn.Press("1");
+            addOn.SetCell("ParMtx", "ParType", 2, "U");
+            addOn.ClickCell("ParMtx", "ParValue", 2, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Set("LabelTxt", "Order Status");
+            addOn.Set("DTypeCmb", "Text");
+            addOn.Set("DValueTTxt", "O");
+            addOn.Press("1");
+            addOn.Write("parameters " + string.Join("|", addOn.Rows("ParMtx", "Parameter", "ParType", "ParValue")));
+            addOn.Press("1");
+            addOn.Write(addOn.Messages);
+            addOn.Write(addOn.Query("SELECT 'profile ' || T0.\"U_ParamName\" || ';' || T0.\"U_ParamType\" || ';' || T0.\"U_XPathParamID\" FROM \"@ZEDS_QUERYPARAM\" T0 " +
+                "JOIN \"@ZEDS_MENUMASTER\" T1 ON T1.\"U_QueryMasterId\" = T0.\"U_PortalQueryID\""));
+            addOn.Write(addOn.Query("SELECT 'user ' || T0.\"U_ParamName\" || ';' || T0.\"U_Label\" || ';' || T0.\"U_DataType\" || ';' || T0.\"U_DefaultValue\" || ';' || T0.\"U_SaveValues\" || ';' || T0.\"U_ParamSortOrder\" " +
+                "FROM \"@ZEDS_USERPARAMS\" T0 JOIN \"@ZEDS_MENUMASTER\" T1 ON T1.\"U_QueryMasterId\" = T0.\"U_PortalQueryID\""));
+        }
+
+        [Fact]
         public void DeletingAReportShowsItsLayoutsAndQueryLinksAndDeletesThemWithIt()
         {
             Assert.Equal("message Are you sure you wish to delete this report?|" +
