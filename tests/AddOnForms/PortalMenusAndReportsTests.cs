@@ -52,6 +52,77 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void OnlyEmptyCategoriesAndNonSystemEntriesAreRemovedAndAnEntryGoesWithItsQuery()
+        {
+            Assert.Equal("The selected category cannot be removed There are currently menu entries assigned to the category|" +
+                "The system menu entries cannot be deleted.|Are you sure you want remove the Menu Entry?|Are you sure you want remove the Category?|" +
+                "categories Finance;1|entries Dashboard|left R2;0;0;0;0",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(RemoveEntries), "ZQP"));
+        }
+
+        public static void RemoveEntries(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_CATEGORIES", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "1");
+            addOn.AddRow("ZEDS_CATEGORIES", "C2", "U_PortalParentMenuID", "1001", "U_MenuOrder", "2");
+            addOn.Query("UPDATE \"@ZEDS_CATEGORIES\" SET \"Name\" = CASE \"Code\" WHEN 'C1' THEN 'Finance' ELSE 'Empty' END");
+            addOn.AddRow("ZEDS_MENUMASTER", "R1", "U_CategoryId", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "1", "U_DisplayType", "G", "U_QueryMasterId", "Q1");
+            addOn.AddRow("ZEDS_MENUMASTER", "R2", "U_CategoryId", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "2", "U_DisplayType", "S", "U_System", "Y");
+            addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = CASE \"Code\" WHEN 'R1' THEN 'Open Orders' ELSE 'Dashboard' END");
+            addOn.AddRow("ZEDS_QUERYMASTER", "Q1", "U_B1QueryName", "Open Orders");
+            addOn.AddRow("ZEDS_QUERYPARAM", "P1", "U_PortalQueryID", "Q1", "U_ParamName", "CardCode", "U_ParamType", "X");
+            addOn.AddRow("ZEDS_USERPARAMS", "U1", "U_PortalQueryID", "Q1", "U_ParamName", "Status", "U_DataType", "List");
+            addOn.AddRow("ZEDS_USERPARAMLISTS", "V1", "U_ParamCode", "U1", "U_Text", "Open", "U_Value", "O");
+            addOn.ClickMenu("ZEDSB1ListMenuEntries");
+            addOn.Set("MenuCmb", "1001");
+            addOn.Press("DelCBtn");
+            addOn.ClickCell("MenuMtx", "MEName", 2);
+            addOn.Press("DelMEBtn");
+            addOn.ClickCell("MenuMtx", "MEName", 1);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("DelMEBtn");
+            addOn.ClickCell("CatMtx", "Cat", 2);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("DelCBtn");
+            addOn.Write(addOn.Messages);
+            addOn.Write("categories " + string.Join("|", addOn.Rows("CatMtx", "Cat", "Nro")));
+            addOn.ClickCell("CatMtx", "Cat", 1);
+            addOn.Write("entries " + string.Join("|", addOn.Rows("MenuMtx", "MEName")));
+            addOn.Write("left " + string.Join(";", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_MENUMASTER\"").Concat(
+                new[] { "ZEDS_QUERYMASTER", "ZEDS_QUERYPARAM", "ZEDS_USERPARAMS", "ZEDS_USERPARAMLISTS" }.Select(t => addOn.Query("SELECT COUNT(*) FROM \"@" + t + "\"")[0]))));
+        }
+
+        [Fact]
+        public void ATakenCategoryOrMenuEntryNameIsRefused()
+        {
+            Assert.Equal("category The Category Name already exist BRASANIX_CategoryMenu|entry The Menu Entry Name already exist ZEDS_MenuEntry|categories 1|entries 1",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(TakenNames), "ZQP"));
+        }
+
+        public static void TakenNames(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_CATEGORIES", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "1");
+            addOn.AddRow("ZEDS_MENUMASTER", "R1", "U_CategoryId", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "1", "U_DisplayType", "S");
+            addOn.Query("UPDATE \"@ZEDS_CATEGORIES\" SET \"Name\" = 'Finance'");
+            addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = 'Help'");
+            addOn.ClickMenu("ZEDSB1ListMenuEntries");
+            addOn.Set("MenuCmb", "1001");
+            addOn.Press("AddCBtn");
+            addOn.Set("CatTxt", "Finance");
+            addOn.Press("1");
+            addOn.Write("category " + addOn.Application.StatusBar.Text, addOn.Form.TypeEx);
+            addOn.Form.Close();
+            addOn.Press("AddMEBtn");
+            addOn.Set("NameTxt", "Help");
+            addOn.Set("TypeCmb", "S");
+            addOn.Set("URLTxt", "http://127.0.0.1/help");
+            addOn.Set("OpenLnkCmb", "_blank");
+            addOn.Press("1");
+            addOn.Write("entry " + addOn.Application.StatusBar.Text, addOn.Form.TypeEx);
+            addOn.Write("categories", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_CATEGORIES\"")[0]);
+            addOn.Write("entries", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_MENUMASTER\"")[0]);
+        }
+
+        [Fact]
         public void AReportIsAddedInANewCategoryWithItsRoles()
         {
             Assert.Equal("categories All;Finance;Add New Category|reports Open Orders;Grid;Finance;N|" +
