@@ -168,10 +168,10 @@ namespace SAPbouiCOM
         /// <summary>The texts of the message boxes shown, oldest first.</summary>
         public List<string> MessageBoxes { get; } = new List<string>();
 
-        /// <summary>The buttons the user will press on the next message boxes (1 is the first), in order.</summary>
+        /// <summary>The buttons the user will press in the next message boxes, in order.</summary>
         public Queue<int> MessageBoxAnswers { get; } = new Queue<int>();
 
-        /// <summary>The box returns the user's next answer (MessageBoxAnswers); with none, its default button.</summary>
+        /// <summary>The box returns the user's next answer; with none, its default button.</summary>
         public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
         {
             MessageBoxes.Add(Text);
