@@ -80,16 +80,49 @@ namespace SAPbobsCOM
             }
         }
 
+        private static readonly Regex DateAndTime = new Regex(@"CONVERT\(\s*varchar\s*,\s*([^,()]+?)\s*,\s*101\s*\)\s*\+\s*' '\s*\+\s*CONVERT\(\s*varchar\s*,\s*\1\s*,\s*108\s*\)", RegexOptions.IgnoreCase);
+
         private static readonly Regex Top = new Regex(@"^(\s*SELECT\s+(?:DISTINCT\s+)?)TOP\s*\(?\s*(\d+)\s*\)?\s+(.*?)[\s;]*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex OffsetFetch = new Regex(@"\bOFFSET\s+(\d+)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(\d+)\s+ROWS?\s+ONLY\b", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// The company database reads the SQL Server forms its callers write: a leading SELECT TOP n
-        /// becomes LIMIT n; ISNULL and GETDATE are functions of the connection (SqlServerFunctions).
+        /// becomes LIMIT n, OFFSET m ROWS FETCH NEXT n ROWS ONLY becomes LIMIT n OFFSET m; ISNULL and
+        /// GETDATE are functions of the connection (SqlServerFunctions); a Unicode literal N'...' is a
+        /// plain literal; a date and time written as
+        /// CONVERT(varchar, x, 101) + ' ' + CONVERT(varchar, x, 108) is strftime's.
         /// </summary>
         internal static string SqlServerForms(string sql)
         {
-            Match top = Top.Match(sql ?? string.Empty);
-            return top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
+            sql = DateAndTime.Replace(UnicodeLiterals(sql ?? string.Empty), "strftime('%m/%d/%Y %H:%M:%S', $1)");
+            Match top = Top.Match(sql);
+            sql = top.Success ? top.Groups[1].Value + top.Groups[3].Value + " LIMIT " + top.Groups[2].Value : sql;
+            return OffsetFetch.Replace(sql, "LIMIT $2 OFFSET $1");
+        }
+
+        /// <summary>Drops the N of each N'...' outside literals and quoted names.</summary>
+        private static string UnicodeLiterals(string sql)
+        {
+            var result = new System.Text.StringBuilder(sql.Length);
+            char quote = '\0';
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                if (quote != '\0')
+                {
+                    quote = c == quote ? '\0' : quote;
+                }
+                else if (c == '\'' || c == '"')
+                {
+                    quote = c;
+                }
+                else if ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\'' && (i == 0 || !(char.IsLetterOrDigit(sql[i - 1]) || sql[i - 1] == '_')))
+                {
+                    continue;
+                }
+                result.Append(c);
+            }
+            return result.ToString();
         }
 
         /// <summary>Makes the recordset one row of the values given.</summary>

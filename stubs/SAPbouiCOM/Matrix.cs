@@ -378,7 +378,8 @@ namespace SAPbouiCOM
         /// <summary>
         /// Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when
         /// the matrix selects automatically, then et_ITEM_PRESSED (a check box cell's press is its
-        /// change, see Item.UserAction).
+        /// change, see Item.UserAction); a double click or the link arrow then raise
+        /// et_DOUBLE_CLICK or et_MATRIX_LINK_PRESSED before and after.
         /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
@@ -392,7 +393,7 @@ namespace SAPbouiCOM
                 matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID, false);
             }
             BoEventTypes type = ClickType == BoCellClickType.ct_Double ? BoEventTypes.et_DOUBLE_CLICK : BoEventTypes.et_MATRIX_LINK_PRESSED;
-            if (ClickType != BoCellClickType.ct_Regular && matrix.Item.Press(type, row, column.UniqueID))
+            if ((ClickType == BoCellClickType.ct_Double || ClickType == BoCellClickType.ct_Linked) && matrix.Item.Press(type, row, column.UniqueID))
             {
                 matrix.Item.Press(type, row, column.UniqueID, false);
             }
