@@ -375,13 +375,22 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when the matrix selects automatically; a double click or a press of the link arrow raises its event before and after.</summary>
+        /// <summary>
+        /// Clicks the cell as the user would: et_CLICK with the row and column, selecting the row when
+        /// the matrix selects automatically, then et_ITEM_PRESSED (a check box cell's press is its
+        /// change, see Item.UserAction); a double click or the link arrow then raise
+        /// et_DOUBLE_CLICK or et_MATRIX_LINK_PRESSED before and after.
+        /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
             if (matrix.Item.Press(BoEventTypes.et_CLICK, row, column.UniqueID) && matrix.SelectionMode == BoMatrixSelect.ms_Auto)
             {
                 matrix.SelectRow(row, true, false);
+            }
+            if (column.Type != BoFormItemTypes.it_CHECK_BOX && matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID))
+            {
+                matrix.Item.Press(BoEventTypes.et_ITEM_PRESSED, row, column.UniqueID, false);
             }
             if (ClickType == BoCellClickType.ct_Double)
             {
@@ -469,6 +478,7 @@ namespace SAPbouiCOM
 
     public class GridColumns
     {
+        private const string RowsHeader = "RowsHeader";
         private readonly Grid grid;
         private readonly Dictionary<string, GridColumn> columns = new Dictionary<string, GridColumn>();
 
@@ -482,14 +492,14 @@ namespace SAPbouiCOM
             get { return grid.DataTable == null ? 0 : grid.DataTable.Columns.Count; }
         }
 
-        /// <summary>The column of the grid's data table.</summary>
+        /// <summary>The column of the grid's data table, or the row headers' (RowsHeader).</summary>
         public GridColumn Item(object Index)
         {
             if (grid.DataTable == null)
             {
                 throw new COMException("The grid has no data table.", -7061);
             }
-            string name = grid.DataTable.Columns.Item(Index).Name;
+            string name = RowsHeader.Equals(Index) ? RowsHeader : grid.DataTable.Columns.Item(Index).Name;
             if (!columns.TryGetValue(name, out GridColumn column))
             {
                 column = new EditTextColumn(this, name);
