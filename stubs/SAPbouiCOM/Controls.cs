@@ -136,9 +136,10 @@ namespace SAPbouiCOM
         {
         }
 
-        /// <summary>What a press of the item does (a check box toggles, a folder or option is selected).</summary>
-        internal virtual void Pressed()
+        /// <summary>What a press of the item does (a check box toggles, a folder or option is selected); false when the action failed.</summary>
+        internal virtual bool Pressed()
         {
+            return true;
         }
     }
 
@@ -224,13 +225,30 @@ namespace SAPbouiCOM
             ChooseFromListUID = Form.Attr(specific, "ChooseFromListUID", ChooseFromListUID);
         }
 
-        /// <summary>Button "1" of a form in find mode finds the record (Form.Find).</summary>
-        internal override void Pressed()
+        /// <summary>
+        /// Button "1" of a form in find mode finds the record (Form.Find); in add or update mode on
+        /// the form of a user-defined object it adds or updates the record (Form.Save); on another
+        /// form in update mode it puts the form in OK mode.
+        /// </summary>
+        internal override bool Pressed()
         {
-            if (Item.UniqueID == "1" && Item.Form.Mode == BoFormMode.fm_FIND_MODE)
+            if (Item.UniqueID != "1")
+            {
+                return true;
+            }
+            if (Item.Form.Mode == BoFormMode.fm_FIND_MODE)
             {
                 Item.Form.Find();
             }
+            else if (Item.Form.ObjectType.Length > 0 && (Item.Form.Mode == BoFormMode.fm_ADD_MODE || Item.Form.Mode == BoFormMode.fm_UPDATE_MODE))
+            {
+                return Item.Form.Save();
+            }
+            else if (Item.Form.Mode == BoFormMode.fm_UPDATE_MODE)
+            {
+                Item.Form.Mode = BoFormMode.fm_OK_MODE;
+            }
+            return true;
         }
     }
 
@@ -380,9 +398,10 @@ namespace SAPbouiCOM
             ValOff = Form.Attr(specific, "val_off", ValOff);
         }
 
-        internal override void Pressed()
+        internal override bool Pressed()
         {
             Checked = !Checked;
+            return true;
         }
     }
 
@@ -450,9 +469,10 @@ namespace SAPbouiCOM
             ValOff = Form.Attr(specific, "val_off", ValOff);
         }
 
-        internal override void Pressed()
+        internal override bool Pressed()
         {
             Select();
+            return true;
         }
     }
 
@@ -497,9 +517,10 @@ namespace SAPbouiCOM
             AutoPaneSelection = Form.Attr(specific, "AutoPaneSelection", AutoPaneSelection ? "1" : "0") == "1";
         }
 
-        internal override void Pressed()
+        internal override bool Pressed()
         {
             Select();
+            return true;
         }
     }
 

@@ -145,6 +145,8 @@ namespace SAPbouiCOM
         public bool AutoManaged { get; set; }
         public int SupportedModes { get; set; }
         public bool Frozen { get; private set; }
+        /// <summary>The user-defined object whose form this is (the form's ObjectType), or empty.</summary>
+        internal string ObjectType { get; private set; }
         public bool Selected { get; private set; }
         public Items Items { get; private set; }
         public DataSources DataSources { get; private set; }
@@ -177,9 +179,13 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form already closed throws.</summary>
         public void Close()
         {
+            if (!application.Forms.List.Contains(this))
+            {
+                throw new COMException("Form - Invalid Form: " + UniqueID, -7010);
+            }
             if (!application.RaiseItem(this, new ItemEvent { EventType = BoEventTypes.et_FORM_CLOSE, BeforeAction = true }))
             {
                 return;
@@ -226,7 +232,73 @@ namespace SAPbouiCOM
                 application.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 return;
             }
+            // The other database data sources hold the found record's lines (a user-defined
+            // object's child tables, keyed by its Code or DocEntry).
+            string key = source.Rows.Columns.List.Any(c => c.Name == "Code") ? "Code" : "DocEntry";
+            foreach (DBDataSource lines in DataSources.DBDataSources.List.Skip(1))
+            {
+                if (application.TableExists(lines.TableName))
+                {
+                    var condition = new Conditions();
+                    Condition byKey = condition.Add();
+                    byKey.Alias = key;
+                    byKey.CondVal = source.GetValue(key, 0);
+                    lines.Query(condition);
+                }
+            }
+            Items.List.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.List.Any(c => c.DataBind.DataBound && DataSources.DBDataSources.List.Any(d => d.TableName.Equals(c.DataBind.TableName, StringComparison.OrdinalIgnoreCase)))).ToList().ForEach(m => m.LoadFromDataSource());
             Mode = BoFormMode.fm_OK_MODE;
+        }
+
+        /// <summary>
+        /// What button "1" does in add or update mode on the form of a user-defined object: adds or
+        /// updates the record its database data sources hold (the first the header, the others the
+        /// lines of the object's child tables) through the object's general service. After an add
+        /// the form is empty for the next one; after an update it is in OK mode. A failure is on the
+        /// status bar and the form keeps its mode and data.
+        /// </summary>
+        internal bool Save()
+        {
+            var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
+            try
+            {
+                SAPbobsCOM.GeneralService service = company.GetCompanyService().GetGeneralService(ObjectType);
+                var data = (SAPbobsCOM.GeneralData)service.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralData);
+                DBDataSource header = DataSources.DBDataSources.List[0];
+                foreach (DataColumn column in header.Rows.Columns.List.Where(c => header.Size > 0 && header.GetValue(c.Name, header.Offset).Length > 0))
+                {
+                    data.SetProperty(column.Name, header.GetValue(column.Name, header.Offset));
+                }
+                foreach (DBDataSource lines in DataSources.DBDataSources.List.Skip(1))
+                {
+                    SAPbobsCOM.GeneralDataCollection child = data.Child(lines.TableName.TrimStart('@'));
+                    for (int row = 0; row < lines.Size; row++)
+                    {
+                        SAPbobsCOM.GeneralData line = child.Add();
+                        foreach (DataColumn column in lines.Rows.Columns.List.Where(c => c.Name.StartsWith("U_") && lines.GetValue(c.Name, row).Length > 0))
+                        {
+                            line.SetProperty(column.Name, lines.GetValue(column.Name, row));
+                        }
+                    }
+                }
+                if (Mode == BoFormMode.fm_ADD_MODE)
+                {
+                    service.Add(data);
+                    DataSources.DBDataSources.List.ForEach(d => d.Clear());
+                    Items.List.Select(i => i.Specific).OfType<Matrix>().ToList().ForEach(m => m.Clear());
+                }
+                else
+                {
+                    service.Update(data);
+                    Mode = BoFormMode.fm_OK_MODE;
+                }
+                return true;
+            }
+            catch (COMException ex)
+            {
+                application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return false;
+            }
         }
 
         /// <summary>Raises a form data event (add, update, load) for the form's business object.</summary>
@@ -251,6 +323,7 @@ namespace SAPbouiCOM
             DefButton = Attr(xml, "default_button", DefButton);
             AutoManaged = Attr(xml, "AutoManaged", AutoManaged ? "1" : "0") == "1";
             SupportedModes = Number(xml, "SupportedModes", SupportedModes);
+            ObjectType = Attr(xml, "ObjectType", ObjectType ?? string.Empty);
             if (xml.HasAttribute("mode"))
             {
                 Mode = (BoFormMode)Number(xml, "mode", 1);
@@ -396,8 +469,12 @@ namespace SAPbouiCOM
                 {
                     return;
                 }
-                (Specific as Control)?.Pressed();
-                Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
+                bool done = (Specific as Control)?.Pressed() ?? true;
+                if (Type != BoFormItemTypes.it_BUTTON)
+                {
+                    Changed();
+                }
+                Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false, 0, done);
             }
         }
 
@@ -414,14 +491,27 @@ namespace SAPbouiCOM
                 return false;
             }
             Change?.Invoke();
+            if (EventType == BoEventTypes.et_COMBO_SELECT || EventType == BoEventTypes.et_VALIDATE || EventType == BoEventTypes.et_ITEM_PRESSED)
+            {
+                Changed();
+            }
             Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
             return true;
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
-        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0)
+        /// <summary>The user changed the item's value: an item that affects the form mode puts a form in OK mode in update mode.</summary>
+        private void Changed()
         {
-            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp };
+            if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
+            {
+                Form.Mode = BoFormMode.fm_UPDATE_MODE;
+            }
+        }
+
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool success = true)
+        {
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before && success, PopUpIndicator = popUp };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
             if (type == BoEventTypes.et_CLICK && before && bubble)
             {
@@ -594,19 +684,25 @@ namespace SAPbouiCOM
             Offset = 0;
         }
 
+        /// <summary>A field by name (in any case, as the database names it) or position.</summary>
         public string GetValue(object Index, int RecordNumber)
         {
-            return Convert.ToString((object)Rows.GetValue(Index, RecordNumber), CultureInfo.InvariantCulture);
+            return Convert.ToString((object)Rows.GetValue(Field(Index), RecordNumber), CultureInfo.InvariantCulture);
         }
 
         /// <summary>Sets a field of the record; a field the company's table does not hold yet is added to the data source.</summary>
         public void SetValue(object Index, int RecordNumber, string NewVal)
         {
-            if (Index is string field && !Rows.Columns.List.Any(c => c.Name == field))
+            if (Index is string field && !Rows.Columns.List.Any(c => c.Name.Equals(field, StringComparison.OrdinalIgnoreCase)))
             {
                 Rows.Columns.Add(field, BoFieldsType.ft_AlphaNumeric);
             }
-            Rows.SetValue(Index, RecordNumber, NewVal);
+            Rows.SetValue(Field(Index), RecordNumber, NewVal);
+        }
+
+        private object Field(object index)
+        {
+            return index is string field ? Rows.Columns.List.FirstOrDefault(c => c.Name.Equals(field, StringComparison.OrdinalIgnoreCase))?.Name ?? field : index;
         }
 
         public void InsertRecord(int RecordNumber)

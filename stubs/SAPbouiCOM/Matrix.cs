@@ -482,14 +482,14 @@ namespace SAPbouiCOM
             get { return grid.DataTable == null ? 0 : grid.DataTable.Columns.Count; }
         }
 
-        /// <summary>The column of the grid's data table.</summary>
+        /// <summary>The column of the grid's data table, or the grid's row header ("RowsHeader").</summary>
         public GridColumn Item(object Index)
         {
             if (grid.DataTable == null)
             {
                 throw new COMException("The grid has no data table.", -7061);
             }
-            string name = grid.DataTable.Columns.Item(Index).Name;
+            string name = "RowsHeader".Equals(Index) && !grid.DataTable.Columns.List.Any(c => c.Name == "RowsHeader") ? "RowsHeader" : grid.DataTable.Columns.Item(Index).Name;
             if (!columns.TryGetValue(name, out GridColumn column))
             {
                 column = new EditTextColumn(this, name);
