@@ -168,11 +168,14 @@ namespace SAPbouiCOM
         /// <summary>The texts of the message boxes shown, oldest first.</summary>
         public List<string> MessageBoxes { get; } = new List<string>();
 
-        /// <summary>With no user to answer, the box returns its default button.</summary>
+        /// <summary>The buttons the user will press on the next message boxes (1 is the first), in order.</summary>
+        public Queue<int> MessageBoxAnswers { get; } = new Queue<int>();
+
+        /// <summary>The box returns the user's next answer (MessageBoxAnswers); with none, its default button.</summary>
         public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
         {
             MessageBoxes.Add(Text);
-            return DefaultBtn;
+            return MessageBoxAnswers.Count > 0 ? MessageBoxAnswers.Dequeue() : DefaultBtn;
         }
 
         public void SetStatusBarMessage(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Short, bool IsError = true)

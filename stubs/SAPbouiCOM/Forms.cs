@@ -451,7 +451,7 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button, folder or linked button.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -463,14 +463,14 @@ namespace SAPbouiCOM
             {
                 return;
             }
-            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER || Type == BoFormItemTypes.it_LINKED_BUTTON)
             {
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {
                     return;
                 }
                 bool done = (Specific as Control)?.Pressed() ?? true;
-                if (Type != BoFormItemTypes.it_BUTTON)
+                if (Type != BoFormItemTypes.it_BUTTON && Type != BoFormItemTypes.it_LINKED_BUTTON)
                 {
                     Changed();
                 }
@@ -508,12 +508,12 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action (a click, double click or link press the add-on lets through is followed by its after-event).</summary>
         internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool success = true)
         {
             var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before && success, PopUpIndicator = popUp };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
-            if (type == BoEventTypes.et_CLICK && before && bubble)
+            if ((type == BoEventTypes.et_CLICK || type == BoEventTypes.et_DOUBLE_CLICK || type == BoEventTypes.et_MATRIX_LINK_PRESSED) && before && bubble)
             {
                 Form.Application.RaiseItem(Form, new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, ActionSuccess = true });
             }

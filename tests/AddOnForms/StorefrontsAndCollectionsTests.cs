@@ -94,6 +94,103 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AStoreFrontIsRenamedAndGivenAProductFilter()
+        {
+            // The filter field is shown by the search engine's friendly name and kept by its field name.
+            Assert.Equal("form ZEDS_WEBSTORE Edit Store Front 1 Main Store|form ZEDS_AddCollectionFilter Item Code;Item Name|" +
+                "filters 2 Item Name;contains;oak|saved 1|SF1;Main Store EU;ALL|SF1;1;ItemName;contains;oak|" +
+                "list SF1;Main Store EU|reopened Item Name;contains;oak",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(StoreFrontFilter), "ZB2B", "ZPORC"));
+        }
+
+        public static void StoreFrontFilter(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store", "U_FilterMatch", "ALL");
+                addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.ClickCell("mxStore", "Code", 1, BoCellClickType.ct_Linked);
+                Form store = addOn.Form;
+                addOn.Write("form", store.TypeEx, store.Title, (int)store.Mode, ((EditText)store.Items.Item("NameTxt").Specific).Value);
+                addOn.Press("AddPFBtn");
+                addOn.Write("form", addOn.Form.TypeEx, Values(addOn.Form, "cbField"));
+                addOn.Set("cbField", "Item Name");
+                addOn.Set("cbCond", "contains");
+                addOn.Set("cbValue", "oak");
+                addOn.Press("btOK");
+                addOn.Write("filters", (int)store.Mode, string.Join(",", addOn.Rows("ProdFMtx", "Field", "Condition", "Value")));
+                addOn.Set("NameTxt", "Main Store EU");
+                addOn.Press("1");
+                addOn.Write("saved", (int)store.Mode);
+                addOn.Write(addOn.Query("SELECT \"Code\", \"U_Name\", \"U_FilterMatch\" FROM \"@ZEDS_WEBSTORE\""));
+                addOn.Write(addOn.Query("SELECT \"Code\", \"LineId\", \"U_Field\", \"U_Condition\", \"U_Value\" FROM \"@ZEDS_WEBSTOREPFLTR\""));
+                store.Close();
+                addOn.Write("list", string.Join(",", addOn.Rows("mxStore", "Code", "StoreFts")));
+                addOn.ClickCell("mxStore", "Code", 1, BoCellClickType.ct_Linked);
+                addOn.Write("reopened", string.Join(",", addOn.Rows("ProdFMtx", "Field", "Condition", "Value")));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
+        public void AStoreFrontOrPresetInUseIsNotDeleted()
+        {
+            // Outlet has a customer and a collection, Main Store is the default: only Online goes.
+            Assert.Equal("default Main Store|form ZEDS_StoreFrontAssignments C100;Customer C100 Chairs;Chairs|" +
+                "preset ZEDS_DesignPresets The selected preset cannot be deleted as it is associated with a store front.|" +
+                "presets Blue ;Blue;New|store fronts SF1,SF2 SF1,SF2|" +
+                "Unable to delete store front.|| This store front is assigned as the default. Change the 'Default Store Front' on the Manage Store Fronts screen to proceed.|" +
+                "Are you sure you want remove this preset?|Are you sure you want remove the selected store front?",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(StoreFrontDeletion), "ZB2B", "ZPORC"));
+        }
+
+        public static void StoreFrontDeletion(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.Query("UPDATE \"@ZEDS_PORTAL_CONFIG\" SET \"U_zed_Config\" = '" + B2BConfig.Serialize(new B2BConfig { DefaultStoreFront = "SF1" }).Replace("'", "''") + "' WHERE \"Code\" = 'ZB2BCFG1'");
+                addOn.AddRow("ZEDS_WEBSTOREPRE", "1", "U_Name", "Blue", "U_DesignPreset", "\"{}\"");
+                addOn.AddRow("ZEDS_WEBSTOREPRE", "2", "U_Name", "Red", "U_DesignPreset", "\"{}\"");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store", "U_SortOrder", "0");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF2", "U_Name", "Outlet", "U_SortOrder", "1", "U_DesignPreset", "Blue");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF3", "U_Name", "Online", "U_SortOrder", "2");
+                Customer(addOn, "C100", "SF2");
+                addOn.Query("INSERT INTO \"@ZEDS_PORCOLL\" (\"Code\", \"Name\", \"U_TYPE\", \"U_ACTIVE\") VALUES ('Chairs', 'Chairs', 'S', 'Y')");
+                addOn.Query("INSERT INTO \"@ZEDS_PORCOLSTORE\" (\"Code\", \"LineId\", \"U_STOREFRONTID\", \"U_NAME\") VALUES ('Chairs', 1, 'SF2', 'Outlet')");
+                Form manage = addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.Write("default", ((StaticText)manage.Items.Item("lblDefVal").Specific).Caption);
+                addOn.ClickCell("mxStore", "StoreFts", 2);
+                addOn.Press("btnDelete");
+                Form assignments = addOn.Form;
+                addOn.Write("form", assignments.TypeEx, string.Join(",", addOn.Rows("Item_8", "CardCode", "CustName")), string.Join(",", addOn.Rows("Item_9", "Code", "Name")));
+                addOn.Press("btnClose");
+                addOn.ClickCell("mxStore", "StoreFts", 1);
+                addOn.Press("btnDelete");
+                // The preset of another store front is not deleted; an unused one is.
+                addOn.ClickCell("mxStore", "Code", 3, BoCellClickType.ct_Linked);
+                addOn.Set("DesPresCbo", "Blue");
+                addOn.Press("DesPresLnk");
+                addOn.Press("btnDelete");
+                addOn.Write("preset", addOn.Form.TypeEx, addOn.Application.StatusBar.Text);
+                addOn.Form.Close();
+                addOn.Set("DesPresCbo", "Red");
+                addOn.Press("DesPresLnk");
+                addOn.Application.MessageBoxAnswers.Enqueue(1);
+                addOn.Press("btnDelete");
+                addOn.Write("presets", string.Join(",", addOn.Query("SELECT \"U_Name\" FROM \"@ZEDS_WEBSTOREPRE\"")), Values(addOn.Form, "DesPresCbo"));
+                addOn.Form.Close();
+                manage.Select();
+                addOn.ClickCell("mxStore", "StoreFts", 3);
+                addOn.Application.MessageBoxAnswers.Enqueue(1);
+                addOn.Press("btnDelete");
+                addOn.Write("store fronts", string.Join(",", addOn.Rows("mxStore", "Code")), string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_WEBSTORE\"")));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
         public void ASmartCollectionListsTheProductsItsFilterMatches()
         {
             Assert.Equal("form ZEDS_CollectionDetails Add Collection Details|filters Item Name;starts with;chair|" +
@@ -138,6 +235,187 @@ namespace Suite.Tests.AddOnForms
                 addOn.Write("collections", string.Join(",", addOn.Rows("grColl", "Collect", "Type", "Active")));
                 addOn.Write(addOn.Messages);
             }
+        }
+
+        [Fact]
+        public void CollectionsAreUniqueAndOneInUseIsNotDeleted()
+        {
+            // A filter needs a value; a second "Chairs" is refused; Chairs is Main Store's search
+            // results collection, so only Tables is deleted.
+            Assert.Equal("filter ZEDS_AddCollectionFilter|collections 3 Chairs,Tables|left Chairs Chairs|" +
+                "Please select a filter value.|Collection name already exsits please enter another name.|" +
+                "This search collection is currently assigned to at least one Store Front. Remove this search collection from all Store Fronts before deleting the search collection.|" +
+                "Are you sure you want to delete this collection?",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(CollectionRules), "ZB2B", "ZPORC"));
+        }
+
+        public static void CollectionRules(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.Query("INSERT INTO \"@ZEDS_PORCOLL\" (\"Code\", \"Name\", \"U_TYPE\", \"U_ACTIVE\") VALUES ('Chairs', 'Chairs', 'S', 'Y')");
+                addOn.Query("INSERT INTO \"@ZEDS_PORCOLL\" (\"Code\", \"Name\", \"U_TYPE\", \"U_ACTIVE\") VALUES ('Tables', 'Tables', 'M', 'Y')");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store", "U_SearchColl", "Chairs");
+                Form manage = addOn.ClickMenu("ZEDSManageColl");
+                manage.Items.Item("picAdd").Click();
+                Form details = addOn.Form;
+                addOn.Set("edColName", "Chairs");
+                addOn.Set("cbLang", "ZLOC0001");
+                addOn.Set("edWebName", "More chairs");
+                addOn.Set("cbTempl", "search.liquid");
+                details.Items.Item("picAddFlt").Click();
+                addOn.Set("cbField", "Item Name");
+                addOn.Set("cbCond", "=");
+                addOn.Press("btOK");
+                addOn.Write("filter", addOn.Form.TypeEx);
+                addOn.Form.Close();
+                addOn.Press("1");
+                addOn.Write("collections", (int)details.Mode, string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_PORCOLL\"")));
+                details.Close();
+                var grid = (Grid)manage.Items.Item("grColl").Specific;
+                foreach (int row in new[] { 0, 1 })
+                {
+                    grid.Rows.SelectedRows.Clear();
+                    grid.Rows.SelectedRows.Add(row);
+                    manage.Items.Item("picDelete").Click();
+                }
+                addOn.Write("left", string.Join(",", addOn.Rows("grColl", "Collect")), string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_PORCOLL\"")));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
+        public void AManualCollectionListsTheProductsAddedForTheStoreFrontsChosen()
+        {
+            Assert.Equal("form ZEDS_AddProductToCollection Add Products|" +
+                "N;WP1;Red chair, beech;A100;Red Chair;Furniture;Nordic Wood|N;WP2;Blue chair, pine;A200;Blue Chair;Furniture;Nordic Wood|" +
+                "products WP2;Blue chair, pine|form BRASANIX_AssignStoreFronts Y;Main Store;SF1,Y;Outlet;SF2|store fronts Main Store|" +
+                "Featured;M|Featured;SF1;Main Store|Featured;WP2|reopened Edit Collection Details WP2;Blue chair, pine Main Store",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(ManualCollection), "ZB2B", "ZPORC"));
+        }
+
+        public static void ManualCollection(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                Products(addOn);
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF2", "U_Name", "Outlet");
+                Form manage = addOn.ClickMenu("ZEDSManageColl");
+                manage.Items.Item("picAdd").Click();
+                Form details = addOn.Form;
+                addOn.Set("edColName", "Featured");
+                addOn.Set("cbLang", "ZLOC0001");
+                addOn.Set("edWebName", "Featured products");
+                addOn.Set("cbTempl", "search.liquid");
+                addOn.Press("ColTypFld");
+                addOn.Press("optManual");
+                details.Items.Item("picAddPro").Click();
+                Form add = addOn.Form;
+                addOn.Write("form", add.TypeEx, add.Title);
+                addOn.Set("txtFilter", "chair");
+                addOn.Press("btnLoad");
+                addOn.Write(addOn.Rows("grProducts", "Select", "ProductCode", "ProductName", "ItemCode", "ItemName", "ItemGroup", "Manufacturer"));
+                var grid = (Grid)add.Items.Item("grProducts").Specific;
+                grid.DataTable.SetValue("Select", 1, "Y");
+                add.Items.Item("grProducts").UserAction(BoEventTypes.et_CLICK, null, 1, "Select");
+                addOn.Press("btAdd");
+                addOn.Write("products", string.Join(",", addOn.Rows("grProduct", "ProductCode", "ProductName")));
+                details.Items.Item("lnkStoreF").Click();
+                Form stores = addOn.Form;
+                addOn.Write("form", stores.TypeEx, string.Join(",", addOn.Rows("1", "Check", "StoreFront", "StoreId")));
+                ((Grid)stores.Items.Item("1").Specific).DataTable.SetValue("Check", 1, "N");
+                addOn.Press("btOK");
+                addOn.Write("store fronts", ((EditText)details.Items.Item("edStoreF").Specific).Value);
+                addOn.Press("1");
+                addOn.Write(addOn.Query("SELECT \"Name\", \"U_TYPE\" FROM \"@ZEDS_PORCOLL\""));
+                addOn.Write(addOn.Query("SELECT \"Code\", \"U_STOREFRONTID\", \"U_NAME\" FROM \"@ZEDS_PORCOLSTORE\""));
+                addOn.Write(addOn.Query("SELECT \"U_COLLECTIONCODE\", \"U_PRODUCTCODE\" FROM \"@ZEDS_PORCOLPROD\""));
+                details.Close();
+                manage.Items.Item("grColl").UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, 0, "Collect");
+                addOn.Write("reopened", addOn.Form.Title, string.Join(",", addOn.Rows("grProduct", "ProductCode", "ProductName")),
+                    ((EditText)addOn.Form.Items.Item("edStoreF").Specific).Value);
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        /// <summary>Items, their groups and makers, and the web products made of them (English web names).</summary>
+        private static void Products(AddOnSession addOn)
+        {
+            addOn.Query("CREATE TABLE \"OITB\" (\"ItmsGrpCod\" INTEGER, \"ItmsGrpNam\" TEXT)");
+            addOn.Query("INSERT INTO \"OITB\" VALUES (100, 'Furniture')");
+            addOn.Query("CREATE TABLE \"OMRC\" (\"FirmCode\" INTEGER, \"FirmName\" TEXT)");
+            addOn.Query("INSERT INTO \"OMRC\" VALUES (1, 'Nordic Wood')");
+            foreach (string[] item in new[] { new[] { "A100", "Red Chair", "WP1", "Red chair, beech" }, new[] { "A200", "Blue Chair", "WP2", "Blue chair, pine" }, new[] { "B300", "Oak Table", "WP3", "Oak table" } })
+            {
+                var entry = (SAPbobsCOM.Items)addOn.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oItems);
+                entry.ItemCode = item[0];
+                entry.ItemName = item[1];
+                Assert.Equal(0, entry.Add());
+                addOn.Query("INSERT INTO \"@ZEDS_WEBITEMS\" (\"Code\", \"Name\", \"U_ITEMCODE\", \"U_ACTIVE\") VALUES ('" + item[2] + "', '" + item[2] + "', '" + item[0] + "', 'Y')");
+                addOn.Query("INSERT INTO \"@ZEDS_WEBITEMDTL\" (\"Code\", \"LineId\", \"U_LOCALECODE\", \"U_WEBNAME\") VALUES ('" + item[2] + "', 1, 'ZLOC0001', '" + item[3] + "')");
+            }
+            addOn.Query("ALTER TABLE \"OITM\" ADD COLUMN \"ItmsGrpCod\" INTEGER");
+            addOn.Query("ALTER TABLE \"OITM\" ADD COLUMN \"FirmCode\" INTEGER");
+            addOn.Query("UPDATE \"OITM\" SET \"ItmsGrpCod\" = 100, \"FirmCode\" = 1");
+        }
+
+        [Fact]
+        public void AdditionalFieldsAreAddedToAPortalPageInOrder()
+        {
+            // Each field saved has the customer portal reload its configuration.
+            Assert.Equal("form ZEDS_ManageAdditionalFields Manage Additional Fields ;ZPORC|pages ;CPSO|" +
+                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_DelivNote;U_Project2|saved 1|" +
+                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_Project2|saved 1|" +
+                "00000001;U_DelivNote;Delivery note;Y;1|00000002;U_Project2;Project;Y;2|" +
+                "moved up U_Project2;1,U_DelivNote;2|00000002;CPSO;U_Project2;Project;UDF;Y;1|00000001;CPSO;U_DelivNote;Delivery note;UDF;Y;2|" +
+                "Site configuration successfully refreshed.|Site configuration successfully refreshed.",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(AdditionalFields), "ZPORC"));
+        }
+
+        public static void AdditionalFields(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                addOn.AddRow("ZEDS_ADDFIELDSCTX", "CPSO", "U_ApplicationID", "ZPORC", "U_PageName", "Sales Order", "U_B1TableName", "ORDR", "U_ObjectType", "17");
+                UserField(addOn, "ORDR", "DelivNote", "Delivery Note");
+                UserField(addOn, "ORDR", "Project2", "Second Project");
+                Form manage = addOn.ClickMenu("ZEDSB1ManageAdditionalFields");
+                addOn.Write("form", manage.TypeEx, manage.Title, Values(manage, "cmbPortal"));
+                addOn.Set("cmbPortal", "ZPORC");
+                addOn.Write("pages", Values(manage, "cmbPage"));
+                addOn.Set("cmbPage", "CPSO");
+                foreach (string[] field in new[] { new[] { "U_DelivNote", "Delivery note" }, new[] { "U_Project2", "Project" } })
+                {
+                    addOn.Press("AddCBtn");
+                    Form edit = addOn.Form;
+                    addOn.Write("form", edit.TypeEx, edit.Title, Values(edit, "cmbFName"));
+                    addOn.Set("txtLabel", field[1]);
+                    addOn.Set("cmbFName", field[0]);
+                    addOn.Set("chkActive", "Y");
+                    addOn.Press("1");
+                    addOn.Write("saved", (int)edit.Mode);
+                    edit.Close();
+                }
+                addOn.Write(addOn.Rows("FieldsMtx", "Code", "Name", "Label", "Active", "Order"));
+                addOn.ClickCell("FieldsMtx", "Name", 2);
+                addOn.Press("UpCBtn");
+                addOn.Write("moved up", string.Join(",", addOn.Rows("FieldsMtx", "Name", "Order")));
+                addOn.Write(addOn.Query("SELECT \"Code\", \"U_ConsumerContext\", \"U_Name\", \"U_Label\", \"U_FieldType\", \"U_IsActive\", \"U_SortOrder\" FROM \"@ZEDS_ADDFIELDSMETA\" ORDER BY \"U_SortOrder\""));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        private static void UserField(AddOnSession addOn, string table, string name, string description)
+        {
+            var field = (SAPbobsCOM.UserFieldsMD)addOn.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oUserFields);
+            field.TableName = table;
+            field.Name = name;
+            field.Description = description;
+            field.EditSize = 50;
+            Assert.Equal(0, field.Add());
         }
 
         /// <summary>The company's English locale, warehouse and B2B settings the store forms read.</summary>

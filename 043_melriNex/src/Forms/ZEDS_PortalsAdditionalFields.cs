@@ -977,11 +977,11 @@ namespace melriNex.Forms
             }
 
             // For display-only types the field name is not checked, because the label is stored as
-            // the name. Otherwise the name must be present and must still be a description in the
+            // the name. Otherwise the name must be present and must still be a value in the
             // combo; a name that was removed from the list counts as missing.
             if (!displayOnly && 
                 (string.IsNullOrEmpty(dDTFields.GetValue(DATACOLUMN_DTFIELDS_FIELDNAME, 0).ToString().Trim()) 
-                || !ControlHelper.ValidValuesHasValue(this.ccmbFName, dDTFields.GetValue(DATACOLUMN_DTFIELDS_FIELDNAME, 0).ToString().Trim(), BoSearchKey.psk_ByDescription)))
+                || !ControlHelper.ValidValuesHasValue(this.ccmbFName, dDTFields.GetValue(DATACOLUMN_DTFIELDS_FIELDNAME, 0).ToString().Trim(), BoSearchKey.psk_ByValue)))
             {
                 validationResult.Add("• Field name required.");
                 // Resets the combo to its first entry so a stale, no longer listed name is not
@@ -1523,9 +1523,9 @@ namespace melriNex.Forms
 
         private void SetNameCombo(string loadField)
         {
-            if (ControlHelper.ValidValuesHasValue(this.ccmbFName, loadField, BoSearchKey.psk_ByDescription))
+            if (ControlHelper.ValidValuesHasValue(this.ccmbFName, loadField, BoSearchKey.psk_ByValue))
             {
-                this.ccmbFName.Select(loadField, BoSearchKey.psk_ByDescription);
+                this.ccmbFName.Select(loadField, BoSearchKey.psk_ByValue);
                 this.FieldName = loadField;
             }
             else
