@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -129,6 +128,35 @@ namespace Suite.Tests.AddOnForms
                 addOn.Write("list", string.Join(",", addOn.Rows("mxStore", "Code", "StoreFts")));
                 addOn.ClickCell("mxStore", "Code", 1, BoCellClickType.ct_Linked);
                 addOn.Write("reopened", string.Join(",", addOn.Rows("ProdFMtx", "Field", "Condition", "Value")));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
+        public void StoreFrontsAreReordered()
+        {
+            // Online goes up twice, then Main Store down once.
+            Assert.Equal("SF3,SF2,SF1 SF3,SF2,SF1|reopened SF3,SF2,SF1",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(StoreFrontOrder), "ZB2B", "ZPORC"));
+        }
+
+        public static void StoreFrontOrder(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store", "U_SortOrder", "0");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF2", "U_Name", "Outlet", "U_SortOrder", "1");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF3", "U_Name", "Online", "U_SortOrder", "2");
+                addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.ClickCell("mxStore", "StoreFts", 3);
+                addOn.Press("btnUp");
+                addOn.Press("btnUp");
+                addOn.ClickCell("mxStore", "StoreFts", 2);
+                addOn.Press("btnDown");
+                addOn.Write(string.Join(",", addOn.Rows("mxStore", "Code")), string.Join(",", addOn.Query("SELECT \"Code\" FROM \"@ZEDS_WEBSTORE\" ORDER BY \"U_SortOrder\"")));
+                addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.Write("reopened", string.Join(",", addOn.Rows("mxStore", "Code")));
                 addOn.Write(addOn.Messages);
             }
         }
@@ -404,6 +432,46 @@ namespace Suite.Tests.AddOnForms
                 addOn.Press("UpCBtn");
                 addOn.Write("moved up", string.Join(",", addOn.Rows("FieldsMtx", "Name", "Order")));
                 addOn.Write(addOn.Query("SELECT \"Code\", \"U_ConsumerContext\", \"U_Name\", \"U_Label\", \"U_FieldType\", \"U_IsActive\", \"U_SortOrder\" FROM \"@ZEDS_ADDFIELDSMETA\" ORDER BY \"U_SortOrder\""));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
+        public void AnAdditionalFieldIsEditedAndRemoved()
+        {
+            Assert.Equal("form Update Portals Additional Field 1 U_DelivNote Delivery note|saved 1|" +
+                "00000001;U_DelivNote;Delivery instructions|00000001;U_DelivNote;Delivery instructions;Y;1|" +
+                "Site configuration successfully refreshed.|Are you sure you want remove the Additional Field?",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(AdditionalFieldChanges), "ZPORC"));
+        }
+
+        public static void AdditionalFieldChanges(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                addOn.AddRow("ZEDS_ADDFIELDSCTX", "CPSO", "U_ApplicationID", "ZPORC", "U_PageName", "Sales Order", "U_B1TableName", "ORDR", "U_ObjectType", "17");
+                UserField(addOn, "ORDR", "DelivNote", "Delivery Note");
+                UserField(addOn, "ORDR", "Project2", "Second Project");
+                addOn.AddRow("ZEDS_ADDFIELDSMETA", "00000001", "U_ConsumerContext", "CPSO", "U_Name", "U_DelivNote", "U_Label", "Delivery note", "U_Type", "Text",
+                    "U_FieldType", "UDF", "U_IsActive", "Y", "U_IsRequired", "N", "U_UseQueryForChoices", "N", "U_UseQueryForDefault", "N", "U_SortOrder", "1");
+                addOn.AddRow("ZEDS_ADDFIELDSMETA", "00000002", "U_ConsumerContext", "CPSO", "U_Name", "U_Project2", "U_Label", "Project", "U_Type", "Text",
+                    "U_FieldType", "UDF", "U_IsActive", "Y", "U_IsRequired", "N", "U_UseQueryForChoices", "N", "U_UseQueryForDefault", "N", "U_SortOrder", "2");
+                Form manage = addOn.ClickMenu("ZEDSB1ManageAdditionalFields");
+                addOn.Set("cmbPortal", "ZPORC");
+                addOn.Set("cmbPage", "CPSO");
+                addOn.ClickCell("FieldsMtx", "Code", 1, BoCellClickType.ct_Linked);
+                Form edit = addOn.Form;
+                addOn.Write("form", edit.Title, (int)edit.Mode, ((ComboBox)edit.Items.Item("cmbFName").Specific).Value, ((EditText)edit.Items.Item("txtLabel").Specific).Value);
+                addOn.Set("txtLabel", "Delivery instructions");
+                addOn.Set("chkIsReq", "Y");
+                addOn.Press("1");
+                addOn.Write("saved", (int)edit.Mode);
+                edit.Close();
+                addOn.ClickCell("FieldsMtx", "Name", 2);
+                addOn.Application.MessageBoxAnswers.Enqueue(1);
+                addOn.Press("DelCBtn");
+                addOn.Write(addOn.Rows("FieldsMtx", "Code", "Name", "Label"));
+                addOn.Write(addOn.Query("SELECT \"Code\", \"U_Name\", \"U_Label\", \"U_IsRequired\", \"U_SortOrder\" FROM \"@ZEDS_ADDFIELDSMETA\""));
                 addOn.Write(addOn.Messages);
             }
         }
