@@ -451,7 +451,7 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button, folder or linked button.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -463,14 +463,14 @@ namespace SAPbouiCOM
             {
                 return;
             }
-            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER || Type == BoFormItemTypes.it_LINKED_BUTTON)
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
             {
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {
                     return;
                 }
                 bool done = (Specific as Control)?.Pressed() ?? true;
-                if (Type != BoFormItemTypes.it_BUTTON && Type != BoFormItemTypes.it_LINKED_BUTTON)
+                if (Type != BoFormItemTypes.it_BUTTON)
                 {
                     Changed();
                 }

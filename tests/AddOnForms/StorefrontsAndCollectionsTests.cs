@@ -199,12 +199,12 @@ namespace Suite.Tests.AddOnForms
                 // The preset of another store front is not deleted; an unused one is.
                 addOn.ClickCell("mxStore", "Code", 3, BoCellClickType.ct_Linked);
                 addOn.Set("DesPresCbo", "Blue");
-                addOn.Press("DesPresLnk");
+                addOn.Form.Items.Item("DesPresLnk").UserAction(BoEventTypes.et_ITEM_PRESSED);
                 addOn.Press("btnDelete");
                 addOn.Write("preset", addOn.Form.TypeEx, addOn.Application.StatusBar.Text);
                 addOn.Form.Close();
                 addOn.Set("DesPresCbo", "Red");
-                addOn.Press("DesPresLnk");
+                addOn.Form.Items.Item("DesPresLnk").UserAction(BoEventTypes.et_ITEM_PRESSED);
                 addOn.Application.MessageBoxAnswers.Enqueue(1);
                 addOn.Press("btnDelete");
                 addOn.Write("presets", string.Join(",", addOn.Query("SELECT \"U_Name\" FROM \"@ZEDS_WEBSTOREPRE\"")), Values(addOn.Form, "DesPresCbo"));
@@ -561,6 +561,7 @@ namespace Suite.Tests.AddOnForms
             public static Portal Configure(AddOnSession addOn)
             {
                 string address = "http://127.0.0.1:" + FreePort(), engine = "http://127.0.0.1:" + FreePort();
+                addOn.Query("DELETE FROM \"@ZEDS_PORTAL_CONFIG\" WHERE \"Code\" = 'ZCPCFG1'");
                 addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config", BaseConfig<CustomerPortalConfig>.Serialize(
                     new CustomerPortalConfig { CustomerPortalAddress = address, SearchEngineServiceAddress = engine + "/" }));
                 return new Portal(address, engine);
