@@ -66,7 +66,8 @@ namespace SAPbouiCOM
             return GetForm(Type.ToString(CultureInfo.InvariantCulture), TypeCount);
         }
 
-        internal void Load(string actionType, XmlElement xml)
+        /// <summary>Adds or updates the form the XML describes; the form, though the add-on may have closed it as it loaded.</summary>
+        internal Form Load(string actionType, XmlElement xml)
         {
             string uid = xml.GetAttribute("uid");
             Form form = List.FirstOrDefault(f => f.UniqueID == uid);
@@ -77,7 +78,7 @@ namespace SAPbouiCOM
                     throw new COMException("Form - Invalid Form: " + uid, -7010);
                 }
                 form.Read(xml);
-                return;
+                return form;
             }
             if (string.IsNullOrEmpty(uid))
             {
@@ -92,6 +93,7 @@ namespace SAPbouiCOM
             List.Add(form);
             form.Read(xml);
             application.RaiseItem(form, new ItemEvent { EventType = BoEventTypes.et_FORM_LOAD, ActionSuccess = true });
+            return form;
         }
     }
 
@@ -179,7 +181,7 @@ namespace SAPbouiCOM
             MenuStates[MenuUID] = EnableFlag;
         }
 
-        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a closed form is no longer valid.</summary>
+        /// <summary>Closes the form as the user would: et_FORM_CLOSE before and after, then et_FORM_UNLOAD; a form already closed throws.</summary>
         public void Close()
         {
             if (!application.Forms.List.Contains(this))
@@ -451,7 +453,7 @@ namespace SAPbouiCOM
         public int ForeColor { get; set; }
         public int BackColor { get; set; }
 
-        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder.</summary>
+        /// <summary>Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for a button, check box, option button or folder; a linked button's arrow raises et_ITEM_PRESSED alone.</summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
             if (!Enabled)
@@ -459,20 +461,20 @@ namespace SAPbouiCOM
                 return;
             }
             Form.ActiveItem = UniqueID;
-            if (!Press(BoEventTypes.et_CLICK, -1, string.Empty))
+            if (Type != BoFormItemTypes.it_LINKED_BUTTON && !Press(BoEventTypes.et_CLICK, -1, string.Empty))
             {
                 return;
             }
-            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER)
+            if (Type == BoFormItemTypes.it_BUTTON || Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON || Type == BoFormItemTypes.it_FOLDER || Type == BoFormItemTypes.it_LINKED_BUTTON)
             {
                 if (!Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, true))
                 {
                     return;
                 }
                 bool done = (Specific as Control)?.Pressed() ?? true;
-                if (Type != BoFormItemTypes.it_BUTTON)
+                if (Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON)
                 {
-                    Changed();
+                    Edited();
                 }
                 Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false, 0, done);
             }
@@ -491,16 +493,16 @@ namespace SAPbouiCOM
                 return false;
             }
             Change?.Invoke();
-            if (EventType == BoEventTypes.et_COMBO_SELECT || EventType == BoEventTypes.et_VALIDATE || EventType == BoEventTypes.et_ITEM_PRESSED)
+            if (EventType == BoEventTypes.et_VALIDATE || EventType == BoEventTypes.et_COMBO_SELECT || EventType == BoEventTypes.et_ITEM_PRESSED)
             {
-                Changed();
+                Edited();
             }
             Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
             return true;
         }
 
-        /// <summary>The user changed the item's value: an item that affects the form mode puts a form in OK mode in update mode.</summary>
-        private void Changed()
+        /// <summary>A value the user changed in an item that affects the form's mode puts a form in OK mode in update mode.</summary>
+        private void Edited()
         {
             if (AffectsFormMode && Form.Mode == BoFormMode.fm_OK_MODE)
             {
@@ -508,12 +510,12 @@ namespace SAPbouiCOM
             }
         }
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action (a click, double click or link press the add-on lets through is followed by its after-event).</summary>
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action, after-events tell whether it succeeded.</summary>
         internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool success = true)
         {
             var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before && success, PopUpIndicator = popUp };
             bool bubble = Form.Application.RaiseItem(Form, itemEvent);
-            if ((type == BoEventTypes.et_CLICK || type == BoEventTypes.et_DOUBLE_CLICK || type == BoEventTypes.et_MATRIX_LINK_PRESSED) && before && bubble)
+            if (type == BoEventTypes.et_CLICK && before && bubble)
             {
                 Form.Application.RaiseItem(Form, new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, ActionSuccess = true });
             }

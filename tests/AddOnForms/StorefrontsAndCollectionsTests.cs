@@ -199,12 +199,12 @@ namespace Suite.Tests.AddOnForms
                 // The preset of another store front is not deleted; an unused one is.
                 addOn.ClickCell("mxStore", "Code", 3, BoCellClickType.ct_Linked);
                 addOn.Set("DesPresCbo", "Blue");
-                addOn.Form.Items.Item("DesPresLnk").UserAction(BoEventTypes.et_ITEM_PRESSED);
+                addOn.Press("DesPresLnk");
                 addOn.Press("btnDelete");
                 addOn.Write("preset", addOn.Form.TypeEx, addOn.Application.StatusBar.Text);
                 addOn.Form.Close();
                 addOn.Set("DesPresCbo", "Red");
-                addOn.Form.Items.Item("DesPresLnk").UserAction(BoEventTypes.et_ITEM_PRESSED);
+                addOn.Press("DesPresLnk");
                 addOn.Application.MessageBoxAnswers.Enqueue(1);
                 addOn.Press("btnDelete");
                 addOn.Write("presets", string.Join(",", addOn.Query("SELECT \"U_Name\" FROM \"@ZEDS_WEBSTOREPRE\"")), Values(addOn.Form, "DesPresCbo"));
@@ -351,7 +351,7 @@ namespace Suite.Tests.AddOnForms
                 add.Items.Item("grProducts").UserAction(BoEventTypes.et_CLICK, null, 1, "Select");
                 addOn.Press("btAdd");
                 addOn.Write("products", string.Join(",", addOn.Rows("grProduct", "ProductCode", "ProductName")));
-                details.Items.Item("lnkStoreF").Click();
+                details.Items.Item("lnkStoreF").UserAction(BoEventTypes.et_CLICK);
                 Form stores = addOn.Form;
                 addOn.Write("form", stores.TypeEx, string.Join(",", addOn.Rows("1", "Check", "StoreFront", "StoreId")));
                 ((Grid)stores.Items.Item("1").Specific).DataTable.SetValue("Check", 1, "N");
