@@ -497,7 +497,11 @@ namespace SAPbouiCOM
             {
                 Edited();
             }
-            Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
+            if (EventType != BoEventTypes.et_CLICK)
+            {
+                // A click's after-event came with its before-event (Press).
+                Press(EventType, Row, ColUID ?? string.Empty, false, PopUpIndicator);
+            }
             return true;
         }
 
