@@ -548,6 +548,9 @@ namespace Suite.Tests.AddOnForms
                 });
                 searchEngine.BeginOutputReadLine();
                 searchEngine.BeginErrorReadLine();
+                // The search engine ends with the script, however the script ends.
+                AppDomain.CurrentDomain.UnhandledException += (sender, e) => Stop();
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => Stop();
                 for (int i = 0; i < 100 && Get(engineAddress + "/api/items/indexdetails") == null; i++)
                 {
                     Thread.Sleep(200);
@@ -630,12 +633,17 @@ namespace Suite.Tests.AddOnForms
             public void Dispose()
             {
                 listener.Stop();
+                Stop();
+                Directory.Delete(folder, true);
+            }
+
+            private void Stop()
+            {
                 if (!searchEngine.HasExited)
                 {
                     searchEngine.Kill();
+                    searchEngine.WaitForExit(5000);
                 }
-                searchEngine.WaitForExit(5000);
-                Directory.Delete(folder, true);
             }
         }
     }
