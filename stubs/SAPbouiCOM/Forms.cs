@@ -147,6 +147,8 @@ namespace SAPbouiCOM
         public bool AutoManaged { get; set; }
         public int SupportedModes { get; set; }
         public bool Frozen { get; private set; }
+        /// <summary>The user-defined object whose form this is (the form's ObjectType), or empty.</summary>
+        internal string ObjectType { get; private set; }
         public bool Selected { get; private set; }
         public Items Items { get; private set; }
         public DataSources DataSources { get; private set; }
@@ -232,7 +234,73 @@ namespace SAPbouiCOM
                 application.StatusBar.SetText("No matching records found", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
                 return;
             }
+            // The other database data sources hold the found record's lines (a user-defined
+            // object's child tables, keyed by its Code or DocEntry).
+            string key = source.Rows.Columns.List.Any(c => c.Name == "Code") ? "Code" : "DocEntry";
+            foreach (DBDataSource lines in DataSources.DBDataSources.List.Skip(1))
+            {
+                if (application.TableExists(lines.TableName))
+                {
+                    var condition = new Conditions();
+                    Condition byKey = condition.Add();
+                    byKey.Alias = key;
+                    byKey.CondVal = source.GetValue(key, 0);
+                    lines.Query(condition);
+                }
+            }
+            Items.List.Select(i => i.Specific).OfType<Matrix>().Where(m => m.Columns.List.Any(c => c.DataBind.DataBound && DataSources.DBDataSources.List.Any(d => d.TableName.Equals(c.DataBind.TableName, StringComparison.OrdinalIgnoreCase)))).ToList().ForEach(m => m.LoadFromDataSource());
             Mode = BoFormMode.fm_OK_MODE;
+        }
+
+        /// <summary>
+        /// What button "1" does in add or update mode on the form of a user-defined object: adds or
+        /// updates the record its database data sources hold (the first the header, the others the
+        /// lines of the object's child tables) through the object's general service. After an add
+        /// the form is empty for the next one; after an update it is in OK mode. A failure is on the
+        /// status bar and the form keeps its mode and data.
+        /// </summary>
+        internal bool Save()
+        {
+            var company = (SAPbobsCOM.Company)application.Company.GetDICompany();
+            try
+            {
+                SAPbobsCOM.GeneralService service = company.GetCompanyService().GetGeneralService(ObjectType);
+                var data = (SAPbobsCOM.GeneralData)service.GetDataInterface(SAPbobsCOM.GeneralServiceDataInterfaces.gsGeneralData);
+                DBDataSource header = DataSources.DBDataSources.List[0];
+                foreach (DataColumn column in header.Rows.Columns.List.Where(c => header.Size > 0 && header.GetValue(c.Name, header.Offset).Length > 0))
+                {
+                    data.SetProperty(column.Name, header.GetValue(column.Name, header.Offset));
+                }
+                foreach (DBDataSource lines in DataSources.DBDataSources.List.Skip(1))
+                {
+                    SAPbobsCOM.GeneralDataCollection child = data.Child(lines.TableName.TrimStart('@'));
+                    for (int row = 0; row < lines.Size; row++)
+                    {
+                        SAPbobsCOM.GeneralData line = child.Add();
+                        foreach (DataColumn column in lines.Rows.Columns.List.Where(c => c.Name.StartsWith("U_") && lines.GetValue(c.Name, row).Length > 0))
+                        {
+                            line.SetProperty(column.Name, lines.GetValue(column.Name, row));
+                        }
+                    }
+                }
+                if (Mode == BoFormMode.fm_ADD_MODE)
+                {
+                    service.Add(data);
+                    DataSources.DBDataSources.List.ForEach(d => d.Clear());
+                    Items.List.Select(i => i.Specific).OfType<Matrix>().ToList().ForEach(m => m.Clear());
+                }
+                else
+                {
+                    service.Update(data);
+                    Mode = BoFormMode.fm_OK_MODE;
+                }
+                return true;
+            }
+            catch (COMException ex)
+            {
+                application.StatusBar.SetText(ex.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
+                return false;
+            }
         }
 
         /// <summary>Raises a form data event (add, update, load) for the form's business object.</summary>
@@ -257,6 +325,7 @@ namespace SAPbouiCOM
             DefButton = Attr(xml, "default_button", DefButton);
             AutoManaged = Attr(xml, "AutoManaged", AutoManaged ? "1" : "0") == "1";
             SupportedModes = Number(xml, "SupportedModes", SupportedModes);
+            ObjectType = Attr(xml, "ObjectType", ObjectType ?? string.Empty);
             if (xml.HasAttribute("mode"))
             {
                 Mode = (BoFormMode)Number(xml, "mode", 1);
@@ -386,9 +455,9 @@ namespace SAPbouiCOM
 
         /// <summary>
         /// Clicks the item as the user would (it takes the focus): et_CLICK, then et_ITEM_PRESSED for
-        /// a button, check box, option button or folder; a linked button's arrow raises et_ITEM_PRESSED
-        /// alone. Then the client's own buttons act: "2" (Cancel), and "1" pressed in OK mode, close
-        /// the form; "1" pressed in update mode returns it to OK mode.
+        /// a button, check box, option button, folder or linked button. Then the client's own buttons
+        /// act: "2" (Cancel), and "1" pressed in OK mode, close the form; "1" pressed in update mode
+        /// returns it to OK mode.
         /// </summary>
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular)
         {
@@ -397,7 +466,7 @@ namespace SAPbouiCOM
                 return;
             }
             Form.ActiveItem = UniqueID;
-            if (Type != BoFormItemTypes.it_LINKED_BUTTON && !Press(BoEventTypes.et_CLICK, -1, string.Empty))
+            if (!Clicked(-1, string.Empty))
             {
                 return;
             }
@@ -408,12 +477,12 @@ namespace SAPbouiCOM
                 {
                     return;
                 }
-                (Specific as Control)?.Pressed();
+                bool done = (Specific as Control)?.Pressed() ?? true;
                 if (Type == BoFormItemTypes.it_CHECK_BOX || Type == BoFormItemTypes.it_OPTION_BUTTON)
                 {
                     Changed();
                 }
-                Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false);
+                Press(BoEventTypes.et_ITEM_PRESSED, -1, string.Empty, false, 0, false, done);
                 if (Type == BoFormItemTypes.it_BUTTON && Form.Application.Forms.List.Contains(Form))
                 {
                     if (UniqueID == "2" || (UniqueID == "1" && mode == BoFormMode.fm_OK_MODE))
@@ -507,16 +576,17 @@ namespace SAPbouiCOM
             { "1", new[] { "OACT", "AcctCode" } },
         };
 
-        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action.</summary>
-        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool inner = false)
+        /// <summary>Raises an item event of this item; before-events return false when the add-on stopped the action, after-events tell whether it succeeded.</summary>
+        internal bool Press(BoEventTypes type, int row, string column, bool before = true, int popUp = 0, bool inner = false, bool success = true)
         {
-            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before, PopUpIndicator = popUp, InnerEvent = inner };
-            bool bubble = Form.Application.RaiseItem(Form, itemEvent);
-            if (type == BoEventTypes.et_CLICK && before && bubble)
-            {
-                Form.Application.RaiseItem(Form, new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, ActionSuccess = true });
-            }
-            return bubble;
+            var itemEvent = new ItemEvent { ItemUID = UniqueID, EventType = type, Row = row, ColUID = column, BeforeAction = before, ActionSuccess = !before && success, PopUpIndicator = popUp, InnerEvent = inner };
+            return Form.Application.RaiseItem(Form, itemEvent);
+        }
+
+        /// <summary>A click on the item (or on its cell): et_CLICK before and, when the add-on lets it, after.</summary>
+        internal bool Clicked(int row, string column)
+        {
+            return Press(BoEventTypes.et_CLICK, row, column) && Press(BoEventTypes.et_CLICK, row, column, false);
         }
 
         public void Refresh()
@@ -685,19 +755,25 @@ namespace SAPbouiCOM
             Offset = 0;
         }
 
+        /// <summary>A field by name (in any case, as the database names it) or position.</summary>
         public string GetValue(object Index, int RecordNumber)
         {
-            return Convert.ToString((object)Rows.GetValue(Index, RecordNumber), CultureInfo.InvariantCulture);
+            return Convert.ToString((object)Rows.GetValue(Field(Index), RecordNumber), CultureInfo.InvariantCulture);
         }
 
         /// <summary>Sets a field of the record; a field the company's table does not hold yet is added to the data source.</summary>
         public void SetValue(object Index, int RecordNumber, string NewVal)
         {
-            if (Index is string field && !Rows.Columns.List.Any(c => c.Name == field))
+            if (Index is string field && !Rows.Columns.List.Any(c => c.Name.Equals(field, StringComparison.OrdinalIgnoreCase)))
             {
                 Rows.Columns.Add(field, BoFieldsType.ft_AlphaNumeric);
             }
-            Rows.SetValue(Index, RecordNumber, NewVal);
+            Rows.SetValue(Field(Index), RecordNumber, NewVal);
+        }
+
+        private object Field(object index)
+        {
+            return index is string field ? Rows.Columns.List.FirstOrDefault(c => c.Name.Equals(field, StringComparison.OrdinalIgnoreCase))?.Name ?? field : index;
         }
 
         public void InsertRecord(int RecordNumber)

@@ -384,7 +384,7 @@ namespace SAPbouiCOM
         public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0)
         {
             matrix.Item.Form.ActiveItem = matrix.Item.UniqueID;
-            if (matrix.Item.Press(BoEventTypes.et_CLICK, row, column.UniqueID) && matrix.SelectionMode == BoMatrixSelect.ms_Auto)
+            if (matrix.Item.Clicked(row, column.UniqueID) && matrix.SelectionMode == BoMatrixSelect.ms_Auto)
             {
                 matrix.SelectRow(row, true, false);
             }

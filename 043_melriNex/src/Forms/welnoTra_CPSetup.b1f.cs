@@ -215,7 +215,8 @@ namespace melriNex.Forms
             switch (pVal.ItemUID)
             {
                 case LINKEDBUTTON_EDIMG:
-                    HANDLE_LNKBUTTON_EDIMG_CLICK(pVal);
+                    if (pVal.EventType == BoEventTypes.et_CLICK)
+                        HANDLE_LNKBUTTON_EDIMG_CLICK(pVal);
                     break;
 
                 case GRID_GRLANGS:
