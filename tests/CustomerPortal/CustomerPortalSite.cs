@@ -171,7 +171,7 @@ namespace Suite.Tests.CustomerPortal
                 throw new MissingFieldException(owner.GetType().Name, field);
             }
 
-            private static void Call(object target, string method, params object[] args)
+            internal static void Call(object target, string method, params object[] args)
             {
                 for (Type type = target.GetType(); type != null; type = type.BaseType)
                 {

@@ -206,13 +206,13 @@ namespace Suite.Tests.QueryPortal
 					"TYPE=C&QUERY=7&b1datauri=%2fquery%2fSalesReport.aspx%3fformat%3ddataset&b1cachetime=0&name=Sales&menuid=3"), "Sales");
 				var page = (BaseReportPage)BuildManager.CreateInstanceFromVirtualPath("~/reporting/viewer.aspx", typeof(BaseReportPage));
 				typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
-				Call(page, "FrameworkInitialize");
-				Call(page, "OnPreInit", EventArgs.Empty);
-				Call(page, "ApplyMasterPage");
-				Call(page, "Page_Init", page, EventArgs.Empty);
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "FrameworkInitialize");
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "OnPreInit", EventArgs.Empty);
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "ApplyMasterPage");
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "Page_Init", page, EventArgs.Empty);
 				var pivot = (PivotItem)typeof(BaseReportPage).GetField("PageControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-				Call(pivot, "Page_Init", pivot, EventArgs.Empty);
-				Call(pivot, "Page_Load", pivot, EventArgs.Empty);
+				CustomerPortal.CustomerPortalSite.Host.Call(pivot, "Page_Init", pivot, EventArgs.Empty);
+				CustomerPortal.CustomerPortalSite.Host.Call(pivot, "Page_Load", pivot, EventArgs.Empty);
 				var palettes = (ASPxComboBox)typeof(PivotItem).GetField("cbPalleteOptions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pivot);
 				return palettes.Items.Cast<ListEditItem>().Select(i => i.Text + "=" + i.ImageUrl).ToArray();
 			}
@@ -260,21 +260,6 @@ namespace Suite.Tests.QueryPortal
 				{
 					return string.Empty;
 				}
-			}
-
-			private static void Call(object target, string method, params object[] args)
-			{
-				for (Type type = target.GetType(); type != null; type = type.BaseType)
-				{
-					MethodInfo info = type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
-					if (info != null)
-					{
-						info.Invoke(target, args);
-						return;
-					}
-				}
-				throw new MissingMethodException(target.GetType().Name, method);
 			}
 		}
 	}
