@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using welnoTra.BLL.Objects;
 using Xunit;
 
@@ -401,68 +397,41 @@ namespace Suite.Tests.AddOnForms
         /// </summary>
         private sealed class PortalStandIn : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly string chosen;
-            private readonly List<string> requests = new List<string>();
+            private readonly LocalService service;
 
             public PortalStandIn(string chosen)
             {
-                this.chosen = chosen;
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Address = "http://127.0.0.1:" + port;
-                listener.Prefixes.Add(Address + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
+                service = new LocalService(request =>
+                {
+                    if (request.RawUrl.StartsWith("/api/state", StringComparison.Ordinal))
+                    {
+                        request.ContentType = "application/json";
+                        return "{\"UID\":\"item1\",\"Value\":" + (chosen == null ? "null" : "\"" + chosen + "\"") + "}";
+                    }
+                    request.ContentType = "text/plain";
+                    return "OK";
+                });
             }
 
-            public string Address { get; private set; }
+            public string Address
+            {
+                get { return service.Url.TrimEnd('/'); }
+            }
 
             public List<string> Requests
             {
                 get
                 {
-                    lock (requests)
+                    lock (service.Requests)
                     {
-                        return requests.Select(r => "portal " + r).ToList();
+                        return service.Requests.Select(r => ("portal " + r.HttpMethod + " " + r.RawUrl + " " + r.Body).Trim()).ToList();
                     }
-                }
-            }
-
-            private void Serve()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (HttpListenerException)
-                    {
-                        return;
-                    }
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    lock (requests)
-                    {
-                        requests.Add((context.Request.HttpMethod + " " + context.Request.RawUrl + " " + body).Trim());
-                    }
-                    string reply = context.Request.RawUrl.StartsWith("/api/state", StringComparison.Ordinal)
-                        ? "{\"UID\":\"item1\",\"Value\":" + (chosen == null ? "null" : "\"" + chosen + "\"") + "}"
-                        : "OK";
-                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply);
-                    context.Response.ContentType = reply == "OK" ? "text/plain" : "application/json";
-                    context.Response.ContentLength64 = bytes.Length;
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
                 }
             }
 
             public void Dispose()
             {
-                listener.Stop();
+                service.Dispose();
             }
         }
     }

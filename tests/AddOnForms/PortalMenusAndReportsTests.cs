@@ -325,36 +325,23 @@ namespace Suite.Tests.AddOnForms
             AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", "SELECT \"DocNum\" FROM ORDR");
             addOn.AddRow("ZEDS_LOCALES", "DE", "U_IsoCode", "de-DE", "U_LanguageName", "German");
             var saved = new System.Collections.Generic.List<string>();
-            using (var portal = new System.Net.HttpListener())
+            // The customer portal's resource and query information service (Resource/*, Info/Queries).
+            using (var portal = new LocalService(request =>
             {
-                int port = FreePort();
-                portal.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                portal.Start();
-                // The customer portal's resource and query information service (Resource/*, Info/Queries).
-                new System.Threading.Thread(() =>
+                string path = request.Url.PathAndQuery;
+                if (path == "/Resource/AddOrUpdateResx")
                 {
-                    while (portal.IsListening)
-                    {
-                        System.Net.HttpListenerContext context;
-                        try { context = portal.GetContext(); } catch (System.Net.HttpListenerException) { return; }
-                        string path = context.Request.Url.PathAndQuery;
-                        string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
-                        string answer = path == "/Info/Queries" ? "{\"Open Orders\":{\"Description\":\"A customer's open orders\",\"Requirements\":\"CardCode\"}}"
-                            : path == "/Resource/GetLanguages" ? "[\"de-DE\"]"
-                            : path.StartsWith("/Resource/GetResx") ? "{\"Logout\":{\"Value\":\"Abmelden\",\"Comment\":\"Sign out link\"},\"Welcome\":{\"Value\":\"Willkommen\",\"Comment\":\"Home page title\"}}"
-                            : "{}";
-                        if (path == "/Resource/AddOrUpdateResx")
-                        {
-                            saved.Add(body);
-                        }
-                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(answer);
-                        context.Response.ContentType = "application/json";
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
+                    saved.Add(request.Body);
+                }
+                request.ContentType = "application/json";
+                return path == "/Info/Queries" ? "{\"Open Orders\":{\"Description\":\"A customer's open orders\",\"Requirements\":\"CardCode\"}}"
+                    : path == "/Resource/GetLanguages" ? "[\"de-DE\"]"
+                    : path.StartsWith("/Resource/GetResx") ? "{\"Logout\":{\"Value\":\"Abmelden\",\"Comment\":\"Sign out link\"},\"Welcome\":{\"Value\":\"Willkommen\",\"Comment\":\"Home page title\"}}"
+                    : "{}";
+            }))
+            {
                 addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config",
-                    welnoTra.BLL.Objects.CustomerPortalConfig.Serialize(new welnoTra.BLL.Objects.CustomerPortalConfig { CustomerPortalAddress = "http://127.0.0.1:" + port }));
+                    welnoTra.BLL.Objects.CustomerPortalConfig.Serialize(new welnoTra.BLL.Objects.CustomerPortalConfig { CustomerPortalAddress = portal.Url.TrimEnd('/') }));
 
                 addOn.ClickMenu("ZEDSManageTranslations");
                 addOn.Write("languages " + string.Join(";", ((SAPbouiCOM.ComboBox)addOn.Form.Items.Item("cbLang").Specific).ValidValues.Cast<SAPbouiCOM.ValidValue>().Select(v => v.Value)));
@@ -370,18 +357,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Write(addOn.Messages);
                 addOn.Write("saved " + string.Join("|", saved));
                 addOn.Write("update", addOn.Form.Items.Item("btUpdate").Enabled);
-                portal.Stop();
             }
-        }
-
-        /// <summary>A free port of this machine, taken and let go.</summary>
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>A grid report of the employee portal on its portal query Q1, with a user parameter; another report (X) of another application.</summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Threading;
 using SAPbouiCOM;
 using Xunit;
 
@@ -503,39 +501,27 @@ namespace Suite.Tests.AddOnForms
         /// <summary>The portal's configuration reset handler (ResetConfig.ashx) on this machine: answers 200 OK.</summary>
         private sealed class Portal : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private readonly LocalService service = new LocalService(request => string.Empty);
 
-            public Portal()
+            public string Address
             {
-                Address = "http://127.0.0.1:" + (18000 + new Random().Next(1000));
-                listener.Prefixes.Add(Address + "/");
-                listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            HttpListenerContext context = listener.GetContext();
-                            if (context.Request.Url.AbsolutePath == "/ResetConfig.ashx")
-                            {
-                                Requests++;
-                            }
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException || ex is InvalidOperationException)
-                    {
-                    }
-                }) { IsBackground = true }.Start();
+                get { return service.Url.TrimEnd('/'); }
             }
 
-            public string Address { get; private set; }
-            public int Requests { get; private set; }
+            public int Requests
+            {
+                get
+                {
+                    lock (service.Requests)
+                    {
+                        return service.Requests.Count(r => r.Url.AbsolutePath == "/ResetConfig.ashx");
+                    }
+                }
+            }
 
             public void Dispose()
             {
-                listener.Close();
+                service.Dispose();
             }
         }
     }

@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using SAPbouiCOM;
 using welnoTra.BLL.Objects;
@@ -526,15 +524,12 @@ namespace Suite.Tests.AddOnForms
                 "{\"FileName\":\"cart.liquid\",\"FriendlyName\":\"Cart\",\"TemplateContext\":\"Cart\",\"TemplateFieldMeta\":[]}",
             };
 
-            private readonly HttpListener listener = new HttpListener();
+            private readonly LocalService service = new LocalService(Answer);
             private readonly Process searchEngine;
             private readonly string folder;
 
-            private Portal(string address, string engineAddress)
+            private Portal(string engineAddress)
             {
-                listener.Prefixes.Add(address + "/");
-                listener.Start();
-                new Thread(Serve) { IsBackground = true }.Start();
                 folder = Path.Combine(Path.GetTempPath(), "searchengine-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
                 string bin = Path.GetDirectoryName(new Uri(typeof(Portal).Assembly.CodeBase).LocalPath);
@@ -564,11 +559,11 @@ namespace Suite.Tests.AddOnForms
             /// <summary>The company's customer portal configuration pointing at a new portal and search engine.</summary>
             public static Portal Configure(AddOnSession addOn)
             {
-                string address = "http://127.0.0.1:" + FreePort(), engine = "http://127.0.0.1:" + FreePort();
+                var portal = new Portal("http://127.0.0.1:" + LocalService.FreePort());
                 addOn.Query("DELETE FROM \"@ZEDS_PORTAL_CONFIG\" WHERE \"Code\" = 'ZCPCFG1'");
                 addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config", BaseConfig<CustomerPortalConfig>.Serialize(
-                    new CustomerPortalConfig { CustomerPortalAddress = address, SearchEngineServiceAddress = engine + "/" }));
-                return new Portal(address, engine);
+                    new CustomerPortalConfig { CustomerPortalAddress = portal.service.Url.TrimEnd('/'), SearchEngineServiceAddress = portal.EngineAddress + "/" }));
+                return portal;
             }
 
             /// <summary>Adds a web product to the search engine's catalogue: its item, name, and web name in English.</summary>
@@ -579,15 +574,6 @@ namespace Suite.Tests.AddOnForms
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
                     client.UploadString(EngineAddress + "/api/items", "{\"ItemCode\":\"" + itemCode + "\",\"ItemName\":\"" + itemName + "\",\"ItemName1\":\"" + webName + "\",\"LocaleCode\":\"ZLOC0001\"}");
                 }
-            }
-
-            private static int FreePort()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                return port;
             }
 
             private static string Get(string url)
@@ -605,35 +591,19 @@ namespace Suite.Tests.AddOnForms
                 }
             }
 
-            private void Serve()
+            private static string Answer(LocalRequest request)
             {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    string path = context.Request.Url.AbsolutePath;
-                    string body = path.EndsWith("/ResetConfig.ashx") ? "OK"
-                        : path.EndsWith("/GetAllTemplateMeta") ? "[" + string.Join(",", Templates) + "]"
-                        : path.EndsWith("/GetTemplateMeta") ? Templates.FirstOrDefault(t => t.Contains("\"FileName\":\"" + context.Request.QueryString["id"] + "\""))
-                        : null;
-                    context.Response.StatusCode = body == null ? 404 : 200;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body ?? string.Empty);
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
+                string path = request.Url.AbsolutePath;
+                request.ContentType = "application/json";
+                return path.EndsWith("/ResetConfig.ashx") ? "OK"
+                    : path.EndsWith("/GetAllTemplateMeta") ? "[" + string.Join(",", Templates) + "]"
+                    : path.EndsWith("/GetTemplateMeta") ? Templates.FirstOrDefault(t => t.Contains("\"FileName\":\"" + System.Web.HttpUtility.ParseQueryString(request.Url.Query)["id"] + "\""))
+                    : null;
             }
 
             public void Dispose()
             {
-                listener.Stop();
+                service.Dispose();
                 Stop();
                 Directory.Delete(folder, true);
             }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using welnoTra.BLL.Objects;
 using Xunit;
 
@@ -56,9 +53,9 @@ namespace Suite.Tests.AddOnForms
             {
                 addOn.AddRow("ZEDS_SSOTOKENS", "1", "U_WebUserID", "ann@example.com", "U_SSOToken", token, "U_TimeStamp", DateTime.Now.AddHours(-2).ToString("yyyy-MM-dd HH:mm:ss"));
             }
-            var requests = new List<string>();
-            using (HttpListener portal = Portal(requests, out string address))
+            using (var portal = new LocalService(request => string.Empty))
             {
+                string address = portal.Url.TrimEnd('/');
                 addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZQPCFG1", "U_zed_Config", BaseConfig<QueryPortalConfig>.Serialize(new QueryPortalConfig { WebPortalAddress = address }));
                 SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSDashboard");
                 string url = ((SAPbouiCOM.WebBrowser)form.Items.Item("zedBrowser").Specific).Url.Replace(address, string.Empty);
@@ -70,7 +67,7 @@ namespace Suite.Tests.AddOnForms
                 }
                 addOn.Write("form", form.TypeEx);
                 addOn.Write(addOn.Messages.Select(m => "message " + m));
-                addOn.Write("requests", string.Join(",", requests));
+                addOn.Write("requests", string.Join(",", portal.Requests.Select(r => r.HttpMethod + " " + r.Url.AbsolutePath)));
                 string stored = addOn.Query("SELECT \"U_SSOToken\" FROM \"@ZEDS_SSOTOKENS\"").Single();
                 addOn.Write("url", Uri.UnescapeDataString(url).Replace(stored, "(token)"));
                 addOn.Write("tokens", string.Join(",", addOn.Query("SELECT \"U_WebUserID\" FROM \"@ZEDS_SSOTOKENS\"")));
@@ -91,41 +88,6 @@ namespace Suite.Tests.AddOnForms
             addOn.ClickMenu("ZEDSB1ManageDashboard");
             addOn.Write(addOn.Messages.Select(m => "message " + m.Replace("\n", " ")));
             addOn.Write("forms", Enumerable.Range(0, addOn.Application.Forms.Count).Count(i => addOn.Application.Forms.Item(i).TypeEx == "ZEDS_ManageDashboards"));
-        }
-
-        /// <summary>The employee portal on this machine: it answers every request.</summary>
-        private static HttpListener Portal(List<string> requests, out string address)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            address = "http://127.0.0.1:" + port;
-            var listener = new HttpListener();
-            listener.Prefixes.Add(address + "/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    lock (requests)
-                    {
-                        requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath);
-                    }
-                    context.Response.StatusCode = 200;
-                    context.Response.Close();
-                }
-            });
-            return listener;
         }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Threading;
 using B1OrderPad.Expenses;
 using B1OrderPad.Expenses.Interfaces;
 using SAPbobsCOM;
@@ -49,7 +46,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Set("edWebName", "Blue Oxford Shirt");
                 addOn.Press("1");
                 addOn.Write(addOn.Query("SELECT D.\"U_WEBNAME\", T.\"U_TAG\" FROM \"@ZEDS_WEBITEMDTL\" D INNER JOIN \"@ZEDS_WEBITEMTAGS\" T ON T.\"Code\" = D.\"Code\""));
-                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Write(portal.Requests.Select(r => r.HttpMethod + " " + r.Url.PathAndQuery));
                 addOn.Press("1");
                 addOn.Write(addOn.Rows("grProd", "ItemCode", "ItemName", "WebName", "Active"));
                 addOn.Write(addOn.Messages);
@@ -82,7 +79,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Press("btnDelete");
                 addOn.Write(((StaticText)addOn.Form.Items.Item("lblResult").Specific).Caption);
                 addOn.Write(addOn.Query("SELECT W.\"Code\", D.\"U_WEBNAME\" FROM \"@ZEDS_WEBITEMS\" W LEFT OUTER JOIN \"@ZEDS_WEBITEMDTL\" D ON D.\"Code\" = W.\"Code\""));
-                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Write(portal.Requests.Select(r => r.HttpMethod + " " + r.Url.PathAndQuery));
                 addOn.Write(addOn.Messages);
             }
         }
@@ -196,7 +193,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Press("1");
                 addOn.Write(addOn.Query("SELECT W.\"U_TYPE\", W.\"U_VARIANTTYPE\" FROM \"@ZEDS_WEBITEMS\" W").Single() + ";" +
                     string.Join(",", addOn.Query("SELECT \"U_OITMCODE\" FROM \"@ZEDS_WEBITEMVARS\" ORDER BY \"U_OITMCODE\"")));
-                addOn.Write(portal.Requests.Select(r => r.Method + " " + r.Path));
+                addOn.Write(portal.Requests.Select(r => r.HttpMethod + " " + r.Url.PathAndQuery));
                 addOn.Write(addOn.Messages);
             }
         }
@@ -424,7 +421,7 @@ namespace Suite.Tests.AddOnForms
         /// <summary>The customer portal and the search engine on this machine, named by the portal configuration.</summary>
         private static LocalService StartPortal(AddOnSession addOn)
         {
-            var portal = new LocalService(request => request.Path.Contains("TemplateMeta")
+            var portal = new LocalService(request => request.Url.PathAndQuery.Contains("TemplateMeta")
                 ? "[{\"FileName\":\"product.cshtml\",\"FriendlyName\":\"Product\",\"TemplateContext\":\"Category,ProductDetails\"}]" : string.Empty);
             UserTable config = addOn.Company.UserTables.Item("ZEDS_PORTAL_CONFIG");
             Assert.True(config.GetByKey("ZCPCFG1"));
@@ -477,63 +474,6 @@ namespace Suite.Tests.AddOnForms
             addOn.AddRow("ZEDS_PREAUTHPAY", code, "U_Timestamp", timestamp, "U_AuthRef", reference, "U_OrderNum", "10" + code,
                 "U_CardCode", "C001", "U_CardType", "Visa", "U_AuthAmount", "120.5", "U_Currency", "USD", "U_Gateway", "Card Gateway",
                 "U_GatewayStatus", "Approved", "U_ProcessingStatus", status);
-        }
-
-        /// <summary>A service on this machine (the portal, the search engine, a carrier): answers each request, keeps what it was asked.</summary>
-        private sealed class LocalService : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly Thread thread;
-
-            public LocalService(Func<Request, string> answer)
-            {
-                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
-                listener.Prefixes.Add(Url);
-                listener.Start();
-                thread = new Thread(() =>
-                {
-                    while (listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = listener.GetContext();
-                        }
-                        catch (HttpListenerException)
-                        {
-                            return;
-                        }
-                        var request = new Request { Method = context.Request.HttpMethod, Path = context.Request.Url.PathAndQuery, Body = new StreamReader(context.Request.InputStream).ReadToEnd() };
-                        lock (Requests)
-                        {
-                            Requests.Add(request);
-                        }
-                        using (var writer = new StreamWriter(context.Response.OutputStream))
-                        {
-                            writer.Write(answer(request));
-                        }
-                    }
-                }) { IsBackground = true };
-                thread.Start();
-            }
-
-            public string Url { get; private set; }
-            public List<Request> Requests { get; } = new List<Request>();
-
-            public void Dispose()
-            {
-                listener.Close();
-            }
-        }
-
-        private sealed class Request
-        {
-            public string Method;
-            public string Path;
-            public string Body;
         }
     }
 }

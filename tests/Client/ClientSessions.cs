@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading.Tasks;
 using System.Web;
 using System.Web.SessionState;
 
@@ -38,42 +34,6 @@ namespace Suite.Tests.Client
             {
                 configSystem.SetValue(null, appConfig);
             }
-        }
-
-        // Answers each request on a free port of 127.0.0.1, with Basic authentication, until closed;
-        // host is the address the client is pointed at.
-        public static HttpListener Listen(System.Func<HttpListenerContext, string> answer, out string host)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-
-            var listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
-            listener.Prefixes.Add(host);
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    string reply;
-                    try
-                    {
-                        reply = answer(context);
-                    }
-                    catch (System.Exception ex)
-                    {
-                        context.Response.StatusCode = 500;
-                        reply = ex.ToString();
-                    }
-                    byte[] body = Encoding.UTF8.GetBytes(reply);
-                    context.Response.ContentType = "text/xml";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-            });
-            return listener;
         }
 
         public static HttpContext Start(string sessionId, string enablerHost, string user = "portal", string password = "secret")

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Net;
 using System.Linq;
 using System.Web;
 using System.Xml.Linq;
@@ -17,10 +16,9 @@ namespace Suite.Tests.Client
     {
         // Answers on 127.0.0.1 as the enabler does: Basic authentication, then the reply envelope
         // with the stored query's querydata, or with format=dataset the DataSet and its schema.
-        private static string Answer(HttpListenerContext context, List<string> requests)
+        private static string Answer(LocalRequest request, List<string> requests)
         {
-            var identity = (HttpListenerBasicIdentity)context.User.Identity;
-            requests.Add(identity.Name + ":" + identity.Password + " " + context.Request.Url.PathAndQuery);
+            requests.Add(request.User + ":" + request.Password + " " + request.Url.PathAndQuery);
 
             var rows = new DataTable("Table");
             rows.Columns.Add("CardCode");
@@ -28,7 +26,7 @@ namespace Suite.Tests.Client
             rows.Rows.Add("C20000", "Norm Thompson");
             rows.Rows.Add("C30000", "Microchips");
             string payload;
-            if (context.Request.QueryString["format"] == "dataset")
+            if (HttpUtility.ParseQueryString(request.Url.Query)["format"] == "dataset")
             {
                 var set = new DataSet("NewDataSet");
                 set.Tables.Add(rows);
@@ -41,20 +39,19 @@ namespace Suite.Tests.Client
                 payload = "<querydata xmlns:b1Link=\"http://www.vendor.example/v1.0/b1Link\"><columns><column name=\"CardCode\" type=\"string\" key=\"Y\" alias=\"Code\"/><column name=\"CardName\" type=\"string\" key=\"N\" alias=\"Name\"/></columns><data>"
                     + "<row id=\"1\"><CardCode>C20000</CardCode><CardName>Norm Thompson</CardName></row><row id=\"2\"><CardCode>C30000</CardCode><CardName>Microchips</CardName></row></data></querydata>";
             }
-            return EnablerReplies.Envelope("OK", payload, uri: HttpUtility.HtmlEncode(context.Request.Url.PathAndQuery));
+            return EnablerReplies.Envelope("OK", payload, uri: HttpUtility.HtmlEncode(request.Url.PathAndQuery));
         }
 
         [Fact]
         public void StoredQueryIsReadAsXmlAndAsDataSet()
         {
             var requests = new List<string>();
-            string host;
-            HttpListener listener = ClientSessions.Listen(context => Answer(context, requests), out host);
+            var listener = new LocalService(request => Answer(request, requests), basicLogin: true);
 
             B1ClientRegistry.UOWManager = new SessionUOWManager();
             try
             {
-                ClientSessions.Start("query", host, "portal", "secret");
+                ClientSessions.Start("query", listener.Url, "portal", "secret");
                 IUnitOfWork uow = UnitOfWorkFactory.StartNew();
                 var cardType = new KeyValuePair<string, object>("CardType", "C");
 
@@ -71,7 +68,7 @@ namespace Suite.Tests.Client
             {
                 B1ClientRegistry.UOWManager = null;
                 HttpContext.Current = null;
-                listener.Close();
+                listener.Dispose();
             }
         }
     }

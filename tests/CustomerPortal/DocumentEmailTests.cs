@@ -21,7 +21,7 @@ namespace Suite.Tests.CustomerPortal
         {
             var smtp = new TcpListener(IPAddress.Loopback, 0);
             smtp.Start();
-            Task<string> mail = Task.Run(() => PortalViewsTests.Receive(smtp));
+            Task<string> mail = Task.Factory.StartNew(() => PortalViewsTests.Receive(smtp), TaskCreationOptions.LongRunning);
             string stored = new XElement("UDTEntry", new XElement("Code", "ZCPCFG1"), new XElement("U_zed_Config", CustomerPortalConfig.Serialize(new CustomerPortalConfig
             {
                 SMTP = "127.0.0.1", SMTP_Port = ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(), SMTP_User = "portal", SMTP_Password = "secret", DefaultFromEmail = "portal@127.0.0.1"

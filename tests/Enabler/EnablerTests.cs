@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
-using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Web;
@@ -104,17 +103,15 @@ namespace Suite.Tests.Enabler
 		{
 			// The enabler's dispatch answers on 127.0.0.1 as the module does once its licence check
 			// has passed: the path without the feed base path and the URL extension.
-			string host;
-			HttpListener listener = ClientSessions.Listen(context =>
+			var listener = new LocalService(request =>
 			{
-				string path = context.Request.Url.AbsolutePath;
-				string body = context.Request.HttpMethod == "POST" ? new StreamReader(context.Request.InputStream).ReadToEnd() : null;
-				return enabler.Reply(path.Substring(1, path.Length - 1 - ".aspx".Length), context.Request.HttpMethod, body, context.Request.Url.PathAndQuery);
-			}, out host);
+				string path = request.Url.AbsolutePath;
+				return enabler.Reply(path.Substring(1, path.Length - 1 - ".aspx".Length), request.HttpMethod, request.HttpMethod == "POST" ? request.Body : null, request.Url.PathAndQuery);
+			}, basicLogin: true);
 			B1ClientRegistry.UOWManager = new SessionUOWManager();
 			try
 			{
-				ClientSessions.Start("order", host);
+				ClientSessions.Start("order", listener.Url);
 				IUnitOfWork uow = UnitOfWorkFactory.StartNew();
 				var order = new PurchaseOrder { CardCode = "V10000", Comments = "Rush" };
 				order.Lines.Add(new PurchaseOrder.Line { ItemDescription = "Taxi", AccountCode = "_SYS00000000001", Quantity = 1 });
@@ -132,7 +129,7 @@ namespace Suite.Tests.Enabler
 			{
 				B1ClientRegistry.UOWManager = null;
 				HttpContext.Current = null;
-				listener.Close();
+				listener.Dispose();
 			}
 		}
 
@@ -147,12 +144,11 @@ namespace Suite.Tests.Enabler
 			}
 			Site site = ClientSessions.KeepAppConfig(() => (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/", folder.Path));
 			// The site, with the module, answers the client on 127.0.0.1.
-			string host;
-			HttpListener listener = ClientSessions.Listen(context => site.Get(context.Request.Url.AbsolutePath.TrimStart('/'), context.Request.Url.Query.TrimStart('?')), out host);
+			var listener = new LocalService(request => site.Get(request.Url.AbsolutePath.TrimStart('/'), request.Url.Query.TrimStart('?')), basicLogin: true);
 			B1ClientRegistry.UOWManager = new SessionUOWManager();
 			try
 			{
-				ClientSessions.Start("unlicensed", host);
+				ClientSessions.Start("unlicensed", listener.Url);
 
 				var error = Assert.Throws<B1WebClientException>(() => new UnitOfWork().RetrieveB1ObjectForXML<PurchaseOrder>(B1ObjectActionType.Display, 1));
 
@@ -162,7 +158,7 @@ namespace Suite.Tests.Enabler
 			{
 				B1ClientRegistry.UOWManager = null;
 				HttpContext.Current = null;
-				listener.Close();
+				listener.Dispose();
 			}
 		}
 

@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using B1ClientEnabler.Core;
@@ -22,49 +18,36 @@ namespace Suite.Tests.ExpensePortal
     [Collection("B1ClientRegistry")]
     public class RequestPurchaseOrderTests : IDisposable
     {
-        private readonly HttpListener enabler = new HttpListener();
+        private readonly LocalService enabler;
         private readonly List<string> posted = new List<string>();
 
         // The enabler on this machine, answering the stored queries the service asks and taking
         // the documents it posts (the new document's key is 42).
         public RequestPurchaseOrderTests()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string host = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            enabler.Prefixes.Add(host);
-            enabler.Start();
-            Task.Run(Serve);
-            B1ClientRegistry.UOWManager = new HostUOWManager(host);
+            enabler = new LocalService(Answer);
+            B1ClientRegistry.UOWManager = new HostUOWManager(enabler.Url);
         }
 
         public void Dispose()
         {
-            enabler.Close();
+            enabler.Dispose();
         }
 
-        private async Task Serve()
+        private string Answer(LocalRequest request)
         {
-            while (enabler.IsListening)
+            string payload;
+            if (request.HttpMethod == "POST")
             {
-                HttpListenerContext context;
-                try { context = await enabler.GetContextAsync(); } catch (Exception) { return; }
-                string path = context.Request.Url.AbsolutePath, payload;
-                if (context.Request.HttpMethod == "POST")
-                {
-                    lock (posted) posted.Add(new StreamReader(context.Request.InputStream).ReadToEnd());
-                    payload = "<uow><key>42</key></uow>";
-                }
-                else if (path.Contains("GetApproverList"))
-                    payload = "<NewDataSet><Table><Name>Ann</Name></Table><Table><Name>Bob</Name></Table></NewDataSet>";
-                else
-                    payload = "<NewDataSet><Table><Code>TRV</Code><Name>Travel</Name><Type>T</Type><InfoReqd>N</InfoReqd><GLAcct>6100</GLAcct></Table></NewDataSet>";
-                byte[] body = Encoding.UTF8.GetBytes("<b1Reply:response requestType=\"query\" xmlns:b1Reply=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Reply +
-                    "\"><b1Reply:uri/><b1Reply:status>OK</b1Reply:status><b1Reply:error/><b1Reply:payload>" + payload + "</b1Reply:payload></b1Reply:response>");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                lock (posted) posted.Add(request.Body);
+                payload = "<uow><key>42</key></uow>";
             }
+            else if (request.Url.AbsolutePath.Contains("GetApproverList"))
+                payload = "<NewDataSet><Table><Name>Ann</Name></Table><Table><Name>Bob</Name></Table></NewDataSet>";
+            else
+                payload = "<NewDataSet><Table><Code>TRV</Code><Name>Travel</Name><Type>T</Type><InfoReqd>N</InfoReqd><GLAcct>6100</GLAcct></Table></NewDataSet>";
+            return "<b1Reply:response requestType=\"query\" xmlns:b1Reply=\"" + B1ServerEnabler.Utils.WireNamespaces.B1Reply +
+                "\"><b1Reply:uri/><b1Reply:status>OK</b1Reply:status><b1Reply:error/><b1Reply:payload>" + payload + "</b1Reply:payload></b1Reply:response>";
         }
 
         private static (ExpenseContainer<ExpenseRequest>, ExpenseRequestLine) ApprovedRequest(string allocationGuid)

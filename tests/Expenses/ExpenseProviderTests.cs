@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Threading.Tasks;
 using B1CustomerPortal.Expenses.Exceptions;
 using B1OrderPad.Expenses;
 using B1OrderPad.Expenses.Interfaces;
@@ -66,15 +63,13 @@ namespace Suite.Tests.Expenses
         }
 
         [Fact]
-        public async Task RealtimeRateAsksTheCarrierInItsUnits()
+        public void RealtimeRateAsksTheCarrierInItsUnits()
         {
-            using (var carrier = new HttpListener())
+            string asked = null, rates = "<RateReply><Service ListNetCharge=\"12.34\"/></RateReply>";
+            using (var carrier = new LocalService(r => { asked = r.Body; return rates; }))
             {
-                string server = "http://127.0.0.1:" + FreePort() + "/";
-                carrier.Prefixes.Add(server);
-                carrier.Start();
                 var provider = Load("B1OrderPad.Expenses.EzRateProvider", "{\"ServiceType\":0,\"PackageType\":0}",
-                    "{\"ProviderType\":\"epFedEx\",\"AccountNumber\":\"1\",\"Server\":\"" + server + "\"}");
+                    "{\"ProviderType\":\"epFedEx\",\"AccountNumber\":\"1\",\"Server\":\"" + carrier.Url + "\"}");
                 var request = new ExpenseCalculationRequest
                 {
                     WeightInMilligrams = 1000000,
@@ -82,36 +77,13 @@ namespace Suite.Tests.Expenses
                     ShipTo = new Address { ProvinceState = "NY", ZipPostCode = "10001" }
                 };
 
-                string asked = null;
-                Task answer = carrier.GetContextAsync().ContinueWith(t => asked = Reply(t.Result, "<RateReply><Service ListNetCharge=\"12.34\"/></RateReply>"));
                 Expense expense = provider.Calculate(request);
-                await answer;
                 Assert.Equal(12.34, expense.LineTotal);
                 Assert.Contains("Weight=\"2.2\"", asked); // 1 kg to FedEx is 2.2 lb
 
-                answer = carrier.GetContextAsync().ContinueWith(t => Reply(t.Result, "<RateReply/>"));
+                rates = "<RateReply/>";
                 Assert.Throws<NoRatesReturnedException>(() => provider.Calculate(request));
-                await answer;
             }
-        }
-
-        private static string Reply(HttpListenerContext context, string body)
-        {
-            string asked = new StreamReader(context.Request.InputStream).ReadToEnd();
-            using (var writer = new StreamWriter(context.Response.OutputStream))
-            {
-                writer.Write(body);
-            }
-            return asked;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

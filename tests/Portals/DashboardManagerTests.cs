@@ -103,7 +103,7 @@ namespace Suite.Tests.Portals
             {
                 B1ClientRegistry.UOWManager = null;
                 HttpContext.Current = null;
-                listener.Close();
+                listener.Dispose();
             }
         }
     }

@@ -56,7 +56,7 @@ namespace Suite.Tests.Portals
                 UseApplication(previous);
                 B1ClientRegistry.UOWManager = null;
                 HttpContext.Current = null;
-                listener.Close();
+                listener.Dispose();
             }
         }
     }

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
-using System.Text;
-using System.Threading.Tasks;
 using Portals.Shared.Utility;
 
 namespace Suite.Tests.Portals
@@ -56,39 +52,12 @@ namespace Suite.Tests.Portals
 
         // Starts an enabler on a free port of 127.0.0.1; answer gets the method, the decoded path
         // with its query, and the body, and returns the reply payload (the envelope's status OK).
-        public static HttpListener StartEnabler(Func<string, string, string, string> answer, out string host)
+        public static LocalService StartEnabler(Func<string, string, string, string> answer, out string host)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            var listener = new HttpListener { AuthenticationSchemes = AuthenticationSchemes.Basic };
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            Task.Run(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try
-                    {
-                        context = listener.GetContext();
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
-                    string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
-                    string pathAndQuery = Uri.UnescapeDataString(context.Request.Url.PathAndQuery);
-                    byte[] reply = Encoding.UTF8.GetBytes(Client.EnablerReplies.Envelope("OK", answer(context.Request.HttpMethod, pathAndQuery, body), uri: System.Web.HttpUtility.HtmlEncode(context.Request.Url.PathAndQuery)));
-                    context.Response.ContentType = "text/xml";
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                }
-            });
-            host = "http://127.0.0.1:" + port + "/";
-            return listener;
+            var enabler = new LocalService(request => Client.EnablerReplies.Envelope("OK", answer(request.HttpMethod, Uri.UnescapeDataString(request.Url.PathAndQuery), request.Body),
+                uri: System.Web.HttpUtility.HtmlEncode(request.Url.PathAndQuery)), basicLogin: true);
+            host = enabler.Url;
+            return enabler;
         }
 
         // A stored query's reply with format=dataset: the DataSet and its schema.

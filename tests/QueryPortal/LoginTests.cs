@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -32,7 +31,7 @@ namespace Suite.Tests.QueryPortal
 		public void RefusedPasswordShowsTheServersReason()
 		{
 			string host;
-			using (HttpListener enabler = PortalSites.StartEnabler((method, path, body) =>
+			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
 				path.Contains("/user/login.aspx") ? "<authenticationresult><Status>Fail</Status><Reason>InvalidPasswordPassed</Reason></authenticationresult>"
 				: path.Contains("/udt/") ? "<UDTEntry />"
 				: "<Applications />", out host))
@@ -56,7 +55,7 @@ namespace Suite.Tests.QueryPortal
 			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"),
 				new XElement("U_zed_Config", welnoTra.BLL.Objects.QueryPortalConfig.Serialize(new welnoTra.BLL.Objects.QueryPortalConfig { ForgotPassword = true }))).ToString();
 			string host;
-			using (HttpListener enabler = PortalSites.StartEnabler((method, path, body) =>
+			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
 				path.Contains("/udt/ZEDS_PORTAL_CONFIG/ZQPCFG1.aspx") ? stored
 				: path.Contains("/udt/") ? "<UDTEntry />"
 				: "<Applications />", out host))

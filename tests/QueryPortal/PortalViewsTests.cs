@@ -79,7 +79,7 @@ namespace Suite.Tests.QueryPortal
 		{
 			var smtp = new TcpListener(IPAddress.Loopback, 0);
 			smtp.Start();
-			Task<string> mail = Task.Run(() => Receive(smtp));
+			Task<string> mail = Task.Factory.StartNew(() => Receive(smtp), TaskCreationOptions.LongRunning);
 			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"), new XElement("U_zed_Config", QueryPortalConfig.Serialize(new QueryPortalConfig
 			{
 				SMTP = "127.0.0.1", SMTP_Port = ((IPEndPoint)smtp.LocalEndpoint).Port.ToString(), SMTP_User = "portal", SMTP_Password = "secret", DefaultFromEmail = "portal@127.0.0.1"
@@ -127,7 +127,7 @@ namespace Suite.Tests.QueryPortal
 			return path.StartsWith("/udt/") ? "<UDTEntry />" : path.StartsWith("/query/") ? PortalSites.DataSetPayload() : "<Applications />";
 		}
 
-		// A mail server for one message: what the client sends, line by line.
+		// A mail server for one message, on a thread of its own (not the pool, which the site shares): what the client sends, line by line.
 		internal static string Receive(TcpListener smtp)
 		{
 			var conversation = new StringBuilder();
