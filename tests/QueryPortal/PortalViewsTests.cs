@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -9,11 +10,14 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Compilation;
 using System.Web.Hosting;
+using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
 using System.Web.UI;
 using System.Xml.Linq;
 using B1ClientEnabler.Core.Data;
+using B1WebClientAPI.MVC.Controllers;
+using B1WebClientAPI.MVC.Models;
 using DevExpress.Web;
 using Portals.Shared.Email;
 using Portals.Shared.ReportEnabler;
@@ -121,6 +125,21 @@ namespace Suite.Tests.QueryPortal
 			}
 		}
 
+		[Fact]
+		public void RazorViewAndExpenseViewRenderTheNamedPartialWithTheModel()
+		{
+			string host;
+			using (PortalSites.StartEnabler((method, path, body) => Answer(path), out host))
+			{
+				Site site = LoginTests.StartSite<Site>(root, host);
+
+				foreach (string view in new[] { "RazorView", "ExpenseView" })
+				{
+					Assert.Contains("<li><a href=\"/reporting/viewer.aspx\" target=\"_blank\" >Sales by customer</a></li>", site.ReportMenuThrough(view, "Sales by customer"));
+				}
+			}
+		}
+
 		// The enabler's other answers: no settings stored, no licence, and empty query results.
 		private static string Answer(string path)
 		{
@@ -191,6 +210,25 @@ namespace Suite.Tests.QueryPortal
 				routing.PostResolveRequestCache(new HttpContextWrapper(context));
 				routing.PostMapRequestHandler(new HttpContextWrapper(context));
 				context.Handler.ProcessRequest(context);
+				context.Response.Flush();
+				return output.ToString();
+			}
+
+			/// <summary>
+			/// The Page controller's RazorView or ExpenseView (012's extensions, by name) of the
+			/// report menu partial, its model one category with the entry given, rendered as an
+			/// action's result is.
+			/// </summary>
+			public string ReportMenuThrough(string view, string entry)
+			{
+				var output = new StringWriter();
+				HttpContext context = SignIn(new LoginTests.FormRequest("Page/GetMenu", null, output), "Sales");
+				var controller = new PageController();
+				var route = new RouteData();
+				route.Values["controller"] = "Page";
+				controller.ControllerContext = new ControllerContext(new HttpContextWrapper(context), route, controller);
+				var menu = new ReportMenu { Items = new List<MenuItem> { new MenuItem { Text = "Sales", Children = new List<MenuItem> { new MenuItem { Text = entry, NavigateUrl = "~/reporting/viewer.aspx", Target = "_blank" } } } } };
+				(view == "ExpenseView" ? controller.ExpenseView("_ReportMenu", menu) : controller.RazorView("_ReportMenu", menu)).ExecuteResult(controller.ControllerContext);
 				context.Response.Flush();
 				return output.ToString();
 			}
