@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using B1ServerEnabler;
 using B1ServerEnabler.Config;
 using MetaDataInstaller;
@@ -15,7 +16,7 @@ namespace Suite.Tests.ServerManager
     /// The metadata installer (016 InstallRunner) reading metadata folders into a new company on
     /// the DI stand-in: each ConfigXML subfolder in name order, its tables, fields and
     /// configuration records first, then its SQL scripts; and the packages the server manager
-    /// ships (037 Metadata), installed and checked as its licence administration does. The
+    /// ships (037 Metadata), installed (twice) and checked as its licence administration does. The
     /// installs run in an application domain configured with the enabler's configuration, which
     /// the installer reads at its end.
     /// </summary>
@@ -50,8 +51,9 @@ namespace Suite.Tests.ServerManager
             Directory.CreateDirectory(dir);
 
             // The connections the installer records last, the portal configuration's XML as memo,
-            // and the module's version record.
-            Assert.Equal("COMPCONNSTR,LICCONNSTR|M|1.0", InCompanyDomain(dir, installer => installer.InstallShippedAndRead()));
+            // the modules' version records; after the second round the changed query restored,
+            // its changed text among the shared package's backups, and each package's backups.
+            Assert.Equal("COMPCONNSTR,LICCONNSTR|M|1.0,1.0|0|1 of 3|WELNOTRA ZQP ZPORC", InCompanyDomain(dir, installer => installer.InstallShippedAndRead(dir)));
         }
 
         [Fact]
@@ -132,25 +134,48 @@ namespace Suite.Tests.ServerManager
                 return Read("SELECT U_Version FROM [@ZEDS_APPS] WHERE Code = 'ZQP'");
             }
 
-            public string InstallShippedAndRead()
+            public string InstallShippedAndRead(string dir)
             {
                 Connect();
+                // The program's packages, copied into the company's folder, installed from there.
+                string packages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Metadata");
+                foreach (string file in Directory.GetFiles(packages, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(dir, "Metadata") + file.Substring(packages.Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
                 string workingFolder = Environment.CurrentDirectory;
-                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                Environment.CurrentDirectory = dir;
                 try
                 {
-                    // The shared package first, then the product's, from the program's folder.
-                    new InstallRunner { FolderLocation = "Metadata\\WELNOTRA\\", OCompany = company, CurrentCompanyConnectionInfo = cci }.Install(true);
-                    new InstallRunner { FolderLocation = "Metadata\\ZQP", OCompany = company, CurrentVersion = "N/A", CurrentCompanyConnectionInfo = cci }.Install(true);
+                    // Twice, from the relative folders the licence administration gives: the shared
+                    // package before each module; a stored query changed between the rounds.
+                    for (int round = 0; round < 2; round++)
+                    {
+                        if (round > 0)
+                        {
+                            recordset.DoQuery("UPDATE OUQR SET QString = 'SELECT 1' WHERE QName = 'EmailRecipients'");
+                        }
+                        foreach (string module in new[] { "ZQP", "ZPORC" })
+                        {
+                            new InstallRunner { FolderLocation = "Metadata\\WELNOTRA\\", OCompany = company, CurrentCompanyConnectionInfo = cci }.Install(true);
+                            new InstallRunner { FolderLocation = "Metadata\\" + module, OCompany = company, CurrentVersion = "N/A", CurrentCompanyConnectionInfo = cci }.Install(true);
+                        }
+                    }
                 }
                 finally
                 {
                     Environment.CurrentDirectory = workingFolder;
                 }
 
+                string[] backups = Directory.GetFiles(Path.Combine(dir, "Metadata", "WELNOTRA", "query_bkups", "SBODEMO"), "EmailRecipients_*.txt");
                 return string.Join("|", Read("SELECT group_concat(Code) FROM (SELECT Code FROM [@ZEDS_CONNECTIONS] ORDER BY Code)"),
                     Read("SELECT TypeID FROM CUFD WHERE TableID = '@ZEDS_PORTAL_CONFIG' AND AliasID = 'zed_Config'"),
-                    Read("SELECT U_Version FROM [@ZEDS_APPS] WHERE Code = 'ZQP'"));
+                    Read("SELECT group_concat(U_Version) FROM [@ZEDS_APPS] WHERE Code IN ('ZQP', 'ZPORC')"),
+                    Read("SELECT COUNT(*) FROM OUQR WHERE QString = 'SELECT 1'"),
+                    backups.Count(backup => File.ReadAllText(backup).Trim() == "SELECT 1") + " of " + backups.Length,
+                    string.Join(" ", new[] { "WELNOTRA", "ZQP", "ZPORC" }.Where(package => Directory.GetFiles(Path.Combine(dir, "Metadata", package, "query_bkups", "SBODEMO")).Length > 0)));
             }
 
             private void Connect()

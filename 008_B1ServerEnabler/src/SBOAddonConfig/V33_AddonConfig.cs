@@ -1370,7 +1370,7 @@ namespace SBOAddonConfig
                     var validCompanyName = (company.CompanyName.Contains("*")) ? company.CompanyName.Replace('*', '_') : company.CompanyName;
                     try
                     {
-                        bkupDirInfo = new DirectoryInfo(backupFolder + @"\query_bkups\" + validCompanyName);
+                        bkupDirInfo = new DirectoryInfo((backupFolder + @"\query_bkups\" + validCompanyName).Replace('\\', Path.DirectorySeparatorChar));
                         if (!bkupDirInfo.Exists)
                         {
                             bkupDirInfo.Create();
