@@ -102,13 +102,16 @@ namespace SAPbobsCOM
         internal readonly string Node;
         internal readonly string Table;
         internal readonly string LineColumn;
+        internal readonly string CodeColumn;
         internal Company Company;
 
-        internal Lines(string node, string table, string lineColumn)
+        /// <summary>A code column, when given, numbers the lines across the table (an internal code).</summary>
+        internal Lines(string node, string table, string lineColumn, string codeColumn = null)
         {
             Node = node;
             Table = table;
             LineColumn = lineColumn;
+            CodeColumn = codeColumn;
             Clear();
         }
 
@@ -452,6 +455,16 @@ namespace SAPbobsCOM
         private void Write(bool update)
         {
             Company.EnsureColumns(Table, row, KeyColumn, NumberedKey);
+            foreach (Lines lines in LineSets.Where(l => l.CodeColumn != null))
+            {
+                // New lines take the next codes of the table, before the object's old lines go.
+                Company.EnsureColumns(lines.Table, new[] { new KeyValuePair<string, string>(lines.CodeColumn, "INTEGER") });
+                int code = NextNumber(lines.Table, lines.CodeColumn);
+                foreach (Row line in lines.Filled.Where(r => Convert.ToString(r[lines.CodeColumn]) == string.Empty))
+                {
+                    line[lines.CodeColumn] = code++;
+                }
+            }
             if (update)
             {
                 Company.Execute("DELETE FROM " + Company.Quote(Table) + " WHERE " + Company.Quote(KeyColumn) + " = @p0", loadedKey);

@@ -91,10 +91,13 @@ namespace SAPbobsCOM
         public string CardName { get { return S("CardName"); } set { Set("CardName", value); } }
     }
 
-    /// <summary>A business partner's contact persons (OCPR); LineNum is the position within the partner.</summary>
+    /// <summary>
+    /// A business partner's contact persons (OCPR); LineNum is the position within the partner,
+    /// CntctCode (InternalCode) the contact's number across all partners' contacts.
+    /// </summary>
     public class ContactEmployees : Lines
     {
-        internal ContactEmployees() : base("ContactEmployees", "OCPR", "LineNum") { }
+        internal ContactEmployees() : base("ContactEmployees", "OCPR", "LineNum", "CntctCode") { }
 
         public int InternalCode { get { return I("CntctCode"); } }
         public string Name { get { return S("Name"); } set { Set("Name", value); } }

@@ -122,6 +122,47 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void BusinessPartnerUsersListsThePartnersContactsAndFindsOneByName()
+        {
+            // Contacts are numbered across the partners, as the DI API numbers them.
+            Assert.Equal("form ZEDS_ListUsers List Business Partners|C1;Acme;1;Ann Lee;ann@example.com;Y|C1;Acme;2;Bob Ray;bob@example.com;N|" +
+                "C2;Brix;3;Cy Day;cy@example.com;Y|found C2;3;Cy Day",
+                AddOnSession.Run(typeof(WebUsersAndIntegrationTests), nameof(ListPartnerUsers)));
+        }
+
+        public static void ListPartnerUsers(AddOnSession addOn)
+        {
+            AddPartner(addOn, "C1", "Acme", "Ann Lee;ann@example.com;Y", "Bob Ray;bob@example.com;N");
+            AddPartner(addOn, "C2", "Brix", "Cy Day;cy@example.com;Y");
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSB1BPUsersListMenu");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("form", form.TypeEx, form.Title);
+            addOn.Write(addOn.Rows("Query", "CardCode", "CardName", "CntctCode", "ContactName", "UserName", "LoginEnabled"));
+            addOn.Set("Find", "Day");
+            form.Items.Item("Find").UserAction(SAPbouiCOM.BoEventTypes.et_KEY_DOWN);
+            addOn.Write("found", string.Join(",", addOn.Rows("Query", "CardCode", "CntctCode", "ContactName")));
+        }
+
+        private static void AddPartner(AddOnSession addOn, string cardCode, string cardName, params string[] contacts)
+        {
+            var partner = (SAPbobsCOM.BusinessPartners)addOn.Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oBusinessPartners);
+            partner.CardCode = cardCode;
+            partner.CardName = cardName;
+            for (int i = 0; i < contacts.Length; i++)
+            {
+                string[] contact = contacts[i].Split(';');
+                if (i > 0)
+                {
+                    partner.ContactEmployees.Add();
+                }
+                partner.ContactEmployees.Name = contact[0];
+                partner.ContactEmployees.E_Mail = contact[1];
+                partner.ContactEmployees.UserFields.Fields.Item("U_v33_IsLoginEnabled").Value = contact[2];
+            }
+            Assert.Equal(0, partner.Add());
+        }
+
+        [Fact]
         public void DefaultUserLanguageKeepsTheUsersChoiceInTheirPreferences()
         {
             Assert.Equal("form ZEDS_EditValue Edit User Working Language|choices en-US English,fr-FR French|preferences manager;fr-FR",
