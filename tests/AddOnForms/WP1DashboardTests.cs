@@ -30,6 +30,19 @@ namespace Suite.Tests.AddOnForms
                 AddOnSession.Run(typeof(WP1DashboardTests), nameof(OpenDashboardWithToken)));
         }
 
+        [Fact]
+        public void DashboardIsUnconfiguredWhileTheShippedPortalSetupHoldsNoAddress()
+        {
+            Assert.Equal("message Dashboard unconfigured. Update Employee Portal Config settings using InterConnect Manager.",
+                AddOnSession.Run(typeof(WP1DashboardTests), nameof(OpenUnconfiguredDashboard), "ZQP"));
+        }
+
+        public static void OpenUnconfiguredDashboard(AddOnSession addOn)
+        {
+            addOn.ClickMenu("ZEDSDashboard");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+        }
+
         public static void OpenDashboard(AddOnSession addOn)
         {
             OpenDashboard(addOn, null);
