@@ -394,13 +394,15 @@ namespace Suite.Tests.AddOnForms
         [Fact]
         public void AdditionalFieldsAreAddedToAPortalPageInOrder()
         {
-            // Each field saved has the customer portal reload its configuration.
+            // Each field saved has the customer portal reload its configuration (the third too).
             Assert.Equal("form ZEDS_ManageAdditionalFields Manage Additional Fields ;ZPORC|pages ;CPSO|" +
-                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_DelivNote;U_Project2|saved 1|" +
-                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_Project2|saved 1|" +
-                "00000001;U_DelivNote;Delivery note;Y;1|00000002;U_Project2;Project;Y;2|" +
-                "moved up U_Project2;1,U_DelivNote;2|00000002;CPSO;U_Project2;Project;UDF;Y;1|00000001;CPSO;U_DelivNote;Delivery note;UDF;Y;2|" +
-                "Site configuration successfully refreshed.|Site configuration successfully refreshed.",
+                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_DelivNote;U_Project2;U_Dock|saved 1|" +
+                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_Project2;U_Dock|saved 1|" +
+                "form ZEDS_PortalsAdditionalFields Add Portals Additional Field ;U_Dock|saved 1|" +
+                "00000001;U_DelivNote;Delivery note;Y;1|00000002;U_Project2;Project;Y;2|00000003;U_Dock;Dock;Y;3|" +
+                "moved up U_Project2;1,U_DelivNote;2,U_Dock;3|00000002;CPSO;U_Project2;Project;UDF;Y;1|00000001;CPSO;U_DelivNote;Delivery note;UDF;Y;2|" +
+                "00000003;CPSO;U_Dock;Dock;UDF;Y;3|" +
+                "Site configuration successfully refreshed.|Site configuration successfully refreshed.|Site configuration successfully refreshed.",
                 AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(AdditionalFields), "ZPORC"));
         }
 
@@ -411,12 +413,13 @@ namespace Suite.Tests.AddOnForms
                 addOn.AddRow("ZEDS_ADDFIELDSCTX", "CPSO", "U_ApplicationID", "ZPORC", "U_PageName", "Sales Order", "U_B1TableName", "ORDR", "U_ObjectType", "17");
                 UserField(addOn, "ORDR", "DelivNote", "Delivery Note");
                 UserField(addOn, "ORDR", "Project2", "Second Project");
+                UserField(addOn, "ORDR", "Dock", "Dock");
                 Form manage = addOn.ClickMenu("ZEDSB1ManageAdditionalFields");
                 addOn.Write("form", manage.TypeEx, manage.Title, Values(manage, "cmbPortal"));
                 addOn.Set("cmbPortal", "ZPORC");
                 addOn.Write("pages", Values(manage, "cmbPage"));
                 addOn.Set("cmbPage", "CPSO");
-                foreach (string[] field in new[] { new[] { "U_DelivNote", "Delivery note" }, new[] { "U_Project2", "Project" } })
+                foreach (string[] field in new[] { new[] { "U_DelivNote", "Delivery note" }, new[] { "U_Project2", "Project" }, new[] { "U_Dock", "Dock" } })
                 {
                     addOn.Press("AddCBtn");
                     Form edit = addOn.Form;

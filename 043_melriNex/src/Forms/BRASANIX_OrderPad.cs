@@ -1829,6 +1829,7 @@ namespace melriNex.Forms
                 // GetResponse throws WebException for error statuses, so those reach the catch.
                 // The else branch covers other non-OK statuses.
                 System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.GetResponse();
+                response.Close();
 
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {

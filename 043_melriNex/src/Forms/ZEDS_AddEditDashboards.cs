@@ -1573,6 +1573,7 @@ namespace melriNex.Forms
                 var request = (HttpWebRequest)WebRequest.Create(resetConfigUrl);
 
                 var response = (HttpWebResponse)request.GetResponse();
+                response.Close();
 
                 // GetResponse throws on most non-2xx status codes, so this check only sees the
                 // rare non-OK successes. Errors are wrapped and re-thrown to SaveDashboard.

@@ -1039,6 +1039,7 @@ namespace melriNex.Forms
 
                 var request = (HttpWebRequest)WebRequest.Create($@"{path}{RESET_CONFIG_URL}");
                 var response = (HttpWebResponse)request.GetResponse();
+                response.Close();
 
                 // GetResponse throws on HTTP error statuses. Those cases are handled by the catch
                 // below, not by this check.

@@ -1192,6 +1192,7 @@ namespace melriNex.Forms
                 // Only a non-200 status is reported here. Network failures and the error statuses
                 // that GetResponse throws on end up in the catch below.
                 HttpWebResponse myWebResponse = (HttpWebResponse)WebRequestO.GetResponse();
+                myWebResponse.Close();
                 if (myWebResponse.StatusCode != System.Net.HttpStatusCode.OK)
                 {
                     SBO_Application.StatusBar.SetText("Error refreshing menu api.", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Error);

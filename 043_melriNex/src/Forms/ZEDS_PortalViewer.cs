@@ -322,7 +322,7 @@ namespace melriNex.Forms
                 sw.Flush();
             }
 
-            var jresponse = request.GetResponse() as HttpWebResponse;
+            using (var jresponse = request.GetResponse() as HttpWebResponse)
             using (var sr = new StreamReader(jresponse.GetResponseStream()))
             {
                 var value = sr.ReadToEnd();

@@ -1354,6 +1354,7 @@ namespace melriNex.Forms
                 // GetResponse throws for error status codes, so those reach the catch rather than
                 // the check below.
                 System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)wr.GetResponse();
+                resp.Close();
                 // Success needs both status 200 and a status description of "OK", compared in
                 // upper case.
                 if (resp.StatusCode == System.Net.HttpStatusCode.OK && resp.StatusDescription.ToUpper() == "OK")

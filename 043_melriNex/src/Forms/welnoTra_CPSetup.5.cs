@@ -179,6 +179,7 @@ namespace melriNex.Forms
                 {
                     var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(ResetUrl);
                     var response = (System.Net.HttpWebResponse)request.GetResponse();
+                    response.Close();
 
                     if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     { 

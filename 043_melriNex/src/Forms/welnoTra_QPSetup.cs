@@ -1940,6 +1940,7 @@ namespace melriNex.Forms
                 wrGETURL = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(URL + RESET_HANDLER_ADDRESS);
 
                 var objResponse = (System.Net.HttpWebResponse)wrGETURL.GetResponse();
+                objResponse.Close();
                 // Both the status code and the status text must be OK. Any error or a non-200
                 // reply counts as a failed reload and is logged.
                 if (objResponse.StatusCode == System.Net.HttpStatusCode.OK && objResponse.StatusDescription.ToUpper() == "OK")
