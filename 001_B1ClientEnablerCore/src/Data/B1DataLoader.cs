@@ -175,10 +175,16 @@ namespace B1ClientEnabler.Core.Data
 			}
 			
 			// Non-success HTTP statuses surface as WebException from GetResponse.
-			Stream resstream = ((HttpWebResponse)req.GetResponse()).GetResponseStream();
 			Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
-			StreamReader loResponseStream =	new StreamReader(resstream, enc);
-			string lcHtml = loResponseStream.ReadToEnd();
+			string lcHtml;
+			using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
+			{
+				Stream resstream = res.GetResponseStream();
+				using (StreamReader loResponseStream =	new StreamReader(resstream, enc))
+				{
+					lcHtml = loResponseStream.ReadToEnd();
+				}
+			}
 			
 			data.Init(lcHtml);
 			
@@ -217,10 +223,16 @@ namespace B1ClientEnabler.Core.Data
 			outPutStream.Write(bytes, 0, bytes.Length);
 			outPutStream.Close();
 			
-			Stream resstream = req.GetResponse().GetResponseStream();
 			Encoding enc = Encoding.GetEncoding("utf-8");
-			StreamReader loResponseStream =	new StreamReader(resstream, enc);
-			string lcHtml = loResponseStream.ReadToEnd();
+			string lcHtml;
+			using (WebResponse res = req.GetResponse())
+			{
+				Stream resstream = res.GetResponseStream();
+				using (StreamReader loResponseStream =	new StreamReader(resstream, enc))
+				{
+					lcHtml = loResponseStream.ReadToEnd();
+				}
+			}
 			
 			data.Init(lcHtml);
 

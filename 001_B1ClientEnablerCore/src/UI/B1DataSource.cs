@@ -487,6 +487,7 @@ namespace B1ClientEnabler.Core.UI {
 
 			// Parse the response and close the response stream
 			strResponse = respStreamReader.ReadToEnd();
+			respStreamReader.Close();
 
 			ObjectData objData = new ObjectData();
 			objData.Init(strResponse);
