@@ -35,7 +35,7 @@ namespace B1ClientEnabler.Core.Data
 				authResultData = PopulateXsltVariablesFromUser(userProfileXsltParameter);
 
 			if (authResultXsltParameter.Length > 0)
-				authResultData = PopulateXsltVariablesFromUser(authResultXsltParameter, true);
+				authResultData = PopulateXsltVariablesFromUser(authResultXsltParameter, true, authResultData);
 
 			return authResultData;
 		}
@@ -47,7 +47,11 @@ namespace B1ClientEnabler.Core.Data
 
 		private static XsltArgumentList PopulateXsltVariablesFromUser(string userXpathParameter, bool authResultData)
 		{
-			XsltArgumentList argumentList = new XsltArgumentList();
+			return PopulateXsltVariablesFromUser(userXpathParameter, authResultData, new XsltArgumentList());
+		}
+
+		private static XsltArgumentList PopulateXsltVariablesFromUser(string userXpathParameter, bool authResultData, XsltArgumentList argumentList)
+		{
 			// user not logged in
 			if (String.IsNullOrEmpty(userXpathParameter)) {
 				return argumentList;
@@ -67,8 +71,10 @@ namespace B1ClientEnabler.Core.Data
 				// profile node.
 				string paramValue = authResultData ? Utility.GetXPathStringValue(authResult.Payload, paramXPath) : ExtractXpathParamValue(authResult.UserProfileNode, paramXPath);
 				// Empty values are left out, so the XSLT sees the parameter's default instead.
-				if (!String.IsNullOrEmpty(paramValue))
+				if (!String.IsNullOrEmpty(paramValue)) {
+					argumentList.RemoveParam(paramName, "");
 					argumentList.AddParam(paramName, "", paramValue);
+				}
 			}
 			return argumentList;
 		}
