@@ -105,9 +105,8 @@ namespace B1ClientEnabler.Core.Data
                     foreach (UDTColumnAttribute column in attributes)
                     {
                         String propertyColumnName = column.ColumnName == null ? thisProperty.Name : column.ColumnName;
-                        // The default prefix is empty, not null, so the name becomes "U__Col" with
-                        // two underscores unless a subclass overrides it to null.
-                        propertyColumnName = ColumnNamePrefix == null ? propertyColumnName : ColumnNamePrefix + "_" + propertyColumnName;
+                        // A null or empty prefix gives "U_Col"; otherwise the name is "U_Prefix_Col".
+                        propertyColumnName = string.IsNullOrEmpty(ColumnNamePrefix) ? propertyColumnName : ColumnNamePrefix + "_" + propertyColumnName;
                         propertyColumnName = "U_" + propertyColumnName;
                         // Columns missing from the XML leave the property at its current value.
                         if (nodeValuePairs.ContainsKey(propertyColumnName))
@@ -254,7 +253,7 @@ namespace B1ClientEnabler.Core.Data
                     foreach (UDTColumnAttribute column in attributes)
                     {
                         String propertyColumnName = column.ColumnName == null ? pi.Name : column.ColumnName;
-                        propertyColumnName = ColumnNamePrefix == null ? propertyColumnName : ColumnNamePrefix + "_" + propertyColumnName;
+                        propertyColumnName = string.IsNullOrEmpty(ColumnNamePrefix) ? propertyColumnName : ColumnNamePrefix + "_" + propertyColumnName;
                         propertyColumnName = "U_" + propertyColumnName;
 
                         if (value == null)
