@@ -184,6 +184,7 @@ namespace B1ClientEnabler.Core.UI
 						break;
 
 					case B1DropDownListType.ValidValues:
+						if (codeSetURI.Length == 0)
                         codeSetURI = textData.ReadXMLNodeValue(
 							XPath+B1DataSource.CODESET_XPATH, 
 							renderOrder);
