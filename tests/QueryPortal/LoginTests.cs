@@ -50,6 +50,32 @@ namespace Suite.Tests.QueryPortal
 		}
 
 		[Fact]
+		public void PasswordReachesTheEnablerAsTyped()
+		{
+			string received = null, host;
+			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
+			{
+				if (!path.Contains("/user/login.aspx"))
+					return path.Contains("/udt/") ? "<UDTEntry />" : "<Applications />";
+				received = HttpUtility.ParseQueryString(body)["password"];
+				return "<authenticationresult><Status>Fail</Status><Reason>InvalidPasswordPassed</Reason></authenticationresult>";
+			}, out host))
+			{
+				Site site = StartSite<Site>(root, host);
+				string form = site.Request("login.aspx", null);
+				string fields = string.Join("&", Regex.Matches(form, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
+					.Select(m => m.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(m.Groups[2].Value))));
+				const string login = "ctl00$MainContent$b1LoginControl$ctl00$";
+
+				site.Request("login.aspx", fields + "&" + HttpUtility.UrlEncode(login + "UserName") + "=employee&"
+					+ HttpUtility.UrlEncode(login + "Password") + "=" + HttpUtility.UrlEncode("Spring+2024") + "&" + HttpUtility.UrlEncode(login + "loginBtn") + "=Sign+In");
+
+				// The enabler reads the login's values URL-decoded, so a plus in a password must reach it encoded.
+				Assert.Equal("Spring+2024", received);
+			}
+		}
+
+		[Fact]
 		public void SettingsTheAddOnStoredReachTheLoginPage()
 		{
 			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"),

@@ -309,7 +309,7 @@ namespace B1ClientEnabler.Core.UI
                 ITextControl txtControlpass = myTemplateContainer.PasswordTextBox;
                 if (txtControlpass != null && txtControlpass.Text != null)
                 {                   
-                    txtControlpass.Text = HttpUtility.UrlEncode(password);
+                    txtControlpass.Text = password;
                 }
 
                 this.OnAuthenticate(null, null);
@@ -415,8 +415,8 @@ namespace B1ClientEnabler.Core.UI
             string userLoginUrlPattern = "/user/login.aspx?username={0}&password={1}&loginobjecttype={2}&portalconfigkey={3}";
             string ssologinUrlPattern = "/user/ssologin.aspx?sid={0}&loginobjecttype={1}";
 
-            textData.URI = sso ? string.Format(ssologinUrlPattern, b1contactcode, loginObjectType) :
-                                 string.Format(userLoginUrlPattern, b1contactcode, password, loginObjectType, CONFIG_KEY);
+            textData.URI = sso ? string.Format(ssologinUrlPattern, HttpUtility.UrlEncode(b1contactcode), loginObjectType) :
+                                 string.Format(userLoginUrlPattern, HttpUtility.UrlEncode(b1contactcode), HttpUtility.UrlEncode(password), loginObjectType, CONFIG_KEY);
 
             textData.DataBind();
 
