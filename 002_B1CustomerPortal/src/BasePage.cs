@@ -136,11 +136,12 @@ namespace B1CustomerPortal
         protected void SaveDocEntryObjectToFile()
         {
             // FileMode.Create truncates any earlier file, so only the latest document is kept.
-            // Reading CurrentDocEntry here may first load it from the same file, which is opened
-            // before that read.
+            // Reading CurrentDocEntry here may first load it from the same file, so it is read
+            // before the file is opened.
+            DocEntryObject doc = CurrentDocEntry;
             Stream st = File.Open(CustomerDataFile, FileMode.Create, FileAccess.ReadWrite);
             BinaryFormatter bf = new BinaryFormatter();
-            bf.Serialize(st, CurrentDocEntry);
+            bf.Serialize(st, doc);
             st.Close();
         }
 
