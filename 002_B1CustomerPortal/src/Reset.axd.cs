@@ -34,14 +34,13 @@ namespace B1CustomerPortal
             context.Response.Redirect("~/index.aspx");
         }
 
-        private async void ResetOrderPadFieldManager(HttpContext context)
+        private void ResetOrderPadFieldManager(HttpContext context)
         {
             using (var client = new HttpClient())
             {
                 var baseUrl = context.Request.Url.Scheme + "://" + context.Request.Url.Authority + context.Request.ApplicationPath.TrimEnd('/') + "/";
-                var appPath = context.Request.ApplicationPath == "/" ? "" : context.Request.ApplicationPath;
-                client.BaseAddress = new Uri(baseUrl+appPath);                
-                using (var response = await client.GetAsync("Reset/ResetFieldManager")) { }                
+                client.BaseAddress = new Uri(baseUrl);                
+                using (var response = client.GetAsync("Reset/ResetFieldManager").GetAwaiter().GetResult()) { }                
             }
         }
 
