@@ -74,7 +74,7 @@ namespace B1CustomerPortal
                 string currentResource = GetCurrentResource(this.Request.PhysicalApplicationPath);
 
                 bool isForeignCurrency = Global.CustomerPortalConfig.GetUserCurrencyType(CurrentUser.B1BusinessPartnerCurrency)
-                                             == BPCurrencyType.Base;
+                                             == BPCurrencyType.Foreign;
 
 
                 ExtractB1DocEntry();
