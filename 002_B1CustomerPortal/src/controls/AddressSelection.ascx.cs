@@ -136,7 +136,10 @@ namespace B1CustomerPortal.controls {
             // Doubling single quotes escapes the value for the DataTable.Select filter. For
             // example, O'Neil becomes 'O''Neil'.
             selectedValue = selectedValue.Replace("'", "''");
-            DataRow[] selectedAddress = SessionAddress.Tables[0].Select("Address = '" + selectedValue + "'");
+            DataSet addresses = SessionAddress;
+            DataRow[] selectedAddress = (addresses != null)
+                                            ? addresses.Tables[0].Select("Address = '" + selectedValue + "'")
+                                            : new DataRow[0];
             // When no row matches, the literals keep their earlier text.
             if (selectedAddress.Length > 0) {
                 name.Text = selectedAddress[0]["Address"].ToString();
