@@ -63,10 +63,10 @@ namespace B1CustomerPortal.controls
                 XmlReader xmlReader = new XmlTextReader(new StringReader(GlanceData.Data));
                 ds.ReadXml(xmlReader);
 
-                DataTable dtGlance = ds.Tables[0];
+                DataTable dtGlance = ds.Tables.Count > 0 ? ds.Tables[0] : null;
 
                 // With no rows, the balance literal keeps its markup text.
-                if (dtGlance.Rows.Count > 0)
+                if (dtGlance != null && dtGlance.Rows.Count > 0)
                 {
                     decimal totalBalanceDue = 0;
                     DataRow glanceRow = dtGlance.Rows[0];
