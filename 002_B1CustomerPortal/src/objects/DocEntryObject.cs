@@ -105,6 +105,7 @@ namespace B1CustomerPortal.objects
         /// </summary>
         public DocEntryObject(SerializationInfo info, StreamingContext ctxt)
         {
+            this.DocType = (int)BoObjectTypes.oInvoices;
             this.CardCode = (string)info.GetValue("CardCode", typeof(string));
             this.ContactCode = (string)info.GetValue("ContactCode", typeof(string));
             this.ShippingAddressId = (string)info.GetValue("ShippingAddressId", typeof(string));
