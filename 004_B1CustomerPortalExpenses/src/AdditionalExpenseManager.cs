@@ -146,7 +146,7 @@ namespace B1CustomerPortal.Expenses
                 {
                     // The class must be a namespace-qualified type name inside the first matching
                     // assembly.
-                    Type type = asms[0].GetType(r.Class);
+                    Type type = asms.Length > 0 ? asms[0].GetType(r.Class) : null;
                     if (type != null)
                     {
                         IExpenseProvider rateProvider = (IExpenseProvider)Activator.CreateInstance(type);

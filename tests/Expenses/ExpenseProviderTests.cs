@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using B1CustomerPortal.Expenses;
 using B1CustomerPortal.Expenses.Exceptions;
 using B1OrderPad.Expenses;
 using B1OrderPad.Expenses.Interfaces;
@@ -83,6 +85,39 @@ namespace Suite.Tests.Expenses
 
                 rates = "<RateReply/>";
                 Assert.Throws<NoRatesReturnedException>(() => provider.Calculate(request));
+            }
+        }
+    }
+
+    [Collection("B1ClientRegistry")]
+    public class ExpenseLoaderTests
+    {
+        [Fact]
+        public void RateOfAnAssemblyNotLoadedIsSkipped()
+        {
+            // The portal's stored queries with format=dataset: the weight units, then the rate rows.
+            string[] columns = { "Code", "U_ImplementationDLL", "U_Implementation", "U_Name", "U_Currency", "U_SysShipMethod", "U_Definition", "ProviderDefinition", "U_Optional",
+                "U_WebDispName", "U_AdditionalInfo", "Name", "U_Type", "U_IsHandling", "U_IsoCode", "U_SysExpenseType", "GroupCode", "Region" };
+            var rates = Portals.PortalSites.Table("Table", columns,
+                new object[] { "R1", "Carrier.Rates", "Carrier.Rates.Ground", "Ground", "USD", "1", "{}", "", "N", "Ground", "", "Freight", "R", "N", "USD", "1", "100", "" },
+                new object[] { "R2", "B1OrderPad.Expenses", typeof(NoRateProvider).FullName, "Pickup", "USD", "2", "{\"AllowCheckout\":true}", "", "N", "Pickup", "", "Freight", "N", "N", "USD", "1", "100", "" });
+            var units = Portals.PortalSites.Table("Table", new[] { "Code", "DisplayText", "Name", "WeightInMilligrams" }, new object[] { "3", "kg", "Kilogram", "1000000" });
+            var enabler = new LocalService(request => Client.EnablerReplies.Envelope("OK",
+                Portals.PortalSites.DataSetPayload(request.Url.AbsolutePath.Contains("GetWeightUnits") ? units : rates)), basicLogin: true);
+
+            B1ClientEnabler.Core.B1ClientRegistry.UOWManager = new B1ClientEnabler.Core.UOW.SessionUOWManager();
+            try
+            {
+                Client.ClientSessions.Start("expenses", enabler.Url);
+                AdditionalExpenseManager.Initialize();
+
+                Assert.Equal(new[] { "R2" }, new AdditionalExpenseManager().GetRates("100", "").Select(r => r.RateCode));
+            }
+            finally
+            {
+                B1ClientEnabler.Core.B1ClientRegistry.UOWManager = null;
+                System.Web.HttpContext.Current = null;
+                enabler.Dispose();
             }
         }
     }
