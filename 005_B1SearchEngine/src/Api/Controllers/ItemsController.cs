@@ -94,7 +94,8 @@ namespace B1SearchEngine.Api.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(500, ex);
+                _logger.LogError("{0} - {1}", ex.Message, ex.StackTrace);
+                return StatusCode(500);
             }
         }
 
@@ -137,7 +138,7 @@ namespace B1SearchEngine.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError("User triggered rebuild failed with exception: {0}", ex.Message);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -156,7 +157,7 @@ namespace B1SearchEngine.Api.Controllers
             catch (Exception ex)
             {
                 _logger.LogError("User triggered update failed with exception: {0}", ex.Message);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
