@@ -33,7 +33,7 @@ namespace B1SearchEngine.Core.DocumentMappings
                 foreach (KeyValuePair<string, string> dynamicField in dynamicIndexTarget.IndexFields)
                 {
                     // An empty value is stored but not indexed, so it can never match a query.
-                    target.Add(new Field(dynamicField.Key, dynamicField.Value, Field.Store.YES, string.IsNullOrEmpty(dynamicField.Value) ? Field.Index.NO : Field.Index.ANALYZED));
+                    target.Add(new Field(dynamicField.Key, dynamicField.Value ?? string.Empty, Field.Store.YES, string.IsNullOrEmpty(dynamicField.Value) ? Field.Index.NO : Field.Index.ANALYZED));
                 }
             }
             // Dynamic fields are added before the reflected properties, so both end up in the same
