@@ -112,10 +112,13 @@ namespace B1SearchEngine.Core
             }
             else
             {
-                // This marks the result object of the build that is still running, since no new
-                // one was created.
-                LatestResult.Status = IndexStatus.AlreadyRunning;
+                // A separate result object is returned, so the build that is still running keeps
+                // its own status.
+                var rejectedResult = new BatchIndexResults(BatchIndexType.Full);
+                rejectedResult.Status = IndexStatus.AlreadyRunning;
                 _logger.LogDebug("Code lock not obtained as lock was not available");
+                rejectedResult.DurationInSeconds = (DateTime.Now - rejectedResult.StartTime).TotalSeconds;
+                return rejectedResult;
             }
             LatestResult.DurationInSeconds = (DateTime.Now - LatestResult.StartTime).TotalSeconds;
             return LatestResult;
@@ -203,9 +206,9 @@ namespace B1SearchEngine.Core
                 //we did not fail too many times to assummed the build was successful.
                 LatestResult.Status = LatestResult.NumOfBatchFailures == 0 ? IndexStatus.Clean : IndexStatus.WithErrors;
                 _indexStateManager.ActivateOfflineIndex();
+                // Runs only when the build was activated.
+                _indexStateManager.UpdateLastB1UpdateTimeStamp(LatestResult.LastUpdateB1TimeStamp);
             }
-            // Runs whether or not the build was activated.
-            _indexStateManager.UpdateLastB1UpdateTimeStamp(LatestResult.LastUpdateB1TimeStamp);
         }
         private void InitializeIndexFile(Lucene.Net.Store.Directory dir)
         {
@@ -250,11 +253,14 @@ namespace B1SearchEngine.Core
             else
                 _logger.LogInformation(".... No configured analyzers were found!");
 
-            // Throws when the map is null, even though the line above logs that case.
-            foreach (var analyzer in analyzerMap)
+            // Skipped when the map is null, the case logged above.
+            if (analyzerMap != null)
             {
-                _logger.LogInformation(".... Adding analyzer = {0}", analyzer.Key);
-                mapper.Analyzer.AddAnalyzer(analyzer.Key, analyzer.Value);
+                foreach (var analyzer in analyzerMap)
+                {
+                    _logger.LogInformation(".... Adding analyzer = {0}", analyzer.Key);
+                    mapper.Analyzer.AddAnalyzer(analyzer.Key, analyzer.Value);
+                }
             }
             return mapper;
 
@@ -274,13 +280,13 @@ namespace B1SearchEngine.Core
         }
         public BatchIndexResults UpdateIndex(IIndexDataService dataService, IndexOptions options)
         {
-            // Replaced before the lock is tried, so a rejected call still overwrites the running
-            // task's result.
-            LatestResult = new BatchIndexResults(BatchIndexType.Partial);
+            // Replaced only once the lock is held, so a rejected call leaves the running
+            // task's result alone.
             if (System.Threading.Monitor.TryEnter(_indexingLock))
             {
                 try
                 {
+                    LatestResult = new BatchIndexResults(BatchIndexType.Partial);
                     this.DoIndexUpdate(dataService, options);
                 }
                 finally
@@ -290,7 +296,10 @@ namespace B1SearchEngine.Core
             }
             else
             {
-                LatestResult.Status = IndexStatus.AlreadyRunning;
+                var rejectedResult = new BatchIndexResults(BatchIndexType.Partial);
+                rejectedResult.Status = IndexStatus.AlreadyRunning;
+                rejectedResult.DurationInSeconds = (DateTime.Now - rejectedResult.StartTime).TotalSeconds;
+                return rejectedResult;
             }
             LatestResult.DurationInSeconds = (DateTime.Now - LatestResult.StartTime).TotalSeconds;
             return LatestResult;
@@ -321,7 +330,7 @@ namespace B1SearchEngine.Core
 
             // Only letter terms in SearchText get a trailing star; a term with digits stays an
             // exact match.
-            Regex termRegex = new Regex($"{SEARCH_TEXT_FIELD}:([a-zA-Z\b]+)");
+            Regex termRegex = new Regex($"{SEARCH_TEXT_FIELD}:([a-zA-Z\b]+)(?![\\w])");
             termRegex.Matches(preParsedQuery).Cast<Match>().ToList().ForEach(x =>
             {
                 // Each match becomes a prefix query, for example SearchText:pump turns into
@@ -357,9 +366,10 @@ namespace B1SearchEngine.Core
             {
                 using (var lds = new LuceneDataProvider(dir, VERSION))
                 {
-                    // Opened without the configured mapper, so the per-field analyzers are not
+                    // Opened with the configured mapper, so the per-field analyzers are
                     // applied here.
-                    using (var session = lds.OpenSession<T>())
+                    var mapper = this.GetMapper();
+                    using (var session = lds.OpenSession<T>(mapper))
                     {
                         session.Add(item);
                     }

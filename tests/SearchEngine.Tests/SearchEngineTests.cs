@@ -30,6 +30,26 @@ namespace SearchEngine.Tests
         public void SaveConfig(IndexOptions config) => _shipped.SaveConfig(config);
     }
 
+    /// <summary>
+    /// The enabler's data, running an action the first time a batch of items is fetched.
+    /// </summary>
+    internal class DuringBatch : IIndexDataService
+    {
+        private readonly IIndexDataService _data;
+        private Action _action;
+        public DuringBatch(IIndexDataService data, Action action) { _data = data; _action = action; }
+        public string GetAll() => _data.GetAll();
+        public string Get(string itemCode) => _data.Get(itemCode);
+        public IndexItemCounts GetNumberOfItems() => _data.GetNumberOfItems();
+        public string GetItemsToUpdate(long lastB1TimeStamp) => _data.GetItemsToUpdate(lastB1TimeStamp);
+        public string GetItemsBetween(int startNum, int endNum)
+        {
+            _action?.Invoke();
+            _action = null;
+            return _data.GetItemsBetween(startNum, endNum);
+        }
+    }
+
     public class SearchEngineTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "searchengine-" + Guid.NewGuid().ToString("N")) + "/";
@@ -103,6 +123,42 @@ namespace SearchEngine.Tests
             Assert.Equal(new[] { "B2000" }, Keys("valve"));
             Assert.Empty(Keys("gear"));
             Assert.Equal(20, _state.GetLastB1UpdateTimeStamp());
+        }
+
+        [Fact]
+        public void BuildIndex_AskedAgainWhileRunning_AnswersAlreadyRunning_AndTheRunningBuildIsSwappedIn()
+        {
+            _enabler.Rows["SearchEngineItemCounts"] = "{\"@id\":\"1\",\"MinEntryNum\":\"1\",\"MaxEntryNum\":\"2\",\"NumOfItemsToIndex\":\"2\",\"MaxItemModifiedB1TimeStamp\":\"20\"}";
+            _enabler.Rows["SearchEngineItemsBetween"] = "[" + Pump + "," + Valve + "]";
+            BatchIndexResults update = null, rebuild = null;
+            // The scheduled update and a user's rebuild arrive, on a thread of their own, while the
+            // first batch is fetched.
+            var other = new System.Threading.Thread(() =>
+            {
+                update = _index.UpdateIndex(_dataService, _config.GetConfig());
+                rebuild = _index.BuildIndex(_dataService, _config.GetConfig());
+            });
+            var duringBatch = new DuringBatch(_dataService, () => { other.Start(); other.Join(); });
+
+            var results = _index.BuildIndex(duringBatch, _config.GetConfig());
+
+            Assert.Equal((IndexStatus.AlreadyRunning, IndexStatus.AlreadyRunning), (update.Status, rebuild.Status));
+            Assert.Equal(IndexStatus.Clean, results.Status);
+            Assert.Equal(new[] { "B2000" }, Keys("valve"));
+        }
+
+        [Fact]
+        public void BuildIndex_ThatFails_KeepsTheTimeStamp()
+        {
+            _state.UpdateLastB1UpdateTimeStamp(5);
+            // Six batches (1 to 1001) whose rows are no items: more failures than the five allowed.
+            _enabler.Rows["SearchEngineItemCounts"] = "{\"@id\":\"1\",\"MinEntryNum\":\"1\",\"MaxEntryNum\":\"1001\",\"NumOfItemsToIndex\":\"6\",\"MaxItemModifiedB1TimeStamp\":\"20\"}";
+            _enabler.Rows["SearchEngineItemsBetween"] = "[1,2]";
+
+            var results = _index.BuildIndex(_dataService, _config.GetConfig());
+
+            Assert.Equal(IndexStatus.Fail, results.Status);
+            Assert.Equal(5, _state.GetLastB1UpdateTimeStamp());
         }
 
         [Fact]
