@@ -46,9 +46,11 @@ namespace B1ServerEnabler.B1ObjectXMLProcessor
 					types.ToList().ForEach(type =>
 					{
 						// An instance is built here only to ask which object types it supports. If
-						// it could not be built it is null, and this call throws into the catch
-						// below.
-						foreach (string s in GenerateProcessorInstance(type).SupportedObjects())
+						// it could not be built it is null, and the type is skipped.
+						IB1ObjectProcessor instance = GenerateProcessorInstance(type);
+						if (instance == null)
+							return;
+						foreach (string s in instance.SupportedObjects())
 						{
 							if (!xmlProcessorList.ContainsKey(s))
 								xmlProcessorList[s] = new List<Type>();
