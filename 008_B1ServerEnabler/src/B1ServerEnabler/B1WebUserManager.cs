@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Security;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Security;
@@ -104,6 +105,11 @@ namespace B1ServerEnabler
 
             //load WebUser
             var wu = LoadWebUser(userName, oldPassword, loginObjectType);
+            if (wu == null)
+            {
+                return String.Format(AUTHENTICATION_RESULT_TEMPLATE, "FAIL", AuthenticationResultsEnum.InvalidOldPasswordPassed.ToString(),
+                    nowUtc.ToString(), "", "", "", "", "", "", "", "", "", "");
+            }
 
             wu.Cardcode = HttpUtility.HtmlDecode(wu.Cardcode);
             //check password
@@ -522,10 +528,12 @@ namespace B1ServerEnabler
             var displayName = wu != null ? wu.DisplayName : String.Empty;
             var namedUserLicenses = wu != null ? wu.NamedUserLicenses : String.Empty;
             var question = wu != null ? wu.Question : String.Empty;
-            var answer = wu != null ? wu.Answer : String.Empty;
-            var temppwd = wu != null ? wu.TemporaryPassword : String.Empty;
+            var answer = wu != null && authSuccess ? wu.Answer : String.Empty;
+            var temppwd = wu != null && authSuccess ? wu.TemporaryPassword : String.Empty;
 
-            // Update username to alternative if it is empty
+            // Update username to alternative if it is empty; the web user's values are XML text
+            // already, while a user name from the request is escaped for the reply.
+            var userNameXml = SecurityElement.Escape(userName);
             if (string.IsNullOrEmpty(userName) && wu != null)
             {
                 if (!string.IsNullOrEmpty(wu.Username))
@@ -540,6 +548,7 @@ namespace B1ServerEnabler
                 {
                     userName = wu.B1ID + "";
                 }
+                userNameXml = userName;
             }
 
             // Add Authentication Result to the Log file
@@ -552,7 +561,7 @@ namespace B1ServerEnabler
                                               authSuccess ? "Success" : "Fail",
                                               authResult.ToString(),
                                               nowUtc.ToString(),
-                                              userName,
+                                              userNameXml,
                                               userRoles,
                                               b1Profile,
                                               displayName,
