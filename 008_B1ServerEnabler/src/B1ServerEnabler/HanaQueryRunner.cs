@@ -60,7 +60,7 @@ namespace B1ServerEnabler
                                                                 "from OUQR T0 inner join OQCN T1 on T0.\"QCategory\" = T1.\"CategoryId\" " +
                                                                 "where (T1.\"CatName\" = ? OR T1.\"CatName\" = ?)";
         private const string SQL_GET_QUERY_CATEGORIES = "select Substring(T0.\"CatName\", 10, LENGTH(T0.\"CatName\") - 8) as \"CategoryName\" from oqcn T0 where \"CatName\" like 'B1WebAPI%'";
-        private const string SQL_GET_QUERY_CATEGORIES_META = "select Substring(T0.\"CatName\", 10, LENGTH(T0.\"CatName\") - 8) as \"CategoryName\", \"*\" from oqcn T0 where \"CatName\" like 'B1WebAPI%'";
+        private const string SQL_GET_QUERY_CATEGORIES_META = "select Substring(T0.\"CatName\", 10, LENGTH(T0.\"CatName\") - 8) as \"CategoryName\", T0.* from oqcn T0 where \"CatName\" like 'B1WebAPI%'";
         private const string SQL_GET_DISTINCT_TABLE_CUSTOM_FIELDS = @"SELECT DISTINCT T0.""TableID""  FROM CUFD T0";
         private const string SQL_GET_ALL_UDTS = @"SELECT T0.""TableName"", IFNULL(T0.""Descr"", T0.""TableName"") AS ""Descr"", T0.""ObjectType"" FROM OUTB T0";
         private const string SQL_GET_ALL_UDO_UDTS = @"SELECT T0.""TableName"", IFNULL(T0.""Descr"", T0.""TableName"") AS ""Descr"", T0.""ObjectType"", T0.""UsedInObj"" FROM OUTB T0 WHERE IFNULL(T0.""UsedInObj"",'')<>''";
@@ -72,10 +72,10 @@ namespace B1ServerEnabler
         private const string SQL_GET_GETDUFMETAXMLFORSPECIFICUDF = "SELECT T0.\"TableID\", T0.\"FieldID\", T0.\"AliasID\", T0.\"Descr\", T0.\"TypeID\", T0.\"EditType\", T0.\"SizeID\", T0.\"Dflt\", T0.\"NotNull\", T0.\"IndexID\", T0.\"RTable\", T0.\"RField\", (SELECT COUNT(S0.\"IndexID\") FROM UFD1 S0 WHERE S0.\"TableID\" = T0.\"TableID\" AND S0.\"FieldID\" = T0.\"FieldID\") AS \"ValidValuesCount\", T1.\"IndexID\", T1.\"FldValue\", T1.\"Descr\" FROM CUFD T0 LEFT OUTER JOIN UFD1 T1 ON T1.\"TableID\" = T0.\"TableID\" AND T1.\"FieldID\" = T0.\"FieldID\" WHERE upper(T0.\"TableID\") = upper(?) AND upper(T0.\"AliasID\") = upper(?) ORDER BY T0.\"IndexID\"";
         private const string SQL_GET_SP_DEFINITION = "SELECT PROCEDURE_NAME \"Name\", 'SP' \"Type\", " +
                                                       "cast(BINTOSTR(cast(DEFINITION as binary)) as varchar) \"Definition\" " +
-                                                      "FROM \"PROCEDURES\" Where \"SCHEMA_NAME\" = 'SBODEMOUS_CONNECTORS' and PROCEDURE_NAME = [%@ObjectName]";
+                                                      "FROM \"PROCEDURES\" Where \"SCHEMA_NAME\" = 'SBODEMOUS_CONNECTORS' and PROCEDURE_NAME = [%ObjectName]";
         private const string SQL_GET_VIEW_DEFINITION = "SELECT VIEW_NAME \"Name\", 'View' \"Type\"," +
                                                       "cast(BINTOSTR(cast(DEFINITION as binary)) as varchar) \"Definition\" " +
-                                                      "FROM \"PUBLIC\".\"VIEWS\" Where \"SCHEMA_NAME\" = 'SBODEMOUS_CONNECTORS' and  \"Name\" = [%@ObjectName]";
+                                                      "FROM \"PUBLIC\".\"VIEWS\" Where \"SCHEMA_NAME\" = 'SBODEMOUS_CONNECTORS' and  VIEW_NAME = [%ObjectName]";
 
         // UDT insert / update
         private const string UPDATE_UDT_SQL = "UPDATE \"@{0}\" SET {1} WHERE \"Code\" = ?";
@@ -104,7 +104,7 @@ namespace B1ServerEnabler
         private const string B1PORTALUSER_XML_TEMPLATE = "<b1portaluser>{0}<roles>{1}</roles><profile>{2}</profile></b1portaluser>";
 
         private const string PARAM_GET_QUERY = "@QueryName";
-        private const string PARAM_OBJNAME = "@ObjectName";
+        private const string PARAM_OBJNAME = "ObjectName";
         private const string PARAM_CATEGORY_UNDER = "@CategoryUnder";
         private const string PARAM_CATEGORY_SPACE = "@CategorySpace";
 
@@ -703,6 +703,7 @@ namespace B1ServerEnabler
                 }catch (Exception)
                 {
                     trans.Rollback();
+                    throw;
                 }finally
                 {
                     sqlConnection.Close();
@@ -789,7 +790,6 @@ namespace B1ServerEnabler
             NameValueCollection parameters = new NameValueCollection();
 			// to handle multiple UDT sequencers
             parameters.Add("udtTypeSelect", udtType);
-            parameters.Add("udtTypeUpdate", udtType);
 
             object res = RunSQLQueryScalar(String.Format(GET_NEXT_UDT_ENTRY_KEY_SQL, string.Format("{0}_UDT_SEQUENCER", B1EnablerModule.UdtPrefix)), parameters);
 
@@ -955,6 +955,7 @@ namespace B1ServerEnabler
                 {
                     log.Error(ex);
                     trans.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -1062,7 +1063,8 @@ namespace B1ServerEnabler
             NameValueCollection parameters = new NameValueCollection();
             parameters.Add("AbsEntry", absoluteEntry);
             parameters.Add("Line", line);
-            string result = ExecuteSqlQueryAsXML("_GetAttachmentInfo", GET_ATTACHMENT_INFO_SQL, parameters, new OdbcConnection(ConnectionString));
+            string lineSql = GET_ATTACHMENT_INFO_SQL.Replace("ORDER BY", "AND (T0.\"Line\" = ?) ORDER BY");
+            string result = ExecuteSqlQueryAsXML("_GetAttachmentInfo", lineSql, parameters, new OdbcConnection(ConnectionString));
             return result;
         }
         #endregion Attachment

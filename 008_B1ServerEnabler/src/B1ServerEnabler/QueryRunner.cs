@@ -954,6 +954,7 @@ namespace B1ServerEnabler
                 catch
                 {
                     trans.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -1082,6 +1083,7 @@ namespace B1ServerEnabler
                 {
                     log.Error(e);
                     trans.Rollback();
+                    throw;
                 }
                 finally
                 {
@@ -2000,7 +2002,8 @@ namespace B1ServerEnabler
             parameters.Add("AbsEntry", absoluteEntry);
             parameters.Add("Line", line);
 
-            return ExecuteSqlQueryAsXML("_GetAttachmentInfo", GET_ATTACHMENT_INFO_SQL, parameters, new SqlConnection(connectionString), false);
+            string lineSql = GET_ATTACHMENT_INFO_SQL.Replace("order by", "AND (T0.[Line] = @Line) order by");
+            return ExecuteSqlQueryAsXML("_GetAttachmentInfo", lineSql, parameters, new SqlConnection(connectionString), false);
         }
 
         public AttachmentInfo GetAttachmentInfo(int absoluteEntry)
