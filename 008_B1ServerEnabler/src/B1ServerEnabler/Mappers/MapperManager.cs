@@ -253,11 +253,11 @@ namespace B1ServerEnabler.Mappers
                                 // then we'll check on the parent and if not set there then we'll go on.
                                 // this is so we can set it primarily at the element level, or the higher-level .
                                 // and effectively about the same as if we did not do this, in terms of performance. 
+                                enabled = "true";
                                 if (mapper.Attributes["enabled"] != null)
                                 {
-                                    // The enabled value carries over from the previous mapper, so
-                                    // after one mapper says "false", the following mappers with no
-                                    // attribute are skipped too.
+                                    // A mapper with no attribute of its own counts as enabled,
+                                    // since the root was already found enabled.
                                     enabled = mapper.Attributes["enabled"].InnerText;
                                 }
                                 if (enabled.ToLower() == "true")
@@ -273,6 +273,7 @@ namespace B1ServerEnabler.Mappers
                             foreach (XmlNode mapper in mappernodes.SelectNodes(@"/b1Object/mappers/xpathmappers/objectmappers/objectxpathmapper"))
                             {
                                 // see comment in previous loop
+                                enabled = "true";
                                 if (mapper.Attributes["enabled"] != null)
                                 {
                                     enabled = mapper.Attributes["enabled"].InnerText;
@@ -323,6 +324,7 @@ namespace B1ServerEnabler.Mappers
                     {
                         foreach (XmlNode mapper in mappernodes.SelectNodes(@"/b1Object/mappers/schemamappers/enummappers/enumschemamapper"))
                         {
+                            enabled = "true";
                             if (mapper.Attributes["enabled"] != null)
                             {
                                 enabled = mapper.Attributes["enabled"].InnerText;
@@ -343,6 +345,7 @@ namespace B1ServerEnabler.Mappers
 
                         foreach (XmlNode mapper in mappernodes.SelectNodes(@"/b1Object/mappers/schemamappers/objectmappers/objectschemamapper"))
                         {
+                            enabled = "true";
                             if (mapper.Attributes["enabled"] != null)
                             {
                                 enabled = mapper.Attributes["enabled"].InnerText;
