@@ -96,9 +96,9 @@ namespace B1ServerEnabler.Metadatainstaller
         ///                                 <QName>SelectAllInterfaceCodes</QName>
         ///                                 </row>
         ///                           </CustomQryAndCats>
-        ///                           <UDOs>
+        ///                           <UDO>
         ///                                 <UDOName>DATAXGEN</UDOName>
-        ///                           </UDOs>
+        ///                           </UDO>
         ///                           <UDFs>
         ///                                 <UDFMeta>
         ///                                 <UDFType>A</UDFType>
@@ -384,11 +384,11 @@ namespace B1ServerEnabler.Metadatainstaller
 
                 string innerxml = innerxmlDoc.SelectSingleNode("UDFMeta").InnerXml;
 
-                // An empty definition ends the whole loop, not just this entry. UDFs listed after
-                // it are not written to the file.
+                // An empty definition skips only this entry. UDFs listed after it are still
+                // written to the file.
                 if (string.IsNullOrEmpty(innerxml))
                 {
-                    break;
+                    continue;
                 }
 
                 rowNode.InnerXml = innerxml;
@@ -506,7 +506,7 @@ namespace B1ServerEnabler.Metadatainstaller
                 // one element per request entry.
                 if (!string.IsNullOrEmpty(sqlscript))
                 {
-                    rowNode.InnerText = "<![CDATA[" + sqlscript + "]]>";
+                    rowNode.AppendChild(sqlscriptdoc.CreateCDataSection(sqlscript));
                 }
                 root.AppendChild(rowNode);
             }
@@ -681,7 +681,10 @@ namespace B1ServerEnabler.Metadatainstaller
             string _fileName = att.FileName + "." + att.FileExtension + "~" + att.FileSize.ToString() + "~" + att.FileModifiedOn.Ticks.ToString();
 
             byte[] hasheddata = System.Text.Encoding.ASCII.GetBytes(_fileName);
-            hasheddata = hasher.ComputeHash(hasheddata);
+            lock (hasher)
+            {
+                hasheddata = hasher.ComputeHash(hasheddata);
+            }
             string hashkey = Convert.ToBase64String(hasheddata).Replace('/', '~');
             string _cacheFileName = "cache_" + hashkey + "." + att.FileExtension;
 
