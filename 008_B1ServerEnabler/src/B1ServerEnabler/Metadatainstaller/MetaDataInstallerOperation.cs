@@ -60,8 +60,8 @@ namespace B1ServerEnabler.Metadatainstaller
                 }
                 else if (dInfo.Length > 0)
                 {
-                    // Each loop connects a new company into oCompany, and only the finally block
-                    // disconnects the last one.
+                    // Each loop connects a new company into oCompany and disconnects and releases
+                    // it before the next one.
                     foreach (DirectoryInfo subDir in dInfo)
                     {
                         ConnectToCompany(subDir.FullName);
@@ -70,6 +70,9 @@ namespace B1ServerEnabler.Metadatainstaller
                             ExecSQLScripts(subDir);
                         }
                         errorStr = errorStr + oCompany.CompanyName + "-" + "Metadata Installed Successfully" + ";" + Environment.NewLine;
+                        oCompany.Disconnect();
+                        Marshal.ReleaseComObject(oCompany);
+                        oCompany = null;
                     }
                 }
 
@@ -309,10 +312,10 @@ namespace B1ServerEnabler.Metadatainstaller
                 catch (Exception sqlexec)
                 {
                     failed += 1;
-                    // The script text is encoded so it can sit inside the hand-built Detail XML.
-                    // The exception message is not encoded.
+                    // The script text and the exception message are encoded so they can sit inside
+                    // the hand-built Detail XML.
                     sql = HttpUtility.HtmlEncode(sql);
-                    failedWithDetails += "<Detail>" + "<Script>" + sql + "</Script>" + "<FailureReason>" + sqlexec.Message + "</FailureReason>" + "</Detail>";
+                    failedWithDetails += "<Detail>" + "<Script>" + sql + "</Script>" + "<FailureReason>" + HttpUtility.HtmlEncode(sqlexec.Message) + "</FailureReason>" + "</Detail>";
                 }
             }
 
@@ -323,8 +326,8 @@ namespace B1ServerEnabler.Metadatainstaller
             {
                 XmlNode failedDetailsnN = tableResults.CreateElement("Details");
                 node.AppendChild(failedDetailsnN);
-                // Setting InnerXml parses the string, so a failure message holding markup
-                // characters would throw here.
+                // Setting InnerXml parses the string, so the failure message is encoded before
+                // it is added.
                 failedDetailsnN.InnerXml = failedWithDetails;
             }
 
