@@ -87,6 +87,18 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void JournalVoucherInsertFillsEachLineFromItsOwnRow()
+		{
+			string[] reply = enabler.Run("ojv/insert", "POST",
+				"<BOM><BO><JournalEntries><row><Memo>Accrual</Memo></row></JournalEntries><JournalEntries_Lines>" +
+				"<row><AccountCode>_SYS00000000001</AccountCode><Debit>10</Debit></row>" +
+				"<row><AccountCode>_SYS00000000002</AccountCode><Credit>10</Credit></row></JournalEntries_Lines></BO></BOM>");
+
+			string batch = XElement.Parse(reply[3]).Element("transactionId").Value;
+			Assert.Equal("_SYS00000000002", enabler.Scalar("SELECT AccountCode FROM BTF1 WHERE BatchNum = " + batch + " AND Line_ID = 1"));
+		}
+
+		[Fact]
 		public void UdfMetaWithoutTableIsAnError()
 		{
 			Assert.Equal("B1ServerEnabler.B1EnablerException: Invalid URL.  '/udfmeta.aspx' is not supported.", enabler.Run("udfmeta", "GET", null)[3]);

@@ -736,9 +736,10 @@ namespace B1ServerEnabler
         {
             // sbolink markup added for display is removed before the DI API parses the content,
             // since those elements are not part of the object schema.
-            string fileContent = Utility.StripSboLinks(filePath);
+            string fileContent = Utility.StripSboLinks(File.ReadAllText(filePath));
             // A count of zero skips the transaction entirely, so nothing is started and nothing is
             // committed.
+            runnerCompany.XMLAsString = true;
             int lNumCount = runnerCompany.GetXMLelementCount(fileContent);
             if (lNumCount > 0)
             {
@@ -777,6 +778,7 @@ namespace B1ServerEnabler
                     {
                         if (runnerCompany.InTransaction)
                             runnerCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
+                        throw;
                     }
                 }
             }
@@ -1601,7 +1603,7 @@ namespace B1ServerEnabler
 
                 prjSvc.DeleteProject(prjParams);
 
-                return prj.Code;
+                return prjParams.Code;
             }
             catch (Exception ex)
             {
@@ -2129,10 +2131,11 @@ namespace B1ServerEnabler
                         // the first XML row fill that line.
                         journalVoucher.JournalEntries.Lines.SetCurrentLine(0);
 
-                        foreach (XElement LineEntry in lineItems)
+                        foreach (XElement lineRow in lineItems)
                         {
-                            // Each line lookup also starts with //, so it runs over the whole
-                            // document rather than only this line element.
+                            // Each line lookup starts with //, so it runs on a detached copy of
+                            // this line, whose root is the line element itself.
+                            XElement LineEntry = new XElement(lineRow);
                             if (Helper.ValidateData(LineEntry, "//TaxPostAccount"))
                             {
                                 journalVoucher.JournalEntries.Lines.TaxPostAccount = Helper.ExtractConvertData<SAPbobsCOM.BoTaxPostAccEnum>(LineEntry, "//TaxPostAccount");
