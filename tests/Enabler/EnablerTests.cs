@@ -99,6 +99,13 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void ActivityGetWithAnUnknownActionIsAnError()
+		{
+			Assert.Equal("B1ServerEnabler.B1EnablerException: GET URLs to ActivityRequest should have the format 'activity/get/{ActivityCode}.aspx', ActivityCode as int.  A URL of 'activity/show/5' was passed instead.",
+				enabler.Run("activity/show/5", "GET", null)[3]);
+		}
+
+		[Fact]
 		public void UdfMetaWithoutTableIsAnError()
 		{
 			Assert.Equal("B1ServerEnabler.B1EnablerException: Invalid URL.  '/udfmeta.aspx' is not supported.", enabler.Run("udfmeta", "GET", null)[3]);

@@ -11,8 +11,8 @@ namespace B1ServerEnabler.Processor {
 
 		private static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
-		private const string INVALID_POST_URL_MESSAGE = "POST URLs to ActivityRequest should have the format 'activity/{update|delete}/{ActivityCode}.aspx' or 'activity/insert.aspx'.  A URL of '{0}' was passed instead.";
-		private const string INVALID_GET_URL_MESSAGE = "GET URLs to ActivityRequest should have the format 'activity/get/{ActivityCode}.aspx', ActivityCode as int.  A URL of '{0}' was passed instead.";
+		private const string INVALID_POST_URL_MESSAGE = "POST URLs to ActivityRequest should have the format 'activity/{{update|delete}}/{{ActivityCode}}.aspx' or 'activity/insert.aspx'.  A URL of '{0}' was passed instead.";
+		private const string INVALID_GET_URL_MESSAGE = "GET URLs to ActivityRequest should have the format 'activity/get/{{ActivityCode}}.aspx', ActivityCode as int.  A URL of '{0}' was passed instead.";
 
 		/// <summary>
 		/// Process the Activity request.  This request can be used to get the Activity record information, insert new Activity records, 
