@@ -70,18 +70,10 @@ namespace B1ServerEnabler.Processor {
 
 					string dataset = qr.RunQuery(category, query, parameters, true);
 
-					// escape string for json conversion
+					// load result for json conversion; the serializer escapes string values itself
 					XmlDocument doc = new XmlDocument();
 					doc.XmlResolver = null;
 					doc.LoadXml(dataset);
-
-					// Backslash is doubled before slash and quote are escaped, so the backslashes
-					// those later steps add are not doubled again.
-					foreach(XmlNode node in doc.DocumentElement.SelectNodes("//*/text()")) {
-						node.InnerText = node.InnerText.Replace("\\", "\\\\");
-						node.InnerText = node.InnerText.Replace("/", "\\/");
-						node.InnerText = node.InnerText.Replace("\"", "\\\"");
-					}
 
 					string json = JsonConvert.SerializeXmlNode(doc, Newtonsoft.Json.Formatting.None, true);
 
@@ -106,8 +98,10 @@ namespace B1ServerEnabler.Processor {
 				string parentId = dict.ContainsKey("parentId") ? dict["parentId"].ToString() : null;
 				dynamic result = datasets[node];
 				if(((IDictionary<string,object>)result).ContainsKey("Table")) {
-					if(result.Table is ExpandoObject)
-						graph.Add(result.Table);
+					if(result.Table is ExpandoObject) {
+						if(string.IsNullOrEmpty(parentId) || ((IDictionary<string,object>)result.Table)[parentId].ToString() == parentDict[parentId].ToString())
+							graph.Add(result.Table);
+					}
 					else if(result.Table is List<object>)
 						graph.AddRange(((List<object>)result.Table).Where(x => string.IsNullOrEmpty(parentId) ? true : ((IDictionary<string,object>)x)[parentId].ToString() == parentDict[parentId].ToString()).Cast<ExpandoObject>());
 				}
