@@ -83,7 +83,9 @@ namespace B1ServerEnabler.Processor
                     foreach (XmlNode node in doc.SelectNodes("//Table", ns))
                     {
                         XmlNode definitionNode = node.SelectSingleNode("Definition");
-                        definitionNode.InnerText = "<![CDATA[" + definitionNode.InnerText + "]]>";
+                        XmlCDataSection definitionData = doc.CreateCDataSection(definitionNode.InnerText);
+                        definitionNode.InnerText = string.Empty;
+                        definitionNode.AppendChild(definitionData);
                         xmlObject += "<object>" + node.InnerXml + "</object>";
                     }
                 }
@@ -91,6 +93,10 @@ namespace B1ServerEnabler.Processor
             catch(Exception ex)
             {
                 return "<error>" + ex.Message + "</error>";
+            }
+            finally
+            {
+                ((IDisposable)or).Dispose();
             }
            
 
