@@ -11,8 +11,8 @@ namespace B1ServerEnabler.Processor {
 
 		private static readonly ILog log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
-		private const string INVALID_POST_URL_MESSAGE = "POST URLs to UOMGroupRequest should have the format 'uomgroup/{update|delete}/{AbsEntry}.aspx' or 'uom/insert.aspx'.  A URL of '{0}' was passed instead.";
-		private const string INVALID_GET_URL_MESSAGE = "GET URLs to UOMGroupRequest should have the format 'uomgroup/get/{AbsEntry}.aspx', AbsEntry as int.  A URL of '{0}' was passed instead.";
+		private const string INVALID_POST_URL_MESSAGE = "POST URLs to UOMGroupRequest should have the format 'uomgroup/{{update|delete}}/{{AbsEntry}}.aspx' or 'uom/insert.aspx'.  A URL of '{0}' was passed instead.";
+		private const string INVALID_GET_URL_MESSAGE = "GET URLs to UOMGroupRequest should have the format 'uomgroup/get/{{AbsEntry}}.aspx', AbsEntry as int.  A URL of '{0}' was passed instead.";
 
 		/// <summary>
 		/// Process the UoM Group request.
