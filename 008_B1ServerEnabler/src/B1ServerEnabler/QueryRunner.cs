@@ -59,7 +59,7 @@ namespace B1ServerEnabler
         private const string REPLACE_B1PORTALUSERPASSWORD_SQL = "UPDATE _V33_B1PORTALUSER SET U_Password =@newPassword WHERE U_UserName = @U_UserName";
         private const string UPDATE_B1PORTALUSER_SQL = "UPDATE _V33_B1PORTALUSER SET U_FName = @U_FName, U_LName = @U_LName, U_Email = @U_Email,U_UserName = @U_UserName, U_TempPass = @U_TempPass,U_UserType = @U_UserType,U_UserKey = @U_UserKey,U_CustType = @U_CustType,U_Active = @U_Active, U_Locked = @U_Locked WHERE U_UserName = @U_UserName";
         private const string DELETE_B1PORTALUSER_SQL = "DELETE FROM _V33_B1PORTALUSER WHERE U_UserName = @U_UserName";
-        private const string DELETE_B1PORTALUSERROLE_SQL = "DELETE FROM _V33_B1PORTALUSERROLES WHERE U_RoleId = @U_RoleId";
+        private const string DELETE_B1PORTALUSERROLE_SQL = "DELETE UR FROM _V33_B1PORTALUSERROLES AS UR INNER JOIN _V33_B1PORTALUSER U ON U.U_ID = UR.U_UserId WHERE UR.U_RoleId = @U_RoleId AND U.U_UserName = @U_UserName";
         private const string INSERT_B1PORTALUSERROLE_SQL = "INSERT INTO _V33_B1PORTALUSERROLES (U_RoleId, U_UserId)SELECT @U_RoleId AS Expr1, U_ID FROM _V33_B1PORTALUSER WHERE (U_UserName = @U_UserName)";
         private const string DELETE_B1PORTALUSERROLES_BYUSERNAME = "DELETE UR FROM _V33_B1PORTALUSERROLES AS UR INNER JOIN _V33_B1PORTALUSER U ON U.U_ID = UR.U_UserId WHERE U.U_UserName = @U_UserName";
         private const string INSERT_B1PORTALUSER_SQL = "INSERT INTO _V33_B1PORTALUSER(U_FName,U_LName,U_Email,U_UserName,U_Password,U_Salt,U_UserType,U_UserKey,U_CustType,U_Active,U_Locked) VALUES(@U_FName,@U_LName,@U_Email,@U_UserName,@U_Password,@U_Salt,@U_UserType,@U_UserKey,@U_CustType,@U_Active,@U_Locked)";
@@ -1238,6 +1238,7 @@ namespace B1ServerEnabler
             using (SqlConnection sqlConnection = new SqlConnection(ConnectionString))
             {
                 userXML = ExecuteSqlQueryAsXML("_GetB1PortalUser", GET_B1PORTALUSER_QUERY, parameters, sqlConnection);
+                Reset();
 
                 rolesXML = ExecuteSqlQueryAsXML("_GetB1PortalUserRoles", GET_B1PORTALUSERROLES_QUERY, parameters, sqlConnection);
             }
@@ -1414,6 +1415,7 @@ namespace B1ServerEnabler
                     {
                         log.Error(e);
                         trans.Rollback();
+                        throw;
                     }
                     finally
                     {
@@ -1505,6 +1507,11 @@ namespace B1ServerEnabler
         public string DeleteB1PortalUserRole(string userName, NameValueCollection parameters)
         {
             string result = "TODO GET RESULT";
+
+            if (parameters["U_UserName"] == null)
+            {
+                parameters.Add("U_UserName", userName);
+            }
 
             using (SqlConnection sqlConnection = new SqlConnection(ConnectionString))
             {
@@ -2437,7 +2444,7 @@ namespace B1ServerEnabler
             object[] values = new object[reader.FieldCount];
             reader.GetValues(values);
             int index = 0;
-            for (int i = 0; i < values.Length; ++i)
+            for (int i = 0; i < reader.VisibleFieldCount; ++i)
             {
                 if (values[i] != null)
                 {
