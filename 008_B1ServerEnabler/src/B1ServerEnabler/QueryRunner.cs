@@ -2474,7 +2474,7 @@ namespace B1ServerEnabler
                                 )
                             {
                                 int docKeyIndex = docentryColumns[mapper.TableName.ToLower()];
-                                colName2 = values[docKeyIndex].ToString();
+                                colName2 = values[skipBatchColumn ? docKeyIndex + 1 : docKeyIndex].ToString();
                             }
                             else
                             {

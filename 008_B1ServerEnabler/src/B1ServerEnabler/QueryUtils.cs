@@ -331,7 +331,7 @@ namespace B1ServerEnabler
                                 // This is DocNum, and the query selected DocEntry from this object ok!
                                 // so, use docentry for linking.
                                 int docentryPos = docentryColumns[mapper.TableName.ToLower()];
-                                objKeyValue = values[docentryPos].ToString();
+                                objKeyValue = values[skipBatchColumn ? docentryPos + 1 : docentryPos].ToString();
                             }
                             else
                             {
