@@ -115,7 +115,10 @@ namespace B1ServerEnabler
             // Every other holder of this cached object, including runners made earlier, keeps a
             // reference to a released COM object once this call returns.
             DistroyCompanyObject(toDestroy);
-            return companyMap.Remove(key);
+            lock (lockObject)
+            {
+                return companyMap.Remove(key);
+            }
         }
 
         private void DistroyCompanyObject(SAPbobsCOM.Company companyObject)
@@ -146,9 +149,11 @@ namespace B1ServerEnabler
             CompanyConnectionInfo cci = this.CurrentCompanyConnectionInfo;
             string cacheKey = GenerateCompanyCacheKey(cci, lang);
 
-            // The unlocked check is the fast path. The second check inside the lock stops two
-            // threads that both missed from connecting twice and then failing on Add with a
+            // Every read and write of the map runs under the lock. The check inside the lock stops
+            // two threads that both missed from connecting twice and then failing on Add with a
             // duplicate key.
+            lock (lockObject)
+            {
             if (!companyMap.ContainsKey(cacheKey))
             {
                 lock (lockObject)
@@ -189,6 +194,7 @@ namespace B1ServerEnabler
                 }
             }
             return companyMap[cacheKey];
+            }
         }
 
         private string GenerateCompanyCacheKey(CompanyConnectionInfo cci, string lang)
