@@ -99,12 +99,14 @@ namespace B1ServerEnabler.UOW
                     sqlConn = new System.Data.SqlClient.SqlConnection(this.ConnectionString);
                 }
 
+                this.SqlConn = sqlConn;
                 sqlConn.Open();
                 this.DbTransaction = sqlConn.BeginTransaction();
                 log.Debug("SQL transaction started");
             }
             catch (Exception ex)
             {
+                CloseConnection();
                 if (this.B1Company.InTransaction)
                 {
                     this.B1Company.EndTransaction(BoWfTransOpt.wf_RollBack);
@@ -144,6 +146,7 @@ namespace B1ServerEnabler.UOW
             {
                 log.Error(ex);
             }
+            CloseConnection();
         }
 
         public void Commit()
@@ -176,6 +179,7 @@ namespace B1ServerEnabler.UOW
                     this.B1Company.EndTransaction(BoWfTransOpt.wf_RollBack);
                 }
 
+                CloseConnection();
                 throw new B1EnablerException("UOW TransactionContext failed during B1Company transaction commit", ex);
             }
 
@@ -185,6 +189,7 @@ namespace B1ServerEnabler.UOW
                 // leaves the two sides out of step.
                 this.DbTransaction.Commit();
                 log.Debug("Database transaction commit was successful");
+                CloseConnection();
             }
             catch (Exception ex)
             {
@@ -193,7 +198,24 @@ namespace B1ServerEnabler.UOW
                 {
                     this.DbTransaction.Rollback();
                 }
+                CloseConnection();
                 throw new B1EnablerException("UOW TransactionContext failed during SQL commit.", ex);
+            }
+        }
+
+        private void CloseConnection()
+        {
+            try
+            {
+                if (this.SqlConn != null)
+                {
+                    this.SqlConn.Dispose();
+                    this.SqlConn = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error(ex);
             }
         }
     } // Class
