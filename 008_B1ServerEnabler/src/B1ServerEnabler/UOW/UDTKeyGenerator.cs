@@ -13,10 +13,10 @@ namespace B1ServerEnabler.UOW
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Reads the stored next value and then increments it in one batch, so the returned value
+        /// Reads the stored next value and increments it in one UPDATE statement, so the returned value
         /// is the one before the increment.
         /// </summary>
-        private const string GET_NEXT_UDT_ENTRY_KEY_SQL = @"SELECT [U_zed_NextKeyVal] FROM [{0}] WHERE UPPER([U_zed_UDTTableName]) =  UPPER(@udtType);UPDATE [{0}] SET [U_zed_NextKeyVal] = [U_zed_NextKeyVal] + 1 WHERE UPPER([U_zed_UDTTableName]) =  UPPER(@udtType)";
+        private const string GET_NEXT_UDT_ENTRY_KEY_SQL = @"DECLARE @prevKeyVal int;UPDATE [{0}] SET @prevKeyVal = [U_zed_NextKeyVal], [U_zed_NextKeyVal] = [U_zed_NextKeyVal] + 1 WHERE UPPER([U_zed_UDTTableName]) =  UPPER(@udtType);SELECT @prevKeyVal WHERE @prevKeyVal IS NOT NULL";
         /// <summary>
         /// Non-numeric Codes are skipped; an empty table yields 1 as the next Code.
         /// </summary>
