@@ -132,10 +132,15 @@ namespace B1ServerEnabler.Util
             HttpWebRequest request = ConfigureEnablerRequest(url);
             request.Accept = mimeType;
             // The response is read as UTF-8 whatever charset the server declares.
-            Stream responseStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream();
-            Encoding enc = Encoding.GetEncoding("utf-8");
-            StreamReader loResponseStream = new StreamReader(responseStream, enc);
-            return loResponseStream.ReadToEnd();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream responseStream = response.GetResponseStream())
+            {
+                Encoding enc = Encoding.GetEncoding("utf-8");
+                using (StreamReader loResponseStream = new StreamReader(responseStream, enc))
+                {
+                    return loResponseStream.ReadToEnd();
+                }
+            }
         }
         
         public static XmlDocument DoEnablerPost(string xmlPostString, string url)
@@ -165,10 +170,15 @@ namespace B1ServerEnabler.Util
             dataStream.Write(byteArray, 0, byteArray.Length);
             dataStream.Close();
 
-            Stream responseStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream();
-            Encoding enc = Encoding.GetEncoding("utf-8");
-            StreamReader loResponseStream = new StreamReader(responseStream, enc);
-            return loResponseStream.ReadToEnd();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream responseStream = response.GetResponseStream())
+            {
+                Encoding enc = Encoding.GetEncoding("utf-8");
+                using (StreamReader loResponseStream = new StreamReader(responseStream, enc))
+                {
+                    return loResponseStream.ReadToEnd();
+                }
+            }
         }
 
         public static HttpWebRequest ConfigureEnablerRequest(string url)
@@ -221,24 +231,30 @@ namespace B1ServerEnabler.Util
             request.ContentType = "application/octet-stream";
 
             // Write file
-            Stream output = request.GetRequestStream();
-            // Copies in 1 KB chunks until Read returns 0, so the stream is read from its current
-            // position to its end.
-            byte[] buffer = new byte[1024];
-            int bytesRead;
-            while ((bytesRead = fs.Read(buffer, 0, buffer.Length)) > 0)
-                output.Write(buffer, 0, bytesRead);
-            output.Close();
+            using (Stream output = request.GetRequestStream())
+            {
+                // Copies in 1 KB chunks until Read returns 0, so the stream is read from its current
+                // position to its end.
+                byte[] buffer = new byte[1024];
+                int bytesRead;
+                while ((bytesRead = fs.Read(buffer, 0, buffer.Length)) > 0)
+                    output.Write(buffer, 0, bytesRead);
+                output.Close();
+            }
 
             // Get response
-            Stream responseStream = ((HttpWebResponse)request.GetResponse()).GetResponseStream();
-            Encoding enc = Encoding.GetEncoding("utf-8");
-            StreamReader loResponseStream = new StreamReader(responseStream, enc);
-
-            XmlDocument doc = new XmlDocument();
-            doc.XmlResolver = null;
-            doc.Load(loResponseStream);
-            return doc;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            using (Stream responseStream = response.GetResponseStream())
+            {
+                Encoding enc = Encoding.GetEncoding("utf-8");
+                using (StreamReader loResponseStream = new StreamReader(responseStream, enc))
+                {
+                    XmlDocument doc = new XmlDocument();
+                    doc.XmlResolver = null;
+                    doc.Load(loResponseStream);
+                    return doc;
+                }
+            }
         }
 
         public static XmlNode GetPayLoadFromXmlDocument(string payloadElement, XmlDocument xDoc, out bool errorStatus)

@@ -39,6 +39,7 @@ namespace QueryPortalTool.objects
             var encode = Encoding.GetEncoding("utf-8");
             var reader = new StreamReader(stream, encode);
             var output = reader.ReadToEnd();
+            reader.Close();
 
             var JWTObject = JObject.Parse(output);
 
@@ -306,6 +307,7 @@ namespace QueryPortalTool.objects
             var encode = Encoding.GetEncoding("utf-8");
             var reader = new StreamReader(stream, encode);
             var output = reader.ReadToEnd();
+            reader.Close();
 
             var JWTObject = JObject.Parse(output);
 
