@@ -340,7 +340,7 @@ namespace XML_UTILS
                 childNode = parentNode.SelectSingleNode(childNodePath);
             else
                 childNode = parentNode.SelectSingleNode(childNodePath, nsMgr);
-            if (childNode != null)
+            if (childNode != null && childNode.ParentNode == parentNode)
                 parentNode.RemoveChild(childNode);
             return;
         }
