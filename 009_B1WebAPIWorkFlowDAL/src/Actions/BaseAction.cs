@@ -183,12 +183,6 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
 
                 try
                 {
-                    XmlWriterSettings settings = new XmlWriterSettings();
-                    if (!includeDeclaration)
-                        settings.OmitXmlDeclaration = true;
-
-                    XmlWriter xmlwriter = XmlWriter.Create(writer, settings);
-
                     using (TextReader transform = File.OpenText(xsltPath))
                     {
                         XmlTextReader XmlTrans = new XmlTextReader(transform);
@@ -196,7 +190,14 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
                         // external resources.
                         XmlTrans.XmlResolver = null;
                         xslt_transform.Load(XmlTrans);
-                        xslt_transform.Transform(nav, this.XsltArguments, writer);
+                        // The stylesheet's own output settings (method, indent) are kept.
+                        XmlWriterSettings settings = xslt_transform.OutputSettings.Clone();
+                        if (!includeDeclaration)
+                            settings.OmitXmlDeclaration = true;
+
+                        XmlWriter xmlwriter = XmlWriter.Create(writer, settings);
+                        xslt_transform.Transform(nav, this.XsltArguments, xmlwriter);
+                        xmlwriter.Flush();
                         returnValue = writer.ToString();
                         log.Debug("ApplyXsltToXml() - FINISH XSL APPLY - " + name);
                     }
