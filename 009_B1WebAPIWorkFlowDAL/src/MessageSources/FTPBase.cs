@@ -70,7 +70,16 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             {
                 string SourceFile = this.FTPServerURI + InputFolder + "/" + filename;
                 //Download and Read File            
-                List<string> FileContents = PerformFTPAction(SourceFile, "RETR");
+                List<string> FileContents;
+                try
+                {
+                    FileContents = PerformFTPAction(SourceFile, "RETR");
+                }
+                catch (WebException)
+                {
+                    // The download failed and was logged; leave the file in place for a later run.
+                    return;
+                }
                 // Each file becomes one message. Its lines are rejoined with Environment.NewLine,
                 // so the original line endings and any final newline are not kept.
                 SourceMsgs.Add(String.Join(Environment.NewLine, FileContents.ToArray()));
@@ -136,8 +145,8 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
 
         /// <summary>
         /// Returns the response lines. A WebException is logged and the lines read so far, usually
-        /// none, are returned. A failed listing therefore yields no files, and a failed download
-        /// yields an empty message while the file is still moved or deleted.
+        /// none, are returned. A failed listing therefore yields no files. A failed download is
+        /// logged and rethrown so the file is neither queued nor moved or deleted.
         /// </summary>
         private List<string> PerformFTPAction(string Path, string Method, string Dest = "")
         {
@@ -167,6 +176,8 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             catch (WebException x)
             {
                 MessageSource.log.Error(x.TargetSite, x);
+                if (Method == WebRequestMethods.Ftp.DownloadFile)
+                    throw;
             }
             return qSourceInfo;
         }
