@@ -14,6 +14,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             get { return ContentType.Xml; }
         }
 
+        [XmlAttribute]
         public string B1ObjectKey
         {
             get { return _B1ObjectKey; }

@@ -6,6 +6,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
 {
 	public class SFTPXmlFile : SFTPBase, IXmlInput
 	{
+		[XmlAttribute]
 		public string B1ObjectKey { get; set; }
 
 		protected override ContentType Content
