@@ -58,9 +58,17 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                     count++;
                 }
 
-                // The move happens after the content is added, so a failed move still leaves that
-                // file's text in the returned list.
-                f.MoveTo(newName);
+                // The move happens after the content is added; if the move fails, that file's text
+                // is taken back out of the list and the file stays in the input folder for the next pass.
+                try
+                {
+                    f.MoveTo(newName);
+                }
+                catch (Exception ex)
+                {
+                    oInputs.RemoveAt(oInputs.Count - 1);
+                    log.Error(string.Format("Could not move File {0} to {1}: {2}", f.FullName, newName, ex.Message));
+                }
             });
 
             return oInputs;

@@ -103,11 +103,20 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                                 string DelFile = InputFolder + "/" + file.Name;
                                 // The file is moved or deleted only after its message has been
                                 // captured. OutputFolder is used as given, not made relative to
-                                // InputFolder as in the FTP source.
-                                if (!string.IsNullOrEmpty(this.OutputFolder))
-                                    client.RenameFile(DelFile, this.OutputFolder + "/" + file.Name);
-                                else
-                                    client.DeleteFile(DelFile);
+                                // InputFolder as in the FTP source. If the move fails, that file's
+                                // message is taken back and the file stays for the next pass.
+                                try
+                                {
+                                    if (!string.IsNullOrEmpty(this.OutputFolder))
+                                        client.RenameFile(DelFile, this.OutputFolder + "/" + file.Name);
+                                    else
+                                        client.DeleteFile(DelFile);
+                                }
+                                catch (Exception ex)
+                                {
+                                    SourceMsgs.RemoveAt(SourceMsgs.Count - 1);
+                                    MessageSource.log.Error(ex);
+                                }
                             }
                 }
                 client.Disconnect();
