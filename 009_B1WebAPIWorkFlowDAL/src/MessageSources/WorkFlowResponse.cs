@@ -136,11 +136,10 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             }
             set
             {
-                // When the element is missing, it is created with an empty value and the given
-                // value is not stored; only a later set writes the value.
+                // When the element is missing, it is created holding the given value.
                 if (this.Element("WorkFlowResponse").Element("SynchKey") == null)
                 {
-                    XElement synch = new XElement("SynchKey") { Value = "" };
+                    XElement synch = new XElement("SynchKey") { Value = value };
                     this.Element("WorkFlowResponse").AddFirst(synch);
                 }
                 else
