@@ -83,15 +83,15 @@ namespace B1WebAPI.WorkFlow.DAL
                         }
 
                         // With no workflow XML at all, the message goes to the FAILURE folder,
-                        // looked up through the master's service.
+                        // looked up through this worker's service.
                         if (string.IsNullOrWhiteSpace(xml))
                         {
                             log.Error("Message does not have any workflow information saved! Moving to failed folder.");
-                            maxRetryFailFolder = message.WorkFlowMaster.Service.FindWorkFlowFolderByName(FAILED);
+                            maxRetryFailFolder = Service.FindWorkFlowFolderByName(FAILED);
                             message.WorkFlowFolder = maxRetryFailFolder;
                             message.DateModified = DateTime.Now;
                             message.SystemMessage = "Message does not have any workflow information saved! Moving to failed folder.";
-                            message.WorkFlowMaster.Service.UpdateWorkFlowMessage(message);
+                            Service.UpdateWorkFlowMessage(message);
                         }
                         else
                         {
