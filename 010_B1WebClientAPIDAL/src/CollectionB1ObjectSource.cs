@@ -59,9 +59,8 @@ namespace B1WebClientAPI.DAL
         public static void Insert(TChild formObj)
         {
             ICollection<TChild> collection = CollectionB1ObjectSource<TParent, TChild>.GetCollection(formObj.ParentType.ToString(), formObj.ParentCollectionName);
-            // The key is the count before adding, so keys run 0,1,2 only while nothing is removed;
-            // after a removal a new key can repeat one already in use.
-            formObj.CollectionKey = collection.Count;
+            // The key is one more than the highest existing key, or 0 for the first child.
+            formObj.CollectionKey = collection.Count == 0 ? 0 : collection.Max(c => c.CollectionKey) + 1;
             collection.Add(formObj);
         }
 

@@ -22,7 +22,7 @@ namespace B1WebClientAPI.DAL
 
         public static IEnumerable<TChild> Select(string parentKey, string collectionName, int childKey)
         {
-            // CollectionKey is not unique after removals, so this can give more than one child.
+            // CollectionKey is unique within the collection, so this gives at most one child.
             IEnumerable<TChild> childCollection = GetCollection(parentKey, collectionName).Where(c => c.CollectionKey == childKey);
             return childCollection.AsEnumerable();
         }
@@ -38,8 +38,8 @@ namespace B1WebClientAPI.DAL
         public static void Insert(TChild formObj)
         {
             ICollection<TChild> collection = CollectionUDOObjectSource<TParent, TChild>.GetCollection( formObj.ParentType.ToString( ), formObj.ParentCollectionName);
-            // The key is the count before adding, for example 3 for the fourth child.
-            formObj.CollectionKey = collection.Count;
+            // The key is one more than the highest existing key, or 0 for the first child.
+            formObj.CollectionKey = collection.Count == 0 ? 0 : collection.Max( c => c.CollectionKey ) + 1;
             collection.Add( formObj );
         }
 
