@@ -122,13 +122,14 @@ namespace B1WebClientAPI.MVC
             {
                 var controllerRoles = Roles.Split(',')
                                         .Select(a => a.Trim())
+                                        .Where(a => a.Length > 0)
                                         .ToArray();
 
-                // Matching is a case-sensitive substring test. With Roles "Sales, Admin", a user
-                // role "SalesManager" matches "Sales". An empty entry, such as one left by a
-                // trailing comma, matches any role. A null authData.Roles throws.
+                // Matching is a case-sensitive exact test. With Roles "Sales, Admin", a user
+                // role "SalesManager" does not match "Sales". An empty entry, such as one left by a
+                // trailing comma, is ignored. A null authData.Roles throws.
                 return authData.Roles.SelectMany(aRole => controllerRoles, (aRole, cRole) => new { aRole, cRole })
-                .Where(a => a.aRole.Contains(a.cRole))
+                .Where(a => a.aRole.Equals(a.cRole))
                 .Select(a => a.aRole)
                 .Distinct()
                 .ToArray().Length != 0;            
