@@ -115,7 +115,7 @@ namespace B1WebClientAPI.Utilities.Parsers
                 return value;
 
             if (type == typeof(int?))
-                return int.Parse(value);
+                return ToNullable<int>(value);
 
             if (type == typeof(long?))
                 return ToNullable<long>(value);
