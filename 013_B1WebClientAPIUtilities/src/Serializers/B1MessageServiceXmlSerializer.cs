@@ -98,8 +98,8 @@ namespace B1WebClientAPI.Utilities.Serializers
 
             var collectionElements = lineRoot.ElementsAfterSelf();
 
-            // First throws when the header line has no following siblings.
-            result.Collections = DeserializeObjectCollections(collectionElements, collectionElements.First().Name.ToString());
+            // The name passed on is null when the header line has no following siblings.
+            result.Collections = DeserializeObjectCollections(collectionElements, collectionElements.Select(x => x.Name.ToString()).FirstOrDefault());
 
             return result;
         }
@@ -115,19 +115,16 @@ namespace B1WebClientAPI.Utilities.Serializers
                 tempCollection.Name = collection.Name.ToString();
                 tempCollection.Items = new List<EavObject>();
 
-                // Only one line per collection is read; further items with the same element name
-                // make Single below throw.
-                var currentLine = new EavObject();
-                tempCollection.Items.Add(currentLine);
-                currentLine.ElementName = collection.Elements().First().Name.ToString();
-                if (collection.Descendants(currentLine.ElementName).Any())
+                // Each direct child of the collection element is read as one line.
+                foreach (var lineElement in collection.Elements())
                 {
+                    var currentLine = new EavObject();
+                    tempCollection.Items.Add(currentLine);
+                    currentLine.ElementName = lineElement.Name.ToString();
                     currentLine.Attributes =
-                                DeserializeObjectAttributes(
-                                            collection.Descendants(currentLine.ElementName).Single());
-                    // Every descendant with children is treated as a nested collection, so deeper
-                    // levels can be visited more than once.
-                    var innerCollections = collection.Element(currentLine.ElementName).Descendants().Where(x => x.HasElements);
+                                DeserializeObjectAttributes(lineElement);
+                    // Each direct child of the line with children is treated as a nested collection.
+                    var innerCollections = lineElement.Elements().Where(x => x.HasElements);
                     if (innerCollections.Any())
                     {
                         currentLine.Collections = DeserializeObjectCollections(innerCollections, currentLine.ElementName);
