@@ -107,6 +107,23 @@ namespace Suite.Tests.ClientDol
 			Assert.Equal("7", read.ObjectKey);
 		}
 
+		[Fact]
+		public void UdoReply_IsReadIntoFieldsAndLines()
+		{
+			// A UDO record as the enabler gives it: the record's XML inside <UDO>, its fields, then its
+			// child tables as ...Collection elements.
+			XDocument reply = XDocument.Parse(Reply + "<b1Reply:status>OK</b1Reply:status><b1Reply:payload><UDO><ZEDS_EXPREQUEST><DocEntry>7</DocEntry><U_Purpose>Conference</U_Purpose>" +
+				"<ZEDS_EXPREQLINESCollection><ZEDS_EXPREQLINES><LineId>1</LineId><U_TypeID>TRV</U_TypeID></ZEDS_EXPREQLINES><ZEDS_EXPREQLINES><LineId>2</LineId><U_TypeID>HTL</U_TypeID></ZEDS_EXPREQLINES></ZEDS_EXPREQLINESCollection>" +
+				"</ZEDS_EXPREQUEST></UDO></b1Reply:payload></b1Reply:response>");
+
+			EavObject read = new B1UDOXmlSerializer().Deserialize(reply, "ZEDS_EXPREQUEST");
+			B1ExpensePortal.DOL.ExpenseRequest request = B1UDOParser.Parse<B1ExpensePortal.DOL.ExpenseRequest>(read);
+
+			Assert.Equal(new[] { "DocEntry", "U_Purpose" }, read.Attributes.Select(a => a.Name));
+			Assert.Equal("Conference", request.Purpose);
+			Assert.Equal(new[] { "TRV", "HTL" }, request.Lines.Select(l => l.TypeID));
+		}
+
 		[Theory]
 		[InlineData(B1ObjectActionType.Display, "/object/display/")]
 		[InlineData(B1ObjectActionType.Retrieve, "/object/edit/")]

@@ -68,12 +68,12 @@ namespace B1WebClientAPI.Utilities.Serializers
             EavObject eavObject = new EavObject();
 
             // Single throws unless exactly one element named udoName exists; Attributes are read
-            // from all its children, including the base and collection elements.
+            // from its children other than the collection elements below.
             var rootElement = doc.Descendants(udoName).Single();
             // ElementAt(0) throws when the root has no child elements.
             var baseElement = rootElement.Elements().ElementAt(0);
             eavObject.ElementName = rootElement.Name.ToString();
-            eavObject.Attributes = DeserializeObjectAttributes(rootElement);
+            eavObject.Attributes = DeserializeObjectAttributes(rootElement).Where((a, i) => i == 0 || !a.Name.Contains("Collection")).ToList();
             // Only later siblings of the first child whose names contain "Collection" are treated
             // as collections; the match is case-sensitive.
             var collectionElements = baseElement.ElementsAfterSelf().Where(p => p.Name.ToString().Contains("Collection"));
