@@ -518,7 +518,7 @@ namespace ExpensePortalService
                 ExpenseRequestLine selectedLine = expenseRecord.ParentObject.Lines.Find(x => x.LineId == expenseRecord.LineID.ToString());
 
                 List<ExpenseRequestGLAllocation> allocations = expenseRecord.ParentObject.GLAllocations;
-                List<ExpenseRequestAttachment> attachments = expenseRecord.ExtractLinkedAttachments(expenseRecord.ParentObject, selectedLine);
+                List<ExpenseRequestAttachment> attachments = selectedLine == null ? null : expenseRecord.ExtractLinkedAttachments(expenseRecord.ParentObject, selectedLine);
 
                 // The line's status and the request are written back only when attachments exist.
                 // A request line without linked attachments is logged and left unchanged.
@@ -686,7 +686,7 @@ namespace ExpensePortalService
                                     // Numbers claim lines from 0 in list order and sets their PO
                                     // fields. They are persisted only by the claim update at the
                                     // end of this loop.
-                                    UpdateClaimLines(expDocEntry, selectedLines);
+                                    UpdateClaimLines(expDocEntry, selectedLines.Where(l => allocations.Exists(a => a.BaseLineGuid == l.LineGuid)).ToList());
 
                                     if (!string.IsNullOrWhiteSpace(attachID))
                                     {
@@ -754,7 +754,7 @@ namespace ExpensePortalService
 
                                 if (!string.IsNullOrWhiteSpace(attachID))
                                 {
-                                    UpdateClaimLines(expDocEntry, ccSelectedLines);
+                                    UpdateClaimLines(expDocEntry, ccSelectedLines.Where(l => allocations.Exists(a => a.BaseLineGuid == l.LineGuid)).ToList());
 
                                     List<KeyValuePair<string, object>> stopParams = new List<KeyValuePair<string, object>>();
 
@@ -1113,7 +1113,7 @@ namespace ExpensePortalService
             string reference = expenseInfo.ParentObject.Purpose;
 
             // Purpose is used as the vendor reference, capped at 100 characters.
-            if (expenseInfo.ParentObject.Purpose.Length > 100)
+            if (expenseInfo.ParentObject.Purpose != null && expenseInfo.ParentObject.Purpose.Length > 100)
             {
                 reference = expenseInfo.ParentObject.Purpose.Substring(0, 100);
             }

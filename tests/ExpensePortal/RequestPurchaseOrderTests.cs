@@ -90,6 +90,18 @@ namespace Suite.Tests.ExpensePortal
             Assert.Empty(posted);
         }
 
+        [Fact]
+        public void ApprovedClaimWithoutPurpose_BecomesAPurchaseOrder()
+        {
+            var claim = new ExpenseClaim { DocEntry = "9", Purpose = null };
+            claim.Lines.Add(new ExpenseClaimLine { LineId = "1", TypeID = "TRV", PaidBy = "E", Amount = 80.00m, LineGuid = "c1" });
+            claim.GLAllocations.Add(new ExpenseClaimGLAllocation { BaseLineGuid = "c1", GLAccountNumber = "6100-01" });
+            var container = new ExpenseContainer<ExpenseClaim> { DocEntry = 9, ParentObject = claim };
+
+            Assert.Equal("42", new Service().CreateEmployeePOs(container, claim.Lines, claim.GLAllocations, "E100", "Jane Doe", "ExpenseClaim-9-Emp"));
+            Assert.Equal("E100", XDocument.Parse(posted.Single()).XPathSelectElement("/BOM/BO/Documents/row/CardCode").Value);
+        }
+
         // Hands the service a unit of work for the enabler above.
         private class HostUOWManager : IUOWManager
         {
