@@ -34,8 +34,8 @@ namespace ExpensePortalService
             {
                 XmlDocument doc = null;
 
-                // The HTML-encoded name becomes part of the request URL path.
-                string uploadName = HttpUtility.HtmlEncode(filename);
+                // The URL-escaped name becomes part of the request URL path.
+                string uploadName = Uri.EscapeDataString(filename);
                 using (var fs = File.Open(path, FileMode.Open,
                     FileAccess.Read, FileShare.ReadWrite))
                 {

@@ -135,9 +135,9 @@ namespace B1ServerWeb
         protected void btnUploadFile_Click(object sender, EventArgs e) {
             try {
                 XmlDocument doc = null;
-                // The file name is HTML-encoded before upload, so a name with characters such as &
-                // or < is sent in encoded form.
-                string fileName = Server.HtmlEncode(fuAttachment.FileName);
+                // The file name is URL-escaped before upload, as it becomes part of the request
+                // URL path.
+                string fileName = Uri.EscapeDataString(fuAttachment.FileName);
                 // The using block disposes the upload stream once the call returns, so the upload
                 // must finish reading it inside this block.
                 using (Stream fileContent = fuAttachment.FileContent) {
