@@ -55,9 +55,9 @@ namespace SBOAddonConfig
         private bool updateErrors = false;
 
         /// <summary>
-        /// Compared as a string against a row's "version" attribute in InstallUserFields, and "N/A"
-        /// forces the version-gated updates there. String order is not numeric order: "1.10" sorts
-        /// before "1.9".
+        /// Compared as a dotted version number against a row's "version" attribute in
+        /// InstallUserFields, so "1.10" is newer than "1.9", and "N/A" forces the version-gated
+        /// updates there.
         /// </summary>
         private string installedVersion = string.Empty;
 
@@ -654,7 +654,7 @@ namespace SBOAddonConfig
                         if (row.Attributes["version"] != null)
                         {
                             if (installedVersion == "N/A" ||
-                                installedVersion.CompareTo(row.Attributes["version"].Value) < 0)
+                                CompareVersions(installedVersion, row.Attributes["version"].Value) < 0)
                             {
                                 // FieldID is read before the recordset is released, because the
                                 // value cannot be read from it afterwards.
@@ -972,6 +972,7 @@ namespace SBOAddonConfig
                             success++;
                         }
                     }
+                    Marshal.ReleaseComObject(sUDO);
                     sUDO = null;
                 }
 
@@ -1249,6 +1250,16 @@ namespace SBOAddonConfig
             // Single quotes are doubled for a SQL string literal, so "it's" becomes "it''s". Null
             // is passed through.
             return value == null ? null : value.Replace("'", "''");
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            Version va, vb;
+            if (Version.TryParse(a, out va) && Version.TryParse(b, out vb))
+            {
+                return va.CompareTo(vb);
+            }
+            return a.CompareTo(b);
         }
         #endregion
 

@@ -491,11 +491,11 @@ namespace SBOAddonConfig
                     else
                     {
                         // An existing field is changed only when its row has a version attribute
-                        // newer than installedVersion, or when installedVersion is "N/A". The
-                        // comparison is ordinal string order, so "10" sorts before "9".
+                        // newer than installedVersion, or when installedVersion is "N/A". Dotted
+                        // version numbers are compared part by part, so "1.10" is newer than "1.9".
                         if (fieldNode.Attributes["version"] != null)
                         {
-                            if (installedVersion == "N/A" || installedVersion.CompareTo(fieldNode.Attributes["version"].Value) < 0)
+                            if (installedVersion == "N/A" || CompareVersions(installedVersion, fieldNode.Attributes["version"].Value) < 0)
                             {
                                 // FieldID is read before the recordset is released, because the
                                 // value is not available once the COM object is gone.
@@ -560,6 +560,16 @@ namespace SBOAddonConfig
                     rec = null;
                 }
             }
+        }
+
+        private static int CompareVersions(string a, string b)
+        {
+            Version va, vb;
+            if (Version.TryParse(a, out va) && Version.TryParse(b, out vb))
+            {
+                return va.CompareTo(vb);
+            }
+            return a.CompareTo(b);
         }
 
         public bool InstallUserObjects(ref string errMsg)
@@ -735,6 +745,7 @@ namespace SBOAddonConfig
                                 }
                             }
 
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(userObject);
                             userObject = null;
                         }
                     }
