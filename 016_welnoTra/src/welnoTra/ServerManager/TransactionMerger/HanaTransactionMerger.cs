@@ -90,9 +90,9 @@ namespace welnoTra.ServerManager.TransactionMerger
                     // skip leading comments so the text starts at the CREATE PROCEDURE statement
                     if (procedureText.Substring(0, 2) == @"--")
                     {
-                        // The search for "CREATE PROCEDURE" is case-sensitive, so the stored text
-                        // must use that exact spelling.
-                        procedureText = procedureText.Substring(procedureText.IndexOf("CREATE PROCEDURE"));
+                        // The search for "CREATE PROCEDURE" ignores case, so any spelling of the
+                        // keyword in the stored text is found.
+                        procedureText = procedureText.Substring(procedureText.IndexOf("CREATE PROCEDURE", StringComparison.OrdinalIgnoreCase));
                     }
                 }
             }
