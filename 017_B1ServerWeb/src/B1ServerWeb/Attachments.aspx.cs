@@ -65,8 +65,8 @@ namespace B1ServerWeb
                 // passed to DoEnablerGet below. With company "ACME" and AbsEntry "12" the fragment
                 // is "/ACME/attachment/12.aspx".
                 string tokenFragment = string.IsNullOrEmpty(absEntry) ? string.Empty : string.Format("{0}/attachment/{1}.aspx", this.CompanyURLFragment,
-                                                                                                     absEntry);
-                infoLink.Text = tokenFragment;
+                                                                                                     Uri.EscapeDataString(absEntry));
+                infoLink.Text = Server.HtmlEncode(tokenFragment);
                 infoLink.NavigateUrl = tokenFragment;
                 XmlDocument doc = EnablerInterfaceUtility.DoEnablerGet(tokenFragment);
                 XElement root = XElement.Load(new XmlNodeReader(doc));
