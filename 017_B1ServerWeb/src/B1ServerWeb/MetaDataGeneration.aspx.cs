@@ -601,7 +601,7 @@ namespace B1ServerWeb
             foreach (Enum nLTable in Enum.GetValues(typeof(NativeTables)))
             {
                 var desc = EnumExtensions.GetDescriptionAttribute(nLTable);
-                if (tables.Select("TableName='" + nLTable.ToString() + "'").Count() > 0)
+                if (tables.Columns.Contains("TableName") && tables.Select("TableName='" + nLTable.ToString() + "'").Count() > 0)
                 {
                     nLTables.Add(nLTable.ToString(), desc);
                 }
@@ -1171,6 +1171,16 @@ namespace B1ServerWeb
             XmlDocument doc = new XmlDocument();
             XmlNode docNode = doc.CreateElement("MetadataConfig");
             doc.AppendChild(docNode);
+
+            // PostTransactionNotice
+            if (!string.IsNullOrEmpty(txtPostTrxNotScript.Text))
+            {
+                XmlNode postTrxNode = doc.CreateElement("PostTransactionNotice");
+                docNode.AppendChild(postTrxNode);
+                XmlNode postTrxScript = doc.CreateElement("SQLScript");
+                postTrxNode.AppendChild(postTrxScript);
+                postTrxScript.InnerText = txtPostTrxNotScript.Text;
+            }
 
             // ConfigRecords
             XmlNode configRecordsNode = doc.CreateElement("ConfigRecs");
