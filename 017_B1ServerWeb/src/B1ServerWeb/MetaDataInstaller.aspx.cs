@@ -30,7 +30,7 @@ namespace B1ServerWeb
                     var filename = fo.Name.Replace(fo.Extension, string.Empty) + "_" + uniqueFilenameExtension + fo.Extension;
                     var fullname = scriptfilepath + filename;
                     FileUpload1.SaveAs(fullname);
-                    var Destfiledir = fullname.Replace(".zip", string.Empty);
+                    var Destfiledir = scriptfilepath + Path.GetFileNameWithoutExtension(filename);
                     if (Directory.Exists(Destfiledir))
                         B1ServerEnabler.Util.Helper.DirectoryDelete(Destfiledir);
                     var f = new ZipFile(fullname);

@@ -40,7 +40,7 @@ namespace B1ServerEnabler.Processor
 
             string MetaDataScriptsZipFilePath = MetaDataScriptsFolderPath + nodeCollection[0].InnerText;
 
-            string MetaDataScriptsFolderPathUnZipped = MetaDataScriptsZipFilePath.Replace(".zip",string.Empty);
+            string MetaDataScriptsFolderPathUnZipped = Path.ChangeExtension(MetaDataScriptsZipFilePath, null);
 
             if (!IsInsideFolder(MetaDataScriptsZipFilePath, MetaDataScriptsFolderPath) ||
                 !IsInsideFolder(MetaDataScriptsFolderPathUnZipped, MetaDataScriptsFolderPath))
