@@ -126,7 +126,7 @@ namespace B1ServerWeb
             {
                 if (response != null)
                 {
-                    ErrorPanel.Controls.Add(new LiteralControl("<p>XML returned:</br>" + response.ToString() + "</p>"));
+                    ErrorPanel.Controls.Add(new LiteralControl("<p>XML returned:</br>" + Server.HtmlEncode(response.ToString()) + "</p>"));
                     log.Debug("Error");
                 }
                 ErrorPanel.Controls.Add(new LiteralControl("<p> StackTrace: </br>" + ex.ToString() + "</p>"));
