@@ -255,9 +255,9 @@ public partial class Test : System.Web.UI.Page
 
             tbQueryXML.Text = responsetext;
 
-            // The grid link carries the URI unencoded, so any "&" in the query parameters splits
-            // it into separate parameters of QueryDisplay.aspx.
-            lnkQueryGrid.NavigateUrl = string.Format("/QueryDisplay.aspx?queryURI={0}", uri);
+            // The grid link carries the URI encoded, so any "&" in the query parameters stays
+            // part of the queryURI value passed to QueryDisplay.aspx.
+            lnkQueryGrid.NavigateUrl = string.Format("/QueryDisplay.aspx?queryURI={0}", HttpUtility.UrlEncode(uri));
             lnkQueryGrid.Text = "Display Results in Grid";
         }
         catch (Exception ex)
