@@ -28,12 +28,13 @@ namespace welnoTra.DAL
         }
 
         /// <summary>
-        /// Parses code with Convert.ToInt16 inside the query, so a null, non-numeric or
+        /// Parses code with Convert.ToInt16 before the query, so a non-numeric or
         /// out-of-range code such as "40000" fails instead of returning null.
         /// </summary>
         public ApplicationAssignment GetByCode(string code)
         {
-            return Filter(x => x.Id == Convert.ToInt16(code)).FirstOrDefault();
+            var id = Convert.ToInt16(code);
+            return Filter(x => x.Id == id).FirstOrDefault();
         }
 
 

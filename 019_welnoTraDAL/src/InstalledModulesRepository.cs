@@ -28,11 +28,12 @@ namespace welnoTra.DAL
         }
 
         /// <summary>
-        /// The code must parse as a 16-bit integer, or Convert.ToInt16 throws inside the query.
+        /// The code must parse as a 16-bit integer, or Convert.ToInt16 throws before the query.
         /// </summary>
         public InstalledModule GetByCode(string code)
         {
-            return Filter(x => x.Id == Convert.ToInt16(code)).FirstOrDefault();
+            var id = Convert.ToInt16(code);
+            return Filter(x => x.Id == id).FirstOrDefault();
         }
 
 

@@ -33,7 +33,8 @@ namespace welnoTra.DAL
         /// </summary>
         public LicenseFiles GetByCode(string code)
         {
-            return Filter(x => x.Id == Convert.ToInt16(code)).FirstOrDefault();
+            var id = Convert.ToInt16(code);
+            return Filter(x => x.Id == id).FirstOrDefault();
         }
         /// <summary>
         /// Takes a full int, so ids above 32767 can be found here but not through GetByCode.

@@ -33,7 +33,8 @@ namespace welnoTra.DAL
         /// </summary>
         public LicenseContainer GetByCode(string code)
         {
-            return Filter(x => x.Id == Convert.ToInt16(code)).FirstOrDefault();
+            var id = Convert.ToInt16(code);
+            return Filter(x => x.Id == id).FirstOrDefault();
         }
         public LicenseContainer GetByID(int code)
         {

@@ -34,7 +34,8 @@ namespace welnoTra.DAL
         {
             // The code is parsed as a 16-bit integer. A non-numeric code, or one outside
             // -32768..32767, cannot be looked up through this method.
-            return this.Filter(x => x.Id == Convert.ToInt16(code)).FirstOrDefault();
+            var id = Convert.ToInt16(code);
+            return this.Filter(x => x.Id == id).FirstOrDefault();
         }
 
         public void Add(UserAssignment entity)
