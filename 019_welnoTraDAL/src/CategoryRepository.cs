@@ -41,12 +41,12 @@ namespace welnoTra.DAL
         }
 
         /// <summary>
-        /// The cast to int throws when no category has a menu order, as on an empty table, because
+        /// Returns 0 when no category has a menu order, as on an empty table, because
         /// Max then yields null.
         /// </summary>
         public int GetTopOrder()
         {
-            return (int)Context.PortalCategories.Max(x => x.U_MenuOrder);
+            return (int)(Context.PortalCategories.Max(x => x.U_MenuOrder) ?? 0);
         }
 
         public void Add(PORTALCATEGORY entity)
