@@ -543,9 +543,9 @@ namespace welnoTra.DAL
                 Z_UDT_SEQUENCER sequencer = _sequencerRepository.FindSequencerByUDT(udtName);
                 int intNextKeyVal;
 
-                // A table with no sequencer row, or with no stored value, gets a fresh row. That
-                // row records 2 as the next value because this call hands out 1.
-                if (sequencer == null || !sequencer.U_zed_NextKeyVal.HasValue)
+                // A table with no sequencer row gets a fresh row. That row records 2 as the next
+                // value because this call hands out 1.
+                if (sequencer == null)
                 {
                     // The new row's Code and Name are the current row count plus one. For example,
                     // with 5 existing rows the new row gets "6".
@@ -573,7 +573,7 @@ namespace welnoTra.DAL
                 {
                     // The value handed out is read before the increment, so a stored 7 returns
                     // "00000007" and stores 8.
-                    sequencer.U_zed_NextKeyVal = sequencer.U_zed_NextKeyVal + 1;
+                    sequencer.U_zed_NextKeyVal = intNextKeyVal + 1;
                     _sequencerRepository.Update(sequencer);
                     uow.Commit();
                 }
