@@ -72,7 +72,7 @@ namespace EmpLogin.Authorize
             }
 
             //one role in common will result in a count > 0
-            return Roles.Split(',').Intersect(authData.Roles).Count() > 0;
+            return Roles.Split(',').Select(r => r.Trim()).Intersect(authData.Roles).Count() > 0;
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace EmpLogin.Authorize
                 {
                     { "action", "Login" },
                     { "controller", "Page" },
-                    { "ReturnUrl", filterContext.HttpContext.Server.UrlEncode(filterContext.HttpContext.Request.Url.PathAndQuery) }
+                    { "ReturnUrl", filterContext.HttpContext.Request.Url.PathAndQuery }
                 });
             }
         }

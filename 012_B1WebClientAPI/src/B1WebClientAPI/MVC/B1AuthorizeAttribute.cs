@@ -159,7 +159,7 @@ namespace B1WebClientAPI.MVC
                         new RouteValueDictionary{ 
                         { "action", "Login" },
                         { "controller", "Page" },
-                        { "ReturnUrl", filterContext.RequestContext.HttpContext.Server.UrlEncode(filterContext.RequestContext.HttpContext.Request.Url.PathAndQuery) }
+                        { "ReturnUrl", filterContext.RequestContext.HttpContext.Request.Url.PathAndQuery }
                     });
                 }
             }
