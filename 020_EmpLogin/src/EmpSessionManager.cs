@@ -23,6 +23,7 @@ namespace EmpLogin
     public class EmpSessionManager
     {
         List<EmpSession> _sessions = new List<EmpSession>();
+        readonly object _sync = new object();
         const string EMP_SESSION_MANAGER_KEY = "EMPSESSIONMANAGER";
 
         public List<EmpSession> Sessions { get { return _sessions; } set { _sessions = value; } }
@@ -31,10 +32,13 @@ namespace EmpLogin
 
         public void RemoveSession(string id)
         {
-            EmpSession sessionFound = LookupSessionBySessionId(id);
-            if (sessionFound != null)
+            lock (_sync)
             {
-                _sessions.Remove(sessionFound);
+                EmpSession sessionFound = LookupSessionBySessionId(id);
+                if (sessionFound != null)
+                {
+                    _sessions.Remove(sessionFound);
+                }
             }
         }
 
@@ -46,25 +50,28 @@ namespace EmpLogin
         public bool ProcessSession(B1AuthenticationResultData identity, string sessionId)
         {
             bool status = true;
-            EmpSession foundSession = LookupSessionBySessionId(sessionId);
+            lock (_sync)
+            {
+                EmpSession foundSession = LookupSessionBySessionId(sessionId);
 
-            if (foundSession == null)
-            {
-                // Runs before AddSession so the new session is not itself deactivated.
-                CleanupPriorEmpSessions(identity);// might be new session for same, or new session for different login
-                AddSession(identity, sessionId);
-            }
-            else if (!identity.B1WebUserName.Equals(foundSession.EmployeeEmail))
-            {
-                // The session now belongs to a different employee, so that employee's other
-                // sessions are ended and this one is reactivated under the new name.
-                CleanupPriorEmpSessions(identity);
-                foundSession.EmployeeEmail = identity.B1WebUserName;
-                foundSession.IsStillActive = true;
-            }
-            else if (!foundSession.IsStillActive)
-            {
-                status = false;
+                if (foundSession == null)
+                {
+                    // Runs before AddSession so the new session is not itself deactivated.
+                    CleanupPriorEmpSessions(identity);// might be new session for same, or new session for different login
+                    AddSession(identity, sessionId);
+                }
+                else if (!identity.B1WebUserName.Equals(foundSession.EmployeeEmail))
+                {
+                    // The session now belongs to a different employee, so that employee's other
+                    // sessions are ended and this one is reactivated under the new name.
+                    CleanupPriorEmpSessions(identity);
+                    foundSession.EmployeeEmail = identity.B1WebUserName;
+                    foundSession.IsStillActive = true;
+                }
+                else if (!foundSession.IsStillActive)
+                {
+                    status = false;
+                }
             }
             return status;
         }
@@ -102,7 +109,7 @@ namespace EmpLogin
 
         /// <summary>
         /// Keeps one manager per application in Application state, created lazily on first request;
-        /// the list itself has no locking.
+        /// the manager locks its own access to the list.
         /// </summary>
         public static EmpSessionManager GetSessionManager()
         {
