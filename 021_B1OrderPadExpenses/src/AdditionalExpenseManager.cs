@@ -91,7 +91,7 @@ namespace B1OrderPad.Expenses
 
                 if (!string.IsNullOrWhiteSpace(rate.Class))
                 {
-                    var definitionType = assemblies[0].GetType(rate.Class);
+                    var definitionType = assemblies.Length > 0 ? assemblies[0].GetType(rate.Class) : null;
                     if (definitionType != null)
                     {
                         var provider = (IExpenseProvider)Activator.CreateInstance(definitionType);
