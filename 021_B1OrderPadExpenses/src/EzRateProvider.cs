@@ -1,3 +1,4 @@
+using System.Globalization;
 using nsoftware.InShip;
 using Newtonsoft.Json;
 using welnoTra.BLL.Objects.DOL.Expenses;
@@ -99,22 +100,22 @@ namespace B1OrderPad.Expenses
             ratesToCalculate.Packages.Add(new PackageDetail());
             if (ratesToCalculate.Provider == EzratesProviders.epUSPS)
             {
-                // Weight and total weight are sent as text formatted in the current culture.
-                ratesToCalculate.Packages[0].Weight = request.Weight.ToString();
+                // Weight and total weight are sent as text formatted in the invariant culture.
+                ratesToCalculate.Packages[0].Weight = request.Weight.ToString(CultureInfo.InvariantCulture);
                 ratesToCalculate.Packages[0].Size = (Definition as USPSDefinition).Size;
             }
             else
             {
-                ratesToCalculate.Packages[0].Weight = request.Weight.ToString();
+                ratesToCalculate.Packages[0].Weight = request.Weight.ToString(CultureInfo.InvariantCulture);
             }
             ratesToCalculate.Packages[0].PackagingType = Definition.PackageType;
-            ratesToCalculate.TotalWeight = request.Weight.ToString();
+            ratesToCalculate.TotalWeight = request.Weight.ToString(CultureInfo.InvariantCulture);
             // Calls the carrier service. The first returned service's list net charge becomes the
-            // line total, parsed in the current culture. B1ExpenseCode isn't set and stays 0.
+            // line total, parsed in the invariant culture. B1ExpenseCode isn't set and stays 0.
             ratesToCalculate.GetRates();
             return new Expense
             {
-                LineTotal = double.Parse(ratesToCalculate.Services[0].ListNetCharge)
+                LineTotal = double.Parse(ratesToCalculate.Services[0].ListNetCharge, CultureInfo.InvariantCulture)
             };
         }
     }
