@@ -104,6 +104,9 @@ namespace Portals.Shared.Dashboard.BLL
         {
             get
             {
+                if (_dashboards == null)
+                    return null;
+
                 return _dashboards.Where(x => x.ApplicationId == _applicationId).ToList();
             }
             set
@@ -118,6 +121,9 @@ namespace Portals.Shared.Dashboard.BLL
         {
             get
             {
+                if (_widgets == null)
+                    return null;
+
                 return _widgets.Where(x => DashboardIDs.Contains(x.DashboardID)).ToList();
             }
             set
@@ -478,7 +484,11 @@ namespace Portals.Shared.Dashboard.BLL
                 }
             }
 
-            var selectedDashboard = Dashboards.Where(x => x.ID == id).FirstOrDefault();
+            var cachedDashboard = Dashboards.Where(x => x.ID == id).FirstOrDefault();
+
+            // shallow copy of the cached dashboard, so the per-user values set below stay out of the cache
+            IMapper Mapper = new MapperConfiguration(cfg => { cfg.AllowNullCollections = true; cfg.CreateMap<DashboardView, DashboardView>(); }).CreateMapper();
+            var selectedDashboard = cachedDashboard != null ? Mapper.Map<DashboardView, DashboardView>(cachedDashboard) : null;
 
             if (selectedDashboard != null)
             {

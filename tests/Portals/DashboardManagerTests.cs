@@ -78,6 +78,10 @@ namespace Suite.Tests.Portals
                 Assert.Equal("W1", view.Layout.Rows.Single().WidgetViewMeta.Single().WidgetID);
                 Assert.Equal(new[] { "col-md-4", "col-md-6" }, view.Widgets.Select(w => w.CssClass));
 
+                // Another user's request for the same dashboard leaves the first user's view as it was.
+                DashboardView other = DashboardManager.GetDashboard("D1", User("asmith", "Sales User"), new DashboardConfig(), "No dashboard");
+                Assert.Equal(("jdoe", "asmith"), (view.UserName, other.UserName));
+
                 // The page posts the default layout back with a widget added: saving it adds a row
                 // for the user, then writes the layout under the key the enabler gave.
                 var row = new Row { RowID = "r1" };
