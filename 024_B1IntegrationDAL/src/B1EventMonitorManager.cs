@@ -229,9 +229,9 @@ namespace B1IntegrationDAL
 				conn.Close();
 				return;
 			}
-			// CacheRuleEnum.None means a cached copy with the same id is returned instead of
-			// refreshing val.
-			LoadB1EventMonitor(reader, CacheRuleEnum.None, val);
+			// When val is the cached copy for this id it is refilled from the row; a different
+			// cached copy with the same id is returned instead of refreshing val.
+			LoadB1EventMonitor(reader, CacheRuleEnum.IgnoreAndUpdate, val);
 
 			if (reader.Read())
 				throw new Exception("More than one B1EventMonitor found with the id of " + val.Id);
@@ -244,8 +244,9 @@ namespace B1IntegrationDAL
 		}
 
 		/// <summary>
-		/// If the cache already holds this id under None or IgnoreAndUpdate, that cached instance
-		/// is returned and val is left untouched. Otherwise val is filled and stored in the cache.
+		/// If the cache already holds another instance with this id under None or IgnoreAndUpdate,
+		/// that cached instance is returned and val is left untouched. Otherwise val is filled and
+		/// stored in the cache.
 		/// </summary>
 		protected B1EventMonitor LoadB1EventMonitor(SqlDataReader row, CacheRuleEnum cacheRule, B1EventMonitor val)
 		{
@@ -256,7 +257,7 @@ namespace B1IntegrationDAL
 			{
 				valcached = UnitOfWork.RetrieveObject<B1EventMonitor>(theId);
 			}
-			if (valcached != null)
+			if (valcached != null && valcached != val)
 				return valcached;
 
 			val = (B1EventMonitor)val;
