@@ -211,11 +211,24 @@ namespace B1IntegrationDAL
 				conn.Close();
 				return;
 			}
-			LoadFolder(reader, CacheRuleEnum.None, val);
+			InitFolderFromRow(reader, val);
+			if (UnitOfWork.RetrieveObject<Folder>(val.Id) == null)
+				UnitOfWork.StoreObject(val, CacheRuleEnum.None);
 
 			if (reader.Read())
 				throw new Exception("More than one Folder found with the id of " + val.Id);
 			conn.Close();
+		}
+
+		private void InitFolderFromRow(SqlDataReader row, Folder val)
+		{
+			string name = row["Name"] == System.DBNull.Value ? String.Empty : (string)row["Name"];
+			string parentFolder = row["Folder"] == System.DBNull.Value ? String.Empty : (string)row["Folder"];
+			int version = row["Version"] == System.DBNull.Value ? 0 : (int)row["Version"];
+			string displayName = row["DisplayName"] == System.DBNull.Value ? String.Empty : (string)row["DisplayName"];
+			int systemFolder = row["SystemFolder"] == System.DBNull.Value ? 0 : (int)row["SystemFolder"];
+			int archiveFolder = row["ArchiveFolder"] == System.DBNull.Value ? 0 : (int)row["ArchiveFolder"];
+			val.Init((int)row["Id"], name, parentFolder, version, displayName, systemFolder, archiveFolder);
 		}
 
 		protected Folder LoadFolder(SqlDataReader row, CacheRuleEnum cacheRule)
