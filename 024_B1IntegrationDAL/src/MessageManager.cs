@@ -631,7 +631,7 @@ namespace B1IntegrationDAL
 		{
 			// Rows come back ordered by the message type's ProcessOrder, with the type Id breaking
 			// ties, and only non-archived rows are included.
-			string sql = "SELECT Message.* FROM IntMessage INNER JOIN IntMessageType ON Message.MessageTypeId = MessageType.Id WHERE Message.FolderId= @foldertypeid " +
+			string sql = "SELECT Message.* FROM IntMessage AS Message INNER JOIN IntMessageType AS MessageType ON Message.MessageTypeId = MessageType.Id WHERE Message.FolderId= @foldertypeid " +
 				" AND [Archived]=0 ORDER BY MessageType.ProcessOrder ASC,MessageType.Id ASC";
 			Dictionary<string, object> parameters = new Dictionary<string, object>();
 			
@@ -724,7 +724,7 @@ namespace B1IntegrationDAL
 
         public IList<Message> FindAllMessagesOrderbyMsgTypeProcessOrder()
         {
-            return this.FindMany("SELECT Message.* FROM IntMessage INNER JOIN IntMessageType ON Message.MessageTypeId = MessageType.Id " + 
+            return this.FindMany("SELECT Message.* FROM IntMessage AS Message INNER JOIN IntMessageType AS MessageType ON Message.MessageTypeId = MessageType.Id " + 
 				" AND [Archived]=0 ORDER BY MessageType.ProcessOrder ASC,MessageType.Id ASC " ,null, new Loader<Message>(LoadMessage), CacheRuleEnum.CacheAndUpdate);
         }
 
