@@ -406,8 +406,8 @@ namespace B1IntegrationDAL
 				return;
 			}
 			
-			// Passing Default means that if this id is already cached, LoadMessage returns the
-			// cached object and val is not overwritten.
+			// Passing Default means that if another object with this id is already cached,
+			// LoadMessage returns it and val is not overwritten; a cached val is refilled.
 			LoadMessage(row, CacheRuleEnum.Default, val);
 			
 			read  = row.Read();
@@ -426,9 +426,9 @@ namespace B1IntegrationDAL
 		}
 		
 		/// <summary>
-		/// When the cache rule allows it and the id is already cached, the cached instance is
-		/// returned and the passed-in val is left untouched. This keeps a single object per id
-		/// within the unit of work.
+		/// When the cache rule allows it and the id is already cached under another instance, that
+		/// instance is returned and the passed-in val is left untouched. This keeps a single object
+		/// per id within the unit of work.
 		/// </summary>
 		protected Message LoadMessage(SqlDataReader row, CacheRuleEnum cacheRule, Message val)
 		{
@@ -439,7 +439,7 @@ namespace B1IntegrationDAL
 				Msg = this.UnitOfWork.RetrieveObject<Message>(valId);
 			}
 			
-			if(Msg != null)
+			if(Msg != null && Msg != val)
 			{
 				return Msg;
 			}

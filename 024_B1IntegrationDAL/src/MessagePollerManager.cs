@@ -280,16 +280,15 @@ namespace B1IntegrationDAL
         protected MessagePoller LoadMessagePoller(SqlDataReader row, CacheRuleEnum cacheRule, MessagePoller val)
         {
             // The Id is read first so the unit-of-work cache can be checked before any other
-            // column is read. A cache hit returns the cached instance and leaves the passed-in
-            // object untouched, which is why ReloadMessagePollerFromDb can come back with nothing
-            // changed when the poller is already cached.
+            // column is read. When val is the cached copy for this id it is refilled from the row;
+            // a different cached copy with the same id is returned and val is left untouched.
             int val_Id = (int)row["Id"];
             MessagePoller outval = null;
             if (cacheRule == CacheRuleEnum.LookInCache || cacheRule == CacheRuleEnum.LoadAndOverwriteIfFoundInCache)
             {
                 outval = this.UnitOfWork.RetrieveObject<MessagePoller>(val_Id);
             }
-            if (outval != null)
+            if (outval != null && outval != val)
             {
                 //found in cache
                 return outval;

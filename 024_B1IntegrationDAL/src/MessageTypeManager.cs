@@ -315,14 +315,13 @@ namespace B1IntegrationDAL
         {
             int id = (int)row["Id"];
             MessageType storedVal = null;
-            // On a cache hit the cached instance is returned and the passed-in val is left
-            // untouched. Under the reference rules a reload therefore does nothing if the id is
-            // already cached.
+            // On a cache hit for another instance that instance is returned and the passed-in val
+            // is left untouched; a cached val itself is refilled from the row.
             if(cacheRule == CacheRuleEnum.ObjAndReference || cacheRule == CacheRuleEnum.ObjAndClonedReference)
             {
                 storedVal = UnitOfWork.RetrieveObject<MessageType>(id);
             }
-            if(storedVal != null)
+            if(storedVal != null && storedVal != val)
             {
                 return storedVal;
             }
