@@ -350,13 +350,8 @@ namespace B1IntegrationDAL
 			B1ObjectType = (row["B1ObjectType"] == DBNull.Value) ? string.Empty : (string)row["B1ObjectType"];
 			MessageType LinkedMessageType = null;
 			// The linked type is resolved eagerly with a nested query on a separate connection
-			// while this reader is still open. A chain of links loads the whole chain, and a link
-			// that cycles back depends on the cache already holding the first object.
-			if (row["LinkedMessageType"] != DBNull.Value)
-			{
-				MessageTypeManager mtmanager = new MessageTypeManager(UnitOfWork);
-				LinkedMessageType = mtmanager.FindMessageTypeById((int)row["LinkedMessageType"]);
-			}
+			// while this reader is still open, after this object is cached. A chain of links loads
+			// the whole chain, and a link that cycles back finds the first object in the cache.
 			string OutBoundURI;
 			OutBoundURI = (row["OutBoundURI"] == DBNull.Value) ? string.Empty : (string)row["OutBoundURI"];
 			string OutBoundURI_XPATH;
@@ -370,9 +365,15 @@ namespace B1IntegrationDAL
             string OutboundUri_Pass;
             OutboundUri_Pass = (row["OutBoundURI_Pass"] == DBNull.Value) ? string.Empty : (string)row["OutBoundURI_Pass"];
             storedVal.Init(id, Name, DisplayName, MessageSource, Version, DocumentIdXPath, B1DocumentTypeId, SQLStatement, ProcessOrder, BodyXSLT, B1ObjectType, LinkedMessageType, OutBoundURI, OutBoundURI_XPATH, GenerateB1Alert, B1AlertUser, OutboundUri_User, OutboundUri_Pass);
-            // The object is stored in the cache only after Init, so later lookups never see a
-            // half-filled instance.
+            // The object is stored in the cache after Init and before its link is resolved, so a
+            // cyclic link reuses this instance.
             UnitOfWork.StoreObject(storedVal, cacheRule);
+            if (row["LinkedMessageType"] != DBNull.Value)
+            {
+                MessageTypeManager mtmanager = new MessageTypeManager(UnitOfWork);
+                LinkedMessageType = mtmanager.FindMessageTypeById((int)row["LinkedMessageType"]);
+                storedVal.Init(id, Name, DisplayName, MessageSource, Version, DocumentIdXPath, B1DocumentTypeId, SQLStatement, ProcessOrder, BodyXSLT, B1ObjectType, LinkedMessageType, OutBoundURI, OutBoundURI_XPATH, GenerateB1Alert, B1AlertUser, OutboundUri_User, OutboundUri_Pass);
+            }
             return storedVal;
         }
 
