@@ -305,7 +305,7 @@ namespace B1WebAPI.XSLT.BaseExtension
 				value = xDoc.Descendants("data")
 							.Elements()
 							.Where(x => x.Attribute("id").Value == "1")
-							.Select(x => x.Elements(tagName).FirstOrDefault().Value)
+							.Select(x => (string)x.Elements(tagName).FirstOrDefault())
 							.FirstOrDefault();
 			}
 
