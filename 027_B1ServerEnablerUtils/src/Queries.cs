@@ -124,7 +124,7 @@ namespace B1ServerEnabler.Utils
         private const string RETRIEVE_SP_DEFINTION = "SELECT  name 'Name', 'SP' Type, Isnull((SELECT OBJECT_DEFINITION (OBJECT_ID(name))), '') 'Definition' FROM SYSOBJECTS WHERE xtype = 'P' and name = @name";
         private const string RETRIEVE_SP_DEFINTION_HANA = "SELECT PROCEDURE_NAME \"Name\", 'SP' \"Type\", cast(BINTOSTR(cast(DEFINITION as binary)) as varchar) \"Definition\" FROM \"PROCEDURES\" Where PROCEDURE_NAME = [%name]";
         private const string RETRIEVE_VIEW_DEFINTION = "SELECT  name 'Name', 'View' Type, Isnull((SELECT OBJECT_DEFINITION (OBJECT_ID(name))), '') 'Definition' FROM  SYSOBJECTS WHERE  xtype = 'V' and name = @name";
-        private const string RETRIEVE_VIEW_DEFINTION_HANA = "SELECT VIEW_NAME \"Name\", 'View' \"Type\",cast(BINTOSTR(cast(DEFINITION as binary)) as varchar) \"Definition\" FROM \"PUBLIC\".\"VIEWS\" Where \"Name\" = [%name]";
+        private const string RETRIEVE_VIEW_DEFINTION_HANA = "SELECT VIEW_NAME \"Name\", 'View' \"Type\",cast(BINTOSTR(cast(DEFINITION as binary)) as varchar) \"Definition\" FROM \"PUBLIC\".\"VIEWS\" Where VIEW_NAME = [%name]";
 
         public static string getQuery(QueryName queryName)
         {
