@@ -396,7 +396,10 @@ namespace IIS7SetupUtilities
         /// </summary>
         private void do_load()
         {
-            cbWebSite.DataSource = GetSites();
+            DataTable sites = GetSites();
+            this.Invoke((MethodInvoker)delegate
+            {
+            cbWebSite.DataSource = sites;
             cbWebSite.DisplayMember = "ServerComment";
             cbWebSite.ValueMember  = "ID";
 
@@ -430,6 +433,7 @@ namespace IIS7SetupUtilities
             // called explicitly afterwards.
             rbNew.Checked = GlobalInstance.CreateNewVirtualDirectory;
             ValidateControl();
+            });
 
         }
         #endregion
