@@ -62,6 +62,26 @@ namespace Suite.Tests.Stubs
 			Assert.False(new IIS7SetupUtilities.IIS7SetupUtilities().DeleteWebSite("Old Portal", "/"));
 		}
 
+		[Fact]
+		public void DeleteWebSite_KeepsARootInUseAndRemovesAChildWithItsOwnPool()
+		{
+			XElement portal = Site("Portal", 5, "Portal");
+			portal.Add(new XElement("application", new XAttribute("path", "/Shop"), new XAttribute("applicationPool", "Shop")));
+			new XElement("configuration", new XElement("system.applicationHost",
+				new XElement("sites", portal),
+				new XElement("applicationPools",
+					new XElement("add", new XAttribute("name", "Portal")),
+					new XElement("add", new XAttribute("name", "Shop"))))).Save(ConfigFile);
+
+			Assert.True(new IIS7SetupUtilities.IIS7SetupUtilities().DeleteWebSite("Portal", "/"));
+			Assert.Equal(new[] { "Portal", "Shop" }, XElement.Load(ConfigFile).Descendants("applicationPools").Elements("add").Select(p => (string)p.Attribute("name")));
+
+			Assert.True(new IIS7SetupUtilities.IIS7SetupUtilities().DeleteWebSite("Portal", "/Shop"));
+			XElement config = XElement.Load(ConfigFile);
+			Assert.Equal(new[] { "/" }, config.Descendants("application").Select(a => (string)a.Attribute("path")));
+			Assert.Equal(new[] { "Portal" }, config.Descendants("applicationPools").Elements("add").Select(p => (string)p.Attribute("name")));
+		}
+
 		private static XElement Site(string name, int id, string pool)
 		{
 			return new XElement("site", new XAttribute("name", name), new XAttribute("id", id),

@@ -65,7 +65,7 @@ namespace IIS7SetupUtilities.Workers
 
 
                 //get appool name for this application in order remove it if its required
-                string appPoolName = IIS7Shared.GetAppPoolNameForSite(webSiteID, serverMgr);
+                string appPoolName = this.virtualDirectoryName.Equals("/") ? IIS7Shared.GetAppPoolNameForSite(webSiteID, serverMgr) : site.Applications[this.virtualDirectoryName].ApplicationPoolName;
 
                 //set true by default
                 bool bRemoveApppool = true;
@@ -104,6 +104,7 @@ namespace IIS7SetupUtilities.Workers
                     // Commits the application removal before the pool is removed, so the pool
                     // change is committed separately below.
                     serverMgr.CommitChanges(); //COMMIT HERE!
+                    serverMgr = new ServerManager();
                 }
                 else if (site.Applications.Count == 1)
                 {
@@ -111,6 +112,10 @@ namespace IIS7SetupUtilities.Workers
                     //DEL COMPLETE WEBSITE AS ITS NOT USED?????
                     DeleteWebSite(webSiteID);
 
+                }
+                else
+                {
+                    bRemoveApppool = false;
                 }
 
 
