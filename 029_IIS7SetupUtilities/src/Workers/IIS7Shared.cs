@@ -17,10 +17,9 @@ namespace IIS7SetupUtilities.Workers
         public static string GetAppPoolNameForSite(string SiteName, ServerManager serverMgr)
         {
 
-            // Looks up a pool named after the site; a missing pool gives null and Name then
-            // throws.
-            ApplicationPool pool = serverMgr.ApplicationPools[SiteName];
-            return pool.Name;
+            // Looks up the pool used by the site's root application.
+            Application app = serverMgr.Sites[SiteName].Applications["/"];
+            return app.ApplicationPoolName;
 
 
         }
@@ -37,16 +36,16 @@ namespace IIS7SetupUtilities.Workers
 
             string retname = "";
 
-            // The lookup assumes the pool shares the site's name; otherwise an empty name comes
-            // back and the caller keeps the pool.
+            // The pool is taken from the site's root application; an empty name comes back when
+            // the site or its root application is not found.
             string siteName = GetNameForSite(SiteID, serverMgr);
 
             if (siteName != "")
             {
-                ApplicationPool pool = serverMgr.ApplicationPools[siteName];
-                if (pool != null)
+                Application app = serverMgr.Sites[siteName].Applications["/"];
+                if (app != null)
                 {
-                    retname = pool.Name;
+                    retname = app.ApplicationPoolName;
                 }
             }
             return retname;
@@ -63,9 +62,9 @@ namespace IIS7SetupUtilities.Workers
         {
 
 
-            // An unknown ID falls back to "Default Web Site" rather than empty, so the empty check
-            // in GetAppPoolNameForSite does not catch it.
-            string retname = "Default Web Site";
+            // An unknown ID gives an empty name, which the empty check in GetAppPoolNameForSite
+            // catches.
+            string retname = "";
             //loop thru, matching sites
             foreach (Site site in serverMgr.Sites)
             {
