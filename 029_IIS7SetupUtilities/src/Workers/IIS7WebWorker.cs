@@ -64,9 +64,9 @@ namespace IIS7SetupUtilities.Workers
 
         if (_instance.CreateNewAppPool)
         {
-          // CreateAppPool looks the site up by NewSiteName, so on the existing-site paths the site
-          // with that name is the one whose application defaults change.
-          CreateAppPool(_instance.NewSiteName, _instance.AppPoolName);
+          // CreateAppPool looks the site up by the name of the chosen site, whose application
+          // defaults change.
+          CreateAppPool(IIS7Shared.GetNameForSite(_instance.WebsiteIndex, serverMgr), _instance.AppPoolName);
         }
 
         // Get web site
@@ -177,7 +177,7 @@ namespace IIS7SetupUtilities.Workers
           }
 
           // Get 7.5 config
-          Configuration config = serverMgr.GetWebConfiguration(_instance.NewSiteName);
+          Configuration config = serverMgr.GetWebConfiguration(site.Name);
 
           // Config default documents
           ConfigurationSection sectionDD = config.GetSection("system.webServer/defaultDocument");
@@ -196,21 +196,21 @@ namespace IIS7SetupUtilities.Workers
 
           // Config authentication
           Configuration serverConfig = serverMgr.GetApplicationHostConfiguration();
-          // These authentication settings are written in applicationHost.config with NewSiteName
+          // These authentication settings are written in applicationHost.config with the site name
           // as the location path, not in the site's own web.config.
           ConfigurationSection configSection = serverConfig.GetSection(
                                                 "system.webServer/security/authentication/anonymousAuthentication",
-                                                _instance.NewSiteName);
+                                                site.Name);
           configSection["enabled"] = true;
 
           configSection = serverConfig.GetSection(
                           "system.webServer/security/authentication/basicAuthentication",
-                          _instance.NewSiteName);
+                          site.Name);
           configSection["enabled"] = false;
 
           configSection = serverConfig.GetSection(
                           "system.webServer/security/authentication/windowsAuthentication",
-                          _instance.NewSiteName);
+                          site.Name);
           configSection["enabled"] = false;
 
           //start web site after creating it
@@ -312,7 +312,7 @@ namespace IIS7SetupUtilities.Workers
           ConfigurationElement bindingsElement = bindingsCollection[0];
 
           string newSite;
-          if (NewSiteIP == null)
+          if (String.IsNullOrEmpty(NewSiteIP))
           {
             newSite = "*:";
           }
