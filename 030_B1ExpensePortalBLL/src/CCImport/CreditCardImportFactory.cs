@@ -31,6 +31,7 @@ namespace B1ExpensePortal.BLL.CCImport
 			var directory = DetermineTemplateDirectory(templateDirectoryPath);
 			log.Debug(string.Format("CreditCardImportFactory: Loading Templates from directory '{0}'", directory));
 			InitializeCreditCardTemplateLoaders(directory);
+			InitializeCustomCreditCardLoaders();
 		}
 
 		/// <summary>
