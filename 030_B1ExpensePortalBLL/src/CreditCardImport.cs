@@ -64,19 +64,19 @@ namespace B1ExpensePortal.BLL {
             };
 
                 DataSet ds = UnitOfWorkFactory.StartNew().QueryAsDataset("Expense/GetAvailableCreditCardLinesDetails.aspx", parameters);
-                // The direct casts throw on a DBNull date or amount, and any missing column throws
-                // too; either way the catch returns the empty list, dropping every row.
+                // A DBNull date or amount is read as null; any missing column throws, and the
+                // catch returns the empty list, dropping every row.
                 lines = ds.Tables[0].AsEnumerable()
                             .Select(r => new ExpenseClaimCreditCardImportLine
                             {
                                 Code = r["Code"].ToString(),
                                 Name = r["Name"].ToString(),
-                                TransactionDate = (DateTime?)r["Transaction Date"],
+                                TransactionDate = r["Transaction Date"] as DateTime?,
                                 TransactionId = r["Transaction Id"].ToString(),
                                 CreditCardName = r["Credit Card Name"].ToString(),
                                 TransactionDetails = r["Transaction Details"].ToString(),
                                 TransactionType = r["Transaction Type"].ToString(),
-                                Amount = (decimal?)r["Amount"],
+                                Amount = r["Amount"] as decimal?,
                                 EmployeeCompanyIssuedCreditCardId = r["Employee CCID"].ToString()
                             }).ToList();
                 return lines;
@@ -137,6 +137,7 @@ namespace B1ExpensePortal.BLL {
                 // The exception is not logged here; it travels as the inner exception of the
                 // rethrow.
                 log.Error("Failed to load expense users.");
+                _expenseUsers = null;
                 throw new ExpenseException("Failed to load/fetch expense users.", ex, ExpenseException.ExceptionType.ExpenseUserListException);
             }
 
