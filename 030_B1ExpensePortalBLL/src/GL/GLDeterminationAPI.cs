@@ -220,7 +220,7 @@ namespace B1ExpensePortal.BLL.GL
                 if (glLine.SegmentDimensions != null)
                 {
                     var isRequestAllocation = ExpenseUtility.IsRequestAllocation(allocation);
-                    var accountType = account.GetType();
+                    var accountType = account == null ? null : account.GetType();
                     var allocationType = allocation.GetType();
 
                     foreach (var sd in glLine.SegmentDimensions)
@@ -364,7 +364,7 @@ namespace B1ExpensePortal.BLL.GL
                 var AllExpenseType = new Dictionary<ExpenseType, List<ExpenseGLAccount>>();
 
                 // Collects accounts for each expensetype and stores by expense type
-                foreach (var et in this.expenseTypes)
+                foreach (var et in expenseTypeAll)
                 {
                     var accounts = this.AllAccounts.Where(x => x.Segment0 == et.NaturalAccount);
                     accounts = this.FilterAccounts(accounts
@@ -649,7 +649,7 @@ namespace B1ExpensePortal.BLL.GL
                                     , CatName = Convert.IsDBNull(r["CatName"]) ? "" : r["CatName"].ToString()
                                     , CatCode = Convert.IsDBNull(r["CatCode"]) ? "" : r["CatCode"].ToString()
                                     , SegmentDimensions = GetSegmentDimensions<ExpenseTypeSegmentDimension>(ds.Tables[0].Columns, r)
-                                    , SortOrder = (int)Convert.ToInt16(r["U_SortOrder"])
+                                    , SortOrder = Convert.IsDBNull(r["U_SortOrder"]) ? 0 : (int)Convert.ToInt16(r["U_SortOrder"])
                              };
 
                     this.expenseTypes = et.ToList();
@@ -827,7 +827,7 @@ namespace B1ExpensePortal.BLL.GL
                             ,
                             Type = SegmentDimensionType.Prompt
                             ,
-                            SegDim = this.GLConfig.SegmentDimensions.Find(x => x.Number == sd.Code && !x.IsSegment)
+                            SegDim = this.GLConfig.SegmentDimensions.Find(x => x.Number == sd.Code && x.IsSegment == (sd.Type == "Seg"))
                         };
 
                         SDLines.Add(promptLine);
@@ -865,7 +865,7 @@ namespace B1ExpensePortal.BLL.GL
                             ,
                             Type = SegmentDimensionType.Fixed
                             ,
-                            SegDim = this.GLConfig.SegmentDimensions.Find(x => x.Number == sd.Code && !x.IsSegment)
+                            SegDim = this.GLConfig.SegmentDimensions.Find(x => x.Number == sd.Code && x.IsSegment == (sd.Type == "Seg"))
                         };
 
                         SDLines.Add(promptLine);
@@ -915,12 +915,12 @@ namespace B1ExpensePortal.BLL.GL
                     continue;
                 }
 
-                var mapping = this.GLConfigMapping.SegDimMappingRule.Find(x => x.Code == segmentDimension.Number
+                var mapping = this.GLConfigMapping == null ? null : this.GLConfigMapping.SegDimMappingRule.Find(x => x.Code == segmentDimension.Number
                     && isSegment == (x.Type == "Seg") && x.Source == source);
 
                 if (mapping == null)
                 {
-                    var ignoreMapping = this.GLConfigMapping.SegDimMappingRule.Find(x => x.Code == segmentDimension.Number
+                    var ignoreMapping = this.GLConfigMapping == null ? null : this.GLConfigMapping.SegDimMappingRule.Find(x => x.Code == segmentDimension.Number
                         && isSegment == (x.Type == "Seg") && x.Source == "Ignore");
 
                     if (ignoreMapping != null)
