@@ -388,14 +388,13 @@ namespace Portals.Shared.Breadcrumbs.Services
 
 
                         string baseController = "";
-                        // The first name contained in the lowercased URL wins, following the
-                        // dictionary's enumeration order.
+                        // The longest name contained in the lowercased URL wins; on equal length,
+                        // the first in the dictionary's enumeration order is kept.
                         foreach (var baseName in inController.Keys)
                         {
-                            if (url.ToLower().Contains(baseName.ToLower()))
+                            if (url.ToLower().Contains(baseName.ToLower()) && baseName.Length > baseController.Length)
                             {
                                 baseController = baseName;
-                                break;
                             }
                         }
 
