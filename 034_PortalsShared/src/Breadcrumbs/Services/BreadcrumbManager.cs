@@ -93,9 +93,8 @@ namespace Portals.Shared.Breadcrumbs.Services {
 
             if (entriesCache != null) {
                 entriesCache[tabId] = entries;
-                // Reassigning through the indexer replaces the Reset insertion and its one hour
-                // sliding expiration with a default insertion.
-                HttpRuntime.Cache[breadcrumbCacheId] = entriesCache;
+                // Reinserting keeps the same one hour sliding expiration that Reset uses.
+                HttpRuntime.Cache.Insert(breadcrumbCacheId, entriesCache, null, System.Web.Caching.Cache.NoAbsoluteExpiration, new TimeSpan(1, 0, 0));
             }
         }
 
@@ -145,7 +144,7 @@ namespace Portals.Shared.Breadcrumbs.Services {
 
         /// <summary>
         /// Starts a tab's trail with the single base item, creating the instance dictionary when
-        /// needed. Only this path inserts with a one hour sliding expiration.
+        /// needed. Entries are inserted with a one hour sliding expiration.
         /// </summary>
         public void Reset(Guid tabId, Guid instanceId, IBreadcrumbEntry baseItem) {
 
