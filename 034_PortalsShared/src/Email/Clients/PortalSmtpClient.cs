@@ -38,12 +38,13 @@ namespace Portals.Shared.Email.Clients
 
         public void SendAsync(MailMessage mailMessage, object userState)
         {
-            // With sendAsync true, SendMessage validates and logs but never calls the service.
-            this.SendMessage(mailMessage, true, userState);
+            // Sent through the service synchronously; with sendAsync true, SendMessage would never call the service.
+            this.SendMessage(mailMessage, false, userState);
         }
 
         public void SendAsync(MailMessage mailMessage)
         {
+            this.SendMessage(mailMessage, false, null);
         }
 
         protected void SendMessage(MailMessage mailMessage)
