@@ -50,9 +50,13 @@ namespace Portals.Shared.Email.Controllers
             {
                 _log.Error(ex.Message, ex);
 
+                DocumentEmailStatusResult errorResult = new DocumentEmailStatusResult();
+                errorResult.Errors.Add(new Portals.Shared.Models.Error { Code = "ERROR", Message = "An error occurred while preparing the document email." });
+                errorResult.Success = false;
+
                 return new B1WebClientAPI.MVC.Models.Helpers.JsonNetResult
                 {
-                    Data = ex,
+                    Data = errorResult,
                     JsonRequestBehavior = JsonRequestBehavior.AllowGet
                 };
             }
