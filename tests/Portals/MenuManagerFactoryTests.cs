@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
 using System.Web;
 using B1ClientEnabler.Core;
 using B1ClientEnabler.Core.UOW;
@@ -58,6 +59,22 @@ namespace Suite.Tests.Portals
                 HttpContext.Current = null;
                 listener.Dispose();
             }
+        }
+
+        [Fact]
+        public void EntriesSharingACodeAreBothPlacedAfterTheirSibling()
+        {
+            // The same entry read twice with one field apart, which RemoveDuplicates keeps.
+            var menu = new List<IMenuItem>
+            {
+                new MenuItem { Code = "S", DisplayName = "Sales", PreviousSibling = "", Active = "Y" },
+                new MenuItem { Code = "O", DisplayName = "Orders", PreviousSibling = "S", Active = "Y", IsPinned = "N" },
+                new MenuItem { Code = "O", DisplayName = "Orders", PreviousSibling = "S", Active = "Y", IsPinned = "Y" }
+            }.RemoveDuplicates();
+
+            List<IMenuItem> sorted = menu.SortByPreviousSibling();
+
+            Assert.Equal(new[] { "S", "O", "O" }, sorted.Select(x => x.Code));
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Portals.Shared.Menu {
 						foreach (var toSortItem in toSort)
 						{
 							// Only process menu items not already in sorted list
-							if (sortedMenu.Find(x => x.Code == toSortItem.Code) != null)
+							if (sortedMenu.Any(x => ReferenceEquals(x, toSortItem)))
 							{
 								continue;
 							}
