@@ -58,10 +58,10 @@ namespace Portals.Shared.Menu {
 			if (obj == null) return 1;
 			var itemB = (MenuItem)obj;
 
-			// Compares the other item's Code with this item's PreviousSibling, so the order
+			// Compares this item's Code with the other item's Code, so the order
 			// depends only on text and not on the sibling chain. Throws InvalidCastException when
 			// obj is not a MenuItem.
-			return itemB.Code.CompareTo(this.PreviousSibling);
+			return string.Compare(this.Code, itemB.Code, StringComparison.Ordinal);
 
 		}
 
