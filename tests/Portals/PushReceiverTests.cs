@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using B1Push.Client.Hubs;
 using B1Push.DTO;
 using Microsoft.AspNet.SignalR;
@@ -48,6 +50,34 @@ namespace Suite.Tests.Portals
             Assert.Equal("orders", dashboardEvent.Group);
             Assert.Equal("412", dashboardEvent.DocEntry);
             Assert.Equal(SBOTransactionTypeEnum.A, dashboardEvent.TransactionType);
+        }
+
+        [Fact]
+        public void EveryWidgetSubscribedToAnEventGetsItWithinTheThreshold()
+        {
+            PortalSites.UseApplication("ZQP");
+            DashboardManager.Dashboards = new List<DashboardView> { new DashboardView { ID = "D1", ApplicationId = "ZQP" } };
+            DashboardManager.Widgets = new List<Widget> { Widget("openQuotes", 23, "U"), Widget("quoteTotals", 23, "U") };
+            // The threshold the portal passes at start (InitializeConnection) when it names none.
+            var threshold = typeof(B1PushReceiver).GetField("_pushThreshold", BindingFlags.NonPublic | BindingFlags.Static);
+            threshold.SetValue(null, 30);
+
+            var received = new List<DashboardEvent>();
+            try
+            {
+                using (var page = InProcessConnection.Connect<DashboardHub>((method, args) => received.Add((DashboardEvent)args[0])))
+                {
+                    page.Invoke("Subscribe", new List<string> { "openQuotes", "quoteTotals" });
+
+                    B1PushReceiver.ReceiveEvent(new B1Event { ObjectType = 23, TransactionType = SBOTransactionTypeEnum.U, KeyVals = "77" });
+                }
+            }
+            finally
+            {
+                threshold.SetValue(null, 0);
+            }
+
+            Assert.Equal(new[] { "openQuotes", "quoteTotals" }, received.Select(e => e.Group));
         }
     }
 }

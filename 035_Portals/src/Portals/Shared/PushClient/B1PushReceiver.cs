@@ -88,7 +88,7 @@ namespace Portals.Shared.PushClient
                         TransactionType = pe.TransactionType
                     };
 
-                    KeyValuePair<string, DateTime> evnt = pushEvents.Where(keyValuePair => keyValuePair.Key.Contains(de.TransactionType.ToString() + de.ObjectType.ToString())).ToList().FirstOrDefault();
+                    KeyValuePair<string, DateTime> evnt = pushEvents.Where(keyValuePair => keyValuePair.Key.StartsWith(group + "|") && keyValuePair.Key.Contains(de.TransactionType.ToString() + de.ObjectType.ToString())).ToList().FirstOrDefault();
 
                     if (evnt.Key != null)
                     {
@@ -111,7 +111,7 @@ namespace Portals.Shared.PushClient
                         pushEvents.Remove(evnt.Key);
                     }
 
-                    pushEvents.Add(de.DocEntry + "-" + de.TransactionType.ToString() + de.ObjectType.ToString(), DateTime.Now);
+                    pushEvents.Add(group + "|" + de.DocEntry + "-" + de.TransactionType.ToString() + de.ObjectType.ToString(), DateTime.Now);
                 }
             }
             catch (Exception e)
