@@ -479,7 +479,7 @@ namespace ShippingRates {
       textField03.l();
       textField04.l();
       this.textField05.l();
-      numericField6 = numericField5 = numericField4 = numericField3 = numericField1 = 0;
+      numericField6 = numericField5 = numericField4 = numericField3 = numericField2 = numericField1 = 0;
       textField06.l();
       textField07.l();
       textField08.l();
