@@ -173,6 +173,8 @@ namespace ShippingRates
                 // other configured URL is left as it is, so the XAV body would go to that URL
                 // unchanged.
                 if ((this.y(credentials.T(), "https://wwwcie.ups.com/ups.app/xml/AV") == 0)) credentials.g("https://wwwcie.ups.com/ups.app/xml/XAV"); else if ((this.y(credentials.T(), "https://onlinetools.ups.com/ups.app/xml/AV") == 0)) credentials.g("https://onlinetools.ups.com/ups.app/xml/XAV");
+            } else if (!useSoap) {
+                if ((this.y(credentials.T(), "https://wwwcie.ups.com/ups.app/xml/XAV") == 0)) credentials.g("https://wwwcie.ups.com/ups.app/xml/AV"); else if ((this.y(credentials.T(), "https://onlinetools.ups.com/ups.app/xml/XAV") == 0)) credentials.g("https://onlinetools.ups.com/ups.app/xml/AV");
             }
             WriteRequestStart(request, useSoap ? "XAVRequest" : "AddressValidationRequest", "http://www.ups.com/XMLSchema/XOLTWS/xav/v1.0");
             // This condition must match the one in the response accessors, because the request
@@ -214,7 +216,7 @@ namespace ShippingRates
         }
         private string GetMatchField(string path, int index)
         {
-            if (R(address.k()) != 0) {
+            if (useSoap || R(address.k()) != 0) {
                 // The found element position is 1-based, and one is subtracted before it is passed
                 // on for the field lookup.
                 if (useSoap) return this.y(this.GetResponsePath(), L(this.GetResponsePath(), "Candidate", index + 1) - 1, path);
