@@ -172,6 +172,9 @@ namespace ShippingRates
         {
             Rates.Clear();
             Commodities.Clear();
+            Surcharges.Clear();
+            Alerts.Clear();
+            ShipmentOptions.Clear();
             BillableWeight.Clear();
             TotalCharge.Clear();
             codAmountText.Clear();
@@ -191,6 +194,7 @@ namespace ShippingRates
             remitToAddress.Reset();
             remitToContact.Reset();
             RequestOption.Clear();
+            shipDate.Clear();
             piecesToSort.SetText("");
             undeliverableEmail.SetText("");
             codRemitToAddress3.SetText("");
