@@ -125,11 +125,23 @@ internal sealed class HttpResponseState : ICloneable {
         return a.Equals(b) ? 0 : -1;
     }
   /// <summary>
-  /// The clone shares its TextBuffer fields with the original, so the string setters affect both;
+  /// The clone gets its own TextBuffer fields holding the same text;
   /// the int and bool fields are copied.
   /// </summary>
   public object Clone() {
-     return MemberwiseClone();
+     HttpResponseState c = (HttpResponseState)MemberwiseClone();
+     c.scheme = CopyBuffer(scheme);
+     c.host = CopyBuffer(host);
+     c.realm = CopyBuffer(realm);
+     c.contentEncoding = CopyBuffer(contentEncoding);
+     c.filename = CopyBuffer(filename);
+     return c;
+  }
+
+  private static TextBuffer CopyBuffer(TextBuffer a) {
+     TextBuffer b = new TextBuffer();
+     b.V(a.k());
+     return b;
   }
 }
 #pragma warning restore 1591
