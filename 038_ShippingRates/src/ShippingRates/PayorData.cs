@@ -104,6 +104,8 @@ namespace ShippingRates {
       personName.l();
       phone.l();
       address.l();
+      city.l();
+      state.l();
     }
     /// <summary>
     /// Shallow copy. The clone shares the text buffers with the original.
