@@ -31,7 +31,7 @@ namespace ShippingRates
 
         public bool GetSkipDetails()
         {
-            return this.retrieveDetails;
+            return !this.retrieveDetails;
         }
 
 				public string GetLocationText()
@@ -46,7 +46,7 @@ namespace ShippingRates
 
         public void SetSkipDetails(bool value)
         {
-            this.retrieveDetails = value;
+            this.retrieveDetails = !value;
         }
 
         public void SetLocationText(string value)
