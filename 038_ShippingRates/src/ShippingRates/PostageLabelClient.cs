@@ -548,8 +548,8 @@ namespace ShippingRates {
 			request.e("Option", "LEFTWINDOW", true);
 			// Customer Information
 			request.e("CustomerName", base.AlternateName.o(), true);
-			request.e("CustomerAddress1", base.AlternateAddress.k(), true);
-			request.e("CustomerAddress2", base.AlternateAddress.v(), true);
+			request.e("CustomerAddress1", base.AlternateAddress.v(), true);
+			request.e("CustomerAddress2", base.AlternateAddress.k(), true);
 			request.e("CustomerCity", base.AlternateAddress.J(), true);
 			request.e("CustomerState", base.AlternateAddress.R(), true);
 			request.e("CustomerZip5", base.AlternateAddress.y(), true);
@@ -609,7 +609,9 @@ namespace ShippingRates {
 
 		public void ProcessAllPackages() {
 			for (int i = 0; i < Packages.r(); i++) {
-				if (PostageProvider == 1) {
+				if (PostageProvider == 2) {
+					this.CreateIndicium(i);
+				} else if (PostageProvider == 1) {
 					// A connection target starting with "http" is treated as a web service; any
 					// other non-empty value is taken as a local file path for the file-based
 					// request, and an empty value is rejected.
