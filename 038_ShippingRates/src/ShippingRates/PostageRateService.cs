@@ -273,7 +273,7 @@ namespace ShippingRates
 				}
 				else
 				{
-					skip = !(services == 70);
+					skip = !(this.GetServiceType() == 70);
 					if (!skip)
 					{
 						writer.k("<SpecialService>101</SpecialService>\r\n");
@@ -979,7 +979,7 @@ namespace ShippingRates
 				}
 			}
 			writer.k("<Services");
-			flag = (services & 1024) == 0;
+			flag = (services & 1) == 0;
 			if (!flag)
 			{
 				writer.k(" CertifiedMail=\"ON\"");
@@ -2041,7 +2041,7 @@ namespace ShippingRates
 				GetWeightPoundsInto(weight, part);
 				double total = ParseDouble(part.k());
 				GetWeightOuncesInto(weight, part);
-				total = total + ParseDouble(result.k());
+				total = total * 16 + ParseDouble(part.k());
 				int dimensional = GetDimensionalWeight(pkg);
 				// The dimensional weight is written only when the summed weight is strictly
 				// smaller. Otherwise the result keeps the package's original weight string
