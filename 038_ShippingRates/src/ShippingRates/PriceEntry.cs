@@ -145,7 +145,22 @@ namespace ShippingRates
 
         public object Clone()
         {
-            return MemberwiseClone();
+            PriceEntry copy = (PriceEntry)MemberwiseClone();
+            copy.code = CopyOf(code);
+            copy.description = CopyOf(description);
+            copy.amount = CopyOf(amount);
+            copy.currency = CopyOf(currency);
+            copy.origin = CopyOf(origin);
+            copy.hsCode = CopyOf(hsCode);
+            copy.note = CopyOf(note);
+            return copy;
+        }
+
+        private static TextBuffer CopyOf(TextBuffer source)
+        {
+            TextBuffer result = new TextBuffer();
+            result.V(source.k());
+            return result;
         }
     }
 }
