@@ -376,9 +376,9 @@ if(item.FO()!=0&&item.FO()!=4)
 flags|=128L;
 item.aE(flags);
 }
-// The shipment dry-ice flag is pushed onto the package as flag 4 when there is one package or the
-// mode is 0. This covers the case where the shipment-level DRY_ICE above was skipped.
-if((base.specialServiceFlags&RequestBase.E)!=0L&&(packages.r()==1||GetServiceMode()==0))
+// The shipment dry-ice flag is pushed onto the package as flag 4 when the mode is not 0. This
+// covers the case where the shipment-level DRY_ICE above was skipped.
+if((base.specialServiceFlags&RequestBase.E)!=0L&&GetServiceMode()!=0)
 {
 flags|=4L;
 item.aE(flags);
