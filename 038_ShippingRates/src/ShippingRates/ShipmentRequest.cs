@@ -4703,7 +4703,7 @@ namespace ShippingRates
 
       shipTime.Skip(shipTime.IndexOf('T'));
 
-      CarrierCode = LookupCodeFromName(ReadPathValue("/PickupAvailabilityReply/Options/Carrier"));
+      CarrierCode = LookupCodeFromName(ReadValue(GetPickupAvailabilityReplyPath(), "Options/Carrier"));
 
       CutoffTime.Set(ReadValue(GetPickupAvailabilityReplyPath(), "Options/CutOffTime"));
 
