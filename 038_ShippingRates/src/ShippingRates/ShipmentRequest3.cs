@@ -284,7 +284,7 @@ namespace ShippingRates
 			writer.i("city", address.GetCity());
 			writer.i("prov-state", address.GetProvince());
 			// Writes country-code for the sender when a contract id is set, and for every other
-			// party except return-recipient. It always writes it for cod-remittance, because the
+			// party except return-recipient. It never writes it for cod-remittance, because the
 			// final "|| == 0" term overrides the rest.
 			skip = !((this.y(elementName, "sender") != 0 || R(Settings.g()) > 0) && this.y(elementName, "return-recipient") != 0) || this.y(elementName, "cod-remittance") == 0;
 			if (!skip)
