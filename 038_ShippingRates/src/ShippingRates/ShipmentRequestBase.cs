@@ -645,9 +645,9 @@ namespace ShippingRates
 				{
 					writer.d("ReturnsFlexibleAccessIndicator");
 				}
-				// Any non-zero package flag value causes hazardous goods details to be written,
-				// not only a specific bit.
-				if (package.FF() != 0L)
+				// Any package flag value other than the large package (16) and additional
+				// handling (64) bits causes hazardous goods details to be written.
+				if ((package.FF() & ~(16L | 64L)) != 0L)
 				{
 					WriteHazMat(writer, index);
 				}
@@ -656,7 +656,7 @@ namespace ShippingRates
 					writer.i("PackageIdentifier", package.Kd());
 				}
 				writer.C("PackageServiceOptions");
-				if (package.FF() != 0L)
+				if ((package.FF() & ~(16L | 64L)) != 0L)
 				{
 					writer.R("HazMatPackageInformation");
 					if (package.Ks()) writer.d("AllPackedInOneIndicator");
