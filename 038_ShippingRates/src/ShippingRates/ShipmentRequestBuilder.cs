@@ -1173,9 +1173,9 @@ namespace ShippingRates {
 				// domesticOutsideUs is true when origin and destination share a country other than
 				// a plain US-to-US shipment; PR-to-US and US-to-PR count as well.
 				bool sameCountry = CompareText(shipFromAddress.GetCountryCode(), shipToAddress.GetCountryCode()) == 0;
-				bool domesticOutsideUs = sameCountry &&
-					(CompareText(shipFromAddress.GetCountryCode(), "US") != 0 || CompareText(shipToAddress.GetCountryCode(), "PR") == 0) &&
-					(CompareText(shipFromAddress.GetCountryCode(), "PR") != 0 || CompareText(shipToAddress.GetCountryCode(), "US") == 0);
+				bool domesticOutsideUs = (sameCountry && CompareText(shipFromAddress.GetCountryCode(), "US") != 0) ||
+					(CompareText(shipFromAddress.GetCountryCode(), "US") == 0 && CompareText(shipToAddress.GetCountryCode(), "PR") == 0) ||
+					(CompareText(shipFromAddress.GetCountryCode(), "PR") == 0 && CompareText(shipToAddress.GetCountryCode(), "US") == 0);
 				// Mail express services (37, 38, 39) never send a separate duties payor.
 				bool separateDuties = !MailExpressPackage() && (sendDutiesPayor || domesticOutsideUs);
 
