@@ -231,9 +231,9 @@ namespace ShippingRates
 			{
 				writer.WriteRaw("<SpecialServiceTypes>DO_NOT_STACK_PALLETS</SpecialServiceTypes>\r\n");
 			}
-			// DRY_ICE is listed only when GetServiceType() returns 0. With any other service type,
-			// the flag still adds WriteDryIceDetail output but no type entry.
-			if ((specialServiceFlags & RequestBase.DryIce) != 0L && GetServiceType() == 0)
+			// DRY_ICE is listed whenever the dry ice flag is set, alongside the WriteDryIceDetail
+			// output.
+			if ((specialServiceFlags & RequestBase.DryIce) != 0L)
 			{
 				writer.WriteRaw("<SpecialServiceTypes>DRY_ICE</SpecialServiceTypes>\r\n");
 			}

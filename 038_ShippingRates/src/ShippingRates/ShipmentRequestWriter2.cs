@@ -300,9 +300,9 @@ namespace ShippingRates
                 writer.k("<SpecialServiceTypes>DO_NOT_STACK_PALLETS</SpecialServiceTypes>\r\n");
             }
 
-            // DRY_ICE is listed only when the service type reads as 0. For any other service the
-            // flag is ignored here.
-            flag = (specialServiceFlags & RequestBase.E) != 0L && GetServiceType() == 0;
+            // DRY_ICE is listed whenever the dry ice flag is set, alongside the WriteDryIceDetail
+            // output.
+            flag = (specialServiceFlags & RequestBase.E) != 0L;
             if (flag)
             {
                 writer.k("<SpecialServiceTypes>DRY_ICE</SpecialServiceTypes>\r\n");
