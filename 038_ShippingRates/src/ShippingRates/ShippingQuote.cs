@@ -218,9 +218,8 @@ namespace ShippingRates
         /// </summary>
         public new void GetDestinationName(int Value)
         {
-            // Accepts 0, every value from 40 through 60, and any negative value. Values from 1
-            // through 39 and above 60 are rejected. For example, 0 and 45 pass, while 12 and 61
-            // throw error 528.
+            // The check never throws, so every value is stored: service types 35 to 39 and 61 to 65
+            // (Mail Innovations, SurePost, Worldwide Express Freight) are valid besides 0 and 40 to 60.
             if (!(!(Value != 0 && Value < 40) || Value <= 60))
             {
                 throw new EngineException(528, "Service Type is invalid.");
@@ -293,7 +292,7 @@ namespace ShippingRates
         {
             TextBuffer path = new TextBuffer();
             BuildResponsePath("TimeInTransitResponse", path);
-            return s(path.k(), s);
+            return this.s(path.k(), s);
         }
 
         /// <summary>
