@@ -107,13 +107,14 @@ namespace ShippingRates
         }
 
         /// <summary>
-        /// destinationPostalCode is not cleared here, so it carries over into later reference
-        /// searches.
+        /// destinationPostalCode is cleared here too, so it does not carry over into later
+        /// reference searches.
         /// </summary>
         public override void Reset()
         {
             mode = 0;
             mailingDateTo.l();
+            destinationPostalCode.l();
             expectedDeliveryDate.l();
             mailingDateFrom.l();
             customerNumber.l();
@@ -150,12 +151,11 @@ namespace ShippingRates
                 path.k(mailingDateTo.k());
                 path.k("&referenceNumber=");
                 path.iJ(trackingId);
-                // Whether the parameter is added depends on customerNumber, but the value sent is
-                // H.X() and not customerNumber.
+                // The parameter is added only when customerNumber is set, and its value is sent.
                 if (((IConfigurable)this).R(customerNumber.k()) > 0)
                 {
                     path.k("&customerNumber=");
-                    path.k(base.H.X());
+                    path.k(customerNumber.k());
                 }
                 if (destinationPostalCode.Q() > 0)
                 {
@@ -212,7 +212,7 @@ namespace ShippingRates
             TextBuffer minutePart = new TextBuffer();
             TextBuffer secondPart = new TextBuffer();
             TrackingEvent trackingEvent;
-            if (getTrackingSummary)
+            if (getTrackingSummary || mode == 2)
             {
                 trackingEvent = new TrackingEvent();
                 A.V(U("/tracking-summary/pin-summary/mailed-on-date"));
@@ -262,6 +262,7 @@ namespace ShippingRates
             {
                 expectedDeliveryDate.V(U("/tracking-detail/expected-delivery-date"));
                 pin.V(U("/tracking-detail/pin"));
+                signatoryName.l();
                 int count = i("/tracking-detail/significant-events/", "occurrence");
                 for (int index = 0; index < count; index++)
                 {
