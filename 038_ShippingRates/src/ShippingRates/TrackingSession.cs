@@ -334,15 +334,13 @@ indexText.k("]");
 ResponseReader.jt(indexText.k());
 return m(path.k(),packagePos-1,H(path.k(),packagePos,"ReferenceNumber",referenceIndex+1)-1,field);
 }
-private String GetActivityValue(String field,int activityIndex) {
+private String GetActivityValue(String field,int activityIndex,int index) {
 TextBuffer path=new TextBuffer();
 path.V(GetResponseRoot());
 path.k("Shipment[");
 path.l(shipmentIndex+1);
 path.k("]/");
-// Activities are always read from the selected package (packageIndex), not from the package being
-// loaded.
-int packagePos=L(path.k(),"Package",GetPackageIndex()+1);
+int packagePos=L(path.k(),"Package",index+1);
 ResponseReader.jt(path.k());
 TextBuffer indexText=new TextBuffer();
 indexText.V("[");
@@ -414,9 +412,9 @@ returnCities.s(index,g(path.k(),offset,slot,"/Address/City"));
 returnCountryCodes.s(index,g(path.k(),offset,slot,"/Address/CountryCode"));
 returnStates.s(index,g(path.k(),offset,slot,"/Address/StateProvinceCode"));
 returnPostalCodes.s(index,g(path.k(),offset,slot,"/Address/PostalCode"));
-// Signature and proof-of-delivery documents are looked up under the first activity of the selected
-// package rather than package index, so every slot gets the same images.
-packageOffset=L(path.k(),"Package",GetPackageIndex()+1)-1;
+// Signature and proof-of-delivery documents are looked up under the first activity of each
+// package.
+packageOffset=L(path.k(),"Package",index+1)-1;
 activityOffset=H(path.k(),packageOffset,"Activity",1)-1;
 // Document type "01" is the signature image and "02" the proof-of-delivery letter; both come from
 // the Content element.
@@ -435,17 +433,14 @@ returnCities.s(index,GetPackageValue("/ReturnTo/Address/City",index));
 returnCountryCodes.s(index,GetPackageValue("/ReturnTo/Address/CountryCode",index));
 returnStates.s(index,GetPackageValue("/ReturnTo/Address/StateProvinceCode",index));
 returnPostalCodes.s(index,GetPackageValue("/ReturnTo/Address/PostalCode",index));
-// Without SOAP the images are read from the first activity of the selected package.
-signatureImages.s(index,GetActivityValue("/ActivityLocation/SignatureImage/GraphicImage",0));
-podImages.s(index,GetActivityValue("/ActivityLocation/PODLetter/HTMLImage",0));
+// Without SOAP the images are read from the first activity of each package.
+signatureImages.s(index,GetActivityValue("/ActivityLocation/SignatureImage/GraphicImage",0,index));
+podImages.s(index,GetActivityValue("/ActivityLocation/PODLetter/HTMLImage",0,index));
 }
-signedForNames.s(index,GetActivityValue("/ActivityLocation/SignedForByName",0));
+signedForNames.s(index,GetActivityValue("/ActivityLocation/SignedForByName",0,index));
 trackingNumbers.s(index,GetPackageValue("/TrackingNumber",index));
 packageWeights.s(index,GetPackageValue("/PackageWeight/Weight",index));
-// The shared path is extended here and grows again on every loop pass, so each following package
-// counts ReferenceNumber on a longer path.
-path.k("Package");
-slot=i(path.k(),"ReferenceNumber");
+slot=i(path.k()+"Package","ReferenceNumber");
 TextBuffer references=new TextBuffer();
 for (offset=0; offset < slot; offset++) {
 references.k(GetPackageReferenceValue("/Value",offset,index));
@@ -504,6 +499,7 @@ shipmentId.l();
 // The default request option asks for the activity history.
 requestOption.V("Activity");
 shipmentIndex=shipmentCount=packageIndex=packageCount=0;
+bookmarkIndex=-1;
 this.statusDescriptions.h();
 this.referenceNumbers.h();
 this.deliveryDates.h();
@@ -592,7 +588,7 @@ pickupDate.V(FormatDate(GetShipmentValue("/PickupDate")));
 int detailIndex=0;
 if (useSoap) {
 // Delivery detail type "03" holds the scheduled date and time in SOAP responses.
-detailIndex=FindServiceIndex(path.k(),"DeliveryDetail","03");
+detailIndex=FindServiceIndex(path.k(),"DeliveryDetail","03")-1;
 scheduledDeliveryDate.V(FormatDate(y(path.k(),detailIndex,"/Date")));
 scheduledDeliveryTime.V(FormatTime(y(path.k(),detailIndex,"/Time")));
 }
@@ -613,7 +609,7 @@ writer.i("InquiryNumber",identifier);
 writer.i("TrackingOption",GetCustomsName(GetIdentifierType()));
 }
 if (bookmarkIndex >= 0) {
-writer.i("<CandidateBookMark>",bookmarks.o(bookmarkIndex));
+writer.i("CandidateBookMark",bookmarks.o(bookmarkIndex));
 }
 if (GetIdentifierType() == 2) {
 writer.k("<ReferenceNumber>\r\n");
@@ -655,7 +651,7 @@ if (GetIdentifierType() == 1) {
 writer.e("ShipmentIdentificationNumber",identifier,true);
 }
 if (bookmarkIndex >= 0) {
-writer.i("<CandidateBookMark>",bookmarks.o(bookmarkIndex));
+writer.i("CandidateBookMark",bookmarks.o(bookmarkIndex));
 }
 if (GetIdentifierType() == 2) {
 writer.k("<ReferenceNumber>\r\n");
