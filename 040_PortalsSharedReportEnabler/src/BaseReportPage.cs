@@ -278,7 +278,7 @@ namespace Portals.Shared.ReportEnabler
                             DataSet customParamValues = new DataSet();
                             XmlReader xmlreader = new XmlTextReader(new StringReader(B1CustomParamsValues.Data)) { XmlResolver = null };
                             customParamValues.ReadXml(xmlreader);
-                            if (customParamValues.Tables[0] != null)
+                            if (customParamValues.Tables.Count > 0 && customParamValues.Tables[0] != null)
                             {
                                 foreach (DataRow customparamValueRow in customParamValues.Tables[0].Rows)
                                 {
@@ -421,14 +421,14 @@ namespace Portals.Shared.ReportEnabler
                 if (Request.Params["name"] != null)
                 {
                     var rptName = Request.Params["name"];
-                    lblTitle.Text = rptName;
+                    lblTitle.Text = HttpUtility.HtmlEncode(rptName);
                     if (String.IsNullOrEmpty(Master.Page.Title))
                     {
-                        Master.Page.Title = rptName;
+                        Master.Page.Title = HttpUtility.HtmlEncode(rptName);
                     }
                     else
                     {
-                        Master.Page.Title += " - " + rptName;
+                        Master.Page.Title += " - " + HttpUtility.HtmlEncode(rptName);
                     }
                 }
                 //Create the page control
@@ -508,7 +508,7 @@ namespace Portals.Shared.ReportEnabler
             string queryName = Request.Params["name"];
             string systemQuery = Request.Params["SYSLEV"] == null ? "N" : Request.Params["SYSLEV"];
 
-            lblTitle.Text = queryName;
+            lblTitle.Text = HttpUtility.HtmlEncode(queryName);
             string query = regex.Match(Request.Params["b1datauri"]).Groups["NameOfGroup"].Value;
             // if the user does not have permission to view a report, redirect to the access denied page
             Queries = (String[])Session["Queries"];
