@@ -18,8 +18,8 @@ namespace Portals.Shared.ReportEnabler.Configuration
     #region Private fields
 
     /// <summary>
-    /// This is a plain Dictionary with no locking. Through the static Config instance it is shared
-    /// by all requests.
+    /// This is a plain Dictionary, and every read and write locks on it. Through the static Config
+    /// instance it is shared by all requests.
     /// </summary>
     private readonly Dictionary<string, object> configCache = new Dictionary<string, object>();
     #endregion
@@ -44,10 +44,13 @@ namespace Portals.Shared.ReportEnabler.Configuration
 
     private object GetCachedObject(string propName)
     {
-      if (!configCache.ContainsKey(propName))
-        return null;
-      else
-        return configCache[propName];
+      lock (configCache)
+      {
+        if (!configCache.ContainsKey(propName))
+          return null;
+        else
+          return configCache[propName];
+      }
     }
     #endregion
 
@@ -73,7 +76,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
       if (retValue == null)
         retValue = defaultValue;
 
-      configCache[propName] = retValue;
+      lock (configCache) configCache[propName] = retValue;
 
       return retValue;
     }
@@ -102,7 +105,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
       if (retValue == null)
         retValue = defaultValue;
 
-      configCache[propName] = retValue;
+      lock (configCache) configCache[propName] = retValue;
 
       return retValue;
     }
@@ -133,7 +136,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
         // A value like "1" throws FormatException.
         bool retValue = (valueString == null) ? (bool)defaultValue : bool.Parse(valueString);
         
-        configCache[propName] = retValue;
+        lock (configCache) configCache[propName] = retValue;
 
         return retValue;
       }
@@ -167,7 +170,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
         // rethrown with the setting's name.
         int retValue = (valueString == null) ? (int)defaultValue : int.Parse(valueString);
 
-        configCache[propName] = retValue;
+        lock (configCache) configCache[propName] = retValue;
 
         return retValue;
       }
@@ -207,7 +210,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
         string valueString = ReadAppSettings(propName, defaultValue.HasValue);
         long retValue = (valueString == null) ? (long)defaultValue : long.Parse(valueString);
 
-        configCache[propName] = retValue;
+        lock (configCache) configCache[propName] = retValue;
 
         return retValue;
       }
@@ -249,7 +252,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
         // uses a comma.
         decimal retValue = (valueString == null) ? (decimal)defaultValue : decimal.Parse(valueString);
 
-        configCache[propName] = retValue;
+        lock (configCache) configCache[propName] = retValue;
 
         return retValue;
       }
@@ -293,7 +296,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
       if (retValue == null)
         throw (new ArgumentNullException("ConnectionString '" + connectionStringName + "' cannot be null."));
 
-      configCache[CONNECTION_STRING_PREFIX + connectionStringName] = retValue;
+      lock (configCache) configCache[CONNECTION_STRING_PREFIX + connectionStringName] = retValue;
 
       return retValue;
     }
@@ -317,7 +320,7 @@ namespace Portals.Shared.ReportEnabler.Configuration
         // Enum.Parse is case-sensitive here, and it also accepts numeric strings.
         T retValue = (valueString == null) ? defaultValue : (T)Enum.Parse(typeof(T), valueString);
 
-        configCache[propName] = retValue;
+        lock (configCache) configCache[propName] = retValue;
 
         return retValue;
       }
