@@ -57,6 +57,29 @@ namespace Suite.Tests.ReportEnabler
 			}
 		}
 
+		[Fact]
+		public void SavingAsAnotherLayoutsNameUpdatesThatLayout()
+		{
+			var layouts = new List<XElement>();
+			var posts = new List<string>();
+			string host;
+			using (PortalSites.StartEnabler((method, path, body) => Answer(method, path, body, layouts, posts), out host))
+			{
+				Viewer viewer = StartViewer();
+				viewer.SaveFilteredSortedLayoutAs(host, "Big customers");
+				var other = new XElement(layouts[0]);
+				other.SetElementValue("Code", "2");
+				other.SetElementValue("Name", "2");
+				other.SetElementValue("U_zed_LayoutName", "All customers");
+				layouts.Add(other);
+				posts.Clear();
+
+				viewer.SaveLayoutAs(host, "Big customers", "All customers");
+
+				Assert.Equal(new[] { "POST /udt/ZEDS_NAMEDLAYOUTS/2.aspx" }, posts);
+			}
+		}
+
 		// The enabler's side: the report's rows, no thumbnails, and the layouts table (posted
 		// UDTEntry rows, read back by the query configuration).
 		private static string Answer(string method, string path, string body, List<XElement> layouts, List<string> posts)
@@ -130,6 +153,14 @@ namespace Suite.Tests.ReportEnabler
 				Get<ASPxTextBox>(grid, "txtLayoutName").Text = layoutName;
 				Call(grid, "btnSaveLayoutAsOk_Click", null, EventArgs.Empty);
 				Call(grid, "Page_PreRender", grid, EventArgs.Empty);
+			}
+
+			/// <summary>Opens the report with the layout as its default view and saves it under another name.</summary>
+			public void SaveLayoutAs(string enablerHost, string view, string layoutName)
+			{
+				GridItem grid = Open(enablerHost, REPORT + "&view=" + HttpUtility.UrlEncode(view), new StringWriter());
+				Get<ASPxTextBox>(grid, "txtLayoutName").Text = layoutName;
+				Call(grid, "btnSaveLayoutAsOk_Click", null, EventArgs.Empty);
 			}
 
 			/// <summary>Opens the report with the layout as its default view, saves it again and exports it as CSV.</summary>

@@ -628,6 +628,8 @@ namespace Portals.Shared.ReportEnabler.widgets
             // clears Code and Name so it is stored as a new layout.
             if (SavedViewerSettings.ContainsKey(layoutName))
             {
+                settings.Code = SavedViewerSettings[layoutName].Code;
+                settings.Name = SavedViewerSettings[layoutName].Name;
                 SavedViewerSettings.Remove(layoutName);
                 settings.IsNew = false;
             }

@@ -1025,6 +1025,8 @@ namespace Portals.Shared.ReportEnabler.widgets
             // stored as an update.
             if (SavedViewerSettings.ContainsKey(layoutName))
             {
+                layout.Code = SavedViewerSettings[layoutName].Code;
+                layout.Name = SavedViewerSettings[layoutName].Name;
                 SavedViewerSettings.Remove(layoutName);
                 layout.IsNew = false;
             }
