@@ -580,7 +580,9 @@ namespace Portals.Shared.ReportEnabler.widgets
                         if (settings != null && settings != string.Empty)
                         {
                             ClearReportSettings(settings, ReportInstance);
-                            pivotDisplay.LoadLayoutFromString(settings, PivotGridWebOptionsLayout.DefaultLayout);
+                            settings = GetSettingsForPivot(baseReportPage.ReportPath, ReportInstance);
+                            if (!string.IsNullOrEmpty(settings))
+                                pivotDisplay.LoadLayoutFromString(settings, PivotGridWebOptionsLayout.DefaultLayout);
                         }
                         else
                         {
