@@ -111,8 +111,8 @@ namespace QueryPortalTool
             string strURLAppender = LocaleHelper.CurrentCulture.Name;
             if (!strURLAppender.Equals("en"))
             {
-                // For example, culture "fr" gives App_GlobalResources/AppStrings.fr.resx.
-                resourcePath = "App_GlobalResources/AppStrings." + strURLAppender + ".resx";
+                // For example, culture "fr" gives AppStrings.fr.resx in the folder chosen above.
+                resourcePath = currentPath.Substring("../".Length) + "AppStrings." + strURLAppender + ".resx";
             }
 
             if (!File.Exists(Path.Combine(applicationPath, resourcePath)))
