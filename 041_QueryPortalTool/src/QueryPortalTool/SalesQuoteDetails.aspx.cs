@@ -82,8 +82,8 @@ namespace QueryPortalTool
                 this.LoadExtension(arguments);
 
                 arguments.AddParam("avaTaxEnabled", string.Empty, Global.OrderPadConfig.AvaTax.Enabled);
-                // The tax code is passed as configured, with no default when it is null.
-                arguments.AddParam("avaTaxTaxCode", string.Empty, Global.OrderPadConfig.AvaTax.TaxCode);
+                // The tax code is passed as configured, or as an empty string when it is null.
+                arguments.AddParam("avaTaxTaxCode", string.Empty, Global.OrderPadConfig.AvaTax.TaxCode ?? string.Empty);
 
                 // Tells the stylesheet whether the document comes from the drafts object.
                 arguments.AddParam("isDraft", string.Empty, isDraft);
