@@ -46,7 +46,7 @@ namespace QueryPortalTool.docviewers
                 if (!string.IsNullOrEmpty(_ssoConfig.ClientSecret) && !string.IsNullOrEmpty(_ssoConfig.ReportingGSPostAPI))
                 {
                     string requestedURL = string.Empty;
-                    if (Request.Params["URL"] != null)
+                    if (Request.QueryString["URL"] != null)
                     {
                         requestedURL = HttpUtility.UrlDecode(Request.QueryString["URL"].ToString());
                         log.Debug(string.Format("Fetched the requested URL: {0}", requestedURL));
