@@ -92,6 +92,22 @@ namespace Suite.Tests.QueryPortal
 			}
 		}
 
+		[Fact]
+		public void SettingsThatCannotBeReadAreNamedOnTheLoginPage()
+		{
+			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"), new XElement("U_zed_Config", "not settings")).ToString();
+			string host;
+			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
+				path.Contains("/udt/ZEDS_PORTAL_CONFIG/ZQPCFG1.aspx") ? stored
+				: path.Contains("/udt/") ? "<UDTEntry />"
+				: "<Applications />", out host))
+			{
+				string page = StartSite<Site>(root, host).Request("login.aspx", null);
+
+				Assert.Contains("The portal configuration could not be loaded.", page);
+			}
+		}
+
 		/// <summary>
 		/// Copies the site's web root and its bin (found from this file's place in the repository)
 		/// into root, names the enabler in web.config (and adds the settings given), and starts it

@@ -26,7 +26,7 @@ namespace QueryPortalTool
     public class Login : B1ClientEnabler.Core.UI.B1BasePage
     {
         protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        private static readonly SSOWSConfiguration _ssoConfig = Global.QueryPortalConfig.SSOWSConfig;
+        private static SSOWSConfiguration _ssoConfig => Global.QueryPortalConfig != null ? Global.QueryPortalConfig.SSOWSConfig : null;
 
         private IUnitOfWork _uow = UnitOfWorkFactory.StartNew();
 
@@ -193,7 +193,7 @@ namespace QueryPortalTool
                 if (Request.QueryString["code"] == null && Request.QueryString["state"] == null)
                 {
                     //if sso is enabled keep going sending this attempted login off to the SybeRo SA Platform using cross site scripting.  then we will return here as a callback Page Load event
-                    if (_ssoConfig.EnableSSO)
+                    if (_ssoConfig != null && _ssoConfig.EnableSSO)
                     {
                         if (Request.QueryString["ReturnURL"] != null)
                         {
@@ -209,7 +209,7 @@ namespace QueryPortalTool
             }
 
             //pending SSO enabled.  callback from external SA Platform.  query string will exist.
-            if (!IsPostBack && Request.QueryString["code"] != null && _ssoConfig.EnableSSO)
+            if (!IsPostBack && Request.QueryString["code"] != null && _ssoConfig != null && _ssoConfig.EnableSSO)
             {
                 // Runs the task to its end here, so the redirect or the failure text is in place
                 // before the rest of Page_Load runs.

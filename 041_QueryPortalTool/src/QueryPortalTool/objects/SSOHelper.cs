@@ -147,7 +147,7 @@ namespace QueryPortalTool.objects
 				//check if the DirectLogin config entries is set to true, and get isactive
 				var config = Global.QueryPortalConfig;
 
-				switch (config.SelectedIDPType)
+				switch (config == null ? IDPType.None : config.SelectedIDPType)
 				{
 					case IDPType.Okta:
 
