@@ -15,6 +15,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Claims;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web;
@@ -82,6 +83,17 @@ namespace QueryPortalTool.login
             var returnResult = new AuthenticationResult();
             try
             {
+                var expectedState = HttpContext.Current.Session["SyberoOAuthState"] as string;
+                HttpContext.Current.Session.Remove("SyberoOAuthState");
+                if (string.IsNullOrEmpty(expectedState) || !string.Equals(expectedState, state, StringComparison.Ordinal))
+                {
+                    var stateErrorMsg = "The state parameter does not match the login request.";
+                    log.Error(stateErrorMsg);
+                    returnResult.Errors.Add(stateErrorMsg);
+                    returnResult.Status = System.Net.HttpStatusCode.BadRequest;
+                    return returnResult;
+                }
+
                 var userId = await GetUserId(code);
                 if (!string.IsNullOrEmpty(userId))
                 {
@@ -123,14 +135,17 @@ namespace QueryPortalTool.login
             var authUrl = _ssoConfig.AuthURL;
             var clientId = _ssoConfig.ClientID;
             var redirectUri = GetRedirectUri();
-            var clientSecret = _ssoConfig.ClientSecret;
+            var stateBytes = new byte[32];
+            using (var rng = new RNGCryptoServiceProvider()) { rng.GetBytes(stateBytes); }
+            var state = BitConverter.ToString(stateBytes).Replace("-", string.Empty);
+            HttpContext.Current.Session["SyberoOAuthState"] = state;
 
             // Construct the redirect URL using string.Format with additional parameters
             string redirectUrl = string.Format("{0}?client_id={1}&redirect_uri={2}&state={3}",
                                                 authUrl,
                                                 Uri.EscapeDataString(clientId),
                                                 Uri.EscapeDataString(redirectUri),
-                                                Uri.EscapeDataString(clientSecret));
+                                                Uri.EscapeDataString(state));
 
             return redirectUrl;
         }
