@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Net.Http;
+using System.Security.Cryptography;
 using System.Web;
 using welnoTra.BLL.Objects;
 
@@ -20,7 +21,7 @@ namespace QueryPortalTool.objects
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly HttpClient httpClient = new HttpClient();
-        private const string SSO_FAILURE_PAGE = "~/Default.aspx";
+        private const string SSO_FAILURE_PAGE = "~/Default.aspx", SSO_STATE = "Office365SSOState";
 
         public static void SSOLogin(B1DataSource b1LoginDataSource, Predicate<B1AuthenticationResultData> postAuthMethod)
         {
@@ -34,10 +35,19 @@ namespace QueryPortalTool.objects
             }
 
             string code = request.QueryString.Value("code");
-            if (string.IsNullOrEmpty(code))
+            string expectedState = HttpContext.Current.Session[SSO_STATE] as string;
+            HttpContext.Current.Session.Remove(SSO_STATE);
+            if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty(expectedState) || expectedState != request.QueryString["state"])
             {
+                var stateBytes = new byte[32];
+                using (var rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(stateBytes);
+                }
+                string state = HttpServerUtility.UrlTokenEncode(stateBytes);
+                HttpContext.Current.Session[SSO_STATE] = state;
                 string redirectURL = $"{authUrl}?client_id={Uri.EscapeDataString(config.ClientID)}&response_type=code" +
-                    $"&scope={Uri.EscapeDataString(config.Scope)}&redirect_uri={Uri.EscapeDataString(config.PortalLoginURL)}&state=x";
+                    $"&scope={Uri.EscapeDataString(config.Scope)}&redirect_uri={Uri.EscapeDataString(config.PortalLoginURL)}&state={Uri.EscapeDataString(state)}";
                 try
                 {
                     HttpContext.Current.Response.Redirect(redirectURL);

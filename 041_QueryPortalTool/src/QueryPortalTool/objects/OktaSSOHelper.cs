@@ -22,7 +22,7 @@ namespace QueryPortalTool.objects
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly SSOConfiguration _ssoConfig = Global.QueryPortalConfig.SSOConfig;
-        private const string SAMLTOKEN = "SAMLResponse", TOKEN = "id_token", SSO_FAILURE_PAGE = "~/Default.aspx";
+        private const string SAMLTOKEN = "SAMLResponse", TOKEN = "id_token", SSO_FAILURE_PAGE = "~/Default.aspx", SSO_STATE = "OktaSSOState";
 
 
         private static TokenValidationParameters CreateTokenValidationParams(int index, string oAuthToken)
@@ -59,7 +59,8 @@ namespace QueryPortalTool.objects
 
             param.IssuerSigningKey = new RsaSecurityKey(key);
             param.ValidateIssuer = false;
-            param.ValidateAudience = false;
+            param.ValidateAudience = true;
+            param.ValidAudience = _ssoConfig.ClientID;
 
             return param;
         }
@@ -210,13 +211,21 @@ namespace QueryPortalTool.objects
             //Redirect to get User's consent
             var oktaAuthURL = _ssoConfig.OktaAuthURL;
 
+            var stateBytes = new byte[32];
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(stateBytes);
+            }
+            var state = HttpServerUtility.UrlTokenEncode(stateBytes);
+            HttpContext.Current.Session[SSO_STATE] = state;
+
             var redirectURL =
                 $"{oktaAuthURL}" +
                 $"?client_id={_ssoConfig.ClientID}" +
                 $"&response_type=code" +
                 $"&scope=okta.users.read" +
 				$"&redirect_uri={HttpUtility.UrlEncode(_ssoConfig.PortalRedirectURL)}" +
-				$"&state=x";
+				$"&state={HttpUtility.UrlEncode(state)}";
 
             try
             {
@@ -262,7 +271,11 @@ namespace QueryPortalTool.objects
         {
             authCode = CurrentRequest.QueryString.Value("code");
 
-            return !string.IsNullOrEmpty(authCode);
+            var session = HttpContext.Current.Session;
+            var expectedState = session?[SSO_STATE] as string;
+            session?.Remove(SSO_STATE);
+
+            return !string.IsNullOrEmpty(authCode) && !string.IsNullOrEmpty(expectedState) && expectedState == CurrentRequest.QueryString["state"];
         }
 
         private static bool AuthTokenProvided(out string authToken)
