@@ -575,7 +575,7 @@ namespace melreTro
           //Parse string value to ensure correct eval
           if (this.connectionString.Length > 0)
           {
-              this.connectionString = DecryptConnectionString(this.connectionString, encPassKey, encInitVector);
+              this.connectionString = storeEncrypted ? DecryptConnectionString(this.connectionString, encPassKey, encInitVector) : this.connectionString;
               if (myType == ConnectionType.BusinessOne)
               {
                   // Only server, user id and password are taken from the stored string; the
