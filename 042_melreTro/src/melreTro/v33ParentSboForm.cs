@@ -684,15 +684,15 @@ namespace melreTro
             {
                 // The user-data-source value is split on spaces. When the text after the first
                 // space equals the system currency, the text before it is taken as the amount, for
-                // example "12.50 USD" gives 12.5. Otherwise the text after the first space is
-                // converted. A value without a space makes currVals[1] throw.
-                if (systemCurrency == currVals[1].Trim())
+                // example "12.50 USD" gives 12.5. Otherwise the text before the first space is
+                // still taken as the amount; a value without a space is converted whole.
+                if (currVals.Length > 1 && systemCurrency == currVals[1].Trim())
                 {
                     return Convert.ToDouble(currVals[0]);
                 }
                 else
                 {
-                    return Convert.ToDouble(currVals[1]);
+                    return Convert.ToDouble(currVals[0]);
                 }
             }
             else
