@@ -191,6 +191,33 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void MatchRulesReopenWithTheirRuleSelected()
+        {
+            Assert.Equal("rules Fixed for Type User Selected|Seg;Department;Fixed for Type;Marketing|Dim;Cost Centre;User Selected;Head Office",
+                Run(nameof(ReopenMatchRules)));
+        }
+
+        public static void ReopenMatchRules(AddOnSession addOn)
+        {
+            MappingRules(addOn);
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Press("AddETBtn");
+            addOn.Press("MAccOpt");
+            MatchRule(addOn, 1, "200");
+            MatchRule(addOn, 2, "CC1");
+            var rules = new System.Collections.Generic.List<string>();
+            for (int row = 1; row <= 2; row++)
+            {
+                addOn.ClickCell("RuleMtx", "SegDim", row, BoCellClickType.ct_Linked);
+                rules.Add(Text(addOn.Form, "RuleCmb"));
+                addOn.Press("1");
+            }
+            addOn.Write("rules", string.Join(" ", rules));
+            addOn.Write(addOn.Rows("RuleMtx", "Type", "SegDim", "Rule", "DefVal"));
+        }
+
+        [Fact]
         public void ExpenseTypeWithASingleAccountIsAddedUnderThePortalSetupsDefaults()
         {
             // With no G/L mapping method on, the type takes a single account.

@@ -408,12 +408,12 @@ namespace melriNex.Forms
                 }
                 cRuleCmb.ValidValues.Add("Fixed for Type", "Fixed for Type");
                 // With an empty rule, the first entry is selected: "User Selected" for Dim, "Fixed
-                // for Type" otherwise. With a given rule, it is selected only when the type is not
-                // "Seg" and the rule is not "User Selected". In every other case the combo is left
+                // for Type" otherwise. With a given rule, it is selected unless it is "User
+                // Selected" on a line whose type is not "Dim". In every other case the combo is left
                 // with no selection.
                 if (pRule != "")
                 {
-                    if (dDTHdr.GetValue(DATACOLUMN_DTHDR_TYPE, 0).ToString().Trim() != "Seg" && pRule != "User Selected")
+                    if (dDTHdr.GetValue(DATACOLUMN_DTHDR_TYPE, 0).ToString().Trim() == "Dim" || pRule != "User Selected")
                     {
                         // Selecting by a value not in the list throws, and the catch below reports
                         // it.
