@@ -360,6 +360,50 @@ namespace Suite.Tests.AddOnForms
             }
         }
 
+        [Fact]
+        public void LabelsAreCopiedFromTheLanguageChosen()
+        {
+            // French is given German's labels, which the form has not loaded yet.
+            Assert.Equal("saved {\"Language\":\"fr-FR\",\"Resources\":{\"Welcome\":{\"Value\":\"Willkommen\",\"Comment\":\"\"}}}",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(CopyLabels), "ZQP"));
+        }
+
+        public static void CopyLabels(AddOnSession addOn)
+        {
+            AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", "SELECT \"DocNum\" FROM ORDR");
+            addOn.AddRow("ZEDS_LOCALES", "DE", "U_IsoCode", "de-DE", "U_LanguageName", "German");
+            addOn.AddRow("ZEDS_LOCALES", "FR", "U_IsoCode", "fr-FR", "U_LanguageName", "French");
+            var saved = new System.Collections.Generic.List<string>();
+            using (var portal = new LocalService(request =>
+            {
+                string path = request.Url.PathAndQuery;
+                if (path == "/Resource/AddOrUpdateResx")
+                {
+                    saved.Add(request.Body);
+                }
+                request.ContentType = "application/json";
+                return path == "/Info/Queries" ? "{\"Open Orders\":{\"Description\":\"A customer's open orders\",\"Requirements\":\"CardCode\"}}"
+                    : path == "/Resource/GetLanguages" ? "[\"de-DE\",\"fr-FR\"]"
+                    : path == "/Resource/GetResx?language=de-DE" ? "{\"Welcome\":{\"Value\":\"Willkommen\",\"Comment\":\"\"}}"
+                    : path == "/Resource/GetResx?language=fr-FR" ? "{\"Welcome\":{\"Value\":\"Bienvenue\",\"Comment\":\"\"}}"
+                    : path == "/Resource/GetResx" ? "{\"Welcome\":{\"Value\":\"Welcome\",\"Comment\":\"\"}}"
+                    : "{}";
+            }))
+            {
+                addOn.AddRow("ZEDS_PORTAL_CONFIG", "ZCPCFG1", "U_zed_Config",
+                    welnoTra.BLL.Objects.CustomerPortalConfig.Serialize(new welnoTra.BLL.Objects.CustomerPortalConfig { CustomerPortalAddress = portal.Url.TrimEnd('/') }));
+                addOn.ClickMenu("ZEDSManageTranslations");
+                addOn.Set("cbApp", "ZQP");
+                addOn.Set("cbLang", "fr-FR");
+                addOn.Press("btCopySet");
+                addOn.Set("cbValue", "de-DE");
+                addOn.Application.MessageBoxAnswers.Enqueue(1);
+                addOn.Press("btOK");
+                addOn.Press("btUpdate");
+                addOn.Write("saved " + string.Join("|", saved));
+            }
+        }
+
         /// <summary>A grid report of the employee portal on its portal query Q1, with a user parameter; another report (X) of another application.</summary>
         private static void AddReportRows(AddOnSession addOn)
         {

@@ -1752,8 +1752,7 @@ namespace melriNex.Forms
             string serialized = string.Empty;
 
             // A source language already in the cache is copied from there, including unsaved
-            // edits; otherwise the default-language translations are loaded from the service
-            // regardless of which language was picked.
+            // edits; otherwise the chosen language's translations are loaded from the service.
             if (_globalSettingsCache.ContainsKey(FormatLocale(language.Key)))
             {
                 serialized = JsonConvert.SerializeObject(_globalSettingsCache[FormatLocale(language.Key)]);
@@ -1761,7 +1760,7 @@ namespace melriNex.Forms
             else
             {
                 var service = TranslationServiceUtils.InitService(SBO_Company);
-                serialized = service.LoadResourceFileTranslations(string.Empty);
+                serialized = service.LoadResourceFileTranslations(FormatLocale(language.Key));
                 if (!_globalSettingsOriginalCache.ContainsKey(FormatLocale(language.Key)))
                 {
                     _globalSettingsOriginalCache.Add(FormatLocale(language.Key), JsonConvert.DeserializeObject<ExpandoObject>(serialized));
