@@ -817,6 +817,9 @@ namespace melriNex.Forms
                 // Needs Config, so it must follow LoadSettings.
                 SetupAvailableToPromise();
 
+                // Needs ConfigType; shows the additional fields folder and loads its matrices.
+                ConfigureAdditionalFields();
+
                 // Set after all programmatic changes. Filling the controls would otherwise leave
                 // the form in update mode, and OK would save unchanged data.
                 SboForm.Mode = BoFormMode.fm_OK_MODE;
@@ -1751,7 +1754,7 @@ namespace melriNex.Forms
             try
             {
                 // Copies controls into Config before serializing. Errors there are reported inside
-                // those methods and do not stop the save.
+                // those methods; an order pad error also stops the save.
                 GetAvailability();
                 GetOrderPad();
 
@@ -1979,6 +1982,7 @@ namespace melriNex.Forms
             catch (Exception ex)
             {
                 HandleException("Unable to get Order Pad config settings", ex);
+                throw;
             }
         }
 
