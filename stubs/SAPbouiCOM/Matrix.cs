@@ -457,6 +457,16 @@ namespace SAPbouiCOM
         {
         }
 
+        /// <summary>The data table's row a grid row shows: the same, as sorting orders the table's rows.</summary>
+        public int GetDataTableRowIndex(int RowIndex)
+        {
+            if (RowIndex < 0 || RowIndex >= Rows.Count)
+            {
+                throw new COMException("Row out of range: " + RowIndex, -7060);
+            }
+            return RowIndex;
+        }
+
         public void SetCellFocus(int RowIndex, int ColumnIndex)
         {
             if (RowIndex < 0 || RowIndex >= Rows.Count)

@@ -446,9 +446,9 @@ namespace melriNex.Forms
         {
             ZEDS_EditRealtimeCarrier brasaNix_EditRealtimeCarrier = new ZEDS_EditRealtimeCarrier();
 
-            // pVal.Row indexes the data table directly, which holds while the grid shows rows in
-            // data-table order.
-            brasaNix_EditRealtimeCarrier.InitializeObjectWithCallback(m_ParentAddon, "", LoadCarrierData, dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERCODE, pVal.Row).ToString());
+            // pVal.Row is a grid row, so it is mapped to its data table row, which differs once
+            // the grid is sorted.
+            brasaNix_EditRealtimeCarrier.InitializeObjectWithCallback(m_ParentAddon, "", LoadCarrierData, dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERCODE, ggrCarrier.GetDataTableRowIndex(pVal.Row)).ToString());
         }
 
 
@@ -463,8 +463,8 @@ namespace melriNex.Forms
 
             // Only the first selected row in row order is used, even when several rows are
             // selected.
-            string carrierName = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERNAME, ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder)).ToString();
-            string carrierCode = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERCODE, ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder)).ToString();
+            string carrierName = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERNAME, ggrCarrier.GetDataTableRowIndex(ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder))).ToString();
+            string carrierCode = dDT_CARRIER.GetValue(DATACOLUMN_DT_CARRIER_CARRIERCODE, ggrCarrier.GetDataTableRowIndex(ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder))).ToString();
 
             SAPbobsCOM.Recordset oR = v33ParentSboForm.GetNewRecordSet();
             try
@@ -503,7 +503,7 @@ namespace melriNex.Forms
                 {
                     // The row is removed from the data table in place rather than re-running the
                     // query, so the grid updates without another database read.
-                    dDT_CARRIER.Rows.Remove(ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder));
+                    dDT_CARRIER.Rows.Remove(ggrCarrier.GetDataTableRowIndex(ggrCarrier.Rows.SelectedRows.Item(0, BoOrderType.ot_RowOrder)));
                 }
             }
         }
