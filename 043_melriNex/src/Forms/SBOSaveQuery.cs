@@ -120,10 +120,10 @@ namespace melriNex.Forms
                     switch (pVal.ItemUID)
                     {
                         case BUTTON_SAVE:
-                            if (pVal.ActionSuccess)
+                            if (!pVal.ActionSuccess)
                             {
-                                // A successful save clears the flag in the after-event, so
-                                // UpdateQueries runs on close only while the flag is still set.
+                                // A failed save clears the flag in the after-event, so
+                                // UpdateQueries runs on close only after a successful save.
                                 bIsSave = false;
                             }
                             break;
@@ -247,9 +247,9 @@ namespace melriNex.Forms
             catch (Exception ex)
             {
                 HandleException("GetQuery", ex);
-                // On failure this returns sQID, which is empty unless an earlier call set it; that
-                // value is then parsed as query text.
-                return sQID;
+                // On failure the error is passed on to the caller, so no query text is parsed and
+                // nothing is deleted.
+                throw;
             }
         }
 
