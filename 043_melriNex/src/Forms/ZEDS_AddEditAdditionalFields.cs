@@ -779,16 +779,21 @@ namespace melriNex.Forms
                 // Freeze keeps the reset, focus change and disabling from repainting one step at a
                 // time.
                 SboForm.Freeze(true);
-                ccmbVVQCat.Select(0, BoSearchKey.psk_ByValue);
-                ccmbVVQuery.Select(0, BoSearchKey.psk_ByValue);
-                // Focus moves to the field name combo before the query controls are disabled, so
-                // none of them keeps focus while disabled.
-                ccmbFName.Active = true;
-                itmcmbVVQCat.Enabled = false;
-                itmcmbVVQuery.Enabled = false;
-                itmchkCacheVV.Enabled = false;
-
-                SboForm.Freeze(false);
+                try
+                {
+                    if (ccmbVVQCat.ValidValues.Count > 0) ccmbVVQCat.SelectExclusive(0, BoSearchKey.psk_Index);
+                    if (ccmbVVQuery.ValidValues.Count > 0) ccmbVVQuery.SelectExclusive(0, BoSearchKey.psk_Index);
+                    // Focus moves to the field name combo before the query controls are disabled, so
+                    // none of them keeps focus while disabled.
+                    ccmbFName.Active = true;
+                    itmcmbVVQCat.Enabled = false;
+                    itmcmbVVQuery.Enabled = false;
+                    itmchkCacheVV.Enabled = false;
+                }
+                finally
+                {
+                    SboForm.Freeze(false);
+                }
             }
 
             return true;
