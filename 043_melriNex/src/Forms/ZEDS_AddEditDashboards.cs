@@ -1609,9 +1609,18 @@ namespace melriNex.Forms
                 if (bAddUpdtHDR)
                 {
                     DataUtils.CommitTransaction(SBO_Company);
-                    // If the reset throws after the commit, the catch below still cancels the
-                    // transaction and returns false, although the data is already saved.
-                    ResetPortalConfig();
+                    for (int i = 0; i < dDTRoles.Rows.Count; i++)
+                        dDTRoles.SetValue(DATACOLUMN_DTROLES_ORGSEL, i, dDTRoles.GetValue(DATACOLUMN_DTROLES_SEL, i).ToString());
+                    // If the reset throws after the commit, the error is reported but the save
+                    // still counts as done, because the data is already saved.
+                    try
+                    {
+                        ResetPortalConfig();
+                    }
+                    catch (Exception resetEx)
+                    {
+                        HandleException("Error resetting portal config", resetEx);
+                    }
                     return true;
                 }
                 else
