@@ -118,6 +118,34 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AVariantTypeSavedTwiceKeepsOneRowPerLanguage()
+        {
+            // The editor stays open after the first save; the second save updates the language's row.
+            Assert.Equal("en;U_Var_Attrib_1 Sizes", AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(SaveVariantTypeTwice), "ZPORC", "ZB2B"));
+        }
+
+        public static void SaveVariantTypeTwice(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
+            addOn.ClickMenu("ZEDSManageVariantTypes");
+            addOn.Press("btnAdd");
+            addOn.Set("edVarType", "Shirt Sizes");
+            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
+            addOn.Set("cmbLang", "en");
+            addOn.Set("cmbField1", "U_Var_Attrib_1");
+            addOn.Set("edName1", "Size");
+            addOn.Press("1");
+            addOn.Set("edName1", "Sizes");
+            addOn.Press("1");
+            addOn.Write(addOn.Query("SELECT \"U_Language\", \"U_Details\" FROM \"@ZEDS_VARIANTTYPES\"").Select(row =>
+            {
+                var attribute = Newtonsoft.Json.Linq.JObject.Parse(row.Split(new[] { ';' }, 2)[1])["Attribute1"];
+                return row.Split(';')[0] + ";" + attribute["Field"] + " " + attribute["Name"];
+            }));
+        }
+
+        [Fact]
         public void AVariantTypeInUseOrANameTakenIsKept()
         {
             // Web products use Shirt Sizes: it stays; Hat Sizes goes with its languages; a new

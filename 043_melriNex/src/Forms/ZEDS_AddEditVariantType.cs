@@ -834,12 +834,13 @@ namespace melriNex.Forms
         }
 
         /// <summary>
-        /// An empty entry is always added first so a slot can be cleared. Only unused fields are
-        /// offered, so the same field cannot be picked in two slots. The combo's own current value
-        /// is not re-added.
+        /// An empty entry is always added first so a slot can be cleared. Only unused fields and
+        /// the combo's own current value are offered, so the same field cannot be picked in two
+        /// slots.
         /// </summary>
         private void UpdateComboWithAvailableAttributes(ComboBox combo)
         {
+            string current = combo.Value;
             ControlHelper.ClearValidValues(combo);
 
             if (!ControlHelper.ValidValuesHasValue(combo, string.Empty, SAPbouiCOM.BoSearchKey.psk_Index))
@@ -853,6 +854,11 @@ namespace melriNex.Forms
                 {
                     combo.ValidValues.Add(attribute, attribute);
                 }
+            }
+
+            if (!string.IsNullOrEmpty(current) && !ControlHelper.ValidValuesHasValue(combo, current, SAPbouiCOM.BoSearchKey.psk_Index))
+            {
+                combo.ValidValues.Add(current, current);
             }
         }
 
@@ -988,6 +994,9 @@ namespace melriNex.Forms
         /// </summary>
         private bool UpdateVariantType()
         {
+            string originalCode = VariantCode;
+            List<VariantCache> newEntries = DetailsCache.Values.Where(c => string.IsNullOrEmpty(c.Code)).ToList();
+
             try
             {
                 SboForm.Freeze(true);
@@ -1011,6 +1020,9 @@ namespace melriNex.Forms
                         SBO_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                     }
 
+                    VariantCode = originalCode;
+                    newEntries.ForEach(c => c.Code = null);
+
                     // Keeps the form in ADD or UPDATE mode so the user can correct the input and
                     // press the button again. Otherwise it would settle into OK mode.
                     SboForm.Mode = SboForm.Mode == BoFormMode.fm_ADD_MODE ? BoFormMode.fm_ADD_MODE : BoFormMode.fm_UPDATE_MODE;
@@ -1022,6 +1034,9 @@ namespace melriNex.Forms
                 {
                     SBO_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                 }
+
+                VariantCode = originalCode;
+                newEntries.ForEach(c => c.Code = null);
 
                 HandleException("Error saving variant.", ex);
                 return false;
@@ -1071,8 +1086,8 @@ namespace melriNex.Forms
                     }
 
                     // The new code is stored before the details are saved so the detail rows can
-                    // reference it. If the transaction is later rolled back, the form still holds
-                    // this code.
+                    // reference it. If the transaction is later rolled back, UpdateVariantType
+                    // restores the previous code.
                     this.VariantCode = newKey;
                     SboForm.Mode = BoFormMode.fm_OK_MODE;
                 }
@@ -1150,6 +1165,8 @@ namespace melriNex.Forms
                                 {
                                     throw new Exception("Error adding UDT record: " + SBO_Company.GetLastErrorDescription());
                                 }
+
+                                entry.Value.Code = udt.Code;
 
                                 SboForm.Mode = BoFormMode.fm_OK_MODE;
                             }
@@ -1318,8 +1335,8 @@ namespace melriNex.Forms
         private void LoadLocaleComboChoices()
         {
             ControlHelper.LoadComboBoxFromQueryName(SBO_Company, ccmbLang, "SQL_LoadPortalLanguageChoices", false);
-            // Defaults the language combo to the session's selected language. No combo-select
-            // event is raised for this, so that language's details are not loaded here.
+            // Defaults the language combo to the session's selected language. The combo-select
+            // event this raises loads that language's details.
             ControlHelper.SetComboBoxDefault(SBO_Company, ccmbLang, this.SelectedLanguage, SAPbouiCOM.BoSearchKey.psk_Index);
 
             // Click on start
