@@ -1374,18 +1374,18 @@ namespace melriNex.Forms
                         // back, e.g. "Sales" selects "B1WebAPI_Sales".
                         if (sTemp[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
                         {
-                            ccmbCQCat.Select(sTemp[0]);
+                            ccmbCQCat.Select(sTemp[0], BoSearchKey.psk_ByDescription);
                         }
                         else 
                         {
-                            ccmbCQCat.Select(B1WEBAPI_PREFIX + sTemp[0]);
+                            ccmbCQCat.Select(B1WEBAPI_PREFIX + sTemp[0], BoSearchKey.psk_ByDescription);
                         }
                         
                         //Select Query
                         LoadChoicesQueryNameCombo(dDTHeader.GetValue(DATACOLUMN_DTHEADER_FCHOICEQUERYCAT, 0).ToString().Trim(),
                             ecmbCQry, itmcmbCQry);
                         dDTHeader.SetValue(DATACOLUMN_DTHEADER_FCHOICEQUERY, 0, sTemp[1]);
-                        ecmbCQry.Select(sTemp[1]);
+                        ecmbCQry.Select(sTemp[1], BoSearchKey.psk_ByDescription);
                     }
                     
                     itmtxtDbdName.Click();

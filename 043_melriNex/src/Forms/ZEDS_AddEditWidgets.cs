@@ -892,10 +892,9 @@ namespace melriNex.Forms
                     ccmbWSizes.Select(widget.PreferredSize, BoSearchKey.psk_ByValue);
 
                     // Type holds the type's display name (WTypeDesc in AddUpdateHDRParams), while
-                    // the combo values are type Codes. This select therefore only finds a match
-                    // when the two are the same.
-                    dDTHeader.SetValue(DATACOLUMN_DTHEADER_WIDGETTYPE, 0, widget.Type);
-                    ccmbWType.Select(widget.Type, BoSearchKey.psk_ByValue);
+                    // the combo values are type Codes, so the stored U_WidgetType code is used here.
+                    dDTHeader.SetValue(DATACOLUMN_DTHEADER_WIDGETTYPE, 0, _widgetType);
+                    ccmbWType.Select(_widgetType, BoSearchKey.psk_ByValue);
 
                     if (widget.BaseQueryName != String.Empty)
                     {
@@ -909,19 +908,18 @@ namespace melriNex.Forms
                         // has "B1WebAPI_" put back in front before selecting.
                         if (arrBQ[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
                         {
-                            // The combo is selected by value, and the combo values are OQCN
-                            // CategoryId codes, so matching on a category name relies on the two
-                            // being the same.
-                            ccmbWQCat.Select(arrBQ[0], BoSearchKey.psk_ByValue);
+                            // The combo values are OQCN CategoryId codes and the descriptions are
+                            // category names, so the name is matched by description.
+                            ccmbWQCat.Select(arrBQ[0], BoSearchKey.psk_ByDescription);
                         }
                         else
                         {
-                            ccmbWQCat.Select(B1WEBAPI_PREFIX + arrBQ[0], BoSearchKey.psk_ByValue);
+                            ccmbWQCat.Select(B1WEBAPI_PREFIX + arrBQ[0], BoSearchKey.psk_ByDescription);
                         }
 
                         LoadQueryNameCombo(ccmbWQCat.Selected.Value, ccmbWQName, itmcmbWQName);
                         dDTHeader.SetValue(DATACOLUMN_DTHEADER_QUERYNAME, 0, arrBQ[1]);
-                        ccmbWQName.Select(arrBQ[1], BoSearchKey.psk_ByValue);
+                        ccmbWQName.Select(arrBQ[1], BoSearchKey.psk_ByDescription);
                     }
 
                     // Moves focus to the name field after the combos are filled programmatically.
@@ -1701,19 +1699,17 @@ namespace melriNex.Forms
                         sLparams.Add(new KeyValuePair<string, string>(sPName, sPValue));
                     }
 
-                    // Sorted by name so each row lines up with paramMeta, which is sorted the same
-                    // way above. Changing either ordering breaks the pairing in the loop below.
+                    // Sorted by name, the same way as paramMeta above.
                     sLparams = sLparams.OrderBy(x => x.Key).ToList();
 
                     int k = 0;
-                    // Walks the type's parameters and the form's rows side by side, both sorted by
-                    // name, with one shared index k. This only lines up when the form holds
-                    // exactly the type's parameters. A name that doesn't match at position k is
-                    // dropped from the saved list. If the type has more parameters than the form
-                    // has rows, sLparams[k] runs past the end and throws.
+                    // Walks the type's parameters and looks up the form's row with the same name
+                    // as index k. A type parameter with no row on the form is left out of the
+                    // saved list.
                     foreach (WidgetParamMeta paramM in paramMeta)
                     {
-                        if (paramM.Name == sLparams[k].Key)
+                        k = sLparams.FindIndex(x => x.Key == paramM.Name);
+                        if (k >= 0)
                         {
                             wparam = new WidgetParam();
                             wparam.Name = paramM.Name;
