@@ -76,6 +76,30 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void IntegrationParametersRefuseATypeCodeTwiceInASection()
+        {
+            Assert.Equal("status This Unique ID (Type Code) already exist for the selected Configuration Type|saved 0",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(AddParameterTwice), "zIC"));
+        }
+
+        public static void AddParameterTwice(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_CONFIGMASTER", "SO", "U_Type", "Sales Orders");
+            addOn.ClickMenu("ZEDSzICListMap");
+            addOn.Set("CTypeCmb", "SO");
+            for (int row = 1; row <= 2; row++)
+            {
+                addOn.SetCell("Matrix", "TypeCode", row, "WHSE");
+                addOn.SetCell("Matrix", "TypeName", row, "Warehouse");
+                addOn.SetCell("Matrix", "Section", row, "SO");
+                addOn.Press("AddRBtn");
+            }
+            addOn.Press("1");
+            addOn.Write("status", addOn.Application.StatusBar.Text);
+            addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_CFGTYPEPARAMS\"").Single());
+        }
+
+        [Fact]
         public void ValidationRulesSaveARuleAndItsPartnersValues()
         {
             Assert.Equal("rule R1;Warehouse check;ERR;Y|values TP1;1;MAIN",

@@ -950,11 +950,13 @@ namespace melriNex.Forms
                         mMatrix.Columns.Item(MATRIXCOLUMN_MATRIX_SECTION).Cells.Item(i + 1).Click(SAPbouiCOM.BoCellClickType.ct_Regular);
                         break;
                     }
+                    bOk = CheckIfEntryExist(sCode, sTypeCode, sSection);
                     if (bOk)
                     {
                         // Each row is inserted or updated inside the transaction opened above. The
                         // first failed row stops the loop.
                         bOk = AddUpdateEntry(sCode, sTypeCode, sTypeName, sDataType, sSection, sMasterRule);
+                        if (!bOk) break;
                     }
                     else
                     {
