@@ -569,9 +569,9 @@ namespace melriNex.Forms
             // validation, so ValidatePreset reads the trimmed name.
             uUDName.Value = etxtPreNam.Value.Trim();
             uUDPreset.Value = etxtPreset.Value.Trim();
-            // Single quotes are removed from the JSON before it is validated and stored. Any quote
-            // inside a string value is lost, for example {"t":"it's"} is saved as {"t":"its"}.
-            string json = uUDPreset.Value.Replace("'", String.Empty);
+            // The JSON is validated and stored as entered. Single quotes are kept and are escaped
+            // for SQL by EscapeSqlLiteral when the query is built.
+            string json = uUDPreset.Value;
                         
             if(!ValidatePreset(json))
                 return false;
