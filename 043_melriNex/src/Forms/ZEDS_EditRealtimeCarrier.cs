@@ -854,8 +854,8 @@ namespace melriNex.Forms
 
 			AdditionalExpenseProvider ap;
 
-			// Only a null key takes the add path, so the key passed in decides which branch runs.
-			if(_realtimeCarrierKey == null){
+			// A null or empty key takes the add path, matching the mode the form was opened in.
+			if(string.IsNullOrEmpty(_realtimeCarrierKey)){
 				ap = new AdditionalExpenseProvider {
 					Enabled = uEnabled.Value == "Y",
 					Name = uName.Value.Trim(),
