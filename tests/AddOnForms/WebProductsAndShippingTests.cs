@@ -417,6 +417,39 @@ namespace Suite.Tests.AddOnForms
                 "(SELECT COUNT(*) FROM \"@ZEDS_ADDEXPGRPZONE\"), (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPPROVIDER\"), (SELECT COUNT(*) FROM \"@ZEDS_ADDEXPRATE\")"));
         }
 
+        [Fact]
+        public void AShippingRateOpensInItsLanguage()
+        {
+            Assert.Equal("en;Standard Shipping|Save changes?|en;Standard Shipping",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(EditShippingRate), "ZPORC"));
+        }
+
+        public static void EditShippingRate(AddOnSession addOn)
+        {
+            SeedShippingZone(addOn);
+            addOn.Query("INSERT INTO \"@ZEDS_ADDEXPRATE\" (\"Code\", \"Name\", \"U_Name\", \"U_Type\", \"U_Currency\", \"U_SysShipMethod\", \"U_SysExpenseType\", \"U_Definition\") " +
+                "VALUES ('R1', 'R1', 'Standard', '1', 'USD', '1', 1, '{\"Type\":0,\"Rate\":0.1,\"Unit\":\"\",\"BaseCharge\":5.0}')");
+            addOn.Query("INSERT INTO \"@ZEDS_ADDEXPRATEDTL\" (\"Code\", \"LineId\", \"U_Locale\", \"U_WebDispName\") VALUES ('R1', 1, 'en', 'Standard Shipping')");
+            addOn.AddRow("ZEDS_ADDEXPZONERATE", "1", "U_Rate", "R1", "U_Zone", "1");
+
+            addOn.ClickMenu("B2BShipHandleSetup");
+            SelectGridRow(addOn, "grZone", 0);
+            addOn.Form.Items.Item("grMethods").UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, 0, "Method");
+            addOn.Write(addOn.Form.DataSources.UserDataSources.Item("Lang").Value + ";" + addOn.Form.DataSources.UserDataSources.Item("WebNam").Value);
+            addOn.Press("btUpdate");
+            addOn.Write(addOn.Messages);
+            addOn.Write(addOn.Query("SELECT \"U_Locale\", \"U_WebDispName\" FROM \"@ZEDS_ADDEXPRATEDTL\""));
+        }
+
+        /// <summary>The master data, and the group Retail with its zone East (US).</summary>
+        private static void SeedShippingZone(AddOnSession addOn)
+        {
+            SeedShippingMasterData(addOn);
+            addOn.AddRow("ZEDS_ADDEXPGRP", "1", "U_Name", "Retail");
+            addOn.AddRow("ZEDS_ADDEXPZONE", "1", "U_Name", "East", "U_Country", "US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_ADDEXPGRPZONE", "1", "U_GroupCode", "1", "U_ZoneCode", "1");
+        }
+
         /// <summary>The company's countries, states, currencies, shipping methods, freight types and portal language.</summary>
         private static void SeedShippingMasterData(AddOnSession addOn)
         {

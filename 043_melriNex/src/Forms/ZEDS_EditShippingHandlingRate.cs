@@ -1285,9 +1285,8 @@ namespace melriNex.Forms
                 thisRate.Currency = ccbCurr.Selected.Description;
                 thisRate.ShipMethod = ccbShpMet.Selected == null ? "" : ccbShpMet.Selected.Description;
 
-                // The locale is matched on the combo Value, while LoadRateInfo matches stored
-                // locales against the combo Description. The two lookups only agree when a
-                // locale's value and description are equal.
+                // The locale is matched on the combo Value, as LoadRateInfo does when it
+                // selects the stored locale.
                 var thisLocale = ccbLang.Selected.Value;
                 var bFound = false;
                 thisRate.Details.ForEach(x =>
@@ -1823,7 +1822,7 @@ namespace melriNex.Forms
 
                 for (int i = 0; i < ccbLang.ValidValues.Count; i++)
                 {
-                    if (ccbLang.ValidValues.Item(i).Description == rateDetail.Locale)
+                    if (ccbLang.ValidValues.Item(i).Value == rateDetail.Locale)
                     {
                         uLang.Value = ccbLang.ValidValues.Item(i).Value;
                         break;
