@@ -441,6 +441,29 @@ namespace Suite.Tests.AddOnForms
             addOn.Write(addOn.Query("SELECT \"U_Locale\", \"U_WebDispName\" FROM \"@ZEDS_ADDEXPRATEDTL\""));
         }
 
+        [Fact]
+        public void AZoneRefusedForItsEmptyNameSavesItsNewRegionOnce()
+        {
+            Assert.Equal("Please enter a name.|NY",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(SaveZoneAfterRefusal), "ZPORC"));
+        }
+
+        public static void SaveZoneAfterRefusal(AddOnSession addOn)
+        {
+            SeedShippingZone(addOn);
+            addOn.ClickMenu("B2BShipHandleSetup");
+            addOn.Form.Items.Item("grZone").UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, 0, "ZoneName");
+            addOn.Press("picAddReg");
+            addOn.Set("cbValue", "NY");
+            addOn.Press("btOK");
+            addOn.Set("edZoneName", "");
+            addOn.Press("btUpdate");
+            addOn.Set("edZoneName", "East");
+            addOn.Press("btUpdate");
+            addOn.Write(addOn.Messages);
+            addOn.Write(addOn.Query("SELECT \"U_Region\" FROM \"@ZEDS_ADDEXPZONEREG\""));
+        }
+
         /// <summary>The master data, and the group Retail with its zone East (US).</summary>
         private static void SeedShippingZone(AddOnSession addOn)
         {

@@ -642,8 +642,9 @@ namespace melriNex.Forms
                 oZone.Name = uName.Value;
                 oZone.Country = uCountry.Value;
                 oZone.Active = uActive.Value == "Y" ? true : false;
+                oZone.Regions.RemoveAll(x => string.IsNullOrEmpty(x.Code));
                 // remove
-                oZone.Regions.ForEach(x =>
+                oZone.Regions.RemoveAll(x =>
                 {
                     bool doDelete = true;
                     for (int i = 0; i < dDT_REGION.Rows.Count; i++)
@@ -661,6 +662,7 @@ namespace melriNex.Forms
                         // a later failure does not bring the region back.
                         x.RemoveFromB1(SBO_Company);
                     }
+                    return doDelete;
                 });
 
                 // update / add
