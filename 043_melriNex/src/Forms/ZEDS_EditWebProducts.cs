@@ -1442,6 +1442,7 @@ namespace melriNex.Forms
                     SboForm.Close();
                     return;
                 }
+                HandleException("Error loading web item", ex);
             }
         }
 
