@@ -1008,6 +1008,7 @@ namespace melriNex.Forms
                     if (bCont)
                     {
                         bCont = AddUpdateEntry(z_strID, z_strTPID, z_strPar, z_strValB1, z_strValExt);
+                        if (!bCont) break;
                     }
                     else
                     {

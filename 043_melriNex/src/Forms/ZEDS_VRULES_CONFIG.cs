@@ -938,9 +938,8 @@ namespace melriNex.Forms
                         //process matrix rows
                         if (sParName.Trim() != "")
                         {
-                            // doEvent is overwritten on every row, so only the last processed
-                            // row's result reaches the commit-or-rollback decision below.
                             doEvent = AddUpdateEntry(sMatCode, sTPID, sParName, sTxtVal);
+                            if (!doEvent) break;
                         }
                         else
                         {
