@@ -491,6 +491,14 @@ namespace melriNex.Forms
             {
                 HandleException("LoadCmbParameterValue", ex);
             }
+            finally
+            {
+                if (recordSet != null)
+                {
+                    Marshal.ReleaseComObject(recordSet);
+                    recordSet = null;
+                }
+            }
 
         }
     }
