@@ -1673,7 +1673,7 @@ namespace melriNex.Forms
                     {
                         oQuery.Append(GetSubQuerySQL(sUserParameterCode, sType,""));
                     }
-                    if (sOriginalType != "List" && sType == "List")
+                    if (sOriginalType != "List" && sOriginalType != "Query" && sType == "List")
                     {
                         oQuery.Append(GetSubQuerySQL(sUserParameterCode, sType,"UpdateInsert"));
                     }
@@ -1847,8 +1847,8 @@ namespace melriNex.Forms
             }
             catch (System.Exception ex)
             {
-                HandleException("GetSubQuerySQL", ex);
-                return sResult;
+                log.Error("GetSubQuerySQL", ex);
+                throw;
             }
         }
         //Validata data
@@ -2396,13 +2396,15 @@ namespace melriNex.Forms
                         itmQueryCmb.Visible = false;
                         itmQueryLnk.Visible = false;
                         break;
-                    // The Text case leaves the validation-logic controls' visibility unchanged,
-                    // unlike every other case.
+                    // The Text case shows the validation-logic controls alongside the text
+                    // default value.
                     case "Text":
                         itmDValueLbl.Visible = false;
                         itmDValueTxt.Visible = false;
                         itmDValueTLbl.Visible = true;
                         itmDValueTTxt.Visible = true;
+                        itmVlogicLbl.Visible = true;
+                        itmVlogicTxt.Visible = true;
                         itmDDateLbl.Visible = false;
                         itmDDateTxt.Visible = false;
                         itmAddText.Visible = false;
