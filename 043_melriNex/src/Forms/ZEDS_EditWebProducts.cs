@@ -386,7 +386,7 @@ namespace melriNex.Forms
         {
             try
             {
-                FieldInfo[] roFieldInfos = this.GetType().GetFields(BindingFlags.NonPublic);
+                FieldInfo[] roFieldInfos = this.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
                 foreach (FieldInfo RelaseField in roFieldInfos)
                 {
                     if (RelaseField.FieldType.FullName.Contains("SAPbouiCOM"))

@@ -169,7 +169,7 @@ namespace melriNex.Forms
             {
                 // Only fields matched by these binding flags are released.
                 FieldInfo[] myFields = this.GetType()
-                  .GetFields(BindingFlags.NonPublic);
+                  .GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
 
                 foreach (FieldInfo myField in myFields)
                     if (myField.FieldType.FullName.Contains("SAPbouiCOM"))

@@ -197,9 +197,7 @@ namespace melriNex.Forms
         {
             try
             {
-                // Only non-public fields are requested. Without an Instance flag, GetFields
-                // matches no fields, so this loop releases nothing.
-                FieldInfo[] fields = this.GetType().GetFields(BindingFlags.NonPublic);
+                FieldInfo[] fields = this.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
 
                 foreach (FieldInfo fi in fields)
                 {

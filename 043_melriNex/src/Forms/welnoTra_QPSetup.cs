@@ -884,9 +884,7 @@ namespace melriNex.Forms
         {
             try
             {
-                // Without BindingFlags.Instance, GetFields returns no fields, so this loop does
-                // not run in practice.
-                FieldInfo[] fields = this.GetType().GetFields(BindingFlags.NonPublic);
+                FieldInfo[] fields = this.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
                 foreach (FieldInfo field in fields)
                 {
                     if (field.FieldType.FullName.Contains("SAPbouiCOM"))
