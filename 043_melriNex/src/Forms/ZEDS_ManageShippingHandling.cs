@@ -677,9 +677,14 @@ namespace melriNex.Forms
                     }
                     break;
                 case PICTUREBOX_PICADDGRP:
-                    var shippingGroup = new ZEDS_ShippingGroups();
-                    shippingGroup.InitializeObject(m_ParentAddon, "");
-                    shippingGroup.AddShippingGroup(ReloadShippingGroups);
+                    switch (pVal.EventType)
+                    {
+                        case BoEventTypes.et_CLICK:
+                            var shippingGroup = new ZEDS_ShippingGroups();
+                            shippingGroup.InitializeObject(m_ParentAddon, "");
+                            shippingGroup.AddShippingGroup(ReloadShippingGroups);
+                            break;
+                    }
                     break;
 
             }
