@@ -533,10 +533,11 @@ namespace melriNex.Forms
             }
             catch (Exception)
             {
-                // On any failure the transaction is rolled back and the exception is swallowed
-                // here. The matrix keeps showing the swapped order even though the database was
-                // not changed.
+                // On any failure the transaction is rolled back, the matrix is reloaded with the
+                // stored order, and the exception is passed on so the caller can report it.
                 DataUtils.CancelTransaction(SBO_Company);
+                LoadStoreFronts();
+                throw;
             }
         }
         #region Double Click
