@@ -1612,6 +1612,9 @@ namespace melriNex.Forms
                         this.mP_SPFCC.SelectRow(curr, true, false);
                         this.mP_SPFCC.Columns.Item("Field").Cells.Item(curr).Click();
                     }
+
+                    // A removal only in the table needs the form mode set by hand to allow saving.
+                    if (SboForm.Mode == BoFormMode.fm_OK_MODE) SboForm.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
 
                 return Cret;
