@@ -276,6 +276,27 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void APreAuthorisationWithoutItsBusinessPartnerIsLeftOutOfTheList()
+        {
+            Assert.Equal("Found: 3 items. Page 1 of 1|AUTH-2;Acme Ltd|AUTH-1;Acme Ltd",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(ListPreAuthorisationsWithoutPartner), "ZPORC"));
+        }
+
+        public static void ListPreAuthorisationsWithoutPartner(AddOnSession addOn)
+        {
+            AddBusinessPartner(addOn, "C001", "Acme Ltd");
+            AddPreAuthorisation(addOn, "1", "AUTH-1", "2024-05-01 10:00:00", "Pending");
+            AddPreAuthorisation(addOn, "2", "AUTH-2", "2024-05-02 11:00:00", "Pending");
+            AddPreAuthorisation(addOn, "3", "AUTH-3", "2024-05-03 12:00:00", "Pending");
+            addOn.Query("UPDATE \"@ZEDS_PREAUTHPAY\" SET \"U_CardCode\" = 'C999' WHERE \"Code\" = '3'");
+
+            SAPbouiCOM.Form form = addOn.ClickMenu("ZEDSPreAuthPaymentsSummary");
+            addOn.Write(((StaticText)form.Items.Item("lbPaging").Specific).Caption);
+            addOn.Write(addOn.Rows("grPreAuth", "AuthRef", "BPName"));
+            addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
         public void ACarrierConfiguredIsTheOneTheRealTimeRatesAsk()
         {
             Assert.Equal("FedEx Ground;FedEx;Y|Save all changes?|Provider 0 FEDEX|rate 12.34 asked of carrier for account 123456",

@@ -566,8 +566,11 @@ namespace melriNex.Forms
                             {
                                 anyInvalidRecords = true;
                             }
+                            else
+                            {
+                                iRowAt++;
+                            }
 
-                            iRowAt++;
                             rs.MoveNext();
                         }
 
