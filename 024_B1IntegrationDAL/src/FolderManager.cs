@@ -211,24 +211,11 @@ namespace B1IntegrationDAL
 				conn.Close();
 				return;
 			}
-			InitFolderFromRow(reader, val);
-			if (UnitOfWork.RetrieveObject<Folder>(val.Id) == null)
-				UnitOfWork.StoreObject(val, CacheRuleEnum.None);
+			LoadFolder(reader, CacheRuleEnum.None, val);
 
 			if (reader.Read())
 				throw new Exception("More than one Folder found with the id of " + val.Id);
 			conn.Close();
-		}
-
-		private void InitFolderFromRow(SqlDataReader row, Folder val)
-		{
-			string name = row["Name"] == System.DBNull.Value ? String.Empty : (string)row["Name"];
-			string parentFolder = row["Folder"] == System.DBNull.Value ? String.Empty : (string)row["Folder"];
-			int version = row["Version"] == System.DBNull.Value ? 0 : (int)row["Version"];
-			string displayName = row["DisplayName"] == System.DBNull.Value ? String.Empty : (string)row["DisplayName"];
-			int systemFolder = row["SystemFolder"] == System.DBNull.Value ? 0 : (int)row["SystemFolder"];
-			int archiveFolder = row["ArchiveFolder"] == System.DBNull.Value ? 0 : (int)row["ArchiveFolder"];
-			val.Init((int)row["Id"], name, parentFolder, version, displayName, systemFolder, archiveFolder);
 		}
 
 		protected Folder LoadFolder(SqlDataReader row, CacheRuleEnum cacheRule)
@@ -237,8 +224,8 @@ namespace B1IntegrationDAL
 		}
 
 		/// <summary>
-		/// A cached instance for this id, under None or IgnoreAndUpdate, is returned in place of
-		/// val, and val is left unfilled.
+		/// Another cached instance for this id, under None or IgnoreAndUpdate, is returned in place
+		/// of val, and val is left unfilled; a cached val itself is refilled from the row.
 		/// </summary>
 		protected Folder LoadFolder(SqlDataReader row, CacheRuleEnum cacheRule, Folder val)
 		{
@@ -249,7 +236,7 @@ namespace B1IntegrationDAL
 			{
 				valcached = UnitOfWork.RetrieveObject<Folder>(theId);
 			}
-			if (valcached != null)
+			if (valcached != null && valcached != val)
 				return valcached;
 
 			val = (Folder)val;

@@ -94,16 +94,7 @@ namespace Suite.Tests.AddOnForms
 
         public static void DefineVariantType(AddOnSession addOn)
         {
-            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
-            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
-
-            addOn.ClickMenu("ZEDSManageVariantTypes");
-            addOn.Press("btnAdd");
-            addOn.Set("edVarType", "Shirt Sizes");
-            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
-            addOn.Set("cmbLang", "en");
-            addOn.Set("cmbField1", "U_Var_Attrib_1");
-            addOn.Set("edName1", "Size");
+            AddShirtSizes(addOn);
             addOn.Set("cmbField2", "U_Var_Attrib_2");
             addOn.Set("edName2", "Colour");
             addOn.Press("1");
@@ -126,15 +117,7 @@ namespace Suite.Tests.AddOnForms
 
         public static void SaveVariantTypeTwice(AddOnSession addOn)
         {
-            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
-            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
-            addOn.ClickMenu("ZEDSManageVariantTypes");
-            addOn.Press("btnAdd");
-            addOn.Set("edVarType", "Shirt Sizes");
-            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
-            addOn.Set("cmbLang", "en");
-            addOn.Set("cmbField1", "U_Var_Attrib_1");
-            addOn.Set("edName1", "Size");
+            AddShirtSizes(addOn);
             addOn.Press("1");
             addOn.Set("edName1", "Sizes");
             addOn.Press("1");
@@ -143,6 +126,21 @@ namespace Suite.Tests.AddOnForms
                 var attribute = Newtonsoft.Json.Linq.JObject.Parse(row.Split(new[] { ';' }, 2)[1])["Attribute1"];
                 return row.Split(';')[0] + ";" + attribute["Field"] + " " + attribute["Name"];
             }));
+        }
+
+        /// <summary>A new variant type, Shirt Sizes, with its web template, language and first attribute (Size).</summary>
+        private static void AddShirtSizes(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_LOCALES", "en", "U_LanguageName", "English", "U_IsoCode", "en-US");
+            addOn.Query("INSERT INTO \"@ZEDS_WEBSTORETEMPLT\" (\"Code\", \"LineId\", \"U_Name\") VALUES ('1', 1, 'variant-grid.cshtml')");
+
+            addOn.ClickMenu("ZEDSManageVariantTypes");
+            addOn.Press("btnAdd");
+            addOn.Set("edVarType", "Shirt Sizes");
+            addOn.Set("cmbWebTmp", "variant-grid.cshtml");
+            addOn.Set("cmbLang", "en");
+            addOn.Set("cmbField1", "U_Var_Attrib_1");
+            addOn.Set("edName1", "Size");
         }
 
         [Fact]

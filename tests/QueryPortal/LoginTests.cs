@@ -78,33 +78,26 @@ namespace Suite.Tests.QueryPortal
 		[Fact]
 		public void SettingsTheAddOnStoredReachTheLoginPage()
 		{
-			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"),
-				new XElement("U_zed_Config", welnoTra.BLL.Objects.QueryPortalConfig.Serialize(new welnoTra.BLL.Objects.QueryPortalConfig { ForgotPassword = true }))).ToString();
-			string host;
-			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
-				path.Contains("/udt/ZEDS_PORTAL_CONFIG/ZQPCFG1.aspx") ? stored
-				: path.Contains("/udt/") ? "<UDTEntry />"
-				: "<Applications />", out host))
-			{
-				string page = StartSite<Site>(root, host).Request("login.aspx", null);
-
-				Assert.Contains("id=\"ctl00_forgotLink\"", page);
-			}
+			Assert.Contains("id=\"ctl00_forgotLink\"", LoginPage(welnoTra.BLL.Objects.QueryPortalConfig.Serialize(new welnoTra.BLL.Objects.QueryPortalConfig { ForgotPassword = true })));
 		}
 
 		[Fact]
 		public void SettingsThatCannotBeReadAreNamedOnTheLoginPage()
 		{
-			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"), new XElement("U_zed_Config", "not settings")).ToString();
+			Assert.Contains("The portal configuration could not be loaded.", LoginPage("not settings"));
+		}
+
+		// The login page, with the settings row the add-on stored (ZQPCFG1) holding the given text.
+		private string LoginPage(string storedConfig)
+		{
+			string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"), new XElement("U_zed_Config", storedConfig)).ToString();
 			string host;
 			using (LocalService enabler = PortalSites.StartEnabler((method, path, body) =>
 				path.Contains("/udt/ZEDS_PORTAL_CONFIG/ZQPCFG1.aspx") ? stored
 				: path.Contains("/udt/") ? "<UDTEntry />"
 				: "<Applications />", out host))
 			{
-				string page = StartSite<Site>(root, host).Request("login.aspx", null);
-
-				Assert.Contains("The portal configuration could not be loaded.", page);
+				return StartSite<Site>(root, host).Request("login.aspx", null);
 			}
 		}
 

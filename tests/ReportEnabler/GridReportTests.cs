@@ -54,19 +54,8 @@ namespace Suite.Tests.ReportEnabler
 
 				Assert.Equal("CardCode,CardName,DocTotal\r\nC003,Acorn Foods,300.00\r\nC001,Acme Corp,120.00\r\nC002,Bolt Works,80.50\r\n", csv.TrimStart('\uFEFF'));
 				Assert.Equal(new[] { "POST /udt/ZEDS_NAMEDLAYOUTS.aspx", "POST /udt/ZEDS_NAMEDLAYOUTS/1.aspx" }, posts);
-			}
-		}
 
-		[Fact]
-		public void SavingAsAnotherLayoutsNameUpdatesThatLayout()
-		{
-			var layouts = new List<XElement>();
-			var posts = new List<string>();
-			string host;
-			using (PortalSites.StartEnabler((method, path, body) => Answer(method, path, body, layouts, posts), out host))
-			{
-				Viewer viewer = StartViewer();
-				viewer.SaveFilteredSortedLayoutAs(host, "Big customers");
+				// Saving as another layout's name updates that layout.
 				var other = new XElement(layouts[0]);
 				other.SetElementValue("Code", "2");
 				other.SetElementValue("Name", "2");

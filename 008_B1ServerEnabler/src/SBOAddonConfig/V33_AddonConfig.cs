@@ -1252,14 +1252,15 @@ namespace SBOAddonConfig
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private static int CompareVersions(string a, string b)
+        /// <summary>Orders dotted version numbers part by part; other text, or none, in string order.</summary>
+        public static int CompareVersions(string a, string b)
         {
             Version va, vb;
             if (Version.TryParse(a, out va) && Version.TryParse(b, out vb))
             {
                 return va.CompareTo(vb);
             }
-            return a.CompareTo(b);
+            return string.Compare(a, b);
         }
         #endregion
 

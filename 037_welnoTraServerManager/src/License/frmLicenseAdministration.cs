@@ -758,7 +758,7 @@ namespace welnoTra.ServerManager.License
                 }
 
                 //finds and sorts the biggest number/latest version
-                var result = PortalApps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(CompareVersionStrings)).LastOrDefault();
+                var result = PortalApps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(SBOAddonConfig.V33_AddonConfig.CompareVersions)).LastOrDefault();
                 if (result != null)
                 {
                     return result.U_Version;
@@ -787,24 +787,6 @@ namespace welnoTra.ServerManager.License
                 // not installed.
                 return "N/A";
             }
-        }
-
-        private static int CompareVersionStrings(string a, string b)
-        {
-            var pa = (a ?? "").Split('.');
-            var pb = (b ?? "").Split('.');
-            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
-            {
-                var sa = i < pa.Length ? pa[i] : "0";
-                var sb = i < pb.Length ? pb[i] : "0";
-                int na, nb;
-                int c = int.TryParse(sa, out na) && int.TryParse(sb, out nb) ? na.CompareTo(nb) : string.CompareOrdinal(sa, sb);
-                if (c != 0)
-                {
-                    return c;
-                }
-            }
-            return 0;
         }
 
         private void bwMetaInstall_DoWork(object sender, DoWorkEventArgs e)
@@ -974,7 +956,7 @@ namespace welnoTra.ServerManager.License
                         if (portalApps != null && portalApps.Count() > 0)
                         {
                             //picks the latest version
-                            var topPortalApp = portalApps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(CompareVersionStrings)).LastOrDefault();
+                            var topPortalApp = portalApps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(SBOAddonConfig.V33_AddonConfig.CompareVersions)).LastOrDefault();
                             if (topPortalApp != null)
                             {
                                 if (string.IsNullOrEmpty(topPortalApp.U_Version))
@@ -1031,7 +1013,7 @@ namespace welnoTra.ServerManager.License
                     if (apps.Count() > 0)
                     {
                         //picks the latest version
-                        var topPortalApp = apps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(CompareVersionStrings)).LastOrDefault();
+                        var topPortalApp = apps.Where(x => x.U_Product == moduleName).OrderBy(x => x.U_Version, Comparer<string>.Create(SBOAddonConfig.V33_AddonConfig.CompareVersions)).LastOrDefault();
 
                         // A missing row, or one with an empty code or version, throws. The finally
                         // still resets the flag and cursor, and callers show the message.
