@@ -346,7 +346,7 @@ namespace melriNex.Forms
 					"@ZEDS_WEBITEMS"));
                 // An empty result shows the no-duplicates caption rather than leaving the previous
                 // one.
-                this.slblResult.Caption = ((this.DTDupCods.Rows.Count > 0) ? RESULTS_FOUND : NO_RESULTS_FOUND);
+                this.slblResult.Caption = ((this.DTDupCods.Rows.Count > 0 && !this.DTDupCods.IsEmpty) ? RESULTS_FOUND : NO_RESULTS_FOUND);
             }
             catch (Exception ex)
             {
