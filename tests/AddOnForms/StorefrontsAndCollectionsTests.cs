@@ -91,6 +91,30 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AStoreFrontAddedWithATypedCodeIsReopenedByThatCode()
+        {
+            Assert.Equal("saved Edit Add Store Front SF2 Main Store|SF1;Outlet|SF2;Main Store",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(StoreFrontTypedCode), "ZB2B", "ZPORC"));
+        }
+
+        public static void StoreFrontTypedCode(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Outlet");
+                addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.Press("btnAdd");
+                Form store = addOn.Form;
+                addOn.Set("CodeTxt", "SF2");
+                addOn.Set("NameTxt", "Main Store");
+                addOn.Press("1");
+                addOn.Write("saved", store.Title, ((EditText)store.Items.Item("CodeTxt").Specific).Value, ((EditText)store.Items.Item("NameTxt").Specific).Value);
+                addOn.Write(addOn.Query("SELECT \"Code\", \"U_Name\" FROM \"@ZEDS_WEBSTORE\" ORDER BY \"Code\""));
+            }
+        }
+
+        [Fact]
         public void AStoreFrontIsRenamedAndGivenAProductFilter()
         {
             // The filter field is shown by the search engine's friendly name and kept by its field name.

@@ -553,10 +553,13 @@ namespace melriNex.Forms
                     return false;
                 }
                 // In add mode with no code entered, the next sequence key for this table becomes
-                // the code. It is kept in _newStoreId so the after-save handler can search for it.
+                // the code. In add mode the code is kept in _newStoreId so the after-save handler can search for it.
                 if (this.eCodeTxt.Value.Trim() == "" & this.SboForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     this.eCodeTxt.Value = Helpers.SequenceHelper.GetNextKey(UDO_Table).ToString();
+                }
+                if (this.SboForm.Mode == BoFormMode.fm_ADD_MODE)
+                {
                     _newStoreId = this.eCodeTxt.Value;
                 }
 
