@@ -257,9 +257,8 @@ namespace melriNex.Forms
                 }
                 else
                 {
-                    // Once the dictionaries exist, a value is only replaced for a template and
-                    // field already present; an edit to a new template or field changes the grid
-                    // but not templateProperties.
+                    // Once the dictionaries exist, the value is replaced for a template and field
+                    // already present, and added for a new template or field.
                     if ((templateProperties.ContainsKey(this.currentTemplate.FileName)))
                     {
                         templatePropertiesChild = templateProperties[currentTemplate.FileName];
@@ -267,6 +266,16 @@ namespace melriNex.Forms
                         {
                             templateProperties[currentTemplate.FileName][fieldMeta.FieldName] = newValue;
                         }
+                        else
+                        {
+                            templatePropertiesChild.Add(fieldMeta.FieldName, newValue);
+                        }
+                    }
+                    else
+                    {
+                        templatePropertiesChild = new Dictionary<string, object>();
+                        templatePropertiesChild.Add(fieldMeta.FieldName, newValue);
+                        templateProperties.Add(currentTemplate.FileName, templatePropertiesChild);
                     }
                 }
 
