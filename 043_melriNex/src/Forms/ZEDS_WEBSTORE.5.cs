@@ -256,8 +256,8 @@ namespace melriNex.Forms
             {
                 for (int iRows = 0; iRows < DBDSLabels.Size; iRows++)
                 {
-                    DBDSLabels.SetValue("U_LOCALECODE", DBDSLabels.Size - 1, DEFAULT_LOCALE);
-                    DBDSLabels.SetValue(FIELD_DEFAULT_LABELS, DBDSLabels.Size - 1, defaultLabels);
+                    DBDSLabels.SetValue("U_LOCALECODE", iRows, DEFAULT_LOCALE);
+                    DBDSLabels.SetValue(FIELD_DEFAULT_LABELS, iRows, defaultLabels);
                 }
 
             }
