@@ -115,6 +115,26 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AStoreFrontWithoutLabelsGetsTheDefaultsUnderTheFirstLanguageWhenNoneIsEnglish()
+        {
+            Assert.Equal("language ZLOC0001",
+                AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(StoreFrontDefaultLabels), "ZB2B", "ZPORC"));
+        }
+
+        public static void StoreFrontDefaultLabels(AddOnSession addOn)
+        {
+            using (Portal.Configure(addOn))
+            {
+                Company(addOn);
+                addOn.Query("UPDATE \"@ZEDS_LOCALES\" SET \"U_IsoCode\" = 'fr', \"U_LanguageName\" = 'French'");
+                addOn.AddRow("ZEDS_WEBSTORE", "SF1", "U_Name", "Main Store");
+                addOn.ClickMenu("ZEDSManageStoreFronts");
+                addOn.ClickCell("mxStore", "Code", 1, BoCellClickType.ct_Linked);
+                addOn.Write("language", ((ComboBox)addOn.Form.Items.Item("cbLoc").Specific).Value);
+            }
+        }
+
+        [Fact]
         public void AStoreFrontIsRenamedAndGivenAProductFilter()
         {
             // The filter field is shown by the search engine's friendly name and kept by its field name.

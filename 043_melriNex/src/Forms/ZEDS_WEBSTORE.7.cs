@@ -428,7 +428,7 @@ namespace melriNex.Forms
             // With no English locale code, a fixed combo entry is selected instead.
             if (string.IsNullOrEmpty(wu.EnglishLocaleCode))
             {
-                ccbLoc.Select(1, BoSearchKey.psk_ByDescription);
+                ccbLoc.Select(1, BoSearchKey.psk_Index);
             }
             else
             {
