@@ -89,12 +89,13 @@ namespace melriNex.Forms
                     case BoEventTypes.et_ITEM_PRESSED:
                         // While a payment gateway sub-form is open, every press on this form is
                         // cancelled and focus is sent back to that sub-form. The inner switch
-                        // still runs, so a handler below may set BubbleEvent to true again.
+                        // is skipped in that case, so no handler below can undo the block.
                         if (child.sgGateway != "")
                         {
                             BubbleEvent = false;
                             ShowChildMessage("Payment Gateway");
                             SBO_Application.Forms.Item(child.sgGateway).Select();
+                            break;
                         }
                         switch (pVal.ItemUID)
                         {
