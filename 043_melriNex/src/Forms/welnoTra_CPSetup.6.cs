@@ -286,9 +286,12 @@ namespace melriNex.Forms
             uP_APPDS.Value = Config.AllowPartialPayment ? "Y" : "N";
 
             #region Populate Gateways and Fields
-            // The card table is not emptied here, so its rows from a previous load stay in place.
+            // The gateway, field and card tables are emptied so rows from a previous load do not stay.
             while (dDTGWAY.Rows.Count > 0)
                 dDTGWAY.Rows.Remove(dDTGWAY.Rows.Count - 1);
+
+            while (dDTGWCCARD.Rows.Count > 0)
+                dDTGWCCARD.Rows.Remove(dDTGWCCARD.Rows.Count - 1);
 
             while (dDTGWFIELD.Rows.Count > 0)
                 dDTGWFIELD.Rows.Remove(dDTGWFIELD.Rows.Count - 1);
