@@ -621,12 +621,11 @@ namespace melriNex.Forms
                 // table row N-1 throughout this file. The caret is swapped for a double quote
                 // after interpolation so quoted identifiers can sit inside a verbatim string. Sel
                 // is 'Y' only when the distinct U_Active values for the locale, excluding menu
-                // type ZPORCWEL001, are a single 'Y'; more than one distinct value makes the
-                // subquery fail.
+                // type ZPORCWEL001, are a single 'Y'; mixed values give 'N'.
                 var sql = $@"
                     SELECT
                         Case
-                            When (SELECT Distinct ^U_Active^ FROM ^@ZEDS_MENU^ WHERE AL.^Code^ = ^U_Locale^ and ^U_MenuType^ <> 'ZPORCWEL001') = 'Y' Then 'Y'
+                            When (SELECT MIN(^U_Active^) FROM ^@ZEDS_MENU^ WHERE AL.^Code^ = ^U_Locale^ and ^U_MenuType^ <> 'ZPORCWEL001') = 'Y' Then 'Y'
                             Else 'N'
                         End                  AS ^Sel^,
                         LCL.^Code^           AS ^Code^,
