@@ -147,6 +147,26 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void DeletingAnACHRowKeepsTheOtherRowsEdits()
+        {
+            Assert.Equal("Routing;021000021", Run(nameof(DeleteACHRow)));
+        }
+
+        public static void DeleteACHRow(AddOnSession addOn)
+        {
+            StandardTables(addOn);
+            addOn.ClickMenu("ZEDSCustConfig");
+            addOn.Press("Payments");
+            addOn.Press("P_ACHPLUS");
+            addOn.SetCell("P_SPFACH", "Field", 1, "Routing");
+            addOn.SetCell("P_SPFACH", "Value", 1, "021000021");
+            ((SAPbouiCOM.Matrix)addOn.Form.Items.Item("P_SPFACH").Specific).SelectRow(2, true, false);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("P_ACHMIN");
+            addOn.Write(addOn.Rows("P_SPFACH", "Field", "Value"));
+        }
+
+        [Fact]
         public void ALanguageAddedOnTheLanguagesFormIsSavedAndListed()
         {
             Assert.Equal("form BRASANIX_ManageLocales|form ZEDS_AddEditLocales Add Supported Language|" +

@@ -51,6 +51,7 @@ namespace melriNex.Forms
                     {
                         iNewSelect = iSelRow - 1;
                     }
+                    mS_Provider.FlushToDataSource();
                     // The data source is changed first and the matrix reloaded from it, so the
                     // matrix row count is current before the reselect below.
                     dSHIPPRVDS.Rows.Remove(iSelRow - 1);

@@ -973,9 +973,10 @@ namespace melriNex.Forms
 
                     // Data table rows are numbered from 0 while matrix rows start at 1, so matrix
                     // row 3 is data table row 2.
+                    mP_SPFACH.FlushToDataSource();
                     dEACHDS.Rows.Remove(iRowId - 1);
 
-                    // The matrix is reloaded from the data table without a flush first, so it
+                    // The matrix edits were flushed before the removal, so the reload
                     // shows the table as it stands after the removal.
                     mP_SPFACH.LoadFromDataSource();
                     if (iNextRow > 0)
