@@ -387,7 +387,7 @@ namespace melriNex.Forms
                     // so the matrix keeps exactly one column before the query columns are added
                     // again.
                     while (this.mQuery.Columns.Count > 1)
-                        this.mQuery.Columns.Remove(this.mQuery.Columns.Count);
+                        this.mQuery.Columns.Remove(this.mQuery.Columns.Count - 1);
 
                     // The query runs with the current Find text already substituted. Columns are
                     // rebuilt from its result, so a stored query with different columns is shown
