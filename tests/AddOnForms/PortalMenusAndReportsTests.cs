@@ -52,6 +52,22 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void ClickingBesideTheCategoriesLeavesTheFormUnfrozen()
+        {
+            Assert.Equal("frozen False", AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(ClickBesideCategories), "ZQP"));
+        }
+
+        public static void ClickBesideCategories(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_CATEGORIES", "C1", "U_PortalParentMenuID", "1001", "U_MenuOrder", "1");
+            addOn.ClickMenu("ZEDSB1ListMenuEntries");
+            addOn.Set("MenuCmb", "1001");
+            addOn.Press("CatMtx");
+            addOn.Write(addOn.Messages);
+            addOn.Write("frozen", addOn.Form.Frozen);
+        }
+
+        [Fact]
         public void OnlyEmptyCategoriesAndNonSystemEntriesAreRemovedAndAnEntryGoesWithItsQuery()
         {
             Assert.Equal("The selected category cannot be removed There are currently menu entries assigned to the category|" +

@@ -1851,7 +1851,10 @@ namespace melriNex.Forms
                 case MATRIX_CATMTX:
                         SboForm.Freeze(true);
                         SetMenu(pVal.Row);
-                        this.mCatMtx.SelectRow(pVal.Row, true, false);
+                        if (pVal.Row >= 1 && pVal.Row <= this.mCatMtx.RowCount)
+                        {
+                            this.mCatMtx.SelectRow(pVal.Row, true, false);
+                        }
                         SboForm.Freeze(false);
                         break;
                 case MATRIX_MENUMTX:
