@@ -216,6 +216,29 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AReportsUserParameterIsKeptWhenItsParametersAreRetrievedAgainAndSaved()
+        {
+            Assert.Equal("parameters Status;U;Text|user Status;Order Status", AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(RetrieveParametersAgain), "ZQP"));
+        }
+
+        public static void RetrieveParametersAgain(AddOnSession addOn)
+        {
+            AddStoredReport(addOn, "SELECT \"DocNum\" FROM ORDR WHERE \"DocStatus\" = '[%Status]'");
+            addOn.AddRow("ZEDS_USERPARAMS", "U1", "U_PortalQueryID", "Q1", "U_ParamName", "Status", "U_Label", "Order Status", "U_DataType", "Text");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.ClickCell("mxReports", "Name", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Press("RfshPBtn");
+            addOn.Press("RfshPBtn");
+            addOn.Press("RfshPBtn");
+            addOn.Set("CacheTxt", "600");
+            addOn.Press("1");
+            addOn.Write(addOn.Messages);
+            addOn.Write("parameters " + string.Join("|", addOn.Rows("ParMtx", "Parameter", "ParType", "ParValue")));
+            addOn.Write(addOn.Query("SELECT 'user ' || \"U_ParamName\" || ';' || \"U_Label\" FROM \"@ZEDS_USERPARAMS\""));
+        }
+
+        [Fact]
         public void DeletingAReportShowsItsLayoutsAndQueryLinksAndDeletesThemWithIt()
         {
             Assert.Equal("message Are you sure you wish to delete this report?|" +
@@ -262,6 +285,27 @@ namespace Suite.Tests.AddOnForms
             addOn.Write(addOn.Messages.Select(m => "message " + m));
             addOn.Write("reports " + string.Join("|", addOn.Rows("mxReports", "Name", "Active")));
             addOn.Write("kept", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_QUERYMASTER\" WHERE \"Code\" = 'Q1'")[0]);
+        }
+
+        [Fact]
+        public void AReportsNewTypeReachesEveryPortalMenuEntryLinkingIt()
+        {
+            Assert.Equal("links E1;P|E2;P", AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(ChangeLinkedReportType), "ZQP"));
+        }
+
+        public static void ChangeLinkedReportType(AddOnSession addOn)
+        {
+            AddStoredReport(addOn, "SELECT \"DocNum\" FROM ORDR");
+            addOn.AddRow("ZEDS_MENU", "M1", "U_MenuType", "1001", "U_Locale", "en-US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E1", "U_Menu", "M1", "U_WebDisplayName", "My Orders", "U_LinkType", "G", "U_LinkKey", "R1", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E2", "U_Menu", "M1", "U_WebDisplayName", "Open Orders", "U_LinkType", "G", "U_LinkKey", "R1", "U_Active", "Y");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.ClickCell("mxReports", "Name", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Set("TypeCmb", "P");
+            addOn.Press("1");
+            addOn.Write(addOn.Messages);
+            addOn.Write("links " + string.Join("|", addOn.Query("SELECT \"Code\" || ';' || \"U_LinkType\" FROM \"@ZEDS_MENUENTRY\" ORDER BY \"Code\"")));
         }
 
         [Fact]
@@ -433,6 +477,17 @@ namespace Suite.Tests.AddOnForms
             addOn.AddRow("ZEDS_MENUMASTER", "X1", "U_AppID", "ZB1VP", "U_DisplayType", "G", "U_QueryMasterId", "X2");
             addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = 'Sales Report' WHERE \"Code\" = 'X1'");
             addOn.AddRow("ZEDS_QUERYMASTER", "X2", "U_B1QueryName", "Sales Report");
+        }
+
+        /// <summary>A grid report R1 of the employee portal on its portal query Q1, which runs the stored query Open Orders.</summary>
+        private static void AddStoredReport(AddOnSession addOn, string sql)
+        {
+            AddQuery(addOn, "B1WebAPI_QueryPortal", "Open Orders", sql);
+            addOn.AddRow("ZEDS_MENUMASTER", "R1", "U_AppID", "ZQP", "U_DisplayType", "G", "U_QueryMasterId", "Q1", "U_PortalParentMenuID", "ZQP");
+            addOn.Query("UPDATE \"@ZEDS_MENUMASTER\" SET \"Name\" = 'Open Orders'");
+            addOn.AddRow("ZEDS_QUERYMASTER", "Q1", "U_B1QueryName", "Open Orders", "U_SecondsToCache", "300",
+                "U_B1QueryID", addOn.Query("SELECT \"IntrnalKey\" FROM OUQR WHERE \"QName\" = 'Open Orders'")[0],
+                "U_B1QueryCategory", addOn.Query("SELECT \"CategoryId\" FROM OQCN WHERE \"CatName\" = 'B1WebAPI_QueryPortal'")[0]);
         }
 
         private static System.Collections.Generic.IEnumerable<string> Descriptions(SAPbouiCOM.Form form, string combo)

@@ -2298,14 +2298,14 @@ namespace melriNex.Forms
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARUSERID, this.dDTParams.Rows.Count - 1, sUserParValue);
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PUSERVAL, this.dDTParams.Rows.Count - 1, sUserParCode);
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PUSERID, this.dDTParams.Rows.Count - 1, sUserParValue);
-                            sListToDel.Add(sUserParValue);
+                            if (!sListToDel.Contains(sUserParValue)) sListToDel.Add(sUserParValue);
                         }
                         else if (sParType == "U" && sUserParCode == "")
                         {
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARVALUE, this.dDTParams.Rows.Count - 1, "–");
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARUSERID, this.dDTParams.Rows.Count - 1, sUserParValue);
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PUSERID, this.dDTParams.Rows.Count - 1, sUserParValue);
-                            sListToDel.Add(sUserParValue);
+                            if (!sListToDel.Contains(sUserParValue)) sListToDel.Add(sUserParValue);
                         }
 
                         #endregion
@@ -2839,6 +2839,8 @@ namespace melriNex.Forms
             catch (Exception ex)
             {
                 this.HandleException("Error adding query", ex);
+
+                throw;
             }
             finally
             {
@@ -3398,9 +3400,10 @@ namespace melriNex.Forms
                 {
                     Recordset rs = reader.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("MenuEntry_GetLinkedMenuEntries"), this.sMenuEntryID));
 
-                    if (!rs.EoF)
+                    while (!rs.EoF)
                     {
                         linkedMenuEntryCodes.Add(rs.Fields.Item("Code").Value.ToString());
+                        rs.MoveNext();
                     }
                 }
             }
