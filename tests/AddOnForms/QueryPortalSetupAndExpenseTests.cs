@@ -117,6 +117,107 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void QueryPortalSetupIsNotSavedWhileAMappingRuleFormIsOpen()
+        {
+            Assert.Equal("setups open 1|saved 0", Run(nameof(SavedWithRuleFormOpen)));
+        }
+
+        public static void SavedWithRuleFormOpen(AddOnSession addOn)
+        {
+            Company(addOn);
+            using (var portal = new Portal())
+            {
+                Form setup = addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Set("WebAddress", portal.Address);
+                addOn.Press("ExpGL");
+                addOn.Set("GLSegChk", "Y");
+                addOn.ClickCell("SRulesMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+                addOn.Set("SrcCmb", "From Type");
+                addOn.Press("1");
+                addOn.ClickCell("SRulesMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+                // OK pressed from the keyboard: et_ITEM_PRESSED with no click before it.
+                setup.Items.Item("1").UserAction(BoEventTypes.et_ITEM_PRESSED);
+                addOn.Write("setups open", Open(addOn, "ZEDS_QPSetup"));
+                addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_PORTAL_CONFIG\" WHERE \"U_zed_Config\" LIKE '%<GLAMethodGLSeg>true%'").Single());
+            }
+        }
+
+        [Fact]
+        public void QueryPortalSetupReadsBackAnAssignedDimensionValueWithItsName()
+        {
+            Assert.Equal("2;Dim;Cost Centre;Fixed;Assigned;Head Office", Run(nameof(AssignedDimensionValue)));
+        }
+
+        public static void AssignedDimensionValue(AddOnSession addOn)
+        {
+            Company(addOn);
+            using (var portal = new Portal())
+            {
+                addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Set("WebAddress", portal.Address);
+                addOn.Press("ExpGL");
+                addOn.Set("CCDimChk", "Y");
+                addOn.ClickCell("SRulesMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+                addOn.Set("SrcCmb", "Fixed");
+                addOn.Set("DefValCmb", "CC1");
+                addOn.Press("1");
+                addOn.Press("1");
+
+                addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Write(addOn.Rows("SRulesMtx", "Code", "Type", "SegDim", "Source", "Rule", "ValueDes"));
+            }
+        }
+
+        [Fact]
+        public void QueryPortalSetupReadsBackTheActivityTypeAndSubjectWithoutAScheduleQuery()
+        {
+            Assert.Equal("cbActType 2|cbDefSub 5", Run(nameof(ActivityTypeWithoutScheduleQuery)));
+        }
+
+        public static void ActivityTypeWithoutScheduleQuery(AddOnSession addOn)
+        {
+            Company(addOn);
+            addOn.Query("INSERT INTO OCLT (\"Code\", \"Name\") VALUES (1, 'Call'), (2, 'Meeting')");
+            addOn.Query("INSERT INTO OCLS (\"Code\", \"Name\", \"Type\") VALUES (5, 'Delivery', 2)");
+            using (var portal = new Portal())
+            {
+                addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Set("WebAddress", portal.Address);
+                addOn.Press("SalesUser");
+                addOn.Set("chkSigCap", "Y");
+                addOn.Set("cbActType", "2");
+                addOn.Set("cbDefSub", "5");
+                addOn.Press("1");
+
+                Form form = addOn.ClickMenu("ZEDSQueryConfig");
+                addOn.Write(new[] { "cbActType", "cbDefSub" }.Select(i => i + " " + Text(form, i)));
+            }
+        }
+
+        [Fact]
+        public void CardCodeOptionsClearAndDisableTheOtherOptionsCombos()
+        {
+            Assert.Equal("optNSeries frozen False CCQCat False CCQuery False NSeries True|" +
+                "optCCQuery frozen False CCQCat True CCQuery True NSeries False|" +
+                "optCCUser frozen False CCQCat False CCQuery False NSeries False|messages 0",
+                Run(nameof(CardCodeOptions)));
+        }
+
+        public static void CardCodeOptions(AddOnSession addOn)
+        {
+            Company(addOn);
+            addOn.Query("INSERT INTO NNM1 (\"ObjectCode\", \"Series\", \"SeriesName\", \"DocSubType\") VALUES ('2', 70, 'Customers', 'C')");
+            Form form = addOn.ClickMenu("ZEDSQueryConfig");
+            addOn.Press("SalesUser");
+            foreach (string option in new[] { "optNSeries", "optCCQuery", "optCCUser" })
+            {
+                addOn.Press(option);
+                addOn.Write(option, "frozen", form.Frozen, string.Join(" ", new[] { "CCQCat", "CCQuery", "NSeries" }.Select(c => c + " " + form.Items.Item("cmb" + c).Enabled)));
+            }
+            addOn.Write("messages", addOn.Messages.Count);
+        }
+
+        [Fact]
         public void ConfigurationCheckListsTheExpenseTypesMissingARuleValueUntilTheyAreSet()
         {
             Assert.Equal("check We discovered issues in the setup of Expense Types.|Expense;7;Mileage;Seg;Department|Expense;7;Mileage;Dim;Cost Centre|" +

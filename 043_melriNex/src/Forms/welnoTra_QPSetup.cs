@@ -965,9 +965,11 @@ namespace melriNex.Forms
                             SBO_Application.Forms.Item(controller.sgExpVal).Select();
                         }
 
-                        // This dispatch still runs after the child check above, and the handlers'
-                        // results overwrite BubbleEvent. A press can therefore still go through
-                        // while a child form is open.
+                        // The dispatch below is skipped while a child form is open, so the
+                        // cancelled press stays cancelled.
+                        if (controller.sgSegDimMappingRule != "" || controller.sgExpVal != "")
+                            break;
+
                         switch (pVal.ItemUID)
                         {
                             case CHECKBOX_PASSWDRST:
@@ -1535,9 +1537,8 @@ namespace melriNex.Forms
             ControlHelper.LoadComboBoxFromQueryName(this.SBO_Company, ccbActType,
                 "welnoTra_QPSetup_LoadActivityTypes", true);
 
-            // The activity type is restored only when a schedule query category is saved, not when
-            // the activity type itself is saved.
-            if (!String.IsNullOrEmpty(config.ScheduleQueryCategory))
+            // The activity type is restored when one is saved.
+            if (!String.IsNullOrEmpty(config.ActivityType))
             {
                 ControlHelper.SetComboBoxDefault(this.SBO_Company, ccbActType,
                     config.ActivityType, BoSearchKey.psk_ByValue);
@@ -2019,6 +2020,9 @@ namespace melriNex.Forms
             }
             else
             {
+                // The list is emptied first, as restoring a saved type loads it through the combo
+                // select event before the form loads it again.
+                ControlHelper.ClearValidValues(ccbDefSub);
                 // The resource query has a {0} placeholder for the activity type.
                 string sQuery = QueryHelper.GetResourceQuery("welnoTra_QPSetup_LoadActivitySubjectsByType", SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
                 ControlHelper.LoadComboBoxFromQuery(this.SBO_Company, ccbDefSub,
@@ -2097,10 +2101,10 @@ namespace melriNex.Forms
             log.Debug("OPTIONBUTTON_OPTCCUSER_PRESSED_EVENT_AFTER");
             SboForm.Freeze(true);
             // Index 0 is the blank entry that each loader adds first, so this clears the
-            // selection.
-            ccmbCCQCat.Select(0, BoSearchKey.psk_ByValue);
-            ccmbCCQuery.Select(0, BoSearchKey.psk_ByValue);
-            ccmbNSeries.Select(0, BoSearchKey.psk_ByValue);
+            // selection. A combo that nothing was loaded into has no entry to select.
+            if (ccmbCCQCat.ValidValues.Count > 0) ccmbCCQCat.Select(0, BoSearchKey.psk_Index);
+            if (ccmbCCQuery.ValidValues.Count > 0) ccmbCCQuery.Select(0, BoSearchKey.psk_Index);
+            if (ccmbNSeries.ValidValues.Count > 0) ccmbNSeries.Select(0, BoSearchKey.psk_Index);
             // Focus moves to the hidden dummy field first so the combos can be disabled.
             eDummy.Active = true;
             itmcmbCCQCat.Enabled = false;
@@ -2135,7 +2139,7 @@ namespace melriNex.Forms
             SboForm.Freeze(true);
             itmcmbCCQCat.Enabled = true;
             itmcmbCCQuery.Enabled = true;
-            ccmbNSeries.Select(0, BoSearchKey.psk_ByValue);
+            if (ccmbNSeries.ValidValues.Count > 0) ccmbNSeries.Select(0, BoSearchKey.psk_Index);
             eDummy.Active = true;
             itmcmbNSeries.Enabled = false;
             SboForm.Freeze(false);
@@ -2166,8 +2170,8 @@ namespace melriNex.Forms
             log.Debug("OPTIONBUTTON_OPTNSERIES_PRESSED_EVENT_AFTER");
             SboForm.Freeze(true);
             itmcmbNSeries.Enabled = true;
-            ccmbCCQCat.Select(0, BoSearchKey.psk_ByValue);
-            ccmbCCQuery.Select(0, BoSearchKey.psk_ByValue);
+            if (ccmbCCQCat.ValidValues.Count > 0) ccmbCCQCat.Select(0, BoSearchKey.psk_Index);
+            if (ccmbCCQuery.ValidValues.Count > 0) ccmbCCQuery.Select(0, BoSearchKey.psk_Index);
             eDummy.Active = true;
             itmcmbCCQCat.Enabled = false;
             itmcmbCCQuery.Enabled = false;
@@ -2413,6 +2417,7 @@ namespace melriNex.Forms
             log.Debug("SetGLExpenseMapping");
             oConfig.ExpenseGLMapping.SegDimMappingRule.ForEach(delegate(QueryPortalConfig.SegDimMappingRuleElement p)
             {
+                int iView = -1;
                 // The rule is matched on both code and type, because a segment and a dimension can
                 // share a numeric code.
                 for (int i = 0; i < ddtSMRulesView.Rows.Count; i++)
@@ -2435,6 +2440,7 @@ namespace melriNex.Forms
                             ddtSMRulesView.SetValue(DATACOLUMN_DTSMRULESVIEW_VALUEDES, i, ddtSMRulesView.GetValue(DATACOLUMN_DTSMRULESVIEW_VALUE, i).ToString());
                         }
 
+                        iView = i;
                         break;
                     }
                 }
@@ -2453,10 +2459,8 @@ namespace melriNex.Forms
 
                         if (ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_RULE, i).ToString() == "Assigned" || ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_RULE, i).ToString() == "Default")
                         {
-                            // The row index i belongs to ddtSMRules, but
-                            // GetDefaultValueDescription reads ddtSMRulesView, so the description
-                            // comes from whatever row has the same index in the view table.
-                            ddtSMRules.SetValue(DATACOLUMN_DTSMRULES_VALUEDES, i, GetDefaultValueDescription(i));
+                            // The description is taken from the matching view row found above.
+                            ddtSMRules.SetValue(DATACOLUMN_DTSMRULES_VALUEDES, i, iView >= 0 ? ddtSMRulesView.GetValue(DATACOLUMN_DTSMRULESVIEW_VALUEDES, iView).ToString() : string.Empty);
                         }
                         else
                         {
