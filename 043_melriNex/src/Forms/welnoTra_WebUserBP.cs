@@ -1513,7 +1513,7 @@ namespace melriNex.Forms
                 // are replaced before the bare name.
                 if(sRoles.Contains(sExpenseUserRole) && bExpUser == false)
                 {
-                    sRoles = sRoles.Replace("," + sExpenseUserRole + ",", "");
+                    sRoles = sRoles.Replace("," + sExpenseUserRole + ",", ",");
                     sRoles = sRoles.Replace(sExpenseUserRole + ",", "");
                     sRoles = sRoles.Replace("," + sExpenseUserRole, "");
                     sRoles = sRoles.Replace(sExpenseUserRole, "");
