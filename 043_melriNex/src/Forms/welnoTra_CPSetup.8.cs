@@ -164,10 +164,6 @@ namespace melriNex.Forms
                 string sqlDelete_DisableLanguage = QueryHelper.GetGenericResourceQuery("welnoTra_CPSetup_DisableLanguage");
                 string sqlDelete_EnableLanguage = QueryHelper.GetGenericResourceQuery("welnoTra_CPSetup_EnableLanguage");
 
-                // The key is taken before the branch and is also used as the foreign key of both
-                // new menu rows, so it must be the same value passed to queryInsert and to the two
-                // menu inserts.
-                string code = SequenceHelper.GetNextKey(UDT_APPLOCALE).ToString();
                 string queryInsert = QueryHelper.GetResourceQuery("welnoTra_CPSetup_InsertAppLocale", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
                 string queryGetMenuType = QueryHelper.GetResourceQuery("welnoTra_CPSetup_GetMenuTypeForNewLanguage", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
                 string queryInsertMenu = QueryHelper.GetResourceQuery("welnoTra_CPSetup_AddMenuForNewLanguage", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
@@ -199,6 +195,10 @@ namespace melriNex.Forms
                         // never duplicates its menus.
                         if (!AppLocaleExists(sAppLocaleID))
                         {
+                            // The key is taken only for a new locale row and is also used as the
+                            // foreign key of both new menu rows, so it must be the same value
+                            // passed to queryInsert and to the two menu inserts.
+                            string code = SequenceHelper.GetNextKey(UDT_APPLOCALE).ToString();
                             rs.DoQuery(String.Format(queryInsert, code, code, EscapeSqlValue(sAppLocaleID), CP_APPLICATION, "Y"));
 
                             rs.DoQuery(String.Format(queryGetMenuType, CP_APPLICATION));

@@ -31,7 +31,7 @@ namespace melriNex.Helpers
         {
             // A key is an 8-digit zero-padded number with the optional SequencePrefix setting in
             // front, e.g. 42 with prefix "SO" gives "SO00000042". When GetNextNo fails it returns
-            // -1, so the key is "000000-1".
+            // -1, and no key is issued; an exception is thrown instead.
             return GenerateNextKey(udtName);
         }
 
@@ -57,7 +57,10 @@ namespace melriNex.Helpers
 
         private static string GenerateNextKey(string udtName)
         {
-            string val = GetNextNo(udtName).ToString();
+            int nextNo = GetNextNo(udtName);
+            if (nextNo == -1)
+                throw new InvalidOperationException("Unable to retrieve next key for table " + udtName);
+            string val = nextNo.ToString();
 
             // PadLeft never truncates, so numbers above 99999999 give keys longer than 8 digits.
             val = val.PadLeft(8, '0');

@@ -24,7 +24,17 @@ namespace melriNex.Objects.B2B
             SAPbobsCOM.UserTable oTable = company.UserTables.Item(B1TABLENAME);
             // The generated key is stored on this instance and used as both Code and Name of the
             // new row.
-            this.Code = melriNex.Helpers.SequenceHelper.GetNextKey(B1TABLENAME);
+            // A failed key request is returned like a failed add, so the caller removes the rate
+            // it has just written.
+            try
+            {
+                this.Code = melriNex.Helpers.SequenceHelper.GetNextKey(B1TABLENAME);
+            }
+            catch (InvalidOperationException ex)
+            {
+                this._message = ex.Message;
+                return false;
+            }
             oTable.Code = this.Code;
             oTable.Name = this.Code;
             oTable.UserFields.Fields.Item(B1FIELDNAME_RATE).Value = RateCode;
