@@ -183,6 +183,7 @@ namespace melriNex.Objects.B2B
                             return false;
                         }
                     }
+                    oRecordSet.MoveNext();
                 }
             }
             return true;
