@@ -206,7 +206,7 @@ namespace melriNex.Objects.B2B
 
         /// <summary>
         /// Regions are taken from the Regions list as it was loaded, not re-queried. If _regions
-        /// was never created, this step throws after the zone row is already removed.
+        /// was never created, the regions are read from the database before the zone row is removed.
         /// </summary>
         public bool DeleteFromB1(Company company)
         {
@@ -218,6 +218,8 @@ namespace melriNex.Objects.B2B
                     _message = "Unable to locate Zone record with Id " + Code;
                     return false;
                 }
+
+                if (_regions == null) LoadRegions(company);
 
                 int retVal = B1zone.Remove();
                 if (retVal != 0)
