@@ -703,9 +703,13 @@ namespace melriNex.Objects.B2B
                 if (Details.Count > 0)
                 {
                     oDetails = oGeneralData.Child(B1TABLE_DETAILS);
+                    int storedDetailCount = oDetails.Count;
 
                     Details.ForEach(x =>
                     {
+                        if (x.FlagAsRemove)
+                            return;
+
                         // Details are matched to stored rows by their 1-based LineId. A LineId
                         // beyond the stored row count adds a new row; otherwise row LineId - 1 is
                         // overwritten. For example, with 2 stored rows, LineId 3 is appended and
@@ -733,6 +737,13 @@ namespace melriNex.Objects.B2B
                             oDetails.Item(x.LineId - 1).SetProperty(B1FIELD_PRODUCT_PRODUCTNAME, x.WebName);
                         }
                     });
+
+                    // Flagged details that exist in the stored record are removed from the highest
+                    // LineId down, so earlier indexes stay valid.
+                    foreach (var x in Details.Where(d => d.FlagAsRemove && d.LineId >= 1 && d.LineId <= storedDetailCount).OrderByDescending(d => d.LineId))
+                    {
+                        oDetails.Remove(x.LineId - 1);
+                    }
                 }
 
                 // Filter rows are all cleared and then rebuilt from Filters. A collection changed
