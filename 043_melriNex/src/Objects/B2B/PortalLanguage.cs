@@ -31,18 +31,18 @@ namespace melriNex.Objects.B2B
         {
             // Called for its side effect of setting Code; the returned value itself is not used.
             var ss = GetNextCode();
-            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(TABLE_NAME);
+            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(UDTComplianceHelper.GetUDTPrefix(TABLE_NAME));
             try
             {
                 // A sequence value that collides with an existing row aborts the add instead of
                 // overwriting it.
                 if (uTable.GetByKey(Code)) throw new Exception("UDT Key already exists.");
                 uTable.Code = Code;
-                // The row Name takes B1Language while the U_B1Language field takes ShortName;
-                // Update writes B1Language to that field instead.
+                // The row Name and the U_B1Language field both take B1Language, as Update
+                // writes to that field.
                 uTable.Name = B1Language;
                 uTable.UserFields.Fields.Item("U_IsoCode").Value = ISOCode;
-                uTable.UserFields.Fields.Item("U_B1Language").Value = ShortName;
+                uTable.UserFields.Fields.Item("U_B1Language").Value = B1Language;
                 uTable.UserFields.Fields.Item("U_LanguageName").Value = WebLanguage;
 
                 // The DI API signals failure by a nonzero return, not an exception, so the code is
@@ -73,7 +73,7 @@ namespace melriNex.Objects.B2B
         /// </summary>
         public bool Remove(Company oCompany)
         {
-            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(TABLE_NAME);
+            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(UDTComplianceHelper.GetUDTPrefix(TABLE_NAME));
             try
             {
                 if (!uTable.GetByKey(Code)) throw new Exception("UDT Key does not exist.");
@@ -100,7 +100,7 @@ namespace melriNex.Objects.B2B
         /// </summary>
         public bool Update(Company oCompany)
         {
-            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(TABLE_NAME);
+            SAPbobsCOM.UserTable uTable = oCompany.UserTables.Item(UDTComplianceHelper.GetUDTPrefix(TABLE_NAME));
             try
             {
                 if (!uTable.GetByKey(Code)) throw new Exception("UDT Key not found.");
