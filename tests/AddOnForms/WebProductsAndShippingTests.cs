@@ -225,6 +225,41 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AVariantTypeWithTwoAttributesTakesProductsAsVariants()
+        {
+            Assert.Equal("A100;Shirt S;S;Blue|A101;Shirt M;M;Blue",
+                AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(AddProductAsVariantOfTwoAttributes), "ZPORC", "ZB2B"));
+        }
+
+        public static void AddProductAsVariantOfTwoAttributes(AddOnSession addOn)
+        {
+            using (StartPortal(addOn))
+            {
+                AddItem(addOn, "A100", "Shirt S", "S", "Blue");
+                AddItem(addOn, "A101", "Shirt M", "M", "Blue");
+                AddWebProduct(addOn, "1", "A100", "Shirt");
+                addOn.AddRow("ZEDS_VARIANTS", "V1", "U_VARIANTNAME", "Shirt Sizes", "U_WEBTEMPLATE", "variant-grid.cshtml");
+                addOn.AddRow("ZEDS_VARIANTTYPES", "V1EN", "U_VARIANTCODE", "V1", "U_Language", "en", "U_Details",
+                    "{\"Attribute1\":{\"Field\":\"U_Var_Attrib_1\",\"Name\":\"Size\"},\"Attribute2\":{\"Field\":\"U_Var_Attrib_2\",\"Name\":\"Colour\"}}");
+
+                addOn.ClickMenu("ZEDSManageProd");
+                addOn.Set("edFind", "A100");
+                addOn.Press("btFind");
+                addOn.Form.Items.Item("grProd").UserAction(BoEventTypes.et_DOUBLE_CLICK, null, 0, "ItemCode");
+                addOn.Press("opVariant");
+                addOn.Set("cbVarType", "V1");
+                addOn.Press("btAddVar");
+                addOn.Set("txtFilter", "Shirt");
+                addOn.Press("btnLoad");
+                SAPbouiCOM.Item products = addOn.Form.Items.Item("grProducts");
+                products.UserAction(BoEventTypes.et_CLICK, () => ((Grid)products.Specific).DataTable.SetValue("Select", 0, "Y"), 0, "Select");
+                addOn.Press("btAdd");
+                addOn.Write(addOn.Rows("grVarType", "ItemCode", "ItemName", "Attrib1", "Attrib2"));
+                addOn.Write(addOn.Messages);
+            }
+        }
+
+        [Fact]
         public void PreAuthorisedPaymentsAreListedAndTheTickedOneMarkedProcessed()
         {
             Assert.Equal("Found: 2 items. Page 1 of 1|AUTH-2;Acme Ltd;N|AUTH-1;Acme Ltd;N|" +

@@ -528,16 +528,16 @@ namespace melriNex.Forms
                 return;
 
             //Get the field names
-            _attrib1Name = _VariantDet.Attribute1.Name;
-            _attrib2Name = _VariantDet.Attribute2.Name;
-            _attrib3Name = _VariantDet.Attribute3.Name;
-            _attrib4Name = _VariantDet.Attribute4.Name;
+            _attrib1Name = _VariantDet.Attribute1?.Name;
+            _attrib2Name = _VariantDet.Attribute2?.Name;
+            _attrib3Name = _VariantDet.Attribute3?.Name;
+            _attrib4Name = _VariantDet.Attribute4?.Name;
 
             //Get the db field names
-            _attrib1Field = _VariantDet.Attribute1.Field;
-            _attrib2Field = _VariantDet.Attribute2.Field;
-            _attrib3Field = _VariantDet.Attribute3.Field;
-            _attrib4Field = _VariantDet.Attribute4.Field;
+            _attrib1Field = _VariantDet.Attribute1?.Field;
+            _attrib2Field = _VariantDet.Attribute2?.Field;
+            _attrib3Field = _VariantDet.Attribute3?.Field;
+            _attrib4Field = _VariantDet.Attribute4?.Field;
         }
 
         /// <summary>

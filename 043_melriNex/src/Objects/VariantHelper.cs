@@ -203,26 +203,25 @@ namespace melriNex.Objects
                 var variantDetails = GetVariantDetails(itemCode, language, rs, variantType);
                 var variantAttributes = string.Empty;
 
-                // Attribute1 to Attribute4 are dereferenced without null checks, so a variant
-                // whose JSON lacks any of them throws here and is wrapped below.
-                if (string.IsNullOrEmpty(variant.Attribute1.Field) == false)
+                // Attributes missing from the variant JSON are skipped, as are empty fields.
+                if (string.IsNullOrEmpty(variant.Attribute1?.Field) == false)
                 {
                     // Each configured field becomes a quoted select column aliased to itself, e.g.
                     // U_Color gives , "U_Color" AS "U_Color".
                     variantAttributes = ", \"" + variant.Attribute1.Field + "\" AS \"" + variant.Attribute1.Field + "\"";
                 }
 
-                if (string.IsNullOrEmpty(variant.Attribute2.Field) == false)
+                if (string.IsNullOrEmpty(variant.Attribute2?.Field) == false)
                 {
                     variantAttributes = variantAttributes + ", \"" + variant.Attribute2.Field + "\" AS \"" + variant.Attribute2.Field + "\"";
                 }
 
-                if (string.IsNullOrEmpty(variant.Attribute3.Field) == false)
+                if (string.IsNullOrEmpty(variant.Attribute3?.Field) == false)
                 {
                     variantAttributes = variantAttributes + ", \"" + variant.Attribute3.Field + "\" AS \"" + variant.Attribute3.Field + "\"";
                 }
 
-                if (string.IsNullOrEmpty(variant.Attribute4.Field) == false)
+                if (string.IsNullOrEmpty(variant.Attribute4?.Field) == false)
                 {
                     variantAttributes = variantAttributes + ", \"" + variant.Attribute4.Field + "\" AS \"" + variant.Attribute4.Field + "\"";
                 }
@@ -235,8 +234,8 @@ namespace melriNex.Objects
                 var query = string.Format(QueryHelper.GetGenericResourceQuery("_ZEDS_EditWebProducts_LoadAddedProductsDetails"), string.Join("','", itemCodeList.Select(EscapeSql)));
 
                 // Swaps the placeholder column in the resource query for the attribute columns;
-                // the whole list is upper-cased to match how GetVariantFields keys the values.
-                query = query.Replace(", \"Attributes\"", variantAttributes.ToUpper());
+                // the columns keep their configured case so GetVariantFields can read them by name.
+                query = query.Replace(", \"Attributes\"", variantAttributes);
 
                 rs.DoQuery(query);
 
@@ -276,19 +275,19 @@ namespace melriNex.Objects
         public static Dictionary<string, string> GetVariantFields(Recordset rs, VariantTypeObj variant)
         {
             Dictionary<string, string> fieldDictionary = new Dictionary<string, string>();
-            if (string.IsNullOrEmpty(variant.Attribute1.Field) == false)
+            if (string.IsNullOrEmpty(variant.Attribute1?.Field) == false)
             {
                 fieldDictionary.Add(variant.Attribute1.Field.ToUpper(), rs.Fields.Item(variant.Attribute1.Field).Value.ToString());
             }
-            if (string.IsNullOrEmpty(variant.Attribute2.Field) == false)
+            if (string.IsNullOrEmpty(variant.Attribute2?.Field) == false)
             {
                 fieldDictionary.Add(variant.Attribute2.Field.ToUpper(), rs.Fields.Item(variant.Attribute2.Field).Value.ToString());
             }
-            if (string.IsNullOrEmpty(variant.Attribute3.Field) == false)
+            if (string.IsNullOrEmpty(variant.Attribute3?.Field) == false)
             {
                 fieldDictionary.Add(variant.Attribute3.Field.ToUpper(), rs.Fields.Item(variant.Attribute3.Field).Value.ToString());
             }
-            if (string.IsNullOrEmpty(variant.Attribute4.Field) == false)
+            if (string.IsNullOrEmpty(variant.Attribute4?.Field) == false)
             {
                 fieldDictionary.Add(variant.Attribute4.Field.ToUpper(), rs.Fields.Item(variant.Attribute4.Field).Value.ToString());
             }
