@@ -51,6 +51,11 @@ namespace melriNex.Utils
             {
                 throw e;
             }
+            finally
+            {
+                if (portalConfig != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(portalConfig);
+            }
         }
     }
 
@@ -91,6 +96,11 @@ namespace melriNex.Utils
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                if (portalConfig != null)
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(portalConfig);
             }
         }
     }
