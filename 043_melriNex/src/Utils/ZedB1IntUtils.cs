@@ -67,8 +67,8 @@ namespace melriNex.Utils
         }
 
         /// <summary>
-        /// Returns 0 for null or empty input. The characters are reversed before parsing, so "1A2B"
-        /// is read as "B2A1", which is 45729. Non-hex characters make int.Parse throw.
+        /// Returns 0 for null or empty input. The byte order is reversed before parsing, so "1A2B"
+        /// is read as "2B1A", which is 11034. Non-hex characters make int.Parse throw.
         /// </summary>
         public static int CustomColorFromHex(string hexValue)
         {
@@ -77,7 +77,8 @@ namespace melriNex.Utils
                 return 0;
             }
 
-            hexValue = new string(hexValue.Reverse().ToArray());
+            hexValue = hexValue.PadLeft(hexValue.Length + hexValue.Length % 2, '0');
+            hexValue = string.Concat(Enumerable.Range(0, hexValue.Length / 2).Reverse().Select(i => hexValue.Substring(i * 2, 2)));
 
             int number = int.Parse(hexValue, System.Globalization.NumberStyles.HexNumber);
 
