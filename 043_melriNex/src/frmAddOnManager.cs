@@ -27,10 +27,22 @@ namespace melriNex
         private System.Windows.Forms.Button btnShutDown;
         private static frmAddOnManager instance;
         private static frmAddOnManager manager;
+        private bool shuttingDown;
 
         public frmAddOnManager()
         {
             InitializeComponent();
+            this.FormClosing += new FormClosingEventHandler(this.frmAddOnManager_FormClosing);
+        }
+
+        private void frmAddOnManager_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            // The window close button only hides the manager; the tray icon stays reachable.
+            if (!shuttingDown && e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
 
         /// <summary>
@@ -252,6 +264,7 @@ namespace melriNex
             // The unload result is read before Exit, because Exit does not end the process by
             // itself.
             bool close = v33ParentSboAddOn.Unload();
+            shuttingDown = true;
             Close();
 
             GC.Collect();
