@@ -149,6 +149,7 @@ namespace ZedData
 		{
 			// Call after saving so the next GetInserts and GetDeletes compare against what was
 			// just written.
+			if (value == null) return;
 			original = new List<T>(value);
 		}
 

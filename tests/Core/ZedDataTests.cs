@@ -78,5 +78,15 @@ namespace Suite.Tests.Core
 			Assert.Equal(new[] { c }, holder.GetInserts());
 			Assert.Equal(new[] { a }, holder.GetDeletes());
 		}
+
+		[Fact]
+		public void ListPlaceHolder_ResetOriginalsBeforeFirstRead_StillLoadsLazily()
+		{
+			ListLoader loader = new ListLoader();
+			loader.Items.Add(new Widget { Id = 1 });
+			ZedListPlaceHolder<Widget> holder = new ZedListPlaceHolder<Widget>(loader, null, RelationshipType.ManyToMany);
+			holder.ResetOriginals();
+			Assert.Single(holder.GetValue());
+		}
 	}
 }
