@@ -197,19 +197,26 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@Id", id);
 			conn.Open();
 
-			SqlDataReader reader = cmd.ExecuteReader();
-			// No row for the id returns null rather than throwing.
-			if (!reader.Read())
+			try
+			{
+				SqlDataReader reader = cmd.ExecuteReader();
+				// No row for the id returns null rather than throwing.
+				if (!reader.Read())
+				{
+					conn.Close();
+					return null;
+				}
+				val = LoadB1EventMonitor(reader,cacheRule,new B1EventMonitor());
+				// Id is expected to be unique, so a second row is treated as an error.
+				if (reader.Read())
+					throw new Exception("More than one B1EventMonitor found with the id of " + id);
+				conn.Close();
+				return val;
+			}
+			finally
 			{
 				conn.Close();
-				return null;
 			}
-			val = LoadB1EventMonitor(reader,cacheRule,new B1EventMonitor());
-			// Id is expected to be unique, so a second row is treated as an error.
-			if (reader.Read())
-				throw new Exception("More than one B1EventMonitor found with the id of " + id);
-			conn.Close();
-			return val;
 		}
 
 		public void ReloadB1EventMonitorFromDb(B1EventMonitor val)
@@ -222,20 +229,27 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@Id", val.Id);
 			conn.Open();
 
-			SqlDataReader reader = cmd.ExecuteReader();
-			// A missing row leaves the passed object unchanged, with no error.
-			if (!reader.Read())
+			try
+			{
+				SqlDataReader reader = cmd.ExecuteReader();
+				// A missing row leaves the passed object unchanged, with no error.
+				if (!reader.Read())
+				{
+					conn.Close();
+					return;
+				}
+				// When val is the cached copy for this id it is refilled from the row; a different
+				// cached copy with the same id is returned instead of refreshing val.
+				LoadB1EventMonitor(reader, CacheRuleEnum.IgnoreAndUpdate, val);
+
+				if (reader.Read())
+					throw new Exception("More than one B1EventMonitor found with the id of " + val.Id);
+				conn.Close();
+			}
+			finally
 			{
 				conn.Close();
-				return;
 			}
-			// When val is the cached copy for this id it is refilled from the row; a different
-			// cached copy with the same id is returned instead of refreshing val.
-			LoadB1EventMonitor(reader, CacheRuleEnum.IgnoreAndUpdate, val);
-
-			if (reader.Read())
-				throw new Exception("More than one B1EventMonitor found with the id of " + val.Id);
-			conn.Close();
 		}
 
 		protected B1EventMonitor LoadB1EventMonitor(SqlDataReader row, CacheRuleEnum cacheRule)
@@ -321,21 +335,28 @@ namespace B1IntegrationDAL
 						+ "WHERE [" + (fkcol ?? String.Empty).Replace("]", "]]") + "] = @id";
 			cmd.Parameters.AddWithValue("@id", id);
 			conn.Open();
-			SqlDataReader reader = cmd.ExecuteReader();
-
-			List<B1EventMonitor> rtn = new List<B1EventMonitor>();
-
-			while (reader.Read())
+			try
 			{
-					B1EventMonitor val = LoadB1EventMonitor(reader,cacheRule,new B1EventMonitor());
-					rtn.Add(val);
-			}
-			conn.Close();
-			// No matches return null, not an empty list. Callers must check for null.
-			if (rtn.Count == 0)
-				return null;
-			return rtn;
+				SqlDataReader reader = cmd.ExecuteReader();
 
+				List<B1EventMonitor> rtn = new List<B1EventMonitor>();
+
+				while (reader.Read())
+				{
+						B1EventMonitor val = LoadB1EventMonitor(reader,cacheRule,new B1EventMonitor());
+						rtn.Add(val);
+				}
+				conn.Close();
+				// No matches return null, not an empty list. Callers must check for null.
+				if (rtn.Count == 0)
+					return null;
+				return rtn;
+
+			}
+			finally
+			{
+				conn.Close();
+			}
 		}
 
 

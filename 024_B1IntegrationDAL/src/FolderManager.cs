@@ -179,19 +179,26 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@Id", id);
 			conn.Open();
 
-			SqlDataReader reader = cmd.ExecuteReader();
-			// An unknown id returns null.
-			if (!reader.Read())
+			try
+			{
+				SqlDataReader reader = cmd.ExecuteReader();
+				// An unknown id returns null.
+				if (!reader.Read())
+				{
+					conn.Close();
+					return null;
+				}
+				val = LoadFolder(reader,cacheRule,new Folder());
+				// Duplicate ids are treated as an error rather than picking one row.
+				if (reader.Read())
+					throw new Exception("More than one Folder found with the id of " + id);
+				conn.Close();
+				return val;
+			}
+			finally
 			{
 				conn.Close();
-				return null;
 			}
-			val = LoadFolder(reader,cacheRule,new Folder());
-			// Duplicate ids are treated as an error rather than picking one row.
-			if (reader.Read())
-				throw new Exception("More than one Folder found with the id of " + id);
-			conn.Close();
-			return val;
 		}
 
 		private void ReloadFolderFromDb(Folder val)
@@ -204,18 +211,25 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@Id", val.Id);
 			conn.Open();
 
-			SqlDataReader reader = cmd.ExecuteReader();
-			// If the row no longer exists, the folder object keeps its current values.
-			if (!reader.Read())
+			try
+			{
+				SqlDataReader reader = cmd.ExecuteReader();
+				// If the row no longer exists, the folder object keeps its current values.
+				if (!reader.Read())
+				{
+					conn.Close();
+					return;
+				}
+				LoadFolder(reader, CacheRuleEnum.None, val);
+
+				if (reader.Read())
+					throw new Exception("More than one Folder found with the id of " + val.Id);
+				conn.Close();
+			}
+			finally
 			{
 				conn.Close();
-				return;
 			}
-			LoadFolder(reader, CacheRuleEnum.None, val);
-
-			if (reader.Read())
-				throw new Exception("More than one Folder found with the id of " + val.Id);
-			conn.Close();
 		}
 
 		protected Folder LoadFolder(SqlDataReader row, CacheRuleEnum cacheRule)
@@ -296,19 +310,26 @@ namespace B1IntegrationDAL
 						+ "WHERE [" + (fkcol ?? String.Empty).Replace("]", "]]") + "] = @id";
 			cmd.Parameters.AddWithValue("@id", id);
 			conn.Open();
-			SqlDataReader reader = cmd.ExecuteReader();
-
-			List<Folder> rtn = new List<Folder>();
-
-			while (reader.Read())
+			try
 			{
-					Folder val = LoadFolder(reader,cacheRule,new Folder());
-					rtn.Add(val);
-			}
-			conn.Close();
-			// Unlike the event monitor version, no matches give an empty list, never null.
-			return rtn;
+				SqlDataReader reader = cmd.ExecuteReader();
 
+				List<Folder> rtn = new List<Folder>();
+
+				while (reader.Read())
+				{
+						Folder val = LoadFolder(reader,cacheRule,new Folder());
+						rtn.Add(val);
+				}
+				conn.Close();
+				// Unlike the event monitor version, no matches give an empty list, never null.
+				return rtn;
+
+			}
+			finally
+			{
+				conn.Close();
+			}
 		}
 
 

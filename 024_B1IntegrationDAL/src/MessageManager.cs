@@ -358,29 +358,36 @@ namespace B1IntegrationDAL
 			// Reads use a fresh connection from the unit of work instead of the write transaction,
 			// so they can run without one being open.
 			cnn.Open();
+
+			try
+			{
+				SqlDataReader row;
+				row = cmd.ExecuteReader();
+				bool read = row.Read();
+				if (! read)
+				{
+					cnn.Close();
+					return null;
+				}
 			
-			SqlDataReader row;
-			row = cmd.ExecuteReader();
-			bool read = row.Read();
-			if (! read)
+				val = LoadMessage(row, cacheRule);
+			
+				// Id is expected to be unique, and a second matching row is treated as a data error
+				// rather than being ignored.
+				read  = row.Read();
+				if (read)
+				{
+					throw new Exception("More than one Message found with the id of "+ id);
+				}
+			
+				cnn.Close();
+			
+				return val;
+			}
+			finally
 			{
 				cnn.Close();
-				return null;
 			}
-			
-			val = LoadMessage(row, cacheRule);
-			
-			// Id is expected to be unique, and a second matching row is treated as a data error
-			// rather than being ignored.
-			read  = row.Read();
-			if (read)
-			{
-				throw new Exception("More than one Message found with the id of "+ id);
-			}
-			
-			cnn.Close();
-			
-			return val;
 		}
 		
 		/// <summary>
@@ -396,27 +403,34 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@Id", val.Id);
 			
 			cnn.Open();
+
+			try
+			{
+				SqlDataReader row;
+				row = cmd.ExecuteReader();
+				bool read = row.Read();
+				if (! read)
+				{
+					cnn.Close();
+					return;
+				}
 			
-			SqlDataReader row;
-			row = cmd.ExecuteReader();
-			bool read = row.Read();
-			if (! read)
+				// Passing Default means that if another object with this id is already cached,
+				// LoadMessage returns it and val is not overwritten; a cached val is refilled.
+				LoadMessage(row, CacheRuleEnum.Default, val);
+			
+				read  = row.Read();
+				if (read)
+				{
+					throw new Exception("More than one Message found with the id of "+ val.Id);
+				}
+			
+				cnn.Close();
+			}
+			finally
 			{
 				cnn.Close();
-				return;
 			}
-			
-			// Passing Default means that if another object with this id is already cached,
-			// LoadMessage returns it and val is not overwritten; a cached val is refilled.
-			LoadMessage(row, CacheRuleEnum.Default, val);
-			
-			read  = row.Read();
-			if (read)
-			{
-				throw new Exception("More than one Message found with the id of "+ val.Id);
-			}
-			
-			cnn.Close();
 		}
 		
 		protected Message LoadMessage(SqlDataReader row, CacheRuleEnum cacheRule)
@@ -525,21 +539,28 @@ namespace B1IntegrationDAL
 			cmd.Parameters.AddWithValue("@id", id);
 			
 			cnn.Open();
-			
-			SqlDataReader row;
-			row = cmd.ExecuteReader();
-			
-			List<Message> valList = new List<Message>();
-			
-			// Returns an empty list when nothing matches, never null.
-			while (row.Read())
+
+			try
 			{
-				Message val = LoadMessage(row, cacheRule);
-				valList.Add(val);
-			}
+				SqlDataReader row;
+				row = cmd.ExecuteReader();
 			
-			cnn.Close();
-			return valList;
+				List<Message> valList = new List<Message>();
+			
+				// Returns an empty list when nothing matches, never null.
+				while (row.Read())
+				{
+					Message val = LoadMessage(row, cacheRule);
+					valList.Add(val);
+				}
+			
+				cnn.Close();
+				return valList;
+			}
+			finally
+			{
+				cnn.Close();
+			}
 		}
 		
 		 

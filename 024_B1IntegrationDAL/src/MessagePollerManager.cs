@@ -222,22 +222,28 @@ namespace B1IntegrationDAL
             findCmd.CommandText = FIND_MESSAGEPOLLER_BY_ID_SQL;
             findCmd.Parameters.AddWithValue("@Id", id);
             conn.Open();
-            SqlDataReader row = findCmd.ExecuteReader();
-            // No matching row returns null rather than throwing.
-            if (!row.Read())
+            try
+            {
+                SqlDataReader row = findCmd.ExecuteReader();
+                // No matching row returns null rather than throwing.
+                if (!row.Read())
+                {
+                    conn.Close();
+                    return null;
+                }
+                val = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
+                // Id is expected to be unique. A second row raises an exception.
+                if (row.Read())
+                {
+                    throw new Exception("More than one MessagePoller found with the id of " + id);
+                }
+                conn.Close();
+                return val;
+            }
+            finally
             {
                 conn.Close();
-                return null;
             }
-            val = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
-            // Id is expected to be unique. A second row raises an exception, and the connection is
-            // left open on that path.
-            if (row.Read())
-            {
-                throw new Exception("More than one MessagePoller found with the id of " + id);
-            }
-            conn.Close();
-            return val;
         }
 
         /// <summary>Update a MessagePoller from the database, in case the MessagePoller was updated outside the scope of this DAL
@@ -251,18 +257,25 @@ namespace B1IntegrationDAL
             findCmd.CommandText = FIND_MESSAGEPOLLER_BY_ID_SQL;
             findCmd.Parameters.AddWithValue("@Id", val.Id);
             conn.Open();
-            SqlDataReader row = findCmd.ExecuteReader();
-            if (!row.Read())
+            try
+            {
+                SqlDataReader row = findCmd.ExecuteReader();
+                if (!row.Read())
+                {
+                    conn.Close();
+                    return;
+                }
+                this.LoadMessagePoller(row, ZedData.CacheRuleEnum.LookInCache, val);
+                if (row.Read())
+                {
+                    throw new Exception("More than one MessagePoller found with the id of " + val.Id);
+                }
+                conn.Close();
+            }
+            finally
             {
                 conn.Close();
-                return;
             }
-            this.LoadMessagePoller(row, ZedData.CacheRuleEnum.LookInCache, val);
-            if (row.Read())
-            {
-                throw new Exception("More than one MessagePoller found with the id of " + val.Id);
-            }
-            conn.Close();
         }
 
         /// <summary>Loads a MessagePoller from the database from a safe read row
@@ -352,20 +365,27 @@ namespace B1IntegrationDAL
             findCmd.Connection = conn;
             findCmd.CommandText = MessagePollerManager.BASEFIND_MESSAGEPOLLER_SQL;
             conn.Open();
-            SqlDataReader row = findCmd.ExecuteReader();
-            List<MessagePoller> MessagePollers = new List<MessagePoller>();
-            while (row.Read())
+            try
             {
-                MessagePoller MessagePoller = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
-                MessagePollers.Add(MessagePoller);
+                SqlDataReader row = findCmd.ExecuteReader();
+                List<MessagePoller> MessagePollers = new List<MessagePoller>();
+                while (row.Read())
+                {
+                    MessagePoller MessagePoller = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
+                    MessagePollers.Add(MessagePoller);
+                }
+                conn.Close();
+                // An empty result returns null, not an empty list, so callers must check for null.
+                if (MessagePollers.Count == 0)
+                {
+                    return null;
+                }
+                return MessagePollers;
             }
-            conn.Close();
-            // An empty result returns null, not an empty list, so callers must check for null.
-            if (MessagePollers.Count == 0)
+            finally
             {
-                return null;
+                conn.Close();
             }
-            return MessagePollers;
         }
 
         /// <summary>
@@ -395,19 +415,26 @@ namespace B1IntegrationDAL
 + "WHERE [" + (fkcol ?? String.Empty).Replace("]", "]]") + "] = @id";
             findCmd.Parameters.AddWithValue("@id", id);
             conn.Open();
-            SqlDataReader row = findCmd.ExecuteReader();
-            List<MessagePoller> MessagePollers = new List<MessagePoller>();
-            while (row.Read())
+            try
             {
-                MessagePoller MessagePoller = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
-                MessagePollers.Add(MessagePoller);
+                SqlDataReader row = findCmd.ExecuteReader();
+                List<MessagePoller> MessagePollers = new List<MessagePoller>();
+                while (row.Read())
+                {
+                    MessagePoller MessagePoller = this.LoadMessagePoller(row, cacheRule, new MessagePoller());
+                    MessagePollers.Add(MessagePoller);
+                }
+                conn.Close();
+                if (MessagePollers.Count == 0)
+                {
+                    return null;
+                }
+                return MessagePollers;
             }
-            conn.Close();
-            if (MessagePollers.Count == 0)
+            finally
             {
-                return null;
+                conn.Close();
             }
-            return MessagePollers;
         }
 
         /// <summary>

@@ -253,23 +253,29 @@ namespace B1IntegrationDAL
             cmd.CommandText = FIND_MESSAGETYPE_BY_ID_SQL;
             cmd.Parameters.AddWithValue("@Id", id);
             conn.Open();
-            SqlDataReader row = cmd.ExecuteReader();
-            // A missing id returns null rather than throwing. The reader is not explicitly closed;
-            // closing the connection releases it.
-            if (!row.Read())
+            try
+            {
+                SqlDataReader row = cmd.ExecuteReader();
+                // A missing id returns null rather than throwing. The reader is not explicitly closed;
+                // closing the connection releases it.
+                if (!row.Read())
+                {
+                    conn.Close();
+                    return null;
+                }
+                val = LoadMessageType(row, cacheRule, new MessageType());
+                // Id is expected to be unique, so a second row is treated as corrupt data.
+                if (row.Read())
+                {
+                   throw new Exception("More than one MessageType found with the id of " + id);
+                }
+                conn.Close();
+                return val;
+            }
+            finally
             {
                 conn.Close();
-                return null;
             }
-            val = LoadMessageType(row, cacheRule, new MessageType());
-            // Id is expected to be unique, so a second row is treated as corrupt data. That throw
-            // leaves the connection open.
-            if (row.Read())
-            {
-               throw new Exception("More than one MessageType found with the id of " + id);
-            }
-            conn.Close();
-            return val;
         }
         
         /// <summary>
@@ -284,18 +290,25 @@ namespace B1IntegrationDAL
             cmd.CommandText = FIND_MESSAGETYPE_BY_ID_SQL;
             cmd.Parameters.AddWithValue("@Id", val.Id);
             conn.Open();
-            SqlDataReader row = cmd.ExecuteReader();
-            if (!row.Read())
+            try
+            {
+                SqlDataReader row = cmd.ExecuteReader();
+                if (!row.Read())
+                {
+                    conn.Close();
+                    return;
+                }
+                LoadMessageType(row, CacheRuleEnum.ObjAndReference, val);
+                if (row.Read())
+                {
+                    throw new Exception("More than one MessageType found with the id of " + val.Id);
+                }
+                conn.Close();
+            }
+            finally
             {
                 conn.Close();
-                return;
             }
-            LoadMessageType(row, CacheRuleEnum.ObjAndReference, val);
-            if (row.Read())
-            {
-                throw new Exception("More than one MessageType found with the id of " + val.Id);
-            }
-            conn.Close();
         }
 
         /// <summary>
@@ -397,15 +410,22 @@ namespace B1IntegrationDAL
             cmd.CommandText = BASEFIND_MESSAGETYPE_SQL + "WHERE [" + fkcol.Replace("]", "]]") + "] = @id";
             cmd.Parameters.AddWithValue("@id", id);
             conn.Open();
-            SqlDataReader row = cmd.ExecuteReader();
-            List<MessageType> valList = new List<MessageType>();
-            while (row.Read())
+            try
             {
-                MessageType val = LoadMessageType(row,cacheRule, new MessageType());
-                valList.Add(val);
+                SqlDataReader row = cmd.ExecuteReader();
+                List<MessageType> valList = new List<MessageType>();
+                while (row.Read())
+                {
+                    MessageType val = LoadMessageType(row,cacheRule, new MessageType());
+                    valList.Add(val);
+                }
+                conn.Close();
+                return valList;
             }
-            conn.Close();
-            return valList;
+            finally
+            {
+                conn.Close();
+            }
         }
 
 		public IList<MessageType> FindMessageTypeByB1DocumentType(string b1documenttypeid)

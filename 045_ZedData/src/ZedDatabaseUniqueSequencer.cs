@@ -41,16 +41,19 @@ namespace ZedData {
 					cmd.Connection = con;
 					cmd.CommandText = GetNextKeySql();
 					con.Open();
-					SqlDataReader dr = cmd.ExecuteReader();
-					if (dr.HasRows) {
-						dr.Read();
-                        keyManager.curId = int.Parse(dr["maxId"].ToString());
-						keyManager.maxId = keyManager.curId + keyIncrement;
-					} else {
-						throw new Exception("Sequencer cannot retrieve key.  Check the table to ensure a row exists in " + keyTable);
+					try {
+						SqlDataReader dr = cmd.ExecuteReader();
+						if (dr.HasRows) {
+							dr.Read();
+							keyManager.curId = int.Parse(dr["maxId"].ToString());
+							keyManager.maxId = keyManager.curId + keyIncrement;
+						} else {
+							throw new Exception("Sequencer cannot retrieve key.  Check the table to ensure a row exists in " + keyTable);
+						}
+						dr.Close();
+					} finally {
+						con.Close();
 					}
-					dr.Close();
-					con.Close();
 				}
 				// Pre-increment skips the fetched maxId itself. Fetching 5 with an increment of 10
 				// hands out 6 to 15, and the table then holds 15.

@@ -118,26 +118,29 @@ namespace ZedData
 		public T FindOne(String sql, Dictionary<String, Object> parameters, Loader<T> loaderMethod, CacheRuleEnum cacheRule)
 		{
 			SqlCommand command = CreateSqlCommand(sql, parameters);
-			// The reader is not closed on its own; closing the connection ends it, so every return
-			// path closes the connection first.
+			// The reader is not closed on its own; closing the connection ends it, so the finally
+			// block closes the connection on every path, a throw from the loader or reader included.
 			command.Connection.Open();
-			SqlDataReader reader = command.ExecuteReader();
-			if (!reader.Read())
+			try
+			{
+				SqlDataReader reader = command.ExecuteReader();
+				if (!reader.Read())
+				{
+					return default(T);
+				}
+				T result = loaderMethod(reader, cacheRule);
+				// A second row means the query was not unique; the first row is already loaded, and
+				// its type names the error.
+				if (reader.Read())
+				{
+					throw new ZedDataException("FindOne expected to find a unqiue " + result.GetType().Name + ", but more than one was found.");
+				}
+				return result;
+			}
+			finally
 			{
 				command.Connection.Close();
-				return default(T);
 			}
-			T result = loaderMethod(reader, cacheRule);
-			// A second row means the query was not unique; the first row is already loaded, and
-			// its type names the error.
-			if (reader.Read())
-			{
-				command.Connection.Close();
-				// An exception thrown by the loader or reader leaves the connection open.
-				throw new ZedDataException("FindOne expected to find a unqiue " + result.GetType().Name + ", but more than one was found.");
-			}
-			command.Connection.Close();
-			return result;
 		}
 
 		public IList<T> FindMany(String sql, Dictionary<String, Object> parameters, Loader<T> loaderMethod, CacheRuleEnum cacheRule)
@@ -145,13 +148,19 @@ namespace ZedData
 			IList<T> list = new List<T>();
 			SqlCommand command = CreateSqlCommand(sql, parameters);
 			command.Connection.Open();
-			SqlDataReader reader = command.ExecuteReader();
-			while (reader.Read())
+			try
 			{
-				T item = loaderMethod(reader, cacheRule);
-				list.Add(item);
+				SqlDataReader reader = command.ExecuteReader();
+				while (reader.Read())
+				{
+					T item = loaderMethod(reader, cacheRule);
+					list.Add(item);
+				}
 			}
-			command.Connection.Close();
+			finally
+			{
+				command.Connection.Close();
+			}
 			return list;
 		}
 

@@ -43,22 +43,25 @@ namespace ZedData {
 			sqlKeyExists.CommandText = CHECK_FOR_KEY_SQL;
 			sqlKeyExists.Parameters.AddWithValue("@ClassName", type.EntityType.FullName);
 			con.Open();
-			SqlDataReader dr = sqlKeyExists.ExecuteReader();
-			bool needToAdd = false;
-			if (!dr.HasRows) {
-				needToAdd = true;
+			try {
+				SqlDataReader dr = sqlKeyExists.ExecuteReader();
+				bool needToAdd = false;
+				if (!dr.HasRows) {
+					needToAdd = true;
+				}
+				dr.Close();
+				if (needToAdd) {
+					// add key row for this object
+					SqlCommand sqlNewKey = new SqlCommand();
+					sqlNewKey.Connection = con;
+					sqlNewKey.CommandText = ADD_NEW_CLASS_SQL;
+					sqlNewKey.Parameters.AddWithValue("@ClassName", type.EntityType.FullName);
+					int rowsAdded = sqlNewKey.ExecuteNonQuery();
+					if (rowsAdded != 1) throw new Exception("Class could not be added to DbKeys table.");
+				}
+			} finally {
+				con.Close();
 			}
-			dr.Close();
-			if (needToAdd) {
-				// add key row for this object
-				SqlCommand sqlNewKey = new SqlCommand();
-				sqlNewKey.Connection = con;
-				sqlNewKey.CommandText = ADD_NEW_CLASS_SQL;
-				sqlNewKey.Parameters.AddWithValue("@ClassName", type.EntityType.FullName);
-				int rowsAdded = sqlNewKey.ExecuteNonQuery();
-				if (rowsAdded != 1) throw new Exception("Class could not be added to DbKeys table.");
-			}
-			con.Close();
 		}
 
 		private int GetNextId(IZedDataObject obj) {
@@ -81,16 +84,19 @@ namespace ZedData {
 					cmd.Parameters.AddWithValue("@keyInc", keyIncrement);
 					cmd.Parameters.AddWithValue("@ClassName", type.FullName);
 					con.Open();
-					SqlDataReader dr = cmd.ExecuteReader();
-					if (dr.HasRows) {
-						dr.Read();
-                        keyManager.curId = int.Parse(dr["maxId"].ToString());
-						keyManager.maxId = keyManager.curId + keyIncrement;
-					} else {
-						throw new Exception("Sequencer cannot retrieve keys for class <" + type.FullName + ">.  Check the table to ensure a row exists in DbKeys for this class");
+					try {
+						SqlDataReader dr = cmd.ExecuteReader();
+						if (dr.HasRows) {
+							dr.Read();
+							keyManager.curId = int.Parse(dr["maxId"].ToString());
+							keyManager.maxId = keyManager.curId + keyIncrement;
+						} else {
+							throw new Exception("Sequencer cannot retrieve keys for class <" + type.FullName + ">.  Check the table to ensure a row exists in DbKeys for this class");
+						}
+						dr.Close();
+					} finally {
+						con.Close();
 					}
-					dr.Close();
-					con.Close();
 				}
 
 				// Post-increment returns the current id, so curId itself is the first id handed
