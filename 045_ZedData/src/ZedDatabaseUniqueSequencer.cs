@@ -27,9 +27,10 @@ namespace ZedData {
 		}
 
 		private string GetNextKeySql() {
-			// The table name and increment are joined into the SQL text, not passed as parameters.
-			// The select reads the first row it returns.
-			return "Select maxId From " + keyTable + ";Update " + keyTable + " Set maxId = maxId + " + keyIncrement;
+			// The table name is joined into the SQL text; the increment is the @keyInc parameter.
+			// One update raises maxId and returns the value it replaced, so two instances cannot
+			// read the same maxId.
+			return "Update " + keyTable + " Set maxId = maxId + @keyInc OUTPUT DELETED.maxId";
 		}
 
 		// IZedSequencer implementation
@@ -40,6 +41,7 @@ namespace ZedData {
 					SqlCommand cmd = new SqlCommand();
 					cmd.Connection = con;
 					cmd.CommandText = GetNextKeySql();
+					cmd.Parameters.AddWithValue("@keyInc", keyIncrement);
 					con.Open();
 					try {
 						SqlDataReader dr = cmd.ExecuteReader();

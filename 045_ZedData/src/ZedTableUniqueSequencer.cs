@@ -7,7 +7,7 @@ namespace ZedData {
 	public class ZedTableUniqueSequencer : IZedSequencer {
 		
 		private const string KEYS_TABLE = "DbKeys";
-		private const string GET_NEXT_KEY_SQL = "Select * From DbKeys Where className = @ClassName;Update DbKeys Set maxId = maxId + @keyInc Where className = @ClassName";
+		private const string GET_NEXT_KEY_SQL = "Update DbKeys Set maxId = maxId + @keyInc OUTPUT DELETED.maxId Where className = @ClassName";
 		private const string CHECK_FOR_KEY_SQL = "SELECT [className] FROM [DbKeys] WHERE ([className] = @ClassName)";
 		private const string ADD_NEW_CLASS_SQL = "INSERT INTO DbKeys (className, maxId) VALUES (@ClassName, 1)";
 
