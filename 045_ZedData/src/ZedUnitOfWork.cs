@@ -270,6 +270,7 @@ namespace ZedData {
 					CurrentTransaction.Rollback();
 					throw new ZedDataException("Error occurred during commit.  The transaction has been rolled back.", ex);
 				}
+				throw new ZedDataException("Error occurred during commit.", ex);
 			} finally {
 				if (clearCacheData) {
 					ResetUOW();
@@ -391,8 +392,8 @@ namespace ZedData {
 			foreach (FieldInfo f in fields) {
 				if (f.FieldType == PLACEHOLDER_TYPE) {
 					IZedListPlaceHolder lp = (IZedListPlaceHolder)f.GetValue(obj);
-					// Any field of the placeholder type that holds null would throw on this read.
-					if (lp.RelationshipType == RelationshipType.ManyToMany) {
+					// A field of the placeholder type that holds null is skipped.
+					if (lp != null && lp.RelationshipType == RelationshipType.ManyToMany) {
 						if (!manyToManyPlaceHolders.Contains(lp)) {
 							manyToManyPlaceHolders.Add(lp);
 						}

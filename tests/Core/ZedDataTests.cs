@@ -8,6 +8,11 @@ namespace Suite.Tests.Core
 	{
 		public class Widget : ZedDataObject { }
 
+		public class Tagged : ZedDataObject
+		{
+			public ZedListPlaceHolder<IZedDataObject> Tags;
+		}
+
 		class Counter : IZedSequencer
 		{
 			int next = 100;
@@ -37,6 +42,15 @@ namespace Suite.Tests.Core
 		}
 
 		[Fact]
+		public void RegisterInsert_WithUnsetPlaceHolderField_Registers()
+		{
+			ZedUnitOfWork uow = new ZedUnitOfWork("unused", new[] { new ZedManagedType(typeof(Tagged), typeof(object)) }, new Counter());
+			Tagged t = new Tagged();
+			uow.RegisterInsert(t);
+			Assert.Same(t, uow.RetrieveObject<Tagged>(100));
+		}
+
+		[Fact]
 		public void RegisterInsert_WithoutIdOrSequencer_Throws()
 		{
 			Assert.Throws<ZedDataException>(() => NewUow(null).RegisterInsert(new Widget()));
@@ -51,6 +65,14 @@ namespace Suite.Tests.Core
 			uow.RegisterDelete(w);
 			Assert.Throws<ZedDataException>(() => uow.RegisterUpdate(w));
 			Assert.Throws<ZedDataException>(() => uow.RegisterInsert(w));
+		}
+
+		[Fact]
+		public void Commit_WhenTheDatabaseCannotBeOpened_Throws()
+		{
+			ZedUnitOfWork uow = new ZedUnitOfWork("Data Source=127.0.0.1,1;Connect Timeout=1", new[] { new ZedManagedType(typeof(Widget), typeof(object)) }, new Counter());
+			uow.RegisterInsert(new Widget());
+			Assert.Throws<ZedDataException>(() => uow.Commit());
 		}
 
 		[Fact]
