@@ -126,6 +126,55 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void ValidationRulesKeepTheEditsOfOtherRowsWhenARowIsDeleted()
+        {
+            Assert.Equal("shown TP1;NORTH,;|values TP1;MAIN",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(DeleteRuleValue), "zIC"));
+        }
+
+        public static void DeleteRuleValue(AddOnSession addOn)
+        {
+            RuleValues(addOn);
+            addOn.SetCell("Matrix", "TxtVal", 1, "NORTH");
+            addOn.ClickCell("Matrix", "#", 2);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("DelRBtn");
+            addOn.Write("shown", string.Join(",", addOn.Rows("Matrix", "TPID", "TxtVal")));
+            addOn.Write("values", string.Join(",", addOn.Query("SELECT \"U_TPID\", \"U_TextValue\" FROM \"@ZEDS_VALRULESCONFIG\"")));
+        }
+
+        [Fact]
+        public void ValidationRulesWithoutANameAreNotSavedAndKeepTheEdits()
+        {
+            Assert.Equal("mode 2|shown TP1;NORTH,TP2;BACK,;|values TP1;MAIN,TP2;BACK",
+                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(SaveRuleWithoutName), "zIC"));
+        }
+
+        public static void SaveRuleWithoutName(AddOnSession addOn)
+        {
+            RuleValues(addOn);
+            addOn.Set("NameTxt", "");
+            addOn.SetCell("Matrix", "TxtVal", 1, "NORTH");
+            addOn.Press("1");
+            addOn.Write("mode", (int)addOn.Form.Mode);
+            addOn.Write("shown", string.Join(",", addOn.Rows("Matrix", "TPID", "TxtVal")));
+            addOn.Write("values", string.Join(",", addOn.Query("SELECT \"U_TPID\", \"U_TextValue\" FROM \"@ZEDS_VALRULESCONFIG\" ORDER BY \"Code\"")));
+        }
+
+        /// <summary>Rule R1 with two saved partner values, open in the validation rules form.</summary>
+        private static void RuleValues(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_RULESDEF", "R1", "U_ConfigMaster", "SO", "U_Validation", "WARN", "U_Enabled", "N");
+            addOn.AddRow("ZEDS_CFGTYPEPARAMS", "1", "U_TypeCode", "WHSE", "U_ConfigMaster", "SO", "U_RuleMaster", "R1");
+            addOn.AddRow("ZEDS_TRADEPARTNERS", "TP1", "U_DisplayName", "Acme");
+            addOn.AddRow("ZEDS_TRADEPARTNERS", "TP2", "U_DisplayName", "Bolt");
+            addOn.AddRow("ZEDS_VALRULESCONFIG", "10", "U_TPID", "TP1", "U_Parameter", "1", "U_TextValue", "MAIN");
+            addOn.AddRow("ZEDS_VALRULESCONFIG", "11", "U_TPID", "TP2", "U_Parameter", "1", "U_TextValue", "BACK");
+            addOn.ClickMenu("ZEDSzICVRULES");
+            addOn.Set("RuleCmb", "R1");
+        }
+
+        [Fact]
         public void MessageManagerListsTheDaysFailedMessagesAndRetriesTheSelectedOnes()
         {
             Assert.Equal("folder 2 Fail|messages 10;Orders Export;oOrders;1001;Warehouse missing|retried 10;3|left 0",

@@ -750,6 +750,7 @@ namespace melriNex.Forms
                     {
                         iNextRow = iSelectRow - 1;
                     }
+                    mMatrix.FlushToDataSource();
 
                     // Matrix rows are numbered from 1 and data-table rows from 0, hence the - 1.
                     // This only holds while sorting stays disabled.

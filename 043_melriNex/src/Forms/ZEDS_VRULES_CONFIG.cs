@@ -482,6 +482,7 @@ namespace melriNex.Forms
                     {
                         gotoRow = (selRow - 1);
                     }
+                    mMatrix.FlushToDataSource();
                     // A row with no ID was never saved, so it is only removed from the data table.
                     // No database call is made.
                     if (dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_ID, selRow - 1).ToString().Trim() == "")
@@ -947,9 +948,13 @@ namespace melriNex.Forms
                         }
                     }
                 }
-                // If UpdateRuleDefinition returns false because the name is empty, doEvent is
-                // still true. The transaction is then committed with no changes, and the form
-                // refreshes.
+                else
+                {
+                    doEvent = false;
+                }
+                // If UpdateRuleDefinition returns false, for example because the name is empty,
+                // doEvent is false. The transaction is then rolled back and the form keeps the
+                // edits.
                 if (doEvent)
                 {
                     if (this.SBO_Company.InTransaction)
