@@ -27,10 +27,9 @@ namespace ZedData {
 		}
 
 		private string GetNextKeySql() {
-			// The table name is joined into the SQL text; the increment is the @keyInc parameter.
-			// One update raises maxId and returns the value it replaced, so two instances cannot
-			// read the same maxId.
-			return "Update " + keyTable + " Set maxId = maxId + @keyInc OUTPUT DELETED.maxId";
+			// The table name and increment are joined into the SQL text, not passed as parameters.
+			// The select reads the first row it returns.
+			return "Select maxId From " + keyTable + ";Update " + keyTable + " Set maxId = maxId + " + keyIncrement;
 		}
 
 		// IZedSequencer implementation
@@ -41,21 +40,17 @@ namespace ZedData {
 					SqlCommand cmd = new SqlCommand();
 					cmd.Connection = con;
 					cmd.CommandText = GetNextKeySql();
-					cmd.Parameters.AddWithValue("@keyInc", keyIncrement);
 					con.Open();
-					try {
-						SqlDataReader dr = cmd.ExecuteReader();
-						if (dr.HasRows) {
-							dr.Read();
-							keyManager.curId = int.Parse(dr["maxId"].ToString());
-							keyManager.maxId = keyManager.curId + keyIncrement;
-						} else {
-							throw new Exception("Sequencer cannot retrieve key.  Check the table to ensure a row exists in " + keyTable);
-						}
-						dr.Close();
-					} finally {
-						con.Close();
+					SqlDataReader dr = cmd.ExecuteReader();
+					if (dr.HasRows) {
+						dr.Read();
+                        keyManager.curId = int.Parse(dr["maxId"].ToString());
+						keyManager.maxId = keyManager.curId + keyIncrement;
+					} else {
+						throw new Exception("Sequencer cannot retrieve key.  Check the table to ensure a row exists in " + keyTable);
 					}
+					dr.Close();
+					con.Close();
 				}
 				// Pre-increment skips the fetched maxId itself. Fetching 5 with an increment of 10
 				// hands out 6 to 15, and the table then holds 15.

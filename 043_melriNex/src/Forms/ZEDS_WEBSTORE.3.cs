@@ -553,7 +553,8 @@ namespace melriNex.Forms
                     return false;
                 }
                 // In add mode with no code entered, the next sequence key for this table becomes
-                // the code. In add mode the code is kept in _newStoreId so the after-save handler can search for it.
+                // the code. In add mode the code, typed or generated, is kept in _newStoreId so the
+                // after-save handler can search for it.
                 if (this.eCodeTxt.Value.Trim() == "" & this.SboForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     this.eCodeTxt.Value = Helpers.SequenceHelper.GetNextKey(UDO_Table).ToString();
