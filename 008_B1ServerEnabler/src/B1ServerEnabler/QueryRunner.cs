@@ -1014,25 +1014,25 @@ namespace B1ServerEnabler
 
                 XmlNodeList childNodes = xd.DocumentElement.ChildNodes;
 
-                StringBuilder text1 = new StringBuilder();
-                StringBuilder text2 = new StringBuilder();
+                StringBuilder listFields = new StringBuilder();
+                StringBuilder listValues = new StringBuilder();
                 int fieldIndex = 0;
                 foreach (XmlNode node in childNodes)
                 {
                     if(node.LocalName != "Code" && node.LocalName != "Name")
                     {
                         string paramName = "field" + fieldIndex++;
-                        text1.Append(",[");
-                        text1.Append(EscapeTableName(node.LocalName));
-                        text1.Append("]");
+                        listFields.Append(",[");
+                        listFields.Append(EscapeTableName(node.LocalName));
+                        listFields.Append("]");
 
-                        text2.Append(",@");
-                        text2.Append(paramName);
+                        listValues.Append(",@");
+                        listValues.Append(paramName);
                         parameters.Add(paramName, node.InnerText);
                     }
                 }
 
-                String sql = string.Format(INSERT_UDT_SQL, EscapeTableName(udtType), text1.ToString(), text2.ToString());
+                String sql = string.Format(INSERT_UDT_SQL, EscapeTableName(udtType), listFields.ToString(), listValues.ToString());
 
                 ExecuteUpdateSql(sql, parameters, trans);
 
@@ -1722,13 +1722,13 @@ namespace B1ServerEnabler
 
         private Boolean IsLockoutTimeExpired(DateTime lockoutDate)
         {
-            DateTime dt1 = Convert.ToDateTime(lockoutDate);
-            TimeSpan ts1 = new TimeSpan();
-            DateTime dt2 = DateTime.Now;
-            dt2 = dt2.ToUniversalTime();
-            ts1 = dt2.Subtract(dt1);
+            DateTime lockoutTime = Convert.ToDateTime(lockoutDate);
+            TimeSpan elapsed = new TimeSpan();
+            DateTime now = DateTime.Now;
+            now = now.ToUniversalTime();
+            elapsed = now.Subtract(lockoutTime);
 
-            if (Convert.ToInt32(ts1.TotalMinutes) > LOCKOUTINMINUTES)
+            if (Convert.ToInt32(elapsed.TotalMinutes) > LOCKOUTINMINUTES)
             {
                 return true;
             }
@@ -2467,20 +2467,20 @@ namespace B1ServerEnabler
                         {
                             ISchemaMapper mapper = (ISchemaMapper)mappers[index];
 
-                            String colName2 = null;
+                            String dataVal = null;
                             if ("DocNum".Equals(mapper.ColumnName, StringComparison.CurrentCultureIgnoreCase)
                                  &&
                                  docentryColumns.ContainsKey(mapper.TableName.ToLower())
                                 )
                             {
                                 int docKeyIndex = docentryColumns[mapper.TableName.ToLower()];
-                                colName2 = values[skipBatchColumn ? docKeyIndex + 1 : docKeyIndex].ToString();
+                                dataVal = values[skipBatchColumn ? docKeyIndex + 1 : docKeyIndex].ToString();
                             }
                             else
                             {
-                                colName2 = values[i].ToString();
+                                dataVal = values[i].ToString();
                             }
-                            (mappers[index] as ISchemaMapper).ProcessLinks(xw, colName2, this.language);
+                            (mappers[index] as ISchemaMapper).ProcessLinks(xw, dataVal, this.language);
                         }
 
                         xw.WriteString(values[i].ToString());
