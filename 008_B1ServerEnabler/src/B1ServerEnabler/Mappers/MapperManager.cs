@@ -231,17 +231,17 @@ namespace B1ServerEnabler.Mappers
                     if (enabled.ToLower() == "true")
                     {
                         string CHOICE_CACHE = MapperManager.CHOICE_CACHE;
-                        ArrayList CHOICE_LIST = (ArrayList)cacheMan[CHOICE_CACHE];
+                        ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE];
                         // The existing list is changed in place and then added again under the
                         // same key. Running InitializeCache a second time adds duplicate entries.
-                        if ((CHOICE_LIST == null) || (CHOICE_LIST.Count == 0))
+                        if ((choicesList == null) || (choicesList.Count == 0))
                         {
-                            CHOICE_LIST = new ArrayList();
+                            choicesList = new ArrayList();
                         }
                         B1ObjectInfo b1ObjInfo = new B1ObjectInfo(keypattern, choicesURL, b1objecttype);
-                        CHOICE_LIST.Add(b1ObjInfo);
+                        choicesList.Add(b1ObjInfo);
 
-                        cacheMan.Add(CHOICE_CACHE, CHOICE_LIST, CacheItemPriority.Normal, null);
+                        cacheMan.Add(CHOICE_CACHE, choicesList, CacheItemPriority.Normal, null);
                         // The XPaths are absolute, so every child of the root finds the same
                         // mappers. The list is added once for each child, and a root with several
                         // children adds each mapper several times.
@@ -338,8 +338,8 @@ namespace B1ServerEnabler.Mappers
 
                                 // Same lowercase "table_column" key that GetSchemaMapper builds. A
                                 // later mapping for the same column replaces this one.
-                                string t1 = tableName + "_" + columnName;
-                                cacheMan.Add(t1, eMapper, CacheItemPriority.Normal, null, new ICacheItemExpiration[0]);
+                                string cacheKey = tableName + "_" + columnName;
+                                cacheMan.Add(cacheKey, eMapper, CacheItemPriority.Normal, null, new ICacheItemExpiration[0]);
                             }
                         }
 
@@ -358,8 +358,8 @@ namespace B1ServerEnabler.Mappers
                                 string choicesUrl = mapper["choicesUrl"].InnerText;
                                 SAPbobsCOM.BoObjectTypes b1OT = (SAPbobsCOM.BoObjectTypes)Enum.Parse(typeof(SAPbobsCOM.BoObjectTypes), b1ObjectType, true);
                                 ObjectSchemaMapper oMapper = new ObjectSchemaMapper(tableName, columnName, b1OT, choicesUrl);
-                                string t1 = tableName + "_" + columnName;
-                                cacheMan.Add(t1, oMapper, CacheItemPriority.Normal, null, new ICacheItemExpiration[0]);
+                                string cacheKey = tableName + "_" + columnName;
+                                cacheMan.Add(cacheKey, oMapper, CacheItemPriority.Normal, null, new ICacheItemExpiration[0]);
                             }
                         }
                     }
