@@ -594,16 +594,16 @@ namespace B1ServerEnabler.Metadatainstaller
             customquedoc.AppendChild(root);
             XmlNode bo = customquedoc.CreateElement("BO");
             root.AppendChild(bo);
-            XmlNode bo1 = customquedoc.CreateElement("AdmInfo");
-            bo.AppendChild(bo1);
-            XmlNode bo2 = customquedoc.CreateElement("Object");
+            XmlNode admInfoNode = customquedoc.CreateElement("AdmInfo");
+            bo.AppendChild(admInfoNode);
+            XmlNode objectNode = customquedoc.CreateElement("Object");
             // The custom queries file is a single BOM with Object -1 in AdmInfo. Each requested
             // query becomes one OUQR row.
-            bo2.InnerText = "-1";
-            bo1.AppendChild(bo2);
+            objectNode.InnerText = "-1";
+            admInfoNode.AppendChild(objectNode);
 
-            XmlNode bo3 = customquedoc.CreateElement("OUQR");
-            bo.AppendChild(bo3);
+            XmlNode ouqrNode = customquedoc.CreateElement("OUQR");
+            bo.AppendChild(ouqrNode);
             string xpath = "//MetadataConfig/CustomQryAndCats/row";
             XmlNodeList custqueryNodes = xmlDoc.SelectNodes(xpath);
             foreach (XmlNode n in custqueryNodes)
@@ -618,7 +618,7 @@ namespace B1ServerEnabler.Metadatainstaller
                 XmlAttribute remo = customquedoc.CreateAttribute("RemoveOnly");
                 remo.Value = "NO";
                 rowNode.Attributes.SetNamedItem(remo);
-                bo3.AppendChild(rowNode);
+                ouqrNode.AppendChild(rowNode);
                 XmlNode qkeyNode = customquedoc.CreateElement("IntrnalKey");
                 rowNode.AppendChild(qkeyNode);
 
@@ -752,9 +752,9 @@ namespace B1ServerEnabler.Metadatainstaller
             {
                 string xpathudt = "//MetadataConfig/ConfigRecs/ConfigTable";
                 XmlNodeList udtNodes = xmlDoc.SelectNodes(xpathudt);
-                foreach (XmlNode n1 in udtNodes)
+                foreach (XmlNode configTableNode in udtNodes)
                 {
-                    string udtname = n1.Attributes["name"].Value;
+                    string udtname = configTableNode.Attributes["name"].Value;
 
                     XmlElement configtbl = configdoc.CreateElement(string.Empty, "ConfigTable", string.Empty);
                     root.AppendChild(configtbl);
@@ -762,31 +762,31 @@ namespace B1ServerEnabler.Metadatainstaller
                     configtbl.SetAttribute("name", udtname);
                     string xpathrec = "//Record";
                     // An XPath starting with "//" searches the whole request document, not just
-                    // n1. This returns every Record under every ConfigTable, so the parent-name
-                    // check below is what keeps each record in its own table.
-                    XmlNodeList recNodes = n1.SelectNodes(xpathrec);
+                    // configTableNode. This returns every Record under every ConfigTable, so the
+                    // parent-name check below is what keeps each record in its own table.
+                    XmlNodeList recNodes = configTableNode.SelectNodes(xpathrec);
                     if (recNodes.Count > 0)
                     {
-                        foreach (XmlNode n2 in recNodes)
+                        foreach (XmlNode recordNode in recNodes)
                         {
                             // Only records whose parent ConfigTable has the current name are
                             // copied. Without this check, each table would receive every record in
                             // the request.
-                            if (n2.ParentNode.Attributes["name"].Value == udtname)
+                            if (recordNode.ParentNode.Attributes["name"].Value == udtname)
                             {
                                 XmlElement rec = configdoc.CreateElement(string.Empty, "Record", string.Empty);
                                 configtbl.AppendChild(rec);
 
                                 // The overwrite attribute is copied only when the request record
                                 // has it.
-                                if (n2.Attributes["overwrite"] != null)
+                                if (recordNode.Attributes["overwrite"] != null)
                                 {
-                                    string overwrite = n2.Attributes["overwrite"].Value;
+                                    string overwrite = recordNode.Attributes["overwrite"].Value;
                                     rec.SetAttribute("overwrite", overwrite);
                                 }
 
-                                string udtname1 = n2.Attributes["Code"].Value;
-                                string udtrecord = this.qrun.GetUDTRecordXML(udtname, udtname1);
+                                string recordCode = recordNode.Attributes["Code"].Value;
+                                string udtrecord = this.qrun.GetUDTRecordXML(udtname, recordCode);
 
                                 //this is done because another xml lib is injecting extra space into xml which is breaking the install call,
                                 //so we cannot take out the inner xml...
@@ -797,12 +797,12 @@ namespace B1ServerEnabler.Metadatainstaller
                                 // element becomes a Field whose name is the element name and whose
                                 // text is the element text. A record that returns no UDTEntry
                                 // throws here.
-                                foreach (XmlNode n3 in configxmlDoc.SelectNodes("//UDTEntry")[0].ChildNodes)
+                                foreach (XmlNode fieldNode in configxmlDoc.SelectNodes("//UDTEntry")[0].ChildNodes)
                                 {
 
                                     XmlElement field = configdoc.CreateElement(string.Empty, "Field", string.Empty);
-                                    field.SetAttribute("name", n3.Name);
-                                    field.InnerText = n3.InnerText;
+                                    field.SetAttribute("name", fieldNode.Name);
+                                    field.InnerText = fieldNode.InnerText;
                                     rec.AppendChild(field);
                                 }
                             }

@@ -177,14 +177,14 @@ namespace B1ServerEnabler.Metadatainstaller
 
                     if (oCompany.Connect() != 0)
                     {
-                        int num;
-                        string str;
-                        oCompany.GetLastError(out num, out str);
+                        int errCode;
+                        string errMsg;
+                        oCompany.GetLastError(out errCode, out errMsg);
                         // Releases the COM object before throwing so a failed connect does not
                         // hold the DI API instance.
                         Marshal.ReleaseComObject(oCompany);
                         oCompany = null;
-                        throw new Exception("Exception GetCompany():" + num.ToString() + " - " + str);
+                        throw new Exception("Exception GetCompany():" + errCode.ToString() + " - " + errMsg);
                     }
                     else
                     {
@@ -277,14 +277,14 @@ namespace B1ServerEnabler.Metadatainstaller
             XmlDocument tableResults = new XmlDocument();
             XmlNode node = tableResults.CreateElement("ConfigTable");
             tableResults.AppendChild(node);
-            XmlNode node1 = tableResults.CreateElement("SQLScript");
+            XmlNode sqlScriptNode = tableResults.CreateElement("SQLScript");
             tableResults.AppendChild(node);
-            XmlNode node2 = tableResults.CreateElement("TotalRecs");
-            node.AppendChild(node2);
-            XmlNode node3 = tableResults.CreateElement("Success");
-            node.AppendChild(node3);
-            XmlNode node4 = tableResults.CreateElement("Failed");
-            node.AppendChild(node4);
+            XmlNode totalRecsNode = tableResults.CreateElement("TotalRecs");
+            node.AppendChild(totalRecsNode);
+            XmlNode successNode = tableResults.CreateElement("Success");
+            node.AppendChild(successNode);
+            XmlNode failedNode = tableResults.CreateElement("Failed");
+            node.AppendChild(failedNode);
             string failedWithDetails = string.Empty;
             int success = 0;
             int failed = 0;
@@ -319,9 +319,9 @@ namespace B1ServerEnabler.Metadatainstaller
                 }
             }
 
-            node2.InnerText = totalrecs.ToString();
-            node3.InnerText = success.ToString();
-            node4.InnerText = failed.ToString();
+            totalRecsNode.InnerText = totalrecs.ToString();
+            successNode.InnerText = success.ToString();
+            failedNode.InnerText = failed.ToString();
             if (!string.IsNullOrEmpty(failedWithDetails))
             {
                 XmlNode failedDetailsnN = tableResults.CreateElement("Details");
