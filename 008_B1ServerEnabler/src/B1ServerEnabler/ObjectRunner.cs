@@ -2574,16 +2574,16 @@ namespace B1ServerEnabler
             res.WasUpdateSuccessful = true;
 
             string processedInboundXML = Utility.StripSboLinks(rawXML);
-            XmlDocument ar = new XmlDocument();
-            ar.XmlResolver = null;
-            ar.LoadXml(processedInboundXML);
+            XmlDocument attachmentDoc = new XmlDocument();
+            attachmentDoc.XmlResolver = null;
+            attachmentDoc.LoadXml(processedInboundXML);
 
             // A single trailing backslash is removed from both paths, so "C:\tmp\" becomes
             // "C:\tmp".
             tempDir = !string.IsNullOrEmpty(tempDir) && tempDir.EndsWith(@"\") ? tempDir.Substring(0, (tempDir.Length - 1)) : tempDir;
             serverSourcePath = !string.IsNullOrEmpty(serverSourcePath) && serverSourcePath.EndsWith(@"\") ? serverSourcePath.Substring(0, (serverSourcePath.Length - 1)) : serverSourcePath;
-            string fileName = Utility.GetXPathStringValue(ar, @"/attachment/fileName");
-            string ext = Utility.GetXPathStringValue(ar, @"/attachment/fileExtension");
+            string fileName = Utility.GetXPathStringValue(attachmentDoc, @"/attachment/fileName");
+            string ext = Utility.GetXPathStringValue(attachmentDoc, @"/attachment/fileExtension");
 
             lock (runnerCompany)
             {
@@ -2599,8 +2599,8 @@ namespace B1ServerEnabler
                     if (absoluteEntryId != -1)
                     {
                         oAttachments2.GetByKey(absoluteEntryId);
-                        int lineCNt = oAttachments2.Lines.Count;
-                        for (int i = 0; i < lineCNt; i++)
+                        int lineCount = oAttachments2.Lines.Count;
+                        for (int i = 0; i < lineCount; i++)
                         {
                             oAttachments2.Lines.SetCurrentLine(i);
                             oAttachments2.Lines.SourcePath = (serverSourcePath ?? tempDir);
