@@ -762,7 +762,7 @@ namespace SBOAddonConfig
                 xReturnDoc.AppendChild(root);
                 string details = string.Empty;
                 XmlNodeList rows = fUDODoc.SelectNodes("//UDO/row");
-                XmlNode udfNode = xReturnDoc.CreateElement("UDO");
+                XmlNode udoNode = xReturnDoc.CreateElement("UDO");
                 xReturnDoc.AppendChild(root);
                 XmlNode childNode;
                 XmlNode code;
@@ -1068,17 +1068,17 @@ namespace SBOAddonConfig
                         foreach (XmlNode recordNode in records)
                         {
                             //Reset Variables
-                            XmlNode udfNode2 = recordNode.FirstChild;
+                            XmlNode fieldNode = recordNode.FirstChild;
                             bool addRecord = true;
                             bool updateRecord = false;
 
                             //Initialise User Table Object
-                            while (udfNode2 != null)
+                            while (fieldNode != null)
                             {
-                                if (udfNode2.Name == "Field")
+                                if (fieldNode.Name == "Field")
                                 {
-                                    var value = ExtractFieldValue(udfNode2);
-                                    switch (udfNode2.Attributes.GetNamedItem("name").InnerText)
+                                    var value = ExtractFieldValue(fieldNode);
+                                    switch (fieldNode.Attributes.GetNamedItem("name").InnerText)
                                     {
                                         case "Code":
                                             {
@@ -1088,7 +1088,7 @@ namespace SBOAddonConfig
                                                     if (recordNode.Attributes["overwrite"] != null && recordNode.Attributes["overwrite"].Value == "Y")
                                                     {
                                                         updateRecord = true;
-                                                        udfNode2 = udfNode2.NextSibling;
+                                                        fieldNode = fieldNode.NextSibling;
                                                         // GetByKey has loaded the existing record, so the
                                                         // remaining fields are written over it and saved
                                                         // with Update instead of Add.
@@ -1099,21 +1099,21 @@ namespace SBOAddonConfig
                                                         // The record exists and may not be overwritten, so
                                                         // the walk stops and the remaining fields are not
                                                         // read.
-                                                        udfNode2 = null;
+                                                        fieldNode = null;
                                                         addRecord = false;
                                                     }
                                                 }
                                                 else
                                                 {
                                                     udtObj.Code = errorKey;
-                                                    udfNode2 = udfNode2.NextSibling;
+                                                    fieldNode = fieldNode.NextSibling;
                                                 }
                                                 break;
                                             }
                                         case "Name":
                                             {
                                                 udtObj.Name = value;
-                                                udfNode2 = udfNode2.NextSibling;
+                                                fieldNode = fieldNode.NextSibling;
                                                 break;
                                             }
                                         default:
@@ -1121,9 +1121,9 @@ namespace SBOAddonConfig
                                                 // Any field name other than Code or Name is taken as
                                                 // a user field column of the table, for example
                                                 // "U_CfgVal".
-                                                udtObj.UserFields.Fields.Item(udfNode2.Attributes.GetNamedItem("name").InnerText).Value =
+                                                udtObj.UserFields.Fields.Item(fieldNode.Attributes.GetNamedItem("name").InnerText).Value =
                                                     value;
-                                                udfNode2 = udfNode2.NextSibling;
+                                                fieldNode = fieldNode.NextSibling;
                                                 break;
                                             }
                                     }
@@ -1131,7 +1131,7 @@ namespace SBOAddonConfig
                                 }
                                 // Only "Field" elements carry data. Whitespace and comment nodes
                                 // are stepped over here.
-                                udfNode2 = udfNode2.NextSibling; //Hidden Whitespace etc
+                                fieldNode = fieldNode.NextSibling; //Hidden Whitespace etc
                             }
 
                             //Check Validation Status
@@ -1415,16 +1415,16 @@ namespace SBOAddonConfig
                         rows = fCustomQueryDoc.SelectNodes("//OUQR/row");
                     }
 
-                    XmlNode udfNode = xReturnDoc.CreateElement("CustomQueries");
-                    xReturnDoc.AppendChild(udfNode);
+                    XmlNode root = xReturnDoc.CreateElement("CustomQueries");
+                    xReturnDoc.AppendChild(root);
                     string details = string.Empty;
                     XmlNode childNode = xReturnDoc.CreateElement("TotalRecs");
-                    udfNode.AppendChild(childNode);
+                    root.AppendChild(childNode);
                     childNode.InnerText = rows.Count.ToString();
                     XmlNode successElm = xReturnDoc.CreateElement("Success");
-                    udfNode.AppendChild(successElm);
+                    root.AppendChild(successElm);
                     XmlNode failedElm = xReturnDoc.CreateElement("Failed");
-                    udfNode.AppendChild(failedElm);
+                    root.AppendChild(failedElm);
                     int failed = 0;
                     int success = 0;
 
@@ -1542,7 +1542,7 @@ namespace SBOAddonConfig
                     if (!string.IsNullOrEmpty(details))
                     {
                         XmlNode detailsElm = xReturnDoc.CreateElement("Details");
-                        udfNode.AppendChild(detailsElm);
+                        root.AppendChild(detailsElm);
                         detailsElm.InnerXml = details;
                     }
                     successElm.InnerText = success.ToString();
