@@ -487,9 +487,9 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
         {
             // The name is taken as an XName with no namespace, so an element in a namespace does
             // not match.
-            var node = message.MessageContainer.Descendants(TransformRoot).Any();
+            var found = message.MessageContainer.Descendants(TransformRoot).Any();
 
-            if (!node)
+            if (!found)
                 throw new Exception($"No element found at {TransformRoot}");
 
             // Single throws when more than one element has this name, so TransformRoot must be

@@ -75,18 +75,18 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
                                 ms.Position = 0;
             
                                 client.Connect();
-                                StringBuilder str = new StringBuilder();
-                                str.Append("/");
-                                str.Append(folder);
-                                str.Append("/");
-                                str.Append(filePrefix);
-                                str.Append(fn);
+                                StringBuilder remotePath = new StringBuilder();
+                                remotePath.Append("/");
+                                remotePath.Append(folder);
+                                remotePath.Append("/");
+                                remotePath.Append(filePrefix);
+                                remotePath.Append(fn);
 
                                 if (!string.IsNullOrWhiteSpace(fileExt))
-                                    str.Append(fileExt);
+                                    remotePath.Append(fileExt);
 
 
-                                client.UploadFile(ms, str.ToString());
+                                client.UploadFile(ms, remotePath.ToString());
                                 client.Disconnect();
                             }
 
