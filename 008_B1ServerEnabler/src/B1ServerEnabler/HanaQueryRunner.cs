@@ -1064,8 +1064,7 @@ namespace B1ServerEnabler
             parameters.Add("AbsEntry", absoluteEntry);
             parameters.Add("Line", line);
             string lineSql = GET_ATTACHMENT_INFO_SQL.Replace("ORDER BY", "AND (T0.\"Line\" = ?) ORDER BY");
-            string result = ExecuteSqlQueryAsXML("_GetAttachmentInfo", lineSql, parameters, new OdbcConnection(ConnectionString));
-            return result;
+            return ExecuteSqlQueryAsXML("_GetAttachmentInfo", lineSql, parameters, new OdbcConnection(ConnectionString));
         }
         #endregion Attachment
 

@@ -494,9 +494,7 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
 
             // Single throws when more than one element has this name, so TransformRoot must be
             // unique in the message.
-            string returnObject = message.MessageContainer.Descendants(TransformRoot).Single().ToString();
-
-            return returnObject;
+            return message.MessageContainer.Descendants(TransformRoot).Single().ToString();
         }
 
 

@@ -129,7 +129,6 @@ namespace B1ServerEnabler.Mappers
         public string GetB1ObjectChoicesSqlQuery(string b1ObjectTypeString)
         {
             InitializeCache();
-            string CHOICE_CACHE = MapperManager.CHOICE_CACHE;
             // If no enabled b1Object file was loaded, this list is null and the foreach throws
             // NullReferenceException.
             ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE];
@@ -230,7 +229,6 @@ namespace B1ServerEnabler.Mappers
 
                     if (enabled.ToLower() == "true")
                     {
-                        string CHOICE_CACHE = MapperManager.CHOICE_CACHE;
                         ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE];
                         // The existing list is changed in place and then added again under the
                         // same key. Running InitializeCache a second time adds duplicate entries.

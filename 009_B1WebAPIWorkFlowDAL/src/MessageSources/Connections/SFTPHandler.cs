@@ -61,14 +61,12 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
                         using (MemoryStream ms = new MemoryStream())
                         {
 
-                            string buff = fileContent;
-                            string fn = fileName;
 
 
                             using (StreamWriter writer = new StreamWriter(ms))
                             { 
   
-                                writer.Write(buff);
+                                writer.Write(fileContent);
                                 writer.Flush();
                                 // Rewinds after the flush so the upload reads the text from the
                                 // start instead of from the end.
@@ -80,7 +78,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
                                 remotePath.Append(folder);
                                 remotePath.Append("/");
                                 remotePath.Append(filePrefix);
-                                remotePath.Append(fn);
+                                remotePath.Append(fileName);
 
                                 if (!string.IsNullOrWhiteSpace(fileExt))
                                     remotePath.Append(fileExt);
