@@ -104,72 +104,72 @@ namespace SBOAddonConfig
             var table = rowNode.SelectSingleNode("Table").InnerText;
             try
             {
-                UserFieldsMD sUDO;  //SAP UserFieldsMD object
+                UserFieldsMD sUDF;  //SAP UserFieldsMD object
 
                 //initialize SAP UserFieldsMD object
-                sUDO = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+                sUDF = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
 
                 try
                 {
                     //set UserFieldsMD properties from inner values of rowNode
-                    sUDO.TableName = rowNode.SelectSingleNode("Table").InnerText;
-                    sUDO.Name = rowNode.SelectSingleNode("FieldName").InnerText;
-                    sUDO.Description = rowNode.SelectSingleNode("Description").InnerText;
+                    sUDF.TableName = rowNode.SelectSingleNode("Table").InnerText;
+                    sUDF.Name = rowNode.SelectSingleNode("FieldName").InnerText;
+                    sUDF.Description = rowNode.SelectSingleNode("Description").InnerText;
                     switch (rowNode.SelectSingleNode("FieldType").InnerText)
                     {
                         case "Alpha":
-                            sUDO.Type = BoFieldTypes.db_Alpha;
-                            sUDO.SubType = BoFldSubTypes.st_None;
-                            sUDO.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
+                            sUDF.Type = BoFieldTypes.db_Alpha;
+                            sUDF.SubType = BoFldSubTypes.st_None;
+                            sUDF.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
                             break;
                         case "Text":
-                            sUDO.Type = BoFieldTypes.db_Memo;
-                            sUDO.SubType = BoFldSubTypes.st_None;
+                            sUDF.Type = BoFieldTypes.db_Memo;
+                            sUDF.SubType = BoFldSubTypes.st_None;
                             break;
                         case "Numeric":
-                            sUDO.Type = BoFieldTypes.db_Numeric;
-                            sUDO.SubType = BoFldSubTypes.st_None;
-                            sUDO.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
+                            sUDF.Type = BoFieldTypes.db_Numeric;
+                            sUDF.SubType = BoFldSubTypes.st_None;
+                            sUDF.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
                             break;
                         case "Price":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Price;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Price;
                             break;
                         case "Phone":
-                            sUDO.Type = BoFieldTypes.db_Alpha;
-                            sUDO.SubType = BoFldSubTypes.st_Phone;
+                            sUDF.Type = BoFieldTypes.db_Alpha;
+                            sUDF.SubType = BoFldSubTypes.st_Phone;
                             break;
                         case "Percent":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Percentage;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Percentage;
                             break;
                         case "Date":
-                            sUDO.Type = BoFieldTypes.db_Date;
-                            sUDO.SubType = BoFldSubTypes.st_None;
+                            sUDF.Type = BoFieldTypes.db_Date;
+                            sUDF.SubType = BoFldSubTypes.st_None;
                             break;
                         case "Time":
-                            sUDO.Type = BoFieldTypes.db_Date;
-                            sUDO.SubType = BoFldSubTypes.st_Time;
+                            sUDF.Type = BoFieldTypes.db_Date;
+                            sUDF.SubType = BoFldSubTypes.st_Time;
                             break;
                         case "Link":
-                            sUDO.Type = BoFieldTypes.db_Memo;
-                            sUDO.SubType = BoFldSubTypes.st_Link;
+                            sUDF.Type = BoFieldTypes.db_Memo;
+                            sUDF.SubType = BoFldSubTypes.st_Link;
                             break;
                         case "Rate":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Rate;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Rate;
                             break;
                         case "Quantity":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Quantity;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Quantity;
                             break;
                         case "Measurement":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Measurement;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Measurement;
                             break;
                         case "Sum":
-                            sUDO.Type = BoFieldTypes.db_Float;
-                            sUDO.SubType = BoFldSubTypes.st_Sum;
+                            sUDF.Type = BoFieldTypes.db_Float;
+                            sUDF.SubType = BoFldSubTypes.st_Sum;
                             break;
                         default:
                             throw (new Exception("unsupported FieldType value: " + rowNode.SelectSingleNode("FieldType").InnerText));
@@ -177,41 +177,41 @@ namespace SBOAddonConfig
                     var mandatory = rowNode.SelectSingleNode("Mandatory").InnerText;
                     if (mandatory == "Y")
                     {
-                        sUDO.Mandatory = BoYesNoEnum.tYES;
+                        sUDF.Mandatory = BoYesNoEnum.tYES;
                     }
                     else
                     {
-                        sUDO.Mandatory = BoYesNoEnum.tNO;
+                        sUDF.Mandatory = BoYesNoEnum.tNO;
                     }
-                    sUDO.LinkedTable = rowNode.SelectSingleNode("LinkedTable").InnerText;
+                    sUDF.LinkedTable = rowNode.SelectSingleNode("LinkedTable").InnerText;
                     // A default value and valid values are only set when the field has no linked
                     // table.
-                    if (string.IsNullOrWhiteSpace(sUDO.LinkedTable))
+                    if (string.IsNullOrWhiteSpace(sUDF.LinkedTable))
                     {
-                        sUDO.DefaultValue = rowNode.SelectSingleNode("DefaultValue").InnerText;
+                        sUDF.DefaultValue = rowNode.SelectSingleNode("DefaultValue").InnerText;
                         XmlNode validValuesNode = rowNode.SelectSingleNode("ValidValues");
                         if (validValuesNode.ChildNodes.Count > 0)
                         {
                             // The first valid-value line already exists on a new object, so it is
                             // filled in directly and the loop starts at 1. Three values give one
                             // direct fill and two Add calls.
-                            sUDO.ValidValues.Value = validValuesNode.ChildNodes[0].SelectSingleNode("Value").InnerText;
-                            sUDO.ValidValues.Description = validValuesNode.ChildNodes[0].SelectSingleNode("Description").InnerText;
+                            sUDF.ValidValues.Value = validValuesNode.ChildNodes[0].SelectSingleNode("Value").InnerText;
+                            sUDF.ValidValues.Description = validValuesNode.ChildNodes[0].SelectSingleNode("Description").InnerText;
                             for (var i = 1; i < validValuesNode.ChildNodes.Count; i++)
                             {
-                                sUDO.ValidValues.Add();
+                                sUDF.ValidValues.Add();
                                 // Add only creates a line; the cursor is moved to the new last
                                 // line so that Value and Description write to it and not to the
                                 // previous line.
-                                sUDO.ValidValues.SetCurrentLine(sUDO.ValidValues.Count - 1);
-                                sUDO.ValidValues.Value = validValuesNode.ChildNodes[i].SelectSingleNode("Value").InnerText;
-                                sUDO.ValidValues.Description = validValuesNode.ChildNodes[i].SelectSingleNode("Description").InnerText;
+                                sUDF.ValidValues.SetCurrentLine(sUDF.ValidValues.Count - 1);
+                                sUDF.ValidValues.Value = validValuesNode.ChildNodes[i].SelectSingleNode("Value").InnerText;
+                                sUDF.ValidValues.Description = validValuesNode.ChildNodes[i].SelectSingleNode("Description").InnerText;
                             }
                         }
                     }
 
                     //Add Record
-                    var ret = sUDO.Add();
+                    var ret = sUDF.Add();
 
                     //Set Out Variables
                     if (ret != 0)
@@ -227,8 +227,8 @@ namespace SBOAddonConfig
                 finally
                 {
                     //Release COM Object
-                    Marshal.ReleaseComObject(sUDO);
-                    sUDO = null;
+                    Marshal.ReleaseComObject(sUDF);
+                    sUDF = null;
                 }
                 return true;
             }
@@ -251,30 +251,30 @@ namespace SBOAddonConfig
             try
             {
                 //UserFieldsMD object
-                UserFieldsMD sUDO;
-                sUDO = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+                UserFieldsMD sUDF;
+                sUDF = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
 
-                if (sUDO.GetByKey(tableName, fieldID))
+                if (sUDF.GetByKey(tableName, fieldID))
                 {
                     try
                     {
                         //updable Properties
-                        sUDO.Description = rowNode.SelectSingleNode("Description").InnerText;
-                        sUDO.LinkedTable = rowNode.SelectSingleNode("LinkedTable").InnerText;
+                        sUDF.Description = rowNode.SelectSingleNode("Description").InnerText;
+                        sUDF.LinkedTable = rowNode.SelectSingleNode("LinkedTable").InnerText;
 
                         string fieldType = rowNode.SelectSingleNode("FieldType").InnerText;
                         if (fieldType == "Alpha" || fieldType == "Numeric")
                         {
                             // The size only ever grows. An existing size of 50 with a Length of 30
                             // stays 50; with a Length of 80 it becomes 80.
-                            if (sUDO.EditSize < Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText))
+                            if (sUDF.EditSize < Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText))
                             {
-                                sUDO.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
+                                sUDF.EditSize = Convert.ToInt32(rowNode.SelectSingleNode("Length").InnerText);
                             }
                         }
-                        if (string.IsNullOrWhiteSpace(sUDO.LinkedTable))
+                        if (string.IsNullOrWhiteSpace(sUDF.LinkedTable))
                         {
-                            sUDO.DefaultValue = rowNode.SelectSingleNode("DefaultValue").InnerText;
+                            sUDF.DefaultValue = rowNode.SelectSingleNode("DefaultValue").InnerText;
                             XmlNode validValuesNode = rowNode.SelectSingleNode("ValidValues");
                             if (validValuesNode.ChildNodes.Count > 0)
                             {
@@ -288,29 +288,29 @@ namespace SBOAddonConfig
                                     // replaced. Values that exist in the database but not in the
                                     // XML are kept, so valid values can be added but never removed
                                     // here.
-                                    for (var j = 0; j < sUDO.ValidValues.Count; j++)
+                                    for (var j = 0; j < sUDF.ValidValues.Count; j++)
                                     {
-                                        sUDO.ValidValues.SetCurrentLine(j);
-                                        if (value == sUDO.ValidValues.Value)
+                                        sUDF.ValidValues.SetCurrentLine(j);
+                                        if (value == sUDF.ValidValues.Value)
                                         {
-                                            sUDO.ValidValues.Description = description;
+                                            sUDF.ValidValues.Description = description;
                                             validValueAdd = false;
                                         }
                                     }
 
                                     if (validValueAdd)
                                     {
-                                        sUDO.ValidValues.Add();
-                                        sUDO.ValidValues.SetCurrentLine(sUDO.ValidValues.Count - 1);
-                                        sUDO.ValidValues.Value = value;
-                                        sUDO.ValidValues.Description = description;
+                                        sUDF.ValidValues.Add();
+                                        sUDF.ValidValues.SetCurrentLine(sUDF.ValidValues.Count - 1);
+                                        sUDF.ValidValues.Value = value;
+                                        sUDF.ValidValues.Description = description;
                                     }
                                 }
                             }
                         }
 
                         //Update Record
-                        var ret = sUDO.Update();
+                        var ret = sUDF.Update();
 
                         //Set Out Variables
                         if (ret != 0)
@@ -328,8 +328,8 @@ namespace SBOAddonConfig
                     finally
                     {
                         //Release COM Object
-                        Marshal.ReleaseComObject(sUDO);
-                        sUDO = null;
+                        Marshal.ReleaseComObject(sUDF);
+                        sUDF = null;
                     }
                 }
                 else
@@ -666,17 +666,17 @@ namespace SBOAddonConfig
                                 }
                                 if (removeOnly)
                                 {
-                                    UserFieldsMD sUDO;
-                                    sUDO = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
+                                    UserFieldsMD sUDF;
+                                    sUDF = (UserFieldsMD)company.GetBusinessObject(BoObjectTypes.oUserFields);
                                     // If the field cannot be loaded by key, the row is skipped
                                     // without being counted.
-                                    if (!sUDO.GetByKey(table.InnerText, Convert.ToInt32(fieldId)))
+                                    if (!sUDF.GetByKey(table.InnerText, Convert.ToInt32(fieldId)))
                                     {
                                         continue;
                                     }
                                     try
                                     {
-                                        sUDO.Remove();
+                                        sUDF.Remove();
                                     }
                                     catch (Exception ex)
                                     {
@@ -687,8 +687,8 @@ namespace SBOAddonConfig
                                     finally
                                     {
                                         //Release COM Object
-                                        Marshal.ReleaseComObject(sUDO);
-                                        sUDO = null;
+                                        Marshal.ReleaseComObject(sUDF);
+                                        sUDF = null;
                                     }
                                     continue;
                                 }
