@@ -484,10 +484,10 @@ namespace B1ServerEnabler
             // Referer and Entry-Point values are wrapped in CDATA so that characters such as an
             // ampersand in them do not break parsing. The match is greedy and per line, so two
             // such elements on one line merge into one capture.
-            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex("<Referer>(.+)</Referer>");
-            ntag = reg.Replace(dataXML, "<Referer><![CDATA[$1]]></Referer>");
-            System.Text.RegularExpressions.Regex reg2 = new System.Text.RegularExpressions.Regex("<Entry-Point>(.+)</Entry-Point>");
-            ntag = reg2.Replace(ntag, "<Entry-Point><![CDATA[$1]]></Entry-Point>");
+            System.Text.RegularExpressions.Regex refererRegex = new System.Text.RegularExpressions.Regex("<Referer>(.+)</Referer>");
+            ntag = refererRegex.Replace(dataXML, "<Referer><![CDATA[$1]]></Referer>");
+            System.Text.RegularExpressions.Regex entryPointRegex = new System.Text.RegularExpressions.Regex("<Entry-Point>(.+)</Entry-Point>");
+            ntag = entryPointRegex.Replace(ntag, "<Entry-Point><![CDATA[$1]]></Entry-Point>");
 
             //strip out DTD to avoid resolver issues
             ntag = System.Text.RegularExpressions.Regex.Replace(ntag, "<!DOCTYPE.+?>", string.Empty);
