@@ -8,13 +8,13 @@ namespace Suite.Tests.AddOnForms
     /// parameters, the trading partners' configuration values and the validation rules, kept in
     /// the company's zIC tables.
     /// </summary>
-    public class WP1IntegrationTests
+    public class IntegrationModuleTests
     {
         [Fact]
         public void IntegrationConfigurationSavesATradingPartnersParameterValues()
         {
             Assert.Equal("form ZEDS_INT_CONFIG|rows 1|saved TP1;1;01;MAIN|shown TP1;1;01;MAIN,;;;",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(SaveConfiguration), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(SaveConfiguration), "zIC"));
         }
 
         public static void SaveConfiguration(AddOnSession addOn)
@@ -35,7 +35,7 @@ namespace Suite.Tests.AddOnForms
         public void IntegrationConfigurationRefusesASecondValueOfAPartnersParameter()
         {
             Assert.Equal("status The combination TPID-Parameter already exist|mode 2|saved 1;TP1;01",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(SaveDuplicateConfiguration), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(SaveDuplicateConfiguration), "zIC"));
         }
 
         public static void SaveDuplicateConfiguration(AddOnSession addOn)
@@ -55,7 +55,7 @@ namespace Suite.Tests.AddOnForms
         public void IntegrationParametersAddsAParameterToASection()
         {
             Assert.Equal("sections A All,SO Sales Orders|types Text,Number,Date|saved WHSE;Warehouse;Text;SO",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(AddParameter), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(AddParameter), "zIC"));
         }
 
         public static void AddParameter(AddOnSession addOn)
@@ -79,7 +79,7 @@ namespace Suite.Tests.AddOnForms
         public void IntegrationParametersRefuseATypeCodeTwiceInASection()
         {
             Assert.Equal("status This Unique ID (Type Code) already exist for the selected Configuration Type|saved 0",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(AddParameterTwice), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(AddParameterTwice), "zIC"));
         }
 
         public static void AddParameterTwice(AddOnSession addOn)
@@ -103,7 +103,7 @@ namespace Suite.Tests.AddOnForms
         public void ValidationRulesSaveARuleAndItsPartnersValues()
         {
             Assert.Equal("rule R1;Warehouse check;ERR;Y|values TP1;1;MAIN",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(SaveRule), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(SaveRule), "zIC"));
         }
 
         public static void SaveRule(AddOnSession addOn)
@@ -129,7 +129,7 @@ namespace Suite.Tests.AddOnForms
         public void ValidationRulesKeepTheEditsOfOtherRowsWhenARowIsDeleted()
         {
             Assert.Equal("shown TP1;NORTH,;|values TP1;MAIN",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(DeleteRuleValue), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(DeleteRuleValue), "zIC"));
         }
 
         public static void DeleteRuleValue(AddOnSession addOn)
@@ -147,7 +147,7 @@ namespace Suite.Tests.AddOnForms
         public void ValidationRulesWithoutANameAreNotSavedAndKeepTheEdits()
         {
             Assert.Equal("mode 2|shown TP1;NORTH,TP2;BACK,;|values TP1;MAIN,TP2;BACK",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(SaveRuleWithoutName), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(SaveRuleWithoutName), "zIC"));
         }
 
         public static void SaveRuleWithoutName(AddOnSession addOn)
@@ -178,7 +178,7 @@ namespace Suite.Tests.AddOnForms
         public void MessageManagerListsTheDaysFailedMessagesAndRetriesTheSelectedOnes()
         {
             Assert.Equal("folder 2 Fail|messages 10;Orders Export;oOrders;1001;Warehouse missing|retried 10;3|left 0",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(RetryMessage), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(RetryMessage), "zIC"));
         }
 
         public static void RetryMessage(AddOnSession addOn)
@@ -201,7 +201,7 @@ namespace Suite.Tests.AddOnForms
         {
             Assert.Equal("form ZEDS_MSGDETAILNV|header 10;FAILURE;oOrders;1;B-7;Warehouse missing|xml <Order>|rules 1;0;Warehouse missing;Error|" +
                 "document 139 1001 1",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(OpenMessage), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(OpenMessage), "zIC"));
         }
 
         public static void OpenMessage(AddOnSession addOn)
@@ -224,7 +224,7 @@ namespace Suite.Tests.AddOnForms
         public void MessageManagerOpensTheLogOfAMessagesBatch()
         {
             Assert.Equal("form ZEDS_BATCHLOG B-7|1;05/02/2024 10:00:01;INFO;Order read,2;05/02/2024 10:00:02;ERROR;Warehouse missing",
-                AddOnSession.Run(typeof(WP1IntegrationTests), nameof(OpenBatchLog), "zIC"));
+                AddOnSession.Run(typeof(IntegrationModuleTests), nameof(OpenBatchLog), "zIC"));
         }
 
         public static void OpenBatchLog(AddOnSession addOn)

@@ -10,28 +10,28 @@ namespace Suite.Tests.AddOnForms
     /// WP1 of the add-on (043), its dashboards: the employee portal's dashboard opened in the client
     /// for the web user the client's user is, and the dashboard management behind the licensing check.
     /// </summary>
-    public class WP1DashboardTests
+    public class DashboardTests
     {
         [Fact]
         public void DashboardOpensThePortalSignedInWithANewTokenOfTheUsersWebUser()
         {
             Assert.Equal("form ZEDS_Dashboard|requests HEAD /Dashboard/Index|url /Dashboard/Index?SSOToken=(token)&addon=true|" +
                 "tokens ann@example.com|refresh 1",
-                AddOnSession.Run(typeof(WP1DashboardTests), nameof(OpenDashboard)));
+                AddOnSession.Run(typeof(DashboardTests), nameof(OpenDashboard)));
         }
 
         [Fact]
         public void DashboardReusesTheWebUsersTokenOfTheLastDay()
         {
             Assert.Equal("url /Dashboard/Index?SSOToken=T1&addon=true|tokens T1",
-                AddOnSession.Run(typeof(WP1DashboardTests), nameof(OpenDashboardWithToken)));
+                AddOnSession.Run(typeof(DashboardTests), nameof(OpenDashboardWithToken)));
         }
 
         [Fact]
         public void DashboardIsUnconfiguredWhileTheShippedPortalSetupHoldsNoAddress()
         {
             Assert.Equal("message Dashboard unconfigured. Update Employee Portal Config settings using InterConnect Manager.",
-                AddOnSession.Run(typeof(WP1DashboardTests), nameof(OpenUnconfiguredDashboard), "ZQP"));
+                AddOnSession.Run(typeof(DashboardTests), nameof(OpenUnconfiguredDashboard), "ZQP"));
         }
 
         public static void OpenUnconfiguredDashboard(AddOnSession addOn)
@@ -93,7 +93,7 @@ namespace Suite.Tests.AddOnForms
         {
             // The licensing database (SQL Server) does not answer: the form says so and closes.
             Assert.Equal("message Error connecting to Licensing Database. Please verify the database is installed and running, then restart the Add-on.|forms 0",
-                AddOnSession.Run(typeof(WP1DashboardTests), nameof(ManageDashboards)));
+                AddOnSession.Run(typeof(DashboardTests), nameof(ManageDashboards)));
         }
 
         public static void ManageDashboards(AddOnSession addOn)

@@ -8,7 +8,7 @@ namespace Suite.Tests.AddOnForms
     /// partner master data (the web user's setup, the contacts' e-mail rule) and the item master
     /// data, behind the licensing check.
     /// </summary>
-    public class WP1SystemFormTests
+    public class SystemFormHookTests
     {
         private const string Refusal = "message Error connecting to Licensing Database. Please verify the database is installed and running, then restart the Add-on.";
 
@@ -16,7 +16,7 @@ namespace Suite.Tests.AddOnForms
         public void EmployeeMasterDataSetsUpTheEmployeesWebUserBehindTheLicensingCheck()
         {
             Assert.Equal("button InterConnect User Setup|mode 1|" + Refusal + "|" + Refusal + "|web user forms 0",
-                AddOnSession.Run(typeof(WP1SystemFormTests), nameof(EmployeeWebUser)));
+                AddOnSession.Run(typeof(SystemFormHookTests), nameof(EmployeeWebUser)));
         }
 
         public static void EmployeeWebUser(AddOnSession addOn)
@@ -42,7 +42,7 @@ namespace Suite.Tests.AddOnForms
             // is not read.
             const string email = "message In order to enable a user to login an email address is required. Please enter an email and try again.";
             Assert.Equal("portal settings False|" + email + "|" + email + "|mode 3|messages then 0",
-                AddOnSession.Run(typeof(WP1SystemFormTests), nameof(ContactEmail)));
+                AddOnSession.Run(typeof(SystemFormHookTests), nameof(ContactEmail)));
         }
 
         public static void ContactEmail(AddOnSession addOn)
@@ -67,7 +67,7 @@ namespace Suite.Tests.AddOnForms
         {
             // The hook checks the licensing database as the window opens; it does not answer here.
             Assert.Equal(Refusal + "|item windows 0",
-                AddOnSession.Run(typeof(WP1SystemFormTests), nameof(ItemMasterData)));
+                AddOnSession.Run(typeof(SystemFormHookTests), nameof(ItemMasterData)));
         }
 
         public static void ItemMasterData(AddOnSession addOn)
