@@ -7,7 +7,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// WP1 of the add-on (043), its dashboards: the employee portal's dashboard opened in the client
+    /// The add-on's (043) dashboards: the employee portal's dashboard opened in the client
     /// for the web user the client's user is, and the dashboard management behind the licensing check.
     /// </summary>
     public class DashboardTests

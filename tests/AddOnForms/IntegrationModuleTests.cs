@@ -4,7 +4,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// WP1 of the add-on (043), the integration module (zIC): its configuration sections'
+    /// The add-on's (043) integration module (zIC): its configuration sections'
     /// parameters, the trading partners' configuration values and the validation rules, kept in
     /// the company's zIC tables.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// The add-on's portal menus, menu entries, reports, translations and categories (043, WP4),
+    /// The add-on's portal menus, menu entries, reports, translations and categories (043),
     /// through its menu handler and forms on a company from the metadata packages (AddOnSession).
     /// </summary>
     public class PortalMenusAndReportsTests

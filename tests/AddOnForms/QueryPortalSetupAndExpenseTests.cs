@@ -7,7 +7,7 @@ namespace Suite.Tests.AddOnForms
 {
     /// <summary>
     /// The add-on's query and vendor portal setups and its expense types, categories and rules
-    /// (043, package WP3), through its menus and forms on a company with the ZQP package
+    /// (043), through its menus and forms on a company with the ZQP package
     /// (AddOnSession).
     /// </summary>
     public class QueryPortalSetupAndExpenseTests

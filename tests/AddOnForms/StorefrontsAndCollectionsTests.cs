@@ -11,7 +11,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// The add-on's B2B forms (package WP5) through its menus: the B2B setup, store fronts with
+    /// The add-on's B2B forms through its menus: the B2B setup, store fronts with
     /// their design presets, collections with their smart filters and products, and the portals'
     /// additional fields. The customer portal the forms call (its template list and configuration
     /// reset) is a loopback stand-in (Portal); the catalogue search is the suite's search engine

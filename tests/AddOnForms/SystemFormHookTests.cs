@@ -4,7 +4,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// WP1 of the add-on (043), its hooks on the client's own windows: the employee and business
+    /// The add-on's (043) hooks on the client's own windows: the employee and business
     /// partner master data (the web user's setup, the contacts' e-mail rule) and the item master
     /// data, behind the licensing check.
     /// </summary>

@@ -11,7 +11,7 @@ namespace Suite.Tests.AddOnForms
 {
     /// <summary>
     /// The add-on's web products, variants, shipping and handling, real-time carriers and
-    /// pre-authorised payments (WP6), through its menus and forms on a company from the metadata
+    /// pre-authorised payments, through its menus and forms on a company from the metadata
     /// packages (AddOnSession). The customer portal, the search engine and a carrier answer on this
     /// machine (LocalService).
     /// </summary>

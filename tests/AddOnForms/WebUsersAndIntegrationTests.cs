@@ -4,7 +4,7 @@ using Xunit;
 namespace Suite.Tests.AddOnForms
 {
     /// <summary>
-    /// Package WP1 of the add-on (043) through the harness (AddOnSession): web roles, web users, the
+    /// The add-on (043) through the harness (AddOnSession): web roles, web users, the
     /// shared dialogs, dashboards and the integration forms, opened from their menus with their
     /// shipped layouts and doing their jobs against the company.
     /// </summary>
