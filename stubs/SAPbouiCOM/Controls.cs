@@ -75,7 +75,7 @@ namespace SAPbouiCOM
                         return db.Size == 0 ? string.Empty : db.GetValue(DataBind.Alias, db.Offset);
                     }
                     DataTable table = sources.DataTables.Item(DataBind.TableName);
-                    object cell = table.Rows.Count == 0 ? null : (object)table.GetValue(DataBind.Alias, 0);
+                    object cell = table.Rows.Count == 0 ? null : table.GetValue(DataBind.Alias, 0);
                     return cell is DateTime date ? date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) : Convert.ToString(cell, CultureInfo.InvariantCulture);
                 }
                 return own;

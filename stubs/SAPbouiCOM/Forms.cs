@@ -758,7 +758,7 @@ namespace SAPbouiCOM
         /// <summary>A field by name (in any case, as the database names it) or position.</summary>
         public string GetValue(object Index, int RecordNumber)
         {
-            return Convert.ToString((object)Rows.GetValue(Field(Index), RecordNumber), CultureInfo.InvariantCulture);
+            return Convert.ToString(Rows.GetValue(Field(Index), RecordNumber), CultureInfo.InvariantCulture);
         }
 
         /// <summary>Sets a field of the record; a field the company's table does not hold yet is added to the data source.</summary>

@@ -131,7 +131,7 @@ namespace SAPbouiCOM
                 return row < db.Size ? db.GetValue(column.DataBind.Alias, row) : string.Empty;
             }
             DataTable table = sources.DataTables.Item(column.DataBind.TableName);
-            return row < table.Rows.Count ? Convert.ToString((object)table.GetValue(column.DataBind.Alias, row), CultureInfo.InvariantCulture) : string.Empty;
+            return row < table.Rows.Count ? Convert.ToString(table.GetValue(column.DataBind.Alias, row), CultureInfo.InvariantCulture) : string.Empty;
         }
 
         public void SelectRow(int Row, bool Select, bool MultiSelect)
@@ -585,7 +585,7 @@ namespace SAPbouiCOM
 
         public string GetText(int RowIndex)
         {
-            return Convert.ToString((object)Table.GetValue(UniqueID, RowIndex), CultureInfo.InvariantCulture);
+            return Convert.ToString(Table.GetValue(UniqueID, RowIndex), CultureInfo.InvariantCulture);
         }
 
         public void SetText(int RowIndex, string Text)

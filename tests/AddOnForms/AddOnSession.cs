@@ -117,7 +117,7 @@ namespace Suite.Tests.AddOnForms
             {
                 for (int row = 0; row < grid.Rows.Count; row++)
                 {
-                    rows.Add(string.Join(";", columns.Select(c => Convert.ToString((object)grid.DataTable.GetValue(c, row)))));
+                    rows.Add(string.Join(";", columns.Select(c => Convert.ToString(grid.DataTable.GetValue(c, row)))));
                 }
                 return rows;
             }
