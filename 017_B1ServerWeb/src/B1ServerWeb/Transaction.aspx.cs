@@ -67,16 +67,16 @@ namespace B1ServerWeb
 				LoadUDTDropDownList();
 				LoadUDODropDownList();
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Page_Load failed with error!";
 				tbStatus.Text = "Page_Load Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 			}
 
@@ -185,14 +185,14 @@ namespace B1ServerWeb
 					lblMessage.Text = "A 'Key' must be provided when loading a B1 Object";
 				}
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Load Object failed with error!";
 				tbStatus.Text = "btnLoadObject_Click Error: " +
 								System.Environment.NewLine +
-								eek.Message +
+								ex.Message +
 								System.Environment.NewLine +
-								eek.StackTrace;
+								ex.StackTrace;
 				if (!string.IsNullOrEmpty(xmlProcessed))
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -201,7 +201,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -261,14 +261,14 @@ namespace B1ServerWeb
 					lblMessage.Text = "You must select a 'UDO Name' when loading a UDO";
 				}
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Load UDO failed with error!";
 				tbStatus.Text = "btnLoadUDO_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (!string.IsNullOrEmpty(xmlProcessed))
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -277,7 +277,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 		/// <summary>
@@ -330,14 +330,14 @@ namespace B1ServerWeb
 					tbStatus.Text = res.OuterXml;
 				}
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Load UDT failed with error!";
 				tbStatus.Text = "btnLoadUDT_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (res != null && res.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -346,7 +346,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -405,14 +405,14 @@ namespace B1ServerWeb
 				}
 				tbStatus.Text = result.OuterXml;
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Update failed with error!";
 				tbStatus.Text = "btnDoUpdate_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (result != null && result.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -421,7 +421,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -458,14 +458,14 @@ namespace B1ServerWeb
 				}
 				tbStatus.Text = result.OuterXml;
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Delete failed with error!";
 				tbStatus.Text = "btnDoDelete_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (result != null && result.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -474,7 +474,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -533,14 +533,14 @@ namespace B1ServerWeb
                 urlLink.NavigateUrl = url;
                 urlLink.Text = url;
             }
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Insert failed with error!";
 				tbStatus.Text = "btnInsert_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (result != null && result.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -549,7 +549,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -627,14 +627,14 @@ namespace B1ServerWeb
 				urlLink.NavigateUrl = url;
 				urlLink.Text = url;
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Preview failed with error!";
 				tbStatus.Text = "btnPreview_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (res != null && res.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -643,7 +643,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
@@ -712,10 +712,10 @@ namespace B1ServerWeb
 
 				DisplayB1WebAPIResults(result);
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
-				log.Error(eek);
-				DisplayException(eek);
+				log.Error(ex);
+				DisplayException(ex);
 			}
 		}
 
@@ -798,10 +798,10 @@ namespace B1ServerWeb
 				var result = B1ServerEnabler.Util.EnablerInterfaceUtility.DoEnablerPostAsXDocument(xml, url);
 				DisplayB1WebAPIResults(result);
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
-				log.Error(eek);
-				DisplayException(eek);
+				log.Error(ex);
+				DisplayException(ex);
 			}
 		}
 
@@ -872,14 +872,14 @@ namespace B1ServerWeb
 				}
 				tbStatus.Text = result.OuterXml;
 			}
-			catch (Exception eek)
+			catch (Exception ex)
 			{
 				lblMessage.Text = "Update failed with error!";
 				tbStatus.Text = "btnDoUpdate_Click Error: " +
 					   System.Environment.NewLine +
-					   eek.Message +
+					   ex.Message +
 					   System.Environment.NewLine +
-					   eek.StackTrace;
+					   ex.StackTrace;
 				if (result != null && result.OuterXml != string.Empty)
 				{
 					tbStatus.Text += System.Environment.NewLine +
@@ -888,7 +888,7 @@ namespace B1ServerWeb
 					log.Debug(tbStatus.Text);
 				}
 
-				log.Error(eek);
+				log.Error(ex);
 			}
 		}
 
