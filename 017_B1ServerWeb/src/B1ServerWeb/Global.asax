@@ -1,1 +1,1 @@
-<%@ Application Codebehind="Global.aspx.cs" Inherits="B1ServerWeb.Global" Language="C#" %>
+<%@ Application Codebehind="Global.asax.cs" Inherits="B1ServerWeb.Global" Language="C#" %>
