@@ -74,22 +74,22 @@ namespace B1ClientEnabler.Core.Data
 
 		public string B1BusinessPartnerCardName {
 			get {
-				string xpathBPCode = "/authenticationresult/LinkedB1Profile/BOM/BO/BusinessPartners/row/CardName";
-				return Utility.GetXPathStringValue(Payload, xpathBPCode);
+				string xpathCardName = "/authenticationresult/LinkedB1Profile/BOM/BO/BusinessPartners/row/CardName";
+				return Utility.GetXPathStringValue(Payload, xpathCardName);
 			}
 		}
 
 		public string B1BusinessPartnerType {
 			get {
-				string xpathBPCode = "/authenticationresult/LinkedB1Profile/BOM/BO/BusinessPartners/row/CardType";
-				return Utility.GetXPathStringValue(Payload, xpathBPCode);
+				string xpathCardType = "/authenticationresult/LinkedB1Profile/BOM/BO/BusinessPartners/row/CardType";
+				return Utility.GetXPathStringValue(Payload, xpathCardType);
 			}
 		}
 
 		public string B1EmployeeSalesPersonCode {
 			get {
-				string xpathBPCode = "/authenticationresult/LinkedB1Profile/BOM/BO/EmployeesInfo/row/SalesPersonCode";
-				return Utility.GetXPathStringValue(Payload, xpathBPCode);
+				string xpathSalesPersonCode = "/authenticationresult/LinkedB1Profile/BOM/BO/EmployeesInfo/row/SalesPersonCode";
+				return Utility.GetXPathStringValue(Payload, xpathSalesPersonCode);
 			}
 		}
 
