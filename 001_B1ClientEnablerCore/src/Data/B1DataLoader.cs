@@ -76,9 +76,9 @@ namespace B1ClientEnabler.Core.Data
 		{
 			CacheManager cm = CacheFactory.GetCacheManager() as CacheManager;
 			// currently using AbsoluteTime for all Cache entries. We can make this configurable in the future if needed.
-			AbsoluteTime a = new AbsoluteTime(new TimeSpan(0, 0, cacheDurationSeconds));
+			AbsoluteTime expiration = new AbsoluteTime(new TimeSpan(0, 0, cacheDurationSeconds));
 			B1DataCacheRefreshAction action = new B1DataCacheRefreshAction(this, cacheDurationSeconds);
-			cm.Add(B1DATA_CACHE_PREFIX + URI, theData, CacheItemPriority.Normal, action, a);
+			cm.Add(B1DATA_CACHE_PREFIX + URI, theData, CacheItemPriority.Normal, action, expiration);
 		}
 
 		/// <summary>
@@ -94,11 +94,11 @@ namespace B1ClientEnabler.Core.Data
 			// Runs on the cache callback with no request context; a server failure here throws out
 			// of the refresh action.
 			B1Data refreshedData = GetB1DataFromServer(uri);
-			AbsoluteTime a = new AbsoluteTime(new TimeSpan(0, 0, refreshAction.CacheDurationInSeconds));
+			AbsoluteTime expiration = new AbsoluteTime(new TimeSpan(0, 0, refreshAction.CacheDurationInSeconds));
 			CacheManager cm = CacheFactory.GetCacheManager() as CacheManager;
 			// The same refresh action is reused, so the entry keeps renewing itself on each
 			// expiry.
-			cm.Add(B1DATA_CACHE_PREFIX + uri, refreshedData, CacheItemPriority.Normal, refreshAction, a);
+			cm.Add(B1DATA_CACHE_PREFIX + uri, refreshedData, CacheItemPriority.Normal, refreshAction, expiration);
 		}
 		#endregion
 		
@@ -142,8 +142,8 @@ namespace B1ClientEnabler.Core.Data
 			// Login requests are sent as POST with the query string moved into the body, so values
 			// are not carried in the URL.
 			if (URI.StartsWith("/user")) {
-				B1ClientEnablerConfiguration cec = B1ClientEnablerConfiguration.GetB1ClientEnablerConfig();
-                bool useLegacyLogin = cec != null && cec.UseLegacyLogin.HasValue ? cec.UseLegacyLogin.Value : false;
+				B1ClientEnablerConfiguration config = B1ClientEnablerConfiguration.GetB1ClientEnablerConfig();
+                bool useLegacyLogin = config != null && config.UseLegacyLogin.HasValue ? config.UseLegacyLogin.Value : false;
 				if (! useLegacyLogin) {
 					makeGetRequest = false;
 					string postURI = fullURI;
@@ -176,17 +176,17 @@ namespace B1ClientEnabler.Core.Data
 			
 			// Non-success HTTP statuses surface as WebException from GetResponse.
 			Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
-			string lcHtml;
+			string responseXml;
 			using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
 			{
 				Stream resstream = res.GetResponseStream();
-				using (StreamReader loResponseStream =	new StreamReader(resstream, enc))
+				using (StreamReader responseReader =	new StreamReader(resstream, enc))
 				{
-					lcHtml = loResponseStream.ReadToEnd();
+					responseXml = responseReader.ReadToEnd();
 				}
 			}
 			
-			data.Init(lcHtml);
+			data.Init(responseXml);
 			
 			return data;
 		}
@@ -224,17 +224,17 @@ namespace B1ClientEnabler.Core.Data
 			outPutStream.Close();
 			
 			Encoding enc = Encoding.GetEncoding("utf-8");
-			string lcHtml;
+			string responseXml;
 			using (WebResponse res = req.GetResponse())
 			{
 				Stream resstream = res.GetResponseStream();
-				using (StreamReader loResponseStream =	new StreamReader(resstream, enc))
+				using (StreamReader responseReader =	new StreamReader(resstream, enc))
 				{
-					lcHtml = loResponseStream.ReadToEnd();
+					responseXml = responseReader.ReadToEnd();
 				}
 			}
 			
-			data.Init(lcHtml);
+			data.Init(responseXml);
 
 			return data;
 		}

@@ -29,15 +29,15 @@ namespace B1ClientEnabler.Core.Data
 
 		public static XsltArgumentList PopulateXsltVariablesWithParameters(string userProfileXsltParameter, string sessionParameters, string authResultXsltParameter)
 		{
-			XsltArgumentList authResultData = new XsltArgumentList();
+			XsltArgumentList argumentList = new XsltArgumentList();
 
 			if (userProfileXsltParameter.Length > 0)
-				authResultData = PopulateXsltVariablesFromUser(userProfileXsltParameter);
+				argumentList = PopulateXsltVariablesFromUser(userProfileXsltParameter);
 
 			if (authResultXsltParameter.Length > 0)
-				authResultData = PopulateXsltVariablesFromUser(authResultXsltParameter, true, authResultData);
+				argumentList = PopulateXsltVariablesFromUser(authResultXsltParameter, true, argumentList);
 
-			return authResultData;
+			return argumentList;
 		}
 
 		private static XsltArgumentList PopulateXsltVariablesFromUser(string userXpathParameter)
@@ -172,9 +172,9 @@ namespace B1ClientEnabler.Core.Data
 
 		private static string PopulateSessionParameters(string uriToModify, string sessionParameters)
 		{
-			foreach (string orgSettingss in paramSplitRegex.Split(sessionParameters))
+			foreach (string sessionParamSetting in paramSplitRegex.Split(sessionParameters))
 			{
-				string name = paramNameRegex.Match(orgSettingss).ToString();
+				string name = paramNameRegex.Match(sessionParamSetting).ToString();
 				if (HttpContext.Current.Session[name] != null)
 				{
 					string value = HttpContext.Current.Session[name].ToString();

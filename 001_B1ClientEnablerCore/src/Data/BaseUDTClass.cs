@@ -322,7 +322,7 @@ namespace B1ClientEnabler.Core.Data
         private void SendXMLToB1Enabler(string xmlString, string udtURI)
         {
             // Throws if DataSource is null, such as after the parameterless constructor.
-            string c = this.DataSource.GetUOW().Host + udtURI;
+            string requestUri = this.DataSource.GetUOW().Host + udtURI;
 
             // only to do a request if a body has content
             if (xmlString.Length > 0)
@@ -331,7 +331,7 @@ namespace B1ClientEnabler.Core.Data
                 this.DataSource.Data = xmlString;
 
                 // issue on POST command
-                B1Data b1Response = this.DataSource.Update(c);
+                B1Data b1Response = this.DataSource.Update(requestUri);
 
                 // if error in the returned XML, throw exception w\ \r\n
                 if (b1Response.Status == B1Status.ERROR)

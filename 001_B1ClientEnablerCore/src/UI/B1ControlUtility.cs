@@ -111,24 +111,24 @@ namespace B1ClientEnabler.Core.UI
 
         public static B1DataSource GetB1DataSourceFromControl(Control parentControl, string userControlID, string dataSourceID)
         {
-            B1DataSource b1Data = null;
+            B1DataSource dataSource = null;
 
             if (parentControl is B1BasePage)
             {
-                b1Data = ((B1BasePage)parentControl).GetB1DataSource(dataSourceID);
+                dataSource = ((B1BasePage)parentControl).GetB1DataSource(dataSourceID);
             }
             else
             {
-                b1Data = (B1DataSource)FindDataSourceControl(parentControl, dataSourceID);
+                dataSource = (B1DataSource)FindDataSourceControl(parentControl, dataSourceID);
             }
 
-            if (b1Data == null)
+            if (dataSource == null)
             {
                 throw new B1ClientEnablerException(
                    "No matching DataSource found on page. Please check dataSourceID.");
             }
 
-            return b1Data;
+            return dataSource;
         }
         
 
