@@ -169,7 +169,7 @@ namespace B1ClientEnabler.Core.UI {
 				}
 			}
 			set {
-				ViewState["RegControls"] = (Hashtable) value;
+				ViewState["RegControls"] = value;
 			}
 		}
 		
@@ -186,7 +186,7 @@ namespace B1ClientEnabler.Core.UI {
 				}
 			}
 			set {
-				ViewState["ParamList"] = (Hashtable) value;
+				ViewState["ParamList"] = value;
 			}
 		}
 
