@@ -28,11 +28,11 @@ namespace B1WebClientAPI.DAL
                 //Not in memory, get it again and add
                 if (key != "-1")
                 {
-                    obj = (B1Object)UnitOfWork.RetrieveB1Object<T>(B1ObjectActionType.Retrieve, key);
+                    obj = UnitOfWork.RetrieveB1Object<T>(B1ObjectActionType.Retrieve, key);
                 }
                 else
                 {
-                    obj = (B1Object)Activator.CreateInstance<T>( );
+                    obj = Activator.CreateInstance<T>( );
                     // Seeds one empty attribute per included UDF with non-null meta, but only when
                     // the new object has no attributes.
                     if (obj.UserDefinedAttributes.Count == 0 && INCLUDED_UDFS != null) 

@@ -28,7 +28,7 @@ namespace B1WebClientAPI.DAL
             if ( obj == null || obj.ObjectKey != key)
             {
                 //Not in memory, get it again and update
-                obj = (UdoObject)UnitOfWork.RetrieveUdoObject<T>(udoName, key);
+                obj = UnitOfWork.RetrieveUdoObject<T>(udoName, key);
 				
                 collection[typeFullName] = obj;
             }

@@ -25,9 +25,9 @@ namespace B1WebClientAPI.DAL
             if ( obj == null || obj.ObjectKey != key)
             {
                 //Not in memory, get it again and update
-                obj = (UdtObject)UnitOfWork.RetrieveUdtObject<T>(udtName, key);
+                obj = UnitOfWork.RetrieveUdtObject<T>(udtName, key);
 				
-                collection[typeFullName] = (UdtObject)obj;
+                collection[typeFullName] = obj;
             }
             return (T)obj;
         }
