@@ -288,8 +288,7 @@ namespace B1ClientEnabler.Core.UI
             manager.AddNamespace("xs", "http://www.w3.org/2001/XMLSchema");
             manager.PushScope();
 
-            XmlNode n = dataDocument.SelectSingleNode(xPath, manager);
-            return n;
+            return dataDocument.SelectSingleNode(xPath, manager);
         }
 
         private void ParseQueries()
