@@ -161,8 +161,7 @@ namespace B1WebClientAPI.DAL
 
         public XmlNode GetXPathNodeFromPayload(string xPath)
         {
-            XmlNode node = payloadDocument.SelectSingleNode(xPath, payloadNamespaceManager);
-            return node;
+            return payloadDocument.SelectSingleNode(xPath, payloadNamespaceManager);
         }
     }
 }

@@ -75,8 +75,7 @@ namespace B1WebClientAPI.DAL
 
             // Reflection: Get Collection attribute based on the string name of the property
             PropertyInfo collectionProperty = typeof(TParent).GetProperty(collectionName);
-            ICollection<TChild> collection = (ICollection<TChild>)collectionProperty.GetValue(parentObj, null);
-            return collection;
+            return (ICollection<TChild>)collectionProperty.GetValue(parentObj, null);
         }
 
     }

@@ -77,9 +77,7 @@ namespace B1WebClientAPI.DAL.Managers
                 throw new Exception("A B1ObjectFields objects was not returned by the B1WebAPI as expected.  Expected <B1ObjectFields>  but found a <" + nodeFoundName + "> node instead.");
             }
 
-            B1ObjectFields returnValue = B1ObjectFields.LoadFromXMLString(node.ToString(SaveOptions.DisableFormatting), false);
-
-            return returnValue;
+            return B1ObjectFields.LoadFromXMLString(node.ToString(SaveOptions.DisableFormatting), false);
         }
         
     }

@@ -59,9 +59,7 @@ namespace B1WebClientAPI.DAL.Managers
             
 
             // Returns the raw JSON text; no error status is checked here.
-            var response = ExecuteRequestJson(pathBuilder);
-
-            return response;
+            return ExecuteRequestJson(pathBuilder);
         }
 
 

@@ -81,9 +81,7 @@ namespace B1WebClientAPI.DAL.Managers
             XNamespace rns = REPLY_NAMESPACE;
             // FirstOrDefault returns null when there is no querydata element, and ToString then
             // throws a NullReferenceException.
-            var xmlData = response.Elements(rns + "response").Elements(rns + "payload").Elements("querydata").FirstOrDefault().ToString();
-
-            return xmlData;
+            return response.Elements(rns + "response").Elements(rns + "payload").Elements("querydata").FirstOrDefault().ToString();
         }
 
         internal string ExecuteQueryAsJson(string query, KeyValuePair<string, object>[] parameters, string objectType)
