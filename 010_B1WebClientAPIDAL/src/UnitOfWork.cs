@@ -43,16 +43,16 @@ namespace B1WebClientAPI.DAL
         /// </summary>
         public override string QueryAsJson(string query, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
-            return NewManager.ExecuteQueryAsJson(query, parameters, "query");
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
+            return queryManager.ExecuteQueryAsJson(query, parameters, "query");
         }
 
         public override string QueryAsXML(string query, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
-            return NewManager.ExecuteQueryAsXML(query, parameters);
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
+            return queryManager.ExecuteQueryAsXML(query, parameters);
         }
 
         /// <summary>
@@ -61,19 +61,19 @@ namespace B1WebClientAPI.DAL
         /// </summary>
         public override DataSet QueryAsDataset(string query, RequestCacheConfig config, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = config;
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = config;
             // This overwrites whatever cache manager the caller put on config; the caller's config
             // object is changed too.
             config.CacheManager = new SystemCacheManager();
-            return NewManager.ExecuteQueryAsDataSet(query, parameters, "query");
+            return queryManager.ExecuteQueryAsDataSet(query, parameters, "query");
         }
 
         public override DataSet QueryAsDataset(string query, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
-            return NewManager.ExecuteQueryAsDataSet(query, parameters, "query");
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
+            return queryManager.ExecuteQueryAsDataSet(query, parameters, "query");
         }
 
         /// <summary>
@@ -82,18 +82,18 @@ namespace B1WebClientAPI.DAL
         /// </summary>
         public override IEnumerable<EavObject> QueryAsIEnumerable(string query, RequestCacheConfig config, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = config;
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = config;
             config.CacheManager = new SystemCacheManager();
-            return NewManager.ExecuteQuery(query, parameters);
+            return queryManager.ExecuteQuery(query, parameters);
         }
 
         public override IEnumerable<MobileEavObject> MobileQueryAsIEnumerable(string query, RequestCacheConfig config, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = config;
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = config;
             config.CacheManager = new SystemCacheManager();
-            return NewManager.ExecuteMobileQuery(query, parameters);
+            return queryManager.ExecuteMobileQuery(query, parameters);
         }
 
         #endregion
@@ -106,15 +106,15 @@ namespace B1WebClientAPI.DAL
         /// </summary>
         public override DataSet ChoiceListAsDataset(string query, RequestCacheConfig config, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
+            B1QueryManager queryManager = new B1QueryManager();
             // 5000 seconds is about 83 minutes (5000 / 60 ≈ 83.3).
             config.CacheDurationInSeconds = 5000;
-            NewManager.CacheConfig = config;
+            queryManager.CacheConfig = config;
             config.CacheManager = new SystemCacheManager();
 
             // The "choices" argument is what sets choice lists apart from the "query" calls above;
             // the rest of the call is the same.
-            return NewManager.ExecuteQueryAsDataSet(query, parameters, "choices");
+            return queryManager.ExecuteQueryAsDataSet(query, parameters, "choices");
         }
 
         /// <summary>
@@ -122,9 +122,9 @@ namespace B1WebClientAPI.DAL
         /// </summary>
         public override DataSet ChoiceListAsDataset(string query, params KeyValuePair<string, object>[] parameters)
         {
-            B1QueryManager NewManager = new B1QueryManager();
-            NewManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
-            return NewManager.ExecuteQueryAsDataSet(query, parameters, "choices");
+            B1QueryManager queryManager = new B1QueryManager();
+            queryManager.CacheConfig = new RequestCacheConfig() { UseCache = false };
+            return queryManager.ExecuteQueryAsDataSet(query, parameters, "choices");
         }
 
         #endregion

@@ -144,23 +144,23 @@ namespace B1WebClientAPI.DAL.Managers
 
             
             // The host from the UOW supplies the scheme, host and base path.
-            UriBuilder b = new UriBuilder(uow.Host);
+            UriBuilder uriBuilder = new UriBuilder(uow.Host);
             
             // Trimming the trailing slash avoids a doubled slash, because the built path starts
             // with one.
-            b.Path = b.Path.TrimEnd('/') + pathBuilder.Path;
+            uriBuilder.Path = uriBuilder.Path.TrimEnd('/') + pathBuilder.Path;
 
             //Add in any query parameters
             if (parameters != null && parameters.Any())
             {
                 // Keys and values are joined without URL encoding, for example a=1&b= for a null
                 // value.
-                b.Query = parameters.Select(o => string.Format("{0}={1}", o.Key, o.Value ?? "")).Aggregate((o, p) => o + "&" + p);
+                uriBuilder.Query = parameters.Select(o => string.Format("{0}={1}", o.Key, o.Value ?? "")).Aggregate((o, p) => o + "&" + p);
             }
             else
-                b.Query = null;
+                uriBuilder.Query = null;
 
-            return b.Uri;
+            return uriBuilder.Uri;
         }
 
         private static NetworkCredential GetServiceCredentials(ClientUOW uow)
