@@ -21,7 +21,7 @@ namespace B1WebClientAPI.DAL
     {
         public abstract string QueryAsJson(string query, params KeyValuePair<string, object>[] parameters);
         public abstract string QueryAsXML(string query, params KeyValuePair<string, object>[] parameters);
-        public abstract DataSet QueryAsDataset(string p, params KeyValuePair<string, object>[] parameters);
+        public abstract DataSet QueryAsDataset(string query, params KeyValuePair<string, object>[] parameters);
         /// <summary>
         /// Overloads taking a RequestCacheConfig let the caller decide how the result is cached.
         /// The overloads without it leave that choice to the subclass.
@@ -84,7 +84,7 @@ namespace B1WebClientAPI.DAL
         public abstract SalesActivity GetActivity(int activityCode);
         public abstract B1Data InsertActivity(SalesActivity activity, B1ObjectActionType accessType);
         public abstract B1Data UpdateActivity(SalesActivity activity, B1ObjectActionType accessType);
-        public abstract DataSet ChoiceListAsDataset(string p, params KeyValuePair<string, object>[] parameters);
+        public abstract DataSet ChoiceListAsDataset(string query, params KeyValuePair<string, object>[] parameters);
         public abstract DataSet ChoiceListAsDataset(string query, RequestCacheConfig config, params KeyValuePair<string, object>[] parameters);
         /// <summary>
         /// Both metadata lookups are keyed by field name for the given table.

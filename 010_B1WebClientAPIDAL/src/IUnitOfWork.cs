@@ -15,9 +15,9 @@ namespace B1WebClientAPI.DAL{
     public interface IUnitOfWork
     {
         #region Query Methods
-        string QueryAsJson(string p, params KeyValuePair<string, object>[] parameters);
-        string QueryAsXML(string p, params KeyValuePair<string, object>[] parameters);
-        DataSet QueryAsDataset(string p, params KeyValuePair<string, object>[] parameters);
+        string QueryAsJson(string query, params KeyValuePair<string, object>[] parameters);
+        string QueryAsXML(string query, params KeyValuePair<string, object>[] parameters);
+        DataSet QueryAsDataset(string query, params KeyValuePair<string, object>[] parameters);
         /// <summary>
         /// Overloads taking a RequestCacheConfig let the caller control caching of the result; the
         /// overloads without one take no cache settings.
