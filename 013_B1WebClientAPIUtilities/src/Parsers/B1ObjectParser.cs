@@ -70,8 +70,8 @@ namespace B1WebClientAPI.Utilities.Parsers
                     try
                     {
                         // Use dynamic invocation on ParseCollection
-                        dynamic collectionType = Activator.CreateInstance(property.PropertyType.GetGenericArguments().First());
-                        property.SetValue(b1Object, ParseCollection(collectionType, collection), null);
+                        dynamic itemInstance = Activator.CreateInstance(property.PropertyType.GetGenericArguments().First());
+                        property.SetValue(b1Object, ParseCollection(itemInstance, collection), null);
                     }
                     catch (ParserException pEx)
                     {
@@ -173,11 +173,11 @@ namespace B1WebClientAPI.Utilities.Parsers
         {
             // The instance only fixes T for ToEavObjectList through dynamic binding. Its own
             // values are not used.
-            dynamic collectionType = Activator.CreateInstance(collectionProperty.PropertyType.GetGenericArguments().First());
+            dynamic itemInstance = Activator.CreateInstance(collectionProperty.PropertyType.GetGenericArguments().First());
             var collectionObject = new EavCollection()
             {
                 Name = collectionProperty.GetElementName(),
-                Items = ToEavObjectList(collectionType, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns),
+                Items = ToEavObjectList(itemInstance, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns),
             };
             return collectionObject;
         }

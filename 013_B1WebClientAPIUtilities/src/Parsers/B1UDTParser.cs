@@ -56,8 +56,8 @@ namespace B1WebClientAPI.Utilities.Parsers
                     // Get parameter to use for parsing list for generic 
                     try {
 
-                            dynamic o = Activator.CreateInstance(property.PropertyType.GetGenericArguments().First());
-                            property.SetValue(genericObj, ParseCollection(o, collection), null);
+                            dynamic itemInstance = Activator.CreateInstance(property.PropertyType.GetGenericArguments().First());
+                            property.SetValue(genericObj, ParseCollection(itemInstance, collection), null);
                     } 
                     catch (ParserException pEx)
                     {
@@ -115,11 +115,11 @@ namespace B1WebClientAPI.Utilities.Parsers
 
         public static EavCollection ToEavCollection<T>(PropertyInfo collectionProperty, T b1Obj, bool includeReadOnlyColumns)
         {
-            dynamic o = Activator.CreateInstance(collectionProperty.PropertyType.GetGenericArguments().First());
+            dynamic itemInstance = Activator.CreateInstance(collectionProperty.PropertyType.GetGenericArguments().First());
             return new EavCollection()
             {
                 Name = collectionProperty.GetElementName(),
-                Items = ToEavObjectList(o, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns)
+                Items = ToEavObjectList(itemInstance, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns)
             };
         }
 

@@ -118,12 +118,12 @@ namespace B1WebClientAPI.Utilities.Serializers
             if (doc.Descendants(nSpace + "status").FirstOrDefault().Value == "ERROR")
             {
                 var payload = doc.Descendants(nSpace + "payload").FirstOrDefault();
-                var ordMessage = payload.Element("message");
-                var ordExceptionType = payload.Element("exceptionType");
-                var ordStackTrace = payload.Element("stackTrace");
+                var message = payload.Element("message");
+                var exceptionType = payload.Element("exceptionType");
+                var stackTrace = payload.Element("stackTrace");
                 // The service message becomes the outer message; the exception type and stack
                 // trace elements go into the inner exception text.
-                throw new ParserException(ordMessage.Value, new System.Exception(string.Format("{0} - {1}",ordExceptionType, ordStackTrace)));
+                throw new ParserException(message.Value, new System.Exception(string.Format("{0} - {1}",exceptionType, stackTrace)));
             }
 
             // Same layout rules as DeserializeRaw: a single "BO" whose second child holds the main

@@ -10,74 +10,74 @@ namespace B1WebClientAPI.Utilities.Xml
     {
         public static string GetAttributeStringValue(this XElement root, XName name)
         {
-            string s = null;
+            string value = null;
             XAttribute attribute = root.Attribute(name);
             if (attribute != null)
             {
-                s = attribute.Value;
+                value = attribute.Value;
             }
-            return s;
+            return value;
         }
 
         public static int GetAttributeIntegerValue(this XElement root, XName name)
         {
-            int s = 0;
+            int value = 0;
             XAttribute attribute = root.Attribute(name);
             if (attribute != null)
             {
-                // TryParse sets s to 0 when parsing fails, so "abc" and a missing attribute both
+                // TryParse sets value to 0 when parsing fails, so "abc" and a missing attribute both
                 // give 0.
-                int.TryParse(attribute.Value, out s);
+                int.TryParse(attribute.Value, out value);
             }
-            return s;
+            return value;
         }
 
         public static bool GetAttributeBooleanValue(this XElement root, XName name)
         {
-            bool s = false;
+            bool value = false;
             XAttribute attribute = root.Attribute(name);
             if (attribute != null)
             {
                 // Only "true" or "false", in any case and with surrounding spaces allowed, parse;
                 // "1" or "yes" give false.
-                bool.TryParse(attribute.Value, out s);
+                bool.TryParse(attribute.Value, out value);
             }
-            return s;
+            return value;
         }
 
         public static string GetElementStringValue(this XElement root, XName name)
         {
-            string s = null;
+            string value = null;
             XElement element = root.Element(name);
             if (element != null)
             {
-                s = element.Value;
+                value = element.Value;
             }
-            return s;
+            return value;
         }
 
         public static int GetElementIntegerValue(this XElement root, XName name)
         {
-            int s = 0;
+            int value = 0;
             XElement element = root.Element(name);
             if (element != null)
             {
                 // Element.Value joins the text of all descendants, so the element must hold only
                 // the number.
-                int.TryParse(element.Value, out s);
+                int.TryParse(element.Value, out value);
             }
-            return s;
+            return value;
         }
 
         public static bool GetElementBooleanValue(this XElement root, XName name)
         {
-            bool s = false;
+            bool value = false;
             XElement element = root.Element(name);
             if (element != null)
             {
-                bool.TryParse(element.Value, out s);
+                bool.TryParse(element.Value, out value);
             }
-            return s;
+            return value;
         }
 
     }
