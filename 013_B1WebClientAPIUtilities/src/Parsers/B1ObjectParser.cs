@@ -174,12 +174,11 @@ namespace B1WebClientAPI.Utilities.Parsers
             // The instance only fixes T for ToEavObjectList through dynamic binding. Its own
             // values are not used.
             dynamic itemInstance = Activator.CreateInstance(collectionProperty.PropertyType.GetGenericArguments().First());
-            var collectionObject = new EavCollection()
+            return new EavCollection()
             {
                 Name = collectionProperty.GetElementName(),
                 Items = ToEavObjectList(itemInstance, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns),
             };
-            return collectionObject;
         }
 
         /// <summary>

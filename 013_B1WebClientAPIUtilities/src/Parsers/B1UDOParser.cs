@@ -128,12 +128,11 @@ namespace B1WebClientAPI.Utilities.Parsers
             // As in Parse, this instance exists only to let dynamic binding fix T for
             // ToEavObjectList.
             dynamic subTypeInstance = Activator.CreateInstance(subType);
-            EavCollection res = new EavCollection()
+            return new EavCollection()
             {
                 Name = collectionProperty.GetElementName(),
                 Items = ToEavObjectList(subTypeInstance, collectionProperty.GetValue(b1Obj, null), includeReadOnlyColumns)
             };
-            return res;
         }
 
         public static IList<EavObject> ToEavObjectList<T>(T typeObject, Object value, Boolean inlcudeReadOnlyColumns) where T : UdoObject
