@@ -68,7 +68,7 @@ namespace B1WebClientAPI.MVC.Controllers
         [B1Authorize]
         public ActionResult GetMenu(bool expandAll = true)
         {
-            var getData = new ReportMenu()
+            var reportMenu = new ReportMenu()
             {
                 ExpandAll = expandAll
             };
@@ -97,7 +97,7 @@ namespace B1WebClientAPI.MVC.Controllers
             {
                 // Children are every remaining row of the same category, deduplicated by
                 // MenuItemComparer.
-                var bi = menuItems.Tables[0].AsEnumerable().Where(l => l["CategoryName"].ToString() == cat.CategoryName).Select(l => new MenuItem
+                var categoryItems = menuItems.Tables[0].AsEnumerable().Where(l => l["CategoryName"].ToString() == cat.CategoryName).Select(l => new MenuItem
                 {
                     Text = GetLocalizedMetaString(l["DisplayName"].ToString()),
                     AddMenuAttribute = new KeyValuePair<string, string>("onclick", "SetSelectedItem(this);"),
@@ -105,13 +105,13 @@ namespace B1WebClientAPI.MVC.Controllers
                     CategoryName = cat.CategoryName,
                     NavigateUrl = GetUrl(l)
                 }).Distinct(new MenuItemComparer()).ToList();
-                cat.Children = bi;
+                cat.Children = categoryItems;
                 orderedResult.Add(cat);
             }
 
-            getData.Items = orderedResult;
+            reportMenu.Items = orderedResult;
 
-            return PartialView("_ReportMenu", getData);
+            return PartialView("_ReportMenu", reportMenu);
         }
 
 		[HttpPost]
@@ -225,7 +225,7 @@ namespace B1WebClientAPI.MVC.Controllers
             return urlTemplate;
         }
 
-        private static bool IsLocalPath(string p)
+        private static bool IsLocalPath(string url)
         {
             Regex absoluteUrlRegex = new Regex(
                 @"(((http|https|ftp)+\:\/\/)[&#95;.a-z0-9-]+\.[a-z0-9\/&#95;:@=.+?,##%&~-]*" +
@@ -233,12 +233,12 @@ namespace B1WebClientAPI.MVC.Controllers
                 RegexOptions.IgnoreCase);
 
             // Anything matching an http, https or ftp URL pattern is external.
-            if (absoluteUrlRegex.IsMatch(p)) return false;
+            if (absoluteUrlRegex.IsMatch(url)) return false;
 
             // Strings that are not absolute URIs, such as relative paths, count as local; absolute
             // URIs count as local only when they are file URIs.
-            if (!Uri.IsWellFormedUriString(p, UriKind.Absolute)) return true;
-            Uri parsedUri = new Uri(p);
+            if (!Uri.IsWellFormedUriString(url, UriKind.Absolute)) return true;
+            Uri parsedUri = new Uri(url);
             return parsedUri.IsFile;
         }
 
@@ -280,9 +280,9 @@ namespace B1WebClientAPI.MVC.Controllers
             if (B1AuthenticationResultData.CurrentAuthenticationResultData == null)
                 throw new Exception("No user logged in!");
 
-            foreach (var R in B1AuthenticationResultData.CurrentAuthenticationResultData.Roles)
+            foreach (var role in B1AuthenticationResultData.CurrentAuthenticationResultData.Roles)
             {
-                if (R.ToUpper() == "SUPER") return true;
+                if (role.ToUpper() == "SUPER") return true;
             }
             return false;
         }
@@ -304,8 +304,8 @@ namespace B1WebClientAPI.MVC.Controllers
             if (currentUser != null)
             {
                 // Any of the three sales roles counts; comparison is exact and case-sensitive.
-                var dashBoardUser = currentUser.Roles.FirstOrDefault(x => x == "Sales User" || x == "Sales Manager" || x == "Sales Exec");
-                if ((dashBoardUser) != null) return true;
+                var salesUser = currentUser.Roles.FirstOrDefault(x => x == "Sales User" || x == "Sales Manager" || x == "Sales Exec");
+                if ((salesUser) != null) return true;
             }
             return false;
         }
