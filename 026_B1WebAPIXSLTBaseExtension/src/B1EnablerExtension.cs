@@ -266,8 +266,8 @@ namespace B1WebAPI.XSLT.BaseExtension
 			// is cut off the end. Example: "C1/query/q1.xml" with ".xml" becomes "C1/query/q1".
 			// The query path must end with that extension, and any path in the configured host
 			// also lands in this route.
-			var parameters = HttpUtility.UrlDecode(requestUri.AbsolutePath.Substring(1));
-			parameters = parameters.Substring(0, parameters.Length - enablerConfig.URLExtension.Length);
+			var requestPath = HttpUtility.UrlDecode(requestUri.AbsolutePath.Substring(1));
+			requestPath = requestPath.Substring(0, requestPath.Length - enablerConfig.URLExtension.Length);
 
 			var queryParams = requestUri.Query;
 			var qsCollection = new NameValueCollection();
@@ -275,9 +275,9 @@ namespace B1WebAPI.XSLT.BaseExtension
 			qsCollection = HttpUtility.ParseQueryString(queryParams);
 
 			//Run the query
-			var response = B1RequestFactory.GetRequest(parameters, qsCollection, "GET", null);
+			var request = B1RequestFactory.GetRequest(requestPath, qsCollection, "GET", null);
 
-			var xDoc = XDocument.Parse(response.ProcessRequest());
+			var xDoc = XDocument.Parse(request.ProcessRequest());
 
 			//Read the query
 			string value = null;
