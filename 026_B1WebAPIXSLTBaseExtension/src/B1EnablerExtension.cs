@@ -270,9 +270,7 @@ namespace B1WebAPI.XSLT.BaseExtension
 			requestPath = requestPath.Substring(0, requestPath.Length - enablerConfig.URLExtension.Length);
 
 			var queryParams = requestUri.Query;
-			var qsCollection = new NameValueCollection();
-
-			qsCollection = HttpUtility.ParseQueryString(queryParams);
+			var qsCollection = HttpUtility.ParseQueryString(queryParams);
 
 			//Run the query
 			var request = B1RequestFactory.GetRequest(requestPath, qsCollection, "GET", null);
