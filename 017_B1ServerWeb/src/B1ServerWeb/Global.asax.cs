@@ -24,8 +24,8 @@ namespace B1ServerWeb
 
         private static void StartLogging()
         {   // get log config file..
-            string testFile = ConfigurationManager.AppSettings["logFileName"];
-            FileInfo logFile = new FileInfo(ConfigurationManager.AppSettings["logFileDir"] + "\\" + testFile);
+            string logFileName = ConfigurationManager.AppSettings["logFileName"];
+            FileInfo logFile = new FileInfo(ConfigurationManager.AppSettings["logFileDir"] + "\\" + logFileName);
             if (logFile.Exists)
             {   // YES - we need to configure the logging
                 XmlConfigurator.Configure(logFile);

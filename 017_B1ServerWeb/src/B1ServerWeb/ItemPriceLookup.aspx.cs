@@ -43,9 +43,9 @@ namespace B1ServerWeb
         {
             // The items are added once per first request, because Page_Load calls this only when
             // not posting back.
-            foreach (var ele in B1ServerEnabler.Config.B1EnablerConfigManager.EnablerConfig.CompanyList)
+            foreach (var company in B1ServerEnabler.Config.B1EnablerConfigManager.EnablerConfig.CompanyList)
             {
-                this.ddlCompany.Items.Add(new System.Web.UI.WebControls.ListItem(ele.Name, ele.Name));
+                this.ddlCompany.Items.Add(new System.Web.UI.WebControls.ListItem(company.Name, company.Name));
             }
         }
 
@@ -134,13 +134,13 @@ namespace B1ServerWeb
         /// <param name="doc">XmlDocument containing the XML result from executing a query against the service.</param>
         private void UpdateResults(XmlDocument doc)
         {
-            XDocument doc2 = EnablerInterfaceUtility.ToXDocument(doc);
+            XDocument replyDoc = EnablerInterfaceUtility.ToXDocument(doc);
             XNamespace ns = B1ServerEnabler.Utils.WireNamespaces.B1Reply;
             // If the reply has no payload element, payload is null and the next line throws; this
             // method has no catch around it.
-            var payload = doc2.Root.Element(ns + "payload");
+            var payload = replyDoc.Root.Element(ns + "payload");
             this.tbResults.Text = payload.ToString();
-            this.tbStatus.Text = doc2.Root.ToString();
+            this.tbStatus.Text = replyDoc.Root.ToString();
         }
 
         /// <summary>

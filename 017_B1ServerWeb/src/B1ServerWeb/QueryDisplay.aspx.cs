@@ -15,10 +15,10 @@ namespace B1ServerWeb
             string url = Server.UrlDecode(Request.Params["queryURI"]);
             XElement response = B1ServerEnabler.Util.EnablerInterfaceUtility.DoEnablerGetForPayloadXElement(url + (url.Contains('?') ? "&format=dataset" : "?format=dataset"));
 
-            string digStrNewDS = response.Element("NewDataSet").ToString();
+            string newDataSetXml = response.Element("NewDataSet").ToString();
 
             DataSet newDS = new DataSet();
-            XmlReader newDsReader = new XmlTextReader(new StringReader(digStrNewDS));
+            XmlReader newDsReader = new XmlTextReader(new StringReader(newDataSetXml));
             newDS.ReadXml(newDsReader);
 
             grdQueryDisplay.DataSource = newDS.Tables[0];

@@ -114,9 +114,9 @@ namespace B1ServerWeb
                     var category = string.IsNullOrEmpty(LocalCatagoryList.SelectedValue) ? string.Empty : LocalCatagoryList.SelectedValue + "/";
 
                     response = B1ServerEnabler.Util.EnablerInterfaceUtility.DoEnablerGetForPayloadXElement((i == 0 ? CompanyURLFragment + "/" : url) + "query/" + category + LocalQueryList.SelectedValue + "/def.aspx");
-                    string digStrQueryDef = response.Element("BOM").Element("BO").Element("UserQueries").Element("row").Element("Query").Value;
+                    string queryDefinition = response.Element("BOM").Element("BO").Element("UserQueries").Element("row").Element("Query").Value;
 
-                    queryList.Insert(i, digStrQueryDef);
+                    queryList.Insert(i, queryDefinition);
                 }
 
                 BuildQueryURL(queryList[0], lblQueryURL);
@@ -171,8 +171,8 @@ namespace B1ServerWeb
                 }
             }
 
-            var h = sb.Length > 0 ? "?" + sb.ToString(0, sb.Length - 1) : string.Empty;
-            var url = string.Format("{0}/query/{1}.aspx{2}", CompanyURLFragment, LocalQueryList.SelectedValue, h);
+            var queryString = sb.Length > 0 ? "?" + sb.ToString(0, sb.Length - 1) : string.Empty;
+            var url = string.Format("{0}/query/{1}.aspx{2}", CompanyURLFragment, LocalQueryList.SelectedValue, queryString);
             label.Text = url;
         }
 
@@ -198,10 +198,10 @@ namespace B1ServerWeb
 
                     XElement response = B1ServerEnabler.Util.EnablerInterfaceUtility.DoEnablerGetForPayloadXElement(queryURI + (queryURI.Contains('?') ? "&format=dataset" : "?format=dataset"));
 
-                    string digStrNewDS = response.Element("NewDataSet").ToString();
+                    string newDataSetXml = response.Element("NewDataSet").ToString();
 
                     DataSet newDS = new DataSet();
-                    XmlReader newDsReader = new XmlTextReader(new StringReader(digStrNewDS));
+                    XmlReader newDsReader = new XmlTextReader(new StringReader(newDataSetXml));
                     newDS.ReadXml(newDsReader);
 
                     queryList.Insert(i, newDS);
@@ -292,12 +292,12 @@ namespace B1ServerWeb
             
         }
 
-        private static string ComputeHash(DataSet localDS)
+        private static string ComputeHash(DataSet dataSet)
         {
             using (MD5 md5 = MD5.Create())
             {
                 // Concatenate all row values and compute the hash. 
-                System.Collections.IEnumerator rows = localDS.Tables[0].Rows.GetEnumerator();
+                System.Collections.IEnumerator rows = dataSet.Tables[0].Rows.GetEnumerator();
                 string toHash = "";
                 while (rows.MoveNext())
                 {

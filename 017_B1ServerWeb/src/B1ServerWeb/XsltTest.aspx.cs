@@ -118,10 +118,10 @@ namespace B1ServerWeb
                 // not fetched.
                 inputReader.XmlResolver = null;
                 XPathDocument xPathDoc = new XPathDocument(inputReader);
-                XslCompiledTransform t = new XslCompiledTransform();
+                XslCompiledTransform transform = new XslCompiledTransform();
                 XmlTextReader xsltReader = new XmlTextReader(new StringReader(xsltString));
                 xsltReader.XmlResolver = null;
-                t.Load(xsltReader);
+                transform.Load(xsltReader);
 
                 XsltArgumentList xslArg = new XsltArgumentList();
                 xslArg.AddParam("DOCDATE", String.Empty, tbDocDate.Text.Trim());
@@ -149,7 +149,7 @@ namespace B1ServerWeb
                 setting.Indent = true;
                 using (XmlWriter writer = XmlWriter.Create(resultString, setting))
                 {
-                    t.Transform(xPathDoc, xslArg, writer);
+                    transform.Transform(xPathDoc, xslArg, writer);
                 }
 
                 tbResultXML.Text = resultString.ToString();
