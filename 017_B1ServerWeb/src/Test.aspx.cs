@@ -47,9 +47,9 @@ public partial class Test : System.Web.UI.Page
     private void LoadCompanyDropDownList()
     {
         // Add the list of companies
-        foreach(CompanyConnectionInfo conn in B1EnablerConfigManager.EnablerConfig.CompanyList)
+        foreach(CompanyConnectionInfo company in B1EnablerConfigManager.EnablerConfig.CompanyList)
         {
-            ddlCompany.Items.Add(new ListItem(conn.Name, conn.Name));
+            ddlCompany.Items.Add(new ListItem(company.Name, company.Name));
         }
     }
 

@@ -25,17 +25,17 @@ namespace B1ServerWeb
                     {
                         Directory.CreateDirectory(scriptfilepath);
                     }
-                    var fo = new FileInfo(FileUpload1.FileName);
+                    var uploadedFile = new FileInfo(FileUpload1.FileName);
                     var uniqueFilenameExtension = Convert.ToBase64String(BitConverter.GetBytes(DateTime.Now.Ticks)).Replace('/', '~').Replace('+', '-');
-                    var filename = fo.Name.Replace(fo.Extension, string.Empty) + "_" + uniqueFilenameExtension + fo.Extension;
+                    var filename = uploadedFile.Name.Replace(uploadedFile.Extension, string.Empty) + "_" + uniqueFilenameExtension + uploadedFile.Extension;
                     var fullname = scriptfilepath + filename;
                     FileUpload1.SaveAs(fullname);
                     var Destfiledir = scriptfilepath + Path.GetFileNameWithoutExtension(filename);
                     if (Directory.Exists(Destfiledir))
                         B1ServerEnabler.Util.Helper.DirectoryDelete(Destfiledir);
-                    var f = new ZipFile(fullname);
+                    var zip = new ZipFile(fullname);
                     var destRoot = Path.GetFullPath(Destfiledir).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                    foreach (ZipEntry entry in f.Entries)
+                    foreach (ZipEntry entry in zip.Entries)
                     {
                         var entryPath = Path.GetFullPath(Path.Combine(destRoot, entry.FileName));
                         if (!entryPath.StartsWith(destRoot, StringComparison.OrdinalIgnoreCase))
@@ -43,7 +43,7 @@ namespace B1ServerWeb
                             throw new InvalidOperationException("Invalid entry in package: " + entry.FileName);
                         }
                     }
-                    f.ExtractAll(Destfiledir);
+                    zip.ExtractAll(Destfiledir);
 
                     var dinfo = new DirectoryInfo(Destfiledir);
                     dinfo = dinfo.GetDirectories().FirstOrDefault();

@@ -14,10 +14,10 @@ namespace B1ServerWeb
         {
             try
             {
-                WebClient Client = new WebClient();
-                byte[] res = Client.UploadFile(ConfigurationManager.AppSettings["PutTestUrl"], Server.MapPath(ConfigurationManager.AppSettings["PutTestFile"]));
-                string str = Encoding.UTF8.GetString(res);
-                Response.Write(str);
+                WebClient client = new WebClient();
+                byte[] reply = client.UploadFile(ConfigurationManager.AppSettings["PutTestUrl"], Server.MapPath(ConfigurationManager.AppSettings["PutTestFile"]));
+                string replyText = Encoding.UTF8.GetString(reply);
+                Response.Write(replyText);
             }
             catch(Exception ex)
             {
