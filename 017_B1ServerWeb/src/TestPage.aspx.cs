@@ -156,9 +156,9 @@ public partial class TestPage : System.Web.UI.Page
                     try
                     {
                         using (Stream respStream = resp.GetResponseStream())
-                        using (StreamReader respSteamReader = new StreamReader(respStream))
+                        using (StreamReader respStreamReader = new StreamReader(respStream))
                         {
-                            string xmlResp = respSteamReader.ReadToEnd();
+                            string xmlResp = respStreamReader.ReadToEnd();
                             tbStatus.Text = xmlResp;
                         }
                     }
