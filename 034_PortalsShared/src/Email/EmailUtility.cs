@@ -73,29 +73,29 @@ namespace Portals.Shared.Email
             _log.Debug("Extracting SMTP configuration from portal config");
             PortalSmtpConfig smtpConfig = new PortalSmtpConfig();
             //Employee Portal Class
-            var temp_config = config as QueryPortalConfig;
-            if (temp_config != null)
+            var employeePortalConfig = config as QueryPortalConfig;
+            if (employeePortalConfig != null)
             {
                 _log.Debug("Extracting SMTP configuration from employee portal config");
-                smtpConfig = new PortalSmtpConfig(temp_config);
+                smtpConfig = new PortalSmtpConfig(employeePortalConfig);
             }
             else
             {
                 //Customer Portal Class
-                var temp_config1 = config as CustomerPortalConfig;
-                if (temp_config1 != null)
+                var customerPortalConfig = config as CustomerPortalConfig;
+                if (customerPortalConfig != null)
                 {
                     _log.Debug("Extracting SMTP configuration from customer portal config");
-                    smtpConfig = new PortalSmtpConfig(temp_config1);
+                    smtpConfig = new PortalSmtpConfig(customerPortalConfig);
                 } 
                 else
                 {
                     //Vendor Portal Class
-                    var temp_config2 = config as VendorPortalConfig;
-                    if (temp_config2 != null)
+                    var vendorPortalConfig = config as VendorPortalConfig;
+                    if (vendorPortalConfig != null)
                     {
                         _log.Debug("Extracting SMTP configuration from vendor portal config");
-                        smtpConfig = new PortalSmtpConfig(temp_config2);
+                        smtpConfig = new PortalSmtpConfig(vendorPortalConfig);
                     }
 
                 }
