@@ -343,7 +343,7 @@ namespace Portals.Shared.ReportEnabler.widgets
                 // The document link columns use fixed template control names. The key, type and
                 // display values come from the configured object columns, in that order.
                 HyperLink link = gridReportCtrl.FindRowCellTemplateControl(e.VisibleIndex, null, "urlDetails") as HyperLink;
-                HyperLink link2 = gridReportCtrl.FindRowCellTemplateControl(e.VisibleIndex, null, "urlDetailsArrow") as HyperLink;
+                HyperLink arrowLink = gridReportCtrl.FindRowCellTemplateControl(e.VisibleIndex, null, "urlDetailsArrow") as HyperLink;
 
                 string[] colNames = { Configuration.Config.Instance.ObjectKeyColumn, Configuration.Config.Instance.ObjectTypeColumn, Configuration.Config.Instance.ObjectDisplayColumn };
                 object[] arrColNameValue = (object[])gridReportCtrl.GetRowValues(e.VisibleIndex, colNames);
@@ -357,7 +357,7 @@ namespace Portals.Shared.ReportEnabler.widgets
                     link.NavigateUrl = string.Format(link.NavigateUrl, keytype_value, key_value);
                     // The arrow link uses the main link's URL after it has been formatted, so both
                     // point to the same address.
-                    link2.NavigateUrl = string.Format(link.NavigateUrl, keytype_value, key_value);
+                    arrowLink.NavigateUrl = string.Format(link.NavigateUrl, keytype_value, key_value);
                     link.Text = name_value;
                 }
 
@@ -818,15 +818,15 @@ namespace Portals.Shared.ReportEnabler.widgets
         {
             // This runs only for columns given Custom sort mode, which are the hyperlink columns
             // from AddDataLinkColumn. It expects the data source to be a DataTable.
-            var t1 = (gridReportCtrl.DataSource as DataTable).Rows[e.ListSourceRowIndex1];
-            var t2 = (gridReportCtrl.DataSource as DataTable).Rows[e.ListSourceRowIndex2];
+            var row1 = (gridReportCtrl.DataSource as DataTable).Rows[e.ListSourceRowIndex1];
+            var row2 = (gridReportCtrl.DataSource as DataTable).Rows[e.ListSourceRowIndex2];
             var column = e.Column as GridViewDataHyperLinkColumn;
 
             e.Handled = true;
             // Rows are ordered by the link's display field, not by the key value held in the
             // column's own field.
-            e.Result = System.Collections.Comparer.Default.Compare(t1[column.PropertiesHyperLinkEdit.TextField],
-                t2[column.PropertiesHyperLinkEdit.TextField]);
+            e.Result = System.Collections.Comparer.Default.Compare(row1[column.PropertiesHyperLinkEdit.TextField],
+                row2[column.PropertiesHyperLinkEdit.TextField]);
         }
 
         #endregion
