@@ -122,8 +122,7 @@ namespace Portals.Shared.Language
             list.Add(new KeyValuePair<string, object>("B1Query", HttpUtility.UrlEncode(B1Query)));
             list.Add(new KeyValuePair<string, object>("B1Category", HttpUtility.UrlEncode(B1QueryCategory)));
             // Uses one static UnitOfWork and cache config shared by all requests.
-            var result = UOW.QueryAsDataset($"{string.Empty}ExistsQuery.aspx", BaseCacheConfig, list.ToArray());
-            return result;
+            return UOW.QueryAsDataset($"{string.Empty}ExistsQuery.aspx", BaseCacheConfig, list.ToArray());
         }
 
         /// <summary>
