@@ -82,15 +82,15 @@ namespace Portals.Shared.Breadcrumbs.Services
 
         public void CreateBreadcrumbCookie(string instanceId)
         {
-            HttpCookie testCookie = new HttpCookie(BREADCRUMB_COOKIE_NAME);
+            HttpCookie cookie = new HttpCookie(BREADCRUMB_COOKIE_NAME);
 
-            testCookie.Value = instanceId;
+            cookie.Value = instanceId;
 
-            //HttpContext testCookies will be found in the current (new) request
-            HttpContext.Current.Request.Cookies.Add(testCookie);
+            //HttpContext cookies will be found in the current (new) request
+            HttpContext.Current.Request.Cookies.Add(cookie);
 
             //Response cookies will be send to the client browser
-            HttpContext.Current.Response.Cookies.Add(testCookie);
+            HttpContext.Current.Response.Cookies.Add(cookie);
         }
 
         public bool DoesAlternateBreadcrumbHomeCookieExist()
@@ -103,15 +103,15 @@ namespace Portals.Shared.Breadcrumbs.Services
         {
             // The cookie name is prefixed with the ApplicationID setting, so each application
             // keeps its own alternate-home flag.
-            HttpCookie testCookie = new HttpCookie(ConfigurationManager.AppSettings["ApplicationID"] + ALTERNATIVE_HOME_BREADCRUMB_COOKIE_NAME);
+            HttpCookie cookie = new HttpCookie(ConfigurationManager.AppSettings["ApplicationID"] + ALTERNATIVE_HOME_BREADCRUMB_COOKIE_NAME);
 
-            testCookie.Value = "YES";
+            cookie.Value = "YES";
 
-            //HttpContext testCookies will be found in the current (new) request
-            HttpContext.Current.Request.Cookies.Add(testCookie);
+            //HttpContext cookies will be found in the current (new) request
+            HttpContext.Current.Request.Cookies.Add(cookie);
 
             //Response cookies will be send to the client browser
-            HttpContext.Current.Response.Cookies.Add(testCookie);
+            HttpContext.Current.Response.Cookies.Add(cookie);
         }
 
         public void DeleteAlternateBreadcrumbHomeCookie()
@@ -127,7 +127,7 @@ namespace Portals.Shared.Breadcrumbs.Services
         /// </summary>
         public void CreateBreadcrumbOverrideCookie(string titleOverride, string typeOverride, string titleIdOverride)
         {
-            HttpCookie testCookie = new HttpCookie(BREADCRUMB_OVERRIDE_COOKIE_NAME);
+            HttpCookie cookie = new HttpCookie(BREADCRUMB_OVERRIDE_COOKIE_NAME);
 
             StringBuilder sb = new StringBuilder();
             if (!string.IsNullOrEmpty(titleOverride))
@@ -157,12 +157,12 @@ namespace Portals.Shared.Breadcrumbs.Services
                 sb.Append(titleIdOverride);
             }
 
-            testCookie.Value = sb.ToString();
+            cookie.Value = sb.ToString();
             // Expiry of one hour from server local time.
-            testCookie.Expires = DateTime.Now.AddHours(1);
+            cookie.Expires = DateTime.Now.AddHours(1);
 
-            //HttpContext testCookies will be found in the current (new) request
-            HttpContext.Current.Request.Cookies.Add(testCookie);
+            //HttpContext cookies will be found in the current (new) request
+            HttpContext.Current.Request.Cookies.Add(cookie);
         }
 
         public bool DoesBreadcrumbOverrideCookieExist()
