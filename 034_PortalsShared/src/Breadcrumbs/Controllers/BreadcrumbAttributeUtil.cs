@@ -191,8 +191,8 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                 // if the crumb title is to be modified by the query parms present check that here
                 //
                 if (!String.IsNullOrEmpty(titleModifierQueryParmName)) {
-                    string modiforQPValue = request.QueryString[titleModifierQueryParmName];
-                    if (String.IsNullOrEmpty(modiforQPValue)) {
+                    string modifierQPValue = request.QueryString[titleModifierQueryParmName];
+                    if (String.IsNullOrEmpty(modifierQPValue)) {
                         //
                         // look for the default value and replace the title with that if found
                         //
@@ -211,17 +211,17 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                         //
                         // for every title modifier, find the first literal value match and use it as the modifier
                         //
-                        foreach (String md in titleModifierValues.Split('~')) {
+                        foreach (String titleModifier in titleModifierValues.Split('~')) {
                             // Each item is "value,resourceKey". The query value must match exactly
                             // and case sensitively; only the first match is applied.
-                            List<String> query = md.Split(',').ToList();
-                            if (modiforQPValue == query[0]) {
+                            List<String> modifierParts = titleModifier.Split(',').ToList();
+                            if (modifierQPValue == modifierParts[0]) {
                                 if (titleModifierAppend) {
-                                    baseTitle = String.Format("{0} {1}", baseTitle, Resources.AppStrings.ResourceManager.GetString(query[1]));
+                                    baseTitle = String.Format("{0} {1}", baseTitle, Resources.AppStrings.ResourceManager.GetString(modifierParts[1]));
                                     break;
                                 }
 
-                                baseTitle = Resources.AppStrings.ResourceManager.GetString(query[1]);
+                                baseTitle = Resources.AppStrings.ResourceManager.GetString(modifierParts[1]);
                                 break;
                             }
                         }
@@ -264,12 +264,12 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                     }
                     else {
                         StringBuilder extraIdValues = new StringBuilder();
-                        foreach (String exidqpn in extraIdInQueryParmNames.Split('~')) {
+                        foreach (String extraIdQueryParmName in extraIdInQueryParmNames.Split('~')) {
                             // Every extra name adds its separator even when the query value is
                             // missing. Example: prepend "-" and names a~b with a=7 and b absent
                             // give "-7-".
                             extraIdValues.Append(extraIdPrepend);
-                            extraIdValues.Append(request.QueryString[exidqpn]);
+                            extraIdValues.Append(request.QueryString[extraIdQueryParmName]);
                         }
 
                         if (String.IsNullOrEmpty(idInQueryParmName)) {
