@@ -348,12 +348,12 @@ namespace Portals.Shared.ReportEnabler
                 
                 foreach (CustomParamObject customparam in QueryParams.FindAll(x => x.Type == ParamType.CUSTOM))
                 {
-                    CustomParamValue test = null;
+                    CustomParamValue layoutValue = null;
                     if(customparam.SavedValues.Where(x => x.LayoutCode == GetLayout.Code).Count() > 0)
                     {
-                        test = customparam.SavedValues.Where(x => x.LayoutCode == GetLayout.Code).First();
+                        layoutValue = customparam.SavedValues.Where(x => x.LayoutCode == GetLayout.Code).First();
                     }
-                    if(test == null || string.IsNullOrWhiteSpace(test.Value))
+                    if(layoutValue == null || string.IsNullOrWhiteSpace(layoutValue.Value))
                     {
                         if(string.IsNullOrWhiteSpace(customparam.DefaultValue))
                         {
@@ -875,15 +875,15 @@ namespace Portals.Shared.ReportEnabler
 
         public static string GenerateReportInstance(string query, string name, string type, string digest)
         {
-            MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] bs = System.Text.Encoding.UTF8.GetBytes(query + name + type + digest);
-            bs = x.ComputeHash(bs);
-            StringBuilder s = new StringBuilder();
+            bs = md5.ComputeHash(bs);
+            StringBuilder hex = new StringBuilder();
             foreach (byte b in bs)
             {
-                s.Append(b.ToString("x2").ToLower());
+                hex.Append(b.ToString("x2").ToLower());
             }
-            return s.ToString();
+            return hex.ToString();
         }
 
         private bool CheckUser(string query, string name)
