@@ -740,10 +740,10 @@ namespace Portals.Shared.ReportEnabler.widgets
                     {
                         System.Drawing.Image img;
                         img = CreateEditorImage(pivotChart.PaletteRepository[paletteName]);
-                        string rootDif = Server.MapPath("images") + @"\" + paletteName + ".bmp";
+                        string imagePath = Server.MapPath("images") + @"\" + paletteName + ".bmp";
                         // Written through a file stream, whose path MONO_IOMAP maps as it does
                         // File.Exists's above (the image's own Save hands the path to GDI+ as is).
-                        using (FileStream file = File.Create(rootDif))
+                        using (FileStream file = File.Create(imagePath))
                         {
                             img.Save(file, ImageFormat.Bmp);
                         }
