@@ -789,11 +789,11 @@ namespace Portals.Shared.Dashboard.BLL
             foreach (Widget widget in Widgets.Where(x => x.DashboardID == dashboardView.ID))
             {
                 // use automapper to avoid holding reference to original object
-                Widget w = new Widget();
-                Mapper.Map(widget, w);
+                Widget widgetCopy = new Widget();
+                Mapper.Map(widget, widgetCopy);
 
                 // resolve width
-                string widgetWidth = w.Meta.PreferredSize;
+                string widgetWidth = widgetCopy.Meta.PreferredSize;
                 WidgetViewMeta widgetMetaView = layout.Rows.SelectMany(x => x.WidgetViewMeta).Where(x => x.WidgetID == widget.ID).FirstOrDefault();
 
                 if (widgetMetaView != null && widgetMetaView.WidgetSize != 0)
@@ -804,29 +804,29 @@ namespace Portals.Shared.Dashboard.BLL
                 switch (widgetWidth)
                 {
                     case "1":
-                        w.CssClass = "col-md-2";
+                        widgetCopy.CssClass = "col-md-2";
                         break;
                     case "2":
-                        w.CssClass = "col-md-4";
+                        widgetCopy.CssClass = "col-md-4";
                         break;
                     case "3":
-                        w.CssClass = "col-md-6";
+                        widgetCopy.CssClass = "col-md-6";
                         break;
                     case "4":
-                        w.CssClass = "col-md-8";
+                        widgetCopy.CssClass = "col-md-8";
                         break;
                     case "5":
-                        w.CssClass = "col-md-10";
+                        widgetCopy.CssClass = "col-md-10";
                         break;
                     case "6":
-                        w.CssClass = "col-md-12";
+                        widgetCopy.CssClass = "col-md-12";
                         break;
                     default:
-                        w.CssClass = "col-md-6";
+                        widgetCopy.CssClass = "col-md-6";
                         break;
                 }
 
-                dashboardView.Widgets.Add(w);
+                dashboardView.Widgets.Add(widgetCopy);
             }
 
             foreach (Row row in layout.Rows)
