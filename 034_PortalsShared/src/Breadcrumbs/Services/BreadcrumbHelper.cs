@@ -400,9 +400,9 @@ namespace Portals.Shared.Breadcrumbs.Services
 
                         if (!string.IsNullOrEmpty(baseController))
                         {
-                            foreach (string inheritedController2 in inController[baseController])
+                            foreach (string siblingController in inController[baseController])
                             {
-                                string inheritUrl = url.ToLower().Replace(baseController.ToLower(), inheritedController2.ToLower());
+                                string inheritUrl = url.ToLower().Replace(baseController.ToLower(), siblingController.ToLower());
 
                                 foundIndex = this.CheckForExistingUrlMatch(breadcrumbs, inheritUrl, ignoreQueryParm);
 
