@@ -140,7 +140,7 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                 // process each crumb and add to breadcrumb list
                 //
                 util.ProcessBreadcrumb(_id, _title, HttpContext.Current.Request, _reset, _replacePreviousStepBreadcrumbId, _updatePreviousInstead, _recheckPreviousTillNoMatch, _keepLastPreviousIfThis, _includeIdInTitle, _idInQueryParmName, _idPrepend, _extraIdInQueryParmNames, _extraIdPrepend,
-                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, (IBreadcrumbSetter)setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
+                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
             }
         }
 
@@ -163,7 +163,7 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                 // process each crumb and add to breadcrumb list
                 //
                 util.ProcessBreadcrumb(_id, _title, HttpContext.Current.Request, _reset, _replacePreviousStepBreadcrumbId, _updatePreviousInstead, _recheckPreviousTillNoMatch, _keepLastPreviousIfThis, _includeIdInTitle, _idInQueryParmName, _idPrepend, _extraIdInQueryParmNames, _extraIdPrepend,
-                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, (IBreadcrumbSetter)setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
+                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
             }
         }
 
@@ -186,7 +186,7 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                 // process each crumb and add to breadcrumb list
                 //
                 util.ProcessBreadcrumb(_id, _title, HttpContext.Current.Request, _reset, _replacePreviousStepBreadcrumbId, _updatePreviousInstead, _recheckPreviousTillNoMatch, _keepLastPreviousIfThis, _includeIdInTitle, _idInQueryParmName, _idPrepend, _extraIdInQueryParmNames, _extraIdPrepend,
-                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, (IBreadcrumbSetter)setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
+                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
             }
         }
 
@@ -209,7 +209,7 @@ namespace Portals.Shared.Breadcrumbs.Controllers {
                 // process each crumb and add to breadcrumb list
                 //
                 util.ProcessBreadcrumb(_id, _title, HttpContext.Current.Request, _reset, _replacePreviousStepBreadcrumbId, _updatePreviousInstead, _recheckPreviousTillNoMatch, _keepLastPreviousIfThis, _includeIdInTitle, _idInQueryParmName, _idPrepend, _extraIdInQueryParmNames, _extraIdPrepend, 
-                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, (IBreadcrumbSetter)setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
+                                        _titleModifierQueryParmName, _titleModifierValues, _titleModifierAppend, _canBeHome, _ignoreQueryParms, _inheritedController, setter, _setterUseId, _setterIdInQueryParmName, _checkQueryParmInItems, HttpContext.Current.Items);
             }
         }
     }
