@@ -142,17 +142,17 @@ namespace QueryPortalTool
         {
             B1AuthenticationResultData AuthData = B1ClientEnabler.Core.Data.B1AuthenticationResultData.CurrentAuthenticationResultData;
 
-            DashboardRole dashRoleOrderPadDashboard = new DashboardRole
+            DashboardRole dashboardRole = new DashboardRole
             {
                 UserRole = "Dashboard"
             };
 
-            DashboardRole dashRoleOrderSettings = new DashboardRole
+            DashboardRole dashboardAdminRole = new DashboardRole
             {
                 UserRole = "Dashboard Admin"
             };
 
-            List<DashboardRole> rolesThatEnableDashboard = new List<DashboardRole>() { dashRoleOrderPadDashboard, dashRoleOrderSettings };
+            List<DashboardRole> rolesThatEnableDashboard = new List<DashboardRole>() { dashboardRole, dashboardAdminRole };
 
             //Matching users roles with roles that can access the Dashboard
             var roles = DashboardManager.DashboardRoles.Where(x => AuthData.Roles.Contains(x.UserRole));
