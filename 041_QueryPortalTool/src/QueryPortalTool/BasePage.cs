@@ -108,11 +108,11 @@ namespace QueryPortalTool
 
             resourcePath = currentPath + "AppStrings.resx";
 
-            string strURLAppender = LocaleHelper.CurrentCulture.Name;
-            if (!strURLAppender.Equals("en"))
+            string cultureName = LocaleHelper.CurrentCulture.Name;
+            if (!cultureName.Equals("en"))
             {
                 // For example, culture "fr" gives AppStrings.fr.resx in the folder chosen above.
-                resourcePath = currentPath.Substring("../".Length) + "AppStrings." + strURLAppender + ".resx";
+                resourcePath = currentPath.Substring("../".Length) + "AppStrings." + cultureName + ".resx";
             }
 
             if (!File.Exists(Path.Combine(applicationPath, resourcePath)))
