@@ -53,7 +53,7 @@ namespace QueryPortalTool
             }
 
             // ServerVariables can be null for this key, so it is checked before IndexOf.
-            if ((Request.ServerVariables["http_user_agent"] as string) != null)
+            if (Request.ServerVariables["http_user_agent"] != null)
             {
                 if (Request.ServerVariables["http_user_agent"].IndexOf("Safari", StringComparison.CurrentCultureIgnoreCase) != -1)
                 {
