@@ -69,8 +69,8 @@ namespace QueryPortalTool.content
             // The doc entry is the last path segment of b1datauri up to its first dot; for
             // "/oOrders/123.xml" it is "123". A segment without a dot makes IndexOf return -1 and
             // Substring throw.
-            var myUri = Request["b1datauri"];
-            var docEntry = myUri.Split('/').Last();
+            var dataUri = Request["b1datauri"];
+            var docEntry = dataUri.Split('/').Last();
             docEntry = docEntry.Substring(0, docEntry.IndexOf('.'));
             hdnDocEntry.Value = docEntry;
 
@@ -106,9 +106,9 @@ namespace QueryPortalTool.content
             // The document kind comes from the URI text, while isInEditPage comes from the page
             // type; cancel rules use the first, edit rules and the link type letter use the
             // second.
-            bool isOrder = myUri.Contains("oOrders");
-            bool isQuote = myUri.Contains("oQuotes");
-            bool isDraft = myUri.Contains("oDrafts");
+            bool isOrder = dataUri.Contains("oOrders");
+            bool isQuote = dataUri.Contains("oQuotes");
+            bool isDraft = dataUri.Contains("oDrafts");
 
             hdnIsOrder.Value = isOrder.ToString();
 
