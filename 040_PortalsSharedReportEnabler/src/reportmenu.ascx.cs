@@ -108,7 +108,6 @@ namespace Portals.Shared.ReportEnabler
             // culture.
             qpMenuData.URI
                 = qpMenuData.URI
-                = qpMenuData.URI
                     + "&PortalApp=" + applicationID
                     + "&Locale=" + currentLocale;
 
