@@ -340,7 +340,7 @@ namespace Portals.Shared.ReportEnabler
             return false;
         }
 
-        private void FilterMenuData(B1AuthenticationResultData currentUser, DataTable myTable)
+        private void FilterMenuData(B1AuthenticationResultData currentUser, DataTable menuTable)
         {
             //http://stackoverflow.com/questions/2340685/removing-rows-with-datatable-based-on-two-criteria
             //http://stackoverflow.com/questions/1045471/datatable-what-is-the-syntax-for-selecting-all-the-rows-where-a-column-is-not-n
@@ -348,7 +348,7 @@ namespace Portals.Shared.ReportEnabler
 
             List<DataRow> rowsToDelete = new List<DataRow>();
 
-            foreach (DataRow r in myTable.Rows)
+            foreach (DataRow r in menuTable.Rows)
             {
 
                 /* Pseudo:
@@ -368,15 +368,15 @@ namespace Portals.Shared.ReportEnabler
             // table while enumerating its Rows collection throws.
             foreach (DataRow r in rowsToDelete)
             {
-                myTable.Rows.Remove(r);
+                menuTable.Rows.Remove(r);
             }
 
             // additionally store query and name values to session so we can compare to see which ones have weights
             // then we'll display in green the ones with weights on the main page report.
-            string[] queryArray = new string[myTable.Rows.Count];
-            string[] nameArray = new string[myTable.Rows.Count];
+            string[] queryArray = new string[menuTable.Rows.Count];
+            string[] nameArray = new string[menuTable.Rows.Count];
             int i = 0;
-            foreach (DataRow r in myTable.Rows)
+            foreach (DataRow r in menuTable.Rows)
             {
                 nameArray[i] = r["DisplayName"].ToString();
                 queryArray[i] = r["QueryName"].ToString();

@@ -1297,7 +1297,7 @@ namespace Portals.Shared.ReportEnabler.widgets
             return Encoding.UTF8.GetString(stream.ToArray());
         }
 
-        private void LoadPivotFields(DataTable myTable)
+        private void LoadPivotFields(DataTable reportTable)
         {
             try
             {
@@ -1305,7 +1305,7 @@ namespace Portals.Shared.ReportEnabler.widgets
                 // Fields are rebuilt from the data columns. Each field ID is the column name plus
                 // "_1", so it cannot clash with the date-part fields below.
                 pivotDisplay.Fields.Clear();
-                foreach (DataColumn column in myTable.Columns)
+                foreach (DataColumn column in reportTable.Columns)
                 {
                     var field = new PivotGridField();
                     field.FieldName = column.ColumnName;
