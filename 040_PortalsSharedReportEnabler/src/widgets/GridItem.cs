@@ -514,14 +514,14 @@ namespace Portals.Shared.ReportEnabler.widgets
         {
             // Thumbnail info is fetched for each cell as it is prepared. With no UOW manager or
             // unit of work, no cell gets currency or thumbnail text.
-            var b1Core = B1ClientEnabler.Core.B1ClientRegistry.UOWManager?.GetCurrentUOW(true);
+            var uow = B1ClientEnabler.Core.B1ClientRegistry.UOWManager?.GetCurrentUOW(true);
 
-            if (b1Core != null)
+            if (uow != null)
             {
-                var uow = b1Core.GetB1Data("/query/GetThumbnailInfo.aspx?reportId=" + baseReportPage.QueryID + "&format=DataSet", false);
+                var thumbnailInfo = uow.GetB1Data("/query/GetThumbnailInfo.aspx?reportId=" + baseReportPage.QueryID + "&format=DataSet", false);
                 DataSet thumbnailSet = new DataSet();
 
-                thumbnailSet.ReadXml(new System.Xml.XmlNodeReader(uow.Payload));
+                thumbnailSet.ReadXml(new System.Xml.XmlNodeReader(thumbnailInfo.Payload));
                 if (thumbnailSet.Tables.Count > 0)
                 {
                     if (thumbnailSet.Tables[0].Rows.Count > 0)
