@@ -961,11 +961,11 @@ namespace Portals.Shared.ReportEnabler.widgets
         /// <param name="ds"></param>
         private void GenerateColumns(DataSet ds)
         {
-            var b1Core = B1ClientEnabler.Core.B1ClientRegistry.UOWManager.GetCurrentUOW(true);
-            var uow = b1Core.GetB1Data("/query/GetThumbnailInfo.aspx?reportId=" + baseReportPage.QueryID + "&format=DataSet", false);
+            var uow = B1ClientEnabler.Core.B1ClientRegistry.UOWManager.GetCurrentUOW(true);
+            var thumbnailInfo = uow.GetB1Data("/query/GetThumbnailInfo.aspx?reportId=" + baseReportPage.QueryID + "&format=DataSet", false);
             DataSet thumbnailSet = new DataSet();
 
-            thumbnailSet.ReadXml(new System.Xml.XmlNodeReader(uow.Payload));
+            thumbnailSet.ReadXml(new System.Xml.XmlNodeReader(thumbnailInfo.Payload));
             // The second field of the first row names the note column. gridsHtmlDataCellPrepared
             // reads the same row and shows that field as a tooltip, so no grid column is made for
             // it here.
