@@ -969,7 +969,7 @@ namespace Portals.Shared.ReportEnabler.widgets
             // The second field of the first row names the note column. gridsHtmlDataCellPrepared
             // reads the same row and shows that field as a tooltip, so no grid column is made for
             // it here.
-            var thumbnailColumnName = thumbnailSet.Tables.Count > 0 && thumbnailSet.Tables[0].Rows.Count > 0 ?
+            var thumbnailNoteColumnName = thumbnailSet.Tables.Count > 0 && thumbnailSet.Tables[0].Rows.Count > 0 ?
                 thumbnailSet.Tables[0].Rows[0][1].ToString() : null;
             try
             {
@@ -977,7 +977,7 @@ namespace Portals.Shared.ReportEnabler.widgets
                 {
                     // A report with no thumbnail info gives a null name, and then every column is
                     // considered.
-                    if (string.IsNullOrEmpty(thumbnailColumnName) || col.ColumnName != thumbnailColumnName)
+                    if (string.IsNullOrEmpty(thumbnailNoteColumnName) || col.ColumnName != thumbnailNoteColumnName)
                     {
                         QueryDocLink link = baseReportPage.QueryLinks.Find(p => p.LinkColumn.Split('~')[0] == col.ColumnName);
 
