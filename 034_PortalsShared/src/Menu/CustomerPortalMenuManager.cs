@@ -136,11 +136,11 @@ namespace Portals.Shared.Menu
 
                 var query = new List<KeyValuePair<string, object>>();
                 var ds = _uow.QueryAsDataset("CP/StoreFrontAssignedCollections.aspx", query.ToArray()).Tables[0];
-                var rows = ds.AsEnumerable().Select(r => r["StoreFront"].ToString()).Distinct().ToList();
-                foreach (var row in rows)
+                var storeFronts = ds.AsEnumerable().Select(r => r["StoreFront"].ToString()).Distinct().ToList();
+                foreach (var storeFront in storeFronts)
                 {
-                    var collections = ds.AsEnumerable().Where(r => r["StoreFront"].ToString() == row).Select(r => r["Collection"].ToString()).ToList();
-                    _storeCollections.Add(row, collections);
+                    var collections = ds.AsEnumerable().Where(r => r["StoreFront"].ToString() == storeFront).Select(r => r["Collection"].ToString()).ToList();
+                    _storeCollections.Add(storeFront, collections);
                 }
             }
 
