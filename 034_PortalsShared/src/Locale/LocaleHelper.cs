@@ -52,26 +52,26 @@ namespace Portals.Shared.Locale
 		/// </summary>
 		public static decimal ParseDecimal(string val, decimal defaultVal)
 		{
-			decimal culture = 0;
-			bool parsedCulture = decimal.TryParse(val, NumberStyles.Any, LocaleHelper.CurrentCulture, out culture);
-			decimal invariantCulture = 0;
-			bool parsedInvariantCulture = decimal.TryParse(val, NumberStyles.Any, CultureInfo.InvariantCulture, out invariantCulture);
-			decimal enCulture = 0;
-			bool parsedEnCulture = decimal.TryParse(val, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out enCulture);
+			decimal currentCultureValue = 0;
+			bool parsedCulture = decimal.TryParse(val, NumberStyles.Any, LocaleHelper.CurrentCulture, out currentCultureValue);
+			decimal invariantValue = 0;
+			bool parsedInvariantCulture = decimal.TryParse(val, NumberStyles.Any, CultureInfo.InvariantCulture, out invariantValue);
+			decimal enUsValue = 0;
+			bool parsedEnCulture = decimal.TryParse(val, NumberStyles.Any, CultureInfo.GetCultureInfo("en-US"), out enUsValue);
 
 			decimal result;
 
-			if (parsedCulture && culture.ToString(LocaleHelper.CurrentCulture) == val)
+			if (parsedCulture && currentCultureValue.ToString(LocaleHelper.CurrentCulture) == val)
 			{
-				result = culture;
+				result = currentCultureValue;
 			}
-			else if (parsedInvariantCulture && invariantCulture.ToString(CultureInfo.InvariantCulture) == val)
+			else if (parsedInvariantCulture && invariantValue.ToString(CultureInfo.InvariantCulture) == val)
 			{
-				result = invariantCulture;
+				result = invariantValue;
 			}
-			else if (parsedEnCulture && enCulture.ToString(CultureInfo.GetCultureInfo("en-US")) == val)
+			else if (parsedEnCulture && enUsValue.ToString(CultureInfo.GetCultureInfo("en-US")) == val)
 			{
-				result = enCulture;
+				result = enUsValue;
 			}
 			else
 			{
