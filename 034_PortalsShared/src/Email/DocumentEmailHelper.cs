@@ -111,8 +111,8 @@ namespace Portals.Shared.Email
             var cardName = string.Empty;
             if (!string.IsNullOrEmpty(encodedCardCode))
             {
-                var dataset = uow.GetB1Data($"/object/display/oBusinessPartners/{encodedCardCode}.aspx", false);
-                cardName = dataset.GetXPathValueFromPayload("/BOM/BO/BusinessPartners/row/CardName");
+                var businessPartner = uow.GetB1Data($"/object/display/oBusinessPartners/{encodedCardCode}.aspx", false);
+                cardName = businessPartner.GetXPathValueFromPayload("/BOM/BO/BusinessPartners/row/CardName");
             }
 
             // The home portal uses the card code passed in; other portals always use the signed-in
