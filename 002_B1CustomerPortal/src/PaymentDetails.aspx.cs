@@ -44,7 +44,6 @@ namespace B1CustomerPortal
         /// </summary>
         protected void Page_PreRender(object sender, System.EventArgs e)
         {
-            //VGP2013030044
             string branchId = order.GetXPathValueFromPayload("BOM/BO/Payments/row/BPLID");
             string branchName = GetBranchName(branchId);
             order.TransformArgumentList.AddParam("branchName", "", branchName);
@@ -58,7 +57,7 @@ namespace B1CustomerPortal
             // Registers this document with the email control so it can be sent from the page.
             DocumentEmailSessionManager.AddSessionDocument(order, emailDocument);
 
-            //VGP2013030026 - Breadcrumb for setting Document Headers Dynamically
+            //Breadcrumb for setting Document Headers Dynamically
             string bcHeader = string.Empty;
             // Incoming payments get their own breadcrumb title; any other payment URI gets the
             // generic document details title.

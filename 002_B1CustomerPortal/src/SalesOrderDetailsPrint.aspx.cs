@@ -62,7 +62,7 @@ namespace B1CustomerPortal
                     showUOM = "true";
                 }
                             
-                //VGP2013020011 - Sales Order printable version should show the InvQty and UgpQty header columns
+                //Sales Order printable version should show the InvQty and UgpQty header columns
                 System.Xml.Xsl.XsltArgumentList xslArg = new System.Xml.Xsl.XsltArgumentList();
                 xslArg.AddParam("localeResx", "", currentResource);
                 xslArg.AddParam("currencyCode", "", UserCurrency.IsoCode);
@@ -84,7 +84,7 @@ namespace B1CustomerPortal
 
                  LoadExtension(xslArg);
 
-                this.order.TransformArgumentList = xslArg; //VGP2013020011
+                this.order.TransformArgumentList = xslArg;
             }
         }
     }
