@@ -565,7 +565,7 @@ namespace ExpensePortalService
                                     selectedLine.PoNum = docEntry;
                                     selectedLine.CompanyPayStatus = "C";
 
-                                    List<KeyValuePair<string, object>> stopParams = new List<KeyValuePair<string, object>>
+                                    List<KeyValuePair<string, object>> linkParams = new List<KeyValuePair<string, object>>
                             {
                                 new KeyValuePair<string, object>("AttachID", attachID),
                                 new KeyValuePair<string, object>("DocEntry", docEntry)
@@ -573,7 +573,7 @@ namespace ExpensePortalService
 
                                     // The linking query's result is not inspected, so a failed
                                     // link does not change the line's status.
-                                    uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", stopParams.ToArray());
+                                    uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", linkParams.ToArray());
                                     log.Debug("Update attachment/PO linkage (" + attachID + ")");
                                 }
                                 else
@@ -690,12 +690,12 @@ namespace ExpensePortalService
 
                                     if (!string.IsNullOrWhiteSpace(attachID))
                                     {
-                                        List<KeyValuePair<string, object>> stopParams = new List<KeyValuePair<string, object>>();
+                                        List<KeyValuePair<string, object>> linkParams = new List<KeyValuePair<string, object>>();
 
-                                        stopParams.Add(new KeyValuePair<string, object>("AttachID", attachID));
-                                        stopParams.Add(new KeyValuePair<string, object>("DocEntry", expDocEntry));
+                                        linkParams.Add(new KeyValuePair<string, object>("AttachID", attachID));
+                                        linkParams.Add(new KeyValuePair<string, object>("DocEntry", expDocEntry));
 
-                                        uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", stopParams.ToArray());
+                                        uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", linkParams.ToArray());
 
                                         log.Debug("Update attachment/PO linkage (" + attachID + ")");
                                     }
@@ -756,12 +756,12 @@ namespace ExpensePortalService
                                 {
                                     UpdateClaimLines(expDocEntry, ccSelectedLines.Where(l => allocations.Exists(a => a.BaseLineGuid == l.LineGuid)).ToList());
 
-                                    List<KeyValuePair<string, object>> stopParams = new List<KeyValuePair<string, object>>();
+                                    List<KeyValuePair<string, object>> linkParams = new List<KeyValuePair<string, object>>();
 
-                                    stopParams.Add(new KeyValuePair<string, object>("AttachID", attachID));
-                                    stopParams.Add(new KeyValuePair<string, object>("DocEntry", expDocEntry));
+                                    linkParams.Add(new KeyValuePair<string, object>("AttachID", attachID));
+                                    linkParams.Add(new KeyValuePair<string, object>("DocEntry", expDocEntry));
 
-                                    uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", stopParams.ToArray());
+                                    uow.QueryAsDataset("Expense/LinkAttachmentToPO.aspx", linkParams.ToArray());
 
                                     log.Debug("Updated attachment/PO linkage (" + attachID + ")");
 
@@ -862,32 +862,32 @@ namespace ExpensePortalService
 
                 // The allocation is matched by LineGuid. Without one, the line gets no PO and "-1"
                 // is returned.
-                IExpenseGLAllocation poLine = allocations.Find(x => x.BaseLineGuid == selectedLine.LineGuid);
+                IExpenseGLAllocation allocation = allocations.Find(x => x.BaseLineGuid == selectedLine.LineGuid);
 
-                if (poLine != null)
+                if (allocation != null)
                 {
-                    string costCenterOne = poLine.Dimension1;
-                    string costCenterTwo = poLine.Dimension2;
-                    string costCenterThree = poLine.Dimension3;
-                    string costCenterFour = poLine.Dimension4;
-                    string costCenterFive = poLine.Dimension5;
-                    string accountNumber = poLine.GLAccountNumber;
-                    string naturalAccount = poLine.NaturalAccountNumber;
+                    string costCenterOne = allocation.Dimension1;
+                    string costCenterTwo = allocation.Dimension2;
+                    string costCenterThree = allocation.Dimension3;
+                    string costCenterFour = allocation.Dimension4;
+                    string costCenterFive = allocation.Dimension5;
+                    string accountNumber = allocation.GLAccountNumber;
+                    string naturalAccount = allocation.NaturalAccountNumber;
 
                     // -- If GL Account not specified on claim, determine account number get based on 
                     // -- the natural account number (Segment 0) and the costing code info. 
                     if (string.IsNullOrWhiteSpace(accountNumber))
                     {
                         // -- Get the costing codes from the allocations.
-                        string segment1 = poLine.Segment1;
-                        string segment2 = poLine.Segment2;
-                        string segment3 = poLine.Segment3;
-                        string segment4 = poLine.Segment4;
-                        string segment5 = poLine.Segment5;
-                        string segment6 = poLine.Segment6;
-                        string segment7 = poLine.Segment7;
-                        string segment8 = poLine.Segment8;
-                        string segment9 = poLine.Segment9;
+                        string segment1 = allocation.Segment1;
+                        string segment2 = allocation.Segment2;
+                        string segment3 = allocation.Segment3;
+                        string segment4 = allocation.Segment4;
+                        string segment5 = allocation.Segment5;
+                        string segment6 = allocation.Segment6;
+                        string segment7 = allocation.Segment7;
+                        string segment8 = allocation.Segment8;
+                        string segment9 = allocation.Segment9;
 
                         // -- Call the account find method to get account information per natural account, and segment 1 - 9.
                         ExpenseGLAccount account = this._gLAPI.AllAccounts.Find(x =>
@@ -1139,34 +1139,34 @@ namespace ExpensePortalService
 
                 string expenseType = expenseTypeLine != null ? expenseTypeLine.Name : string.Empty;
 
-                IExpenseGLAllocation poLine = allocations.Find(x => x.BaseLineGuid == currLine.LineGuid);
+                IExpenseGLAllocation allocation = allocations.Find(x => x.BaseLineGuid == currLine.LineGuid);
 
-                log.Debug(poLine == null ? "GL Allocation is null for line id: " + currLine.LineId + ", Guid: " + currLine.LineGuid : "GL Allocation is not null.");
+                log.Debug(allocation == null ? "GL Allocation is null for line id: " + currLine.LineId + ", Guid: " + currLine.LineGuid : "GL Allocation is not null.");
 
-                if (poLine != null)
+                if (allocation != null)
                 {
-                    string costCenterOne = poLine.Dimension1;
-                    string costCenterTwo = poLine.Dimension2;
-                    string costCenterThree = poLine.Dimension3;
-                    string costCenterFour = poLine.Dimension4;
-                    string costCenterFive = poLine.Dimension5;
-                    string accountNumber = poLine.GLAccountNumber;
-                    string naturalAccount = poLine.NaturalAccountNumber;
+                    string costCenterOne = allocation.Dimension1;
+                    string costCenterTwo = allocation.Dimension2;
+                    string costCenterThree = allocation.Dimension3;
+                    string costCenterFour = allocation.Dimension4;
+                    string costCenterFive = allocation.Dimension5;
+                    string accountNumber = allocation.GLAccountNumber;
+                    string naturalAccount = allocation.NaturalAccountNumber;
 
                     // -- If GL Account not specified on claim, determine account number get based on 
                     // -- the natural account number (Segment 0) and the costing code info. 
                     if (string.IsNullOrWhiteSpace(accountNumber))
                     {
                         // Split the pieces of the GL allocation up so we can use them in the following linq.
-                        string segment1 = poLine.Segment1;
-                        string segment2 = poLine.Segment2;
-                        string segment3 = poLine.Segment3;
-                        string segment4 = poLine.Segment4;
-                        string segment5 = poLine.Segment5;
-                        string segment6 = poLine.Segment6;
-                        string segment7 = poLine.Segment7;
-                        string segment8 = poLine.Segment8;
-                        string segment9 = poLine.Segment9;
+                        string segment1 = allocation.Segment1;
+                        string segment2 = allocation.Segment2;
+                        string segment3 = allocation.Segment3;
+                        string segment4 = allocation.Segment4;
+                        string segment5 = allocation.Segment5;
+                        string segment6 = allocation.Segment6;
+                        string segment7 = allocation.Segment7;
+                        string segment8 = allocation.Segment8;
+                        string segment9 = allocation.Segment9;
 
                         // -- Call the account find method to get account information per natural account, and segment 1 - 9.
                         ExpenseGLAccount account = this._gLAPI.AllAccounts.Find(x =>
