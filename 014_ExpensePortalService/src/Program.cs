@@ -11,7 +11,7 @@ namespace ExpensePortalService
 {
     static class Program
     {
-        private static EventLog EL;
+        private static EventLog eventLog;
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
@@ -41,9 +41,9 @@ namespace ExpensePortalService
                     EventLog.CreateEventSource("B1IntegrationService", "NewLog");
                 }
 
-                EL = new EventLog();
-                EL.Source = "B1IntegrationService";
-                EL.WriteEntry(ex.Message, EventLogEntryType.Error);
+                eventLog = new EventLog();
+                eventLog.Source = "B1IntegrationService";
+                eventLog.WriteEntry(ex.Message, EventLogEntryType.Error);
             }
         }
     }
