@@ -186,8 +186,7 @@ namespace ExpensePortalService
             }
 
             // The text is encoded for display.
-            xmlResult = HttpUtility.HtmlEncode(xmlResult);
-            return xmlResult;
+            return HttpUtility.HtmlEncode(xmlResult);
         }
 
         private static string FormatXml(XmlNode xmlNode)

@@ -28,8 +28,7 @@ namespace ExpensePortalService.objects
 
             var linkedLines = request.LinesAttachments.FindAll(x => x.BaseLineId == selectedLine.LineId.ToString() && x.Linked == "Y");
             var linkIds = linkedLines.Select(y => y.BaseAttachId);
-            var elements = request.Attachments.Where(x => linkIds.Contains(x.LineId)).ToList();
-            return elements;
+            return request.Attachments.Where(x => linkIds.Contains(x.LineId)).ToList();
         }
     }
    
