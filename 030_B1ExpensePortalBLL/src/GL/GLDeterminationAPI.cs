@@ -79,8 +79,7 @@ namespace B1ExpensePortal.BLL.GL
             {
                 if (!this.Initialized)
                 {
-                    var cs = GetGLConfig();
-                    this.gLConfig = cs;
+                    this.gLConfig = GetGLConfig();
                     this.UserConfigs = new Dictionary<string, UserGLConfig>();
 
                     GetAllConfiguredAccounts();
