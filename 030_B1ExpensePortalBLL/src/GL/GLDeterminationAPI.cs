@@ -98,20 +98,20 @@ namespace B1ExpensePortal.BLL.GL
             , List<ExpenseClaimLine> expenseLines
             , List<ExpenseClaimGLAllocation> dataAllocations = null)
         {
-            var ca = dataAllocations == null ? new List<ExpenseClaimGLAllocation>() : dataAllocations;
-            var el = expenseLines == null ? new List<ExpenseClaimLine>() : expenseLines;
+            var allocations = dataAllocations == null ? new List<ExpenseClaimGLAllocation>() : dataAllocations;
+            var lines = expenseLines == null ? new List<ExpenseClaimLine>() : expenseLines;
 
-            return GetAllocations(currentUser, el.ToList<IExpenseLine>(), ca.ToList<IExpenseGLAllocation>());
+            return GetAllocations(currentUser, lines.ToList<IExpenseLine>(), allocations.ToList<IExpenseGLAllocation>());
         }
 
         public List<ExpenseGLLine> GetRequestAllocations(B1AuthenticationResultData currentUser
             , List<ExpenseRequestLine> expenseLines
             , List<ExpenseRequestGLAllocation> dataAllocations = null)
         {
-            var ca = dataAllocations == null ? new List<ExpenseRequestGLAllocation>() : dataAllocations;
-            var el = expenseLines == null ? new List<ExpenseRequestLine>() : expenseLines;
+            var allocations = dataAllocations == null ? new List<ExpenseRequestGLAllocation>() : dataAllocations;
+            var lines = expenseLines == null ? new List<ExpenseRequestLine>() : expenseLines;
 
-            return GetAllocations(currentUser, el.ToList<IExpenseLine>(), ca.ToList<IExpenseGLAllocation>());
+            return GetAllocations(currentUser, lines.ToList<IExpenseLine>(), allocations.ToList<IExpenseGLAllocation>());
         }
 
         public List<ExpenseGLLine> GetAllocations(B1AuthenticationResultData currentUser
@@ -359,8 +359,8 @@ namespace B1ExpensePortal.BLL.GL
 
                 /* Exceptions Code */
 
-                var segments = new List<ExpenseType>();
-                var AllExpenseType = new Dictionary<ExpenseType, List<ExpenseGLAccount>>();
+                var usersExpenseTypes = new List<ExpenseType>();
+                var accountsByExpenseType = new Dictionary<ExpenseType, List<ExpenseGLAccount>>();
 
                 // Collects accounts for each expensetype and stores by expense type
                 foreach (var et in expenseTypeAll)
@@ -369,18 +369,18 @@ namespace B1ExpensePortal.BLL.GL
                     accounts = this.FilterAccounts(accounts
                         , et.SegmentDimensions.Where(x => x.IsSegment));
 
-                    AllExpenseType.Add(et, accounts.ToList());
+                    accountsByExpenseType.Add(et, accounts.ToList());
                 }
 
                 // Collects the accounts of all expense types into a list
-                var listOfExpType = new List<ExpenseGLAccount>();
-                foreach (var et in AllExpenseType.Values)
+                var expenseTypeAccounts = new List<ExpenseGLAccount>();
+                foreach (var accounts in accountsByExpenseType.Values)
                 {
-                    listOfExpType.AddRange(et);
+                    expenseTypeAccounts.AddRange(accounts);
                 }
 
                 // Collects distinct accounts across all expense type
-                var allAcctDistinct = listOfExpType.Distinct(new ExpenseGLAccountComparer()).ToList();
+                var allAcctDistinct = expenseTypeAccounts.Distinct(new ExpenseGLAccountComparer()).ToList();
 
                 // Filters distinct(ALL) accounts collected for only user 
                 // configured segments to see if any accounts
@@ -405,12 +405,12 @@ namespace B1ExpensePortal.BLL.GL
                            && !string.IsNullOrWhiteSpace(x.GLAcct)
                            select x;
 
-                segments.AddRange(glEt);
+                usersExpenseTypes.AddRange(glEt);
 
-                var intersects = listOfExpType.Intersect(userAcctDistinct);
+                var intersects = expenseTypeAccounts.Intersect(userAcctDistinct);
                 var intAccountsArray = intersects as ExpenseGLAccount[] ?? intersects.ToArray();
 
-                foreach (var kvp in AllExpenseType)
+                foreach (var kvp in accountsByExpenseType)
                 {
                     foreach (var account in kvp.Value)
                     {
@@ -418,13 +418,13 @@ namespace B1ExpensePortal.BLL.GL
                         {
                             if (intAccount.CompareTo(account) > 0)
                             {
-                                segments.Add(kvp.Key);
+                                usersExpenseTypes.Add(kvp.Key);
                             }
                         }
                     }
                 }
 
-                var result = segments.Distinct(new ExpenseTypeComparer()).ToList();
+                var result = usersExpenseTypes.Distinct(new ExpenseTypeComparer()).ToList();
 
                 /* End of Exceptions Code */
 
@@ -553,7 +553,7 @@ namespace B1ExpensePortal.BLL.GL
                 {
                     this.allAccounts = new List<ExpenseGLAccount>();
 
-                    var t = from r in this.UOW.QueryAsDataset("Expense/GLAllAccountsDetails.aspx").Tables[0].AsEnumerable()
+                    var accounts = from r in this.UOW.QueryAsDataset("Expense/GLAllAccountsDetails.aspx").Tables[0].AsEnumerable()
                             select new ExpenseGLAccount()
                             {
                                 AccountCode = Convert.IsDBNull(r["AcctCode"]) ? null : r["AcctCode"].ToString()
@@ -569,7 +569,7 @@ namespace B1ExpensePortal.BLL.GL
                               , Segment8 = Convert.IsDBNull(r["Segment_8"]) ? null : r["Segment_8"].ToString()
                               , Segment9 = Convert.IsDBNull(r["Segment_9"]) ? null : r["Segment_9"].ToString()
                             };
-                    this.allAccounts = t.ToList();
+                    this.allAccounts = accounts.ToList();
                 }
             }
             catch (Exception e)
@@ -747,10 +747,10 @@ namespace B1ExpensePortal.BLL.GL
             }
         }
 
-        private List<SegmentDimensionLine> BuildGLLine(UserGLConfig config, ExpenseType e)
+        private List<SegmentDimensionLine> BuildGLLine(UserGLConfig config, ExpenseType expenseType)
         {
             var SDLines = new List<SegmentDimensionLine>();
-            var directAccountMapping = e == null ? false : !string.IsNullOrWhiteSpace(e.GLAcct);
+            var directAccountMapping = expenseType == null ? false : !string.IsNullOrWhiteSpace(expenseType.GLAcct);
 
             var hasOverideRole = config == null ? false : config.HasOverrideRole;
 
@@ -775,13 +775,13 @@ namespace B1ExpensePortal.BLL.GL
                 log.Error("UserGLConfig is null");
             }
 
-            if (e != null)
+            if (expenseType != null)
             {
-                if (e.SegmentDimensions != null && e.SegmentDimensions.Any())
+                if (expenseType.SegmentDimensions != null && expenseType.SegmentDimensions.Any())
                 {
                     log.Debug("Processing \"Expense Type\" segment/dimension mappings");
                     AddSegmentDimensionLines(SDLines
-                        , e.SegmentDimensions
+                        , expenseType.SegmentDimensions
                         , hasOverideRole
                         , directAccountMapping
                         , SegmentDimensionType.ExpenseType);
@@ -848,7 +848,7 @@ namespace B1ExpensePortal.BLL.GL
                             , sd.SegDim
                             , sd.Value);
 
-                        var promptLine = new SegmentDimensionLine()
+                        var fixedLine = new SegmentDimensionLine()
                         {
                             AllowOverride = false
                             ,
@@ -867,7 +867,7 @@ namespace B1ExpensePortal.BLL.GL
                             SegDim = this.GLConfig.SegmentDimensions.Find(x => x.Number == sd.Code && x.IsSegment == (sd.Type == "Seg"))
                         };
 
-                        SDLines.Add(promptLine);
+                        SDLines.Add(fixedLine);
                     }
                 }
                 else
@@ -895,7 +895,7 @@ namespace B1ExpensePortal.BLL.GL
             foreach (var segmentDimension in segmentDimensions)
             {
                 var isSegment = segmentDimension.IsSegment;
-                var isDimenstron = !isSegment;
+                var isDimension = !isSegment;
                 var sdName = isSegment ? "Segment" : "Dimension";
                 var dTitle = string.Format("{0} {1} name: {2}, number: {3}, value {4}"
                     , userType
@@ -931,7 +931,7 @@ namespace B1ExpensePortal.BLL.GL
                     continue;
                 }
 
-                if ((isSegment && !directAccountMapping) || isDimenstron)
+                if ((isSegment && !directAccountMapping) || isDimension)
                 {
                     log.DebugFormat("Adding {0}.", dTitle);
 
