@@ -36,11 +36,11 @@ namespace B1ExpensePortal.BLL.CCImport
         /// <summary>
         /// -1 means no employee column is mapped. ParseLineForData then leaves the card ID unset.
         /// </summary>
-        private int _employeeId = -1;
+        private int _employeeIdColNum = -1;
         public int EmployeeIdColNum
         {
-            get { return _employeeId; }
-            set { _employeeId = value; }
+            get { return _employeeIdColNum; }
+            set { _employeeIdColNum = value; }
         }
     }
 }

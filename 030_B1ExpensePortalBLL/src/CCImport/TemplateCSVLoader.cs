@@ -224,10 +224,10 @@ namespace B1ExpensePortal.BLL.CCImport
 
             try
             {
-                decimal checkAmt = 0;
-                // TryGetField leaves checkAmt at 0 when the field does not parse, so a blank or
+                decimal debitAmt = 0;
+                // TryGetField leaves debitAmt at 0 when the field does not parse, so a blank or
                 // non-numeric debit column never counts as a credit under the sign methods.
-                csv.TryGetField<decimal>(Template.ColumnMap.DebitAmountColNum, out checkAmt);
+                csv.TryGetField<decimal>(Template.ColumnMap.DebitAmountColNum, out debitAmt);
 
                 switch (Template.ColumnMap.CreditDeterminationMethod)
                 {
@@ -236,16 +236,16 @@ namespace B1ExpensePortal.BLL.CCImport
                         ret = Template.ColumnMap.CreditIdentifierMatchString.Equals(matchIn);
                         break;
                     case CreditMethodEnum.NegativeAmount:
-                        ret = (checkAmt < 0);
+                        ret = (debitAmt < 0);
                         break;
                     case CreditMethodEnum.PositiveAmount:
-                        ret = (checkAmt > 0);
+                        ret = (debitAmt > 0);
                         break;
                     case CreditMethodEnum.SeparateColumns:
-                        decimal checkAmt2 = 0;
-                        csv.TryGetField<decimal>(Template.ColumnMap.CreditAmountColNum, out checkAmt2);
+                        decimal creditAmt = 0;
+                        csv.TryGetField<decimal>(Template.ColumnMap.CreditAmountColNum, out creditAmt);
                         // Any nonzero credit column marks a credit, even one that is negative.
-                        ret = checkAmt2 != 0;
+                        ret = creditAmt != 0;
                         break;
                 }
             }

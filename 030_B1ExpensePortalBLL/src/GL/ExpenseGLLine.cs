@@ -130,13 +130,13 @@ namespace B1ExpensePortal.BLL.GL
 			{
 				this.BaseLineGuid = allocation.BaseLineGuid;
 			}
-			Type monitor = allocation.GetType();
+			Type allocationType = allocation.GetType();
             // Segment properties are read by name through reflection ("Segment1" to "Segment9").
             // The line matches on Number as a string plus IsSegment, so a segment and a dimension
             // may share the same Number.
             for (int iSegNum = 1; iSegNum <= 9; iSegNum++)
             {
-                string currentSegmentValue = Utility.ExpenseUtility.GetPropertyValue(monitor, allocation, string.Format("Segment{0}", iSegNum));
+                string currentSegmentValue = Utility.ExpenseUtility.GetPropertyValue(allocationType, allocation, string.Format("Segment{0}", iSegNum));
                 if (!string.IsNullOrWhiteSpace(currentSegmentValue))
                 {
                     SegmentDimensionLine seg = SegmentDimensions.Find(x => x.SegDim.Number == iSegNum.ToString() && x.SegDim.IsSegment);
@@ -148,7 +148,7 @@ namespace B1ExpensePortal.BLL.GL
             }
             for (int iDimNum = 1; iDimNum <= 5; iDimNum++)
             {
-                string currentDimensionValue = Utility.ExpenseUtility.GetPropertyValue(monitor, allocation, string.Format("Dimension{0}", iDimNum));
+                string currentDimensionValue = Utility.ExpenseUtility.GetPropertyValue(allocationType, allocation, string.Format("Dimension{0}", iDimNum));
                 if (!string.IsNullOrWhiteSpace(currentDimensionValue))
                 {
                     SegmentDimensionLine dim = SegmentDimensions.Find(x => x.SegDim.Number == iDimNum.ToString() && !x.SegDim.IsSegment);
@@ -158,7 +158,7 @@ namespace B1ExpensePortal.BLL.GL
                         // The override flag is read for every matched dimension, but it is applied
                         // only for request allocations. For other allocations, Overidden keeps its
                         // previous value.
-                        string overriden = Utility.ExpenseUtility.GetPropertyValue(monitor, allocation, string.Format("Dimension{0}Override", iDimNum));
+                        string overriden = Utility.ExpenseUtility.GetPropertyValue(allocationType, allocation, string.Format("Dimension{0}Override", iDimNum));
                         if (isRequestAllocation)
                         {
                             dim.Overidden = (overriden == "Y");
