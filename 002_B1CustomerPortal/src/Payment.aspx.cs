@@ -23,11 +23,11 @@ namespace B1CustomerPortal
         /// The document list lives in session under "DOCLIST"; a missing entry reads as a new empty
         /// list, so callers never see null, but items added to that empty list are not stored back.
         /// </summary>
-        private List<PaymentDocument> var_DocList
+        private List<PaymentDocument> DocList
         {
             get {
-                var DocList = Session["DOCLIST"];
-                if (DocList != null) return (List<PaymentDocument>)DocList;
+                var docList = Session["DOCLIST"];
+                if (docList != null) return (List<PaymentDocument>)docList;
                 else return new List<PaymentDocument>();
             }
             set { Session["DOCLIST"] = value; }
@@ -37,7 +37,7 @@ namespace B1CustomerPortal
         {
             // With nothing picked for payment the page has nothing to show, so it sends the user
             // back to the payment list.
-            if (var_DocList.Count == 0)
+            if (DocList.Count == 0)
             {
                 Response.Redirect("~/payment/paymentlist");
                 return;
@@ -84,15 +84,15 @@ namespace B1CustomerPortal
                 {
                     // This conversion uses the current culture, while the session amount below
                     // uses the invariant culture.
-                    var success = Convert.ToDecimal(e.Value).ToString();
-                    var totalAmount = extensions.FormatCurrency(success, UserCurrency.IsoCode);
+                    var amountText = Convert.ToDecimal(e.Value).ToString();
+                    var totalAmount = extensions.FormatCurrency(amountText, UserCurrency.IsoCode);
                     ((System.Web.UI.WebControls.Label)payScreen.FindControl("lblOriginalBalance")).Text = totalAmount;
                     // A stored card amount replaces the grid total for the balance and footer, but
                     // the original-balance label still shows the grid total.
                     if (Session["CREDIT_CARD_PAY_AMT"] != null)
                     {
-                        success = Convert.ToDecimal(Session["CREDIT_CARD_PAY_AMT"]).ToString(CultureInfo.InvariantCulture);
-                        totalAmount = extensions.FormatCurrency(success, UserCurrency.IsoCode);
+                        amountText = Convert.ToDecimal(Session["CREDIT_CARD_PAY_AMT"]).ToString(CultureInfo.InvariantCulture);
+                        totalAmount = extensions.FormatCurrency(amountText, UserCurrency.IsoCode);
                     }
                     Label lblBalance = (Label)payScreen.FindControl("lblBalance");
                     lblBalance.Text = totalAmount;
@@ -113,7 +113,7 @@ namespace B1CustomerPortal
         }
         private void BindLoadingLines()
         {
-            this.gridDocuments.DataSource = this.var_DocList;
+            this.gridDocuments.DataSource = this.DocList;
             this.gridDocuments.DataBind();
         }
 

@@ -85,9 +85,9 @@ namespace B1CustomerPortal.controls {
                 {
                     // The value "c" marks the custom-address entry. OnPreRender and AddressCode
                     // compare against it.
-                    ListEditItem cael = new ListEditItem(Resources.AppStrings.LblCustomAddress, "c");
+                    ListEditItem customAddressItem = new ListEditItem(Resources.AppStrings.LblCustomAddress, "c");
 
-                    addressList.Items.Add(cael);
+                    addressList.Items.Add(customAddressItem);
                 }
                 // Kept in session under the address type so that callbacks can look up rows
                 // without fetching again. Two instances with the same AddressType share one entry.

@@ -143,7 +143,7 @@ namespace B1CustomerPortal.objects
         /// </summary>
         public static DocEntryObject LoadDocumentFromFile(string path)
         {
-            DocEntryObject dl = null;
+            DocEntryObject document = null;
             if (!string.IsNullOrEmpty(path) && File.Exists(path))
             {
                 using (Stream openFileStream = File.Open(path, FileMode.Open))
@@ -151,10 +151,10 @@ namespace B1CustomerPortal.objects
                     BinaryFormatter deserializer = new BinaryFormatter();
                     // The binder limits which types the file may create while it is read.
                     deserializer.Binder = new DocEntrySerializationBinder();
-                    dl = (DocEntryObject)deserializer.Deserialize(openFileStream);
+                    document = (DocEntryObject)deserializer.Deserialize(openFileStream);
                 }
             }
-            return dl;
+            return document;
         }
 
         /// <summary>

@@ -33,11 +33,11 @@ namespace B1CustomerPortal.objects.Services
             // The partner name appears twice, as namespace and as class prefix: partner "Quadavia"
             // gives "B1CustomerPortal.objects.Services.Quadavia.QuadaviaRecentActivityHelper"; with
             // no partner it gives "B1CustomerPortal.objects.Services.RecentActivityHelper".
-            string _objectPath = string.Format("{0}.{1}{2}{3}", ObjectsPath,
+            string objectPath = string.Format("{0}.{1}{2}{3}", ObjectsPath,
                                     !string.IsNullOrEmpty(StrategicPartnerName) ? StrategicPartnerName + "." : string.Empty,
                                     StrategicPartnerName.Trim(),
                                     typeof(RecentActivityHelper).Name);
-            Type activityHelperType = GetActivityHelperType(_objectPath);
+            Type activityHelperType = GetActivityHelperType(objectPath);
 
             object[] constructorParameter = { page };
             // The helper type needs a public constructor taking the RecentActivity control;
@@ -181,12 +181,12 @@ namespace B1CustomerPortal.objects.Services
     public class RecentActityGrid
     {
         private RecentActityGrid() { }
-        public RecentActityGrid(DataSet _DsDataTable, int _Index, object _grid, bool _showFooter)
+        public RecentActityGrid(DataSet dataSet, int index, object grid, bool showFooter)
         {
-            ReportDataTable = _DsDataTable.Tables[_Index];
-            this.Index = _Index;
-            this.Grid = (ASPxGridView)_grid;
-            this.ShowFooter = _showFooter;
+            ReportDataTable = dataSet.Tables[index];
+            this.Index = index;
+            this.Grid = (ASPxGridView)grid;
+            this.ShowFooter = showFooter;
         }
 
         public int Index { get; set; }
