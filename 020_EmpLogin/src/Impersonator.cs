@@ -31,8 +31,7 @@ namespace EmpLogin
                 // attribute.
                 string classArtifact = string.IsNullOrWhiteSpace(CssClass) ? "" : $@" class=""{CssClass}""";
                 string onClickArtifact = string.IsNullOrWhiteSpace(OnClick) ? "" : $@" onclick=""{OnClick}""";
-                string s = string.Format(htmlTemplate, RedirectURL, classArtifact, onClickArtifact, Text);
-                output.Write(s);
+                output.Write(string.Format(htmlTemplate, RedirectURL, classArtifact, onClickArtifact, Text));
             }
         }
     }

@@ -76,11 +76,10 @@ namespace B1OpportunityManager.BLL
             // This builds the list locally and makes no server call. Each entry pairs a resource
             // key with the value the UI stores. The array is created again on every call, so
             // callers may change it.
-            var items = new object[2]{ 
+            return new object[2]{ 
                 new KeyValuePair<string, object>("bo_BillTo", "BillTo"),
                 new KeyValuePair<string, object>("bo_ShipTo", "ShipTo")
                 };
-            return items; 
         }
     }
 }

@@ -50,7 +50,7 @@ namespace B1OpportunityManager.DOL
         {
 
 
-            XDocument doc = new XDocument
+            return new XDocument
                 (
                     new XElement("GridSettings",
                                  (from a in GridSettings
@@ -58,8 +58,6 @@ namespace B1OpportunityManager.DOL
                                                       new XElement(a.GridName, a.GridSettings)))
                                                   .ToArray())
                 );
-
-            return doc;
         }
 
         /// <summary>
