@@ -43,29 +43,29 @@ namespace B1OrderPad.Expenses
                 {
                     throw new ArgumentNullException("definition");
                 }
-                EzProviderDefinition ra = null;
+                EzProviderDefinition rateDefinition = null;
                 if (definition[0] != null)
                 {
                     // The carrier JSON is parsed first because its ProviderType picks the
                     // definition subclass; carriers not listed below keep the base definition.
-                    ra = JsonConvert.DeserializeObject<EzProviderDefinition>(definition[0]);
+                    rateDefinition = JsonConvert.DeserializeObject<EzProviderDefinition>(definition[0]);
                     if (packageprovider.ProviderType == EzratesProviders.epUSPS)
                     {
-                        ra = JsonConvert.DeserializeObject<USPSDefinition>(definition[0]);
+                        rateDefinition = JsonConvert.DeserializeObject<USPSDefinition>(definition[0]);
                     }
                     else if (packageprovider.ProviderType == EzratesProviders.epCanadaPost)
                     {
-                        ra = JsonConvert.DeserializeObject<CanadaPostDefinition>(definition[0]);
+                        rateDefinition = JsonConvert.DeserializeObject<CanadaPostDefinition>(definition[0]);
                     }
                     else if (packageprovider.ProviderType == EzratesProviders.epUPS)
                     {
-                        ra = JsonConvert.DeserializeObject<UPSDefinition>(definition[0]);
+                        rateDefinition = JsonConvert.DeserializeObject<UPSDefinition>(definition[0]);
                     }
                     else if (packageprovider.ProviderType == EzratesProviders.epFedEx)
                     {
-                        ra = JsonConvert.DeserializeObject<FedExDefinition>(definition[0]);
+                        rateDefinition = JsonConvert.DeserializeObject<FedExDefinition>(definition[0]);
                     }
-                    Definition = ra;
+                    Definition = rateDefinition;
                     return;
                 }
                 throw new ArgumentNullException("definition");

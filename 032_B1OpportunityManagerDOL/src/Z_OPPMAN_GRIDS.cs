@@ -67,8 +67,8 @@ namespace B1OpportunityManager.DOL
         public void DeserializeGridSettings(string settingsXML)
         {
             XDocument doc = XDocument.Parse(settingsXML);
-            var x = new List<GridSetting>();
-            x = (from a in doc.Descendants("GridSettings").Single().Elements().Elements()
+            var settings = new List<GridSetting>();
+            settings = (from a in doc.Descendants("GridSettings").Single().Elements().Elements()
                  select new GridSetting 
                  {
                      // The element name becomes the grid name and its text the saved settings,
@@ -76,7 +76,7 @@ namespace B1OpportunityManager.DOL
                      GridName = a.Name.ToString(),
                      GridSettings = a.Value
                  }).ToList();
-            GridSettings = x;
+            GridSettings = settings;
             return;
         }
 

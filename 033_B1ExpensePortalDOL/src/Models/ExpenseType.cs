@@ -55,12 +55,12 @@ namespace B1ExpensePortal.DOL.Models
 
             // SegmentDimensions must be set before this call or the loop throws. Every entry must
             // be an ExpenseTypeSegmentDimension, or the cast throws.
-            foreach (ExpenseTypeSegmentDimension ds in SegmentDimensions)
+            foreach (ExpenseTypeSegmentDimension segmentDimension in SegmentDimensions)
             {
-                if (ds.IsSegment)
+                if (segmentDimension.IsSegment)
                 {
                     res.Append("-");
-                    res.Append(ds.Value);
+                    res.Append(segmentDimension.Value);
                 }
             }
 
