@@ -116,16 +116,16 @@ namespace B1CustomerPortal
                 // The session copy wins; the file is read only when the session holds nothing, and
                 // a fresh empty object is cached if the file yields none, so the file is not read
                 // again this session.
-                var o = Session["CurrentDocEntry"];
+                var docEntry = Session["CurrentDocEntry"];
 
-                if (o == null)
+                if (docEntry == null)
                 {
-                    o = DocEntryObject.LoadDocumentFromFile(CustomerDataFile);
-                    if (o == null) o = new DocEntryObject();
-                    Session.Add("CurrentDocEntry", o);
+                    docEntry = DocEntryObject.LoadDocumentFromFile(CustomerDataFile);
+                    if (docEntry == null) docEntry = new DocEntryObject();
+                    Session.Add("CurrentDocEntry", docEntry);
                 }
 
-                return (DocEntryObject)o;
+                return (DocEntryObject)docEntry;
             }
             set
             {
