@@ -752,7 +752,7 @@ namespace B1ExpensePortal.BLL.GL
             var SDLines = new List<SegmentDimensionLine>();
             var directAccountMapping = expenseType == null ? false : !string.IsNullOrWhiteSpace(expenseType.GLAcct);
 
-            var hasOverideRole = config == null ? false : config.HasOverrideRole;
+            var hasOverrideRole = config == null ? false : config.HasOverrideRole;
 
             if(config != null)
             {
@@ -761,7 +761,7 @@ namespace B1ExpensePortal.BLL.GL
                     log.DebugFormat("Processing \"User\" segment/dimension mappings for empId={0}", config.EmpId);
                     AddSegmentDimensionLines(SDLines
                         , config.SegmentDimensions
-                        , hasOverideRole
+                        , hasOverrideRole
                         , directAccountMapping
                         , SegmentDimensionType.User);
                 }
@@ -782,7 +782,7 @@ namespace B1ExpensePortal.BLL.GL
                     log.Debug("Processing \"Expense Type\" segment/dimension mappings");
                     AddSegmentDimensionLines(SDLines
                         , expenseType.SegmentDimensions
-                        , hasOverideRole
+                        , hasOverrideRole
                         , directAccountMapping
                         , SegmentDimensionType.ExpenseType);
                 }
@@ -812,7 +812,7 @@ namespace B1ExpensePortal.BLL.GL
 
                         var promptLine = new SegmentDimensionLine()
                         {
-                            AllowOverride = hasOverideRole
+                            AllowOverride = hasOverrideRole
                             ,
                             CurrentValue = ""
                             ,
