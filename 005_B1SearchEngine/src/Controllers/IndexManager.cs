@@ -92,14 +92,14 @@ namespace B1SearchEngine.Controllers
                 _logger.LogInformation("Search Index Service started");
             }
             //Let the timer begin when we start
-            _timer = new Timer(TimerCallback, null, _interval, -1);
+            _timer = new Timer(TimerCallback, null, _interval, Timeout.Infinite);
         }
 
         public void Stop()
         {
             if (_isRunning && _timer != null)
             {
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
                 _isRunning = false;
             }
         }
@@ -116,7 +116,7 @@ namespace B1SearchEngine.Controllers
             {
                 _logger.LogError(new EventId(1), ex, "Error of type '({0})-{1}' occured during scheduled update", ex.GetType().ToString(), ex.Message);
             }
-            _timer.Change(_interval, -1);
+            _timer.Change(_interval, Timeout.Infinite);
         }
     }
     public interface IIndexManager
