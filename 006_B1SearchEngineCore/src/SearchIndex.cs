@@ -47,8 +47,7 @@ namespace B1SearchEngine.Core
             get
             {
                 string subLocation = _indexStateManager.GetCurrentIndexSubdir();
-                string indexPath = Path.Combine(_baseItemIndexLocation, subLocation);
-                return indexPath;
+                return Path.Combine(_baseItemIndexLocation, subLocation);
             }
         }
         private string OfflineIndexLocation
@@ -56,8 +55,7 @@ namespace B1SearchEngine.Core
             get
             {
                 string subLocation = _indexStateManager.GetOfflineIndexSubdir();
-                string indexPath = Path.Combine(_baseItemIndexLocation, subLocation);
-                return indexPath;
+                return Path.Combine(_baseItemIndexLocation, subLocation);
             }
         }
         public SearchIndex(IIndexConfigService configService, IIndexStateManager indexStateManager, ILogger<SearchIndex<T>> logger)

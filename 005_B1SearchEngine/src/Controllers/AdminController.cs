@@ -21,8 +21,7 @@ namespace B1SearchEngine.Controllers
         [Route("batchstatus")]
         public BatchIndexResults Get()
         {
-            var results = _index.GetLatestResults();
-            return results;
+            return _index.GetLatestResults();
         }
 
         private static DateTime startTime = DateTime.Now; 

@@ -53,8 +53,7 @@ namespace B1SearchEngine.Api.Controllers
                 {
                     return new List<ExpandoObject>();
                 }
-                var dynamicResults = _index.Search(query).Select(x => JsonConvert.DeserializeObject<ExpandoObject>(x.ObjectData));
-                return dynamicResults;
+                return _index.Search(query).Select(x => JsonConvert.DeserializeObject<ExpandoObject>(x.ObjectData));
             }
             catch (Exception ex)
             {
