@@ -74,8 +74,6 @@ namespace welnoTra.BLL.Objects
         /// </summary>
         public static string Serialize(T config)
         {
-            string xmlConfig = string.Empty;
-
             XmlSerializer xs = new XmlSerializer(typeof(T));
             MemoryStream memoryStream = new MemoryStream();
 
@@ -93,9 +91,7 @@ namespace welnoTra.BLL.Objects
         public static T Deserialize(string xmlConfig)
         {
             XmlSerializer xsDeserialize = new XmlSerializer(typeof(T));
-            var config = (T)xsDeserialize.Deserialize(new StringReader(xmlConfig));
-
-            return config;
+            return (T)xsDeserialize.Deserialize(new StringReader(xmlConfig));
         }
 
         /// <summary>

@@ -131,8 +131,7 @@ namespace welnoTra.BLL.Objects.RestClients
         {
             // Each result must carry a "Code" key; a missing key throws KeyNotFoundException, and
             // a null value throws NullReferenceException.
-            var resultList = ProductSearch(query).Select( x => ((IDictionary<string, object>)x)["Code"].ToString()).ToList();
-            return resultList;
+            return ProductSearch(query).Select( x => ((IDictionary<string, object>)x)["Code"].ToString()).ToList();
         }
 
         public IEnumerable<ExpandoObject> ProductSearch(string query) 
