@@ -11,9 +11,7 @@ namespace IIS7SetupUtilities
             public bool DeleteWebSite(string siteName, string virtualDirectoryName)
             {
                 DeleteWebWorker worker = new DeleteWebWorker(siteName, virtualDirectoryName);
-                bool retVal = worker.DoWork();
-
-                return retVal;
+                return worker.DoWork();
             }
         } 
     
