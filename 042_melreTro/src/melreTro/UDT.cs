@@ -200,8 +200,7 @@ namespace melreTro
                         {
                             while (reader.Read())
                             {
-                                string s = reader.GetString(reader.GetOrdinal("Code"));
-                                oStringList.Add(s);
+                                oStringList.Add(reader.GetString(reader.GetOrdinal("Code")));
                             }
                         }
                     }
@@ -216,8 +215,7 @@ namespace melreTro
             {
                 // Each type needs a public (Company, string) constructor, which loads the record
                 // and throws if the code has vanished.
-                object o = Activator.CreateInstance(t, new object[] { oCompany, x });
-                oList.Add(o);
+                oList.Add(Activator.CreateInstance(t, new object[] { oCompany, x }));
             });
 
             return oList;
@@ -244,8 +242,7 @@ namespace melreTro
                         {
                             while (reader.Read())
                             {
-                                string s = reader.GetString(reader.GetOrdinal("Code"));
-                                oStringList.Add(s);
+                                oStringList.Add(reader.GetString(reader.GetOrdinal("Code")));
                             }
                         }
                     }
@@ -258,8 +255,7 @@ namespace melreTro
 
             oStringList.ForEach(x =>
             {
-                object o = Activator.CreateInstance(this.GetType(), new object[] { oCompany, x });
-                oList.Add(o);
+                oList.Add(Activator.CreateInstance(this.GetType(), new object[] { oCompany, x }));
             });
 
             return oList;

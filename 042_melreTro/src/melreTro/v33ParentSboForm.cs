@@ -230,12 +230,10 @@ namespace melreTro
                 var system_form = m_ParentAddon.RegisteredForms.Cast<DictionaryEntry>()
                     .ToDictionary(d => d.Key, d => d.Value).Where(pv =>
                     {
-                        var pair = pv;
-                        return pair.Key.ToString().StartsWith(this.m_SboForm.TypeEx.ToString());
+                        return pv.Key.ToString().StartsWith(this.m_SboForm.TypeEx.ToString());
                     }).Select(pv =>
                     {
-                        var pair = pv;
-                        return pair.Value;
+                        return pv.Value;
                     }).FirstOrDefault();
 
                 if (system_form != null)
