@@ -24,8 +24,7 @@ namespace ZedData {
 		public override int GetHashCode() {
 			// The hash comes from the id text followed by the type name, which is consistent with
 			// Equals.
-			string temp = id.ToString() + type.ToString();
-			return temp.GetHashCode();
+			return (id.ToString() + type.ToString()).GetHashCode();
 		}
 	}
 }
