@@ -46,7 +46,7 @@ namespace welnoTra.DAL
         /// </summary>
         public int GetTopOrder()
         {
-            return (int)(Context.PortalCategories.Max(x => x.U_MenuOrder) ?? 0);
+            return Context.PortalCategories.Max(x => x.U_MenuOrder) ?? 0;
         }
 
         public void Add(PORTALCATEGORY entity)
