@@ -144,12 +144,12 @@ namespace IIS7SetupUtilities.Workers
                 // Setting PrivateMemory while zeroing Memory makes recycling depend on private
                 // bytes only; a value of zero or less leaves both limits as they were.
                 newApp.Recycling.PeriodicRestart.PrivateMemory = 
-                  (long)_instance.IISPeriodicRestartMemory;
+                  _instance.IISPeriodicRestartMemory;
                  newApp.Recycling.PeriodicRestart.Memory = 0;
               }
 
               // MaxProcesses
-              newApp.ProcessModel.MaxProcesses = (long)_instance.IISMaxProcesses;
+              newApp.ProcessModel.MaxProcesses = _instance.IISMaxProcesses;
 
               // Identity type
               newApp.ProcessModel.IdentityType = _instance.AppPoolIdentityType;
@@ -407,11 +407,11 @@ namespace IIS7SetupUtilities.Workers
           // Recycling setup
           if (_instance.IISPeriodicRestartMemory > 0)
           {
-            myAppPool.Recycling.PeriodicRestart.PrivateMemory = (long)_instance.IISPeriodicRestartMemory;
+            myAppPool.Recycling.PeriodicRestart.PrivateMemory = _instance.IISPeriodicRestartMemory;
             myAppPool.Recycling.PeriodicRestart.Memory = 0;
           }
 
-          myAppPool.ProcessModel.MaxProcesses = (long)_instance.IISMaxProcesses;
+          myAppPool.ProcessModel.MaxProcesses = _instance.IISMaxProcesses;
 
           // Set the Identity
           myAppPool.ProcessModel.IdentityType = _instance.AppPoolIdentityType;
