@@ -178,7 +178,7 @@ namespace welnoTra.ServerManager
                 }
                 else
                 {
-                    var version = (string)currentApp.Field<string>("U_Version");
+                    var version = currentApp.Field<string>("U_Version");
                     if (version == "N/A")
                     {
                         v = new Version();
