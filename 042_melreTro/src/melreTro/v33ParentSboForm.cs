@@ -1553,7 +1553,7 @@ namespace melreTro
                 log.Debug(System.DateTime.Now.ToString().Trim() + ":" + System.DateTime.Now.Millisecond.ToString().Trim() + " Calling User Defined Field screen.");
                 // This only probes whether the negative-type side form is open; the returned form
                 // is discarded, and a throw means that it is not shown.
-                this.m_ParentAddon.SboApplication.Forms.GetFormByTypeAndCount(Convert.ToInt32(formType) * -1, formCount);
+                this.m_ParentAddon.SboApplication.Forms.GetFormByTypeAndCount(formType * -1, formCount);
                 log.Debug(System.DateTime.Now.ToString().Trim() + ":" + System.DateTime.Now.Millisecond.ToString().Trim() + " User Defined Field screen displayed.");
                 return true;
             }
