@@ -22,12 +22,12 @@ namespace B1SearchEngine.Core.Interfaces
         public Dictionary<string, Analyzer> GetAnalyzerMap()
         {
             var config = this.GetConfig();
-            AnalyzerFactory af = new AnalyzerFactory(Lucene.Net.Util.LuceneVersion.LUCENE_30);
+            AnalyzerFactory analyzerFactory = new AnalyzerFactory(Lucene.Net.Util.LuceneVersion.LUCENE_30);
             Dictionary<string, Analyzer> analyzerMap = new Dictionary<string, Analyzer>();
             // Dictionary.Add throws when two configured fields share a name.
             foreach (IndexField field in config.IndexedFields)
             {
-                analyzerMap.Add(field.FieldName,af.GetInstance(field.Analyzer));
+                analyzerMap.Add(field.FieldName,analyzerFactory.GetInstance(field.Analyzer));
             }
             return analyzerMap;
 
