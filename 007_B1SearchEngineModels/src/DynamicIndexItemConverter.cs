@@ -29,10 +29,10 @@ namespace B1SearchEngine.Models
 
             var key = (string)jObj.SelectToken(_options.KeyField);
             var b1TimeStamp = (string)jObj.SelectToken(_options.B1TimeStampField);
-            long l = -1;
+            long b1TimeStampValue = -1;
             // A missing or non-numeric timestamp yields 0, not -1, because TryParse overwrites its
             // out value on failure.
-            long.TryParse(b1TimeStamp, out l);
+            long.TryParse(b1TimeStamp, out b1TimeStampValue);
             var tags = string.Empty;
             var tagToken = jObj.SelectToken(_options.TagsCollection.CollectionName);
             if (tagToken != null && tagToken.Count() > 0)
@@ -55,7 +55,7 @@ namespace B1SearchEngine.Models
             return new DynamicIndexItem
             {
                 Key = key,
-                B1TimeStamp = l,
+                B1TimeStamp = b1TimeStampValue,
                 SearchText = string.Join(" ", fields.Values),
                 ObjectData = jObj.ToString(Formatting.None),
                 IndexFields = fields,
