@@ -276,67 +276,67 @@ namespace IIS7SetupUtilities
         {
             try
             {
-                XmlTextWriter TW = new XmlTextWriter(AppDomain.CurrentDomain.BaseDirectory + "WebsiteDataInstances.xml", System.Text.Encoding.Unicode);
-                TW.Formatting = Formatting.Indented;
-                TW.WriteStartDocument();
-                TW.WriteStartElement("WebsiteDataInstances");
+                XmlTextWriter writer = new XmlTextWriter(AppDomain.CurrentDomain.BaseDirectory + "WebsiteDataInstances.xml", System.Text.Encoding.Unicode);
+                writer.Formatting = Formatting.Indented;
+                writer.WriteStartDocument();
+                writer.WriteStartElement("WebsiteDataInstances");
 
-                foreach (WebsiteData A in instancelist)
+                foreach (WebsiteData instance in instancelist)
                 {
                     //ONLY WRITE INSTANCES THAT ARE ACTUALLY ADDED, DELETED ONES MUST BE REMOVED!!!
-                    if (A._Completed)
+                    if (instance._Completed)
                     {
-                        TW.WriteStartElement("WebsiteData");
-                        TW.WriteAttributeString("WebsiteDataName", A.InstanceName);
+                        writer.WriteStartElement("WebsiteData");
+                        writer.WriteAttributeString("WebsiteDataName", instance.InstanceName);
 
-                        TW.WriteAttributeString("PrivateKey", A.PrivateKey);
+                        writer.WriteAttributeString("PrivateKey", instance.PrivateKey);
                         
-                        TW.WriteAttributeString("WebFilesLocation", A.WebFilesLocation);
-                        TW.WriteAttributeString("DBServer", A.DBServer);
-                        TW.WriteAttributeString("DBUser", A.DBUser);
+                        writer.WriteAttributeString("WebFilesLocation", instance.WebFilesLocation);
+                        writer.WriteAttributeString("DBServer", instance.DBServer);
+                        writer.WriteAttributeString("DBUser", instance.DBUser);
                         // An empty password or empty PrivateKey is stored as an empty string, and
                         // reads back as empty.
-                        TW.WriteAttributeString("DBPassword", RMEncryption.EncryptString(A.DBPassword,A.PrivateKey));
-                        TW.WriteAttributeString("DBName", A.DBName);
-                        TW.WriteAttributeString("DBWebUser", A.DBWebUser);
-                        TW.WriteAttributeString("DBWebPassword", RMEncryption.EncryptString(A.DBWebPassword,A.PrivateKey));
+                        writer.WriteAttributeString("DBPassword", RMEncryption.EncryptString(instance.DBPassword,instance.PrivateKey));
+                        writer.WriteAttributeString("DBName", instance.DBName);
+                        writer.WriteAttributeString("DBWebUser", instance.DBWebUser);
+                        writer.WriteAttributeString("DBWebPassword", RMEncryption.EncryptString(instance.DBWebPassword,instance.PrivateKey));
 
-                        TW.WriteAttributeString("DBCommandTimeout", A.DBCommandTimeout.ToString());
-                        TW.WriteAttributeString("EncryptConnection", A.EncryptConnection.ToString());
-                        TW.WriteAttributeString("CreateNewVirtualDirectory", A.CreateNewVirtualDirectory.ToString());
-                        TW.WriteAttributeString("VirtualDirectoryName", A.VirtualDirectoryName);
-                        TW.WriteAttributeString("WebsiteIndex", A.WebsiteIndex.ToString());
+                        writer.WriteAttributeString("DBCommandTimeout", instance.DBCommandTimeout.ToString());
+                        writer.WriteAttributeString("EncryptConnection", instance.EncryptConnection.ToString());
+                        writer.WriteAttributeString("CreateNewVirtualDirectory", instance.CreateNewVirtualDirectory.ToString());
+                        writer.WriteAttributeString("VirtualDirectoryName", instance.VirtualDirectoryName);
+                        writer.WriteAttributeString("WebsiteIndex", instance.WebsiteIndex.ToString());
 
 
-                        TW.WriteAttributeString("CreateNewSite", A.CreateNewSite.ToString());
+                        writer.WriteAttributeString("CreateNewSite", instance.CreateNewSite.ToString());
                         // A null value in any of these string properties throws from ToString,
                         // failing the whole write.
-                        TW.WriteAttributeString("NewSiteName", A.NewSiteName.ToString());
-                        TW.WriteAttributeString("NewSiteIPAddr", A.NewSiteIPAddr.ToString());
-                        TW.WriteAttributeString("NewSitePort", A.NewSitePort.ToString());
-                        TW.WriteAttributeString("CreateNewAppPool", A.CreateNewAppPool.ToString());
-                        TW.WriteAttributeString("AppPoolName", A.AppPoolName.ToString());
+                        writer.WriteAttributeString("NewSiteName", instance.NewSiteName.ToString());
+                        writer.WriteAttributeString("NewSiteIPAddr", instance.NewSiteIPAddr.ToString());
+                        writer.WriteAttributeString("NewSitePort", instance.NewSitePort.ToString());
+                        writer.WriteAttributeString("CreateNewAppPool", instance.CreateNewAppPool.ToString());
+                        writer.WriteAttributeString("AppPoolName", instance.AppPoolName.ToString());
 
 
-                        TW.WriteAttributeString("NewSiteDomainName", A.NewSiteDomainName.ToString());
+                        writer.WriteAttributeString("NewSiteDomainName", instance.NewSiteDomainName.ToString());
 
-                        TW.WriteAttributeString("IISMaxProcesses", A.IISMaxProcesses.ToString());
-                        TW.WriteAttributeString("IISPeriodicRestartMemory", A.IISPeriodicRestartMemory.ToString());
-                        TW.WriteAttributeString("AppPoolIdentityType", A.AppPoolIdentityType.ToString());
-                        TW.WriteAttributeString("DefaultPagename", A.DefaultPagename.ToString());
+                        writer.WriteAttributeString("IISMaxProcesses", instance.IISMaxProcesses.ToString());
+                        writer.WriteAttributeString("IISPeriodicRestartMemory", instance.IISPeriodicRestartMemory.ToString());
+                        writer.WriteAttributeString("AppPoolIdentityType", instance.AppPoolIdentityType.ToString());
+                        writer.WriteAttributeString("DefaultPagename", instance.DefaultPagename.ToString());
 
-                        TW.WriteAttributeString("RegLocation", A.RegLocation.ToString());
+                        writer.WriteAttributeString("RegLocation", instance.RegLocation.ToString());
 
 
-                        TW.WriteEndElement();
+                        writer.WriteEndElement();
 
                     }
 
                 }
-                TW.WriteEndElement();
-                TW.WriteEndDocument();
-                TW.Flush();
-                TW.Close();
+                writer.WriteEndElement();
+                writer.WriteEndDocument();
+                writer.Flush();
+                writer.Close();
 
 
                 return true;
@@ -371,47 +371,47 @@ namespace IIS7SetupUtilities
 
                 readdoc.Load(filename);
 
-                foreach (XmlNode s in readdoc.GetElementsByTagName("WebsiteData"))
+                foreach (XmlNode instanceNode in readdoc.GetElementsByTagName("WebsiteData"))
                 {
                     WebsiteData newobj = new WebsiteData("_newfromreadinstances");
 
                     // Each attribute is required; a missing one makes Attributes return null and
                     // throws NullReferenceException.
-                    newobj.InstanceName = s.Attributes["WebsiteDataName"].Value;
+                    newobj.InstanceName = instanceNode.Attributes["WebsiteDataName"].Value;
 
-                    newobj.PrivateKey = s.Attributes["PrivateKey"].Value;
-                    newobj.WebFilesLocation = s.Attributes["WebFilesLocation"].Value;
-                    newobj.DBServer = s.Attributes["DBServer"].Value;
-                    newobj.DBUser = s.Attributes["DBUser"].Value;
+                    newobj.PrivateKey = instanceNode.Attributes["PrivateKey"].Value;
+                    newobj.WebFilesLocation = instanceNode.Attributes["WebFilesLocation"].Value;
+                    newobj.DBServer = instanceNode.Attributes["DBServer"].Value;
+                    newobj.DBUser = instanceNode.Attributes["DBUser"].Value;
                     // PrivateKey must be read before the passwords because it is the decryption
                     // password.
-                    newobj.DBPassword = RMEncryption.DecryptString(s.Attributes["DBPassword"].Value, newobj.PrivateKey);
-                    newobj.DBName = s.Attributes["DBName"].Value;
-                    newobj.DBWebUser = s.Attributes["DBWebUser"].Value;
-                    newobj.DBWebPassword = RMEncryption.DecryptString(s.Attributes["DBWebPassword"].Value, newobj.PrivateKey);
-                    newobj.DBCommandTimeout = Convert.ToInt32(s.Attributes["DBCommandTimeout"].Value);
-                    newobj.EncryptConnection = Convert.ToBoolean(s.Attributes["EncryptConnection"].Value);
-                    newobj.CreateNewVirtualDirectory = Convert.ToBoolean(s.Attributes["CreateNewVirtualDirectory"].Value);
-                    newobj.VirtualDirectoryName = s.Attributes["VirtualDirectoryName"].Value;
+                    newobj.DBPassword = RMEncryption.DecryptString(instanceNode.Attributes["DBPassword"].Value, newobj.PrivateKey);
+                    newobj.DBName = instanceNode.Attributes["DBName"].Value;
+                    newobj.DBWebUser = instanceNode.Attributes["DBWebUser"].Value;
+                    newobj.DBWebPassword = RMEncryption.DecryptString(instanceNode.Attributes["DBWebPassword"].Value, newobj.PrivateKey);
+                    newobj.DBCommandTimeout = Convert.ToInt32(instanceNode.Attributes["DBCommandTimeout"].Value);
+                    newobj.EncryptConnection = Convert.ToBoolean(instanceNode.Attributes["EncryptConnection"].Value);
+                    newobj.CreateNewVirtualDirectory = Convert.ToBoolean(instanceNode.Attributes["CreateNewVirtualDirectory"].Value);
+                    newobj.VirtualDirectoryName = instanceNode.Attributes["VirtualDirectoryName"].Value;
                     // WebsiteIndex is a long but is parsed as Int32, so values above
                     // Int32.MaxValue fail to load.
-                    newobj.WebsiteIndex = Convert.ToInt32(s.Attributes["WebsiteIndex"].Value);
+                    newobj.WebsiteIndex = Convert.ToInt32(instanceNode.Attributes["WebsiteIndex"].Value);
                     newobj.Completed = true; //its completed, if its not in here its not real;
 
-                    newobj.CreateNewSite = Convert.ToBoolean(s.Attributes["CreateNewSite"].Value);
-                    newobj.NewSiteName = s.Attributes["NewSiteName"].Value;
-                    newobj.NewSiteIPAddr = s.Attributes["NewSiteIPAddr"].Value;
-                    newobj.NewSitePort = Convert.ToInt32(s.Attributes["NewSitePort"].Value);
-                    newobj.CreateNewAppPool = Convert.ToBoolean(s.Attributes["CreateNewAppPool"].Value);
-                    newobj.AppPoolName = s.Attributes["AppPoolName"].Value;
-                    newobj.NewSiteDomainName = s.Attributes["NewSiteDomainName"].Value;
-                    newobj.IISMaxProcesses = Convert.ToInt32(s.Attributes["IISMaxProcesses"].Value);
-                    newobj.IISPeriodicRestartMemory = Convert.ToInt32(s.Attributes["IISPeriodicRestartMemory"].Value);
+                    newobj.CreateNewSite = Convert.ToBoolean(instanceNode.Attributes["CreateNewSite"].Value);
+                    newobj.NewSiteName = instanceNode.Attributes["NewSiteName"].Value;
+                    newobj.NewSiteIPAddr = instanceNode.Attributes["NewSiteIPAddr"].Value;
+                    newobj.NewSitePort = Convert.ToInt32(instanceNode.Attributes["NewSitePort"].Value);
+                    newobj.CreateNewAppPool = Convert.ToBoolean(instanceNode.Attributes["CreateNewAppPool"].Value);
+                    newobj.AppPoolName = instanceNode.Attributes["AppPoolName"].Value;
+                    newobj.NewSiteDomainName = instanceNode.Attributes["NewSiteDomainName"].Value;
+                    newobj.IISMaxProcesses = Convert.ToInt32(instanceNode.Attributes["IISMaxProcesses"].Value);
+                    newobj.IISPeriodicRestartMemory = Convert.ToInt32(instanceNode.Attributes["IISPeriodicRestartMemory"].Value);
                     // Enum.Parse is case sensitive here and expects the name written by the enum
                     // ToString on save.
-                    newobj.AppPoolIdentityType = (ProcessModelIdentityType)Enum.Parse(typeof(ProcessModelIdentityType), s.Attributes["AppPoolIdentityType"].Value);
-                    newobj.DefaultPagename = s.Attributes["DefaultPagename"].Value;
-                    newobj.RegLocation = s.Attributes["RegLocation"].Value;
+                    newobj.AppPoolIdentityType = (ProcessModelIdentityType)Enum.Parse(typeof(ProcessModelIdentityType), instanceNode.Attributes["AppPoolIdentityType"].Value);
+                    newobj.DefaultPagename = instanceNode.Attributes["DefaultPagename"].Value;
+                    newobj.RegLocation = instanceNode.Attributes["RegLocation"].Value;
                     returnlist.Add(newobj);
                    
 
