@@ -128,35 +128,35 @@ namespace IIS7SetupUtilities.Workers
             serverMgr.CommitChanges();
 
             // Modify the new AppPool
-            ApplicationPool newApp = serverMgr.ApplicationPools[newAppPoolName];
-            if (newApp != null)
+            ApplicationPool newAppPool = serverMgr.ApplicationPools[newAppPoolName];
+            if (newAppPool != null)
             {
               // Set the pipeline mode
               // Set to integrated mode so TMApi works regardless of IIS version
-              newApp.ManagedPipelineMode = ManagedPipelineMode.Integrated;
+              newAppPool.ManagedPipelineMode = ManagedPipelineMode.Integrated;
 
               // Set Enable32BitAppOnWin64
-              newApp.Enable32BitAppOnWin64 = false;
+              newAppPool.Enable32BitAppOnWin64 = false;
 
               // Recycling setup
               if (_instance.IISPeriodicRestartMemory > 0)
               {
                 // Setting PrivateMemory while zeroing Memory makes recycling depend on private
                 // bytes only; a value of zero or less leaves both limits as they were.
-                newApp.Recycling.PeriodicRestart.PrivateMemory = 
+                newAppPool.Recycling.PeriodicRestart.PrivateMemory = 
                   _instance.IISPeriodicRestartMemory;
-                 newApp.Recycling.PeriodicRestart.Memory = 0;
+                 newAppPool.Recycling.PeriodicRestart.Memory = 0;
               }
 
               // MaxProcesses
-              newApp.ProcessModel.MaxProcesses = _instance.IISMaxProcesses;
+              newAppPool.ProcessModel.MaxProcesses = _instance.IISMaxProcesses;
 
               // Identity type
-              newApp.ProcessModel.IdentityType = _instance.AppPoolIdentityType;
-              newApp.ProcessModel.LoadUserProfile = true;
+              newAppPool.ProcessModel.IdentityType = _instance.AppPoolIdentityType;
+              newAppPool.ProcessModel.LoadUserProfile = true;
 
               // Set the FW version
-              newApp.ManagedRuntimeVersion = "v4.0";
+              newAppPool.ManagedRuntimeVersion = "v4.0";
             }
             serverMgr.CommitChanges();
           }
@@ -305,8 +305,8 @@ namespace IIS7SetupUtilities.Workers
           ConfigurationSection websiteSection = serverConfig.GetSection("system.applicationHost/sites");
           ConfigurationElementCollection websiteCollection = websiteSection.GetCollection();
 
-          ConfigurationElement websiteElement1 = FindElement(websiteCollection, "site", "name", webSiteName);
-          ConfigurationElementCollection bindingsCollection = websiteElement1.GetCollection("bindings");
+          ConfigurationElement websiteElement = FindElement(websiteCollection, "site", "name", webSiteName);
+          ConfigurationElementCollection bindingsCollection = websiteElement.GetCollection("bindings");
 
           // Sites.Add created exactly one binding, so index 0 is the one to rewrite.
           ConfigurationElement bindingsElement = bindingsCollection[0];
