@@ -21,7 +21,7 @@ namespace IIS7SetupUtilities
         /// btnContinue_Click overwrites it from the controls.
         /// </summary>
         WebsiteData GlobalInstance;
-        private Thread mynewthread;
+        private Thread loadThread;
 
         #region Constructor, Destructor
         public IISSetupUtilitiesForm()
@@ -386,11 +386,11 @@ namespace IIS7SetupUtilities
         private void IISSetupUtilitiesForm_Load(object sender, EventArgs e)
         {
             //this launches a thread in order to prevent the gui from freezing while the comboboxes are being populated
-            mynewthread = new Thread(new ThreadStart(do_load));
-            mynewthread.Start();
+            loadThread = new Thread(new ThreadStart(do_load));
+            loadThread.Start();
         }
         /// <summary>
-        /// Runs on mynewthread. Sites are bound first, then the stored site is restored, then its
+        /// Runs on loadThread. Sites are bound first, then the stored site is restored, then its
         /// directories are loaded and the stored directory is selected. The SelectedIndex = 0
         /// assignments need at least one row, or they throw.
         /// </summary>
