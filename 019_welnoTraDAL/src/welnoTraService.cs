@@ -294,18 +294,18 @@ namespace welnoTra.DAL
         /// </summary>
         public void AddParentsMenu(PORTALPARENTSMENU parameter)
         {
-            using (PortalParentsRepository _portalParameterRepository = new PortalParentsRepository(uow))
+            using (PortalParentsRepository _portalParentsRepository = new PortalParentsRepository(uow))
             {
-                _portalParameterRepository.Add(parameter);
+                _portalParentsRepository.Add(parameter);
                 uow.Commit();
             }
         }
 
         public PORTALPARENTSMENU FindParentMenuByCode(string udtCode)
         {
-            using (PortalParentsRepository _portalParameterRepository = new PortalParentsRepository(uow))
+            using (PortalParentsRepository _portalParentsRepository = new PortalParentsRepository(uow))
             {
-                return _portalParameterRepository.GetByCode(udtCode);
+                return _portalParentsRepository.GetByCode(udtCode);
             }
         }
 
@@ -405,9 +405,9 @@ namespace welnoTra.DAL
 
             // Snapshot again because removing a matrix row alters the menu's navigation
             // collection.
-            foreach (var utmtx in menuMaster.PortalUserRoleMatrixList.ToList())
+            foreach (var userRoleMatrix in menuMaster.PortalUserRoleMatrixList.ToList())
             {
-                context.PortalUserRoleMTX.Remove(utmtx);
+                context.PortalUserRoleMTX.Remove(userRoleMatrix);
             }
 
             // The menu goes last, after every row that depends on it.
@@ -657,11 +657,11 @@ namespace welnoTra.DAL
         /// </summary>
         public List<OrderType> GetOrderPadOrderTypes()
         {
-            List<OrderType> DefinedURLWindowTypes = new List<OrderType>();
+            List<OrderType> DefinedOrderTypes = new List<OrderType>();
 
-            DefinedURLWindowTypes.Add(new OrderType() { TypeKey = "UNAPPROVED", TypeName = "Unapproved Order" });
-            DefinedURLWindowTypes.Add(new OrderType() { TypeKey = "ORDER", TypeName = "Sales Order" });
-            return DefinedURLWindowTypes;
+            DefinedOrderTypes.Add(new OrderType() { TypeKey = "UNAPPROVED", TypeName = "Unapproved Order" });
+            DefinedOrderTypes.Add(new OrderType() { TypeKey = "ORDER", TypeName = "Sales Order" });
+            return DefinedOrderTypes;
         }
         #endregion
 
