@@ -87,9 +87,9 @@ namespace welnoTra.BLL.Objects.DOL.Menu
 
         public TreeNode<IMenuItem> AddEntry(TreeNode<IMenuItem> parent, IMenuItem newItem)
         {
-            var parentNode = parent.AddChild(newItem);
+            var newNode = parent.AddChild(newItem);
             NormalizeTree();
-            return parentNode;
+            return newNode;
         }
 
         public TreeNode<IMenuItem> AddEntry(string parentId, IMenuItem newItem)
@@ -99,9 +99,9 @@ namespace welnoTra.BLL.Objects.DOL.Menu
             if (parent == null){
                 parent = _root;
             }
-            var parentNode = parent.AddChild(newItem);
+            var newNode = parent.AddChild(newItem);
             NormalizeTree();
-            return parentNode;
+            return newNode;
         }
 
         /*
