@@ -82,15 +82,15 @@ namespace welnoTra.ServerManager
                         // SingleOrDefault throws if there are two such fields. A missing record
                         // yields null, and the dereference throws. Both cases land in the outer
                         // catch, which logs and returns 0.0.
-                        var xDocument = XDocument.Load(stream).Elements("ConfigRecs").Elements("ConfigTable").Elements("Record").Where(x => x.Elements("Field").Any(y => (string)y.Attribute("name") == "U_Product" && (string)y.Attribute("value") == moduleName)).Elements("Field").Where(x => (string)x.Attribute("name") == "U_Version").SingleOrDefault().Attribute("value").Value;
+                        var versionText = XDocument.Load(stream).Elements("ConfigRecs").Elements("ConfigTable").Elements("Record").Where(x => x.Elements("Field").Any(y => (string)y.Attribute("name") == "U_Product" && (string)y.Attribute("value") == moduleName)).Elements("Field").Where(x => (string)x.Attribute("name") == "U_Version").SingleOrDefault().Attribute("value").Value;
 
                         try
                         {
-                            v = new Version(xDocument);
+                            v = new Version(versionText);
                         }
                         catch (Exception)
                         {
-                            log.WarnFormat("Unable to convert version {0} from file {1} to a number.", xDocument, metaFile);
+                            log.WarnFormat("Unable to convert version {0} from file {1} to a number.", versionText, metaFile);
                         }
                     }
                 }
