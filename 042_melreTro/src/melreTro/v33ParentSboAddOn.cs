@@ -346,9 +346,9 @@ namespace melreTro
               oFilter = oFilters.Add(SAPbouiCOM.BoEventTypes.et_MENU_CLICK);
 
 
-              foreach (RegisteredForm tmpForm in registeredForms.Values)
+              foreach (RegisteredForm registeredForm in registeredForms.Values)
               {
-                  foreach(SAPbouiCOM.BoEventTypes eventType in tmpForm.EventTypes)
+                  foreach(SAPbouiCOM.BoEventTypes eventType in registeredForm.EventTypes)
                   {
                       //Check for existing filter types
                       bool filterExists = false;
@@ -366,7 +366,7 @@ namespace melreTro
 
                               for(int j=0; j < oFilter.Count; j++)
                               {
-                                  if (oFilter.Item(j).StringValue == tmpForm.FormType)
+                                  if (oFilter.Item(j).StringValue == registeredForm.FormType)
                                   {
                                       subFilterExists = true;
                                       break;
@@ -375,7 +375,7 @@ namespace melreTro
 
                               if (!subFilterExists)
                               {
-                                  oFilter.AddEx(tmpForm.FormType.ToString());
+                                  oFilter.AddEx(registeredForm.FormType.ToString());
                               }
                               filterExists = true;
                               break;
@@ -385,7 +385,7 @@ namespace melreTro
                       if (!filterExists)
                       {
                           oFilter = oFilters.Add(eventType);
-                          oFilter.AddEx(tmpForm.FormType.ToString());
+                          oFilter.AddEx(registeredForm.FormType.ToString());
                       }
                   }
               }
@@ -655,15 +655,15 @@ namespace melreTro
       {
           // Only the first row of the query result is used. The value is trimmed, so an
           // all-whitespace value counts as missing.
-          SAPbobsCOM.Recordset qRegUsers = (SAPbobsCOM.Recordset)this.SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
+          SAPbobsCOM.Recordset recordSet = (SAPbobsCOM.Recordset)this.SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
 
-          qRegUsers.DoQuery(query);
+          recordSet.DoQuery(query);
 
-          if (qRegUsers.RecordCount > 0)
+          if (recordSet.RecordCount > 0)
           {
-              qRegUsers.MoveFirst();
+              recordSet.MoveFirst();
               log.Debug("RetreiveConnectionStringFromUDT Value Found");
-              string valueString = qRegUsers.Fields.Item(valueColumn).Value.ToString();
+              string valueString = recordSet.Fields.Item(valueColumn).Value.ToString();
               return valueString.Trim();
           }
           else
@@ -879,7 +879,7 @@ namespace melreTro
             return;
 
           MyXMLDocument.Load(fileName);
-          RegisteredForm tmpForm = null;
+          RegisteredForm registeredForm = null;
 
           foreach (XmlNode xExtension in MyXMLDocument.SelectNodes("//ExtensionForms/Extension"))
           {
@@ -902,15 +902,15 @@ namespace melreTro
 
               if(action == "add")
               {
-                  tmpForm = this.AppendRegisteredForm(extID, extName, extClass, extAssembly);
+                  registeredForm = this.AppendRegisteredForm(extID, extName, extClass, extAssembly);
 
                   // Only used once for certain AddOnFormTypes.
-                  if(tmpForm.FormType == "169")
+                  if(registeredForm.FormType == "169")
                   {
-                      Type actType = System.Type.GetType(tmpForm.ClassName);
-                      v33ParentSboForm registryOptionsForm = (v33ParentSboForm)System.Activator.CreateInstance(tmpForm.AssemblyName, tmpForm.ClassName).Unwrap();
+                      Type actType = System.Type.GetType(registeredForm.ClassName);
+                      v33ParentSboForm registryOptionsForm = (v33ParentSboForm)System.Activator.CreateInstance(registeredForm.AssemblyName, registeredForm.ClassName).Unwrap();
                       registryOptionsForm.InitializeObject(this, this.SboApplication.Forms.GetForm("169",-1).UniqueID);
-                      this.m_SBOForms.Add(registryOptionsForm.UniqueID + ";" + tmpForm.AssemblyName,registryOptionsForm);
+                      this.m_SBOForms.Add(registryOptionsForm.UniqueID + ";" + registeredForm.AssemblyName,registryOptionsForm);
                   }
                   else
                   {
@@ -922,11 +922,11 @@ namespace melreTro
                               {
                                   // The value attribute is the numeric value of the BoEventTypes
                                   // enum. A value that is not numeric throws FormatException.
-                                  tmpForm.AddEventType((SAPbouiCOM.BoEventTypes)Convert.ToInt32(xEvent.Attributes["value"].Value));
+                                  registeredForm.AddEventType((SAPbouiCOM.BoEventTypes)Convert.ToInt32(xEvent.Attributes["value"].Value));
                               }
                               else if(xEvent.Attributes["action"].Value == "remove")
                               {
-                                  tmpForm.RemoveEventType((SAPbouiCOM.BoEventTypes) Convert.ToInt32(xEvent.Attributes["value"].Value));
+                                  registeredForm.RemoveEventType((SAPbouiCOM.BoEventTypes) Convert.ToInt32(xEvent.Attributes["value"].Value));
                               }
                           }
                       }
