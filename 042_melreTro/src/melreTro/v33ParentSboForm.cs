@@ -606,7 +606,7 @@ namespace melreTro
         protected string FindUDTValueByQueryAndColumnName(string query, string columnName)
         {
             SAPbobsCOM.Recordset dbSAPRecordSet = (SAPbobsCOM.Recordset)this.SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-            String itemCode = string.Empty;
+            String udtValue = string.Empty;
 
             try
             {
@@ -621,11 +621,11 @@ namespace melreTro
                 // and an error gives null.
                 while (!dbSAPRecordSet.EoF)
                 {
-                    itemCode = dbSAPRecordSet.Fields.Item(columnName).Value.ToString();
+                    udtValue = dbSAPRecordSet.Fields.Item(columnName).Value.ToString();
                     dbSAPRecordSet.MoveNext();
                 }
 
-                return itemCode;
+                return udtValue;
             }
             catch (Exception ex)
             {
@@ -648,22 +648,22 @@ namespace melreTro
         /// </summary>
         protected string RetreiveSystemCurrency()
         {
-            String currentID = string.Empty;
+            String systemCurrency = string.Empty;
 
             SAPbobsCOM.Recordset oRecordSet = (SAPbobsCOM.Recordset)(SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset));
             // The company name is quoted by doubling single quotes. The first column of the first
             // row is the system currency; when no rows come back, the result is an empty string.
-            string sCmp = "SELECT [SysCurrncy] FROM [OADM] WHERE [CompnyName] = '" + CleanStringForSQL(SBO_Company.CompanyName) + "'";
-            oRecordSet.DoQuery(sCmp);
+            string currencyQuery = "SELECT [SysCurrncy] FROM [OADM] WHERE [CompnyName] = '" + CleanStringForSQL(SBO_Company.CompanyName) + "'";
+            oRecordSet.DoQuery(currencyQuery);
 
             if (oRecordSet.RecordCount > 0)
             {
-                currentID = oRecordSet.Fields.Item(0).Value.ToString().Trim();
+                systemCurrency = oRecordSet.Fields.Item(0).Value.ToString().Trim();
             }
 
             oRecordSet = null;
 
-            return currentID;
+            return systemCurrency;
         }
 
         /// <summary>
