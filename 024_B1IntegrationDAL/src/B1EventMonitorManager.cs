@@ -274,7 +274,6 @@ namespace B1IntegrationDAL
 			if (valcached != null && valcached != val)
 				return valcached;
 
-			val = (B1EventMonitor)val;
 			int objectType;
 			string displayText;
 			string action;
@@ -308,7 +307,7 @@ namespace B1IntegrationDAL
 				// The linked message type is loaded through its own manager on the same unit of
 				// work, so it shares this unit of work's cache.
 				MessageTypeManager linkedMessageTypeManager = new MessageTypeManager(this.UnitOfWork);
-				linkedMessageType = (MessageType)linkedMessageTypeManager.FindMessageTypeById((int)row["MessageTypeId"]);
+				linkedMessageType = linkedMessageTypeManager.FindMessageTypeById((int)row["MessageTypeId"]);
 			}
 
 			
@@ -362,7 +361,7 @@ namespace B1IntegrationDAL
 
         public IList<B1EventMonitor> FindAllB1EventMonitors()
 		{
-            return (IList<B1EventMonitor>)this.FindMany(B1EventMonitorManager.BASEFIND_B1EVENTMONITOR_SQL, (Dictionary<string, object>)null, new Loader<B1EventMonitor>(LoadB1EventMonitor), CacheRuleEnum.None);
+            return this.FindMany(B1EventMonitorManager.BASEFIND_B1EVENTMONITOR_SQL, (Dictionary<string, object>)null, new Loader<B1EventMonitor>(LoadB1EventMonitor), CacheRuleEnum.None);
 		}
 
 		

@@ -253,7 +253,6 @@ namespace B1IntegrationDAL
 			if (valcached != null && valcached != val)
 				return valcached;
 
-			val = (Folder)val;
 			string name;
 			string parentFolder;
 			int version;
@@ -336,7 +335,7 @@ namespace B1IntegrationDAL
 		public IList<Folder> FindAllFolders()
 		{
             // All folders are loaded with IgnoreAndUpdate, so instances already cached are reused.
-            return (IList<Folder>)this.FindMany(FolderManager.BASEFIND_FOLDER_SQL, (Dictionary<string, object>)null, new Loader<Folder>(LoadFolder), CacheRuleEnum.IgnoreAndUpdate); 
+            return this.FindMany(FolderManager.BASEFIND_FOLDER_SQL, (Dictionary<string, object>)null, new Loader<Folder>(LoadFolder), CacheRuleEnum.IgnoreAndUpdate); 
 		}
         /// <summary>
         /// Find Folder by Name

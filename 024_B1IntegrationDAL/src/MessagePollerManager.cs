@@ -211,7 +211,7 @@ namespace B1IntegrationDAL
             }
             if (val != null)
             {
-                return (MessagePoller)val;
+                return val;
             }
             // Reads use a separate connection from the unit of work and not its current
             // transaction, so uncommitted writes made through that transaction are not part of
