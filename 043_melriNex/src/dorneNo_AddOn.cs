@@ -119,7 +119,7 @@ namespace melriNex
             // The add-on's own forms, under the FormType their layout XML\<FormXMLFile>.srf carries
             // (its file name, except ZEDS_ManageMenuEntries and ZEDS_MSGDETAILB1F, so that no
             // FormType is the start of another: InitializeObject matches registrations by prefix).
-            // WP1 web users, roles, login history, dialogs, dashboards, integration messages
+            // Web users, roles, login history, dialogs, dashboards, integration messages
             AppendXmlForm<ZEDS_AddEditDashboards>("ZEDS_AddEditDashboards", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_AddEditWidgets>("ZEDS_AddEditWidgets", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_BATCHLOG>("ZEDS_BATCHLOG", BoEventTypes.et_FORM_CLOSE);
@@ -140,14 +140,14 @@ namespace melriNex
             AppendXmlForm<welnoTra_WebRoleNew>("BRASANIX_WebRoleNew", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<welnoTra_WebRoles>("ZEDS_WebRoles", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<welnoTra_WebUserBP>("ZEDS_WebUserBP", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
-            // WP2 customer portal setup, payment gateways, locales, portal viewer, order pad
+            // Customer portal setup, payment gateways, locales, portal viewer, order pad
             AppendXmlForm<ZEDS_AddEditLocales>("ZEDS_AddEditLocales", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<ZEDS_ManageLocales>("BRASANIX_ManageLocales", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_OrderPad>("BRASANIX_OrderPad", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_PayGateway>("ZEDS_PayGateway", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_PortalViewer>("ZEDS_PortalViewer", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_FORM_RESIZE);
             AppendXmlForm<welnoTra_CPSetup>("ZEDS_CPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_FORM_RESIZE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_RIGHT_CLICK, BoEventTypes.et_VALIDATE);
-            // WP3 query and vendor portal setups, expense types and categories
+            // Query and vendor portal setups, expense types and categories
             AppendXmlForm<BRASANIX_ETMatchRule>("BRASANIX_ETMatchRule", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<BRASANIX_ExpenseType>("ZEDS_ExpenseType", BoEventTypes.et_CHOOSE_FROM_LIST, BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
             AppendXmlForm<ZEDS_ETypeField>("ZEDS_ETypeField", BoEventTypes.et_FORM_CLOSE);
@@ -158,7 +158,7 @@ namespace melriNex
             AppendXmlForm<ZEDS_SegMapRule>("ZEDS_SegMapRule", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<ZEDS_VPSetup>("ZEDS_VPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<welnoTra_QPSetup>("ZEDS_QPSetup", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED, BoEventTypes.et_VALIDATE);
-            // WP4 portal menus, menu entries, reports, translations
+            // Portal menus, menu entries, reports, translations
             AppendXmlForm<BRASANIX_AddEditLabels>("BRASANIX_AddEditLabels", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<BRASANIX_CFLQuery>("BRASANIX_CFLQuery", BoEventTypes.et_DOUBLE_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<BRASANIX_ManageTranslations>("BRASANIX_ManageTranslations", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
@@ -171,7 +171,7 @@ namespace melriNex
             AppendXmlForm<welnoTra_CategoryMenu>("BRASANIX_CategoryMenu", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<welnoTra_ManageMenu>("ZEDS_ManageMenuEntries", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<welnoTra_MenuEntry>("ZEDS_MenuEntry", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
-            // WP5 B2B setup, storefronts, collections, additional fields
+            // B2B setup, storefronts, collections, additional fields
             AppendXmlForm<BRASANIX_AddEditAdditionalFields>("ZEDS_AddEditAdditionalFields", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<BRASANIX_AssignStoreFronts>("BRASANIX_AssignStoreFronts", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<ZEDS_AddCollectionFilter>("ZEDS_AddCollectionFilter", BoEventTypes.et_FORM_CLOSE);
@@ -186,7 +186,7 @@ namespace melriNex
             AppendXmlForm<ZEDS_SmartFilterResults>("ZEDS_SmartFilterResults", BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<ZEDS_StoreFrontAssignments>("ZEDS_StoreFrontAssignments", BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_WEBSTORE>("ZEDS_WEBSTORE", BoEventTypes.et_CLICK, BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
-            // WP6 web products, variants, shipping and handling, carriers, pre-authorised payments
+            // Web products, variants, shipping and handling, carriers, pre-authorised payments
             AppendXmlForm<BRASANIX_RealtimeCarrierConfig>("BRASANIX_RealtimeCarrierConfig", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_MATRIX_LINK_PRESSED);
             AppendXmlForm<ZEDS_AddEditVariantType>("ZEDS_AddEditVariantType", BoEventTypes.et_COMBO_SELECT, BoEventTypes.et_FORM_CLOSE);
             AppendXmlForm<ZEDS_AddProductAsVariant>("ZEDS_AddProductAsVariant", BoEventTypes.et_CLICK, BoEventTypes.et_FORM_CLOSE, BoEventTypes.et_KEY_DOWN);
