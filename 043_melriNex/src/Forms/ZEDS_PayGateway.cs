@@ -1410,11 +1410,11 @@ namespace melriNex.Forms
 
             int selectedRow = 0;
 
-            string fld_nm = string.Empty;
-            string s = string.Empty;
+            string cardName = string.Empty;
+            string cardCode = string.Empty;
             string RowDesc = string.Empty;
-            string s2 = string.Empty;
-            string g = string.Empty;
+            string fee = string.Empty;
+            string feeType = string.Empty;
 
             bool isvalid = false;
             int selectRow = 0;
@@ -1451,14 +1451,14 @@ namespace melriNex.Forms
                         // selectRow and selectRow2 turn the 1-based matrix row into two 0-based
                         // table indexes. For Up with row 3, indexes 2 and 1 swap. For Down with
                         // row 3, indexes 2 and 3 swap.
-                        fld_nm = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, selectedRow - selectRow).ToString();
-                        s = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCCODE, selectedRow - selectRow).ToString();
+                        cardName = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, selectedRow - selectRow).ToString();
+                        cardCode = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCCODE, selectedRow - selectRow).ToString();
                         RowDesc = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_NAME, selectedRow - selectRow).ToString();
                         // The fee and fee-type values are read through the matrix column
                         // constants. They match the table column names ("CCFee", "CCFTP"), so the
                         // same strings address both.
-                        s2 = dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow).ToString();
-                        g = dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow).ToString();
+                        fee = dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow).ToString();
+                        feeType = dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow).ToString();
 
                         // Every column of the neighbour row is copied into the selected row first.
                         // The saved values are then written into the neighbour. All five columns
@@ -1470,11 +1470,11 @@ namespace melriNex.Forms
                         dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow, dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow2).ToString());
                         dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow, dDTCCARD.GetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow2).ToString());
 
-                        dDTCCARD.SetValue(DATACOLUMN_DTCCARD_P_CCARD, selectedRow - selectRow2, fld_nm);
-                        dDTCCARD.SetValue(DATACOLUMN_DTCCARD_P_CCCODE, selectedRow - selectRow2, s);
+                        dDTCCARD.SetValue(DATACOLUMN_DTCCARD_P_CCARD, selectedRow - selectRow2, cardName);
+                        dDTCCARD.SetValue(DATACOLUMN_DTCCARD_P_CCCODE, selectedRow - selectRow2, cardCode);
                         dDTCCARD.SetValue(DATACOLUMN_DTCCARD_P_NAME, selectedRow - selectRow2, RowDesc);
-                        dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow2, s2);
-                        dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow2, g);
+                        dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_Fee, selectedRow - selectRow2, fee);
+                        dDTCCARD.SetValue(MATRIXCOLUMN_P_CCARDS_FeeType, selectedRow - selectRow2, feeType);
 
                         this.mP_CCards.LoadFromDataSource();
 
