@@ -364,7 +364,7 @@ namespace melriNex.Forms
             }
             finally
             {
-                if (RecPopulate != null) System.Runtime.InteropServices.Marshal.ReleaseComObject((object)RecPopulate);
+                if (RecPopulate != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(RecPopulate);
             }
         }
 
@@ -411,7 +411,7 @@ namespace melriNex.Forms
             finally
             {
                 SboForm.Freeze(false);
-                if (RecStatus != null) System.Runtime.InteropServices.Marshal.ReleaseComObject((object)RecStatus);
+                if (RecStatus != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(RecStatus);
             }
         }
         #endregion "Validation/Populate Methods"
@@ -632,7 +632,7 @@ namespace melriNex.Forms
                 SboForm.Freeze(false);
                 // Only the last recordset held in RecLocale is released here; the first one is
                 // replaced before this point.
-                if (RecLocale != null) System.Runtime.InteropServices.Marshal.ReleaseComObject((object)RecLocale);
+                if (RecLocale != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(RecLocale);
                 strQuery = null;
             }
         }

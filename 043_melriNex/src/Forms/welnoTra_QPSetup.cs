@@ -1814,7 +1814,7 @@ namespace melriNex.Forms
                         // value is read back from the data table column rather than the combo, so
                         // the series picked in the combo must have been written there by its
                         // binding.
-                        portalConfig.SeriesNextCardCode = (int)Convert.ToInt16(ddtSalesUs.GetValue(DATACOLUMN_DTSALESUS_NSERIES, 0).ToString().Trim());
+                        portalConfig.SeriesNextCardCode = Convert.ToInt16(ddtSalesUs.GetValue(DATACOLUMN_DTSALESUS_NSERIES, 0).ToString().Trim());
                     }
                     #endregion
 

@@ -42,7 +42,7 @@ namespace melriNex.Objects.B2B
             }
             else
             {
-                this.Code = (string)udt.Code;
+                this.Code = udt.Code;
                 this.GroupCode = udt.UserFields.Fields.Item(B1FIELDNAME_GROUPCODE).Value.ToString();
                 this.ZoneCode = udt.UserFields.Fields.Item(B1FIELDNAME_ZONECODE).Value.ToString();
                 return true;
@@ -60,7 +60,7 @@ namespace melriNex.Objects.B2B
                 udt.Code = SequenceHelper.GetNextNo(UDTComplianceHelper.GetUDTPrefix(B1TABLENAME)).ToString();
                 // The new key is copied back so the caller can later update or delete this row by
                 // Code.
-                this.Code = (string)udt.Code;
+                this.Code = udt.Code;
                 udt.Name = udt.Code;
                 udt.UserFields.Fields.Item(B1FIELDNAME_GROUPCODE).Value = this.GroupCode;
                 udt.UserFields.Fields.Item(B1FIELDNAME_ZONECODE).Value = this.ZoneCode;
