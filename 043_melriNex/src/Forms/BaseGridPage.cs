@@ -87,8 +87,7 @@ namespace melriNex.Forms
                 DataViewManager dataViewManager = new DataViewManager(dataSet);
                 // Only the first result table is used. A query that returns no result set makes
                 // Tables[0] throw.
-                DataView dataView = dataViewManager.CreateDataView(dataSet.Tables[0]);
-                return dataView;
+                return dataViewManager.CreateDataView(dataSet.Tables[0]);
             }
             finally
             {

@@ -80,9 +80,7 @@ namespace melriNex.Utils
             hexValue = hexValue.PadLeft(hexValue.Length + hexValue.Length % 2, '0');
             hexValue = string.Concat(Enumerable.Range(0, hexValue.Length / 2).Reverse().Select(i => hexValue.Substring(i * 2, 2)));
 
-            int number = int.Parse(hexValue, System.Globalization.NumberStyles.HexNumber);
-
-            return number;
+            return int.Parse(hexValue, System.Globalization.NumberStyles.HexNumber);
         }
     }
 

@@ -45,8 +45,7 @@ namespace melriNex.Objects.B2B
                 if (!string.IsNullOrEmpty(configjson))
                 {
                     // Deserialization errors are not caught here and propagate to the caller.
-                    var res = BaseConfig<CustomerPortalConfig>.Deserialize(configjson);
-                    return res;
+                    return BaseConfig<CustomerPortalConfig>.Deserialize(configjson);
                 }
             }
             return null;
@@ -69,8 +68,7 @@ namespace melriNex.Objects.B2B
                 }
                 if (!string.IsNullOrEmpty(configjson))
                 {
-                    var res = BaseConfig<B2BConfig>.Deserialize(configjson);
-                    return res;
+                    return BaseConfig<B2BConfig>.Deserialize(configjson);
                 }
             }
             return null;
@@ -93,8 +91,7 @@ namespace melriNex.Objects.B2B
                 }
                 if (!string.IsNullOrEmpty(configjson))
                 {
-                    var res = BaseConfig<OrderPadConfig>.Deserialize(configjson);
-                    return res;
+                    return BaseConfig<OrderPadConfig>.Deserialize(configjson);
                 }
             }
             return null;
@@ -118,8 +115,7 @@ namespace melriNex.Objects.B2B
                 }
                 if (!string.IsNullOrEmpty(configjson))
                 {
-                    var res = BaseConfig<OrderPadConfig>.Deserialize(configjson);
-                    return res;
+                    return BaseConfig<OrderPadConfig>.Deserialize(configjson);
                 }
             }
             return null;
