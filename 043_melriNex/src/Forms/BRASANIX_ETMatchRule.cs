@@ -115,9 +115,9 @@ namespace melriNex.Forms
             cRuleCmb = (ComboBox)itmRuleCmb.Specific;
             itmValueCmb = SboForm.Items.Item(COMBOBOX_VALUECMB);
             cValueCmb = (ComboBox)itmValueCmb.Specific;
-            itm1 = SboForm.Items.Item("1");
+            itm1 = SboForm.Items.Item(BUTTON_1);
             b1 = (Button)itm1.Specific;
-            itm2 = SboForm.Items.Item("2");
+            itm2 = SboForm.Items.Item(BUTTON_2);
             b2 = (Button)itm2.Specific;
         }
 

@@ -271,10 +271,10 @@ namespace melriNex.Forms
             itmP_B1CCPayM = SboForm.Items.Item("P_B1CCPayM");
             cP_B1CCPayM = (SAPbouiCOM.ComboBox)itmP_B1CCPayM.Specific;
 
-            itm2 = SboForm.Items.Item("2");
+            itm2 = SboForm.Items.Item(BUTTON_2);
             b2 = (SAPbouiCOM.Button)itm2.Specific;
 
-            itm1 = SboForm.Items.Item("1");
+            itm1 = SboForm.Items.Item(BUTTON_1);
             b1 = (SAPbouiCOM.Button)itm1.Specific;
 
             itmP_GateCULB = SboForm.Items.Item("P_GateCULB");
@@ -2324,7 +2324,7 @@ namespace melriNex.Forms
         {
             // The OK button and the two notes are switched together. The notes show exactly when
             // saving is blocked.
-            SboForm.Items.Item("1").Enabled = isValid;
+            SboForm.Items.Item(BUTTON_1).Enabled = isValid;
             this.itmB2BNote1.Visible = !isValid;
             itmB2BNote2.Visible = !isValid;
         }

@@ -732,7 +732,7 @@ namespace melriNex.Forms
 
                 switch (pVal.ItemUID)
                 {
-                    case "1":   //OK - Add/Update
+                    case BUTTON_1:   //OK - Add/Update
                         BubbleEvent = this.BUTTON_1_PRESSED_EVENT_BEFORE(pVal);
                         break;
                     #region BOXES
