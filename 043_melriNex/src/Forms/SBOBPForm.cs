@@ -507,16 +507,16 @@ namespace melriNex.Forms
                 {
                     if (cboSFront.Selected == null)
                     {
-                        string fp = GetDefaultStoreFront();
+                        string defaultStoreFront = GetDefaultStoreFront();
 
                         // The default is selected only if it is among the loaded values, and never
                         // when it is blank.
-                        if (ControlHelper.ValidValuesHasValue(cboSFront, fp, BoSearchKey.psk_ByValue))
+                        if (ControlHelper.ValidValuesHasValue(cboSFront, defaultStoreFront, BoSearchKey.psk_ByValue))
                         {
                             if (cboSFront.ValidValues.Count > 0)
                             {
-                                if (fp.Trim() != "")
-                                    cboSFront.SelectExclusive(fp, BoSearchKey.psk_ByValue);
+                                if (defaultStoreFront.Trim() != "")
+                                    cboSFront.SelectExclusive(defaultStoreFront, BoSearchKey.psk_ByValue);
                             }
                         }
                     }
@@ -526,14 +526,14 @@ namespace melriNex.Forms
                 {
                     if (cboShip.Selected == null)
                     {
-                        string sp = GetDefaultShippingGroup();
+                        string defaultShippingGroup = GetDefaultShippingGroup();
 
-                        if (ControlHelper.ValidValuesHasValue(cboShip, sp, BoSearchKey.psk_ByValue))
+                        if (ControlHelper.ValidValuesHasValue(cboShip, defaultShippingGroup, BoSearchKey.psk_ByValue))
                         {
                             if (cboShip.ValidValues.Count > 0)
                             {
-                                if (sp.Trim() != "")
-                                    cboShip.SelectExclusive(sp, BoSearchKey.psk_ByValue);
+                                if (defaultShippingGroup.Trim() != "")
+                                    cboShip.SelectExclusive(defaultShippingGroup, BoSearchKey.psk_ByValue);
                             }
                         }
                     }
