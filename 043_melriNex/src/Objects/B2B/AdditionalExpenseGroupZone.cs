@@ -143,8 +143,8 @@ namespace melriNex.Objects.B2B
         /// </summary>
         public static bool DeleteFromB1(Company company, string Code)
         {
-            AdditionalExpenseGroupZone c = new AdditionalExpenseGroupZone() { Code = Code };
-            if (c.DeleteFromB1(company))
+            AdditionalExpenseGroupZone groupZone = new AdditionalExpenseGroupZone() { Code = Code };
+            if (groupZone.DeleteFromB1(company))
             {
                 return true;
             }
@@ -170,11 +170,11 @@ namespace melriNex.Objects.B2B
             {
                 while (!oRecordSet.EoF)
                 {
-                    AdditionalExpenseGroupZone c = new AdditionalExpenseGroupZone();
-                    if (c.LoadByKey(oRecordSet.Fields.Item("Code").Value.ToString(), company))
+                    AdditionalExpenseGroupZone groupZone = new AdditionalExpenseGroupZone();
+                    if (groupZone.LoadByKey(oRecordSet.Fields.Item("Code").Value.ToString(), company))
                     {
                         // The outcome for the first row that loads decides the return value.
-                        if (c.DeleteFromB1(company))
+                        if (groupZone.DeleteFromB1(company))
                         {
                             return true;
                         }

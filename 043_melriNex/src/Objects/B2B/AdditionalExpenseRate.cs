@@ -319,12 +319,12 @@ namespace melriNex.Objects.B2B
         /// </summary>
         public static bool RemoveFromB1(Company company, string Code)
         {
-            var Obj = new AdditionalExpenseRate();
+            var rate = new AdditionalExpenseRate();
             // LoadByKey never returns false; it throws when the key cannot be read. A missing Code
             // therefore reaches the caller as an exception, not as false.
-            if (Obj.LoadByKey(company, Code))
+            if (rate.LoadByKey(company, Code))
             {
-                return Obj.RemoveFromB1(company);
+                return rate.RemoveFromB1(company);
             }
             return false;
         }
