@@ -6,11 +6,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Text;
-using system = System;
 using System.Reflection;
 using System.Windows.Forms;
-using dsVal = System.Drawing.Size;
-using dsPnt = System.Drawing.Point;
 using System.Runtime.InteropServices;
 
 using SAPbobsCOM;
@@ -20,7 +17,6 @@ using DataTable = SAPbouiCOM.DataTable;
 using Conditions = SAPbouiCOM.Conditions;
 using Condition = SAPbouiCOM.Condition;
 using Button = SAPbouiCOM.Button;
-using ListBoxColumns = System.Windows.Forms.ColumnHeader;
 using log4net;
 using melreTro;
 #endregion
