@@ -863,9 +863,9 @@ namespace melriNex.Forms
         }
 
         /// <summary>
-        /// True when p parses as an int or as a double.
+        /// True when text parses as an int or as a double.
         /// </summary>
-        private bool IsNumeric(string p)
+        private bool IsNumeric(string text)
         {
             bool bIsNumeric = false;
             double dValue; int iValue;
@@ -873,10 +873,10 @@ namespace melriNex.Forms
             // Whole numbers are tried first and decimals second, so "12" and "12.5" both count as
             // numeric. double.TryParse reads the text with the current culture's decimal and group
             // separators.
-            bIsNumeric = int.TryParse(p, out iValue);
+            bIsNumeric = int.TryParse(text, out iValue);
             if (bIsNumeric) { }
 
-            else bIsNumeric = double.TryParse(p, out dValue);
+            else bIsNumeric = double.TryParse(text, out dValue);
 
             return bIsNumeric;
         }
