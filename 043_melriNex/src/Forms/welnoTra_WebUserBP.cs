@@ -2136,17 +2136,17 @@ namespace melriNex.Forms
 
                 // Column names come from the code. For code "3", a segment uses
                 // U_Segment_3/U_ValSeg_3 and a dimension uses U_Dimension_3/U_ValDim_3.
-                string s_sql = "U_Segment_" + sSegDimCode;
-                string v_sql = "U_ValSeg_" + sSegDimCode;
+                string codeColumn = "U_Segment_" + sSegDimCode;
+                string valueColumn = "U_ValSeg_" + sSegDimCode;
 
                 if (sType == "Dim")
                 {
-                    s_sql = "U_Dimension_" + sSegDimCode;
-                    v_sql = "U_ValDim_" + sSegDimCode;
+                    codeColumn = "U_Dimension_" + sSegDimCode;
+                    valueColumn = "U_ValDim_" + sSegDimCode;
                 }
 
                 sbSQL.Append("SELECT ");
-                sbSQL.Append("T1.\"" + s_sql + "\" AS \"SegDimCode\", T1.\"" + v_sql + "\" AS \"ValSegDim\" ");
+                sbSQL.Append("T1.\"" + codeColumn + "\" AS \"SegDimCode\", T1.\"" + valueColumn + "\" AS \"ValSegDim\" ");
                 sbSQL.Append(" FROM \"@");
                 sbSQL.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALEXPUSERSEGDIM"));
                 sbSQL.Append("\" T1 ");
@@ -2361,11 +2361,11 @@ namespace melriNex.Forms
             log.Debug("AddSegDim");
 
             SAPbobsCOM.Recordset oRecordSet = null;
-            StringBuilder sqlstr, sb1;
-            string s_sql = "U_Segment_";
-            string d_sql = "U_Dimension_";
-            string v_sql = "U_ValSeg_";
-            string x_sql = "U_ValDim_";
+            StringBuilder sqlstr, valuesSql;
+            string segmentPrefix = "U_Segment_";
+            string dimensionPrefix = "U_Dimension_";
+            string segmentValuePrefix = "U_ValSeg_";
+            string dimensionValuePrefix = "U_ValDim_";
 
             string sCode = "";
             string sValCode = "";
@@ -2385,14 +2385,14 @@ namespace melriNex.Forms
                     sqlstr.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALEXPUSERSEGDIM"));
                     sqlstr.Append("\" (\"Code\",\"Name\",\"U_EmpID\"");
 
-                    sb1 = new StringBuilder();
-                    sb1.Append(" VALUES ('");
-                    sb1.Append(iCode.ToString());
-                    sb1.Append("','");
-                    sb1.Append(iCode.ToString());
-                    sb1.Append("','");
-                    sb1.Append(sEmpID);
-                    sb1.Append("'");
+                    valuesSql = new StringBuilder();
+                    valuesSql.Append(" VALUES ('");
+                    valuesSql.Append(iCode.ToString());
+                    valuesSql.Append("','");
+                    valuesSql.Append(iCode.ToString());
+                    valuesSql.Append("','");
+                    valuesSql.Append(sEmpID);
+                    valuesSql.Append("'");
 
                     for (int iRow = 0; iRow < dDTRMtx.Rows.Count; iRow++)
                     {
@@ -2403,19 +2403,19 @@ namespace melriNex.Forms
 
                         if (((string)dDTRMtx.GetValue(DATACOLUMN_DTRMTX_TYPE, iRow)).Trim() == "Seg")
                         {
-                            sqlstr.Append(",\"" + s_sql + sCode + "\",\"" + v_sql + sCode + "\"");
-                            sb1.Append(",'" + sCode + "','" + sValCode + "'");
+                            sqlstr.Append(",\"" + segmentPrefix + sCode + "\",\"" + segmentValuePrefix + sCode + "\"");
+                            valuesSql.Append(",'" + sCode + "','" + sValCode + "'");
                         }
                         else
                         {
-                            sqlstr.Append(",\"" + d_sql + sCode + "\",\"" + x_sql + sCode + "\"");
-                            sb1.Append(",'" + sCode + "','" + sValCode + "'");
+                            sqlstr.Append(",\"" + dimensionPrefix + sCode + "\",\"" + dimensionValuePrefix + sCode + "\"");
+                            valuesSql.Append(",'" + sCode + "','" + sValCode + "'");
                         }
                     }
 
                     sqlstr.Append(")");
-                    sb1.Append(")");
-                    sqlstr.Append(" " + sb1.ToString());
+                    valuesSql.Append(")");
+                    sqlstr.Append(" " + valuesSql.ToString());
 
                     oRecordSet = (SAPbobsCOM.Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
                     oRecordSet.DoQuery(sqlstr.ToString());
@@ -2441,11 +2441,11 @@ namespace melriNex.Forms
             log.Debug("AddSegDim");
 
             SAPbobsCOM.Recordset oRecordSet = null;
-            StringBuilder sb1;
-            string s_sql = "U_Segment_";
-            string d_sql = "U_Dimension_";
-            string v_sql = "U_ValSeg_";
-            string x_sql = "U_ValDim_";
+            StringBuilder updateSql;
+            string segmentPrefix = "U_Segment_";
+            string dimensionPrefix = "U_Dimension_";
+            string segmentValuePrefix = "U_ValSeg_";
+            string dimensionValuePrefix = "U_ValDim_";
 
             string sCode = "";
             string sValCode = "";
@@ -2453,14 +2453,14 @@ namespace melriNex.Forms
             try
             {
                 #region Update
-                sb1 = new StringBuilder();
-                sb1.Append("");
+                updateSql = new StringBuilder();
+                updateSql.Append("");
 
                 if (dDTRMtx.Rows.Count > 0)
                 {
-                    sb1.Append(" UPDATE \"@");
-                    sb1.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALEXPUSERSEGDIM"));
-                    sb1.Append("\" SET ");
+                    updateSql.Append(" UPDATE \"@");
+                    updateSql.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALEXPUSERSEGDIM"));
+                    updateSql.Append("\" SET ");
 
                     for (int iRow = 0; iRow < dDTRMtx.Rows.Count; iRow++)
                     {
@@ -2470,27 +2470,27 @@ namespace melriNex.Forms
                         // Pairs after the first are joined with a comma.
                         if (iRow > 0)
                         {
-                            sb1.Append(", ");
+                            updateSql.Append(", ");
                         }
 
                         if (((string)dDTRMtx.GetValue(DATACOLUMN_DTRMTX_TYPE, iRow)).Trim() == "Seg")
                         {
-                            sb1.Append("\"" + s_sql + sCode + "\" = '" + sCode + "', ");
-                            sb1.Append("\"" + v_sql + sCode + "\" = '" + sValCode + "' ");
+                            updateSql.Append("\"" + segmentPrefix + sCode + "\" = '" + sCode + "', ");
+                            updateSql.Append("\"" + segmentValuePrefix + sCode + "\" = '" + sValCode + "' ");
                         }
                         else
                         {
-                            sb1.Append("\"" + d_sql + sCode + "\" = '" + sCode + "', ");
-                            sb1.Append("\"" + x_sql + sCode + "\" = '" + sValCode + "' ");
+                            updateSql.Append("\"" + dimensionPrefix + sCode + "\" = '" + sCode + "', ");
+                            updateSql.Append("\"" + dimensionValuePrefix + sCode + "\" = '" + sValCode + "' ");
                         }
                     }
 
-                    sb1.Append("WHERE \"U_EmpID\"='");
-                    sb1.Append(sEmpID);
-                    sb1.Append("'");
+                    updateSql.Append("WHERE \"U_EmpID\"='");
+                    updateSql.Append(sEmpID);
+                    updateSql.Append("'");
 
                     oRecordSet = (SAPbobsCOM.Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                    oRecordSet.DoQuery(sb1.ToString());
+                    oRecordSet.DoQuery(updateSql.ToString());
                 }
 
                 return true;
