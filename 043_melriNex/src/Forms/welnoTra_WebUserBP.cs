@@ -1674,20 +1674,20 @@ namespace melriNex.Forms
             string sUID = String.Empty;
             log.Debug("SelectAllRoles");
             SAPbouiCOM.DataTable oDT;
-            string s = String.Empty;
+            string checkedValue = String.Empty;
 
             try
             {
                 SboForm.Freeze(true);
-                s = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_SELALL, 0));
+                checkedValue = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_SELALL, 0));
                 // GetNextSelectedRow returns a 1-based matrix row, so 1 is subtracted for the data
                 // table. The column name "SelAll" is the same in DTHDR and DTApp.
-                dDTApp.SetValue(DATACOLUMN_DTHDR_SELALL, (mAppMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder) - 1), s);
+                dDTApp.SetValue(DATACOLUMN_DTHDR_SELALL, (mAppMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder) - 1), checkedValue);
                 sUID = "dTR" + ((string)dDTApp.GetValue(DATACOLUMN_DTAPP_CODE, (mAppMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder) - 1)));
                 oDT = SboForm.DataSources.DataTables.Item(sUID);
                 for (int i = 0; i < oDT.Rows.Count; i++)
                 {
-                    oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, s);
+                    oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, checkedValue);
                 }
                 mRolesMtx.LoadFromDataSource();
             }
@@ -1707,12 +1707,12 @@ namespace melriNex.Forms
             string sUID = String.Empty;
             log.Debug("CheckUncheckUserExpenseRole");
             SAPbouiCOM.DataTable oDT;
-            string s = String.Empty;
+            string checkedValue = String.Empty;
 
             try
             {
                 SboForm.Freeze(true);
-                s = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_EEUSER, 0));
+                checkedValue = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_EEUSER, 0));
                 // The expense user and GL override roles live in the roles table of the
                 // application with code "ZQP".
                 sUID = "dTR" + sDTExpenseUserRole;
@@ -1721,7 +1721,7 @@ namespace melriNex.Forms
                 {
                     if(((string)oDT.GetValue(DATACOLUMN_DTROLES_ROLES, i)).Trim() == sExpenseUserRole)
                     {
-                        oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, s);
+                        oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, checkedValue);
                     }
                 }
                 mRolesMtx.LoadFromDataSource();
@@ -2518,19 +2518,19 @@ namespace melriNex.Forms
             string sUID = String.Empty;
             log.Debug("CheckUncheckGLOverride");
             SAPbouiCOM.DataTable oDT;
-            string s = String.Empty;
+            string checkedValue = String.Empty;
 
             try
             {
                 SboForm.Freeze(true);
-                s = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_ALLOSEGCHK, 0));
+                checkedValue = ((string)dDTHDR.GetValue(DATACOLUMN_DTHDR_ALLOSEGCHK, 0));
                 sUID = "dTR" + sDTExpenseUserRole;
                 oDT = SboForm.DataSources.DataTables.Item(sUID);
                 for (int i = 0; i < oDT.Rows.Count; i++)
                 {
                     if (((string)oDT.GetValue(DATACOLUMN_DTROLES_ROLES, i)).Trim() == sGLOverrideRole)
                     {
-                        oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, s);
+                        oDT.SetValue(DATACOLUMN_DTROLES_SEL, i, checkedValue);
                     }
                 }
                 mRolesMtx.LoadFromDataSource();
@@ -2592,7 +2592,7 @@ namespace melriNex.Forms
         {
             log.Debug("CheckMultiBranch");
             SAPbobsCOM.Recordset rsResultSet = null;
-            string s = "";
+            string multiBranch = "";
             bool bIsMulti = false;
 
             try
@@ -2603,9 +2603,9 @@ namespace melriNex.Forms
                 if (rsResultSet.Fields.Count > 0)
                 {
                     rsResultSet.MoveFirst();
-                    s = (string)rsResultSet.Fields.Item("MltpBrnchs").Value;
+                    multiBranch = (string)rsResultSet.Fields.Item("MltpBrnchs").Value;
 
-                    if (s == "Y")
+                    if (multiBranch == "Y")
                     {
                         bIsMulti = true;
                     }
