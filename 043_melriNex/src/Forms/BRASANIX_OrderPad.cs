@@ -1760,7 +1760,7 @@ namespace melriNex.Forms
 
                 using (UserTableReader userTableReader = new UserTableReader(SBO_Company))
                 {
-                    int sRes = 0;
+                    int resultCode = 0;
 
                     // UserTableReader is disposed at the end of the block.
                     var udt = userTableReader.GetUserTable(UDT_PORTAL_CONFIG);
@@ -1773,23 +1773,23 @@ namespace melriNex.Forms
                         // The whole OrderPadConfig is serialized into the single U_zed_Config
                         // field.
                         udt.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = OrderPadConfig.Serialize(Config);
-                        sRes = udt.Update();
+                        resultCode = udt.Update();
                     }
                     else
                     {
                         udt.Code = ConfigType == OrderPadConfigType.CustomerPortal ? "CPZORDERPAD" : "EPZORDERPAD";
                         udt.Name = ConfigType == OrderPadConfigType.CustomerPortal ? "CPZORDERPAD" : "EPZORDERPAD";
                         udt.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = OrderPadConfig.Serialize(Config);
-                        sRes = udt.Add();
+                        resultCode = udt.Add();
                     }
 
                     // A non-zero result means the DI API call failed. GetLastError supplies the
                     // text, which is thrown and reported by the catch below.
-                    if (sRes != 0)
+                    if (resultCode != 0)
                     {
                         string sErrMsg = string.Empty;
 
-                        SBO_Company.GetLastError(out sRes, out sErrMsg);
+                        SBO_Company.GetLastError(out resultCode, out sErrMsg);
                         throw new Exception(sErrMsg);
                     }
                 }
@@ -2234,7 +2234,7 @@ namespace melriNex.Forms
             log.Debug("DeleteSelectedAdditionalField");
 
             int row = 0;
-            bool sRes = true;
+            bool success = true;
             string aFieldCode = string.Empty;
             Recordset boRecordSet = null;
             Matrix mtx = null;
@@ -2315,7 +2315,7 @@ namespace melriNex.Forms
                     SBO_Application.StatusBar.SetText("Operation Completed", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Success);
                 }
 
-                return sRes;
+                return success;
 
             }
             catch (Exception exc)
