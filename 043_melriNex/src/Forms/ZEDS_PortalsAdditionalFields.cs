@@ -1628,7 +1628,7 @@ namespace melriNex.Forms
         {
             log.Debug("GetNextAdditionalFieldOrder.");
 
-            int sOrder = 1;
+            int iOrder = 1;
 
             try
             {
@@ -1642,16 +1642,16 @@ namespace melriNex.Forms
                     {
                         // The query is expected to return the next order number in a column named
                         // "Order". A parse failure is reported, and 1 is returned.
-                        sOrder = int.Parse(rsItent.Fields.Item("Order").Value.ToString());
+                        iOrder = int.Parse(rsItent.Fields.Item("Order").Value.ToString());
                     }
                 }
 
-                return sOrder;
+                return iOrder;
             }
             catch (Exception ex)
             {
                 this.HandleException("Error geting next Additional Field Order value", ex);
-                return sOrder;
+                return iOrder;
             }
         }
 

@@ -85,7 +85,7 @@ namespace melriNex.Forms
         /// <summary>
         /// One-based row of the parameter being edited in the parent's matrix.
         /// </summary>
-        int sParamRowID = 0;
+        int iParamRowID = 0;
         string sParamRowType = string.Empty;
         string sWidgetType = string.Empty; 
         /// <summary>
@@ -460,7 +460,7 @@ namespace melriNex.Forms
 
             //FILL FATHER ATTRIBUTES
             Father = father;
-            sParamRowID = row;
+            iParamRowID = row;
             sParamRowType = sParamType;
             sWidgetType = sWType;
 
@@ -759,7 +759,7 @@ namespace melriNex.Forms
                 if (_value != string.Empty)
                 {
                     //Insert/Update Matrix
-                    Father.dDTWParams.SetValue(DATACOLUMN_DTWPARAMS_VALUE, sParamRowID-1, _value);
+                    Father.dDTWParams.SetValue(DATACOLUMN_DTWPARAMS_VALUE, iParamRowID-1, _value);
                     Father.mWPramsMtx.LoadFromDataSource();
                     // A value written straight into the parent's DataTable does not change the
                     // form mode by itself. Switching OK mode to Update mode makes the parent treat

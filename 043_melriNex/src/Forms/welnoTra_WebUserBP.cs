@@ -907,8 +907,8 @@ namespace melriNex.Forms
                         return;
                     }
 
-                    int sInternalCode = 0;
-                    int.TryParse(Contact, out sInternalCode);
+                    int iInternalCode = 0;
+                    int.TryParse(Contact, out iInternalCode);
 
                     ConfigurePinTab();
 
