@@ -447,8 +447,7 @@ namespace melriNex.Forms
                             break;
 
                         case ITEM_FLDCPCONF: //Format to show custom fields only
-                            // Sets the pane number directly; it must stay equal to CPCONFIG_PANEL.
-                            SboForm.PaneLevel = 220;
+                            SboForm.PaneLevel = CPCONFIG_PANEL;
                             SetDefaults();
                             break;
                         case ITEM_OPTCUSTOM: //Use custom settings
