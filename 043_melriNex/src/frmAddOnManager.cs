@@ -22,7 +22,7 @@ namespace melriNex
         private System.Windows.Forms.NotifyIcon v33SysTray;
         private System.Windows.Forms.ContextMenu cntxtManager;
         private System.Windows.Forms.MenuItem mnuRestore;
-        private System.Windows.Forms.MenuItem mnuStopDemo;
+        private System.Windows.Forms.MenuItem mnuStopAddOn;
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Button btnShutDown;
         private static frmAddOnManager instance;
@@ -72,7 +72,7 @@ namespace melriNex
             this.v33SysTray = new System.Windows.Forms.NotifyIcon(this.components);
             this.cntxtManager = new System.Windows.Forms.ContextMenu();
             this.mnuRestore = new System.Windows.Forms.MenuItem();
-            this.mnuStopDemo = new System.Windows.Forms.MenuItem();
+            this.mnuStopAddOn = new System.Windows.Forms.MenuItem();
             this.btnShutDown = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
@@ -88,7 +88,7 @@ namespace melriNex
             // 
             this.cntxtManager.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.mnuRestore,
-            this.mnuStopDemo});
+            this.mnuStopAddOn});
             // 
             // mnuRestore
             // 
@@ -96,11 +96,11 @@ namespace melriNex
             this.mnuRestore.Text = "Show Manager";
             this.mnuRestore.Click += new System.EventHandler(this.mnuRestore_Click);
             // 
-            // mnuStopDemo
+            // mnuStopAddOn
             // 
-            this.mnuStopDemo.Index = 1;
-            this.mnuStopDemo.Text = "Stop Add-On ";
-            this.mnuStopDemo.Click += new System.EventHandler(this.mnuStopDemo_Click);
+            this.mnuStopAddOn.Index = 1;
+            this.mnuStopAddOn.Text = "Stop Add-On ";
+            this.mnuStopAddOn.Click += new System.EventHandler(this.mnuStopAddOn_Click);
             // 
             // btnShutDown
             // 
@@ -245,7 +245,7 @@ namespace melriNex
             CloseApplication();
         }
 
-        private void mnuStopDemo_Click(object sender, System.EventArgs e)
+        private void mnuStopAddOn_Click(object sender, System.EventArgs e)
         {
             CloseApplication();
         }
