@@ -360,12 +360,12 @@ namespace melriNex.Forms
                 bUpBtn.Image = strLocation + "\\Resources\\up-arrow.png";
                 bDownBtn.Image = strLocation + "\\Resources\\down-arrow.png";
 
-                mMatrix.Columns.Item(MATRIXCOLUMN_MATRIX_BLANK).Width = 20; // Ref 301001
+                mMatrix.Columns.Item(MATRIXCOLUMN_MATRIX_BLANK).Width = 20;
                 // DTHDR needs one row before row 0 can be read or written, for example by the
                 // combo box bound to it.
-                dDTHDR.Rows.Add(1); // Ref 301001
+                dDTHDR.Rows.Add(1);
 
-                LoadComboCategory(); // Ref 301001
+                LoadComboCategory();
             }
             catch (Exception ex)
             {
@@ -544,7 +544,7 @@ namespace melriNex.Forms
                     sWhere = " WHERE \"U_ExpCatCode\"='" + EscapeSql(dDTHDR.GetValue(DATACOLUMN_DTHDR_CAT, 0).ToString().Trim()) + "'";
                 }
                 // Assign a sort order to expense types that have none
-                CheckETWithOutSortOrder(); // Ref 301001
+                CheckETWithOutSortOrder();
 
                 // Get resource query and corresponding format parameters
                 var bIsHanaDB = (SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB);
@@ -556,7 +556,7 @@ namespace melriNex.Forms
 
                 // Run Query
 
-                dDTMatrix.ExecuteQuery(string.Format(query, // Ref 301001
+                dDTMatrix.ExecuteQuery(string.Format(query,
                     DATACOLUMN_DTMATRIX_CODE,
                     DATACOLUMN_DTMATRIX_NAME,
                     DATACOLUMN_DTMATRIX_GLFACC,
@@ -604,7 +604,7 @@ namespace melriNex.Forms
             try
             {
                 SboForm.Freeze(true);
-                LoadManageExpenseTypesMatrix(); // Ref 301001
+                LoadManageExpenseTypesMatrix();
 
                 for (int iRow = 0; iRow < dDTMatrix.Rows.Count; iRow++)
                 {
@@ -676,7 +676,7 @@ namespace melriNex.Forms
                     oQuery.Length = 0;
                     // If building the query fails, GetDeleteSelectedFields returns an empty
                     // string, and running that throws, which rolls back the first delete as well.
-                    oQuery.Append(GetDeleteSelectedFields(sETCode)); // Ref 301001
+                    oQuery.Append(GetDeleteSelectedFields(sETCode));
                     rsTemp.DoQuery(oQuery.ToString());
 
 
@@ -693,7 +693,7 @@ namespace melriNex.Forms
                         // row through HANDLE_EXPLICIT_ITEM_EVENT_AFTER.
                         mMatrix.Columns.Item(MATRIXCOLUMN_MATRIX_NAME).Cells.Item(iSelectRow).Click(BoCellClickType.ct_Regular);
                     }
-                    else if (iSelectRow == 0 && mMatrix.RowCount > 0) // Ref 301001
+                    else if (iSelectRow == 0 && mMatrix.RowCount > 0)
                     {
                         iSelectRow = 1;
                         mMatrix.SelectRow(iSelectRow, true, false);
@@ -826,7 +826,7 @@ namespace melriNex.Forms
                     // Each code is saved with the Order value now at its row, which persists the
                     // swap. Order must hold an integer, or int.Parse throws after the grid has
                     // already been changed, leaving the grid and the database out of step.
-                    SaveExpenseTypeOrder(dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_CODE, iRow - newOrder).ToString(), int.Parse(dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_ORDER, iRow - newOrder).ToString()), // Ref 301001
+                    SaveExpenseTypeOrder(dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_CODE, iRow - newOrder).ToString(), int.Parse(dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_ORDER, iRow - newOrder).ToString()),
                         dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_CODE, iRow - oldOrder).ToString(), int.Parse(dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_ORDER, iRow - oldOrder).ToString()));
 
                     if (actionType == "Up")
@@ -859,7 +859,7 @@ namespace melriNex.Forms
         /// <param name="etCode2">Second expense type code</param>
         /// <param name="newOrder2">Sort order for the second expense type</param>
         /// <returns></returns>
-        private bool SaveExpenseTypeOrder(string etCode1, int newOrder1, string etCode2, int newOrder2) // Ref 301001
+        private bool SaveExpenseTypeOrder(string etCode1, int newOrder1, string etCode2, int newOrder2)
         {
             log.Debug("SaveCatSaveExpenseTypeOrderegoryOrder.");
             SAPbobsCOM.Recordset rsTemp = null;
