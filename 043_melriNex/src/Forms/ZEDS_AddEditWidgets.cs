@@ -1981,27 +1981,27 @@ namespace melriNex.Forms
         {
             log.Debug("OpenQueryForm");
             
-            XmlDocument			men = null;
-            XmlNode				men1 = null;
+            XmlDocument			menuDoc = null;
+            XmlNode				queryMenu = null;
 
             try
             {
-                String ms = ccmbWQName.Selected.Description.ToString();
+                String queryName = ccmbWQName.Selected.Description.ToString();
 
                 String menuxml;
 
                 menuxml = SBO_Application.Menus.GetAsXML();
-                men = new XmlDocument();
-                men.LoadXml(menuxml);
+                menuDoc = new XmlDocument();
+                menuDoc.LoadXml(menuxml);
                 // Finds the menu entry whose caption equals the query name and opens it. A name
                 // containing an apostrophe breaks the XPath, and the error is reported by the
                 // catch.
-                men1 = men.SelectSingleNode("//Menu[@String='" + ms + "']");
+                queryMenu = menuDoc.SelectSingleNode("//Menu[@String='" + queryName + "']");
 
-                if (men1 != null)
+                if (queryMenu != null)
                 {
-                    String t = men1.Attributes.GetNamedItem("UniqueID").InnerText;
-                    SBO_Application.ActivateMenuItem(t);
+                    String menuId = queryMenu.Attributes.GetNamedItem("UniqueID").InnerText;
+                    SBO_Application.ActivateMenuItem(menuId);
                 }
             }
             catch (Exception ex)
@@ -2010,8 +2010,8 @@ namespace melriNex.Forms
             }
             finally
             {
-                men = null;
-                men1 = null;
+                menuDoc = null;
+                queryMenu = null;
             }
         }
 
