@@ -1093,9 +1093,9 @@ namespace melriNex.Forms
                 // and only if the user agrees.
                 if (SboForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
-                    int i = SBO_Application.MessageBox("In order to add a widget the dashboard needs to be saved. Do you want to save it and continue?", 2, "Yes", "No");
+                    int answer = SBO_Application.MessageBox("In order to add a widget the dashboard needs to be saved. Do you want to save it and continue?", 2, "Yes", "No");
 
-                    if (i == 1)
+                    if (answer == 1)
                     {
                         if (!ValidateForm())
                         {
@@ -1202,9 +1202,9 @@ namespace melriNex.Forms
         public bool BUTTON_DELCBTN_PRESSED_EVENT_AFTER(SAPbouiCOM.ItemEvent pVal)
         {
             log.Debug("BUTTON_DELCBTN_PRESSED_EVENT_AFTER");
-            int i = SBO_Application.MessageBox("Are you sure you want remove the selected Widget from your dashboard?", 2, "Yes", "No");
+            int answer = SBO_Application.MessageBox("Are you sure you want remove the selected Widget from your dashboard?", 2, "Yes", "No");
 
-            if (i == 1)
+            if (answer == 1)
             {
                 DeleteSelectedWidget();
             }

@@ -473,10 +473,10 @@ namespace melriNex.Forms
                     return false;
                 }
 
-                var m = this.SBO_Application.MessageBox("Are you sure you want remove the selected category?", 2, "Yes", "No", "");
+                var answer = this.SBO_Application.MessageBox("Are you sure you want remove the selected category?", 2, "Yes", "No", "");
                 // MessageBox returns 1 for the first button, "Yes". Any other answer leaves the
                 // data unchanged and still returns true.
-                if (m == 1)
+                if (answer == 1)
                 {
                     //Start transaction
                     this.SBO_Company.StartTransaction();

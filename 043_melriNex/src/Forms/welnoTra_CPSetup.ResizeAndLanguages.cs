@@ -238,8 +238,8 @@ namespace melriNex.Forms
 
                     case "N":
 
-                        int i = this.SBO_Application.MessageBox("Do you wish to continue disabling this language?", 2, "Yes", "No");
-                        if ( i == 1)
+                        int answer = this.SBO_Application.MessageBox("Do you wish to continue disabling this language?", 2, "Yes", "No");
+                        if ( answer == 1)
                         {
                             // The disable query only runs when CheckMenuForEntries finds no rows
                             // for this locale. Otherwise nothing is written, but the status bar
