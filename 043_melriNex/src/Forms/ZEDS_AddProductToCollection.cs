@@ -83,11 +83,11 @@ namespace melriNex.Forms
             // The base initializer has to run before SboForm is used on the next lines.
             base.InitializeObject(ParentAddOn, enSboFormTypes.enNormal, FormUID);  // Always start with this.
 
-            string s = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Removing ".Forms" (6 characters) from the namespace gives "melriNex". The form is
             // then registered under "<form UID>;melriNex".
-            s = s.Remove(s.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + s, this);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }

@@ -251,12 +251,12 @@ namespace melriNex.Forms
             log.Debug("Initialise ZEDS_CollectionDetails Form.");
             this.FormXMLFile = ZEDS_CollectionDetails.FORM_ID;
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.TypeEx, FormUID);
-            string formType = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // The namespace has ".Forms" (6 characters) cut out, so "melriNex.Forms" becomes
             // "melriNex" and the form is registered under "<UniqueID>;melriNex". If the namespace
             // ever lacks ".Forms", IndexOf returns -1 and Remove throws.
-            formType = formType.Remove(formType.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + formType, this);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
             // Control lookups and population need the registered SboForm, so this must run after
             // base.InitializeObject.
             this.LoadScreen();

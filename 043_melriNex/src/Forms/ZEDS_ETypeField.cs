@@ -89,14 +89,14 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.sbNormal, FormUID);
 
-            string FormUIDNamespaced = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips ".Forms" (6 characters) from the namespace, so "melriNex.Forms" becomes
             // "melriNex". This will throw if the namespace no longer contains ".Forms".
-            FormUIDNamespaced = FormUIDNamespaced.Remove(FormUIDNamespaced.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
 
             // The key is "<form unique id>;<root namespace>", so the add-on can send events for
             // this form instance to this object.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + FormUIDNamespaced, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             // LoadScreen must run after the base InitializeObject, because SboForm only exists
             // once the form XML has been loaded.

@@ -178,12 +178,12 @@ namespace melriNex.Forms
 			this.FormXMLFile = FORM_ID;
 			this.InitializeObject(ParentAddOn, enSboFormTypes.sftNormal, FormUID);
 
-			string typeName = this.GetType().Namespace;
+			string ns = this.GetType().Namespace;
 			// Strips the ".Forms" segment (six characters) from the namespace. For example,
 			// "melriNex.Forms" becomes "melriNex". The registry key is then "<form UID>;melriNex". A
 			// namespace without ".Forms" would make IndexOf return -1 and Remove throw.
-			typeName = typeName.Remove(typeName.IndexOf(".Forms"), 6);
-			ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + typeName, this);
+			ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+			ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + ns, this);
 
 			LoadScreen();
 		}

@@ -189,12 +189,12 @@ namespace melriNex.Forms
             //Call the ancestor method to inicialize form variables and preferences.
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.ftOtherForms, FormUID);
             //Generate the formtype.
-            string strFormType = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Removes ".Forms" from the namespace to get the form type used in the SBOForms key,
             // for example "melriNex.Forms" becomes "melriNex".
-            strFormType = strFormType.Remove(strFormType.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             //Add form identificative to dictionary.
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + strFormType, this);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + ns, this);
             //Add all form items required to handle.
             LoadScreen();
         }

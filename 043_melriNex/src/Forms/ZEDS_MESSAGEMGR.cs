@@ -136,13 +136,13 @@ namespace melriNex.Forms
             this.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.enSboFormTypes_System, FormUID);
 
             // Manually Adding this forms to SBOForms List for events notification. No need to track the UID of form here.
-            string str = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // The name ".Forms" has 6 characters, so removing it gives the root namespace, e.g.
             // "melriNex.Forms" becomes "melriNex". The form is
             // registered under the key "UID;rootNamespace", which routes events to this instance.
-            str = str.Remove(str.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
 
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + str, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             // Do other initializations required
             LoadScreen();

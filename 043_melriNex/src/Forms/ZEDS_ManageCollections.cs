@@ -73,13 +73,13 @@ namespace melriNex.Forms
 
             FormXMLFile = FORM_ID;
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.sft_Generic, FormUID);
-            string form_id = GetType().Namespace;
+            string ns = GetType().Namespace;
             // This strips ".Forms" (6 characters) from the namespace, so "melriNex.Forms" becomes
             // "melriNex". The result forms the second half of the key in SBOForms. If the namespace
             // does not contain ".Forms", IndexOf returns -1 and Remove throws.
-            form_id = form_id.Remove(form_id.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // The form is registered under "<UniqueID>;<namespace root>" before LoadScreen runs.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + form_id, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }

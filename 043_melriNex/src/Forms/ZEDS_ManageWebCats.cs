@@ -38,9 +38,9 @@ namespace melriNex.Forms
 
             FormXMLFile = FORM_ID;
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.sft_Generic, FormUID);
-            string form_id = GetType().Namespace;
-            form_id = form_id.Remove(form_id.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + form_id, this);
+            string ns = GetType().Namespace;
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }

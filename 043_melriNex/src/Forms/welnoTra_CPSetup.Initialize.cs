@@ -18,14 +18,14 @@ namespace melriNex.Forms
             FormXMLFile = "ZEDS_CPSetup";
             base.InitializeObject(ParentAddOn, enSboFormTypes.eftNormalForm, FormUID);
 
-            string FName = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips ".Forms" (6 chars) from the namespace, e.g. "melriNex.Forms"
             // becomes "melriNex"; IndexOf returns -1 without it, so Remove throws.
-            FName = FName.Remove(FName.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
 
             // Registers under "UniqueID;ModuleName" after base initialization, since SboForm must
             // exist first; a duplicate key makes Add throw.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + FName, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }
