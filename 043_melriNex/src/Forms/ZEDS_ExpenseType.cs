@@ -1207,7 +1207,7 @@ namespace melriNex.Forms
             log.Debug("MATRIX_MATRIX_LINK_PRESSED_EVENT_AFTER");
             string sETFCode = string.Empty;
             int iRow = 0;
-            string s = "";
+            string sConfiguredUDFs = "";
             try
             {
                 iRow = pVal.Row;
@@ -1217,11 +1217,11 @@ namespace melriNex.Forms
                 {
                     if (i == pVal.Row - 1)
                         continue;
-                    if (s.Trim() != "")
+                    if (sConfiguredUDFs.Trim() != "")
                     {
-                        s = s + ",";
+                        sConfiguredUDFs = sConfiguredUDFs + ",";
                     }
-                    s = s + "'" + dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_FNAME, i).ToString() + "'";
+                    sConfiguredUDFs = sConfiguredUDFs + "'" + dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_FNAME, i).ToString() + "'";
 
                 }
                 sETFCode = dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_CODE, iRow - 1).ToString();
@@ -1232,7 +1232,7 @@ namespace melriNex.Forms
                     dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_FNAME, iRow - 1).ToString().Trim(),
                     dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_LABEL, iRow - 1).ToString().Trim(),
                     dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_REQ, iRow - 1).ToString().Trim(),
-                    dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_AUTOCOMP, iRow - 1).ToString().Trim(), s);
+                    dDTMatrix.GetValue(DATACOLUMN_DTMATRIX_AUTOCOMP, iRow - 1).ToString().Trim(), sConfiguredUDFs);
                 return true;
             }
             catch (Exception ex)
