@@ -64,10 +64,10 @@ namespace melriNex.Forms
                     // The gateway matrix takes 53% of the payment panel. For example, a 773-wide
                     // panel gives 409. Convert.ToInt16 throws above 32767, but real panel widths
                     // stay far below that.
-                    this.itmGWAY_Matrix.Width = (int)Convert.ToInt16((this.itmRectP_PayRect.Width * .53));
+                    this.itmGWAY_Matrix.Width = Convert.ToInt16((this.itmRectP_PayRect.Width * .53));
                     this.itmP_NCURRBTN.Left = this.itmGWAY_Matrix.Left + this.itmGWAY_Matrix.Width + 2;
                     this.itmP_DCURRBTN.Left = this.itmP_NCURRBTN.Left;
-                    this.itmP_SPFACH.Width = (int)Convert.ToInt16((this.itmRectP_ACHRect.Width * .53));
+                    this.itmP_SPFACH.Width = Convert.ToInt16((this.itmRectP_ACHRect.Width * .53));
                     this.itmP_ACHPLUSBTN.Left = this.itmP_SPFACH.Left + this.itmP_SPFACH.Width + 2;
                     this.itmP_ACHMINBTN.Left = this.itmP_ACHPLUSBTN.Left;
                     this.itmRectC_Attachme.Left = this.itmRectBorder.Left + 5; this.itmRectC_Attachme.Width = this.itmRectBorder.Width - 10;
