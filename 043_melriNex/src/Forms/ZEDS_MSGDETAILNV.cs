@@ -1007,9 +1007,9 @@ namespace melriNex.Forms
                 // Rewinds the stream so the reader starts at the first written byte.
                 mStream.Seek(0, SeekOrigin.Begin);
 
-                StreamReader img = new StreamReader(mStream);
+                StreamReader reader = new StreamReader(mStream);
 
-                return img.ReadToEnd();
+                return reader.ReadToEnd();
             }
             catch (Exception ex)
             {

@@ -106,9 +106,9 @@ namespace melriNex.Forms
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.Normal, FormUID);
             // FullName starts with the simple assembly name, before the first comma. The form is
             // registered as "UniqueID;AssemblyName" so the add-on can send events to it.
-            string o = this.GetType().Assembly.FullName;
-            o = o.Remove(o.IndexOf(','));
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + o, this);
+            string assemblyName = this.GetType().Assembly.FullName;
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
             LoadScreen();
         }
         

@@ -216,12 +216,12 @@ namespace melriNex.Forms
                             }
                             // Each menu row gets its own key from the UDT_MENU sequence, so the
                             // main and welcome menus never share a code.
-                            string code2 = SequenceHelper.GetNextKey(UDT_MENU).ToString();
-                            rs.DoQuery(String.Format(queryInsertMenu, code2, EscapeSqlValue(String.Format("{0} - Main", sName)), "Y", code, EscapeSqlValue(codeReference)));
+                            string menuCode = SequenceHelper.GetNextKey(UDT_MENU).ToString();
+                            rs.DoQuery(String.Format(queryInsertMenu, menuCode, EscapeSqlValue(String.Format("{0} - Main", sName)), "Y", code, EscapeSqlValue(codeReference)));
 
 
-                            code2 = SequenceHelper.GetNextKey(UDT_MENU).ToString();
-                            rs.DoQuery(String.Format(queryInsertMenuWelcome, code2, EscapeSqlValue(String.Format("{0} - Welcome", sName)), "Y", code));
+                            menuCode = SequenceHelper.GetNextKey(UDT_MENU).ToString();
+                            rs.DoQuery(String.Format(queryInsertMenuWelcome, menuCode, EscapeSqlValue(String.Format("{0} - Welcome", sName)), "Y", code));
 
                         }
                         else

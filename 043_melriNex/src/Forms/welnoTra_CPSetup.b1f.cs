@@ -287,40 +287,40 @@ namespace melriNex.Forms
             // SingleOrDefault throws if two records share the same B1Lang. When none matches, the
             // check below throws instead. Either way the grid and the languages list must stay
             // one-to-one.
-            var o = languages.SingleOrDefault(x => x.B1Language == dDTLANGS.GetValue("B1Lang", DataRow).ToString());
+            var portalLanguage = languages.SingleOrDefault(x => x.B1Language == dDTLANGS.GetValue("B1Lang", DataRow).ToString());
 
-            if (o == null)
+            if (portalLanguage == null)
             {
                 throw new Exception("Unable to locate language record.");
             }
 
             // Once a record is flagged, every later edit copies all three values, because the
             // first edit already committed it to being saved.
-            if (o.Changed)
+            if (portalLanguage.Changed)
             {
                 // update the object if the language has already been marked as changed.
-                o.Enabled = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString() == "Y";
-                o.ISOCode = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString();
-                o.WebLanguage = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString();
+                portalLanguage.Enabled = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString() == "Y";
+                portalLanguage.ISOCode = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString();
+                portalLanguage.WebLanguage = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString();
             }
             else
             {
                 // make sure the portal language has changed from what is in SAP before flagging
                 // for a update. Will cut down on the updates.
-                if (o.WebLanguage != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString() ||
-                    o.ISOCode != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString())
+                if (portalLanguage.WebLanguage != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString() ||
+                    portalLanguage.ISOCode != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString())
                 {
-                    o.Changed = true;
-                    o.ISOCode = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString();
-                    o.WebLanguage = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString();
+                    portalLanguage.Changed = true;
+                    portalLanguage.ISOCode = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_ISOCODE, DataRow).ToString();
+                    portalLanguage.WebLanguage = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_WEBLANG, DataRow).ToString();
                 }
 
                 // The grid stores the checkbox as "Y" or "N", so the bool is mapped to that text
                 // before comparing. Any value other than "Y" counts as disabled.
-                if ((o.Enabled ? "Y" : "N") != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString())
+                if ((portalLanguage.Enabled ? "Y" : "N") != dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString())
                 {
-                    o.Changed = true;
-                    o.Enabled = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString() == "Y";
+                    portalLanguage.Changed = true;
+                    portalLanguage.Enabled = dDTLANGS.GetValue(DATACOLUMN_DTLANGS_CHECK, DataRow).ToString() == "Y";
                 }
             }
         }
