@@ -1085,7 +1085,7 @@ namespace melriNex.Forms
 
             StringBuilder sQuery = null;
 
-            string oFieldMeta = string.Empty;
+            string sFieldMetaXml = string.Empty;
 
             B1ServerEnabler.Utils.DTO.BaseFieldMeta oMeta = null;
 
@@ -1165,10 +1165,10 @@ namespace melriNex.Forms
                                 rsRecordset2.MoveFirst();
                                 while (!rsRecordset2.EoF)
                                 {
-                                    oFieldMeta = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
+                                    sFieldMetaXml = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
                                     // Each metadata row holds XML that is deserialized into field
                                     // metadata.
-                                    oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(oFieldMeta, false);
+                                    oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(sFieldMetaXml, false);
 
                                     // A metadata field is offered only if its column exists in its
                                     // table.
@@ -1223,8 +1223,8 @@ namespace melriNex.Forms
                                 rsRecordset2.MoveFirst();
                                 while (!rsRecordset2.EoF)
                                 {
-                                    oFieldMeta = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
-                                    oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(oFieldMeta, false);
+                                    sFieldMetaXml = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
+                                    oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(sFieldMetaXml, false);
 
                                     if (ValidateColumn(oMeta.B1TableName, oMeta.FieldName))
                                     {

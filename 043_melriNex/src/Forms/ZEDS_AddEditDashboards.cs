@@ -2107,9 +2107,9 @@ namespace melriNex.Forms
             {
                 // Throws when no query is selected; the catch reports the error.
                 string sMenuName = ecmbCQry.Selected.Description.ToString();
-                string oMenus = SBO_Application.Menus.GetAsXML();
+                string sMenusXml = SBO_Application.Menus.GetAsXML();
                 oXDoc = new XmlDocument();
-                oXDoc.LoadXml(oMenus);
+                oXDoc.LoadXml(sMenusXml);
                 // Finds the menu entry whose caption equals the query name, and opens it through
                 // the menu ID. If no caption matches, nothing happens.
                 oXNode = oXDoc.SelectSingleNode("//Menu[@String='" + sMenuName + "']");

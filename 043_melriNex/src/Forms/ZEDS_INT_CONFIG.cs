@@ -1113,16 +1113,16 @@ namespace melriNex.Forms
         /// </summary>
         private string GetFormatedValue(string sValue)
         {
-            string bReturn = string.Empty;
+            string sReturn = string.Empty;
             try
             {
-                bReturn = sValue.Replace("'", "''");
-                return bReturn;
+                sReturn = sValue.Replace("'", "''");
+                return sReturn;
             }
             catch (Exception ex)
             {
                 HandleException("Error on GetFormatedValue", ex);
-                return bReturn;
+                return sReturn;
             }
         }
         /// <summary>
