@@ -369,13 +369,13 @@ namespace melriNex.Forms
 
                 switch (pVal.ItemUID)
                 {
-                    case "9":
+                    case BUTTON_9:
                         BubbleEvent = BUTTON_9_PRESSED_EVENT_BEFORE(pVal);
                         break;
                     case BUTTON_PROCBTN:
                         BubbleEvent = BUTTON_PROCBTN_PRESSED_EVENT_BEFORE(pVal);
                         break;
-                    case "2":
+                    case BUTTON_2:
                         BubbleEvent = BUTTON_2_PRESSED_EVENT_BEFORE(pVal);
                         break;
                     default:
@@ -405,13 +405,13 @@ namespace melriNex.Forms
                     case BoEventTypes.et_ITEM_PRESSED:
                         switch (pVal.ItemUID)
                         {
-                            case "9":
+                            case BUTTON_9:
                                 BubbleEvent = BUTTON_9_PRESSED_EVENT_AFTER(pVal);
                                 break;
                             case BUTTON_PROCBTN:
                                 BubbleEvent = BUTTON_PROCBTN_PRESSED_EVENT_AFTER(pVal);
                                 break;
-                            case "2":
+                            case BUTTON_2:
                                 BubbleEvent = BUTTON_2_PRESSED_EVENT_AFTER(pVal);
                                 break;
                             default:
