@@ -1077,8 +1077,8 @@ namespace melriNex.Forms
         {
             log.Debug("Populating Available Fields combobox.");
 
-            Recordset rsRecordset = null;
-            Recordset rsRecordset2 = null;
+            Recordset rsConfiguredFields = null;
+            Recordset rsFieldMeta = null;
 
             Documents docUDF = null;
             Document_Lines docLinesUDF = null;
@@ -1115,8 +1115,8 @@ namespace melriNex.Forms
 
                 // These are the fields already configured for this location. They are removed from
                 // the choices below.
-                rsRecordset = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rsRecordset.DoQuery(sQuery.ToString());
+                rsConfiguredFields = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rsConfiguredFields.DoQuery(sQuery.ToString());
 
                 sQuery = new StringBuilder();
                 sQuery.Append("SELECT \"U_FieldMeta\"");
@@ -1138,8 +1138,8 @@ namespace melriNex.Forms
                 sQuery.Append(sLocation);
                 sQuery.Append("'");
 
-                rsRecordset2 = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                rsRecordset2.DoQuery(sQuery.ToString());
+                rsFieldMeta = (Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rsFieldMeta.DoQuery(sQuery.ToString());
 
                 // The order object is used only to list the user-defined fields of document
                 // headers and lines. No order is created.
@@ -1160,12 +1160,12 @@ namespace melriNex.Forms
                                 cFieldsCombo.ValidValues.Add(docUDF.UserFields.Fields.Item(v).Name, docUDF.UserFields.Fields.Item(v).Description);
                             }
 
-                            if (rsRecordset2.RecordCount > 0)
+                            if (rsFieldMeta.RecordCount > 0)
                             {
-                                rsRecordset2.MoveFirst();
-                                while (!rsRecordset2.EoF)
+                                rsFieldMeta.MoveFirst();
+                                while (!rsFieldMeta.EoF)
                                 {
-                                    sFieldMetaXml = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
+                                    sFieldMetaXml = rsFieldMeta.Fields.Item("U_FieldMeta").Value.ToString().Trim();
                                     // Each metadata row holds XML that is deserialized into field
                                     // metadata.
                                     oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(sFieldMetaXml, false);
@@ -1176,14 +1176,14 @@ namespace melriNex.Forms
                                     {
                                         cFieldsCombo.ValidValues.Add(oMeta.FieldName, oMeta.Description);
                                     }
-                                    rsRecordset2.MoveNext();
+                                    rsFieldMeta.MoveNext();
                                 }
                             }
 
-                            if (rsRecordset.RecordCount > 0)
+                            if (rsConfiguredFields.RecordCount > 0)
                             {
-                                rsRecordset.MoveFirst();
-                                while (!rsRecordset.EoF)
+                                rsConfiguredFields.MoveFirst();
+                                while (!rsConfiguredFields.EoF)
                                 {
                                     // Walks backwards so removing an entry does not shift indexes
                                     // still to be visited.
@@ -1194,13 +1194,13 @@ namespace melriNex.Forms
                                         // already configured for this location is removed.
                                         if (cFieldsCombo.ValidValues.Item(j).Value != sLoadField)
                                         {
-                                            if (cFieldsCombo.ValidValues.Item(j).Value == rsRecordset.Fields.Item("U_Field").Value.ToString().Trim())
+                                            if (cFieldsCombo.ValidValues.Item(j).Value == rsConfiguredFields.Fields.Item("U_Field").Value.ToString().Trim())
                                             {
                                                 cFieldsCombo.ValidValues.Remove(j, BoSearchKey.psk_Index);
                                             }
                                         }
                                     }
-                                    rsRecordset.MoveNext();
+                                    rsConfiguredFields.MoveNext();
                                 }
                             }
                         }
@@ -1218,26 +1218,26 @@ namespace melriNex.Forms
                                 cFieldsCombo.ValidValues.Add(docLinesUDF.UserFields.Fields.Item(v).Name, docLinesUDF.UserFields.Fields.Item(v).Description);
                             }
 
-                            if (rsRecordset2.RecordCount > 0)
+                            if (rsFieldMeta.RecordCount > 0)
                             {
-                                rsRecordset2.MoveFirst();
-                                while (!rsRecordset2.EoF)
+                                rsFieldMeta.MoveFirst();
+                                while (!rsFieldMeta.EoF)
                                 {
-                                    sFieldMetaXml = rsRecordset2.Fields.Item("U_FieldMeta").Value.ToString().Trim();
+                                    sFieldMetaXml = rsFieldMeta.Fields.Item("U_FieldMeta").Value.ToString().Trim();
                                     oMeta = (B1ServerEnabler.Utils.DTO.BaseFieldMeta)B1ServerEnabler.Utils.DTO.BaseSerializable<B1ServerEnabler.Utils.DTO.FieldMeta>.LoadFromXMLString(sFieldMetaXml, false);
 
                                     if (ValidateColumn(oMeta.B1TableName, oMeta.FieldName))
                                     {
                                         cFieldsCombo.ValidValues.Add(oMeta.FieldName, oMeta.Description);
                                     }
-                                    rsRecordset2.MoveNext();
+                                    rsFieldMeta.MoveNext();
                                 }
                             }
 
-                            if (rsRecordset.RecordCount > 0)
+                            if (rsConfiguredFields.RecordCount > 0)
                             {
-                                rsRecordset.MoveFirst();
-                                while (!rsRecordset.EoF)
+                                rsConfiguredFields.MoveFirst();
+                                while (!rsConfiguredFields.EoF)
                                 {
                                     for (int j = cFieldsCombo.ValidValues.Count - 1; j >= 0; j += -1)
                                     {
@@ -1245,13 +1245,13 @@ namespace melriNex.Forms
                                         // and other configured fields are dropped.
                                         if (cFieldsCombo.ValidValues.Item(j).Value != sLoadField)
                                         {
-                                            if (cFieldsCombo.ValidValues.Item(j).Value == rsRecordset.Fields.Item("U_Field").Value.ToString().Trim())
+                                            if (cFieldsCombo.ValidValues.Item(j).Value == rsConfiguredFields.Fields.Item("U_Field").Value.ToString().Trim())
                                             {
                                                 cFieldsCombo.ValidValues.Remove(j, BoSearchKey.psk_Index);
                                             }
                                         }
                                     }
-                                    rsRecordset.MoveNext();
+                                    rsConfiguredFields.MoveNext();
                                 }
                             }
                         }
@@ -1272,8 +1272,8 @@ namespace melriNex.Forms
             finally
             {
                 SboForm.Freeze(false);
-                if (rsRecordset != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rsRecordset);
-                if (rsRecordset2 != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rsRecordset2);
+                if (rsConfiguredFields != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rsConfiguredFields);
+                if (rsFieldMeta != null) System.Runtime.InteropServices.Marshal.ReleaseComObject(rsFieldMeta);
 
                 oMeta = null;
                 docUDF = null;
