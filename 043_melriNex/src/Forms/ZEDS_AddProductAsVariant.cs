@@ -145,8 +145,8 @@ namespace melriNex.Forms
                 {
                     if (field.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        var obj = field.GetValue(this);
-                        if (obj != null)
+                        var fieldValue = field.GetValue(this);
+                        if (fieldValue != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(field.GetValue(this));
                             field.SetValue(this, null);

@@ -91,8 +91,8 @@ namespace melriNex.Forms
                 {
                     if (fi.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        var ss = fi.GetValue(this);
-                        if (ss != null)
+                        var fieldValue = fi.GetValue(this);
+                        if (fieldValue != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(fi.GetValue(this));
                             fi.SetValue(this, null);

@@ -391,8 +391,8 @@ namespace melriNex.Forms
                 {
                     if (RelaseField.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object obj = RelaseField.GetValue(this);
-                        if (obj != null)
+                        object fieldValue = RelaseField.GetValue(this);
+                        if (fieldValue != null)
                         {
                             Marshal.ReleaseComObject(RelaseField.GetValue(this));
                             RelaseField.SetValue(this, null);

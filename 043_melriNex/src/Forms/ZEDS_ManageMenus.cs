@@ -409,8 +409,8 @@ namespace melriNex.Forms
                 {
                     if (fInfo.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object x = fInfo.GetValue(this);
-                        if (x != null)
+                        object fieldValue = fInfo.GetValue(this);
+                        if (fieldValue != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(fInfo.GetValue(this));
                             fInfo.SetValue(this, null);

@@ -203,9 +203,9 @@ namespace melriNex.Forms
                 {
                     if (fi.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        var x = fi.GetValue(this);
+                        var fieldValue = fi.GetValue(this);
 
-                        if (x != null)
+                        if (fieldValue != null)
                         {
 
                             Marshal.ReleaseComObject(fi.GetValue(this));

@@ -137,8 +137,8 @@ namespace melriNex.Forms
                     // such as recordsets are released elsewhere through RecordSetReader.
                     if (FI.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object O = FI.GetValue(this);
-                        if (O != null)
+                        object fieldValue = FI.GetValue(this);
+                        if (fieldValue != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(FI.GetValue(this));
                             // The field is cleared after release so a second call skips it instead
