@@ -89,11 +89,11 @@ namespace melriNex.Forms
             log.Debug("Initialise ZEDS_DesignPresets Form.");
             FormXMLFile = FormXMLFile = @"ZEDS_DesignPresets";
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.enNonSystem, FormUID);
-            String ass = this.GetType().Assembly.FullName;
+            String assemblyName = this.GetType().Assembly.FullName;
             // The assembly's full name is cut at its first comma, so the form is registered under
             // "FormUID;AssemblyName", without the version or culture parts.
-            ass = ass.Remove(ass.IndexOf(','));
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ass, this);
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
             LoadScreen();
         }
 

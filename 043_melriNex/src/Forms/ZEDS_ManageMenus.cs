@@ -420,8 +420,8 @@ namespace melriNex.Forms
             }
             catch(Exception ex)
             {
-                string sNewLine = string.Format("Release COM objects: {0}", ex.Message.ToString());
-                log.Error(sNewLine, ex);
+                string msg = string.Format("Release COM objects: {0}", ex.Message.ToString());
+                log.Error(msg, ex);
             }
         }
 

@@ -118,15 +118,15 @@ namespace melriNex.Forms
             FormXMLFile = "ZEDS_ManageStoreFronts";
 
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.eftSingleUser, FormUID);
-            String ast = GetType().Assembly.FullName;
+            String assemblyName = GetType().Assembly.FullName;
             // The full assembly name has the form "name, Version=..., Culture=...,
             // PublicKeyToken=...", so cutting at the first comma leaves only the simple name. The
             // registry key becomes "<form UID>;<assembly name>".
-            ast = ast.Remove(ast.IndexOf(','));
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
             // Registering the form with the parent add-on lets it route events for this form UID
             // to this instance. This has to happen before LoadScreen, because loading can raise
             // errors that HandleException reports through SBO_Application.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ast, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
 
             LoadScreen();
         }

@@ -388,9 +388,9 @@ namespace melriNex.Forms
                                 templatePropertiesChild = templateProperties[template.FileName.ToString().Trim()];
                                 if (templatePropertiesChild.ContainsKey(template.TemplateFieldMeta[i].FieldName.ToString().Trim()))
                                 {
-                                    object ob = templatePropertiesChild[template.TemplateFieldMeta[i].FieldName];
-                                    if (ob != null)
-                                        this.dDTTmpProp.SetValue("Value", i, ob.ToString());
+                                    object propertyValue = templatePropertiesChild[template.TemplateFieldMeta[i].FieldName];
+                                    if (propertyValue != null)
+                                        this.dDTTmpProp.SetValue("Value", i, propertyValue.ToString());
                                     else
                                         this.dDTTmpProp.SetValue("Value", i, "");
                                 }

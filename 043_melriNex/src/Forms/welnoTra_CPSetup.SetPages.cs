@@ -36,7 +36,7 @@ namespace melriNex.Forms
 
             string sCurrU = "";
             string sMerL = "";
-            string sPassC = "";
+            string sEnbCCPay = "";
             string sGate = "";
             string sB1CCPMeth = "";
             string sGateURL = "";
@@ -51,7 +51,7 @@ namespace melriNex.Forms
                 SboForm.Freeze(true);
 
                 sCurrU = dtHdr.GetValue("P_GateCU", 0).ToString().Trim();
-                sPassC = dtHdr.GetValue(DATACOLUMN_DTGWAY_P_ENBCCPAY, 0).ToString().Trim();
+                sEnbCCPay = dtHdr.GetValue(DATACOLUMN_DTGWAY_P_ENBCCPAY, 0).ToString().Trim();
                 sGate = dtHdr.GetValue(DATACOLUMN_DTGWAY_P_GATECC, 0).ToString().Trim();
                 sMerL = dtHdr.GetValue(DATACOLUMN_DTGWAY_P_MRCLOGCC, 0).ToString().Trim();
                 sB1CCPMeth = dtHdr.GetValue(DATACOLUMN_DTGWAY_P_B1CCPAYM, 0).ToString().Trim();
@@ -81,7 +81,7 @@ namespace melriNex.Forms
 
                 dDTGWAY.SetValue("P_GateCU", iNewRow, sCurrU);
                 dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_MRCLOGCC, iNewRow, sMerL);
-                dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_ENBCCPAY, iNewRow, sPassC);
+                dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_ENBCCPAY, iNewRow, sEnbCCPay);
                 dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_GATECC, iNewRow, sGate);
                 dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_B1CCPAYM, iNewRow, sB1CCPMeth);
                 dDTGWAY.SetValue(DATACOLUMN_DTGWAY_P_GTURLCC, iNewRow, sGateURL);
