@@ -1912,7 +1912,7 @@ namespace melriNex.Forms
             string sChildDBID = string.Empty;
             SAPbobsCOM.Recordset rsData = null;
             StringBuilder strSQLBldr;
-            int iAux = 0;
+            int iRowToSelect = 0;
 
             try
             {
@@ -1929,11 +1929,11 @@ namespace melriNex.Forms
                     // branch, which selects the new first row.
                     if (iRow == mWidgetMtx.VisualRowCount)
                     {
-                        iAux = iRow - 1;
+                        iRowToSelect = iRow - 1;
                     }
                     else if (iRow < mWidgetMtx.VisualRowCount)
                     {
-                        iAux = iRow - 1;
+                        iRowToSelect = iRow - 1;
                     }
 
                     sChildDBID = dDTWidget.GetValue(DATACOLUMN_DTWIDGET_CODE, (iRow - 1)).ToString().Trim();
@@ -1956,16 +1956,16 @@ namespace melriNex.Forms
                     }
                     LoadDashboardWidgets(sDBID);
 
-                    if (iAux > 0)
+                    if (iRowToSelect > 0)
                     {
-                        mWidgetMtx.SelectRow(iAux, true, false);
-                        ((SAPbouiCOM.Column)mWidgetMtx.Columns.Item(MATRIXCOLUMN_WIDGETMTX_CODE)).Cells.Item(iAux).Click();
+                        mWidgetMtx.SelectRow(iRowToSelect, true, false);
+                        ((SAPbouiCOM.Column)mWidgetMtx.Columns.Item(MATRIXCOLUMN_WIDGETMTX_CODE)).Cells.Item(iRowToSelect).Click();
                     }
-                    else if (iAux == 0 && mWidgetMtx.RowCount > 0)
+                    else if (iRowToSelect == 0 && mWidgetMtx.RowCount > 0)
                     {
-                        iAux = 1;
-                        mWidgetMtx.SelectRow(iAux, true, false);
-                        ((SAPbouiCOM.Column)mWidgetMtx.Columns.Item(MATRIXCOLUMN_WIDGETMTX_CODE)).Cells.Item(iAux).Click();
+                        iRowToSelect = 1;
+                        mWidgetMtx.SelectRow(iRowToSelect, true, false);
+                        ((SAPbouiCOM.Column)mWidgetMtx.Columns.Item(MATRIXCOLUMN_WIDGETMTX_CODE)).Cells.Item(iRowToSelect).Click();
                     }
                     
                     SBO_Application.StatusBar.SetText("Operation Completed", (BoMessageTime.bmt_Short), (BoStatusBarMessageType.smt_Success));

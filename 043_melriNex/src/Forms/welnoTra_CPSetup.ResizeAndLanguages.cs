@@ -354,9 +354,9 @@ namespace melriNex.Forms
             SAPbobsCOM.Recordset rs = null;
             try
             {
-                string q = QueryHelper.GetResourceQuery("welnoTra_CPSetup_AppLocaleExists", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
+                string query = QueryHelper.GetResourceQuery("welnoTra_CPSetup_AppLocaleExists", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
                 rs = (SAPbobsCOM.Recordset)this.SBO_Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-                rs.DoQuery(String.Format(q, EscapeSqlValue(id)));
+                rs.DoQuery(String.Format(query, EscapeSqlValue(id)));
                 return rs.RecordCount > 0;
             }
             catch (Exception)
@@ -380,9 +380,9 @@ namespace melriNex.Forms
             SAPbobsCOM.Recordset rs = null;
             try
             {
-                string q = QueryHelper.GetResourceQuery("welnoTra_CPSetup_CheckMenuForEntries", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
+                string query = QueryHelper.GetResourceQuery("welnoTra_CPSetup_CheckMenuForEntries", this.SBO_Company.DbServerType == SAPbobsCOM.BoDataServerTypes.dst_HANADB);
                 rs = (SAPbobsCOM.Recordset)this.SBO_Company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
-                rs.DoQuery(String.Format(q, EscapeSqlValue(localeId)));
+                rs.DoQuery(String.Format(query, EscapeSqlValue(localeId)));
                 return rs.RecordCount > 0;
             }
             catch (Exception)
