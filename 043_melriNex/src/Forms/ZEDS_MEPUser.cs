@@ -1716,7 +1716,6 @@ namespace melriNex.Forms
         {
             log.Debug("Creating string.");
             StringBuilder oQuery;
-            string sResult = string.Empty;
             int iCode = 0;
             SAPbobsCOM.Recordset recSet = null;
             try
@@ -1842,8 +1841,7 @@ namespace melriNex.Forms
                         }
                     }
                 }
-                sResult = oQuery.ToString();
-                return sResult;
+                return oQuery.ToString();
             }
             catch (System.Exception ex)
             {
