@@ -1090,9 +1090,9 @@ namespace melriNex.Forms
                 B1WebAPI.WorkFlow.Common.RulesEngine.Result.Details brD = new B1WebAPI.WorkFlow.Common.RulesEngine.Result.Details();
                 System.Xml.Serialization.XmlSerializer oXML = new System.Xml.Serialization.XmlSerializer(typeof(B1WebAPI.WorkFlow.Common.RulesEngine.Result.Details));
 
-                using (StringReader sREader = new StringReader(xml))
+                using (StringReader sReader = new StringReader(xml))
                 {
-                    brD = (B1WebAPI.WorkFlow.Common.RulesEngine.Result.Details)oXML.Deserialize(sREader);
+                    brD = (B1WebAPI.WorkFlow.Common.RulesEngine.Result.Details)oXML.Deserialize(sReader);
                     dDTHDR.SetValue(DATACOLUMN_DTHDR_BRERR, 0, brD.ErrorCount().ToString());
                     dDTHDR.SetValue(DATACOLUMN_DTHDR_WAR, 0, brD.WarningsCount().ToString());
 

@@ -820,9 +820,9 @@ namespace melriNex.Forms
         {
             try
             {
-                using (var moRecordSetReader = new UserTableReader(base.SBO_Company))
+                using (var userTableReader = new UserTableReader(base.SBO_Company))
                 {
-                    var usrTable = moRecordSetReader.GetUserTable(UDT_ADDFIELDSMETA);
+                    var usrTable = userTableReader.GetUserTable(UDT_ADDFIELDSMETA);
 
                     // Remove acts on the row that GetByKey positioned on, so an unknown key is
                     // raised as an error instead of removing nothing.
@@ -978,9 +978,9 @@ namespace melriNex.Forms
             {
                 SboForm.Freeze(false);
 
-                using (var moRecordSetReader = new UserTableReader(base.SBO_Company))
+                using (var userTableReader = new UserTableReader(base.SBO_Company))
                 {
-                    var usrTable = moRecordSetReader.GetUserTable(UDT_ADDFIELDSMETA);
+                    var usrTable = userTableReader.GetUserTable(UDT_ADDFIELDSMETA);
 
                     // Both updates use the same UserTable object, because each SaveNewOrder call
                     // positions it again with GetByKey.

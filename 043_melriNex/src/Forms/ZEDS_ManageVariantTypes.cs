@@ -370,7 +370,7 @@ namespace melriNex.Forms
             SboForm.Freeze(true);
             try
             {
-                using (RecordSetReader sRS = new RecordSetReader(SBO_Company))
+                using (RecordSetReader rsReader = new RecordSetReader(SBO_Company))
                 {
 
                     //Clear Datatable before loading
@@ -379,7 +379,7 @@ namespace melriNex.Forms
                         dDT_VarTypes.Rows.Remove(0);
                     }
 
-                    Recordset rsVariantTypes = sRS.GetRecordSet(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_LoadVariantTypes"));
+                    Recordset rsVariantTypes = rsReader.GetRecordSet(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_LoadVariantTypes"));
 
                     // Rows are pre-allocated in one call so SetValue can address them by index
                     // below; a record count of zero leaves the table empty.
@@ -478,11 +478,11 @@ namespace melriNex.Forms
 
         private void DeleteVariantTypesByCode(string code)
         {
-            using (RecordSetReader sRS = new RecordSetReader(SBO_Company))
+            using (RecordSetReader rsReader = new RecordSetReader(SBO_Company))
             {
                 // The code is escaped before being inserted into the resource query with
                 // string.Format.
-                Recordset rsVariantTypes = sRS.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_GetTypesByVariantCode"), EscapeSqlValue(code)));
+                Recordset rsVariantTypes = rsReader.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_GetTypesByVariantCode"), EscapeSqlValue(code)));
 
                 while (!rsVariantTypes.EoF)
                 {
@@ -494,9 +494,9 @@ namespace melriNex.Forms
 
         private bool CheckVariantHasProducts(string code)
         {
-            using (RecordSetReader sRS = new RecordSetReader(SBO_Company))
+            using (RecordSetReader rsReader = new RecordSetReader(SBO_Company))
             {
-                Recordset rsFormsReports = sRS.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_TypeHasProducts"), EscapeSqlValue(code)));
+                Recordset rsFormsReports = rsReader.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_TypeHasProducts"), EscapeSqlValue(code)));
 
                 if (rsFormsReports.RecordCount > 0)
                 {

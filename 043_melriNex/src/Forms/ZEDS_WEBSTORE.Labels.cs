@@ -306,9 +306,9 @@ namespace melriNex.Forms
             List<KeyValuePair<string, string>> dupes = new List<KeyValuePair<string, string>>();
             try
             {
-                using (RecordSetReader r = new RecordSetReader(SBO_Company))
+                using (RecordSetReader reader = new RecordSetReader(SBO_Company))
                 {
-                    var rs = r.GetRecordSet(QueryHelper.GetResourceQuery("SQL_LoadPortalLanguageChoices", SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB));
+                    var rs = reader.GetRecordSet(QueryHelper.GetResourceQuery("SQL_LoadPortalLanguageChoices", SBO_Company.DbServerType == BoDataServerTypes.dst_HANADB));
                     while (!rs.EoF)
                     {
                         if (_labelsCache.ContainsKey(rs.Fields.Item("Code").Value.ToString()))
