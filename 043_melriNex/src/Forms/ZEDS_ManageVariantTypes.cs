@@ -496,13 +496,13 @@ namespace melriNex.Forms
         {
             using (RecordSetReader rsReader = new RecordSetReader(SBO_Company))
             {
-                Recordset rsFormsReports = rsReader.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_TypeHasProducts"), EscapeSqlValue(code)));
+                Recordset rsProductCount = rsReader.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery("ZEDS_VariantTypes_TypeHasProducts"), EscapeSqlValue(code)));
 
-                if (rsFormsReports.RecordCount > 0)
+                if (rsProductCount.RecordCount > 0)
                 {
                     // Only the first record's ProductCount is checked, cast to int; a query
                     // returning no rows counts as "no products" and the delete goes ahead.
-                    if ((int)rsFormsReports.Fields.Item("ProductCount").Value > 0)
+                    if ((int)rsProductCount.Fields.Item("ProductCount").Value > 0)
                     {
                         SBO_Application.MessageBox("This variant type has products associated with it and cannot be removed.");
                         return true;
