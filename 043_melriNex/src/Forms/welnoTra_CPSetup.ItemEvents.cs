@@ -108,9 +108,9 @@ namespace melriNex.Forms
                             case CHECKBOX_G_ENBRPTVW:
                                 BubbleEvent = CHECKBOX_G_ENBRPTVW_PRESSED_EVENT_BEFORE(pVal);
                                 break;
-                            // "1" is the built-in OK/Update button of the SAP Business One form,
-                            // not a named constant.
-                            case "1":
+                            // BUTTON_OK ("1") is the built-in OK/Update button of the SAP
+                            // Business One form.
+                            case BUTTON_OK:
                                 BubbleEvent = BUTTON_OK_PRESSED_EVENT_BEFORE(pVal);
                                 break;
                             case BUTTON_CANCEL:
@@ -298,7 +298,7 @@ namespace melriNex.Forms
                             case CHECKBOX_G_ENBRPTVW: // Report View Check
                                 BubbleEvent = CHECKBOX_G_ENBRPTVW_PRESSED_EVENT_AFTER(pVal);
                                 break;
-                            case "1":
+                            case BUTTON_OK:
                                 BubbleEvent = BUTTON_OK_PRESSED_EVENT_AFTER(pVal);
                                 break;
                             case BUTTON_CANCEL:

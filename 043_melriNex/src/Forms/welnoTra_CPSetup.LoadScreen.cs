@@ -168,10 +168,9 @@ namespace melriNex.Forms {
 				eG_CstPtlWb = (SAPbouiCOM.EditText)(itmG_CstPtlWb.Specific);
 				itmG_CPExLbl = SboForm.Items.Item(STATICTEXT_G_CPEXLBL);
 				sG_CPExLbl = (SAPbouiCOM.StaticText)(itmG_CPExLbl.Specific);
-				// UID "1" is the UI API's fixed identifier for a form's standard OK button, which
-				// is why a literal is used here instead of a named constant like the Cancel button
-				// below.
-				itmOk = SboForm.Items.Item("1");
+				// UID "1" (BUTTON_OK) is the UI API's fixed identifier for a form's standard OK
+				// button.
+				itmOk = SboForm.Items.Item(BUTTON_OK);
 				bOk = (SAPbouiCOM.Button)(itmOk.Specific);
 				itmCancel = SboForm.Items.Item(BUTTON_CANCEL);
 				bCancel = (SAPbouiCOM.Button)(itmCancel.Specific);
