@@ -32,10 +32,10 @@ namespace melriNex.Forms
                     case BoEventTypes.et_ITEM_PRESSED:
                         switch (pVal.ItemUID)
                         {
-                            case "2":
+                            case BUTTON_2:
                                 BubbleEvent = BUTTON_2_PRESSED_EVENT_AFTER(pVal);
                                 break;
-                            case "1":
+                            case BUTTON_1:
                                 BubbleEvent = BUTTON_1_PRESSED_EVENT_AFTER(pVal);
                                 break;
                             case ZEDS_WEBSTORE.BUTTON_ADDPFBTN:

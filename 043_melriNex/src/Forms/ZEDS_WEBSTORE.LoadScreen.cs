@@ -23,13 +23,12 @@ namespace melriNex.Forms
             dDTTmpProp = SboForm.DataSources.DataTables.Item(DATATABLE_DTTMPPROP);
             uFolderDS = SboForm.DataSources.UserDataSources.Item(USERDATASOURCE_FOLDERDS);
 
-            // The buttons "1" and "2" are looked up by literal ID rather than by constant. The
-            // item event handler switches on the same literals, so both places must change
-            // together.
-            itm2 = SboForm.Items.Item("2");
+            // The item event handlers switch on the same BUTTON_2 ("2") and BUTTON_1 ("1")
+            // UIDs.
+            itm2 = SboForm.Items.Item(BUTTON_2);
             b2 = (Button)itm2.Specific;
 
-            itm1 = SboForm.Items.Item("1");
+            itm1 = SboForm.Items.Item(BUTTON_1);
             b1 = (Button)itm1.Specific;
 
             itmNameLbl = SboForm.Items.Item(STATICTEXT_NAMELBL);
@@ -368,10 +367,10 @@ namespace melriNex.Forms
                     case BoEventTypes.et_ITEM_PRESSED:
                         switch (pVal.ItemUID)
                         {
-                            case "2":
+                            case BUTTON_2:
                                 BubbleEvent = BUTTON_2_PRESSED_EVENT_BEFORE(pVal);
                                 break;
-                            case "1":
+                            case BUTTON_1:
                                 BubbleEvent = BUTTON_1_PRESSED_EVENT_BEFORE(pVal);
                                 break;
                             case BUTTON_ADDPFBTN:
