@@ -211,14 +211,14 @@ namespace melriNex.Forms
             return true;
         }
 
-        private void AddNewLocaleAndLabel(StoreFrontLabelDetails labelDetails, int i, IDictionary<string, object> property)
+        private void AddNewLocaleAndLabel(StoreFrontLabelDetails labelDetails, int localeIndex, IDictionary<string, object> property)
         {
             IDictionary<string, object> pageTypes = new ExpandoObject();
             IDictionary<string, object> labels = new ExpandoObject();
             labels.Add(labelDetails.Name, property);
             pageTypes.Add(ccbTmpType.Selected.Value, labels);
 
-            _labelsCache.Add(ccbLoc.ValidValues.Item(i).Value, pageTypes);
+            _labelsCache.Add(ccbLoc.ValidValues.Item(localeIndex).Value, pageTypes);
         }
 
         private void AddLabelToExistingLocale(StoreFrontLabelDetails labelDetails, IDictionary<string, object> property, string locale)
