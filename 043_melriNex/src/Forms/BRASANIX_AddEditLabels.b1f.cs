@@ -91,8 +91,8 @@ namespace melriNex.Forms
                     // log4net and other managed fields are skipped.
                     if (f.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object o = f.GetValue(this);
-                        if ((o) != null)
+                        object fieldValue = f.GetValue(this);
+                        if ((fieldValue) != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(f.GetValue(this));
                             // Clearing the field after release stops any later use or a second

@@ -134,10 +134,10 @@ namespace melriNex.Forms
                 {
                     if (fi.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object o = fi.GetValue(this);
-                        if (o != null)
+                        object fieldValue = fi.GetValue(this);
+                        if (fieldValue != null)
                         {
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(o);
+                            System.Runtime.InteropServices.Marshal.ReleaseComObject(fieldValue);
                             fi.SetValue(this, null);
                         }
                     }

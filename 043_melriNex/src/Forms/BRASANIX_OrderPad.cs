@@ -857,8 +857,8 @@ namespace melriNex.Forms
                     // items, specifics, data sources and data tables.
                     if (fi.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object o = fi.GetValue(this);
-                        if (o != null)
+                        object fieldValue = fi.GetValue(this);
+                        if (fieldValue != null)
                         {
                             // The field is set to null after release so a second call skips it.
                             Marshal.ReleaseComObject(fi.GetValue(this));

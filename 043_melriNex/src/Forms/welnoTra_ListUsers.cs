@@ -166,8 +166,8 @@ namespace melriNex.Forms
                 {
                     if (fi.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object o = fi.GetValue(this);
-                        if (o != null)
+                        object fieldValue = fi.GetValue(this);
+                        if (fieldValue != null)
                         {
                             System.Runtime.InteropServices.Marshal.ReleaseComObject(fi.GetValue(this));
                             fi.SetValue(this, null);

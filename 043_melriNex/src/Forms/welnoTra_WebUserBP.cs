@@ -312,8 +312,8 @@ namespace melriNex.Forms
                 {
                     if (oField.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        object o = oField.GetValue(this);
-                        if (o != null)
+                        object fieldValue = oField.GetValue(this);
+                        if (fieldValue != null)
                         {
                             Marshal.ReleaseComObject(oField.GetValue(this));
                             oField.SetValue(this, null);
