@@ -66,12 +66,12 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             base.InitializeObject(ParentAddOn, enSboFormTypes.sftSystemForm, FormUID);
 
-            string sAssembly = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // This strips ".Forms" from the namespace to build the registration key. For
             // "melriNex.Forms" it gives "melriNex", and the key becomes "<FormUID>;melriNex". The
             // value 6 is the length of ".Forms".
-            sAssembly = sAssembly.Remove(sAssembly.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + sAssembly, this);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             //Set up Form
 

@@ -117,13 +117,13 @@ namespace melriNex.Forms
             this.FormXMLFile = FORM_ID;
 
             this.InitializeObject(ParentAddOn, enSboFormTypes.sft_Default, FormUID);
-            string sFormID = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // The ".Forms" suffix (6 characters) is removed so the form is registered under its
             // root namespace. For example, "melriNex.Forms" becomes "melriNex". This throws if the
             // namespace does not contain ".Forms".
-            sFormID = sFormID.Remove(sFormID.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // The registry key is the form's unique id and the root namespace joined with ';'.
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + sFormID, this);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }

@@ -97,14 +97,14 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             base.InitializeObject(ParentAddOn, enSboFormTypes.enSboFormNormal, FormUID);
 
-            string sAssemblyType = this.GetType().Assembly.FullName;
+            string assemblyName = this.GetType().Assembly.FullName;
             // Keeps only the simple assembly name, the text before the first comma. For example
             // "Asm, Version=..., Culture=..." becomes "Asm". The registration key is then the form
             // UID, a semicolon and that name.
-            sAssemblyType = sAssemblyType.Remove(sAssemblyType.IndexOf(','));
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
             // The registration must happen before LoadScreen, since the add-on routes events for
             // this form through this key.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + sAssemblyType, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
 
             LoadScreen();
         }

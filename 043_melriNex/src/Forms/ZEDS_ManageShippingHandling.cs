@@ -83,12 +83,12 @@ namespace melriNex.Forms
             this.FormXMLFile = FORM_ID;
 
             this.InitializeObject(ParentAddOn, enSboFormTypes.stCustom, FormUID);
-            string AssemblyName = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips ".Forms" (6 characters) from the namespace, so
             // "melriNex.Forms" becomes "melriNex". The registry key
             // is then "<form UID>;melriNex".
-            AssemblyName = AssemblyName.Remove(AssemblyName.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + AssemblyName, this);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + ns, this);
 
             // LoadScreen needs SboForm, so it can only run after the base InitializeObject has
             // created the form.

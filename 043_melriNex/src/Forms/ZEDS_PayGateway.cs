@@ -208,13 +208,13 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             base.InitializeObject(ParentAddOn, default(melreTro.enSboFormTypes), FormUID);
 
-            string location = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // ".Forms" and its length of 6 are cut from the namespace, so "melriNex.Forms" becomes
             // "melriNex". This gives the key suffix the form is registered under.
-            location = location.Remove(location.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // The form is registered as "UID;namespace root", so the parent add-on can send events
             // to this instance.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + location, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
         }

@@ -76,14 +76,14 @@ namespace melriNex.Forms
 
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.NestedModal, FormUID);
 
-            string sRefID = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips ".Forms" (6 characters) from the namespace, so "melriNex.Forms" becomes
             // "melriNex". IndexOf returns -1 if the namespace lacks ".Forms", and Remove then
             // throws.
-            sRefID = sRefID.Remove(sRefID.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // The form is registered under "<form UID>;<namespace root>" so the add-on can route
             // events for this form instance back to this object.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + sRefID, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             LoadScreen();
 

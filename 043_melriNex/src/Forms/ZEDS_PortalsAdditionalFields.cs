@@ -270,12 +270,12 @@ namespace melriNex.Forms
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.sftInEvents, FormUID);
 
             //Adding this instance to Sbo Forms
-            string Key = this.GetType().Assembly.FullName;
+            string assemblyName = this.GetType().Assembly.FullName;
 
             //Gets only the name of the assembly and discards version, neutral and publicKey info
-            Key = Key.Remove(Key.IndexOf(','));
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
             // The key joins the form's unique id and the assembly name with a semicolon.
-            ParentAddOn.SBOForms.Add((this.SboForm.UniqueID) + ";" + Key, this);
+            ParentAddOn.SBOForms.Add((this.SboForm.UniqueID) + ";" + assemblyName, this);
 
             //Calling LoadScreen
             this.LoadScreen();

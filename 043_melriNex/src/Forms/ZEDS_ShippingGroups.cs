@@ -104,14 +104,14 @@ namespace melriNex.Forms
             base.InitializeObject(ParentAddOn, enSboFormTypes.Modal, FormUID);
 
             //add form to forms collection
-            string sAssemblyName = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips the ".Forms" segment (six characters) from the namespace, so the key becomes
             // "<UniqueID>;melriNex". The namespace must contain ".Forms" or IndexOf
             // returns -1 and Remove throws.
-            sAssemblyName = sAssemblyName.Remove(sAssemblyName.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // The forms collection is keyed by the form's unique ID plus the trimmed namespace, so
             // the add-on can route events for this form back to this object.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + sAssemblyName, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
 
 

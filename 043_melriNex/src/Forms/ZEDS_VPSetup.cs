@@ -253,15 +253,15 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             InitializeObject(ParentAddOn, melreTro.enSboFormTypes.fiNORMAL, FormUID);
 
-            string s = GetType().Namespace;
+            string ns = GetType().Namespace;
             // Strips ".Forms" (six characters) from the namespace, so
             // "melriNex.Forms" becomes "melriNex". If the namespace
             // has no ".Forms", IndexOf returns -1 and Remove throws.
-            s = s.Remove(s.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
 
             // Registers this instance under "<form UID>;<namespace without .Forms>" so the add-on
             // can route this form's events here.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + s, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             // Must run after the base InitializeObject, because it reads items from SboForm, which
             // exists only once the form XML is loaded.

@@ -61,12 +61,12 @@ namespace melriNex.Forms
 
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.ModeForm, FormUID);
 
-            string s = this.GetType().Assembly.FullName;
-            s = s.Remove(s.IndexOf(','));
+            string assemblyName = this.GetType().Assembly.FullName;
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
 
             // Registers this instance so the parent add-on can route events for this form UID to
             // it; adding the same key twice throws.
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + s, this);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + assemblyName, this);
 
             // The form must be initialised before LoadScreen, which reads items from SboForm.
             LoadScreen();

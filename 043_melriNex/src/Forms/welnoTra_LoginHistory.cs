@@ -75,14 +75,14 @@ namespace melriNex.Forms
 
             base.InitializeObject(ParentAddOn, enSboFormTypes.oFormTypeS, FormUID);
 
-            string MethodNamespace = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips ".Forms" (6 characters) from the namespace, e.g. "melriNex.Forms" becomes
             // "melriNex"; IndexOf returns -1 when ".Forms" is absent, and Remove then throws, so
             // this class must stay in a namespace containing ".Forms".
-            MethodNamespace = MethodNamespace.Remove(MethodNamespace.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
 
             // Register handlers within the AddOn
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + MethodNamespace, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
             LoadScreen();
         }
 

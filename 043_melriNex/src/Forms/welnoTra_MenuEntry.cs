@@ -269,9 +269,9 @@ namespace melriNex.Forms
             this.InitializeObject(ParentAddOn, enSboFormTypes.None, FormUID);
 
             // Add this oform to the parent colection
-            string ss = GetType().Namespace;
-            ss = ss.Remove(ss.IndexOf(".Forms"), 6);  //length of ".Forms"
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ss, this);
+            string ns = GetType().Namespace;
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);  //length of ".Forms"
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             // Do general form load actions
             LoadScreen();
