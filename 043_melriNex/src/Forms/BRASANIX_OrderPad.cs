@@ -1399,9 +1399,9 @@ namespace melriNex.Forms
             if (mAFHdrMtx.GetNextSelectedRow() > 0)
             {
                 // A return of 1 means the first button, "Yes".
-                int msg = SBO_Application.MessageBox("Are you sure you want remove the Additional Field?", 2, "Yes", "No");
+                int answer = SBO_Application.MessageBox("Are you sure you want remove the Additional Field?", 2, "Yes", "No");
 
-                if (msg == 1)
+                if (answer == 1)
                 {
                     // The row is deleted in the table right away. Update mode only lets OK save
                     // the other settings.
@@ -1433,9 +1433,9 @@ namespace melriNex.Forms
 
             // Asks without checking selection. DeleteSelectedAdditionalField does nothing when no
             // row is selected.
-            int msg = SBO_Application.MessageBox("Are you sure you want remove the Additional Field?", 2, "Yes", "No");
+            int answer = SBO_Application.MessageBox("Are you sure you want remove the Additional Field?", 2, "Yes", "No");
 
-            if (msg == 1)
+            if (answer == 1)
             {
                 DeleteSelectedAdditionalField(LOCATION_LINE);
                 SboForm.Mode = BoFormMode.fm_UPDATE_MODE;

@@ -1905,8 +1905,8 @@ namespace melriNex.Forms
             log.Debug("BUTTON_DELCBTN_PRESSED_EVENT_AFTER");
             if (!CheckCategory())
             {
-                int i = SBO_Application.MessageBox("Are you sure you want remove the Category?",2,"Yes","No");
-                if (i == 1)
+                int answer = SBO_Application.MessageBox("Are you sure you want remove the Category?",2,"Yes","No");
+                if (answer == 1)
                 {
                     DeleteSelectedCategoy();
                 }
@@ -1963,8 +1963,8 @@ namespace melriNex.Forms
             {
                 if (CheckIfSystemMenu() != "Y")
                 {
-                    int i = SBO_Application.MessageBox("Are you sure you want remove the Menu Entry?", 2, "Yes", "No", "");
-                    if (i == 1)
+                    int answer = SBO_Application.MessageBox("Are you sure you want remove the Menu Entry?", 2, "Yes", "No", "");
+                    if (answer == 1)
                     {
                         DeleteSelectedMenu();
                     }
