@@ -345,8 +345,8 @@ namespace Portals.Shared.ReportEnabler.widgets
                     pivotChart.SeriesTemplate.ShowInLegend = CurrentViewerSettings.ChartSettings.ShowLegend;
                     cbShowLegend.Checked = CurrentViewerSettings.ChartSettings.ShowLegend;
 
-                    List<PivotGridField> list;
-                    List<PivotGridField> fieldsAdded;
+                    List<PivotGridField> fieldsToAdd;
+                    List<PivotGridField> fieldsKept;
                     List<PivotGridField> fieldsRemoved;
                     if (pivotChart.Visible)
                     {
@@ -415,8 +415,8 @@ namespace Portals.Shared.ReportEnabler.widgets
                         pivotDisplay.OptionsChartDataSource.ProvideRowTotals = cbRowTotals.Checked;
                     }
 
-                    list = new List<PivotGridField>();
-                    fieldsAdded = new List<PivotGridField>();
+                    fieldsToAdd = new List<PivotGridField>();
+                    fieldsKept = new List<PivotGridField>();
                     fieldsRemoved = new List<PivotGridField>();
 
                     // A field still present after the layout load keeps its place. Its caption is
@@ -442,18 +442,18 @@ namespace Portals.Shared.ReportEnabler.widgets
                                 }
                             }
 
-                            fieldsAdded.Add(field);
+                            fieldsKept.Add(field);
                         }
                         else
                         {
-                            list.Add(field);
+                            fieldsToAdd.Add(field);
                         }
                     }
                     // A field that the layout brought in but the data did not produce is queued
                     // for removal.
                     foreach (PivotGridField field in pivotDisplay.Fields)
                     {
-                        if (!fieldsAdded.Contains(field))
+                        if (!fieldsKept.Contains(field))
                         {
                             fieldsRemoved.Add(field);
                         }
@@ -463,7 +463,7 @@ namespace Portals.Shared.ReportEnabler.widgets
 
                     // Any added or removed field shows the report-changed alert, so the user knows
                     // the saved layout no longer matches the data.
-                    foreach (PivotGridField field in list)
+                    foreach (PivotGridField field in fieldsToAdd)
                     {
                         pivotDisplay.Fields.AddField(field);
                         reportAlert.Visible = true;
