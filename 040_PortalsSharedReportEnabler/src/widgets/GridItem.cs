@@ -172,13 +172,13 @@ namespace Portals.Shared.ReportEnabler.widgets
 
         private void ToggleEditLayoutControls()
         {
-            bool viewAdmin = baseReportPage.PortalConfig.AllowLayoutEdit;
-            string roles = baseReportPage.PortalConfig.LayoutEditRole;
-            string viewRole = baseReportPage.PortalConfig.ViewAdminRole;
+            bool allowLayoutEdit = baseReportPage.PortalConfig.AllowLayoutEdit;
+            string layoutEditRole = baseReportPage.PortalConfig.LayoutEditRole;
+            string viewAdminRole = baseReportPage.PortalConfig.ViewAdminRole;
             btnRefreshLiveData.Visible = baseReportPage.isRealTime();
             // View admin rights need layout editing turned on, plus either a shared role or no
             // ViewAdminRole set at all. An empty role list admits every user.
-            if (viewAdmin && (Utils.TestForIntersection(viewRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || viewRole == string.Empty))
+            if (allowLayoutEdit && (Utils.TestForIntersection(viewAdminRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || viewAdminRole == string.Empty))
             {
                 //admin , public view
                 btnDefaultView.Visible = true;
@@ -193,10 +193,10 @@ namespace Portals.Shared.ReportEnabler.widgets
             btnDefaultView.Visible = false;
             btnDeleteAllLayouts.Visible = false;
 
-            if (viewAdmin)
+            if (allowLayoutEdit)
             {
                 //If user is admin
-                if (Utils.TestForIntersection(roles, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || roles == string.Empty)
+                if (Utils.TestForIntersection(layoutEditRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || layoutEditRole == string.Empty)
                 {
                     // Save is hidden when the current layout is the one named in the "view"
                     // request value, so that layout can only be saved under a new name.
@@ -757,9 +757,9 @@ namespace Portals.Shared.ReportEnabler.widgets
 
             string layoutName = (string)dgvLayoutDropDown.GetRowValues(e.VisibleIndex, "LayoutName");
 
-            bool viewAdmin = baseReportPage.PortalConfig.AllowLayoutEdit;
-            string roles = baseReportPage.PortalConfig.LayoutEditRole != null ? baseReportPage.PortalConfig.LayoutEditRole : string.Empty;
-            string viewRole = baseReportPage.PortalConfig.ViewAdminRole != null ? baseReportPage.PortalConfig.ViewAdminRole : string.Empty;
+            bool allowLayoutEdit = baseReportPage.PortalConfig.AllowLayoutEdit;
+            string layoutEditRole = baseReportPage.PortalConfig.LayoutEditRole != null ? baseReportPage.PortalConfig.LayoutEditRole : string.Empty;
+            string viewAdminRole = baseReportPage.PortalConfig.ViewAdminRole != null ? baseReportPage.PortalConfig.ViewAdminRole : string.Empty;
 
             //Change this condition so personal layouts show up for the Admin user who is the only one who gets editing privleges
             //still works if a persoinal editor user is created who isnt admin
@@ -769,11 +769,11 @@ namespace Portals.Shared.ReportEnabler.widgets
                 {
                     // View admins may delete any layout, including global ones and the one named
                     // in the "view" request value.
-                    if (viewAdmin && Utils.TestForIntersection(viewRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles))
+                    if (allowLayoutEdit && Utils.TestForIntersection(viewAdminRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles))
                     {
                         e.Visible = DefaultBoolean.True;
                     }
-                    else if (viewAdmin && (Utils.TestForIntersection(roles, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || string.IsNullOrEmpty(roles)) || SavedViewerSettings[layoutName].IsGlobal == false)
+                    else if (allowLayoutEdit && (Utils.TestForIntersection(layoutEditRole, B1AuthenticationResultData.CurrentAuthenticationResultData.Roles) || string.IsNullOrEmpty(layoutEditRole)) || SavedViewerSettings[layoutName].IsGlobal == false)
                     {
                         if (layoutName != Request["view"])
                         {
