@@ -74,7 +74,7 @@ namespace QueryPortalTool.content
             docEntry = docEntry.Substring(0, docEntry.IndexOf('.'));
             hdnDocEntry.Value = docEntry;
 
-            bool isInEditPage = false;
+            bool isOrderPage = false;
             // With OrderPad10 only the copy links are hidden and nothing else runs, so the hidden
             // fields other than the doc entry stay unset.
             if (Global.OrderPadConfig.UseOrderPad10)
@@ -91,7 +91,7 @@ namespace QueryPortalTool.content
             if (this.Page is SalesOrderDetails)
             {
                 order = (this.Page as SalesOrderDetails).Order;
-                isInEditPage = true;
+                isOrderPage = true;
             }
             else
             {
@@ -103,7 +103,7 @@ namespace QueryPortalTool.content
             hdnCardCode.Value = cardCode;
 
             string userSlp = B1AuthenticationResultData.CurrentAuthenticationResultData.B1EmployeeSalesPersonCode;
-            // The document kind comes from the URI text, while isInEditPage comes from the page
+            // The document kind comes from the URI text, while isOrderPage comes from the page
             // type; cancel rules use the first, edit rules and the link type letter use the
             // second.
             bool isOrder = dataUri.Contains("oOrders");
@@ -139,7 +139,7 @@ namespace QueryPortalTool.content
             }
             else
             {
-                if (isInEditPage)
+                if (isOrderPage)
                 {
                     if ((Global.OrderPadConfig.AllowEditingOrders) && hasEditOrderPermission && isEditable)
                     {
@@ -185,7 +185,7 @@ namespace QueryPortalTool.content
                     h1CopyQuoteAltCustomer.NavigateUrl = "javascript: loadCustomerSelectorDetails('quote_alt_cust')";
                 }
 
-                if (isInEditPage)
+                if (isOrderPage)
                 {
                     // "o" marks an order page and "q" a quote page; isDraft is written as "True"
                     // or "False".
