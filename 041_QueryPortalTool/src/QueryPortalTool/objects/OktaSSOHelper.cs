@@ -44,8 +44,8 @@ namespace QueryPortalTool.objects
             var JWTObject = JObject.Parse(output);
 
             // Using the JWT key to decode JWT; JWT Key is public.
-            var token = new JwtSecurityTokenHandler();
-            token.ReadToken(oAuthToken);
+            var tokenHandler = new JwtSecurityTokenHandler();
+            tokenHandler.ReadToken(oAuthToken);
 
             var n = (string)JWTObject.SelectToken($"keys[{index}].n");
             var e = (string)JWTObject.SelectToken($"keys[{index}].e");
