@@ -299,11 +299,10 @@ namespace QueryPortalTool.objects
             }
 
             //Get access token.
-            var url = endpoint;
 
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;//OS security upgrade no longer allows for SecurityProtocolType.Ssl3 or SecurityProtocolType.Tls
 
-            var request = (HttpWebRequest)WebRequest.Create(url);
+            var request = (HttpWebRequest)WebRequest.Create(endpoint);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
             request.Accept = "*/*";
@@ -324,9 +323,7 @@ namespace QueryPortalTool.objects
 
             var JWTObject = JObject.Parse(output);
 
-            var tempAuthToken = JWTObject["access_token"];
-
-            return tempAuthToken.ToString();
+            return JWTObject["access_token"].ToString();
         }
 
         private static string GetSamlToken()
