@@ -316,9 +316,9 @@ namespace QueryPortalTool
             TextBox userNameBox = (TextBox)b1LoginControl.MyTemplateContainer.FindControl("UserName");
             TextBox pwd = (TextBox)b1LoginControl.MyTemplateContainer.FindControl("Password");
 
-            Control sybeRoLogin = b1LoginControl.MyTemplateContainer.FindControl("SyberoLogin");
+            Control syberoLogin = b1LoginControl.MyTemplateContainer.FindControl("SyberoLogin");
             // SyberoLogin is hidden when the SSO configuration is null or SSO is turned off.
-            sybeRoLogin.Visible = _ssoConfig != null && _ssoConfig.EnableSSO;
+            syberoLogin.Visible = _ssoConfig != null && _ssoConfig.EnableSSO;
 
             // Without portal configuration the password fields and the login button are hidden,
             // and only the configuration error is shown.
