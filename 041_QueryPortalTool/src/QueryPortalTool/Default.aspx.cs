@@ -83,9 +83,7 @@ namespace QueryPortalTool
                 }
             }
 
-            control = DEF_CONTENT;
-
-            return control;
+            return DEF_CONTENT;
         }
 
         /// <summary>
