@@ -218,16 +218,16 @@ namespace Portals.Shared.Breadcrumbs.Services
 
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
+                    Guid instanceGuid = GetInstanceIdGuid();
 
 
-                    breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     // A missing trail for this tab is created as Home only and then read again.
                     if (breadcrumbs == null)
                     {
                         Reset(tabId);
-                        breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                        breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
                     }
                 }
 
@@ -250,12 +250,12 @@ namespace Portals.Shared.Breadcrumbs.Services
 
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
+                    Guid instanceGuid = GetInstanceIdGuid();
                     bool resetRequired = false;
 
 
 
-                    breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
 
 
@@ -267,7 +267,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                     }
                     else
                     {
-                        breadcrumbs = GetConfirmedBreadcrumbs(tabId, instanceGu, url);
+                        breadcrumbs = GetConfirmedBreadcrumbs(tabId, instanceGuid, url);
 
 
 
@@ -292,7 +292,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                     // again.
                     if (resetRequired)
                     {
-                        breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                        breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
                     }
                 }
 
@@ -357,14 +357,14 @@ namespace Portals.Shared.Breadcrumbs.Services
         {
             if (DoesBreadcrumbCookieExist())
             {
-                Guid instanceGu = GetInstanceIdGuid();
+                Guid instanceGuid = GetInstanceIdGuid();
                 int foundIndex = -1;
 
-                List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
                 if (breadcrumbs == null || !breadcrumbs.Any())
                 {
                     Reset(tabId);
-                    breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
                 }
 
                 if (breadcrumbs != null)
@@ -432,12 +432,12 @@ namespace Portals.Shared.Breadcrumbs.Services
                         breadcrumb.Reset = reset ? reset : breadcrumb.Reset;
                         breadcrumb.Confirmed = confirmed ? confirmed : breadcrumb.Confirmed;
 
-                        _breadcrumbStorageManager.Update(tabId, instanceGu, breadcrumb, foundIndex);
+                        _breadcrumbStorageManager.Update(tabId, instanceGuid, breadcrumb, foundIndex);
 
                         //truncate the last part of the breadcrumb trail since we are going back to a previous breadcrumb
                         if (foundIndex < breadcrumbs.Count - 1)
                         {
-                            _breadcrumbStorageManager.SetNewEndpoint(tabId, instanceGu, foundIndex);
+                            _breadcrumbStorageManager.SetNewEndpoint(tabId, instanceGuid, foundIndex);
                         }
                     }
                     else
@@ -455,7 +455,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                             Confirmed = confirmed
                         };
 
-                        _breadcrumbStorageManager.Add(tabId, instanceGu, breadcrumb);
+                        _breadcrumbStorageManager.Add(tabId, instanceGuid, breadcrumb);
                     }
                 }
             }
@@ -467,7 +467,7 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
+                    Guid instanceGuid = GetInstanceIdGuid();
 
                     BreadcrumbEntry breadcrumb = new BreadcrumbEntry
                     {
@@ -477,7 +477,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                         IgnoreQP = ignoreQueryParm
                     };
 
-                    _breadcrumbStorageManager.Add(tabId, instanceGu, breadcrumb);
+                    _breadcrumbStorageManager.Add(tabId, instanceGuid, breadcrumb);
                 }
             }
         }
@@ -488,8 +488,8 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     string titleCheck = title.ToLower();
                     // Matches on either the resolved or the raw title, ignoring case. Only the
@@ -500,7 +500,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                     {
                         int index = breadcrumbs.IndexOf(breadcrumb);
 
-                        _breadcrumbStorageManager.Update(tabId, instanceGu, breadcrumb, index);
+                        _breadcrumbStorageManager.Update(tabId, instanceGuid, breadcrumb, index);
                     }
                 }
             }
@@ -512,8 +512,8 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     // Nothing changes when the last entry's URL is exactly the base URL.
                     if (breadcrumbs != null && breadcrumbs.Count > 0 && breadcrumbs.Last() != null && breadcrumbs.Last().Url != _baseUrl)
@@ -545,7 +545,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                             breadcrumbs.Last().Url = url;
                         }
 
-                        _breadcrumbStorageManager.UpdateLast(tabId, instanceGu, breadcrumbs.Last());
+                        _breadcrumbStorageManager.UpdateLast(tabId, instanceGuid, breadcrumbs.Last());
                     }
                 }
             }
@@ -557,15 +557,15 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     // Entry 0 is the Home entry written by Reset.
                     if (breadcrumbs != null && breadcrumbs.Count > 0)
                     {
                         breadcrumbs[0].Url = url;
 
-                        _breadcrumbStorageManager.Update(tabId, instanceGu, breadcrumbs[0], 0);
+                        _breadcrumbStorageManager.Update(tabId, instanceGuid, breadcrumbs[0], 0);
                     }
                 }
             }
@@ -577,8 +577,8 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     if (breadcrumbs != null)
                     {
@@ -601,7 +601,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                         {
                             breadcrumb.Url = newUrl;
 
-                            _breadcrumbStorageManager.Update(tabId, instanceGu, breadcrumb, indexFound);
+                            _breadcrumbStorageManager.Update(tabId, instanceGuid, breadcrumb, indexFound);
                         }
                     }
                 }
@@ -618,8 +618,8 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    List<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     if (breadcrumbs != null && breadcrumbs.Count > 0 && breadcrumbs.Last() != null)
                     {
@@ -632,7 +632,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                         {
                             int index = breadcrumbs.IndexOf(breadcrumb);
 
-                            _breadcrumbStorageManager.Delete(tabId, instanceGu, index);
+                            _breadcrumbStorageManager.Delete(tabId, instanceGuid, index);
                         }
                     }
                 }
@@ -645,7 +645,7 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
+                    Guid instanceGuid = GetInstanceIdGuid();
                     string url = _baseUrl;
                     if (DoesAlternateBreadcrumbHomeCookieExist())
                     {
@@ -655,7 +655,7 @@ namespace Portals.Shared.Breadcrumbs.Services
                     // Home is always the first entry. It is confirmed so GetConfirmedBreadcrumbs
                     // keeps it, and IgnoreQP is set so a different tabId in the query still
                     // matches it.
-                    _breadcrumbStorageManager.Reset(tabId, instanceGu, new BreadcrumbEntry { Id = "Home", Title = AppStrings.ResourceManager.GetString("BreadcrumbHome"), BaseTitle = AppStrings.ResourceManager.GetString("BreadcrumbHome"), Url = homeUrl, IgnoreQP = true, Confirmed = true });
+                    _breadcrumbStorageManager.Reset(tabId, instanceGuid, new BreadcrumbEntry { Id = "Home", Title = AppStrings.ResourceManager.GetString("BreadcrumbHome"), BaseTitle = AppStrings.ResourceManager.GetString("BreadcrumbHome"), Url = homeUrl, IgnoreQP = true, Confirmed = true });
                 }
             }
         }
@@ -668,8 +668,8 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
-                    _breadcrumbStorageManager.SetNewEndpoint(tabId, instanceGu, index);
+                    Guid instanceGuid = GetInstanceIdGuid();
+                    _breadcrumbStorageManager.SetNewEndpoint(tabId, instanceGuid, index);
                 }
             }
         }
@@ -688,11 +688,11 @@ namespace Portals.Shared.Breadcrumbs.Services
             lock (_breadcrumbLock)
             {
                 bool checkRequired = false;
-                Guid instanceGu;
+                Guid instanceGuid;
                 if (DoesBreadcrumbCookieExist())
                 {
-                    instanceGu = GetInstanceIdGuid();
-                    IEnumerable<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGu);
+                    instanceGuid = GetInstanceIdGuid();
+                    IEnumerable<IBreadcrumbEntry> breadcrumbs = GetBreadcrumbs(tabId, instanceGuid);
 
                     if (breadcrumbs != null)
                     {
@@ -718,8 +718,8 @@ namespace Portals.Shared.Breadcrumbs.Services
                 {
                     // Without a cookie a new instance id is issued. It goes into both the request
                     // and the response, so Reset below sees it in this request.
-                    instanceGu = Guid.NewGuid();
-                    this.CreateBreadcrumbCookie(instanceGu.ToString());
+                    instanceGuid = Guid.NewGuid();
+                    this.CreateBreadcrumbCookie(instanceGuid.ToString());
                     checkRequired = true;
                 }
 
@@ -729,7 +729,7 @@ namespace Portals.Shared.Breadcrumbs.Services
 
                     for (int i = 1; i < items.Count; i++)
                     {
-                        _breadcrumbStorageManager.Add(tabId, instanceGu, items[i]);
+                        _breadcrumbStorageManager.Add(tabId, instanceGuid, items[i]);
                     }
                 }
             }
@@ -741,17 +741,17 @@ namespace Portals.Shared.Breadcrumbs.Services
             {
                 if (DoesBreadcrumbCookieExist())
                 {
-                    Guid instanceGu = GetInstanceIdGuid();
+                    Guid instanceGuid = GetInstanceIdGuid();
 
                     // The destination is reset first, so when the source is empty it still ends up
                     // holding Home.
                     Reset(destTabId);
-                    List<IBreadcrumbEntry> sourceBreadcrumbs = GetBreadcrumbs(sourceTabId, instanceGu);
+                    List<IBreadcrumbEntry> sourceBreadcrumbs = GetBreadcrumbs(sourceTabId, instanceGuid);
 
                     if (sourceBreadcrumbs != null && sourceBreadcrumbs.Any())
                     {
                         List<IBreadcrumbEntry> destBreadcrumbs = sourceBreadcrumbs.Select(x => CreateDestinationBreadcrumbFromSource(sourceTabId, destTabId, x)).ToList();
-                        _breadcrumbStorageManager.Replace(destTabId, instanceGu, destBreadcrumbs);
+                        _breadcrumbStorageManager.Replace(destTabId, instanceGuid, destBreadcrumbs);
                     }
                 }
             }
