@@ -172,8 +172,8 @@ namespace Portals.Shared.Email
             };
 
             // Retrieve list of customers
-            var queryCardCode = "oBusinessPartners.aspx";
-            IEnumerable<Choice> query = _uow.ChoiceListAsDataset(queryCardCode).Tables[0].AsEnumerable()
+            var choiceListName = "oBusinessPartners.aspx";
+            IEnumerable<Choice> query = _uow.ChoiceListAsDataset(choiceListName).Tables[0].AsEnumerable()
                 .Select((r) =>
                 {
                     return new Choice()
