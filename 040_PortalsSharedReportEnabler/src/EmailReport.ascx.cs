@@ -530,12 +530,12 @@ namespace Portals.Shared.ReportEnabler
       var errors = new List<string>();
 
 
-      var recipientIds = SelectedEmployeeRecipientIds;
+      var employeeIds = SelectedEmployeeRecipientIds;
       var customerIds = SelectedCustomerRecipientIds;
 
       // At least one recipient of either kind is needed; only when both lists are empty is an
       // error added.
-      var hasEmployeeIds = recipientIds != null && recipientIds.Any();
+      var hasEmployeeIds = employeeIds != null && employeeIds.Any();
       var hasCustomerIds = customerIds != null && customerIds.Any();
 
       /* We currently do not enable (or have selected) a "(none)" contact person control on the email
