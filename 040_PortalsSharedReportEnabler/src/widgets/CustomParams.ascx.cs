@@ -196,8 +196,8 @@ namespace Portals.Shared.ReportEnabler.widgets {
 				if (findControl != null && findControl.ID.Contains(CUSTOM_FIELD_PREFIX)) {
 					// Strips the ZVAL_ prefix to get back the parameter name, e.g. "ZVAL_Region"
 					// gives "Region", which is used to find the matching parameter.
-					string findControlId = findControl.ID.Substring(CUSTOM_FIELD_PREFIX.Length, findControl.ID.Length - CUSTOM_FIELD_PREFIX.Length);
-					CustomParamObject customParam = baseReportPage.QueryParams.Find(x => x.ParamName == findControlId) as CustomParamObject;
+					string paramName = findControl.ID.Substring(CUSTOM_FIELD_PREFIX.Length, findControl.ID.Length - CUSTOM_FIELD_PREFIX.Length);
+					CustomParamObject customParam = baseReportPage.QueryParams.Find(x => x.ParamName == paramName) as CustomParamObject;
 					CustomParamValue paramValue = null;
 					// Values are kept per layout; a parameter with no value for the current layout
 					// gets a new entry owned by the signed-in web user.
