@@ -73,7 +73,7 @@ namespace Portals.Shared.ReportEnabler
         {
             // use this to add custom attributes
 
-            HyperLink modifyHL = e.Item.FindControl("hlCategory") as HyperLink;
+            HyperLink categoryHL = e.Item.FindControl("hlCategory") as HyperLink;
             HyperLink queryHL = e.Item.FindControl("hlItemText") as HyperLink;
             MenuItem menuItem = e.Item.DataItem as MenuItem;
 
@@ -87,12 +87,12 @@ namespace Portals.Shared.ReportEnabler
                     queryHL.Attributes.Add(key, menuItem.Attributes[key]);
                 }
             }
-            else if (modifyHL != null)
+            else if (categoryHL != null)
             {
                 // add only for modify links
                 foreach (String key in menuItem.Attributes.Keys)
                 {
-                    modifyHL.Attributes.Add(key, menuItem.Attributes[key]);
+                    categoryHL.Attributes.Add(key, menuItem.Attributes[key]);
                 }
             }
         }
