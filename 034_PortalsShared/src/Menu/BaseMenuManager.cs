@@ -110,8 +110,8 @@ namespace Portals.Shared.Menu
             {
                 UriBuilder url = new UriBuilder(p.BaseUrl);
                 // Fetch port type from config
-                var defaultPort = config.PortType;
-                if (!string.IsNullOrEmpty(defaultPort) && defaultPort != "defaultPort")
+                var portType = config.PortType;
+                if (!string.IsNullOrEmpty(portType) && portType != "defaultPort")
                 {
                     // A port of -1 makes UriBuilder drop the explicit port, so a non-default
                     // PortType without a custom port yields the scheme's default port.
