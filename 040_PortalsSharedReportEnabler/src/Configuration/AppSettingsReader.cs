@@ -33,13 +33,13 @@ namespace Portals.Shared.ReportEnabler.Configuration
 
     private string ReadAppSettings(string propName, bool allowNull)
     {
-      string what = ConfigurationManager.AppSettings[propName];
+      string settingValue = ConfigurationManager.AppSettings[propName];
 
       // A missing key is only an error when the caller supplied no default.
-      if (what == null && !allowNull)
+      if (settingValue == null && !allowNull)
         throw (new ArgumentNullException("AppSetting '" + propName + "' cannot be null."));
       
-      return what;
+      return settingValue;
     }
 
     private object GetCachedObject(string propName)
