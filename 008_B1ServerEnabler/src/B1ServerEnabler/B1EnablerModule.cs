@@ -657,8 +657,8 @@ namespace B1ServerEnabler
                 log.Debug("ProcessResponseUsingXslt() - START XSL APPLY - " + xsltPath);
 
                 StringReader sr = new StringReader(xml);
-                XPathDocument requestReader = new XPathDocument(sr);
-                XPathNavigator xslFile = requestReader.CreateNavigator();
+                XPathDocument sourceDocument = new XPathDocument(sr);
+                XPathNavigator sourceNavigator = sourceDocument.CreateNavigator();
                 XslCompiledTransform transform = new XslCompiledTransform();
                 StringWriter output = new StringWriter();
                 XmlWriterSettings settings = new XmlWriterSettings();
@@ -670,7 +670,7 @@ namespace B1ServerEnabler
                     {
                         XmlTextReader xsltReader = new XmlTextReader(textReader);
                         transform.Load(xsltReader);
-                        transform.Transform(xslFile, null, writer);
+                        transform.Transform(sourceNavigator, null, writer);
                         xml = output.ToString();
                         xsltReader.Close();
                         log.Debug("ProcessResponseUsingXslt() - FINISH XSL APPLY - " + xsltPath);
@@ -680,7 +680,7 @@ namespace B1ServerEnabler
                 {
                     output.Close();
                     sr.Close();
-                    xslFile = null;
+                    sourceNavigator = null;
                     transform = null;
                 }
             }
@@ -700,14 +700,14 @@ namespace B1ServerEnabler
                 throw new Exception("The xslt [" + xsltPath + "] doesn't exist.");
             }
 
-            XPathDocument requestReader = new XPathDocument(new StringReader(xml));
-            XPathNavigator xslFile = requestReader.CreateNavigator();
+            XPathDocument sourceDocument = new XPathDocument(new StringReader(xml));
+            XPathNavigator sourceNavigator = sourceDocument.CreateNavigator();
             XslCompiledTransform xslt = new XslCompiledTransform();
             using (TextReader textReader = File.OpenText(xsltPath))
             {
                 XmlTextReader xsltReader = new XmlTextReader(textReader);
                 xslt.Load(xsltReader);
-                xslt.Transform(xslFile, null, app.Context.Response.OutputStream);
+                xslt.Transform(sourceNavigator, null, app.Context.Response.OutputStream);
             }
 
             app.Context.Response.End();
