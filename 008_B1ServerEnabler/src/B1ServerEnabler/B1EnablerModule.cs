@@ -298,8 +298,7 @@ namespace B1ServerEnabler
 
             //// If 401 Unauthorized error
             GenericPrincipal uDetails = (GenericPrincipal)HttpContext.Current.User;
-            string user = currCompany;
-            if (!uDetails.IsInRole("*") && !uDetails.IsInRole(user))
+            if (!uDetails.IsInRole("*") && !uDetails.IsInRole(currCompany))
             {
                 HttpContext.Current.Response.StatusCode = 401;
                 return;
