@@ -1164,15 +1164,15 @@ namespace B1ServerEnabler
             udfMeta.IsIndexed = "Y".Equals(fieldIndexed, StringComparison.InvariantCultureIgnoreCase);
             udfMeta.LinkedTable = (reader.IsDBNull(10)) ? null : reader.GetString(10);
             udfMeta.LinkedFieldNumber = (!reader.IsDBNull(11)) ? reader.GetInt16(11) : 0;
-            long tempcount;
-            tempcount = reader.GetInt64(12);
-            for (int i = 1; i <= tempcount; i++)
+            long validValueCount;
+            validValueCount = reader.GetInt64(12);
+            for (int i = 1; i <= validValueCount; i++)
             {
                 UDFValidValue validValue = new UDFValidValue();
                 validValue.Value = (reader.IsDBNull(14)) ? null : reader.GetString(14);
                 validValue.Description = (reader.IsDBNull(15)) ? null : reader.GetString(15);
                 udfMeta.ValidValues.Add(validValue);
-                if (i < tempcount)
+                if (i < validValueCount)
                     reader.Read();
             }
             return udfMeta;

@@ -152,13 +152,13 @@ namespace B1ServerEnabler
             sUdtValue = sUdtValue.Replace("<?xml version=\"1.0\" encoding=\"UTF-16\"?>", "");
             // This is the text of the first tag after the declaration is removed, without the
             // angle brackets. For "<MyUdo attr=...>" the value is "MyUdo attr=...".
-            string trimmedNS = sUdtValue.Substring(1,sUdtValue.IndexOf(">")-1);
+            string firstTagText = sUdtValue.Substring(1,sUdtValue.IndexOf(">")-1);
             // A space after the tag name would also match here. For example "MyUdo attr" gives
             // IndexOf 5, which is greater than 0, so this check throws whenever that first tag
             // carries attributes. Leading whitespace is removed first so it does not count.
-            if (trimmedNS.Trim().IndexOf(" ") > 0)
+            if (firstTagText.Trim().IndexOf(" ") > 0)
             {
-                throw new B1EnablerException(string.Format("The requested UDO type of {0} has a space in it's name ({1}) which generates invalid XML tags.",udtType,trimmedNS));
+                throw new B1EnablerException(string.Format("The requested UDO type of {0} has a space in it's name ({1}) which generates invalid XML tags.",udtType,firstTagText));
             }
             sUdtValue = "<UDO>" + sUdtValue + "</UDO>";
             return sUdtValue;
