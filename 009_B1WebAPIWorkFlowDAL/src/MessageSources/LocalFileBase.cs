@@ -79,18 +79,18 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
         /// </summary>
         public override bool ValidateMessageSource()
         {
-            bool r = true;
+            bool isValid = true;
 
-            r = Directory.Exists(InputFolder);
-            if (!r) log.Error(string.Format("Input folder {0} does not exist. Cannot process {1}", InputFolder, Name));
+            isValid = Directory.Exists(InputFolder);
+            if (!isValid) log.Error(string.Format("Input folder {0} does not exist. Cannot process {1}", InputFolder, Name));
 
             if (!(Directory.Exists(OutputFolder)))
             {
                 log.Error(string.Format("Ouput folder {0} does not exist. Cannot process {1}", OutputFolder, Name));
-                r = false;
+                isValid = false;
             }
 
-            return r;
+            return isValid;
         }
 
         public override WorkFlowResponse GetMessages(string workFlowBatchID)

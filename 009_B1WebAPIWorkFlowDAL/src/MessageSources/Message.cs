@@ -85,25 +85,25 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
         {
             //Returns true if source folder, success folder and failure folders are not null (meaning they were found on the database)
             //Otherwise an error is logged for each folder that was not found. 
-            bool r = true;
+            bool isValid = true;
 
             if (sourceFolder == null)
             {
-                r = false;
+                isValid = false;
                 log.Error("Source Folder " + SourceFolder + " not found! Processing cannot continue.");
             }
             if (SuccessfulFolder == null)
             {
-                r = false;
+                isValid = false;
                 log.Error("Success Folder " + SuccessFolder + " not found! Processing cannot continue.");
             }
             if (FailureFolder == null)
             {
-                r = false;
+                isValid = false;
                 log.Error("Default Fail Folder " + DefaultFailFolder + " not found! Processing cannot continue.");
             }
 
-            return r;
+            return isValid;
         }
 
         public override void DebugMessageSourceTrace(WorkFlowResponse resp, string batchID)

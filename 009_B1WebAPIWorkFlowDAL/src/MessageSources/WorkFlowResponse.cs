@@ -61,11 +61,11 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             get 
             {
                 // A missing or unrecognised Status element reads as NotSet.
-                string s = this.Element("WorkFlowResponse").Element("Status") != null ? this.Element("WorkFlowResponse").Element("Status").Value : WorkFlowResponseStatus.NotSet.ToString();
+                string statusText = this.Element("WorkFlowResponse").Element("Status") != null ? this.Element("WorkFlowResponse").Element("Status").Value : WorkFlowResponseStatus.NotSet.ToString();
 
-                if (s == WorkFlowResponseStatus.OK.ToString())
+                if (statusText == WorkFlowResponseStatus.OK.ToString())
                     return WorkFlowResponseStatus.OK;
-                else if (s == WorkFlowResponseStatus.Error.ToString())
+                else if (statusText == WorkFlowResponseStatus.Error.ToString())
                     return WorkFlowResponseStatus.Error;
                 else
                     return WorkFlowResponseStatus.NotSet;
