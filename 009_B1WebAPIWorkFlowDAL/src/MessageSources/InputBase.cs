@@ -121,7 +121,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                             // Only the last path segment takes effect: each pass replaces
                             // elements, so "A/B" selects every B descendant whatever its parent.
                             for (int pathIndex = 0; pathIndex < paths.Length; pathIndex++)
-                                elements = xDoc.Descendants((XName)paths[pathIndex]);
+                                elements = xDoc.Descendants(paths[pathIndex]);
                         }
 
                         foreach (var element in elements)
@@ -130,7 +130,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                             // Uses the first matching descendant's value; an element with no match
                             // gets an empty key.
                             if (!string.IsNullOrWhiteSpace(sObjectKey))
-                                sObjKey = element.Descendants((XName)sObjectKey).Count() == 0 ? string.Empty : element.Descendants((XName)sObjectKey).First().Value;
+                                sObjKey = element.Descendants(sObjectKey).Count() == 0 ? string.Empty : element.Descendants(sObjectKey).First().Value;
                             // FileName is the child that the SFTP download appends to the root, so
                             // it is present only on the root element of downloaded files.
                             var fileName = element.Element("FileName") != null ? element.Element("FileName").Value : string.Empty;
