@@ -95,20 +95,20 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             var Ret = new List<WorkFlowMessage>();
 
             var pB1ObjectKey = GetType().GetProperty("B1ObjectKey");
-            string sObjectKey = String.Empty;
+            string sObjectKeyName = String.Empty;
             if (pB1ObjectKey != null)
-                sObjectKey = pB1ObjectKey.GetValue(this, null) != null ? pB1ObjectKey.GetValue(this, null).ToString() : string.Empty;
+                sObjectKeyName = pB1ObjectKey.GetValue(this, null) != null ? pB1ObjectKey.GetValue(this, null).ToString() : string.Empty;
 
             FileContents.ForEach((string f) =>
                     {
-                        int i = f.IndexOf('<');
+                        int firstTagIndex = f.IndexOf('<');
 
                         // Drops anything before the first '<' (for example a byte order mark or
                         // stray text) so the XML parses; a content with no '<' is left as is and
                         // fails to parse.
-                        if (i > 0)
+                        if (firstTagIndex > 0)
                         {
-                            f = f.Remove(0, i);
+                            f = f.Remove(0, firstTagIndex);
                         }
                         var xDoc = XDocument.Parse(f);
 
@@ -129,8 +129,8 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                             string sObjKey = string.Empty;
                             // Uses the first matching descendant's value; an element with no match
                             // gets an empty key.
-                            if (!string.IsNullOrWhiteSpace(sObjectKey))
-                                sObjKey = element.Descendants(sObjectKey).Count() == 0 ? string.Empty : element.Descendants(sObjectKey).First().Value;
+                            if (!string.IsNullOrWhiteSpace(sObjectKeyName))
+                                sObjKey = element.Descendants(sObjectKeyName).Count() == 0 ? string.Empty : element.Descendants(sObjectKeyName).First().Value;
                             // FileName is the child that the SFTP download appends to the root, so
                             // it is present only on the root element of downloaded files.
                             var fileName = element.Element("FileName") != null ? element.Element("FileName").Value : string.Empty;
