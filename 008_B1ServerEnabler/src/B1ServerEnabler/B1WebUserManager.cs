@@ -1311,7 +1311,7 @@ namespace B1ServerEnabler
             throw new Exception("The method or operation is not implemented.");
         }
 
-        private void UpdateUserLastFailed(string userName, string p)
+        private void UpdateUserLastFailed(string userName, string dateTime)
         {
             throw new Exception("The method or operation is not implemented.");
         }
@@ -1321,7 +1321,7 @@ namespace B1ServerEnabler
             throw new Exception("The method or operation is not implemented.");
         }
 
-        private void UpdateUserLastLogin(string userName, string p)
+        private void UpdateUserLastLogin(string userName, string dateTime)
         {
             throw new Exception("The method or operation is not implemented.");
         }
