@@ -84,11 +84,11 @@ namespace B1ServerEnabler.UOW
             int retval = (int)t.InvokeMember("Add", BindingFlags.InvokeMethod, null, companyObject, null);
             if (retval != 0)
             {
-                int errorConde = 0;
+                int errorCode = 0;
                 string errMessage = string.Empty;
-                transMan.B1Company.GetLastError(out errorConde, out errMessage);
-                log.Error(errorConde + " - " + errMessage);
-                throw new B1EnablerException(errorConde + " - " + errMessage);
+                transMan.B1Company.GetLastError(out errorCode, out errMessage);
+                log.Error(errorCode + " - " + errMessage);
+                throw new B1EnablerException(errorCode + " - " + errMessage);
             }
             // The new key is taken straight after Add; Commit uses it to fill later tasks'
             // placeholders, and B1Key is rebuilt from it so the result reports the real key.
@@ -126,11 +126,11 @@ namespace B1ServerEnabler.UOW
             int retval = (int)t.InvokeMember("Update", BindingFlags.InvokeMethod, null, companyObject, null);
             if (retval != 0)
             {
-                int errorConde = 0;
+                int errorCode = 0;
                 string errMessage = string.Empty;
-                transMan.B1Company.GetLastError(out errorConde, out errMessage);
-                log.Error(errorConde + " - " + errMessage);
-                throw new B1EnablerException(errorConde + " - " + errMessage);
+                transMan.B1Company.GetLastError(out errorCode, out errMessage);
+                log.Error(errorCode + " - " + errMessage);
+                throw new B1EnablerException(errorCode + " - " + errMessage);
             }
 
             base.Status = UOWStatusEnum.C;

@@ -220,11 +220,11 @@ namespace B1ServerEnabler.UOW
             int retval = (int)t.InvokeMember("Add", BindingFlags.InvokeMethod, null, companyObject, null);
             if (retval != 0)
             {
-                int errorConde = 0;
+                int errorCode = 0;
                 string errMessage = string.Empty;
-                company.GetLastError(out errorConde, out errMessage);
-                log.Error(errorConde + " - " + errMessage);
-                throw new B1EnablerException(errorConde + " - " + errMessage);
+                company.GetLastError(out errorCode, out errMessage);
+                log.Error(errorCode + " - " + errMessage);
+                throw new B1EnablerException(errorCode + " - " + errMessage);
             }
         }
 
@@ -256,11 +256,11 @@ namespace B1ServerEnabler.UOW
             int retval = (int)t.InvokeMember(updateMethod, BindingFlags.InvokeMethod, null, companyObject, null);
             if (retval != 0)
             {
-                int errorConde = 0;
+                int errorCode = 0;
                 string errMessage = string.Empty;
-                company.GetLastError(out errorConde, out errMessage);
-                log.Error(errorConde + " - " + errMessage);
-                throw new B1EnablerException(errorConde + " - " + errMessage);
+                company.GetLastError(out errorCode, out errMessage);
+                log.Error(errorCode + " - " + errMessage);
+                throw new B1EnablerException(errorCode + " - " + errMessage);
             }
         }
 
@@ -461,10 +461,10 @@ namespace B1ServerEnabler.UOW
                     int retval = (int)t.InvokeMember("Add", System.Reflection.BindingFlags.InvokeMethod, null, companyObject, null);
                     if (retval != 0)
                     {
-                        int errorConde = 0;
+                        int errorCode = 0;
                         string errMessage = string.Empty;
-                        company.GetLastError(out errorConde, out errMessage);
-                        throw new Exception(errorConde + " - " + errMessage);
+                        company.GetLastError(out errorCode, out errMessage);
+                        throw new Exception(errorCode + " - " + errMessage);
                     }
 
                     // Read inside the transaction, right after Add, so the key and type belong to
@@ -574,10 +574,10 @@ namespace B1ServerEnabler.UOW
                     int retval = (int)t.InvokeMember("Remove", System.Reflection.BindingFlags.InvokeMethod, null, companyObject, null);
                     if (retval != 0)
                     {
-                        int errorConde = 0;
+                        int errorCode = 0;
                         string errMessage = string.Empty;
-                        company.GetLastError(out errorConde, out errMessage);
-                        throw new Exception(errorConde + " - " + errMessage);
+                        company.GetLastError(out errorCode, out errMessage);
+                        throw new Exception(errorCode + " - " + errMessage);
                     }
 
                     if (company.InTransaction) { company.EndTransaction(BoWfTransOpt.wf_Commit); }
@@ -635,10 +635,10 @@ namespace B1ServerEnabler.UOW
                     int retval = (int)t.InvokeMember(updateMethod, System.Reflection.BindingFlags.InvokeMethod, null, companyObject, null);
                     if (retval != 0)
                     {
-                        int errorConde = 0;
+                        int errorCode = 0;
                         string errMessage = string.Empty;
-                        company.GetLastError(out errorConde, out errMessage);
-                        throw new Exception(errorConde + " - " + errMessage);
+                        company.GetLastError(out errorCode, out errMessage);
+                        throw new Exception(errorCode + " - " + errMessage);
                     }
 
                     if (company.InTransaction) { company.EndTransaction(BoWfTransOpt.wf_Commit); }
