@@ -321,8 +321,7 @@ namespace B1ServerEnabler
 		private static string PrepareSqlStatement(string rawQuery)
 		{
 			// we can preload entire queries here if we need do
-			string preparedQuery = rawQuery;
-			return preparedQuery;
+			return rawQuery;
 		}
 
         /// <summary>
@@ -883,8 +882,7 @@ namespace B1ServerEnabler
 				throw new B1EnablerException("Query \"" + category + "-->" + queryName + "\" was not found");
             }
 			
-			string queryDefinition = string.Format(QUERY_DEFN_TEMPLATE, definition);
-			return queryDefinition;
+			return string.Format(QUERY_DEFN_TEMPLATE, definition);
         }
 
         public int[] GetQueryKey(string category, string queryName)

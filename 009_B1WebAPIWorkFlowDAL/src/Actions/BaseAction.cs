@@ -262,8 +262,7 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
         {
             // The result is in yyyyMMdd form, with each part padded with zeros. It is always eight
             // digits, because DateTime years run from 1 to 9999.
-            string b1Date = dateObj.Year.ToString().PadLeft(4, Convert.ToChar("0")) + dateObj.Month.ToString().PadLeft(2, Convert.ToChar("0")) + dateObj.Day.ToString().PadLeft(2, Convert.ToChar("0"));
-            return b1Date;
+            return dateObj.Year.ToString().PadLeft(4, Convert.ToChar("0")) + dateObj.Month.ToString().PadLeft(2, Convert.ToChar("0")) + dateObj.Day.ToString().PadLeft(2, Convert.ToChar("0"));
         }
 
         /// <summary>

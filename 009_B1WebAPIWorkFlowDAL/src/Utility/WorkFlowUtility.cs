@@ -85,8 +85,7 @@ namespace B1WebAPI.WorkFlow.DAL.Utility
             using (System.IO.StringReader reader = new System.IO.StringReader(xmlConfig))
             {
                 // The cast fails if the root element is not a T.
-                T config = (T)serializer.Deserialize(reader);
-                return config;
+                return (T)serializer.Deserialize(reader);
             }
         }
 
