@@ -1056,11 +1056,11 @@ namespace B1ServerEnabler
                 string query = string.Format(GET_MAXVALUE_SQL, B1EnablerModule.UdtPrefix + "_UDT_SEQUENCER");
                 int maxInt = (int)RunSQLQueryScalar(query, null) + 1;
 
-                NameValueCollection parameters2 = new NameValueCollection();
-                parameters2.Add("code", maxInt.ToString());
-                parameters2.Add("key", "2");
-                parameters2.Add("udtType", udtType);
-                this.RunSQLQueryScalar(string.Format(ADD_UDT_ENTRY_KEY_SQL, B1EnablerModule.UdtPrefix + "_UDT_SEQUENCER"), parameters2);
+                NameValueCollection addParameters = new NameValueCollection();
+                addParameters.Add("code", maxInt.ToString());
+                addParameters.Add("key", "2");
+                addParameters.Add("udtType", udtType);
+                this.RunSQLQueryScalar(string.Format(ADD_UDT_ENTRY_KEY_SQL, B1EnablerModule.UdtPrefix + "_UDT_SEQUENCER"), addParameters);
             }
             int nextKey = calcKey is DBNull || calcKey == "" ? 1 : (int)calcKey;
             return nextKey.ToString("00000000");
@@ -1351,13 +1351,13 @@ namespace B1ServerEnabler
 
                     dsEdit.Tables[0].Rows.Add(newRow);
 
-                    StringBuilder sb2 = new StringBuilder();
+                    StringBuilder sb = new StringBuilder();
 
-                    TextWriter xmlWriter2 = new StringWriter(sb2);
-                    dsEdit.WriteXml(xmlWriter2, XmlWriteMode.WriteSchema);
-                    xmlWriter2.Close();
+                    TextWriter xmlWriter = new StringWriter(sb);
+                    dsEdit.WriteXml(xmlWriter, XmlWriteMode.WriteSchema);
+                    xmlWriter.Close();
 
-                    returningXML = sb2.ToString();
+                    returningXML = sb.ToString();
                 }
                 else
                 {
@@ -1583,9 +1583,9 @@ namespace B1ServerEnabler
             {
                 string  hashed = Utility.ComputeHash(newPassword, "SHA256", null);
          
-                NameValueCollection params1 = new NameValueCollection();
-                params1.Add("U_UserName", userName);
-                params1.Add("newPassword", hashed);
+                NameValueCollection updateParameters = new NameValueCollection();
+                updateParameters.Add("U_UserName", userName);
+                updateParameters.Add("newPassword", hashed);
 
                 using (SqlConnection sqlConnection = new SqlConnection(ConnectionString))
                 {
@@ -1595,11 +1595,11 @@ namespace B1ServerEnabler
                     {
                         if ("SUCCESSTEMP".Equals(authResult))
                         {
-                            ExecuteUpdateSql(REPLACE_B1PORTALUSERTEMPPASSWORD_SQL, params1, trans);
+                            ExecuteUpdateSql(REPLACE_B1PORTALUSERTEMPPASSWORD_SQL, updateParameters, trans);
                         }
                         else
                         {
-                            ExecuteUpdateSql(REPLACE_B1PORTALUSERPASSWORD_SQL, params1, trans);
+                            ExecuteUpdateSql(REPLACE_B1PORTALUSERPASSWORD_SQL, updateParameters, trans);
                         }
                         trans.Commit();
                     }
@@ -1636,14 +1636,14 @@ namespace B1ServerEnabler
 
             if (result.Equals("FAIL"))
             {
-                int faileretries = Convert.ToInt32(Utility.GetXPathStringValue(userDoc, "/b1portaluser/_V33_B1PORTALUSER_U_FailedRetries"));
+                int failedRetries = Convert.ToInt32(Utility.GetXPathStringValue(userDoc, "/b1portaluser/_V33_B1PORTALUSER_U_FailedRetries"));
                 string failedLockoutDate = Utility.GetXPathStringValue(userDoc, "/b1portaluser/_V33_B1PORTALUSER_U_LockOutDate");
 
                 if (failedLockoutDate.Length > 0 && IsLockoutTimeExpired(Convert.ToDateTime(failedLockoutDate)))
                 {
                     ResetFailedLogin(userName);
                 }
-                else if ((faileretries + 1) >= MAXRETRIES)
+                else if ((failedRetries + 1) >= MAXRETRIES)
                 {
                     UpdateUserLastFailed(userName, currentTime.ToString());
                 }
