@@ -272,7 +272,7 @@ namespace B1ServerEnabler
                     log.Debug(string.Format("TransactionManager.InsertB1ObjectFromXML: Getting a {0} object from DI-API", objectTypeString));
                     businessObject = company.GetBusinessObject(objectType);
 
-                    Type objectTypeReflector = (Type)businessObject.GetType();
+                    Type objectTypeReflector = businessObject.GetType();
 
                     DataBrowser dataBrowser = (DataBrowser)objectTypeReflector.InvokeMember("Browser", BindingFlags.GetProperty, null, businessObject, null);
 
@@ -351,7 +351,7 @@ namespace B1ServerEnabler
                 {
                     businessObject = company.GetBusinessObject(objectType);
 
-                    Type objectTypeReflector = (Type)businessObject.GetType();
+                    Type objectTypeReflector = businessObject.GetType();
 
                     //Get the object by key first
                     objectTypeReflector.InvokeMember("GetByKey", BindingFlags.InvokeMethod, null, businessObject, key);
@@ -415,7 +415,7 @@ namespace B1ServerEnabler
                 {
                     businessObject = company.GetBusinessObject(objectType);
 
-                    objectTypeReflector = (Type)businessObject.GetType();
+                    objectTypeReflector = businessObject.GetType();
 
                     //Get the object by key first
                     bool objExists = (bool)objectTypeReflector.InvokeMember("GetByKey", BindingFlags.InvokeMethod, null, businessObject, key);
