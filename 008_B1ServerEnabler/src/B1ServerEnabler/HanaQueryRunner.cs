@@ -795,11 +795,11 @@ namespace B1ServerEnabler
             if (res == null || res as string == "")
             {
                 string sqlMaxKey = String.Format(GET_MAXVALUE_SQL, string.Format("{0}_UDT_SEQUENCER", B1EnablerModule.UdtPrefix));
-                int codeName = Convert.ToInt32(RunSQLQueryScalar(sqlMaxKey, null)) + 1;
+                int nextCode = Convert.ToInt32(RunSQLQueryScalar(sqlMaxKey, null)) + 1;
 
                 NameValueCollection addParameters = new NameValueCollection();
-                addParameters.Add("code", codeName.ToString());
-                addParameters.Add("code2", codeName.ToString());
+                addParameters.Add("code", nextCode.ToString());
+                addParameters.Add("code2", nextCode.ToString());
                 addParameters.Add("key", "2");
                 addParameters.Add("udtType", udtType);
                 RunSQLQueryScalar(String.Format(ADD_UDT_ENTRY_KEY_SQL, string.Format("{0}_UDT_SEQUENCER", B1EnablerModule.UdtPrefix)), addParameters);

@@ -305,19 +305,19 @@ namespace B1ServerEnabler.Metadatainstaller
                 XmlNode rowNode = udtdoc.CreateElement("row");
                 root.AppendChild(rowNode);
 
-                // Every listed name must appear in the UDT list from qrun. Otherwise e is null and
+                // Every listed name must appear in the UDT list from qrun. Otherwise udtElement is null and
                 // the next line throws.
-                XElement e = ele.Descendants("UDT").Where(item => (string)item.Element("TableName") == UDT).FirstOrDefault();
+                XElement udtElement = ele.Descendants("UDT").Where(item => (string)item.Element("TableName") == UDT).FirstOrDefault();
                 XmlNode nameNode = udtdoc.CreateElement("TableName");
-                nameNode.InnerText = e.Element("TableName").Value;
+                nameNode.InnerText = udtElement.Element("TableName").Value;
                 rowNode.AppendChild(nameNode);
 
                 XmlNode descNode = udtdoc.CreateElement("Description");
-                descNode.InnerText = e.Element("Description").Value;
+                descNode.InnerText = udtElement.Element("Description").Value;
                 rowNode.AppendChild(descNode);
 
                 XmlNode objType = udtdoc.CreateElement("ObjectType");
-                objType.InnerText = this.GetObjectTypeValue(e.Element("UsedInObject").Value);
+                objType.InnerText = this.GetObjectTypeValue(udtElement.Element("UsedInObject").Value);
                 rowNode.AppendChild(objType);
             }
 
@@ -624,7 +624,7 @@ namespace B1ServerEnabler.Metadatainstaller
 
                 string catname = n.SelectSingleNode("CatName").InnerText;
                 string queryname = n.SelectSingleNode("QName").InnerText;
-                string q = this.qrun.GetQueryDefinition(catname, queryname);
+                string queryDefinition = this.qrun.GetQueryDefinition(catname, queryname);
                 // The query's category must exist in the categories metadata. Otherwise qdetails
                 // is null and the next line throws.
                 var qdetails = ele.Descendants("Table").Where(item => (string)item.Element("CategoryName") == catname).FirstOrDefault();
@@ -644,7 +644,7 @@ namespace B1ServerEnabler.Metadatainstaller
                 XmlNode qscriptNode = customquedoc.CreateElement("QString");
                 // The query text is taken from the sql child of the XML returned for that category
                 // and query name.
-                string qscript = XElement.Parse(q).Element("sql").Value;
+                string qscript = XElement.Parse(queryDefinition).Element("sql").Value;
                 if (!string.IsNullOrEmpty(qscript))
                 {
                     qscriptNode.InnerText = qscript;
