@@ -502,8 +502,8 @@ namespace B1WebAPI.WorkFlow.DAL.Actions
         /// </summary>
         public string CleanInvalidCharacters(string path)
         {
-            char[] invalidFileChars = Path.GetInvalidPathChars();
-            foreach (char c in invalidFileChars)
+            char[] invalidPathChars = Path.GetInvalidPathChars();
+            foreach (char c in invalidPathChars)
             {
                 path = path.Replace(c, ' ');
             }
