@@ -151,7 +151,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
         private List<string> PerformFTPAction(string Path, string Method, string Dest = "")
         {
             MessageSource.log.Debug(string.Format("Performing FTP action {0} on path {1}", Method, Path));
-            List<string> qSourceInfo = new List<string>();
+            List<string> responseLines = new List<string>();
             try
             {
                 FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(Path);
@@ -169,7 +169,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                 {
                     string currentLine = null;
                     while (null != (currentLine = sourceStream.ReadLine()))
-                        qSourceInfo.Add(currentLine);
+                        responseLines.Add(currentLine);
                 }
                 ftpResponse.Close();
             }
@@ -179,7 +179,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
                 if (Method == WebRequestMethods.Ftp.DownloadFile)
                     throw;
             }
-            return qSourceInfo;
+            return responseLines;
         }
 
     }

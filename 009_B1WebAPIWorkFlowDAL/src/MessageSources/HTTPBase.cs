@@ -50,7 +50,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
 
         protected override List<string> GetSourceMsgs()
         {
-            List<string> qSourceInfo = new List<string>();
+            List<string> sourceMsgs = new List<string>();
 
             var resourceURI = ServerURI + (this.HttpMethod == HttpMethodTypes.GET ? "?" + this.RequestString : string.Empty);
             HttpWebRequest sourceReq = (HttpWebRequest)WebRequest.Create(resourceURI);
@@ -79,17 +79,17 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
             // GetResponse throws WebException for error status codes, and the exception is not
             // caught here.
             HttpWebResponse sourceRes = (HttpWebResponse)sourceReq.GetResponse();
-            List<string> SourceMsgs = new List<string>();
+            List<string> responseLines = new List<string>();
             using (StreamReader sourceStream = new StreamReader(sourceRes.GetResponseStream()))
             {
                 string currentLine = null;
                 while (null != (currentLine = sourceStream.ReadLine()))
-                    SourceMsgs.Add(currentLine);
+                    responseLines.Add(currentLine);
             }
             // There is always exactly one message, even when the body is empty.
-            qSourceInfo.Add(String.Join(Environment.NewLine, SourceMsgs.ToArray()));
+            sourceMsgs.Add(String.Join(Environment.NewLine, responseLines.ToArray()));
 
-            return qSourceInfo;
+            return sourceMsgs;
         }
 
         public override WorkFlowResponse GetMessages(string workFlowBatchID)
