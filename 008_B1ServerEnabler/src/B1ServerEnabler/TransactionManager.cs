@@ -479,20 +479,20 @@ namespace B1ServerEnabler
         {
             XmlDocument actionDoc = new XmlDocument();
             actionDoc.XmlResolver = null;
-            string ntag = string.Empty;
+            string preparedXml = string.Empty;
 
             // Referer and Entry-Point values are wrapped in CDATA so that characters such as an
             // ampersand in them do not break parsing. The match is greedy and per line, so two
             // such elements on one line merge into one capture.
             System.Text.RegularExpressions.Regex refererRegex = new System.Text.RegularExpressions.Regex("<Referer>(.+)</Referer>");
-            ntag = refererRegex.Replace(dataXML, "<Referer><![CDATA[$1]]></Referer>");
+            preparedXml = refererRegex.Replace(dataXML, "<Referer><![CDATA[$1]]></Referer>");
             System.Text.RegularExpressions.Regex entryPointRegex = new System.Text.RegularExpressions.Regex("<Entry-Point>(.+)</Entry-Point>");
-            ntag = entryPointRegex.Replace(ntag, "<Entry-Point><![CDATA[$1]]></Entry-Point>");
+            preparedXml = entryPointRegex.Replace(preparedXml, "<Entry-Point><![CDATA[$1]]></Entry-Point>");
 
             //strip out DTD to avoid resolver issues
-            ntag = System.Text.RegularExpressions.Regex.Replace(ntag, "<!DOCTYPE.+?>", string.Empty);
+            preparedXml = System.Text.RegularExpressions.Regex.Replace(preparedXml, "<!DOCTYPE.+?>", string.Empty);
 
-            actionDoc.LoadXml(ntag);
+            actionDoc.LoadXml(preparedXml);
 
             return actionDoc;
         }
