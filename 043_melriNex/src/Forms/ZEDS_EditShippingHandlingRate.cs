@@ -1453,10 +1453,10 @@ namespace melriNex.Forms
         /// true only when U_IsHandling is "Y"; an unknown type or a null result gives false. Single
         /// quotes are doubled so the name cannot end the SQL string early.
         /// </summary>
-        private bool GetTypeAsOptional(string RateTypeCode)
+        private bool GetTypeAsOptional(string RateTypeName)
         {
             var obj = QueryHelper.GetRecordsetQueryScalar(@"SELECT ""U_IsHandling"" FROM ""@ZEDS_ADDEXPRATETYPE"" " +
-                    $@"WHERE ""Name"" = '{(RateTypeCode ?? "").Replace("'", "''")}'", SBO_Company);
+                    $@"WHERE ""Name"" = '{(RateTypeName ?? "").Replace("'", "''")}'", SBO_Company);
             if (obj != null)
             {
                 return obj as string == "Y"; //only the handling type is optional!
