@@ -1141,8 +1141,7 @@ namespace melriNex.Forms
             }
             catch (Exception ex)
             {
-                var message = "Error populating form";
-                HandleException(message, ex);
+                HandleException("Error populating form", ex);
 
             }
             finally
