@@ -1189,42 +1189,42 @@ namespace melriNex.Forms
             log.Debug("COMBOBOX_P_GATECU_COMBOSELECT_EVENT_AFTER");
 
             string sMsg = "";
-            string sCret = "";
+            string sCardNames = "";
 
-            string sGL = "";
-            bool bgCret = true;
+            string sGatewayCurrency = "";
+            bool bAllCompatible = true;
 
             try
             {
                 // The currency is read from the header table, which the combo is bound to, so it
                 // holds the value just picked.
-                sGL = dDTPAYHDR.GetValue(DATACOLUMN_DTPAYHDR_P_GATECU, 0).ToString();
+                sGatewayCurrency = dDTPAYHDR.GetValue(DATACOLUMN_DTPAYHDR_P_GATECU, 0).ToString();
 
                 // The loop stops one row short of the end. After loading, AddRowCC leaves an empty
                 // entry row last in the table, so that row is never checked against the currency.
                 for (int i = 0; i < dDTCCARD.Rows.Count - 1; i++)
                 {
-                    if (CheckCreditCardCurrency(dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCCODE, i).ToString().Trim(), sGL) == false)
+                    if (CheckCreditCardCurrency(dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCCODE, i).ToString().Trim(), sGatewayCurrency) == false)
                     {
-                        bgCret = false;
+                        bAllCompatible = false;
 
                         // The names of all incompatible cards are joined with ", " into one
                         // message, for example "Visa, Amex".
-                        if (sCret == "")
+                        if (sCardNames == "")
                         {
-                            sCret = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, i).ToString().Trim();
+                            sCardNames = dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, i).ToString().Trim();
                         }
                         else
                         {
-                            sCret = sCret + ", " + dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, i).ToString().Trim();
+                            sCardNames = sCardNames + ", " + dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, i).ToString().Trim();
                         }
                     }
                 }
 
-                if (bgCret == false)
+                if (bAllCompatible == false)
                 {
                     sMsg = "The GL Accounts associated with the listed Credit Cards are not configured with a compatible currency.  For this payment gateway the Credit Card's GL account must either be the same currency as the configured gateway or set to 'All Currencies'.  If you use those Credit Cards with this gateway you will get errors when receiving payments.";
-                    sMsg = sMsg + "(" + sCret + ")";
+                    sMsg = sMsg + "(" + sCardNames + ")";
                     SBO_Application.MessageBox(sMsg, 1, "OK", "", "");
                 }
             }
@@ -1805,7 +1805,7 @@ namespace melriNex.Forms
                     Cret = false;
                 }
 
-                bool cded = true;
+                bool bCardAdded = true;
                 // When card processing is enabled, a gateway and at least one card with a name and
                 // display name are required. With processing off, neither is checked.
                 if (this.dDTCCARD.Rows.Count > 0)
@@ -1815,15 +1815,15 @@ namespace melriNex.Forms
                     // by CheckCreditCardData.
                     if ((string.IsNullOrEmpty(this.dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_CCARD, 0).ToString().Trim())) || (string.IsNullOrEmpty(this.dDTCCARD.GetValue(DATACOLUMN_DTCCARD_P_NAME, 0).ToString().Trim())))
                     {
-                        cded = false;
+                        bCardAdded = false;
                     }
                 }
                 else
                 {
-                    cded = false;
+                    bCardAdded = false;
                 }
 
-                if (!cded)
+                if (!bCardAdded)
                 {
                     SBO_Application.SetStatusBarMessage("Must add at least 1 valid B1 credit card with Web display name", SAPbouiCOM.BoMessageTime.bmt_Short, true);
                     Cret = false;
