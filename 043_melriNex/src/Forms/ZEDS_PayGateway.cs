@@ -2054,7 +2054,7 @@ namespace melriNex.Forms
 
             // Gateway names are listed in alphabetical order. Both the combo value and its text
             // are the enum name, which is what gets saved.
-            IEnumerable<String> query = Enum.GetNames(typeof(zed_IchargeGateways)).Cast<String>().OrderBy(p => p);
+            IEnumerable<String> query = Enum.GetNames(typeof(zed_IchargeGateways)).OrderBy(p => p);
             foreach (string item in query)
             {
                 cP_GateCC.ValidValues.Add(item, item);
