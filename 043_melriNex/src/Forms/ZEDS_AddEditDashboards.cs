@@ -1303,8 +1303,8 @@ namespace melriNex.Forms
         {
             // Records this form as the current child so that the manage-dashboards form can treat
             // it as modal.
-            ManageChild o = ManageChild.GetInstance();
-            o.sgManageDahsboardForm = SboForm.UniqueID;
+            ManageChild manager = ManageChild.GetInstance();
+            manager.sgManageDahsboardForm = SboForm.UniqueID;
         }
 
         /// <summary>
@@ -1448,8 +1448,8 @@ namespace melriNex.Forms
                     oRecSetDBRoleq.MoveFirst();
                     while (!oRecSetDBRoleq.EoF)
                     {
-                        string sUid = oRecSetDBRoleq.Fields.Item("ROLE_CODE").Value.ToString();
-                        lRoles.Add(sUid);
+                        string sRoleCode = oRecSetDBRoleq.Fields.Item("ROLE_CODE").Value.ToString();
+                        lRoles.Add(sRoleCode);
                         oRecSetDBRoleq.MoveNext();
                     }
                 }                
