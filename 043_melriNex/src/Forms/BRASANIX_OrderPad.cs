@@ -471,14 +471,14 @@ namespace melriNex.Forms
 
             InitializeObject(ParentAddOn, enSboFormTypes.TypeSimple, FormUID);
 
-            string nmspc = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Removes ".Forms" (6 characters) from the namespace to get the add-on root. For
             // example "melriNex.Forms" becomes "melriNex", and the registry key becomes
             // "<UniqueID>;melriNex".
-            nmspc = nmspc.Remove(nmspc.IndexOf(".Forms"), 6);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
             // Registers this instance so the parent add-on can route this form's events to it. The
             // key must be unique for each open form.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + nmspc, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + ns, this);
 
             // Data sources and controls are bound and filled only after registration.
             LoadScreen();

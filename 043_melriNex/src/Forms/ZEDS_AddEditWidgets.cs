@@ -221,11 +221,11 @@ namespace melriNex.Forms
             FormXMLFile = FORM_ID;
             base.InitializeObject(ParentAddOn, enSboFormTypes.enSFT_Normal, FormUID);
 
-            string AssemblyName = this.GetType().Assembly.FullName;
+            string assemblyName = this.GetType().Assembly.FullName;
             // Keeps only the simple assembly name, the text before the first comma. It is used in
             // the key for the parent add-on's form registry.
-            AssemblyName = AssemblyName.Remove(AssemblyName.IndexOf(','));
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + AssemblyName, this);
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
 
             LoadScreen();
         }

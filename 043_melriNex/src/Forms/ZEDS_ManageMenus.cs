@@ -286,11 +286,11 @@ namespace melriNex.Forms
             // The assembly full name is cut at its first comma so that only the simple name is
             // kept, for example "Lib, Version=1.0" becomes "Lib". This name forms the form
             // registry key.
-            String sLongTypeName = this.GetType().Assembly.FullName;
-            sLongTypeName = sLongTypeName.Remove(sLongTypeName.IndexOf(','));
+            String assemblyName = this.GetType().Assembly.FullName;
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
 
             // The form is registered under its UID plus the assembly name.
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + sLongTypeName, this);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + assemblyName, this);
 
             // The screen items are loaded after registration.
             LoadScreen();
