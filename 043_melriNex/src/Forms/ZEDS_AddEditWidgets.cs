@@ -1226,11 +1226,11 @@ namespace melriNex.Forms
 
             // Lazy query over the parameter names. It stays correct while WidgetParams grows
             // inside the loop because only new names are added.
-            var widgetParams = widgetMeta.WidgetParams.Select(x => x.Name);
+            var paramNames = widgetMeta.WidgetParams.Select(x => x.Name);
 
             foreach(var param in widgetType.Params)
             {
-                if(!widgetParams.Contains(param.Name))
+                if(!paramNames.Contains(param.Name))
                 {
                     widgetMeta.WidgetParams.Add(new WidgetParam()
                     {
