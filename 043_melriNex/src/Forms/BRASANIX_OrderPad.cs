@@ -1657,28 +1657,28 @@ namespace melriNex.Forms
         {
             log.Debug("LoadComboDefaultTaxCode");
 
-            Recordset sBoRecordSet = null;
+            Recordset boRecordSet = null;
 
             try
             {
                 // Lists every tax code with code as value and name as description. The rate is
                 // selected but not shown.
-                sBoRecordSet = GetNewRecordSet();
+                boRecordSet = GetNewRecordSet();
 
                 StringBuilder sSqlquery = new StringBuilder();
                 sSqlquery.Append("SELECT \"Code\",\"Name\",\"Rate\" FROM OSTC");
 
-                sBoRecordSet.DoQuery(sSqlquery.ToString());
-                sBoRecordSet.MoveFirst();
+                boRecordSet.DoQuery(sSqlquery.ToString());
+                boRecordSet.MoveFirst();
 
-                while (!sBoRecordSet.EoF)
+                while (!boRecordSet.EoF)
                 {
 
-                    string Name = sBoRecordSet.Fields.Item("Name").Value.ToString();
-                    string Code = sBoRecordSet.Fields.Item("Code").Value.ToString();
+                    string Name = boRecordSet.Fields.Item("Name").Value.ToString();
+                    string Code = boRecordSet.Fields.Item("Code").Value.ToString();
 
                     cO_DftTaxCo.ValidValues.Add(Code, Name);
-                    sBoRecordSet.MoveNext();
+                    boRecordSet.MoveNext();
                 }
 
             }
@@ -1688,10 +1688,10 @@ namespace melriNex.Forms
             }
             finally
             {
-                if (sBoRecordSet != null)
+                if (boRecordSet != null)
                 {
-                    Marshal.ReleaseComObject(sBoRecordSet);
-                    sBoRecordSet = null;
+                    Marshal.ReleaseComObject(boRecordSet);
+                    boRecordSet = null;
                 }
             }
         }
