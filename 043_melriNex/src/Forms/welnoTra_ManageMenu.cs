@@ -1761,7 +1761,7 @@ namespace melriNex.Forms
                     // and the old category's count is reduced before it is added to the target.
                     oMMDTable.Rows.Remove(row - 1);
                     mMenuMtx.LoadFromDataSource();
-                    int currCRow = Convert.ToInt32(this.mCatMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder));
+                    int currCRow = this.mCatMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                     nr = int.Parse(oCDTable.GetValue("Nro", currCRow - 1).ToString()) - 1;
                     oCDTable.SetValue("Nro", currCRow - 1, nr.ToString());
 
@@ -2022,7 +2022,7 @@ namespace melriNex.Forms
                 // The row the link was pressed on wins over the current selection, so the category
                 // form always opens for the clicked row.
                 oCDTable = SboForm.DataSources.DataTables.Item(this.sCategoryDT);
-                currCRow = Convert.ToInt32(this.mCatMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder));
+                currCRow = this.mCatMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                 if (currCRow != pVal.Row)
                 {
                     this.mCatMtx.SelectRow(pVal.Row, true, false);
