@@ -796,8 +796,8 @@ namespace melriNex.Forms
         /// Creates and fills the menu entry data table of a category.
         /// </summary>
         /// <param name="sDTName"></param>
-        /// <param name="sCatName"></param>
-        private void CreateMenuDT(string sDTName, string sCatName)
+        /// <param name="sCatId"></param>
+        private void CreateMenuDT(string sDTName, string sCatId)
         {
             log.Debug("CreateMenuDT");
             DataTable oMEntry = null; 
@@ -823,7 +823,7 @@ namespace melriNex.Forms
                 sbQuery.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER"));
                 sbQuery.Append("\" T3 ");
                 sbQuery.Append("WHERE \"U_CategoryId\" = '");
-                sbQuery.Append(EscapeSql(sCatName));
+                sbQuery.Append(EscapeSql(sCatId));
                 sbQuery.Append("' AND (\"U_PortalParentMenuID\" = '");                
                 sbQuery.Append(EscapeSql(cMenuCmb.Selected.Value.ToString()));
                 sbQuery.Append("' OR \"U_PortalParentMenuID\" IS NULL)");
