@@ -2655,7 +2655,7 @@ namespace melriNex.Forms
             return true;
         }
         #region Private
-        private void LoadQueryForm(string value, string desc)
+        private void LoadQueryForm(string categoryName, string queryName)
         {
             log.Debug("OpenQueryForm");
 
@@ -2667,10 +2667,10 @@ namespace melriNex.Forms
                 // Looks for a menu captioned with the query name nested under a menu captioned
                 // with the category. Only the first match is opened, and nothing happens when none
                 // is found.
-                XmlNodeList  node = doc.SelectNodes($"//Menu[@String='{value}']//Menu[@String='{desc}']");
-                if (node.Count > 0)
+                XmlNodeList  nodes = doc.SelectNodes($"//Menu[@String='{categoryName}']//Menu[@String='{queryName}']");
+                if (nodes.Count > 0)
                 {
-                    SBO_Application.ActivateMenuItem(node.Item(0).Attributes.GetNamedItem("UniqueID").InnerText);
+                    SBO_Application.ActivateMenuItem(nodes.Item(0).Attributes.GetNamedItem("UniqueID").InnerText);
                 }
             }
             catch (Exception ex)
