@@ -1207,7 +1207,6 @@ namespace melriNex.Forms
         private void SetEPortalURL()
         {
             log.Debug("SetEPortalURL");
-            string sCompSchema = string.Empty;
             try
             {
 
