@@ -1364,28 +1364,28 @@ namespace melriNex.Forms
                     LoadChoicesQueryCategoryCombo(ccmbCQCat, itmcmbCQCat);
                     if (rsData.Fields.Item("U_FilterParamQry").Value.ToString().Trim() != string.Empty)
                     {
-                        // Expects exactly one '/'. If the stored value has no '/', sTemp[1]
+                        // Expects exactly one '/'. If the stored value has no '/', filterQueryParts[1]
                         // throws, and the error is reported as a header load failure.
-                        string[] sTemp = rsData.Fields.Item("U_FilterParamQry").Value.ToString().Trim().Split('/');
-                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_FCHOICEQUERYCAT, 0, sTemp[0]);
+                        string[] filterQueryParts = rsData.Fields.Item("U_FilterParamQry").Value.ToString().Trim().Split('/');
+                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_FCHOICEQUERYCAT, 0, filterQueryParts[0]);
                         // The stored filter is "category/query", with the category's "B1WebAPI_"
                         // prefix removed on save. If the stored category is "B1WebAPI" (the prefix
                         // minus its underscore), it is selected as is. Otherwise the prefix is put
                         // back, e.g. "Sales" selects "B1WebAPI_Sales".
-                        if (sTemp[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
+                        if (filterQueryParts[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
                         {
-                            ccmbCQCat.Select(sTemp[0], BoSearchKey.psk_ByDescription);
+                            ccmbCQCat.Select(filterQueryParts[0], BoSearchKey.psk_ByDescription);
                         }
                         else 
                         {
-                            ccmbCQCat.Select(B1WEBAPI_PREFIX + sTemp[0], BoSearchKey.psk_ByDescription);
+                            ccmbCQCat.Select(B1WEBAPI_PREFIX + filterQueryParts[0], BoSearchKey.psk_ByDescription);
                         }
                         
                         //Select Query
                         LoadChoicesQueryNameCombo(dDTHeader.GetValue(DATACOLUMN_DTHEADER_FCHOICEQUERYCAT, 0).ToString().Trim(),
                             ecmbCQry, itmcmbCQry);
-                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_FCHOICEQUERY, 0, sTemp[1]);
-                        ecmbCQry.Select(sTemp[1], BoSearchKey.psk_ByDescription);
+                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_FCHOICEQUERY, 0, filterQueryParts[1]);
+                        ecmbCQry.Select(filterQueryParts[1], BoSearchKey.psk_ByDescription);
                     }
                     
                     itmtxtDbdName.Click();
