@@ -1649,8 +1649,8 @@ namespace melriNex.Forms
             string sDisplayName = string.Empty;
             DateTime dDStart;
             DateTime dDEnd;
-            string sDStart = string.Empty;
-            string sDEnd = string.Empty;
+            string sDatesInsert = string.Empty;
+            string sDatesUpdate = string.Empty;
             string sFilterDName = string.Empty;
             string sFilterPName = string.Empty;
             string sOrder = string.Empty;
@@ -1670,10 +1670,10 @@ namespace melriNex.Forms
                 {
                     dDStart = DateTime.Now;
                     dDEnd = DateTime.Now;
-                    // sDStart is spliced into the INSERT value list and sDEnd into the UPDATE SET
-                    // list. This keeps a single branch for both statements.
-                    sDStart = "NULL,NULL";
-                    sDEnd = "\"U_DefStartDate\" = NULL, \"U_DefEndDate\" = NULL";
+                    // sDatesInsert is spliced into the INSERT value list and sDatesUpdate into the
+                    // UPDATE SET list. This keeps a single branch for both statements.
+                    sDatesInsert = "NULL,NULL";
+                    sDatesUpdate = "\"U_DefStartDate\" = NULL, \"U_DefEndDate\" = NULL";
                 }
                 else
                 {
@@ -1681,10 +1681,10 @@ namespace melriNex.Forms
                     // DateTime.Parse must accept whatever the form's data source returns here.
                     dDStart = DateTime.Parse(dDTHeader.GetValue(DATACOLUMN_DTHEADER_DSTARTDATE, 0).ToString().Trim());
                     dDEnd = DateTime.Parse(dDTHeader.GetValue(DATACOLUMN_DTHEADER_DENDDATE, 0).ToString().Trim());
-                    string sAuxDS = dDStart.ToString("yyyy-MM-dd");
-                    string sAuxDE = dDEnd.ToString("yyyy-MM-dd");
-                    sDStart = "'" + sAuxDS + "','" + sAuxDE + "'";
-                    sDEnd = "\"U_DefStartDate\" = '" + sAuxDS + "',\"U_DefEndDate\" = '" + sAuxDE + "'";
+                    string sStartDate = dDStart.ToString("yyyy-MM-dd");
+                    string sEndDate = dDEnd.ToString("yyyy-MM-dd");
+                    sDatesInsert = "'" + sStartDate + "','" + sEndDate + "'";
+                    sDatesUpdate = "\"U_DefStartDate\" = '" + sStartDate + "',\"U_DefEndDate\" = '" + sEndDate + "'";
                 }
 
                 //Filter Data
@@ -1733,7 +1733,7 @@ namespace melriNex.Forms
                     strSQLBldr.Append("INSERT INTO \"@");
                     strSQLBldr.Append(this.UDT_DASHBOARD);
                     strSQLBldr.Append("\" (\"Code\",\"Name\",\"U_DisplayName\",\"U_DefStartDate\",\"U_DefEndDate\",\"U_FilterParamName\",\"U_FilterParamLabel\",\"U_FilterParamQry\",\"U_SortOrder\",\"U_AllowDateFiltering\",\"U_Active\",\"U_Application\") ");
-                    strSQLBldr.Append("VALUES ('" + sDashboardID + "','" + sDashboardID + "','" + sDisplayName.ReplaceSingleQuotesForQuery() + "'," + sDStart + ",'"
+                    strSQLBldr.Append("VALUES ('" + sDashboardID + "','" + sDashboardID + "','" + sDisplayName.ReplaceSingleQuotesForQuery() + "'," + sDatesInsert + ",'"
                     + sFilterPName.ReplaceSingleQuotesForQuery() + "','" + sFilterDName.ReplaceSingleQuotesForQuery() + "','"
                     + sFilter.ReplaceSingleQuotesForQuery() + "','" + sOrder.ReplaceSingleQuotesForQuery() + "','" + sAllowFilt.ReplaceSingleQuotesForQuery() + "','" + sActive + "','" + _application + "')");
                     // AddUpdateRoles runs after this line and reads sDBID, so this assignment must
@@ -1745,7 +1745,7 @@ namespace melriNex.Forms
                     strSQLBldr.Append("UPDATE \"@");
                     strSQLBldr.Append(this.UDT_DASHBOARD);
                     strSQLBldr.Append("\"");
-                    strSQLBldr.Append("SET \"U_DisplayName\" = '" + sDisplayName.ReplaceSingleQuotesForQuery() + "'," + sDEnd + ",\"U_FilterParamName\" ='"
+                    strSQLBldr.Append("SET \"U_DisplayName\" = '" + sDisplayName.ReplaceSingleQuotesForQuery() + "'," + sDatesUpdate + ",\"U_FilterParamName\" ='"
                     + sFilterPName.ReplaceSingleQuotesForQuery() + "',\"U_FilterParamLabel\" ='" + sFilterDName.ReplaceSingleQuotesForQuery() + "',\"U_FilterParamQry\" ='"
                     + sFilter.ReplaceSingleQuotesForQuery() + "',\"U_AllowDateFiltering\" ='" + sAllowFilt.ReplaceSingleQuotesForQuery() + "',\"U_Active\" ='" + sActive + "',"
                     + "\"U_Application\" ='" + _application + "' ");
