@@ -900,26 +900,26 @@ namespace melriNex.Forms
                     {
                         // The stored name is "Category/QueryName", as built in AddUpdateHDRParams.
                         // A query name containing '/' would be cut at the second segment. A value
-                        // with no '/' makes arrBQ[1] throw.
-                        String[] arrBQ = widget.BaseQueryName.Split('/');
-                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_QUERYCATEGORY, 0, arrBQ[0]);
+                        // with no '/' makes baseQueryParts[1] throw.
+                        String[] baseQueryParts = widget.BaseQueryName.Split('/');
+                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_QUERYCATEGORY, 0, baseQueryParts[0]);
                         // Compares against the prefix without its trailing underscore, "B1WebAPI".
                         // A category stored as exactly that is selected as is; any other category
                         // has "B1WebAPI_" put back in front before selecting.
-                        if (arrBQ[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
+                        if (baseQueryParts[0] == B1WEBAPI_PREFIX.Substring(0, B1WEBAPI_PREFIX.Length - 1))
                         {
                             // The combo values are OQCN CategoryId codes and the descriptions are
                             // category names, so the name is matched by description.
-                            ccmbWQCat.Select(arrBQ[0], BoSearchKey.psk_ByDescription);
+                            ccmbWQCat.Select(baseQueryParts[0], BoSearchKey.psk_ByDescription);
                         }
                         else
                         {
-                            ccmbWQCat.Select(B1WEBAPI_PREFIX + arrBQ[0], BoSearchKey.psk_ByDescription);
+                            ccmbWQCat.Select(B1WEBAPI_PREFIX + baseQueryParts[0], BoSearchKey.psk_ByDescription);
                         }
 
                         LoadQueryNameCombo(ccmbWQCat.Selected.Value, ccmbWQName, itmcmbWQName);
-                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_QUERYNAME, 0, arrBQ[1]);
-                        ccmbWQName.Select(arrBQ[1], BoSearchKey.psk_ByDescription);
+                        dDTHeader.SetValue(DATACOLUMN_DTHEADER_QUERYNAME, 0, baseQueryParts[1]);
+                        ccmbWQName.Select(baseQueryParts[1], BoSearchKey.psk_ByDescription);
                     }
 
                     // Moves focus to the name field after the combos are filled programmatically.
