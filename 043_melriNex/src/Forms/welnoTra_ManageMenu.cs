@@ -319,19 +319,19 @@ namespace melriNex.Forms
         private void HandleException(string Message, Exception ex)
         {
             log.Error(new Exception(Message,ex));
-            StringBuilder returnValue = new StringBuilder();
-            returnValue.Append(Message);
-            if (ex != null) returnValue.Append(": ");
+            StringBuilder msg = new StringBuilder();
+            msg.Append(Message);
+            if (ex != null) msg.Append(": ");
 
             while (ex != null)
             {
-                returnValue.Append(ex.Message);
-                returnValue.Append("; ");
+                msg.Append(ex.Message);
+                msg.Append("; ");
                 ex = ex.InnerException;
             }
 
-            SBO_Application.StatusBar.SetText(returnValue.ToString(), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
-            SBO_Application.MessageBox(returnValue.ToString(), 1, "&Ok", "", "");
+            SBO_Application.StatusBar.SetText(msg.ToString(), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
+            SBO_Application.MessageBox(msg.ToString(), 1, "&Ok", "", "");
         }
 
         /// <summary>
