@@ -690,30 +690,30 @@ namespace melriNex.Forms
         {
             log.Debug("SetCategory");
             Column oColumn; 
-            string sMenuDT = "dTCat";
+            string sDTCat = "dTCat";
             try
             {
                 this.mCatMtx.FlushToDataSource();
                 this.mCatMtx.Clear();
 
-                sMenuDT += parentMenu;
+                sDTCat += parentMenu;
                 oColumn = this.mCatMtx.Columns.Item(0);
-                oColumn.DataBind.Bind(sMenuDT, DATACOLUMN_DTCAT_CATID);
+                oColumn.DataBind.Bind(sDTCat, DATACOLUMN_DTCAT_CATID);
 
                 oColumn = this.mCatMtx.Columns.Item(1);
-                oColumn.DataBind.Bind(sMenuDT, DATACOLUMN_DTCAT_CAT);
+                oColumn.DataBind.Bind(sDTCat, DATACOLUMN_DTCAT_CAT);
 
                 oColumn = this.mCatMtx.Columns.Item(2);
-                oColumn.DataBind.Bind(sMenuDT, DATACOLUMN_DTCAT_NRO);
+                oColumn.DataBind.Bind(sDTCat, DATACOLUMN_DTCAT_NRO);
 
                 oColumn = this.mCatMtx.Columns.Item(3);
                 // Column 3 is bound to the id again and hidden by giving it zero width.
-                oColumn.DataBind.Bind(sMenuDT, DATACOLUMN_DTCAT_CATID);
+                oColumn.DataBind.Bind(sDTCat, DATACOLUMN_DTCAT_CATID);
                 this.mCatMtx.LoadFromDataSource();
 
                 mCatMtx.Columns.Item(3).Width = 0;
 
-                sCategoryDT = sMenuDT;
+                sCategoryDT = sDTCat;
 
                 if (this.mCatMtx.VisualRowCount > 0)
                 {
@@ -1627,20 +1627,20 @@ namespace melriNex.Forms
             log.Debug("AddMenuEntry");
             DataTable oCDTable = null, oMMDTable = null;
             int row = 0;
-            string dtField = string.Empty;
+            string sMenuDT = string.Empty;
             try
             {
                 SboForm.Freeze(true);
-                dtField = "dTMenu" + catCode + dDTHDR.GetValue(DATACOLUMN_DTHDR_MENU, 0).ToString().Trim();
+                sMenuDT = "dTMenu" + catCode + dDTHDR.GetValue(DATACOLUMN_DTHDR_MENU, 0).ToString().Trim();
 
                 this.mMenuMtx.LoadFromDataSource();
                 oCDTable = SboForm.DataSources.DataTables.Item(this.sCategoryDT);
                 // When the target category is the one being shown, the entry is appended in place.
                 // Otherwise the table of the target category is created or updated, and the form
                 // switches to that category.
-                if (dtField == this.sMenuEntryDT)
+                if (sMenuDT == this.sMenuEntryDT)
                 {
-                    oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                    oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                     if (oMMDTable.Rows.Count == 1 && oMMDTable.GetValue("MEName", 0).ToString().Trim() == "")
                     {
                         oMMDTable.Rows.Remove(oMMDTable.Rows.Count - 1);
@@ -1663,9 +1663,9 @@ namespace melriNex.Forms
                 }
                 else
                 {
-                    if (this.lstMenuDT.Contains(dtField))
+                    if (this.lstMenuDT.Contains(sMenuDT))
                     {
-                        oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                        oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                         if (oMMDTable.Rows.Count == 1 && oMMDTable.GetValue("MEName", 0).ToString().Trim() == "")
                         {
                             oMMDTable.Rows.Remove(oMMDTable.Rows.Count - 1);
@@ -1681,8 +1681,8 @@ namespace melriNex.Forms
                     {
                         // A freshly created table is filled from the database, which is expected
                         // to already hold the new entry, so no row is added by hand.
-                        CreateMenuDT(dtField, catCode);
-                        oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                        CreateMenuDT(sMenuDT, catCode);
+                        oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                     }
 
                     if (oMMDTable.Rows.Count == 1 && oMMDTable.GetValue("MEName", 0).ToString().Trim() == "")
@@ -1734,15 +1734,15 @@ namespace melriNex.Forms
             log.Debug("UpdateMenuEntry");
             DataTable oCDTable = null, oMMDTable = null;
             int row = 0, nr = 0;
-            string dtField = string.Empty;
+            string sMenuDT = string.Empty;
             try
             {
-                dtField = "dTMenu" + catCode + dDTHDR.GetValue(DATACOLUMN_DTHDR_MENU, 0).ToString().Trim();
+                sMenuDT = "dTMenu" + catCode + dDTHDR.GetValue(DATACOLUMN_DTHDR_MENU, 0).ToString().Trim();
                 row = this.mMenuMtx.GetNextSelectedRow(0, BoOrderType.ot_SelectionOrder);
                 oCDTable = SboForm.DataSources.DataTables.Item(this.sCategoryDT);
-                if (dtField == this.sMenuEntryDT)
+                if (sMenuDT == this.sMenuEntryDT)
                 {
-                    oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                    oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                     oMMDTable.SetValue("MECode", row - 1, menuCode);
                     oMMDTable.SetValue("MEName", row - 1, menuName);
                     oMMDTable.SetValue("MType", row - 1, dispType);
@@ -1765,9 +1765,9 @@ namespace melriNex.Forms
                     nr = int.Parse(oCDTable.GetValue("Nro", currCRow - 1).ToString()) - 1;
                     oCDTable.SetValue("Nro", currCRow - 1, nr.ToString());
 
-                    if (this.lstMenuDT.Contains(dtField))
+                    if (this.lstMenuDT.Contains(sMenuDT))
                     {
-                        oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                        oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                         if (oMMDTable.Rows.Count == 1 && oMMDTable.GetValue("MEName", 0).ToString().Trim() == "")
                         {                            
                             oMMDTable.Rows.Remove(oMMDTable.Rows.Count - 1);
@@ -1784,8 +1784,8 @@ namespace melriNex.Forms
                     }
                     else 
                     {
-                        CreateMenuDT(dtField, catCode);
-                        oMMDTable = SboForm.DataSources.DataTables.Item(dtField);
+                        CreateMenuDT(sMenuDT, catCode);
+                        oMMDTable = SboForm.DataSources.DataTables.Item(sMenuDT);
                     }
 
                     if (oMMDTable.Rows.Count == 1 && oMMDTable.GetValue("MEName", 0).ToString().Trim() == "")
