@@ -1454,11 +1454,11 @@ namespace melriNex.Forms
         /// </summary>
         private bool GetTypeAsOptional(string RateTypeName)
         {
-            var obj = QueryHelper.GetRecordsetQueryScalar(@"SELECT ""U_IsHandling"" FROM ""@ZEDS_ADDEXPRATETYPE"" " +
+            var handlingFlag = QueryHelper.GetRecordsetQueryScalar(@"SELECT ""U_IsHandling"" FROM ""@ZEDS_ADDEXPRATETYPE"" " +
                     $@"WHERE ""Name"" = '{(RateTypeName ?? "").Replace("'", "''")}'", SBO_Company);
-            if (obj != null)
+            if (handlingFlag != null)
             {
-                return obj as string == "Y"; //only the handling type is optional!
+                return handlingFlag as string == "Y"; //only the handling type is optional!
 
             }
             else
