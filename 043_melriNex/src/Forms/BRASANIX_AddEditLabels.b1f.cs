@@ -31,12 +31,12 @@ namespace melriNex.Forms
 
             this.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.eftOther, FormUID);
 
-            string AssemblyName = this.GetType().Assembly.FullName;
+            string assemblyName = this.GetType().Assembly.FullName;
             // Keeps only the simple assembly name, so "melriNex, Version=..., Culture=..." becomes
             // "melriNex"; the key is "<form UID>;melriNex".
-            AssemblyName = AssemblyName.Remove(AssemblyName.IndexOf(','));
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
             // Registers this instance so the add-on can route events for this form UID back to it.
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + AssemblyName, this);
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + assemblyName, this);
 
             LoadScreen();
         }

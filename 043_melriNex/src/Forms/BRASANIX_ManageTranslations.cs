@@ -178,14 +178,14 @@ namespace melriNex.Forms
             base.InitializeObject(ParentAddOn, enSboFormTypes.sNormal, FormUID);
 
             // Get Form Type
-            string AssemblyName = this.GetType().Assembly.FullName;
+            string assemblyName = this.GetType().Assembly.FullName;
             // Keeps only the simple assembly name, the part before the first comma of the full
             // name.
-            AssemblyName = AssemblyName.Remove(AssemblyName.IndexOf(','));
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
 
             // The form is registered under its unique id plus assembly name so the add-on can
             // route events to this instance.
-            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + AssemblyName, this);
+            ParentAddOn.SBOForms.Add(SboForm.UniqueID + ";" + assemblyName, this);
 
             // Load Screen
             LoadScreen();

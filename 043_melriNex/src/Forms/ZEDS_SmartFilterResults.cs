@@ -67,12 +67,12 @@ namespace melriNex.Forms
 
             base.InitializeObject(ParentAddOn, melreTro.enSboFormTypes.stStandard, FormUID);
 
-            string assemblyName = this.GetType().Namespace;
+            string ns = this.GetType().Namespace;
             // Strips the six characters of ".Forms" from the namespace, e.g. "melriNex.Forms"
             // becomes "melriNex", so the form is registered under "UniqueID;melriNex". The namespace
             // must contain ".Forms" or Remove throws.
-            assemblyName = assemblyName.Remove(assemblyName.IndexOf(".Forms"), 6);
-            ParentAddOn.SBOForms.Add(key: SboForm.UniqueID + ";" + assemblyName, value: this);
+            ns = ns.Remove(ns.IndexOf(".Forms"), 6);
+            ParentAddOn.SBOForms.Add(key: SboForm.UniqueID + ";" + ns, value: this);
 
             //Load Controls
 

@@ -96,9 +96,9 @@ namespace melriNex.Forms
             InitializeObject(ParentAddOn, enSboFormTypes.ftNormal, FormUID);
 
             // Put this form within the view table, so we know it is open
-            string AssemblyName = this.GetType().Assembly.FullName;
-            AssemblyName = AssemblyName.Remove(AssemblyName.IndexOf(','));
-            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + AssemblyName, this);
+            string assemblyName = this.GetType().Assembly.FullName;
+            assemblyName = assemblyName.Remove(assemblyName.IndexOf(','));
+            ParentAddOn.SBOForms.Add(this.SboForm.UniqueID + ";" + assemblyName, this);
 
             LoadScreen();
 
