@@ -889,8 +889,8 @@ namespace melriNex.Forms
                 {
                     if (field.FieldType.FullName.Contains("SAPbouiCOM"))
                     {
-                        Object result = field.GetValue(this);
-                        if (result != null)
+                        Object fieldValue = field.GetValue(this);
+                        if (fieldValue != null)
                         {
                             // ReleaseComObject drops the wrapper, so this form must not use any of
                             // these fields after Release.

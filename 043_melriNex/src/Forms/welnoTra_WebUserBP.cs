@@ -323,8 +323,8 @@ namespace melriNex.Forms
             }
             catch (System.Exception er)
             {
-                string s = string.Format("Release COM objects: {0}", er.Message.ToString());
-                log.Error(s, er);
+                string msg = string.Format("Release COM objects: {0}", er.Message.ToString());
+                log.Error(msg, er);
             }
         }
 
