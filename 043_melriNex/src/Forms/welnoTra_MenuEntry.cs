@@ -2025,13 +2025,13 @@ namespace melriNex.Forms
         {
             log.Debug("ChangeEnableRoleMtx");
 
-            string aRoles = string.Empty;
+            string sAvailableAll = string.Empty;
 
             try
             {
-                aRoles = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_AALL, 0).ToString();
+                sAvailableAll = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_AALL, 0).ToString();
 
-                if (aRoles == "N")
+                if (sAvailableAll == "N")
                 {
                     this.itmRoleMtx.Enabled = true;
                     this.itmchkRole.Enabled = true;
@@ -2266,7 +2266,7 @@ namespace melriNex.Forms
                         #region Find Parameter Value
 
                         sUserParCode = GetParameterValue(ref sUserParValue, ref sParType, oLstParams[i].U_ParamName);
-                        string Val = GetParameterName(sUserParCode);
+                        string sUserParName = GetParameterName(sUserParCode);
 
                         if (sParType != "")
                         {
@@ -2282,9 +2282,9 @@ namespace melriNex.Forms
                         if (sParType == "X" && sUserParCode != "")
                         {
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARVARORG, this.dDTParams.Rows.Count - 1, sUserParCode);
-                            this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARVALUE, this.dDTParams.Rows.Count - 1, Val);
+                            this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PARVALUE, this.dDTParams.Rows.Count - 1, sUserParName);
                             this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PPROVAL, this.dDTParams.Rows.Count - 1, sUserParCode);
-                            this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PPRONAME, this.dDTParams.Rows.Count - 1, Val);
+                            this.dDTParams.SetValue(DATACOLUMN_DTPARAMS_PPRONAME, this.dDTParams.Rows.Count - 1, sUserParName);
                         }
                         else if (sParType == "X" && sUserParCode == "")
                         {
@@ -2772,23 +2772,23 @@ namespace melriNex.Forms
             log.Debug("AddQuery.");
 
             Recordset oRS = null;
-            string sC = "";
-            int iVal = 0;
-            string sN = string.Empty;
+            string sNewCode = "";
+            int iSecondsToCache = 0;
+            string sB1QueryName = string.Empty;
 
             try
             {
-                if (!int.TryParse(this.dDTHDR.GetValue(DATACOLUMN_DTHDR_CACHE, 0).ToString(), out iVal))
+                if (!int.TryParse(this.dDTHDR.GetValue(DATACOLUMN_DTHDR_CACHE, 0).ToString(), out iSecondsToCache))
                 {
-                    iVal = 0;
+                    iSecondsToCache = 0;
                 }
 
-                sN = this.MakeB1QueryName();
+                sB1QueryName = this.MakeB1QueryName();
 
 
                 StringBuilder builder = new StringBuilder();
 
-                sC = SequenceHelper.GetNextNo(UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYMASTER")).ToString();
+                sNewCode = SequenceHelper.GetNextNo(UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYMASTER")).ToString();
 
                 builder.Append("INSERT INTO \"@");
                 builder.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYMASTER"));
@@ -2800,13 +2800,13 @@ namespace melriNex.Forms
                 }
 
                 builder.Append("\"U_B1QueryCategory\") VALUES ('");
-                builder.Append(sC);
+                builder.Append(sNewCode);
                 builder.Append("','");
-                builder.Append(sC);
+                builder.Append(sNewCode);
                 builder.Append("','");
-                builder.Append(sN.ReplaceSingleQuotesForQuery());
+                builder.Append(sB1QueryName.ReplaceSingleQuotesForQuery());
                 builder.Append("',");
-                builder.Append(iVal);
+                builder.Append(iSecondsToCache);
                 builder.Append(",");
 
                 if (this.dDTHDR.GetValue(DATACOLUMN_DTHDR_QUERY, 0).ToString() != "")
@@ -2825,14 +2825,14 @@ namespace melriNex.Forms
                 builder.Append("UPDATE \"@");
                 builder.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER"));
                 builder.Append("\" SET \"U_QueryMasterId\" ='");
-                builder.Append(sC);
+                builder.Append(sNewCode);
                 builder.Append("' WHERE \"Code\"='");
                 builder.Append(this.sMenuEntryID);
                 builder.Append("'");
 
 
                 oRS.DoQuery(builder.ToString());
-                this.sQueryCode = sC;
+                this.sQueryCode = sNewCode;
 
 
             }
@@ -3181,8 +3181,8 @@ namespace melriNex.Forms
             Recordset oRS = null;
             StringBuilder builder = new StringBuilder();
 
-            string sC = "";
-            string sAll = "";
+            string sNewCode = "";
+            string sMenuOrderSet = "";
 
             int iOrder = 0;
 
@@ -3190,7 +3190,7 @@ namespace melriNex.Forms
             string sCategory = string.Empty;
             string sType = string.Empty;
             string sDescription = string.Empty;
-            string sAAll = string.Empty;
+            string sAvailableAll = string.Empty;
             string sURL = string.Empty;
             string sOpenLnk = string.Empty;
 
@@ -3203,7 +3203,7 @@ namespace melriNex.Forms
                 }
                 sType = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_TYPE, 0).ToString().Trim();
                 sDescription = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_DESCRIPTION, 0).ToString().Trim();
-                sAAll = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_AALL, 0).ToString().Trim();
+                sAvailableAll = this.dDTHDR.GetValue(DATACOLUMN_DTHDR_AALL, 0).ToString().Trim();
                 sURL = (type.Equals("S") || type.Equals("V")) ? this.dDTHDR.GetValue(DATACOLUMN_DTHDR_URL, 0).ToString().Trim() : string.Empty;
                 sOpenLnk = (type.Equals("S") || type.Equals("V")) ? this.dDTHDR.GetValue(DATACOLUMN_DTHDR_OPENLNK, 0).ToString().Trim() : string.Empty;
 
@@ -3211,16 +3211,16 @@ namespace melriNex.Forms
 
                 if (action == "Add")
                 {
-                    sC = SequenceHelper.GetNextNo(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER")).ToString();
+                    sNewCode = SequenceHelper.GetNextNo(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER")).ToString();
                     iOrder = this.GetNextMenuEntryOrder();
                     this.sMenuOrder = iOrder.ToString();
 
                     builder.Append("INSERT INTO \"@");
                     builder.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER"));
                     builder.Append("\" (\"Code\",\"Name\",\"U_CategoryId\",\"U_DisplayType\",\"U_MenuOrder\",\"U_Description\",\"U_AvailableAll\",\"U_PortalParentMenuID\",\"U_URL\",\"U_OpenNew\",\"U_AppID\")");
-                    builder.Append("VALUES ('" + sC + "','" + sMName.ReplaceSingleQuotesForQuery() + "','" + sCategory.ReplaceSingleQuotesForQuery() + "','" + sType.ReplaceSingleQuotesForQuery() + "'," + iOrder + ",'" + sDescription.ReplaceSingleQuotesForQuery() + "','" + sAAll.ReplaceSingleQuotesForQuery() + "','" + this.sMenuFatherID + "','" + sURL.ReplaceSingleQuotesForQuery() + "','" + sOpenLnk.ReplaceSingleQuotesForQuery() + "','" + this.sMenuFatherID + "')");
+                    builder.Append("VALUES ('" + sNewCode + "','" + sMName.ReplaceSingleQuotesForQuery() + "','" + sCategory.ReplaceSingleQuotesForQuery() + "','" + sType.ReplaceSingleQuotesForQuery() + "'," + iOrder + ",'" + sDescription.ReplaceSingleQuotesForQuery() + "','" + sAvailableAll.ReplaceSingleQuotesForQuery() + "','" + this.sMenuFatherID + "','" + sURL.ReplaceSingleQuotesForQuery() + "','" + sOpenLnk.ReplaceSingleQuotesForQuery() + "','" + this.sMenuFatherID + "')");
 
-                    this.sMenuEntryID = sC;
+                    this.sMenuEntryID = sNewCode;
                 }
                 else
                 {
@@ -3228,17 +3228,17 @@ namespace melriNex.Forms
                     {
                         iOrder = this.GetNextMenuEntryOrder();
                         this.sMenuOrder = iOrder.ToString();
-                        sAll = ",\"U_MenuOrder\" = '" + this.sMenuOrder + "'";
+                        sMenuOrderSet = ",\"U_MenuOrder\" = '" + this.sMenuOrder + "'";
                     }
                     else
                     {
-                        sAll = "";
+                        sMenuOrderSet = "";
                     }
 
                     builder.Append("UPDATE \"@");
                     builder.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALMENUMASTER"));
                     builder.Append("\"");
-                    builder.Append("SET \"Name\" = '" + sMName.ReplaceSingleQuotesForQuery() + "',\"U_CategoryId\" = '" + sCategory.ReplaceSingleQuotesForQuery() + "',\"U_DisplayType\" = '" + type.ReplaceSingleQuotesForQuery() + "',\"U_AvailableAll\" = '" + sAAll.ReplaceSingleQuotesForQuery() + "',\"U_Description\" = '" + sDescription.ReplaceSingleQuotesForQuery() + "'" + sAll + ",\"U_URL\" = '" + sURL.ReplaceSingleQuotesForQuery() + "',\"U_OpenNew\" = '" + sOpenLnk.ReplaceSingleQuotesForQuery() + "'");
+                    builder.Append("SET \"Name\" = '" + sMName.ReplaceSingleQuotesForQuery() + "',\"U_CategoryId\" = '" + sCategory.ReplaceSingleQuotesForQuery() + "',\"U_DisplayType\" = '" + type.ReplaceSingleQuotesForQuery() + "',\"U_AvailableAll\" = '" + sAvailableAll.ReplaceSingleQuotesForQuery() + "',\"U_Description\" = '" + sDescription.ReplaceSingleQuotesForQuery() + "'" + sMenuOrderSet + ",\"U_URL\" = '" + sURL.ReplaceSingleQuotesForQuery() + "',\"U_OpenNew\" = '" + sOpenLnk.ReplaceSingleQuotesForQuery() + "'");
                     builder.Append(" WHERE \"Code\"='" + this.sMenuEntryID + "'");
                 }
 
@@ -3446,26 +3446,26 @@ namespace melriNex.Forms
 
             Recordset oRS = null;
             StringBuilder builder;
-            int iVal = 0;
-            string sN = string.Empty;
+            int iSecondsToCache = 0;
+            string sB1QueryName = string.Empty;
 
             try
             {
-                if (!int.TryParse(this.dDTHDR.GetValue(DATACOLUMN_DTHDR_CACHE, 0).ToString(), out iVal))
+                if (!int.TryParse(this.dDTHDR.GetValue(DATACOLUMN_DTHDR_CACHE, 0).ToString(), out iSecondsToCache))
                 {
-                    iVal = 0;
+                    iSecondsToCache = 0;
                 }
 
-                sN = this.MakeB1QueryName();
+                sB1QueryName = this.MakeB1QueryName();
 
                 builder = new StringBuilder();
                 builder.Append("UPDATE \"@");
                 builder.Append(UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYMASTER"));
                 builder.Append("\"");
                 builder.Append("SET \"U_B1QueryName\"='");
-                builder.Append(sN.ReplaceSingleQuotesForQuery());
+                builder.Append(sB1QueryName.ReplaceSingleQuotesForQuery());
                 builder.Append("',\"U_SecondsToCache\" = ");
-                builder.Append(iVal);
+                builder.Append(iSecondsToCache);
                 builder.Append(",\"U_B1QueryID\" = '");
                 builder.Append(this.dDTHDR.GetValue(DATACOLUMN_DTHDR_QUERY, 0).ToString().ReplaceSingleQuotesForQuery());
                 builder.Append("',\"U_B1QueryCategory\"  = '");
