@@ -2214,13 +2214,13 @@ namespace melriNex.Forms
                 {
                     cCatCmb.ValidValues.Remove(i, SAPbouiCOM.BoSearchKey.psk_Index);
                 }
-                StringBuilder sQuery = new StringBuilder();
+                StringBuilder oQuery = new StringBuilder();
 
                 //// GET ALL USER QUERY CATEGORIES THAT ARE B1WEBAPI
-                sQuery.Append("SELECT \"CategoryId\", \"CatName\" FROM OQCN WHERE \"CatName\" Like '%B1WebAPI%' ORDER BY REPLACE(\"CatName\",'B1WebAPI','')");
+                oQuery.Append("SELECT \"CategoryId\", \"CatName\" FROM OQCN WHERE \"CatName\" Like '%B1WebAPI%' ORDER BY REPLACE(\"CatName\",'B1WebAPI','')");
                 
                 recSet = (SAPbobsCOM.Recordset)SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset);
-                recSet.DoQuery(sQuery.ToString());
+                recSet.DoQuery(oQuery.ToString());
                 if (recSet.RecordCount > 0)
                 {
                     recSet.MoveFirst();

@@ -2073,11 +2073,11 @@ namespace melriNex.Forms
                     this.cQCatCmb.ValidValues.Remove(i, BoSearchKey.psk_Index);
                 }
 
-                string cSQuery = "SELECT \"CategoryId\", \"CatName\" FROM OQCN WHERE \"CatName\" Like '%B1WebAPI%' ORDER BY REPLACE(\"CatName\",'B1WebAPI','')";
+                string sQuery = "SELECT \"CategoryId\", \"CatName\" FROM OQCN WHERE \"CatName\" Like '%B1WebAPI%' ORDER BY REPLACE(\"CatName\",'B1WebAPI','')";
 
                 oRS = ((Recordset)(this.SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset)));
 
-                oRS.DoQuery(cSQuery);
+                oRS.DoQuery(sQuery);
 
                 if (oRS.RecordCount > 0)
                 {
@@ -3056,20 +3056,20 @@ namespace melriNex.Forms
 
         private string GetStringDeleteParams(string sParToDelete, string sQueryCode)
         {
-            string builder = string.Empty;
+            string query = string.Empty;
 
             try
             {
-                builder = " DELETE FROM \"@" + UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYPARAM") + "\" WHERE \"U_PortalQueryID\"='" + sQueryCode + "'";
+                query = " DELETE FROM \"@" + UDTComplianceHelper.GetUDTPrefix("_PORTALQUERYPARAM") + "\" WHERE \"U_PortalQueryID\"='" + sQueryCode + "'";
 
                 if (sParToDelete.Trim() != "")
                 {
-                    builder = builder + " AND \"Code\" NOT IN(" + sParToDelete + ")";
+                    query = query + " AND \"Code\" NOT IN(" + sParToDelete + ")";
                 }
 
-                return builder;
+                return query;
             }
-            catch (Exception) { return builder; }
+            catch (Exception) { return query; }
         }
 
         private void DeleteUserParams(string sParToDelete, string sQueryCode, string actionType)
@@ -3308,23 +3308,23 @@ namespace melriNex.Forms
         {
             log.Debug("Make U_B1QueryName.");
 
-            string cCat = "";
-            string cName = "";
-            string cNKey = "";
+            string sCategory = "";
+            string sQueryName = "";
+            string sB1QueryName = "";
 
             try
             {
-                cCat = cQCatCmb.Selected.Description;
-                cName = cQueryCmb.Selected.Description;
-                cNKey = cName;
+                sCategory = cQCatCmb.Selected.Description;
+                sQueryName = cQueryCmb.Selected.Description;
+                sB1QueryName = sQueryName;
 
-                return cNKey;
+                return sB1QueryName;
             }
             catch (Exception ex)
             {
                 this.HandleException("Error creating U_MakeB1QueryName", ex);
 
-                return cNKey;
+                return sB1QueryName;
             }
             finally
             {
