@@ -1360,9 +1360,7 @@ namespace melriNex.Forms
                 bool _isQueryPortalWorkflowEnabled = dorneNo_AddOn.LicensedApplications.Contains("ZQP");
 
                 // Assign connection string
-                string cnString = connectionString;
-
-                Service = new welnoTraService(cnString);
+                Service = new welnoTraService(connectionString);
 
                 List<MenuContentType> MenuTypes = new List<MenuContentType>();
 

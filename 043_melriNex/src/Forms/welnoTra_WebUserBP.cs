@@ -2705,7 +2705,7 @@ namespace melriNex.Forms
                     // employee number or the contact internal code.
                     string resourcequery = this.sFType == "Contact" ? "WebUser_GetPinCountByUserIdContact" : "WebUser_GetPinCountByUserIdEmployee";
 
-                    Recordset rs = (Recordset)rsr.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery(resourcequery), this.UserId));
+                    Recordset rs = rsr.GetRecordSet(string.Format(QueryHelper.GetGenericResourceQuery(resourcequery), this.UserId));
                     // A missing or non-numeric count leaves the result at 0.
                     int.TryParse(rs.Fields.Item("Count").Value.ToString(), out result);
                 }
