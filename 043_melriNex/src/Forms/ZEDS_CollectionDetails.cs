@@ -1444,8 +1444,8 @@ namespace melriNex.Forms
         private void LoadTemplateComboChoices()
         {
             ccbTempl.ClearValidValues();
-            var templateMetaSQL = TemplateMetaServiceUtils.InitService(this.SBO_Company);
-            templateList = templateMetaSQL.GetAllTemplateMeta();
+            var templateMetaService = TemplateMetaServiceUtils.InitService(this.SBO_Company);
+            templateList = templateMetaService.GetAllTemplateMeta();
             // A null list aborts population instead of leaving an empty template combo.
             if (templateList == null) throw new ArgumentNullException("Template Meta Service returned null");
             templateList.ForEach(x =>
@@ -1886,16 +1886,16 @@ namespace melriNex.Forms
 
         private void HANDLE_PICTUREBOX_PICADDPRO_CLICK()
         {
-            ZEDS_AddProductToCollection AddProdct = new ZEDS_AddProductToCollection();
-            List<string> prodString = new List<string>();
+            ZEDS_AddProductToCollection addProductForm = new ZEDS_AddProductToCollection();
+            List<string> prodCodes = new List<string>();
             // The codes already in the grid are passed to the picker, which calls
             // AddWebProductsToGrid when it is done.
             for (int i = 0; i < this.dDT_PRODUCT.Rows.Count; i++)
             {
-                prodString.Add(this.dDT_PRODUCT.GetValue(DATACOLUMN_DT_PRODUCT_PRODUCTCODE, i).ToString());
+                prodCodes.Add(this.dDT_PRODUCT.GetValue(DATACOLUMN_DT_PRODUCT_PRODUCTCODE, i).ToString());
             }
 
-            AddProdct.InitializeObject(this.m_ParentAddon, "", prodString, this);
+            addProductForm.InitializeObject(this.m_ParentAddon, "", prodCodes, this);
         }
 
         public void AddWebProductsToGrid(PortalCollectionWebProductItemList selectedProducts)
