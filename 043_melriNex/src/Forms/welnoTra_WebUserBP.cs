@@ -1935,7 +1935,7 @@ namespace melriNex.Forms
                     return false;
                 }
                 // Stores the first column of the first selected row.
-                dDTHDR.SetValue(DATACOLUMN_DTHDR_EVENDOR, 0, (System.Object)oDataTable.GetValue(0, 0));
+                dDTHDR.SetValue(DATACOLUMN_DTHDR_EVENDOR, 0, oDataTable.GetValue(0, 0));
                 // Picking a vendor puts the form into update mode, so the OK button saves.
                 if ((SboForm.Mode == BoFormMode.fm_OK_MODE))
                 {
@@ -1968,7 +1968,7 @@ namespace melriNex.Forms
                 {
                     return false;
                 }
-                dDTHDR.SetValue(DATACOLUMN_DTHDR_CICRED, 0, (System.Object)oDataTable.GetValue(0, 0));
+                dDTHDR.SetValue(DATACOLUMN_DTHDR_CICRED, 0, oDataTable.GetValue(0, 0));
                 SboForm.Mode = BoFormMode.fm_UPDATE_MODE;
 
                 return true;
@@ -2101,10 +2101,10 @@ namespace melriNex.Forms
                 if (p.Source == "From User")
                 {
                     dDTRMtx.Rows.Add();
-                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_TYPE, dDTRMtx.Rows.Count - 1, (System.Object)p.Type);
-                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_SEGDIM, dDTRMtx.Rows.Count - 1, (System.Object)p.SegDim);
-                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_RULE, dDTRMtx.Rows.Count - 1, (System.Object)"");
-                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_CODE, dDTRMtx.Rows.Count - 1, (System.Object)p.Code);
+                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_TYPE, dDTRMtx.Rows.Count - 1, p.Type);
+                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_SEGDIM, dDTRMtx.Rows.Count - 1, p.SegDim);
+                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_RULE, dDTRMtx.Rows.Count - 1, "");
+                    dDTRMtx.SetValue(DATACOLUMN_DTRMTX_CODE, dDTRMtx.Rows.Count - 1, p.Code);
 
                     // Must run right after the row is added. The values are written to the last
                     // row.
@@ -2163,8 +2163,8 @@ namespace melriNex.Forms
                     // An empty stored value leaves the default value and its code blank.
                     if (((string)oRecordset.Fields.Item("ValSegDim").Value).ToString() != "")
                     {
-                        dDTRMtx.SetValue(DATACOLUMN_DTRMTX_DVCODE, dDTRMtx.Rows.Count - 1, (System.Object)((string)oRecordset.Fields.Item("ValSegDim").Value).ToString());
-                        dDTRMtx.SetValue(DATACOLUMN_DTRMTX_DEFVAL, dDTRMtx.Rows.Count - 1, (System.Object)GetDefaultValueDescription(sType, sSegDimCode, dDTRMtx.GetValue(DATACOLUMN_DTRMTX_DVCODE, dDTRMtx.Rows.Count - 1).ToString()));
+                        dDTRMtx.SetValue(DATACOLUMN_DTRMTX_DVCODE, dDTRMtx.Rows.Count - 1, ((string)oRecordset.Fields.Item("ValSegDim").Value).ToString());
+                        dDTRMtx.SetValue(DATACOLUMN_DTRMTX_DEFVAL, dDTRMtx.Rows.Count - 1, GetDefaultValueDescription(sType, sSegDimCode, dDTRMtx.GetValue(DATACOLUMN_DTRMTX_DVCODE, dDTRMtx.Rows.Count - 1).ToString()));
                     }
                 }                   
 
