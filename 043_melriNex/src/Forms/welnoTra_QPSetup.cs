@@ -1829,14 +1829,14 @@ namespace melriNex.Forms
 
                     for (int i = 0; i < ddtSMRules.Rows.Count; i++)
                     {
-                        QueryPortalConfig.SegDimMappingRuleElement sRow = new QueryPortalConfig.SegDimMappingRuleElement();
-                        sRow.Code = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_CODE, i).ToString();
-                        sRow.Type = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_TYPE, i).ToString();
-                        sRow.SegDim = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_SEGDIM, i).ToString();
-                        sRow.Source = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_SOURCE, i).ToString();
-                        sRow.Rule = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_RULE, i).ToString();
-                        sRow.Value = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_VALUE, i).ToString();
-                        portalConfig.ExpenseGLMapping.SegDimMappingRule.Add(sRow);
+                        QueryPortalConfig.SegDimMappingRuleElement mappingRule = new QueryPortalConfig.SegDimMappingRuleElement();
+                        mappingRule.Code = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_CODE, i).ToString();
+                        mappingRule.Type = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_TYPE, i).ToString();
+                        mappingRule.SegDim = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_SEGDIM, i).ToString();
+                        mappingRule.Source = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_SOURCE, i).ToString();
+                        mappingRule.Rule = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_RULE, i).ToString();
+                        mappingRule.Value = ddtSMRules.GetValue(DATACOLUMN_DTSMRULES_VALUE, i).ToString();
+                        portalConfig.ExpenseGLMapping.SegDimMappingRule.Add(mappingRule);
                     }
 
                     int lRetCode = 0;
