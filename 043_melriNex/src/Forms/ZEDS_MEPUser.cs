@@ -1527,7 +1527,7 @@ namespace melriNex.Forms
             SAPbobsCOM.Recordset recSet = null;
             StringBuilder oQuery;
             string sCode = "";
-            string sControl =string.Empty;
+            string sDataType =string.Empty;
             string sDValue=string.Empty;
             string sDisplayName=string.Empty;
             string sLabel = string.Empty;
@@ -1538,21 +1538,21 @@ namespace melriNex.Forms
             try
             {
                 SBO_Company.StartTransaction();
-                sControl = dDTHDR.GetValue(DATACOLUMN_DTHDR_DTYPE, 0).ToString().Trim();
+                sDataType = dDTHDR.GetValue(DATACOLUMN_DTHDR_DTYPE, 0).ToString().Trim();
                 sLabel = dDTHDR.GetValue(DATACOLUMN_DTHDR_LABEL, 0).ToString().Trim();
                 sParamName = dDTHDR.GetValue(DATACOLUMN_DTHDR_NAME, 0).ToString().Trim();
                 sSaveValue = dDTHDR.GetValue(DATACOLUMN_DTHDR_SAVEVAL, 0).ToString().Trim();
 
-                switch (sControl)
+                switch (sDataType)
                 {
                     case "Integer":
                         sType = "Integer";
-                        sControl = "Integer";
+                        sDataType = "Integer";
                         sDValue = dDTNUM.GetValue(DATACOLUMN_DTNUM_DEFVALINT, 0).ToString().Trim();
                         break;
                     case "Decimal":
                         sType = "Decimal";
-                        sControl = "Decimal";
+                        sDataType = "Decimal";
                         sDValue = dDTNUM.GetValue(DATACOLUMN_DTNUM_DEFVALDEC, 0).ToString().Trim();
                         break;
                     case "Text":
@@ -1604,7 +1604,7 @@ namespace melriNex.Forms
                     //// ADD NEW PARAMETER USER
                     oQuery.Append("INSERT INTO \"@ZEDS_USERPARAMS");
                     oQuery.Append("\" (\"Code\",\"Name\",\"U_DataType\",\"U_DefaultValue\",\"U_Label\",\"U_ParamName\",\"U_SaveValues\",\"U_ValidationRegEx\",\"U_PortalQueryID\")");
-                    oQuery.Append("VALUES ('" + EscapeSql(sCode) + "','" + EscapeSql(sCode) + "','" + EscapeSql(sControl) + "','" + EscapeSql(sDValue) + "','" + EscapeSql(sLabel) + "','" + EscapeSql(sParamName) + "','" + EscapeSql(sSaveValue) + "','" + EscapeSql(sValLogic) + "','" + EscapeSql(sPortalQueryID) + "')");
+                    oQuery.Append("VALUES ('" + EscapeSql(sCode) + "','" + EscapeSql(sCode) + "','" + EscapeSql(sDataType) + "','" + EscapeSql(sDValue) + "','" + EscapeSql(sLabel) + "','" + EscapeSql(sParamName) + "','" + EscapeSql(sSaveValue) + "','" + EscapeSql(sValLogic) + "','" + EscapeSql(sPortalQueryID) + "')");
                     recSet.DoQuery(oQuery.ToString());
                     oQuery.Length = 0;
 
@@ -1624,7 +1624,7 @@ namespace melriNex.Forms
                     recSet.DoQuery(oQuery.ToString());
 
                     oQuery.Length = 0;
-                    oQuery.Append(" UPDATE \"@ZEDS_USERPARAMS\" SET \"U_DataType\" = '" + EscapeSql(sControl) + "',\"U_DefaultValue\" ='" + EscapeSql(sDValue) + "',\"U_Label\"= '" + EscapeSql(sLabel) + "',\"U_ParamName\" = '" + EscapeSql(sParamName) + "',\"U_SaveValues\" = '" + EscapeSql(sSaveValue) + "'");
+                    oQuery.Append(" UPDATE \"@ZEDS_USERPARAMS\" SET \"U_DataType\" = '" + EscapeSql(sDataType) + "',\"U_DefaultValue\" ='" + EscapeSql(sDValue) + "',\"U_Label\"= '" + EscapeSql(sLabel) + "',\"U_ParamName\" = '" + EscapeSql(sParamName) + "',\"U_SaveValues\" = '" + EscapeSql(sSaveValue) + "'");
                     oQuery.Append(",\"U_ValidationRegEx\" = '" + EscapeSql(sValLogic) + "',\"U_PortalQueryID\" = '" + EscapeSql(sPortalQueryID) + "'");
                     oQuery.Append(" WHERE \"Code\"='" + EscapeSql(sUserParameterCode) + "'");
                     recSet.DoQuery(oQuery.ToString());
