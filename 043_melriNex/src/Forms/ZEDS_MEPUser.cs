@@ -1815,17 +1815,17 @@ namespace melriNex.Forms
                         // quoted, comma-separated IN list, for example 'A','B'. Blank entries are
                         // skipped, so rows that never had a PLID produce no delete.
                         string sParamToDel = string.Empty;
-                        foreach (string s1 in sParamListToDel)
+                        foreach (string sCode in sParamListToDel)
                         {
-                            if (s1.Trim() != "")
+                            if (sCode.Trim() != "")
                             {
                                 if (sParamToDel == "")
                                 {
-                                    sParamToDel = "'" + EscapeSql(s1) + "'";
+                                    sParamToDel = "'" + EscapeSql(sCode) + "'";
                                 }
                                 else
                                 {
-                                    sParamToDel = sParamToDel + ",'" + EscapeSql(s1) + "'";
+                                    sParamToDel = sParamToDel + ",'" + EscapeSql(sCode) + "'";
                                 }
                             }
                         }

@@ -3073,7 +3073,7 @@ namespace melriNex.Forms
         private void DeleteUserParams(string sParToDelete, string sQueryCode, string actionType)
         {
             string sQuery = string.Empty;
-            string sTableNames = string.Empty;
+            string sParamCodes = string.Empty;
             Recordset oRS = null;
 
             try
@@ -3083,37 +3083,37 @@ namespace melriNex.Forms
                 {
                     if (value.Trim() != "")
                     {
-                        if (sTableNames == "")
+                        if (sParamCodes == "")
                         {
-                            sTableNames = "'" + value.ReplaceSingleQuotesForQuery() + "'";
+                            sParamCodes = "'" + value.ReplaceSingleQuotesForQuery() + "'";
                         }
                         else
                         {
-                            sTableNames = sTableNames + ",'" + value.ReplaceSingleQuotesForQuery() + "'";
+                            sParamCodes = sParamCodes + ",'" + value.ReplaceSingleQuotesForQuery() + "'";
                         }
                     }
                 }
 
-                if (sTableNames.Trim() != "")
+                if (sParamCodes.Trim() != "")
                 {
                     oRS = ((Recordset)(this.SBO_Company.GetBusinessObject(BoObjectTypes.BoRecordset)));
 
                     if (actionType == "Update")
                     {
-                        sQuery = "DELETE FROM \"@ZEDS_USERPARAMS\" WHERE \"Code\" IN(" + sTableNames + ")";
+                        sQuery = "DELETE FROM \"@ZEDS_USERPARAMS\" WHERE \"Code\" IN(" + sParamCodes + ")";
                         oRS.DoQuery(sQuery);
 
-                        sQuery = " DELETE FROM \"@ZEDS_USERPARAMLISTS\" WHERE \"U_ParamCode\" IN(" + sTableNames + ")  ";
+                        sQuery = " DELETE FROM \"@ZEDS_USERPARAMLISTS\" WHERE \"U_ParamCode\" IN(" + sParamCodes + ")  ";
                         oRS.DoQuery(sQuery);
 
 
                     }
                     else if (actionType == "Add")
                     {
-                        sQuery = "DELETE FROM \"@ZEDS_USERPARAMS\" WHERE \"Code\" IN(" + sTableNames + ")";
+                        sQuery = "DELETE FROM \"@ZEDS_USERPARAMS\" WHERE \"Code\" IN(" + sParamCodes + ")";
                         oRS.DoQuery(sQuery);
 
-                        sQuery = " DELETE FROM \"@ZEDS_USERPARAMLISTS\" WHERE \"U_ParamCode\" IN(" + sTableNames + ")  ";
+                        sQuery = " DELETE FROM \"@ZEDS_USERPARAMLISTS\" WHERE \"U_ParamCode\" IN(" + sParamCodes + ")  ";
                         oRS.DoQuery(sQuery);
                     }
                 }
