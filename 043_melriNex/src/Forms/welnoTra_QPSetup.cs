@@ -1266,7 +1266,7 @@ namespace melriNex.Forms
                 #region Matrixes
                 BindMatrixes();
                 //Add one row
-                ((SAPbouiCOM.DataTable)this.SboForm.DataSources.DataTables.Item("dtOrderL")).Rows.Add(1);
+                this.SboForm.DataSources.DataTables.Item("dtOrderL").Rows.Add(1);
                 itmDummy.Visible = true;
                 #endregion
 
