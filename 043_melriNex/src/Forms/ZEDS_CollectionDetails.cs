@@ -1772,13 +1772,13 @@ namespace melriNex.Forms
             var templateMetaService = TemplateMetaServiceUtils.InitService(this.SBO_Company);
             // Finds the template whose file name matches the selected value. SingleOrDefault
             // throws if two templates share a file name; no match leaves the grid unchanged.
-            var templateVar = templateList.SingleOrDefault(x => x.FileName == this.uTemplate.Value);
+            var selectedTemplate = templateList.SingleOrDefault(x => x.FileName == this.uTemplate.Value);
 
-            if (templateVar != null)
+            if (selectedTemplate != null)
             {
                 // Reference comparison: choosing the same template again keeps the grid. A
                 // different one clears every row before the new fields are loaded.
-                if (templateVar != currentTemplate)
+                if (selectedTemplate != currentTemplate)
                 {
                     // Clear Template Properties
                     while (this.dDT_TMPPROP.Rows.Count > 0)
@@ -1786,7 +1786,7 @@ namespace melriNex.Forms
                         this.dDT_TMPPROP.Rows.Remove(0);
                     }
 
-                    currentTemplate = templateVar;
+                    currentTemplate = selectedTemplate;
                     LoadPropertiesGrid(currentTemplate);
                 }
             }
