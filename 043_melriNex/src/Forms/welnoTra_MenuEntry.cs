@@ -1074,7 +1074,7 @@ namespace melriNex.Forms
 
             try
             {
-                this.sButtonPressed = "1";
+                this.sButtonPressed = BUTTON_1;
 
                 return true;
             }
@@ -1095,7 +1095,7 @@ namespace melriNex.Forms
             try
             {
 
-                this.sButtonPressed = "2";
+                this.sButtonPressed = BUTTON_2;
 
                 this.SboForm.Close();
 
