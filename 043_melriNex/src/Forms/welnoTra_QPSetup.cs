@@ -1885,8 +1885,8 @@ namespace melriNex.Forms
                         sb.Append("Unable to reset site configuration automatically. Please review the Web Address field in the General tab.");
                         sb.Append(Environment.NewLine);
                         sb.Append("Save configuration anyway? ");
-                        lRetCode = this.SBO_Application.MessageBox(sb.ToString(), 2, "Yes", "No");
-                        if(lRetCode == 1)
+                        int answer = this.SBO_Application.MessageBox(sb.ToString(), 2, "Yes", "No");
+                        if(answer == 1)
                             CloseForm();
                     }
                 }
