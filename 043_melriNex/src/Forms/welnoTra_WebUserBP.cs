@@ -650,16 +650,16 @@ namespace melriNex.Forms
                     itmCustPortal.Visible = false;
 
                     oConfigTable = SBO_Company.UserTables.Item(UDT_PORTAL_CONFIG);
-                    string configJson = string.Empty;
+                    string configXml = string.Empty;
 
                     // The portal configuration is one row under the fixed key "ZQPCFG1". A missing
-                    // row leaves configJson empty and the defaults apply.
+                    // row leaves configXml empty and the defaults apply.
                     if (oConfigTable.GetByKey("ZQPCFG1"))
-                        configJson = ((string)oConfigTable.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value);
+                        configXml = ((string)oConfigTable.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value);
 
-                    if (!string.IsNullOrEmpty(configJson))
+                    if (!string.IsNullOrEmpty(configXml))
                     {
-                        QueryPortalConfig portalConfig = BaseConfig<QueryPortalConfig>.Deserialize(configJson);
+                        QueryPortalConfig portalConfig = BaseConfig<QueryPortalConfig>.Deserialize(configXml);
                         
                         // When company credit cards are switched off in the portal configuration,
                         // the credit card vendor field is locked.
@@ -2086,13 +2086,13 @@ namespace melriNex.Forms
             //
             SAPbobsCOM.UserTable oConfigTable = null;
             oConfigTable = SBO_Company.UserTables.Item(UDT_PORTAL_CONFIG);
-            string configJson = string.Empty;
+            string configXml = string.Empty;
 
 
             if (oConfigTable.GetByKey("ZQPCFG1"))
-                configJson = ((string)oConfigTable.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value);
+                configXml = ((string)oConfigTable.UserFields.Fields.Item(UDF_WELTEVIA_CONFIG).Value);
 
-            QueryPortalConfig portalConfig = BaseConfig<QueryPortalConfig>.Deserialize(configJson);
+            QueryPortalConfig portalConfig = BaseConfig<QueryPortalConfig>.Deserialize(configXml);
 
             // Only mapping rules whose source is "From User" become rows, one per segment or
             // dimension.
