@@ -100,12 +100,23 @@ namespace ShippingRates
         }
 
         /// <summary>
-        /// A clone is shallow and shares the TextBuffer instances, so changing the text on a clone
-        /// also changes the original.
+        /// The clone gets its own TextBuffer fields holding the same text; the quantity is copied.
         /// </summary>
         public object Clone()
         {
-            return MemberwiseClone();
+            CustomsItem copy = (CustomsItem)MemberwiseClone();
+            copy.sku = CopyOf(sku);
+            copy.description = CopyOf(description);
+            copy.unit = CopyOf(unit);
+            copy.countryCode = CopyOf(countryCode);
+            return copy;
+        }
+
+        private static TextBuffer CopyOf(TextBuffer source)
+        {
+            TextBuffer result = new TextBuffer();
+            result.V(source.k());
+            return result;
         }
     }
 }
