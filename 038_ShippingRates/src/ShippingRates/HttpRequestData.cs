@@ -156,11 +156,31 @@ internal sealed class HttpRequestData : ICloneable {
 
 
   /// <summary>
-  /// MemberwiseClone copies the field references, so a clone shares these TextBuffers; a setter on
-  /// either copy changes both.
+  /// The clone gets its own TextBuffer fields holding the same text.
   /// </summary>
   public object Clone() {
-     return MemberwiseClone();
+     HttpRequestData c = (HttpRequestData)MemberwiseClone();
+     c.url = CopyBuffer(url);
+     c.host = CopyBuffer(host);
+     c.path = CopyBuffer(path);
+     c.query = CopyBuffer(query);
+     c.fragment = CopyBuffer(fragment);
+     c.method = CopyBuffer(method);
+     c.version = CopyBuffer(version);
+     c.referer = CopyBuffer(referer);
+     c.accept = CopyBuffer(accept);
+     c.userAgent = CopyBuffer(userAgent);
+     c.cookie = CopyBuffer(cookie);
+     c.authorization = CopyBuffer(authorization);
+     c.charset = CopyBuffer(charset);
+     c.body = CopyBuffer(body);
+     return c;
+  }
+
+  private static TextBuffer CopyBuffer(TextBuffer a) {
+     TextBuffer b = new TextBuffer();
+     b.V(a.k());
+     return b;
   }
 }
 
