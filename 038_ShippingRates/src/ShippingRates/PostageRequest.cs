@@ -1277,6 +1277,10 @@ namespace ShippingRates {
                 if (cents.T('.') > -1)
                 {
                     cents.P(cents.T('.') + 1);
+                    if (cents.Q() > 2)
+                        cents.V(cents.k().Substring(0, 2));
+                    else if (cents.Q() == 1)
+                        cents.k("0");
                     totalValue += (cents.Q() == 0) ? 0 : ((IConfigurable)this).a(cents.k());
                 }
             }
