@@ -92,7 +92,7 @@ namespace ShippingRates {
         }
 
         public void SetDestinationCountry(string value) {
-            destination.SetCity(value);
+            destination.SetStreet(value);
         }
 
         public void SetEnabled(bool value) {
@@ -124,7 +124,7 @@ namespace ShippingRates {
         }
 
         public void SetDestinationPostalCode(string value) {
-            destination.SetStreet(value);
+            destination.SetCity(value);
         }
 
         public void SetSelectedHours(int value) {
