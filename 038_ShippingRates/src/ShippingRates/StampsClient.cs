@@ -1782,7 +1782,7 @@ namespace ShippingRates
 			writer.k("<soap:Body>\r\n");
 			writer.k("<");
 			writer.k(action);
-			writer.k("");
+			writer.k(" xmlns=\"");
 			writer.k(SoapNamespace.k());
 			writer.k("\">\r\n");
 		}
