@@ -1057,7 +1057,7 @@ namespace ShippingRates
 				writer.k("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
 				writer.k("<");
 				writer.k(operation);
-				writer.k("");
+				writer.k(" xmlns=\"");
 				writer.k(ns);
 				writer.k("\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n");
 			}

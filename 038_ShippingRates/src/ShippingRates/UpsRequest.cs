@@ -1272,7 +1272,7 @@ namespace ShippingRates{
 				writer.k("<soap:Body>\r\n");
 				writer.k("<");
 				writer.k(element);
-				writer.k("");
+				writer.k(" xmlns=\"");
 				writer.k(ns);
 				writer.k("\">\r\n");
 				writer.k("<Request xmlns=\"http://www.ups.com/XMLSchema/XOLTWS/Common/v1.0\">\r\n");
