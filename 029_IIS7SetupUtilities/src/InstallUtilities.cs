@@ -76,7 +76,7 @@ namespace IIS7SetupUtilities
 
         public void RemoveBaseCustomFiles(string directory, string root)
         {
-            //loop from root and hash each file, then loop through _baseFiles to find a match
+            //loop from root, and hash each file that _baseFiles lists to find a match
             _installRoot = root;
 
             // The directory walked can be a subfolder of the root; keys are still built against
@@ -117,12 +117,6 @@ namespace IIS7SetupUtilities
                     }
                     else
                     {
-                        // Every file is hashed, including ones that are not in the table, so an
-                        // unreadable or locked file anywhere in the tree throws out of the whole
-                        // walk.
-                        hash = HashFile(fsi.FullName);
-
-
                         // Replace removes every occurrence of the root, not only a leading prefix,
                         // and is case sensitive, so a root given in a different case from the file
                         // system yields no matches and nothing is deleted.
@@ -131,6 +125,9 @@ namespace IIS7SetupUtilities
                         if (_baseFiles.ContainsKey(sKey))
                         {
                             dlHash = _baseFiles[sKey];
+                            // Only files in the table are hashed, so an unrelated locked or large
+                            // file is neither read nor able to abort the walk.
+                            hash = HashFile(fsi.FullName);
                             // The comparison is exact and case sensitive, which holds because the
                             // digests are produced with "x2" lowercase formatting.
                             if (dlHash == hash) fsi.Delete();

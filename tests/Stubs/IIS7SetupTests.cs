@@ -82,6 +82,18 @@ namespace Suite.Tests.Stubs
 			Assert.Equal(new[] { "Portal" }, config.Descendants("applicationPools").Elements("add").Select(p => (string)p.Attribute("name")));
 		}
 
+		[Fact]
+		public void RemoveBaseCustomFiles_SkipsAnUnrelatedFileHeldOpenByAWriter()
+		{
+			string root = Path.Combine(Path.GetTempPath(), "iis7setup-remove-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+			Directory.CreateDirectory(root);
+			using (FileStream log = new FileStream(root + "site.log", FileMode.Create, FileAccess.Write, FileShare.None))
+			{
+				new InstallUtilities().RemoveBaseCustomFiles(root, root);
+			}
+			Directory.Delete(root, true);
+		}
+
 		private static XElement Site(string name, int id, string pool)
 		{
 			return new XElement("site", new XAttribute("name", name), new XAttribute("id", id),
