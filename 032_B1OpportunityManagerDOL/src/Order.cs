@@ -35,12 +35,13 @@ namespace B1OpportunityManager.DOL
         [B1ObjectColumn]
         public string DocCurrency { get; set; }
         /// <summary>
-        /// DocRate and DocTotal are held as float, which keeps about seven significant digits.
+        /// DocRate is held as float, which keeps about seven significant digits; DocTotal is money,
+        /// so it is a decimal and keeps every digit.
         /// </summary>
         [B1ObjectColumn]
         public float DocRate { get; set; }
         [B1ObjectColumn]
-        public float DocTotal { get; set; }
+        public decimal DocTotal { get; set; }
         [B1ObjectColumn]
         public int Reference1 { get; set; }
         [B1ObjectColumn]

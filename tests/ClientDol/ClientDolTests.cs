@@ -46,6 +46,18 @@ namespace Suite.Tests.ClientDol
 		}
 
 		[Fact]
+		public void OrderTotal_IsReadAndWrittenBackWithEveryDigit()
+		{
+			var serializer = new B1ObjectXmlSerializer();
+			XDocument xml = serializer.Serialize(B1ObjectParser.ToEavObject(new Order { CardCode = "C1" }, false), B1ObjectType.oOrders);
+			xml.XPathSelectElement("/BOM/BO/Documents/row/DocTotal").Value = "123456.78";
+
+			Order parsed = B1ObjectParser.Parse<Order>(serializer.DeserializeRaw(xml));
+
+			Assert.Equal("123456.78", B1ObjectParser.ToEavObject(parsed, false).Attributes.Single(a => a.Name == "DocTotal").Value);
+		}
+
+		[Fact]
 		public void IncludedUserDefinedField_IsSentInsteadOfTheColumnOfTheSameName()
 		{
 			Order order = new Order { Comments = "from property" };
