@@ -136,6 +136,19 @@ namespace Suite.Tests.ClientDol
 			Assert.Equal(new[] { "TRV", "HTL" }, request.Lines.Select(l => l.TypeID));
 		}
 
+		[Fact]
+		public void GLAccounts_SortWithEqualAccountsComparingAsZero()
+		{
+			var a = new B1ExpensePortal.DOL.Models.ExpenseGLAccount { AccountCode = "6100", Segment0 = "6100" };
+			var b = new B1ExpensePortal.DOL.Models.ExpenseGLAccount { AccountCode = "6200", Segment0 = "6200" };
+			var accounts = new List<B1ExpensePortal.DOL.Models.ExpenseGLAccount> { b, a, b };
+
+			accounts.Sort();
+
+			Assert.Equal(0, a.CompareTo(new B1ExpensePortal.DOL.Models.ExpenseGLAccount { AccountCode = "6100", Segment0 = "6100" }));
+			Assert.Equal(new[] { a, b, b }, accounts);
+		}
+
 		[Theory]
 		[InlineData(B1ObjectActionType.Display, "/object/display/")]
 		[InlineData(B1ObjectActionType.Retrieve, "/object/edit/")]

@@ -416,7 +416,7 @@ namespace B1ExpensePortal.BLL.GL
                     {
                         foreach (var intAccount in intAccountsArray)
                         {
-                            if (intAccount.CompareTo(account) > 0)
+                            if (intAccount.CompareTo(account) == 0)
                             {
                                 usersExpenseTypes.Add(kvp.Key);
                             }

@@ -144,8 +144,8 @@ namespace B1ExpensePortal.DOL.Models
         }
 
         /// <summary>
-        /// Returns 1 when all twelve fields are equal and -1 otherwise. It never returns 0, so it
-        /// works only as an equality test and does not give an ordering for sorting.
+        /// Returns 0 when all twelve fields are equal; otherwise orders by the first of them that
+        /// differs, compared ordinally with null first.
         /// </summary>
         public int CompareTo(ExpenseGLAccount expenseAccount)
         {
@@ -164,9 +164,12 @@ namespace B1ExpensePortal.DOL.Models
                 this.Segment8 == expenseAccount.Segment8 &&
                 this.Segment9 == expenseAccount.Segment9)
             {
-                return 1;
+                return 0;
             }
-            return -1;
+            return new[] { AccountCode, AccountName, Segment0, Segment1, Segment2, Segment3, Segment4, Segment5, Segment6, Segment7, Segment8, Segment9 }
+                .Zip(new[] { expenseAccount.AccountCode, expenseAccount.AccountName, expenseAccount.Segment0, expenseAccount.Segment1, expenseAccount.Segment2, expenseAccount.Segment3,
+                    expenseAccount.Segment4, expenseAccount.Segment5, expenseAccount.Segment6, expenseAccount.Segment7, expenseAccount.Segment8, expenseAccount.Segment9 }, string.CompareOrdinal)
+                .First(c => c != 0);
         }
     }
 }
