@@ -6,7 +6,9 @@ using B1Push.DTO;
 using Microsoft.AspNet.SignalR;
 using Portals.Shared.Dashboard.BLL;
 using Portals.Shared.PushClient;
+using Portals.Shared.PushClient.Approvals;
 using Portals.Shared.PushClient.Dashboards;
+using Portals.Shared.PushClient.Hubs;
 using welnoTra.BLL.Objects.Dashboard;
 using Xunit;
 using static B1ServerEnabler.Utils.Utility;
@@ -78,6 +80,25 @@ namespace Suite.Tests.Portals
             }
 
             Assert.Equal(new[] { "openQuotes", "quoteTotals" }, received.Select(e => e.Group));
+        }
+
+        [Fact]
+        public void AClientCannotSignItsSessionInAsAnotherUser()
+        {
+            // A visitor's page names its own session and another user's name to the hub.
+            var cookies = new Dictionary<string, Cookie> { { "ASP.NET_SessionId", new Cookie("ASP.NET_SessionId", "visitor-session") } };
+            var received = new List<object>();
+            using (var visitor = InProcessConnection.Connect<UserApprovalHub>((method, args) => received.Add(args[0]), cookies))
+            {
+                Record.Exception(() => visitor.Invoke("NotifyLogin", "visitor-session", new UserProfile { UserName = "approver" }));
+            }
+
+            using (var visitor = InProcessConnection.Connect<UserApprovalHub>((method, args) => received.Add(args[0]), cookies))
+            {
+                GlobalHost.ConnectionManager.GetHubContext<UserApprovalHub>().Clients.Group("approver").ApprovalEvent(new ApprovalEvent { DocEntry = "5" });
+            }
+
+            Assert.Empty(received);
         }
     }
 }

@@ -19,7 +19,6 @@ using System.Web.UI.WebControls;
 using welnoTra.BLL.Objects;
 using HttpUtility = System.Web.HttpUtility;
 using B1Status = B1ClientEnabler.Core.Data.B1Status;
-using EventHubProxy = Microsoft.AspNet.SignalR.Client.IHubProxy;
 
 namespace QueryPortalTool
 {
@@ -94,15 +93,11 @@ namespace QueryPortalTool
 
             try
             {
-                string baseAppPath = string.Format("{0}://{1}{2}/", Request.Url.Scheme, Request.Url.Authority,
-                    Request.ApplicationPath == "/" ? "" : Request.ApplicationPath);
-
-                EventHubProxy proxy = HubConnectionManager.GetEventHubProxy("Approvals", baseAppPath);
-                proxy.Invoke("NotifyLogin", new object[] { Session.SessionID, new UserProfile { UserName = userData.B1WebUserName, FullName = userData.B1WebDisplayName, Roles = userData.Roles, UserId = userData.B1WebID } });
+                Portals.Shared.PushClient.Hubs.BaseHub.NotifyLogin(Session.SessionID, new UserProfile { UserName = userData.B1WebUserName, FullName = userData.B1WebDisplayName, Roles = userData.Roles, UserId = userData.B1WebID });
             }
             catch (Exception ex)
             {
-                log.Error("Unable to connect to Approvals Hub.", ex);
+                log.Error("Unable to notify the Approvals Hub of the login.", ex);
             }
 
             bool doReset = false;

@@ -11,7 +11,9 @@ namespace Portals.Shared.PushClient.Hubs
 
         protected static Dictionary<string, UserProfile> sessions = new Dictionary<string, UserProfile>();
 
-        public void NotifyLogin(string sessionId, UserProfile user)
+        // Called by the login page in the hub's own site with the user it has just authenticated;
+        // static, so that it is not a hub method a connected client can invoke.
+        public static void NotifyLogin(string sessionId, UserProfile user)
         {
             log.Debug("Notify Login: " + user.UserName + ".");
             if (sessions.ContainsKey(sessionId))
