@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using B1Push.Client.Hubs;
 using B1Push.DTO;
 using Microsoft.AspNet.SignalR;
@@ -99,6 +100,13 @@ namespace Suite.Tests.Portals
             }
 
             Assert.Empty(received);
+        }
+
+        [Fact]
+        public void LoginsNotifiedAtOnceFromManyRequestsAreAllTaken()
+        {
+            // Login pages of several visitors tell the hub of their logins at the same time.
+            Parallel.For(0, 20000, i => BaseHub.NotifyLogin("session-" + (i % 8), new UserProfile { UserName = "user-" + (i % 8) }));
         }
     }
 }

@@ -9,26 +9,32 @@ namespace Portals.Shared.PushClient.Hubs
     {
         protected static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        protected static Dictionary<string, UserProfile> sessions = new Dictionary<string, UserProfile>();
+        protected static readonly Dictionary<string, UserProfile> sessions = new Dictionary<string, UserProfile>();
 
         // Called by the login page in the hub's own site with the user it has just authenticated;
         // static, so that it is not a hub method a connected client can invoke.
         public static void NotifyLogin(string sessionId, UserProfile user)
         {
             log.Debug("Notify Login: " + user.UserName + ".");
-            if (sessions.ContainsKey(sessionId))
+            lock (sessions)
             {
-                sessions.Remove(sessionId);
+                if (sessions.ContainsKey(sessionId))
+                {
+                    sessions.Remove(sessionId);
+                }
+                sessions.Add(sessionId, user);
             }
-            sessions.Add(sessionId, user);
         }
 
         public void SessionEnd(string id, string loginUrl)
         {
-            if (sessions.ContainsKey(id))
+            lock (sessions)
             {
-                log.Debug(string.Format("Session time notification sent to {0}.", sessions[id].UserName));
-                Clients.Group(sessions[id].UserName).SessionEndEvent(loginUrl);
+                if (sessions.ContainsKey(id))
+                {
+                    log.Debug(string.Format("Session time notification sent to {0}.", sessions[id].UserName));
+                    Clients.Group(sessions[id].UserName).SessionEndEvent(loginUrl);
+                }
             }
         }
     }

@@ -16,9 +16,12 @@ namespace Portals.Shared.PushClient.Hubs
             if (Context.RequestCookies.ContainsKey("ASP.NET_SessionId") && Context.RequestCookies["ASP.NET_SessionId"] != null)
             {
                 var sessionId = Context.RequestCookies["ASP.NET_SessionId"].Value;
-                if (sessions.ContainsKey(sessionId) && sessions[sessionId] != null)
+                lock (sessions)
                 {
-                    Groups.Add(Context.ConnectionId, sessions[sessionId].UserName);
+                    if (sessions.ContainsKey(sessionId) && sessions[sessionId] != null)
+                    {
+                        Groups.Add(Context.ConnectionId, sessions[sessionId].UserName);
+                    }
                 }
             }
             return base.OnConnected();
