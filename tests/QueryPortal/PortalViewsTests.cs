@@ -140,6 +140,26 @@ namespace Suite.Tests.QueryPortal
 			}
 		}
 
+		[Fact]
+		public void SyberoViewerSendsTheOneTimeCodeOnlyToTheGatewaysHost()
+		{
+			string host;
+			using (var gateway = new LocalService(request => "{ \"status\": true, \"oneTimeCode\": \"otc1\" }"))
+			{
+				string stored = new XElement("UDTEntry", new XElement("Code", "ZQPCFG1"), new XElement("U_zed_Config", QueryPortalConfig.Serialize(new QueryPortalConfig
+				{
+					SSOWSConfig = new SSOWSConfiguration { EnableSBIntegration = true, ClientID = "7", ClientSecret = "secret", ReportingGSPostAPI = gateway.Url + "api/otc" }
+				}))).ToString();
+				using (PortalSites.StartEnabler((method, path, body) => path.StartsWith("/udt/ZEDS_PORTAL_CONFIG/ZQPCFG1.aspx") ? stored : Answer(path), out host))
+				{
+					Site site = LoginTests.StartSite<Site>(root, host);
+
+					Assert.Equal(gateway.Url + "report/5?sbotc=otc1", site.SyberoFrame(gateway.Url + "report/5"));
+					Assert.Null(site.SyberoFrame("http://reports.example/report/5"));
+				}
+			}
+		}
+
 		// The enabler's other answers: no settings stored, no licence, and empty query results.
 		private static string Answer(string path)
 		{
@@ -253,6 +273,21 @@ namespace Suite.Tests.QueryPortal
 				CustomerPortal.CustomerPortalSite.Host.Call(pivot, "Page_Load", pivot, EventArgs.Empty);
 				var palettes = (ASPxComboBox)typeof(PivotItem).GetField("cbPalleteOptions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pivot);
 				return palettes.Items.Cast<ListEditItem>().Select(i => i.Text + "=" + i.ImageUrl).ToArray();
+			}
+
+			/// <summary>The Sybero viewer's frame address (null if none) for the URL given.</summary>
+			public string SyberoFrame(string url)
+			{
+				HttpContext context = SignIn(new PageRequest("docviewers/EmbeddedSyberoViewer.aspx", "URL=" + HttpUtility.UrlEncode(url)), "Sales");
+				context.Session["ProfileKey"] = new List<global::Portals.Shared.Models.Profile>();
+				var page = (Page)BuildManager.CreateInstanceFromVirtualPath("~/docviewers/EmbeddedSyberoViewer.aspx", typeof(Page));
+				typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "FrameworkInitialize");
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "OnPreInit", EventArgs.Empty);
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "ApplyMasterPage");
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "Page_Load", page, EventArgs.Empty);
+				var frame = (System.Web.UI.HtmlControls.HtmlGenericControl)typeof(QueryPortalTool.docviewers.EmbeddedSyberoViewer).GetField("iframe", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+				return frame.Attributes["src"];
 			}
 
 			// The first visit starts the site (its Global: routes, settings); each visit has a

@@ -107,7 +107,14 @@ namespace QueryPortalTool.docviewers
                         if (result != null && result.status == true)
                         {
                             string otc = result.oneTimeCode;
-                            if (!string.IsNullOrEmpty(otc) && Request.QueryString["URL"] != null)
+                            Uri frameUri;
+                            // The one-time code goes only to an http(s) address on the host of the
+                            // reporting gateway that issued it; any other address leaves the frame
+                            // without a src.
+                            if (!string.IsNullOrEmpty(otc) && Request.QueryString["URL"] != null
+                                && Uri.TryCreate(HttpUtility.UrlDecode(Request.QueryString["URL"].ToString()), UriKind.Absolute, out frameUri)
+                                && (frameUri.Scheme == Uri.UriSchemeHttp || frameUri.Scheme == Uri.UriSchemeHttps)
+                                && string.Equals(frameUri.Host, new Uri(reportingGatewayService).Host, StringComparison.OrdinalIgnoreCase))
                             {
                                 String url = HttpUtility.UrlDecode(Request.QueryString["URL"].ToString());
                                 url = (url.Contains("?")) ? url + "&sbotc=" + otc : url + "?sbotc=" + otc;
