@@ -112,6 +112,27 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void FieldUpdatedForANewerVersionIsCountedAsASuccess()
+		{
+			File.WriteAllText(Path.Combine(folder.Path, "UDFS.db"), string.Empty);
+			var company = new Company { CompanyDB = "UDFS" };
+			Assert.Equal(0, company.Connect());
+			var udf = new System.Xml.XmlDocument();
+			udf.LoadXml("<UDF><row version=\"2.0\"><Table>OITM</Table><FieldName>Grade</FieldName><Description>Grade</Description><FieldType>Alpha</FieldType>" +
+				"<Length>10</Length><Mandatory>N</Mandatory><LinkedTable /><DefaultValue /><ValidValues /></row></UDF>");
+			var config = new SBOAddonConfig.V33_AddonConfig(udf, null, null, null, null, null, company) { InstalledVersion = "1.0" };
+			string msg = null;
+			Assert.True(config.InstallUserFields(ref msg));
+
+			// The field now exists, so the second install updates it.
+			config.Result = string.Empty;
+			Assert.True(config.InstallUserFields(ref msg));
+			company.Disconnect();
+
+			Assert.Contains("<Success>1</Success><Failed>0</Failed>", config.Result);
+		}
+
+		[Fact]
 		public void PathWithoutRequestTypeIsLeftToTheSite()
 		{
 			Assert.Null(enabler.Run("Default", "GET", null));

@@ -696,12 +696,14 @@ namespace SBOAddonConfig
                                 {
                                     if (UpdateUserField(row, ref errMsg, table.InnerText, Convert.ToInt32(fieldId)))
                                     {
+                                        success++;
                                         continue;
                                     }
                                     else
                                     {
                                         updateErrors = true;
-                                        success++;
+                                        failed++;
+                                        details += string.Format("<Detail><FailureReason>{0}</FailureReason></Detail>", errMsg);
                                         continue;
                                     }
                                 }
