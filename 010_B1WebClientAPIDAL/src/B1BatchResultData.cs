@@ -15,13 +15,16 @@ namespace B1WebClientAPI.DAL
         public BatchCommitResults BatchResults { get; set; }
         
         /// <summary>
-        /// base.Init must run first because PayloadXML reads the payload document it builds.
+        /// base.Init must run first because PayloadXML reads the payload document it builds. An
+        /// error reply has no payload document, so BatchResults stays null and the reply's Status
+        /// and ErrorMessage tell what failed.
         /// </summary>
         public void Init(string xml, BatchTransaction batch)
         {
             base.Init(xml);
             originalBatch = batch;
-            BatchResults = BatchCommitResults.LoadFromXMLString(PayloadXML, false);
+            if (Payload != null)
+                BatchResults = BatchCommitResults.LoadFromXMLString(PayloadXML, false);
         }
 
         /// <summary>

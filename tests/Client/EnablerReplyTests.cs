@@ -21,6 +21,15 @@ namespace Suite.Tests.Client
         }
 
         [Fact]
+        public void BatchErrorReplyKeepsItsMessage()
+        {
+            var batch = new B1WebClientAPI.DAL.B1BatchResultData();
+            batch.Init(EnablerReplies.Envelope("ERROR", EnablerReplies.Error("Batch failed"), EnablerReplies.Error("Batch failed")), null);
+            Assert.Equal(DalStatus.ERROR, batch.Status);
+            Assert.Equal("Batch failed", batch.ErrorMessage);
+        }
+
+        [Fact]
         public void NotLicensedReplyRaisesTheLicenceError()
         {
             var xml = Assert.Throws<B1WebClientException>(() => new DalData(EnablerReplies.Envelope("NOT_LICENSED", EnablerReplies.NOT_LICENSED_TEMPLATE)));
