@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.InteropServices;
 using melreTro;
 using SAPbouiCOM;
 using Xunit;
@@ -101,6 +102,7 @@ namespace Suite.Tests.AddOn
             ILGenerator il = main.GetILGenerator();
             il.Emit(OpCodes.Ldarg_0);
             il.Emit(OpCodes.Call, hostMain ?? typeof(AddOnHost).GetMethod("Main"));
+            il.Emit(OpCodes.Call, typeof(AddOnHost).GetMethod("Exit"));
             il.Emit(OpCodes.Ret);
             program.CreateType();
             assembly.SetEntryPoint(main, PEFileKinds.ConsoleApplication);
@@ -135,6 +137,22 @@ namespace Suite.Tests.AddOn
             }
             return 0;
         }
+
+        /// <summary>
+        /// Ends the host with its Main's code, past Mono's shutdown: that aborts the timer thread
+        /// of the connection pool's timers, and an abort that lands in its sort is reported as an
+        /// unhandled exception that ends the process with 1.
+        /// </summary>
+        public static int Exit(int code)
+        {
+            Console.Out.Flush();
+            Console.Error.Flush();
+            _exit(code);
+            return code;
+        }
+
+        [DllImport("libc")]
+        private static extern void _exit(int status);
     }
 
     public class TestAddOn : v33ParentSboAddOn
