@@ -262,11 +262,7 @@ namespace Suite.Tests.QueryPortal
 			{
 				HttpContext context = SignIn(new PageRequest("reporting/viewer.aspx",
 					"TYPE=C&QUERY=7&b1datauri=%2fquery%2fSalesReport.aspx%3fformat%3ddataset&b1cachetime=0&name=Sales&menuid=3"), "Sales");
-				var page = (BaseReportPage)BuildManager.CreateInstanceFromVirtualPath("~/reporting/viewer.aspx", typeof(BaseReportPage));
-				typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
-				CustomerPortal.CustomerPortalSite.Host.Call(page, "FrameworkInitialize");
-				CustomerPortal.CustomerPortalSite.Host.Call(page, "OnPreInit", EventArgs.Empty);
-				CustomerPortal.CustomerPortalSite.Host.Call(page, "ApplyMasterPage");
+				var page = (BaseReportPage)Open("~/reporting/viewer.aspx", context);
 				CustomerPortal.CustomerPortalSite.Host.Call(page, "Page_Init", page, EventArgs.Empty);
 				var pivot = (PivotItem)typeof(BaseReportPage).GetField("PageControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
 				CustomerPortal.CustomerPortalSite.Host.Call(pivot, "Page_Init", pivot, EventArgs.Empty);
@@ -280,14 +276,21 @@ namespace Suite.Tests.QueryPortal
 			{
 				HttpContext context = SignIn(new PageRequest("docviewers/EmbeddedSyberoViewer.aspx", "URL=" + HttpUtility.UrlEncode(url)), "Sales");
 				context.Session["ProfileKey"] = new List<global::Portals.Shared.Models.Profile>();
-				var page = (Page)BuildManager.CreateInstanceFromVirtualPath("~/docviewers/EmbeddedSyberoViewer.aspx", typeof(Page));
+				Page page = Open("~/docviewers/EmbeddedSyberoViewer.aspx", context);
+				CustomerPortal.CustomerPortalSite.Host.Call(page, "Page_Load", page, EventArgs.Empty);
+				var frame = (System.Web.UI.HtmlControls.HtmlGenericControl)typeof(QueryPortalTool.docviewers.EmbeddedSyberoViewer).GetField("iframe", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+				return frame.Attributes["src"];
+			}
+
+			// The page at the path, in the visit's context, up to its master page.
+			private static Page Open(string path, HttpContext context)
+			{
+				var page = (Page)BuildManager.CreateInstanceFromVirtualPath(path, typeof(Page));
 				typeof(Page).GetMethod("SetContext", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { context });
 				CustomerPortal.CustomerPortalSite.Host.Call(page, "FrameworkInitialize");
 				CustomerPortal.CustomerPortalSite.Host.Call(page, "OnPreInit", EventArgs.Empty);
 				CustomerPortal.CustomerPortalSite.Host.Call(page, "ApplyMasterPage");
-				CustomerPortal.CustomerPortalSite.Host.Call(page, "Page_Load", page, EventArgs.Empty);
-				var frame = (System.Web.UI.HtmlControls.HtmlGenericControl)typeof(QueryPortalTool.docviewers.EmbeddedSyberoViewer).GetField("iframe", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-				return frame.Attributes["src"];
+				return page;
 			}
 
 			// The first visit starts the site (its Global: routes, settings); each visit has a
