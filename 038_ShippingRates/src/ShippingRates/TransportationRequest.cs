@@ -63,6 +63,10 @@ namespace ShippingRates {
             deliveryInstructions.V("");
             pickupInstructions.V("");
             specialInstructions.V("");
+            requester = new ContactInfo();
+            pickupConfirmationNumber.V("");
+            pickupEarliestTime.V("");
+            pickupLatestTime.V("");
             barCodeReference = false;
             base.Reset();
         }
