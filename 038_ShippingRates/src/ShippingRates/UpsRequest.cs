@@ -348,6 +348,8 @@ namespace ShippingRates{
 					return "082";
 				case 57:
 					return "083";
+				case 58:
+					return "084";
 				case 59:
 					return "085";
 				case 60:
