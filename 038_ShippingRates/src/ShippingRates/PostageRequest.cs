@@ -1596,7 +1596,7 @@ namespace ShippingRates {
                         fileName.k(ext.k());
 
                         itag.V("/Page"); itag.l(i); itag.k("Image");
-                        qga.V(GetValueOrDefault("", itag.k()));
+                        qga.V(GetValueOrDefault(postageKey.k(), itag.k()));
                         pi.aJ(qga.k());
                         qga.P();
 
