@@ -133,6 +133,33 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void ConfigRecordThatCannotBeWrittenFailsTheStepWithOneReport()
+		{
+			var config = ConfigRecs("RECS", "<Record><Field name=\"Code\" value=\"A\" /><Field name=\"U_Missing\" value=\"1\" /></Record>");
+			string msg = null;
+
+			Assert.False(config.InstallConfigRecs(ref msg));
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(config.Result, "<ConfigTable>"));
+		}
+
+		/// <summary>A config writer for the records given, over a new company database with the user table CFG.</summary>
+		private SBOAddonConfig.V33_AddonConfig ConfigRecs(string database, string records)
+		{
+			File.WriteAllText(Path.Combine(folder.Path, database + ".db"), string.Empty);
+			var company = new Company { CompanyDB = database };
+			Assert.Equal(0, company.Connect());
+			var udt = new System.Xml.XmlDocument();
+			udt.LoadXml("<UDT><row><TableName>CFG</TableName><Description>Config</Description></row></UDT>");
+			var recs = new System.Xml.XmlDocument();
+			recs.LoadXml("<ConfigRecs><ConfigTable name=\"CFG\">" + records + "</ConfigTable></ConfigRecs>");
+			var config = new SBOAddonConfig.V33_AddonConfig(null, udt, null, recs, null, null, company);
+			string msg = null;
+			Assert.True(config.InstallUserTables(ref msg));
+			config.Result = string.Empty;
+			return config;
+		}
+
+		[Fact]
 		public void PathWithoutRequestTypeIsLeftToTheSite()
 		{
 			Assert.Null(enabler.Run("Default", "GET", null));

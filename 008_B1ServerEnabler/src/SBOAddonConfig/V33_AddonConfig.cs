@@ -1176,6 +1176,7 @@ namespace SBOAddonConfig
                         errMsg = "V33_AddonConfig.InstallConfigRecs failed: " + ex.Message + " (key: " + errorKey + " in table " + errorTable + ")";
                         AddErrorNode(xReturnDoc, errMsg);
                         Result += xReturnDoc.OuterXml;
+                        return false;
                     }
                     finally
                     {

@@ -898,6 +898,7 @@ namespace SBOAddonConfig
                             log.Error("Error occurred when processing record with key: " + currCode + " in table " + currTable);
                         }
                         errMsg = "EVBERA_AddonConfig.InstallConfigRecs failed: " + e.Message + " (key: " + currCode + " in table " + currTable + ")";
+                        return false;
                     }
                     finally
                     {
