@@ -142,6 +142,20 @@ namespace Suite.Tests.Enabler
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(config.Result, "<ConfigTable>"));
 		}
 
+		[Fact]
+		public void OverwrittenConfigRecordIsCountedAsASuccess()
+		{
+			var config = ConfigRecs("RECU", "<Record overwrite=\"Y\"><Field name=\"Code\" value=\"A\" /><Field name=\"Name\" value=\"Alpha\" /></Record>");
+			string msg = null;
+			Assert.True(config.InstallConfigRecs(ref msg));
+
+			// The record now exists, so the second install updates it.
+			config.Result = string.Empty;
+			Assert.True(config.InstallConfigRecs(ref msg));
+
+			Assert.Contains("<Success>1</Success><Failed>0</Failed>", config.Result);
+		}
+
 		/// <summary>A config writer for the records given, over a new company database with the user table CFG.</summary>
 		private SBOAddonConfig.V33_AddonConfig ConfigRecs(string database, string records)
 		{

@@ -1162,6 +1162,10 @@ namespace SBOAddonConfig
                                     details += string.Format("<Detail><UDTName>{0}</UDTName><Code>{1}</Code><FailureReason>{2}</FailureReason></Detail>",
                                         tableName, errorKey, errMsg);
                                 }
+                                else
+                                {
+                                    success++;
+                                }
                             }
                         }
                     }
