@@ -79,6 +79,19 @@ namespace Suite.Tests.QueryPortal
 		}
 
 		[Fact]
+		public void BrutosUrlsReachTheBrutosRouteAndOthersKeepTheirs()
+		{
+			string host;
+			using (PortalSites.StartEnabler((method, path, body) => Answer(path), out host))
+			{
+				Site site = LoginTests.StartSite<Site>(root, host);
+
+				Assert.Equal(new[] { "Brutos/Index", "Brutos/Index", "Brutos/Index", "Page/GetMenu", "OrderPad/Create", "Report/View", "AdminApp/Index" },
+					new[] { "Brutos", "Brutos/Plan", "Brutos/Plan/7", "Page/GetMenu", "OrderPad", "Report/View/3", "AdminApp/Plan" }.Select(site.RouteOf));
+			}
+		}
+
+		[Fact]
 		public void DocumentEmailIsRenderedAndSentWithTheDocumentAsPdf()
 		{
 			var smtp = new TcpListener(IPAddress.Loopback, 0);
@@ -232,6 +245,13 @@ namespace Suite.Tests.QueryPortal
 				context.Handler.ProcessRequest(context);
 				context.Response.Flush();
 				return output.ToString();
+			}
+
+			/// <summary>The controller/action that the site's routes give the path.</summary>
+			public string RouteOf(string path)
+			{
+				RouteData route = RouteTable.Routes.GetRouteData(new HttpContextWrapper(SignIn(new LoginTests.FormRequest(path, null, new StringWriter()), "Sales")));
+				return route.Values["controller"] + "/" + route.Values["action"];
 			}
 
 			/// <summary>

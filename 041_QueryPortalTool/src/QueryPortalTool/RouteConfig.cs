@@ -61,9 +61,10 @@ namespace QueryPortalTool
                 constraints: new { predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
             );
 
-            // Catches every controller/action/id URL outside AdminApp. The Expense, Dashboard and
-            // SalesUser routes below use the same pattern, so for matching they only apply when a
-            // URL falls through this one.
+            // Catches every controller/action/id URL outside AdminApp and Brutos. The Expense,
+            // Dashboard and SalesUser routes below use the same pattern, so for matching they only
+            // apply when a URL falls through this one; each leaves the Brutos controller to the
+            // Brutos route.
             routes.MapRoute(
                 "Default",
                 "{controller}/{action}/{id}",
@@ -73,7 +74,7 @@ namespace QueryPortalTool
                     action = "Create",
                     id = UrlParameter.Optional
                 },
-                constraints: new { predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
+                constraints: new { controller = "(?!Brutos$).*", predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
             );
 
             // Expense
@@ -81,14 +82,14 @@ namespace QueryPortalTool
                 "Expense",
                 "{controller}/{action}/{id}",
                 new { controller = "Expense", action = "Index", id = UrlParameter.Optional },
-                constraints: new { predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
+                constraints: new { controller = "(?!Brutos$).*", predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
             );
 
             routes.MapRoute(
                 "Dashboard",
                 "{controller}/{action}/{id}",
                 new { controller = "Dashboard", action = "Index", id = "" },
-                constraints: new { predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
+                constraints: new { controller = "(?!Brutos$).*", predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
             );
 
             // Report links carry the breadcrumb type and title as URL segments.
@@ -104,7 +105,7 @@ namespace QueryPortalTool
                 "SalesUser",
                 "{controller}/{action}/{id}",
                 new { controller = "Home", action = "Index", id = "" },
-                constraints: new { predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
+                constraints: new { controller = "(?!Brutos$).*", predicate = new ServerRouteConstraint(url => !url.PathAndQuery.ToLower().Contains("/adminapp")) }
             );
 
             // Admin setup
