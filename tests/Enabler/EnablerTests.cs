@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Web;
 using System.Web.Hosting;
 using System.Xml.Linq;
@@ -11,6 +14,7 @@ using B1ClientEnabler.Core.UOW;
 using B1ExpensePortal.DOL;
 using B1ServerEnabler;
 using B1ServerEnabler.Processor;
+using B1WebAPI.WorkFlow.DAL.MessageSources;
 using B1WebClientAPI.DAL;
 using B1WebClientAPI.DOL;
 using SAPbobsCOM;
@@ -240,6 +244,31 @@ namespace Suite.Tests.Enabler
 				B1ClientRegistry.UOWManager = null;
 				HttpContext.Current = null;
 				listener.Dispose();
+			}
+		}
+
+		[Fact]
+		public void AnonymousSftpSourceOpensItsSessionWithoutCredentials()
+		{
+			var server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			try
+			{
+				var source = new SFTPXmlFile { AnonymousAuthentication = true, Host = "127.0.0.1", Port = ((IPEndPoint)server.LocalEndpoint).Port, InputFolder = "in" };
+				Task<WorkFlowResponse> read = Task.Run(() => source.GetMessages("B-1"));
+				Task<TcpClient> accepted = server.AcceptTcpClientAsync();
+
+				// The client reaches the server and sends its SSH identification.
+				Assert.Same(accepted, Task.WhenAny(accepted, read).Result);
+				using (TcpClient client = accepted.Result)
+				{
+					Assert.StartsWith("SSH-2.0-", new StreamReader(client.GetStream()).ReadLine());
+				}
+				read.Wait();
+			}
+			finally
+			{
+				server.Stop();
 			}
 		}
 

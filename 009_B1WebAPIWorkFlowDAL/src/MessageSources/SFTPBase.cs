@@ -59,7 +59,10 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources
         {
             List<string> SourceMsgs = new List<string>();
 
-            using (var client = new SftpClient(this.Host, this.Port == -1 ? 22 : this.Port, this.UserName, this.Password))
+            // Anonymous access signs in as anonymous with an empty password (the client takes no
+            // null credentials); the client tries the none method first.
+            using (var client = new SftpClient(this.Host, this.Port == -1 ? 22 : this.Port,
+                AnonymousAuthentication ? "anonymous" : this.UserName, AnonymousAuthentication ? string.Empty : this.Password))
             {
                 client.Connect();
                 IEnumerable<SftpFile> dirContents = client.ListDirectory(this.InputFolder);

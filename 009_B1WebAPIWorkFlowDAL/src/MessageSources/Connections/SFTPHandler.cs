@@ -15,7 +15,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
 
     /// <summary>
     /// Opens a new SFTP connection for each upload or download call, using password authentication
-    /// and port 22 when the port text is not a number.
+    /// (anonymous: user anonymous, empty password) and port 22 when the port text is not a number.
     /// </summary>
     public class SFTPHandler
     {
@@ -54,7 +54,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
                 if (!Int32.TryParse(sftpport, out port))
                     port = -1;
                 using (SftpClient client = new SftpClient(
-                    sftpHost, port == -1 ? 22 : port, userName, password))
+                    sftpHost, port == -1 ? 22 : port, anonymousAuthentication ? "anonymous" : userName, anonymousAuthentication ? string.Empty : password))
                 {
                     using (var mf = new MemoryStream())
                     {
@@ -115,7 +115,7 @@ namespace B1WebAPI.WorkFlow.DAL.MessageSources.Connections
             if (!Int32.TryParse(sftpport, out port))
                 port = -1;
             using (SftpClient client = new SftpClient(
-                 sftpHost, port == -1 ? 22 : port, userName, password))
+                 sftpHost, port == -1 ? 22 : port, anonymousAuthentication ? "anonymous" : userName, anonymousAuthentication ? string.Empty : password))
             {
                 client.Connect();
                 var files = client.ListDirectory(inputFolder);
