@@ -351,6 +351,36 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AMenuEntryLinkOpensNothingForACategoryAndLeavesTheFormUnfrozenOnCancel()
+        {
+            // Reports is a category; Open Orders is a report link, opened with the menu unsaved
+            // and the save prompt cancelled.
+            Assert.Equal("category ZEDS_ManageMenus Category link types cannot be opened.|" +
+                "cancel ZEDS_ManageMenus frozen False|Pending menu changes will be overwritten if you modify this report.|Do you wish to save changes?",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(OpenEntryLinks), "ZQP"));
+        }
+
+        public static void OpenEntryLinks(AddOnSession addOn)
+        {
+            AddReportRows(addOn);
+            addOn.AddRow("ZEDS_MENU", "M1", "U_MenuType", "1001", "U_Locale", "en-US", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E1", "U_Menu", "M1", "U_WebDisplayName", "Reports", "U_Active", "Y");
+            addOn.AddRow("ZEDS_MENUENTRY", "E2", "U_Menu", "M1", "U_WebDisplayName", "Open Orders", "U_LinkType", "G", "U_LinkKey", "R1", "U_PrevSiblingEntry", "E1", "U_Active", "Y");
+            SAPbouiCOM.Form menus = addOn.ClickMenu("ZEDSManageMenu");
+            addOn.Set("cmbApp", "ZQP");
+            addOn.Set("cmbMenu", "M1");
+            addOn.ClickCell("mtxEntries", "ItemName", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Write("category", addOn.Form.TypeEx, addOn.Application.StatusBar.Text);
+            menus.Select();
+            addOn.ClickCell("mtxEntries", "Name", 2);
+            addOn.Press("btnUpM");
+            addOn.Application.MessageBoxAnswers.Enqueue(3);
+            addOn.ClickCell("mtxEntries", "ItemName", 1, SAPbouiCOM.BoCellClickType.ct_Linked);
+            addOn.Write("cancel", addOn.Form.TypeEx, "frozen", addOn.Form.Frozen);
+            addOn.Write(addOn.Messages);
+        }
+
+        [Fact]
         public void AddingAPortalMenuEntryIsRefusedAtTheLicensingCheck()
         {
             Assert.Equal("Error connecting to Licensing Database.|Please verify the database is installed and running, then restart the Add-on.|" +

@@ -1822,9 +1822,9 @@ namespace melriNex.Forms
                             string sSelectedKey =   ddtMEntries.GetValue(DATACOLUMN_DTMENTRIES_KEY, iRow - 1).ToString();
                             string sSelectedType =  ddtMEntries.GetValue(DATACOLUMN_DTMENTRIES_TYPE, iRow - 1).ToString();
 
-                            // A Category entry has no type letter mapped back, so there is nothing
-                            // to open.
-                            if (string.IsNullOrEmpty(sSelectedType))
+                            // A Category entry shows the type name Category (GetTypeNameByLetter)
+                            // and links to nothing, so there is nothing to open.
+                            if (sSelectedType == "Category")
                             {
                                 SBO_Application.StatusBar.SetText("Category link types cannot be opened.", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
                                 break;
@@ -1851,6 +1851,8 @@ namespace melriNex.Forms
 
                                 if (result == 3)
                                 {
+                                    // The form is unfrozen before the method returns false.
+                                    this.SboForm.Freeze(false);
                                     return false;
                                 }
 
