@@ -420,6 +420,31 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AShippingGroupEditThatFailsLeavesTheGroupsFormUnfrozen()
+        {
+            // Wholesale is deleted while its edit is still open, so the edit cannot find it.
+            Assert.Equal("frozen False|Retail", AddOnSession.Run(typeof(WebProductsAndShippingTests), nameof(EditDeletedShippingGroup), "ZPORC"));
+        }
+
+        public static void EditDeletedShippingGroup(AddOnSession addOn)
+        {
+            addOn.AddRow("ZEDS_ADDEXPGRP", "1", "U_Name", "Retail");
+            addOn.AddRow("ZEDS_ADDEXPGRP", "2", "U_Name", "Wholesale");
+            SAPbouiCOM.Form groups = addOn.ClickMenu("B2BShippingGroups");
+            groups.Items.Item("grGroups").UserAction(BoEventTypes.et_MATRIX_LINK_PRESSED, null, 1, "GroupName");
+            SAPbouiCOM.Form edit = addOn.Form;
+            groups.Select();
+            SelectGridRow(addOn, "grGroups", 1);
+            addOn.Application.MessageBoxAnswers.Enqueue(1);
+            addOn.Press("picDel");
+            edit.Select();
+            addOn.Set("edShortStr", "Trade");
+            addOn.Press("btOK");
+            addOn.Write("frozen", groups.Frozen);
+            addOn.Write(addOn.Query("SELECT \"U_Name\" FROM \"@ZEDS_ADDEXPGRP\""));
+        }
+
+        [Fact]
         public void ShippingSetupInUseIsKeptAndARateWithoutFreightTypeRefused()
         {
             Assert.Equal("Unable to delete a Shipping Group that has been assigned to customers.|" +

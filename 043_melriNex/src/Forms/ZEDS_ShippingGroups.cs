@@ -590,11 +590,11 @@ namespace melriNex.Forms
             }
             finally
             {
-                // The remembered row is reset even when the update throws, so a later callback
-                // cannot act on a stale row.
+                // The remembered row is reset and the form unfrozen even when the update throws,
+                // so a later callback cannot act on a stale row.
                 iCurrentGridRow = -1;
+                SboForm.Freeze(false);
             }
-            SboForm.Freeze(false);
         }
 
         public void AddNewShippingGroup(object Name)
