@@ -94,6 +94,28 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void ASaveTheCompanyRefusesIsShownAndThePortalNotReset()
+        {
+            Assert.Equal("message Abort due to constraint violation|The table is locked|saved", Run(nameof(SaveRefused)));
+        }
+
+        public static void SaveRefused(AddOnSession addOn)
+        {
+            StandardTables(addOn);
+            using (var portal = new PortalStandIn(null))
+            {
+                addOn.ClickMenu("ZEDSCustConfig");
+                addOn.Set("G_CstPtlWb", portal.Address);
+                // Another user holds the configuration row, so the company refuses the update.
+                addOn.Query("CREATE TRIGGER ConfigLocked BEFORE DELETE ON \"@ZEDS_PORTAL_CONFIG\" BEGIN SELECT RAISE(ABORT, 'The table is locked'); END");
+                addOn.Press("1");
+                addOn.Write(addOn.Messages.Select(m => "message " + m));
+                addOn.Write(portal.Requests);
+                addOn.Write("saved", SavedConfig(addOn).CustomerPortalAddress);
+            }
+        }
+
+        [Fact]
         public void AGatewayAddedOnTheGatewayFormIsSavedWithTheSettings()
         {
             Assert.Equal("form ZEDS_PayGateway EUR|form ZEDS_CPSetup USD;gwPayPalPro|" +

@@ -94,6 +94,7 @@ namespace melriNex.Forms
             }
 
             // if config is empty, add new else update
+            int result;
             if (string.IsNullOrEmpty(currentVal))
             {
                 // Code and Name are set only when adding, because an existing row keeps its key
@@ -102,15 +103,20 @@ namespace melriNex.Forms
                 oCPConfig.Name = "ZCPCFG1";
                 oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = Whole;
 
-                // The return codes of Add and Update are not checked here, so a failed write still
-                // reaches the reset call and the method still returns true.
-                oCPConfig.Add();
+                result = oCPConfig.Add();
             }
             else
             {
                 oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value = Whole;
 
-                oCPConfig.Update();
+                result = oCPConfig.Update();
+            }
+
+            // A failed write is shown and stops the save before the reset call.
+            if (result != 0)
+            {
+                SBO_Application.MessageBox(SBO_Company.GetLastErrorDescription());
+                return false;
             }
 
             // reset cp cached site config for immediate results
