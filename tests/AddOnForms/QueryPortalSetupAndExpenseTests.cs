@@ -464,6 +464,23 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void ExpenseCategoriesOpenNoSecondCategoryFormWhileOneIsOpen()
+        {
+            Assert.Equal("category forms 1|active Add Expense Type Category", Run(nameof(SecondCategoryForm)));
+        }
+
+        public static void SecondCategoryForm(AddOnSession addOn)
+        {
+            Categories(addOn);
+            Form categories = addOn.ClickMenu("ZEDSB1ManageExpTypesCat");
+            addOn.Press("AddCBtn");
+            categories.Select();
+            addOn.Press("AddCBtn");
+            addOn.Write("category forms", Open(addOn, "ZEDS_ExpCategoryAddUdp"));
+            addOn.Write("active", addOn.Form.Title);
+        }
+
+        [Fact]
         public void ExpenseCategoriesMoveUpAndDown()
         {
             Assert.Equal("Travel|Office|Meals|Office|Travel|Meals|Office;1|Travel;2|Meals;3", Run(nameof(ReorderedCategories)));

@@ -203,6 +203,7 @@ namespace melriNex.Forms
                             BubbleEvent = false;
                             ShowChildMessage("Expense Type Category");
                             SBO_Application.Forms.Item(manageChild.sgExpTypeCategory.ToString()).Select();
+                            break;
                         }
                         switch (pVal.ItemUID)
                         {
