@@ -671,7 +671,7 @@ namespace melriNex.Forms
                 StringBuilder sqlLoadMtx = new StringBuilder();
                 sqlLoadMtx.Append("SELECT \"U_CategoryName\" AS \"");
                 sqlLoadMtx.Append(DATACOLUMN_DTMTX_CAT);
-                sqlLoadMtx.Append("\", (SELECT COUNT(*) AS \"Count\" FROM \"@ZEDS_EXPTYPE\" WHERE \"U_ExpCatCode\"=T1.\"Code\") AS \"");
+                sqlLoadMtx.Append("\", (SELECT COUNT(*) AS \"Count\" FROM \"@" + UDT_EXPENSE_TYPE + "\" WHERE \"U_ExpCatCode\"=T1.\"Code\") AS \"");
                 sqlLoadMtx.Append(DATACOLUMN_DTMTX_NRO);
                 sqlLoadMtx.Append("\"");
                 sqlLoadMtx.Append(", \"Code\" AS \"");
