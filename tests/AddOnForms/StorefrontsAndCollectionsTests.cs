@@ -362,7 +362,8 @@ namespace Suite.Tests.AddOnForms
             Assert.Equal("form ZEDS_AddProductToCollection Add Products|" +
                 "N;WP1;Red chair, beech;A100;Red Chair;Furniture;Nordic Wood|N;WP2;Blue chair, pine;A200;Blue Chair;Furniture;Nordic Wood|" +
                 "products WP2;Blue chair, pine|form BRASANIX_AssignStoreFronts Y;Main Store;SF1,Y;Outlet;SF2|store fronts Main Store|" +
-                "Featured;M|Featured;SF1;Main Store|Featured;WP2|reopened Edit Collection Details WP2;Blue chair, pine Main Store",
+                "Featured;M|Featured;SF1;Main Store|Featured;WP2|reopened Edit Collection Details WP2;Blue chair, pine Main Store|" +
+                "lnkEdImg Customer Portal File Browser|lnkEdDesc Customer Portal HTML Editor",
                 AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(ManualCollection), "ZB2B", "ZPORC"));
         }
 
@@ -409,6 +410,13 @@ namespace Suite.Tests.AddOnForms
                 addOn.Write("reopened", addOn.Form.Title, string.Join(",", addOn.Rows("grProduct", "ProductCode", "ProductName")),
                     ((EditText)addOn.Form.Items.Item("edStoreF").Specific).Value);
                 addOn.Write(addOn.Messages);
+                // The image's link opens the file browser, the description's the HTML editor.
+                foreach (string link in new[] { "lnkEdImg", "lnkEdDesc" })
+                {
+                    addOn.Press(link);
+                    addOn.Write(link, addOn.Form.Title);
+                    addOn.Form.Close();
+                }
             }
         }
 

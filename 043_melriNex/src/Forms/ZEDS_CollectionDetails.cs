@@ -1626,10 +1626,10 @@ namespace melriNex.Forms
                             RemoveCollectionFilter(pVal);
                             break;
                         case LINKEDBUTTON_EDIMG:
-                            HANDLE_LINDEDBUTTONEDDESC_CLICK(pVal);
+                            HANDLE_LINDEDBUTTON_EDIMG_CLICK(pVal);
                             break;
                         case LINKEDBUTTON_EDDESC:
-                            HANDLE_LINDEDBUTTON_EDIMG_CLICK(pVal);
+                            HANDLE_LINDEDBUTTONEDDESC_CLICK(pVal);
                             break;
                         case LINKEDBUTTON_LNKSTOREF:
                             LoadStoreFrontForm();
