@@ -362,7 +362,7 @@ namespace Suite.Tests.AddOnForms
             Assert.Equal("form ZEDS_AddProductToCollection Add Products|" +
                 "N;WP1;Red chair, beech;A100;Red Chair;Furniture;Nordic Wood|N;WP2;Blue chair, pine;A200;Blue Chair;Furniture;Nordic Wood|" +
                 "products WP2;Blue chair, pine|form BRASANIX_AssignStoreFronts Y;Main Store;SF1,Y;Outlet;SF2|store fronts Main Store|" +
-                "Featured;M|Featured;SF1;Main Store|Featured;WP2|reopened Edit Collection Details WP2;Blue chair, pine Main Store|" +
+                "saved WP2;Blue chair, pine|Featured;M|Featured;SF1;Main Store|Featured;WP2|reopened Edit Collection Details WP2;Blue chair, pine Main Store|" +
                 "lnkEdImg Customer Portal File Browser|lnkEdDesc Customer Portal HTML Editor",
                 AddOnSession.Run(typeof(StorefrontsAndCollectionsTests), nameof(ManualCollection), "ZB2B", "ZPORC"));
         }
@@ -402,6 +402,7 @@ namespace Suite.Tests.AddOnForms
                 addOn.Press("btOK");
                 addOn.Write("store fronts", ((EditText)details.Items.Item("edStoreF").Specific).Value);
                 addOn.Press("1");
+                addOn.Write("saved", string.Join(",", addOn.Rows("grProduct", "ProductCode", "ProductName")));
                 addOn.Write(addOn.Query("SELECT \"Name\", \"U_TYPE\" FROM \"@ZEDS_PORCOLL\""));
                 addOn.Write(addOn.Query("SELECT \"Code\", \"U_STOREFRONTID\", \"U_NAME\" FROM \"@ZEDS_PORCOLSTORE\""));
                 addOn.Write(addOn.Query("SELECT \"U_COLLECTIONCODE\", \"U_PRODUCTCODE\" FROM \"@ZEDS_PORCOLPROD\""));

@@ -2068,13 +2068,14 @@ namespace melriNex.Forms
                             _collection.Add(this.SBO_Company);
                             this.SboForm.Mode = BoFormMode.fm_UPDATE_MODE;
                             this.IsNew = false;
-                            // The filter grid is emptied before reloading because
-                            // LoadCollectionSmartFilter adds rows rather than replacing them. The
-                            // reload uses the name as the code.
+                            // The filter and product grids are emptied before reloading because
+                            // LoadCollectionSmartFilter and LoadCollectionProducts add rows rather
+                            // than replacing them. The reload uses the name as the code.
                             while (this.dDT_SMFLTR.Rows.Count > 0)
                             {
                                 this.dDT_SMFLTR.Rows.Remove(0);
                             }
+                            this.dDT_PRODUCT.Rows.Clear();
                             LoadCollectionData(_collection.Name);
                         }
                         else
