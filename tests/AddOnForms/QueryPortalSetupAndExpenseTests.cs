@@ -292,6 +292,30 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void ExpenseTypeIsNotSavedWhileAMatchRuleFormIsOpen()
+        {
+            Assert.Equal("saved 0", Run(nameof(TypeSavedWithRuleFormOpen)));
+        }
+
+        public static void TypeSavedWithRuleFormOpen(AddOnSession addOn)
+        {
+            MappingRules(addOn);
+            addOn.ClickMenu("ZEDSB1ManageExpTypes");
+            addOn.Set("CatCmb", "1");
+            addOn.Press("AddETBtn");
+            Form type = addOn.Form;
+            addOn.Set("NameTxt", "Mileage");
+            addOn.Press("MAccOpt");
+            type.Items.Item("NGLAccTxt").ChooseFromList("_SYS00000000101");
+            MatchRule(addOn, 1, "200");
+            MatchRule(addOn, 2, "CC1");
+            addOn.ClickCell("RuleMtx", "SegDim", 1, BoCellClickType.ct_Linked);
+            type.Select();
+            addOn.Press("1");
+            addOn.Write("saved", addOn.Query("SELECT COUNT(*) FROM \"@ZEDS_EXPTYPE\" WHERE \"Name\" = 'Mileage'").Single());
+        }
+
+        [Fact]
         public void MatchRulesReopenWithTheirRuleSelected()
         {
             Assert.Equal("rules Fixed for Type User Selected|Seg;Department;Fixed for Type;Marketing|Dim;Cost Centre;User Selected;Head Office",

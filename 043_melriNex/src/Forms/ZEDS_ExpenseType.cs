@@ -500,13 +500,14 @@ namespace melriNex.Forms
                 switch (pVal.EventType)
                 {
                     case BoEventTypes.et_ITEM_PRESSED:
-                        // An item press is blocked here, but it still falls through to the item
-                        // dispatch below, which may set BubbleEvent again.
+                        // An item press is blocked here while the matching rule form is open,
+                        // without the item dispatch below.
                         if (oManageChild.sgExpTypeMatchRule != "")
                         {
                             BubbleEvent = false;
                             ShowChildMessage("Matching Rule");
                             SBO_Application.Forms.Item(oManageChild.sgExpTypeMatchRule).Select();
+                            break;
                         }
 
                         switch (pVal.ItemUID)

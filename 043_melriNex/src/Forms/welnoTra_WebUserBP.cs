@@ -373,6 +373,7 @@ namespace melriNex.Forms
                             BubbleEvent = false;
                             ShowChildMessage("GL Account Segment & Cost Center Dimension");
                             SBO_Application.Forms.Item(mc.sgWebUserSegDim).Select();
+                            break;
                         }
                         #endregion
 
