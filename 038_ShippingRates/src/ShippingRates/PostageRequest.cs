@@ -1604,7 +1604,7 @@ namespace ShippingRates {
                     }
                 }
             }
-            else if (this.Response.jK("CN22V2FormImage") || this.Response.jK(""))
+            else if (this.Response.jK("CN22V2FormImage") || this.Response.jK("CP72V3Page1Image"))
             {
                 TextBuffer cn22Image = new TextBuffer();
                 TextBuffer cp72Image1 = new TextBuffer(), cp72Image2 = new TextBuffer(), cp72Image3 = new TextBuffer(), cp72Image4 = new TextBuffer(), cp72Image5 = new TextBuffer();
