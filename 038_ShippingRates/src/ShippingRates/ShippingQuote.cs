@@ -672,9 +672,9 @@ namespace ShippingRates
                 toBeAdded.XE(GetServiceSummaryValue((useSoap == true ? "/EstimatedArrival/Arrival/Time" : "/EstimatedArrival/Time"), i));
                 // PICKUP information
                 toBeAdded.XW(GetServiceSummaryValue((useSoap == true ? "/EstimatedArrival/Pickup/Date" : "/EstimatedArrival/PickupDate"), i));
-                // In the newer format both pickup date and pickup time read Pickup/Date. The older
-                // format reads PickupDate and PickupTime separately.
-                toBeAdded.XO(GetServiceSummaryValue((useSoap == true ? "/EstimatedArrival/Pickup/Date" : "/EstimatedArrival/PickupTime"), i));
+                // The newer format reads Pickup/Date and Pickup/Time. The older format reads
+                // PickupDate and PickupTime.
+                toBeAdded.XO(GetServiceSummaryValue((useSoap == true ? "/EstimatedArrival/Pickup/Time" : "/EstimatedArrival/PickupTime"), i));
                 Results.Add(toBeAdded);
 
             }
