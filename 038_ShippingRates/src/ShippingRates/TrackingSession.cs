@@ -402,7 +402,7 @@ statusDescriptions.s(index,GetPackageValue("/Message/Description",index));
 if (useSoap) {
 offset=L(path.k(),"Package",index+1)-1;
 // Address type "04" selects the return address of each package.
-slot=FindServiceIndex(path.k(),"PackageAddress","04");
+slot=FindServiceIndex(path.k()+"["+(offset+1)+"]","PackageAddress","04")-1;
 deliveryDates.s(index,FormatDate(GetPackageValue("/DeliveryDetail/Date",index)));
 deliveryTimes.s(index,FormatTime(GetPackageValue("/DeliveryDetail/Time",index)));
 returnAddress1.s(index,g(path.k(),offset,slot,"/Address/AddressLine[1]"));
