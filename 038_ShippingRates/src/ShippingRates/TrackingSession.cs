@@ -415,7 +415,7 @@ returnPostalCodes.s(index,g(path.k(),offset,slot,"/Address/PostalCode"));
 // Signature and proof-of-delivery documents are looked up under the first activity of each
 // package.
 packageOffset=L(path.k(),"Package",index+1)-1;
-activityOffset=H(path.k(),packageOffset,"Activity",1)-1;
+activityOffset=H(path.k(),packageOffset+1,"Activity",1)-1;
 // Document type "01" is the signature image and "02" the proof-of-delivery letter; both come from
 // the Content element.
 signatureDocument=FindPackageIndex(path.k(),packageOffset+1,activityOffset+1,"Document","01")-1;
