@@ -440,7 +440,7 @@ podImages.s(index,GetActivityValue("/ActivityLocation/PODLetter/HTMLImage",0,ind
 signedForNames.s(index,GetActivityValue("/ActivityLocation/SignedForByName",0,index));
 trackingNumbers.s(index,GetPackageValue("/TrackingNumber",index));
 packageWeights.s(index,GetPackageValue("/PackageWeight/Weight",index));
-slot=i(path.k()+"Package","ReferenceNumber");
+slot=d(path.k(),"ReferenceNumber",L(path.k(),"Package",index+1));
 TextBuffer references=new TextBuffer();
 for (offset=0; offset < slot; offset++) {
 references.k(GetPackageReferenceValue("/Value",offset,index));
