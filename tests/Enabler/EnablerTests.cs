@@ -160,6 +160,29 @@ namespace Suite.Tests.Enabler
 			Assert.Contains("<Success>1</Success><Failed>0</Failed>", config.Result);
 		}
 
+		[Fact]
+		public void ExistingQueryWithASlashInItsNameIsBackedUpAndUpdated()
+		{
+			File.WriteAllText(Path.Combine(folder.Path, "QRYS.db"), string.Empty);
+			var company = new Company { CompanyDB = "QRYS" };
+			Assert.Equal(0, company.Connect());
+			var cats = new System.Xml.XmlDocument();
+			cats.LoadXml("<CustomQryCats><row><CatName>Sales</CatName><Mask>Y</Mask></row></CustomQryCats>");
+			var queries = new System.Xml.XmlDocument();
+			queries.LoadXml("<OUQR><row><QCatName>Sales</QCatName><QName>Open A/R Invoices</QName><QString>SELECT 1</QString></row></OUQR>");
+			var config = new SBOAddonConfig.V33_AddonConfig(null, null, null, null, queries, cats, company, folder.Path);
+			string msg = null;
+			Assert.True(config.InstallCustomQryCats(ref msg));
+			Assert.True(config.InstallCustomQueries(ref msg, false));
+
+			// The query now exists, so the second install backs it up and updates it.
+			config.Result = string.Empty;
+			Assert.True(config.InstallCustomQueries(ref msg, false), msg);
+			company.Disconnect();
+
+			Assert.Contains("<Success>1</Success><Failed>0</Failed>", config.Result);
+		}
+
 		/// <summary>A config writer for the records given, over a new company database with the user table CFG.</summary>
 		private SBOAddonConfig.V33_AddonConfig ConfigRecs(string database, string records)
 		{

@@ -1506,8 +1506,9 @@ namespace SBOAddonConfig
 
                             // The file name ends in the current tick count, so each run writes a
                             // new backup instead of replacing an earlier one, for example
-                            // "MyQuery_636000000000000000.txt".
-                            FileInfo file = new FileInfo(bkupDirInfo.FullName + "\\" + queryName + "_" + DateTime.Now.Ticks.ToString() + ".txt");
+                            // "MyQuery_636000000000000000.txt"; characters not allowed in a file
+                            // name become "_", so "A/R" is written as "A_R".
+                            FileInfo file = new FileInfo(bkupDirInfo.FullName + "\\" + string.Join("_", queryName.Split(Path.GetInvalidFileNameChars())) + "_" + DateTime.Now.Ticks.ToString() + ".txt");
                             using (StreamWriter w = file.CreateText())
                             {
                                 w.WriteLine(currQry);
