@@ -676,10 +676,16 @@ namespace SBOAddonConfig
                                     }
                                     try
                                     {
-                                        sUDF.Remove();
+                                        if (sUDF.Remove() != 0)
+                                        {
+                                            failed++;
+                                            errMsg = "V33_Addon.RemoveUserField failed: " + company.GetLastErrorDescription();
+                                            details += string.Format("<Detail><FailureReason>{0}</FailureReason></Detail>", errMsg);
+                                        }
                                     }
                                     catch (Exception ex)
                                     {
+                                        failed++;
                                         log.Error(ex);
                                         errMsg = "V33_Addon.RemoveUserField failed: " + ex.Message;
                                         details += string.Format("<Detail><FailureReason>{0}</FailureReason></Detail>", errMsg);
