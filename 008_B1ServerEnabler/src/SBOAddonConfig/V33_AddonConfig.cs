@@ -843,6 +843,8 @@ namespace SBOAddonConfig
 
                         failureReason = string.Format("{0} node is empty", failureReason);
                         details += string.Format("<Detail><FailureReason>{0}</FailureReason></Detail>", failureReason);
+                        Marshal.ReleaseComObject(sUDO);
+                        sUDO = null;
                         continue;
                     }
 
@@ -973,6 +975,8 @@ namespace SBOAddonConfig
                             failed++;
                             details += string.Format("<Detail><Code>{0}</Code><Name>{1}</Name><TableName>{2}</TableName><FailureReason>{3}</FailureReason></Detail>",
                                 sUDO.Code, sUDO.Name, sUDO.TableName, errMsg);
+                            Marshal.ReleaseComObject(sUDO);
+                            sUDO = null;
                             continue;
                         }
                         else
