@@ -110,6 +110,13 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void HanaCompanyGetsTheHanaChoicesQueryAfterASqlCompany()
+		{
+			Assert.Equal("SELECT ItemCode, ItemName FROM OITM", enabler.Choices(false, "oItems"));
+			Assert.Equal("SELECT \"ItemCode\", \"ItemName\" FROM \"OITM\"", enabler.Choices(true, "oItems"));
+		}
+
+		[Fact]
 		public void UdfMetaWithoutTableIsAnError()
 		{
 			Assert.Equal("B1ServerEnabler.B1EnablerException: Invalid URL.  '/udfmeta.aspx' is not supported.", enabler.Run("udfmeta", "GET", null)[3]);
@@ -402,6 +409,12 @@ namespace Suite.Tests.Enabler
 			private static string Module(string template)
 			{
 				return (string)typeof(B1EnablerModule).GetField(template, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			}
+
+			/// <summary>The choices query the mappers give a company of the database kind named.</summary>
+			public string Choices(bool isHana, string type)
+			{
+				return new B1ServerEnabler.Mappers.MapperManager(new B1ServerEnabler.Config.CompanyConnectionInfo { IsHana = isHana }).GetB1ObjectChoicesSqlQuery(type);
 			}
 
 			public void AddItem(string code, string name)

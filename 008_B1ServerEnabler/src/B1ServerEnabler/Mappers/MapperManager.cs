@@ -10,7 +10,7 @@ using log4net;
 namespace B1ServerEnabler.Mappers
 {
     /// <summary>
-    /// Loads the mapper XML files once into the shared default cache and serves xpath mappers,
+    /// Loads the mapper XML files once per database kind into the shared default cache and serves xpath mappers,
     /// schema mappers and choices queries from it.
     /// </summary>
     public class MapperManager
@@ -30,6 +30,8 @@ namespace B1ServerEnabler.Mappers
         /// </summary>
         private static string mapperFileLocation = string.Empty;
         public CompanyConnectionInfo CCI { get; set; }
+        /// <summary>Tells the choices list and the loaded flag of Hana companies from those of SQL Server ones.</summary>
+        private string KindSuffix { get { return (CCI != null && CCI.IsHana) ? "_HANA" : string.Empty; } }
 
         //Only used in here.
         private enum mapperTypes { XPathMapper, SchemaMapper };
@@ -96,13 +98,13 @@ namespace B1ServerEnabler.Mappers
                 cacheMan = CacheFactory.GetCacheManager() as CacheManager;
             }
             // The flag goes in only after both passes finish, so a pass that throws leaves it
-            // unset and the next call loads everything again. The first instance to load decides
-            // the Hana choice for the whole cache, because the entries are shared.
-            if (cacheMan[MAPPERS_LOADED_FLAG_CACHE_KEY] == null)
+            // unset and the next call loads everything again. Each database kind loads once, with
+            // its own flag and choices list; the mappers themselves are the same for both.
+            if (cacheMan[MAPPERS_LOADED_FLAG_CACHE_KEY + KindSuffix] == null)
             {
                 ProcessMappersFromXML(mapperTypes.SchemaMapper);
                 ProcessMappersFromXML(mapperTypes.XPathMapper);
-                cacheMan.Add(MAPPERS_LOADED_FLAG_CACHE_KEY, "Loaded", CacheItemPriority.None, null, (ICacheItemExpiration[])null);
+                cacheMan.Add(MAPPERS_LOADED_FLAG_CACHE_KEY + KindSuffix, "Loaded", CacheItemPriority.None, null, (ICacheItemExpiration[])null);
             }
         }
 
@@ -131,7 +133,7 @@ namespace B1ServerEnabler.Mappers
             InitializeCache();
             // If no enabled b1Object file was loaded, this list is null and the foreach throws
             // NullReferenceException.
-            ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE];
+            ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE + KindSuffix];
             foreach (B1ObjectInfo b1ObjInfo in choicesList)
             {
                 if (b1ObjInfo.ObjectType.ToLower() == b1ObjectTypeString.ToLower())
@@ -229,7 +231,7 @@ namespace B1ServerEnabler.Mappers
 
                     if (enabled.ToLower() == "true")
                     {
-                        ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE];
+                        ArrayList choicesList = (ArrayList)cacheMan[CHOICE_CACHE + KindSuffix];
                         // The existing list is changed in place and then added again under the
                         // same key. Running InitializeCache a second time adds duplicate entries.
                         if ((choicesList == null) || (choicesList.Count == 0))
@@ -239,7 +241,7 @@ namespace B1ServerEnabler.Mappers
                         B1ObjectInfo b1ObjInfo = new B1ObjectInfo(keypattern, choicesURL, b1objecttype);
                         choicesList.Add(b1ObjInfo);
 
-                        cacheMan.Add(CHOICE_CACHE, choicesList, CacheItemPriority.Normal, null);
+                        cacheMan.Add(CHOICE_CACHE + KindSuffix, choicesList, CacheItemPriority.Normal, null);
                         // The XPaths are absolute, so every child of the root finds the same
                         // mappers. The list is added once for each child, and a root with several
                         // children adds each mapper several times.
