@@ -110,6 +110,13 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void TransactionDeleteIsAnError()
+		{
+			Assert.Equal("B1ServerEnabler.B1EnablerException: TransactionRequest doesn't support the 'delete' action",
+				enabler.Run("transaction/delete/Opportunity/15", "POST", "<x/>")[3]);
+		}
+
+		[Fact]
 		public void HanaCompanyGetsTheHanaChoicesQueryAfterASqlCompany()
 		{
 			Assert.Equal("SELECT ItemCode, ItemName FROM OITM", enabler.Choices(false, "oItems"));

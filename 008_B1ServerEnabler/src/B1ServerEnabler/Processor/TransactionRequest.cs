@@ -26,7 +26,7 @@ namespace B1ServerEnabler.Processor
 			{
 				string xmlResult = null;
 				// Only "insert" and "update" are handled; "delete", "process" or any other action
-				// falls through and returns null.
+				// is refused with an error.
 				string transactionAction = Tokens[1];
 
 				try
@@ -82,6 +82,10 @@ namespace B1ServerEnabler.Processor
 							xmlResult = string.Format(TRANSACTION_XML_TEMPLATE, "", transactionAction, TRANSACTION_STATUS_FAILURE);
 							throw ex;
 						}
+					}
+					else
+					{
+						throw new B1EnablerException("TransactionRequest doesn't support the '" + transactionAction + "' action");
 					}
 
 				}
