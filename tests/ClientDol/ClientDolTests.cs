@@ -90,6 +90,20 @@ namespace Suite.Tests.ClientDol
 		}
 
 		[Fact]
+		public void MobileQueryReply_LeavesAMoneyColumnTheRowLacksEmpty()
+		{
+			XDocument reply = XDocument.Parse(
+				Reply + "<b1Reply:status>OK</b1Reply:status>" +
+				"<b1Reply:payload><querydata><columns><column name=\"Balance\" alias=\"Balance$\" type=\"Decimal\" key=\"false\"/></columns>" +
+				"<data><row id=\"1\"><Balance>12.5</Balance></row><row id=\"2\"/></data></querydata></b1Reply:payload></b1Reply:response>");
+
+			List<MobileEavObject> rows = new B1MobileQueryXmlSerializer().Deserialize(reply).ToList();
+
+			Assert.Equal(string.Format("{0:C}", 12.5m), rows[0].Attributes[0].Value);
+			Assert.Null(rows[1].Attributes[0].Value);
+		}
+
+		[Fact]
 		public void ObjectErrorReply_RaisesParserExceptionWithTheEnablersMessage()
 		{
 			string error = "<message>No such order</message><exceptionType>B1EnablerException</exceptionType><stackTrace/>";
