@@ -90,16 +90,16 @@ namespace Suite.Tests.ClientDol
 		}
 
 		[Fact]
-		public void MobileQueryReply_LeavesAMoneyColumnTheRowLacksEmpty()
+		public void MobileQueryReply_ShowsAMoneyColumnWithEveryDigitOrEmptyWhereTheRowLacksIt()
 		{
 			XDocument reply = XDocument.Parse(
 				Reply + "<b1Reply:status>OK</b1Reply:status>" +
 				"<b1Reply:payload><querydata><columns><column name=\"Balance\" alias=\"Balance$\" type=\"Decimal\" key=\"false\"/></columns>" +
-				"<data><row id=\"1\"><Balance>12.5</Balance></row><row id=\"2\"/></data></querydata></b1Reply:payload></b1Reply:response>");
+				"<data><row id=\"1\"><Balance>1234567.89</Balance></row><row id=\"2\"/></data></querydata></b1Reply:payload></b1Reply:response>");
 
 			List<MobileEavObject> rows = new B1MobileQueryXmlSerializer().Deserialize(reply).ToList();
 
-			Assert.Equal(string.Format("{0:C}", 12.5m), rows[0].Attributes[0].Value);
+			Assert.Equal(string.Format("{0:C}", 1234567.89m), rows[0].Attributes[0].Value);
 			Assert.Null(rows[1].Attributes[0].Value);
 		}
 

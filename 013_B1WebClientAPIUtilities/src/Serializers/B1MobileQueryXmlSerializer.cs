@@ -72,12 +72,12 @@ namespace B1WebClientAPI.Utilities.Serializers
 
         private string FormatValue(string alias, string value)
         {
-            // float.Parse uses the current culture and throws on a non-numeric value; a null or
+            // decimal.Parse uses the current culture and throws on a non-numeric value; a null or
             // empty value is left as it is. "{0:C}" then formats with the current culture's
             // currency, e.g. 12.5 as "$12.50" under en-US.
             if (alias.Contains("$") && !String.IsNullOrEmpty(value))
             {
-                var val = float.Parse(value);
+                var val = decimal.Parse(value);
                 return String.Format("{0:C}", val);
             }
             return value;
