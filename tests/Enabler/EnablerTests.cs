@@ -117,6 +117,13 @@ namespace Suite.Tests.Enabler
 		}
 
 		[Fact]
+		public void MessageQueueProcessIsAnError()
+		{
+			Assert.Equal("B1ServerEnabler.B1EnablerException: MessageQueueRequest doesn't support the 'process' action",
+				enabler.Run("messagequeue/process/oOrders", "POST", "<x/>")[3]);
+		}
+
+		[Fact]
 		public void HanaCompanyGetsTheHanaChoicesQueryAfterASqlCompany()
 		{
 			Assert.Equal("SELECT ItemCode, ItemName FROM OITM", enabler.Choices(false, "oItems"));

@@ -134,6 +134,10 @@ namespace B1ServerEnabler.Processor
 
 					}
 				}
+				else
+				{
+					throw new B1EnablerException("MessageQueueRequest doesn't support the '" + sTransactionToken + "' action");
+				}
 				
 			}
 			catch (Exception e)
@@ -145,7 +149,7 @@ namespace B1ServerEnabler.Processor
 				throw e;
 			}
 
-			// An action other than insert, update or delete falls through and returns null.
+			// An action other than insert, update or delete is refused above with an error.
 			return returnValue;
 		}
 	}
