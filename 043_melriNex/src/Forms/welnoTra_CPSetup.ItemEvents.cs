@@ -510,7 +510,7 @@ namespace melriNex.Forms
         private string MatrixClicked { get; set; }
         private string dCurrGateway { get; set; }
 
-        private CustomerPortalConfig Config { get; set; }
+        private CustomerPortalConfig Config { get; set; } = new CustomerPortalConfig();
 
         private void PopulateControls()
         {
@@ -645,8 +645,7 @@ namespace melriNex.Forms
                 configData = oConfigUDT.UserFields.Fields.Item(UDF_ZED_CONFIG).Value.ToString();
             }
 
-            // Config stays unset when there is no stored data. Code that reads Config must handle
-            // that case.
+            // Config keeps its defaults when there is no stored data.
             if (!string.IsNullOrEmpty(configData))
             {
                 try
