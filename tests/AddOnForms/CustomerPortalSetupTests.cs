@@ -116,6 +116,26 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void SettingsAreSavedIntoAnEmptyConfigRow()
+        {
+            Assert.Equal("saved smtp.example.com", Run(nameof(SaveIntoEmptyRow)));
+        }
+
+        public static void SaveIntoEmptyRow(AddOnSession addOn)
+        {
+            StandardTables(addOn);
+            addOn.Query("UPDATE \"@ZEDS_PORTAL_CONFIG\" SET \"U_zed_Config\" = '' WHERE \"Code\" = 'ZCPCFG1'");
+            addOn.ClickMenu("ZEDSCustConfig");
+            addOn.Press("Payments");
+            addOn.Press("P_UACOpt");
+            addOn.Press("EmailSetup");
+            addOn.Set("E_SMTPSer", "smtp.example.com");
+            addOn.Press("1");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("saved", SavedConfig(addOn).SMTP);
+        }
+
+        [Fact]
         public void AGatewayAddedOnTheGatewayFormIsSavedWithTheSettings()
         {
             Assert.Equal("form ZEDS_PayGateway EUR|form ZEDS_CPSetup USD;gwPayPalPro|" +

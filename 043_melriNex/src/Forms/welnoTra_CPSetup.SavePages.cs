@@ -85,7 +85,7 @@ namespace melriNex.Forms
             oCPConfig = (SAPbobsCOM.IUserTable)SBO_Company.UserTables.Item(UDT_PORTAL_CONFIG);
 
             // see if config already exists in UDT
-            string currentVal = string.Empty;
+            string currentVal = null;
             // The record is keyed by the fixed code ZCPCFG1, so the whole portal configuration
             // always lives in this one row; other code reading the config must use the same key.
             if (oCPConfig.GetByKey("ZCPCFG1"))
@@ -93,9 +93,9 @@ namespace melriNex.Forms
                 currentVal = ((object)oCPConfig.UserFields.Fields.Item(UDF_ZED_CONFIG).Value).ToString();
             }
 
-            // if config is empty, add new else update
+            // if the config row is missing, add new else update
             int result;
-            if (string.IsNullOrEmpty(currentVal))
+            if (currentVal == null)
             {
                 // Code and Name are set only when adding, because an existing row keeps its key
                 // and only the serialized value changes.
