@@ -265,6 +265,32 @@ namespace Suite.Tests.AddOnForms
         }
 
         [Fact]
+        public void AReportWhoseLinksCouldNotBeDeletedIsDeletedOnTheNextTry()
+        {
+            Assert.Equal("message Are you sure you wish to delete this report?|message The following configuration was detected for this report:|• Query Links – 1 query link|" +
+                "message Error deleting selected report.: Error deleting named layout and query links report dependencies.; Abort due to constraint violation|The table is locked; |" +
+                "message Are you sure you wish to delete this report?|message The following configuration was detected for this report:|• Query Links – 1 query link|reports",
+                AddOnSession.Run(typeof(PortalMenusAndReportsTests), nameof(DeleteReportAgain), "ZQP"));
+        }
+
+        public static void DeleteReportAgain(AddOnSession addOn)
+        {
+            AddReportRows(addOn);
+            addOn.AddRow("ZEDS_QUERYLINK", "K1", "U_PortalQueryID", "Q1", "U_LinkColumn", "DocNum");
+            addOn.ClickMenu("ZEDSManageReports");
+            addOn.Set("cmbApp", "ZQP");
+            // Another user holds the query links at the first try.
+            addOn.Query("CREATE TRIGGER LinksLocked BEFORE DELETE ON \"@ZEDS_QUERYLINK\" BEGIN SELECT RAISE(ABORT, 'The table is locked'); END");
+            addOn.ClickCell("mxReports", "Name", 1);
+            addOn.Press("btnDel");
+            addOn.Query("DROP TRIGGER LinksLocked");
+            addOn.ClickCell("mxReports", "Name", 1);
+            addOn.Press("btnDel");
+            addOn.Write(addOn.Messages.Select(m => "message " + m));
+            addOn.Write("reports " + string.Join("|", addOn.Rows("mxReports", "Name")));
+        }
+
+        [Fact]
         public void AReportInAPortalMenuIsNotDeletedAndItsMenuEntriesAreShown()
         {
             Assert.Equal("message Are you sure you wish to delete this report?|" +

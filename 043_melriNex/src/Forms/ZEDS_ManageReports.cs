@@ -787,8 +787,8 @@ namespace melriNex.Forms
             }
             catch (Exception ex)
             {
-                // Unlike DeleteReport, this catch does not cancel the transaction. An error after
-                // StartTransaction leaves it open.
+                // As in DeleteReport, an error after StartTransaction rolls the transaction back.
+                DataUtils.CancelTransaction(SBO_Company);
                 throw new Exception("Error deleting named layout and query links report dependencies.", ex);
             }
 
