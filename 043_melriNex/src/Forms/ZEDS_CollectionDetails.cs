@@ -2428,7 +2428,7 @@ namespace melriNex.Forms
             {
                 if (ccbTempl.ValidValuesHasValue(portalConfiguration.DefaultSearchResultsLayout))
                 {
-                    ccbTempl.Select(portalConfiguration.DefaultSearchResultsLayout, BoSearchKey.psk_Index);
+                    ccbTempl.Select(portalConfiguration.DefaultSearchResultsLayout, BoSearchKey.psk_ByValue);
                 }
             }
 
