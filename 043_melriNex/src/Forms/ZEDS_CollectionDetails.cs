@@ -2162,7 +2162,7 @@ namespace melriNex.Forms
                 if (string.IsNullOrEmpty(item.WebName))
                 {
                     SBO_Application.MessageBox("Collection must have a Web Name for each language you selected.", 1, "Ok", string.Empty, string.Empty);
-                    ccbLang.SelectExclusive(item.Language, BoSearchKey.psk_Index);
+                    ccbLang.SelectExclusive(item.Language, BoSearchKey.psk_ByValue);
                     eedWebName.Item.Click();
                     returnVal = false;
                     break;
@@ -2171,7 +2171,7 @@ namespace melriNex.Forms
                 if (string.IsNullOrEmpty(item.DisplayTemplate))
                 {
                     SBO_Application.MessageBox("Collection must have a Template for each language you selected.", 1, "Ok", string.Empty, string.Empty);
-                    ccbLang.SelectExclusive(item.Language, BoSearchKey.psk_Index);
+                    ccbLang.SelectExclusive(item.Language, BoSearchKey.psk_ByValue);
                     ccbTempl.Item.Click();
                     returnVal = false;
                     break;
