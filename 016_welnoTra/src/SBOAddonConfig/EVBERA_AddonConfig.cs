@@ -1101,11 +1101,12 @@ namespace SBOAddonConfig
                             if (backupFolder != string.Empty)
                             {
                                 String query = rs.Fields.Item("QString").Value.ToString().Trim();
-                                String fileName = QName;
+                                String fileName = string.Join("_", QName.Split(System.IO.Path.GetInvalidFileNameChars()));
 
                                 // The name includes DateTime.Now.Ticks so that repeated runs
                                 // against the same query name write new backup files instead of
-                                // overwriting earlier ones.
+                                // overwriting earlier ones; characters not allowed in a file name
+                                // become "_".
                                 System.IO.FileInfo fi = new System.IO.FileInfo(dirInfo.FullName + "\\" + fileName + "_" + DateTime.Now.Ticks.ToString() + ".txt");
                                 using (System.IO.StreamWriter w = fi.CreateText())
                                 {
